@@ -1,0 +1,388 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using App.Data;
+using Acceleration;
+namespace Zenith {
+    public partial class MainWindow : Window {
+        private void RefreshReportView() {
+            ResRecommendationsPanel.Children.Clear();
+            if (lastReport == null) { return; }
+            RefreshReport();
+            bool hasOcItem = lastReport.Orders.Any(ocWarningPredicate ?? (ocWarningPredicate = IsJoMatch));
+            bool highGaps = (lastReport.Gaps >= 82);
+            ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
+            BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
+            if (hasOcItem) {
+                ChkIncludeBenchOc.IsEnabled = true;
+                ChkIncludeBenchOc.IsChecked = !highGaps;
+                if (highGaps) {
+                    ResOcWarningTxt.Text = Resources2.Strings.fF() + lastReport.Gaps + Resources2.Strings.ff();
+                } else {
+                    ResOcWarningTxt.Text = Resources2.Strings.fG() + lastReport.Gaps + Resources2.Strings.fg();
+                }
+            } else {
+                ChkIncludeBenchOc.IsChecked = false;
+                ChkIncludeBenchOc.IsEnabled = false;
+            }
+            ResScoreNum.Text = lastReport.Tier.ToString();
+            string heightText = lastReport.Height > 0 ? (Resources2.Strings.aF() + lastReport.Height + Resources2.Strings.fH()) : Resources2.Strings.DefaultText();
+            ResHeadline.Text = lastReport.Label + Resources2.Strings.fh() + FormatElapsed(lastReport.Duration) + heightText + Resources2.Strings.aY();
+            List<string> metrics = new List<string>();
+            if (lastReport.IsReplay) {
+                metrics.Add(Resources2.Strings.fI() + lastReport.Frames.ToString(Resources2.Strings.fi()));
+            }
+            if (!string.IsNullOrEmpty(lastReport.Caption)) {
+                metrics.Add(Resources2.Strings.fJ() + lastReport.Caption);
+            }
+            if (lastReport.Dropped > 0) {
+                metrics.Add(Resources2.Strings.fj() + lastReport.Dropped.ToString(Resources2.Strings.fi()));
+            }
+            if (lastReport.Jitter > 0.1) {
+                metrics.Add(Resources2.Strings.fK() + lastReport.Jitter.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
+            }
+            metrics.Add(Resources2.Strings.fL() + lastReport.RttMean.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
+            List<string> metricList = metrics;
+            string writtenLabel = Resources2.Strings.fl();
+            double kilobytes = lastReport.BytesWritten / 1024.0;
+            metricList.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
+            ResMetricsLine.Text = string.Join(Resources2.Strings.aF(), metrics.ToArray());
+            if ((ResDeltaLine) != null) {
+                if (!string.IsNullOrEmpty(lastReport.Summary)) {
+                    ResDeltaLine.Text = lastReport.Summary;
+                    ResDeltaLine.Visibility = Visibility.Visible;
+                } else {
+                    ResDeltaLine.Text = Resources2.Strings.DefaultText();
+                    ResDeltaLine.Visibility = Visibility.Collapsed;
+                }
+            }
+            if (lastReport.IsReplay) {
+                ResP1Main.Text = Resources2.Strings.FT() + lastReport.MeanFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fM() + lastReport.MinFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fm() + lastReport.MaxFps.ToString(Resources2.Strings.aB());
+                ResP1Sub.Text = Resources2.Strings.fN() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fn() + lastReport.CooldownTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fO() + lastReport.IdleTime.ToString(Resources2.Strings.FF()) + Resources2.Strings.fo() + lastReport.Resyncs + Resources2.Strings.fP() + lastReport.FpsDeviation.ToString(Resources2.Strings.aB()) + Resources2.Strings.FH();
+                if (lastReport.FpsDeviation >= 70 && lastReport.Resyncs <= 5) {
+                    ResP1Verdict.Text = Resources2.Strings.fp();
+                    ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
+                    CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.fQ());
+                } else {
+                    ResP1Verdict.Text = (lastReport.FpsDeviation < 60) ? Resources2.Strings.fS() : (Resources2.Strings.fq() + lastReport.Resyncs + Resources2.Strings.fR() + lastReport.WarmupTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fr());
+                    ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
+                    CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.BK());
+                }
+            } else {
+                ResP1Main.Text = Resources2.Strings.fs();
+                ResP1Sub.Text = Resources2.Strings.fT();
+                ResP1Verdict.Text = Resources2.Strings.ft();
+                ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.bk());
+                CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.ET());
+            }
+            if (lastReport.Stable) {
+                string skipsText = lastReport.Skips > 0 ? (Resources2.Strings.fU() + lastReport.Skips) : Resources2.Strings.DefaultText();
+                string busyText = (lastReport.BusyTime > 0) ? (Resources2.Strings.fu() + lastReport.BusyTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()) : Resources2.Strings.DefaultText();
+                ResP2Main.Text = Resources2.Strings.fV() + lastReport.Stalls + skipsText + Resources2.Strings.fv() + lastReport.Gaps + Resources2.Strings.Fd();
+                ResP2Sub.Text = Resources2.Strings.fW() + lastReport.Reconnects + Resources2.Strings.fw() + lastReport.Bursts + Resources2.Strings.fX() + lastReport.Overflows + Resources2.Strings.Fu() + busyText + Resources2.Strings.fx() + lastReport.Checkpoints + Resources2.Strings.et() + lastReport.Retries + Resources2.Strings.ac();
+            } else {
+                ResP2Main.Text = Resources2.Strings.fY() + lastReport.Checkpoints + Resources2.Strings.fy() + lastReport.Retries + Resources2.Strings.fZ();
+                ResP2Sub.Text = Resources2.Strings.Fg() + lastReport.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.fz() + lastReport.Margin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GA();
+            }
+            if (lastReport.Compressed || lastReport.Verified || lastReport.Encrypted) {
+                List<string> stabilityIssues = new List<string>();
+                if (lastReport.Compressed) {
+                    stabilityIssues.Add(Resources2.Strings.Ga() + lastReport.Gaps + Resources2.Strings.GB());
+                }
+                if (lastReport.Encrypted) {
+                    stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.Skips + Resources2.Strings.ac());
+                }
+                if (lastReport.Verified) {
+                    stabilityIssues.Add(ReportBuilder2.A(lastReport, systemInfo));
+                }
+                ResP2Verdict.Text = Resources2.Strings.GC() + string.Join(Resources2.Strings.Gc(), stabilityIssues.ToArray());
+                ResP2Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
+                CardPillar2.BorderBrush = CreateBrush(Resources2.Strings.BK());
+            } else {
+                ResP2Verdict.Text = Resources2.Strings.GD();
+                ResP2Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
+                CardPillar2.BorderBrush = CreateBrush(Resources2.Strings.fQ());
+            }
+            ResP3Main.Text = Resources2.Strings.Gd() + lastReport.RttMin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GE() + lastReport.RttMax.ToString(Resources2.Strings.aB()) + Resources2.Strings.Ge() + lastReport.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
+            ResP3Sub.Text = Resources2.Strings.GF() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.Gf() + lastReport.DiskWait.ToString(Resources2.Strings.Z()) + Resources2.Strings.GG() + lastReport.Payload.ToString(Resources2.Strings.fi()) + Resources2.Strings.Gg() + lastReport.Hops;
+            if (lastReport.RttMax > 1000 || lastReport.MemoryPeak >= 35 || lastReport.DiskWait >= 15) {
+                List<string> latencyIssues = new List<string>();
+                if (lastReport.RttMax > 1000) {
+                    latencyIssues.Add(Resources2.Strings.GH());
+                }
+                if (lastReport.MemoryPeak >= 35) {
+                    latencyIssues.Add(Resources2.Strings.Gh() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.GI());
+                }
+                if (lastReport.DiskWait >= 15) {
+                    latencyIssues.Add(Resources2.Strings.Gi());
+                }
+                ResP3Verdict.Text = Resources2.Strings.GJ() + string.Join(Resources2.Strings.aF(), latencyIssues.ToArray()) + Resources2.Strings.Gj();
+                ResP3Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
+                CardPillar3.BorderBrush = CreateBrush(Resources2.Strings.BK());
+            } else {
+                ResP3Verdict.Text = Resources2.Strings.GK();
+                ResP3Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
+                CardPillar3.BorderBrush = CreateBrush(Resources2.Strings.fQ());
+            }
+            ResP4Main.Text = lastReport.Slots + Resources2.Strings.Gk() + (lastReport.Slots == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.Lanes + Resources2.Strings.Gl();
+            string tradeSummary;
+            if (lastReport.Trades.Count > 0) {
+                string tradePrefix = Resources2.Strings.Gm();
+                string tradeSeparator = Resources2.Strings.aQ();
+                IEnumerable<Trade> topTrades = lastReport.Trades.Take(3);
+                tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(entryLabelSelector ?? (entryLabelSelector = GetMainGpuName)).ToArray());
+            } else {
+                tradeSummary = Resources2.Strings.GM();
+            }
+            string tradeText = tradeSummary;
+            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.Notes) ? lastReport.Notes : tradeText;
+            if (lastReport.Slots > 0 || lastReport.Lanes > 0) {
+                ResP4Verdict.Text = Resources2.Strings.GN();
+                ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
+                CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.Gn());
+            } else {
+                ResP4Verdict.Text = Resources2.Strings.GO();
+                ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
+                CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.fQ());
+            }
+            List<Order> orders = lastReport.Orders;
+            int fixableCount = orders.Count(fixableCountPredicate ?? (fixableCountPredicate = IsNotCdMatch));
+            bool hasFixable = (fixableCount > 0);
+            BtnApplyBenchFixes.IsEnabled = hasFixable;
+            BtnApplyBenchFixes.Content = hasFixable ? (Resources2.Strings.GP() + fixableCount + Resources2.Strings.aY()) : Resources2.Strings.Go();
+            if (orders.Count == 0) {
+                ResRecommendationsPanel.Children.Add(new TextBlock {
+                    Text = Resources2.Strings.Gp(),
+                    FontSize = 13,
+                    FontWeight = FontWeights.SemiBold,
+                    Foreground = CreateBrush(Resources2.Strings.Cb())
+                });
+            } else {
+                foreach (Order order in orders) {
+                    bool isOc = (order.Tag == Resources2.Strings.CD());
+                    bool isHighlighted = (order.Tag == Resources2.Strings.GQ());
+                    Border card = new Border {
+                        Background = CreateBrush(Resources2.Strings.Db()),
+                        BorderBrush = isHighlighted ? CreateBrush(Resources2.Strings.by()) : (isOc) ? CreateBrush(Resources2.Strings.EY()) : CreateBrush(Resources2.Strings.ET()),
+                        BorderThickness = new Thickness(1),
+                        CornerRadius = new CornerRadius(10),
+                        Padding = new Thickness(16, 12, 16, 12),
+                        Margin = new Thickness(0, 0, 0, 8)
+                    };
+                    StackPanel body = new StackPanel();
+                    StackPanel header = new StackPanel {
+                        Orientation = Orientation.Horizontal
+                    };
+                    header.Children.Add(CreateBadge(order.Subtitle.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
+                    header.Children.Add(new TextBlock {
+                        Text = order.Name,
+                        FontSize = 13.5,
+                        FontWeight = FontWeights.Bold,
+                        Foreground = CreateBrush(Resources2.Strings.Cb()),
+                        Margin = new Thickness(10, 0, 0, 0),
+                        VerticalAlignment = VerticalAlignment.Center
+                    });
+                    body.Children.Add(header);
+                    body.Children.Add(new TextBlock {
+                        Text = Resources2.Strings.GR() + order.Title,
+                        FontSize = 11.5,
+                        FontWeight = FontWeights.SemiBold,
+                        Foreground = CreateBrush(Resources2.Strings.ah()),
+                        TextWrapping = TextWrapping.Wrap,
+                        Margin = new Thickness(0, 6, 0, 0)
+                    });
+                    body.Children.Add(new TextBlock {
+                        Text = order.Alias,
+                        FontSize = 11.5,
+                        Foreground = CreateBrush(Resources2.Strings.cy()),
+                        TextWrapping = TextWrapping.Wrap,
+                        Margin = new Thickness(0, 3, 0, 0)
+                    });
+                    card.Child = body;
+                    ResRecommendationsPanel.Children.Add(card);
+                }
+            }
+            if (ResTweakAuditPanel != null && ResTweakAuditSection != null) {
+                ResTweakAuditPanel.Children.Clear();
+                List<Annotation> annotations = lastReport.Annotations;
+                if ((annotations != null) && (annotations.Count > 0)) {
+                    ResTweakAuditSection.Visibility = Visibility.Visible;
+                    int criticalCount = annotations.Count(auditCriticalPredicate ?? (auditCriticalPredicate = IsBjMatch));
+                    int warningCount = annotations.Count(auditWarningPredicate ?? (auditWarningPredicate = IsGUMatch));
+                    int infoCount = annotations.Count(auditInfoPredicate ?? (auditInfoPredicate = IsJPMatch));
+                    int otherCount = annotations.Count(auditOtherPredicate ?? (auditOtherPredicate = IsGuMatch));
+                    ResTweakAuditSummaryTxt.Text = criticalCount + Resources2.Strings.Gr() + warningCount + Resources2.Strings.GS() + infoCount + Resources2.Strings.Gs() + (otherCount > 0 ? (Resources2.Strings.aF() + otherCount + Resources2.Strings.GT()) : Resources2.Strings.DefaultText());
+                    string badgeText;
+                    string badgeBackground;
+                    string badgeForeground;
+                    foreach (Annotation annotation in annotations) {
+                        badgeText = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
+                        badgeBackground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
+                        badgeForeground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
+                        Border row = new Border {
+                            Background = CreateBrush(Resources2.Strings.Gx()),
+                            BorderBrush = annotation.Reference == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Reference == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
+                            BorderThickness = new Thickness(1),
+                            CornerRadius = new CornerRadius(8),
+                            Padding = new Thickness(13, 9, 13, 9),
+                            Margin = new Thickness(0, 0, 0, 5)
+                        };
+                        Grid grid = new Grid();
+                        grid.ColumnDefinitions.Add(new ColumnDefinition {
+                            Width = new GridLength(1, GridUnitType.Star)
+                        });
+                        grid.ColumnDefinitions.Add(new ColumnDefinition {
+                            Width = GridLength.Auto
+                        });
+                        StackPanel textPanel = new StackPanel {
+                            Margin = new Thickness(0, 0, 12, 0)
+                        };
+                        StackPanel titlePanel = new StackPanel {
+                            Orientation = Orientation.Horizontal
+                        };
+                        titlePanel.Children.Add(new TextBlock {
+                            Text = annotation.Source,
+                            FontSize = 12.5,
+                            FontWeight = FontWeights.SemiBold,
+                            Foreground = CreateBrush(Resources2.Strings.GY()),
+                            VerticalAlignment = VerticalAlignment.Center
+                        });
+                        titlePanel.Children.Add(CreateBadge(annotation.Note.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
+                        textPanel.Children.Add(titlePanel);
+                        textPanel.Children.Add(new TextBlock {
+                            Text = annotation.Comment,
+                            FontSize = 11,
+                            Foreground = CreateBrush(Resources2.Strings.cy()),
+                            TextWrapping = TextWrapping.Wrap,
+                            Margin = new Thickness(0, 3, 0, 0)
+                        });
+                        Border badge = CreateBadge(badgeText, badgeBackground, badgeForeground, 0);
+                        Grid.SetColumn(badge, 1);
+                        grid.Children.Add(textPanel);
+                        grid.Children.Add(badge);
+                        row.Child = grid;
+                        ResTweakAuditPanel.Children.Add(row);
+                    }
+                } else {
+                    ResTweakAuditSection.Visibility = Visibility.Collapsed;
+                }
+            }
+        }
+        private void OnApplyFixesClick(object sender, RoutedEventArgs e) {
+            if (isBusy || lastReport == null) { return; }
+            if (!RequireProLicense(Resources2.Strings.GZ())) { return; }
+            bool hasOcItem = lastReport.Orders.Any(benchOcPredicate ?? (benchOcPredicate = IsJoMatchAlt));
+            FixesRequest request = new FixesRequest();
+            request.Window = this;
+            request.IncludeGpu = hasOcItem && ChkIncludeBenchOc != null && ChkIncludeBenchOc.IsChecked == true;
+            string ocNote = request.IncludeGpu ? Resources2.Strings.Gz() : Resources2.Strings.DefaultText();
+            MessageBoxResult answer = MessageBox.Show(Resources2.Strings.gA() + ocNote + Resources2.Strings.ga(), Resources2.Strings.gB(), MessageBoxButton.YesNo, MessageBoxImage.Warning);
+            if (answer != MessageBoxResult.Yes) {
+                return;
+            }
+            isBusy = true;
+            LoadingOverlay.Visibility = Visibility.Visible;
+            LoadingSubText.Text = request.IncludeGpu ? Resources2.Strings.gC() : Resources2.Strings.gb();
+            System.Threading.ThreadPool.QueueUserWorkItem(request.RunTweaks);
+        }
+        private void RenderBiosSection() {
+            BiosBoardBadge.Text = (string.IsNullOrEmpty(systemInfo.GpuModel) ? Resources2.Strings.gc() : systemInfo.GpuModel) + Resources2.Strings.gD() + systemInfo.BiosVersion;
+            BiosHeaderSub.Text = Resources2.Strings.gd();
+            BtnBiosAutoFix.Content = hwAlerts.Count > 0 ? Resources2.Strings.ge() : Resources2.Strings.gE();
+            BiosAlertsPanel.Children.Clear();
+            if (hwAlerts.Count == 0) {
+                Border emptyCard = new Border {
+                    Background = CreateBrush(Resources2.Strings.bI()),
+                    BorderBrush = CreateBrush(Resources2.Strings.bi()),
+                    BorderThickness = new Thickness(1),
+                    CornerRadius = new CornerRadius(6),
+                    Padding = new Thickness(16)
+                };
+                emptyCard.Child = new TextBlock {
+                    Text = Resources2.Strings.gF(),
+                    FontSize = 12.5,
+                    FontWeight = FontWeights.SemiBold,
+                    Foreground = CreateBrush(Resources2.Strings.ag())
+                };
+                BiosAlertsPanel.Children.Add(emptyCard);
+            } else {
+                foreach (PlatformInfo alert in hwAlerts) {
+                    AlertRequest request = new AlertRequest();
+                    request.Window = this;
+                    request.Item = alert;
+                    Border card = new Border {
+                        Background = CreateBrush(Resources2.Strings.bI()),
+                        BorderBrush = alert.IsPresent ? CreateBrush(Resources2.Strings.Fr()) : CreateBrush(Resources2.Strings.bi()),
+                        BorderThickness = new Thickness(1),
+                        CornerRadius = new CornerRadius(6),
+                        Padding = new Thickness(16, 13, 16, 13),
+                        Margin = new Thickness(0, 0, 0, 8)
+                    };
+                    Grid grid = new Grid();
+                    grid.ColumnDefinitions.Add(new ColumnDefinition {
+                        Width = new GridLength(1, GridUnitType.Star)
+                    });
+                    grid.ColumnDefinitions.Add(new ColumnDefinition {
+                        Width = GridLength.Auto
+                    });
+                    StackPanel textPanel = new StackPanel {
+                        Margin = new Thickness(0, 0, 18, 0)
+                    };
+                    StackPanel titlePanel = new StackPanel {
+                        Orientation = Orientation.Horizontal
+                    };
+                    titlePanel.Children.Add(CreateBadge(alert.Version, alert.IsPresent ? Resources2.Strings.ag() : Resources2.Strings.dd(), alert.IsPresent ? Resources2.Strings.ce() : Resources2.Strings.ew(), 0));
+                    titlePanel.Children.Add(new TextBlock {
+                        Text = alert.Model,
+                        FontSize = 14.5,
+                        FontWeight = FontWeights.SemiBold,
+                        Foreground = CreateBrush(Resources2.Strings.ag()),
+                        Margin = new Thickness(10, 0, 0, 0),
+                        VerticalAlignment = VerticalAlignment.Center
+                    });
+                    textPanel.Children.Add(titlePanel);
+                    textPanel.Children.Add(new TextBlock {
+                        Text = alert.Manufacturer,
+                        FontSize = 12,
+                        Foreground = CreateBrush(Resources2.Strings.bk()),
+                        TextWrapping = TextWrapping.Wrap,
+                        Margin = new Thickness(0, 6, 0, 0)
+                    });
+                    Button detailsButton = new Button {
+                        Content = string.IsNullOrEmpty(alert.Location) ? Resources2.Strings.gf() : alert.Location,
+                        Style = (Style) FindResource(alert.IsPresent ? Resources2.Strings.aZ() : Resources2.Strings.az()),
+                        Padding = new Thickness(15, 9, 15, 9),
+                        FontSize = 12,
+                        VerticalAlignment = VerticalAlignment.Center
+                    };
+                    detailsButton.Click += request.OnDetailsClick;
+                    Grid.SetColumn(detailsButton, 1);
+                    grid.Children.Add(textPanel);
+                    grid.Children.Add(detailsButton);
+                    card.Child = grid;
+                    BiosAlertsPanel.Children.Add(card);
+                }
+            }
+            FullSpecList.Children.Clear();
+            List<Tuple<string, string>> specs = new List<Tuple<string, string>> {
+                Tuple.Create<string, string>(Resources2.Strings.gG(), systemInfo.BoardModel + Resources2.Strings.gg() + systemInfo.BoardInstanceId + Resources2.Strings.aY()),
+                Tuple.Create<string, string>(Resources2.Strings.gH(), systemInfo.CpuName + Resources2.Strings.cP() + systemInfo.CpuCoreCount + Resources2.Strings.gh() + systemInfo.CpuThreadCount + Resources2.Strings.gI()),
+                Tuple.Create<string, string>(Resources2.Strings.gi(), systemInfo.MainGpu.A + Resources2.Strings.cP() + SystemProfile.FormatGb(systemInfo.MainGpu.chi, 0) + Resources2.Strings.gJ() + systemInfo.MainGpu.a + Resources2.Strings.aY())
+            };
+            if (systemInfo.IntegratedGpu != null) {
+                specs.Add(Tuple.Create(Resources2.Strings.gj(), systemInfo.IntegratedGpu.A + Resources2.Strings.gK()));
+            }
+            specs.Add(Tuple.Create(Resources2.Strings.gk(), systemInfo.MainGpu.chk ? (systemInfo.MainGpu.ReBarEnabled ? (Resources2.Strings.gm() + systemInfo.MainGpu.chj + Resources2.Strings.gN()) : (Resources2.Strings.gl() + systemInfo.MainGpu.chj + Resources2.Strings.gM())) : Resources2.Strings.gL()));
+            specs.Add(Tuple.Create(Resources2.Strings.gn(), SystemProfile.FormatGb(systemInfo.TotalRamBytes, 0) + Resources2.Strings.cP() + systemInfo.RamModuleCount + Resources2.Strings.gO() + systemInfo.RamPartNumber + Resources2.Strings.go() + systemInfo.RamDescription + Resources2.Strings.gP() + systemInfo.RamConfiguredMhz + Resources2.Strings.gp() + ((systemInfo.RamRatedMhz > 0) ? (Resources2.Strings.gQ() + systemInfo.RamRatedMhz + Resources2.Strings.gp() + ((systemInfo.RamGeneration > 0) ? (Resources2.Strings.gq() + systemInfo.RamGeneration) : Resources2.Strings.DefaultText()) + Resources2.Strings.aY()) : Resources2.Strings.DefaultText())));
+            specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.GpuVendor + Resources2.Strings.go() + systemInfo.GpuModel + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
+            specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.StorageControllerName) ? Resources2.Strings.gs() : systemInfo.StorageControllerName) + Resources2.Strings.cP() + systemInfo.MainGpu.chg + Resources2.Strings.ae() + systemInfo.MainGpu.chh + Resources2.Strings.gT() + systemInfo.MainGpu.che + Resources2.Strings.gt()));
+            specs.Add(Tuple.Create(Resources2.Strings.gU(), systemInfo.DiskModel + Resources2.Strings.cP() + systemInfo.DiskType + Resources2.Strings.aQ() + SystemProfile.FormatGb(systemInfo.LargestDiskBytes, 0) + Resources2.Strings.aY()));
+            specs.Add(Tuple.Create(Resources2.Strings.gu(), BenchmarkStore.ckz != null ? BenchmarkStore.ckz.ckm + Resources2.Strings.cP() + BenchmarkStore.ckz.ckl + Resources2.Strings.aY() : Resources2.Strings.gV()));
+            for (int index = 0; index < specs.Count; index++) {
+                AddSpecRow(specs[index].Item1, specs[index].Item2, index == specs.Count - 1);
+            }
+        }
+    }
+}

@@ -1,0 +1,590 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Management;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using Microsoft.Win32;
+using System.Windows.Input;
+using App.Data;
+using Acceleration;
+using Drawing = System.Drawing;
+using Forms = System.Windows.Forms;
+
+namespace Zenith
+{
+    public partial class MainWindow : Window
+    {
+        // ── Cards / controles comuns ──────────────────────────────────────────
+        private Border BuildResultCard()
+        {
+            var card = new Border
+            {
+                Background = (Brush)C(ZX.Elev1),
+                BorderBrush = (Brush)C(ZX.Strk),
+                BorderThickness = new Thickness(1),
+                CornerRadius = new CornerRadius(12),
+                Padding = new Thickness(18, 16, 18, 16),
+                Margin = new Thickness(0, 0, 0, 14),
+            };
+
+            var stack = new StackPanel();
+            string type, connection, mediaText;
+            bool isWifi;
+            NetTester.GetNetworkInfo(BenchmarkStore.Profile, out type, out connection, out mediaText, out isWifi);
+            string infoText = string.IsNullOrEmpty(mediaText) ? connection : connection + " · " + mediaText;
+
+            var headerGrid = new Grid();
+            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            var headerInfo = new StackPanel();
+            var headerTitle = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+            headerTitle.Children.Add(new TextBlock
+            {
+                Text = "Network diagnostic and repair",
+                FontSize = 15,
+                FontWeight = FontWeights.Bold,
+                Foreground = (Brush)C(Tx1),
+                VerticalAlignment = System.Windows.VerticalAlignment.Center,
+            });
+            headerTitle.Children.Add(CreateBadge(infoText.ToUpperInvariant(), AccD, Tx0, 10));
+            if (lastNetTest != null && !string.IsNullOrEmpty(lastNetTest.Category))
+            {
+                headerTitle.Children.Add(CreateBadge("COLOR · " + lastNetTest.Category, NetPurpleBg, NetPurpleFg, 8));
+            }
+            headerInfo.Children.Add(headerTitle);
+            headerInfo.Children.Add(new TextBlock
+            {
+                Text = netTestRunning
+                    ? netTestStatus
+                    : lastNetTest != null
+                        ? "Last run " + type + ": " + lastNetTest.Timestamp.ToString("dd/MM/yyyy HH:mm")
+                        : "No network diagnostic was performed yet.",
+                FontSize = 11.5,
+                Foreground = (Brush)C(Tx2),
+                TextWrapping = TextWrapping.Wrap,
+                Margin = new Thickness(0, 4, 14, 0),
+            });
+            headerGrid.Children.Add(headerInfo);
+
+            var actions = new StackPanel
+            {
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
+                VerticalAlignment = System.Windows.VerticalAlignment.Center,
+            };
+
+            if (!netTestRunning && lastNetTest != null && lastNetTest.Tags.Count > 0)
+            {
+                int applicableCount = lastNetTest.Tags.Count(r => tweaks.Any(t => AppPolicy.IsNetTweak(t) && t.Nm == r));
+                if (applicableCount > 0)
+                {
+                    var btnApplyCat = new Button
+                    {
+                        Content = $"{AppTr.NetRecommendationsBatch}{applicableCount}{AppTr.Tweaks}",
+                        Style = (Style)FindResource("BtnReset"),
+                        Padding = new Thickness(12, 7, 12, 7),
+                        FontSize = 11.5,
+                        Margin = new Thickness(0, 0, 8, 0),
+                    };
+                    var netRecs = new List<string>(lastNetTest.Tags);
+                    btnApplyCat.Click += (_, __) => ConfirmAndApplyTweaks(netRecs);
+                    actions.Children.Add(btnApplyCat);
+                }
+            }
+
+            var primary = new Button
+            {
+                Content = netTestRunning ? AppTr.NetTestBusy : lastNetTest != null ? AppTr.NetTestLatest : AppTr.NetTestInitial,
+                Style = (Style)FindResource("BtnPrimary"),
+                Padding = new Thickness(14, 8, 14, 8),
+                FontSize = 12,
+                IsEnabled = !netTestRunning && !isBusy,
+            };
+            primary.Click += OnNetTestClick;
+            actions.Children.Add(primary);
+            Grid.SetColumn(actions, 1);
+            headerGrid.Children.Add(actions);
+            stack.Children.Add(headerGrid);
+
+            if (lastNetTest != null)
+            {
+                if (string.IsNullOrEmpty(lastNetTest.Footer))
+                {
+                    var testRun = lastNetTest;
+                    var previous = prevNetTest;
+                    var metricGrid = new Grid { Margin = new Thickness(0, 14, 0, 0) };
+                    for (int i = 0; i < 4; i++)
+                    {
+                        metricGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                    }
+                    Func<string, string, string, string, int, Border> metric = CreateStatCard;
+                    string latencyDelta = previous != null ? FormatDelta(testRun.MinimumValue - previous.MinimumValue, "ms", true) : "";
+                    string jitterDelta = previous != null ? FormatDelta(testRun.MaximumValue - previous.MaximumValue, "ms", true) : "";
+                    string lossDelta = previous != null ? FormatDelta(testRun.AverageValue - previous.AverageValue, "%", false) : "";
+                    string scoreDelta = previous != null ? FormatDelta(testRun.Ratio - previous.Ratio, "%", false) : "";
+                    metricGrid.Children.Add(metric("LATENCY", testRun.MinimumValue.ToString("0") + "ms", testRun.Title + (string.IsNullOrEmpty(testRun.Description) ? "" : " · " + testRun.Description), latencyDelta, 0));
+                    metricGrid.Children.Add(metric("JITTER", testRun.MaximumValue.ToString("0") + "ms", testRun.MaximumValue >= 35 ? "Goal: < 35ms" : "< 35ms stable", jitterDelta, 1));
+                    metricGrid.Children.Add(metric("PACKET LOSS", testRun.AverageValue.ToString("0") + "%", testRun.LowerBound.ToString("0") + "/" + testRun.UpperBound.ToString("0.0") + " packets", lossDelta, 2));
+                    metricGrid.Children.Add(metric("RATING", "Color " + testRun.Category, "+" + testRun.Ratio.ToString("0") + " · Quality " + testRun.Weight.ToString("0.0") + " pts", scoreDelta, 3));
+                    stack.Children.Add(metricGrid);
+
+                    var btlStrip = new Border
+                    {
+                        Background = (Brush)C(PnlDark),
+                        BorderBrush = (Brush)C(DxSep),
+                        BorderThickness = new Thickness(1),
+                        CornerRadius = new CornerRadius(8),
+                        Padding = new Thickness(12, 8, 12, 8),
+                        Margin = new Thickness(0, 10, 0, 0),
+                    };
+                    var btlWrap = new WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+                    btlWrap.Children.Add(new TextBlock
+                    {
+                        Text = "Bottleneck timeline:",
+                        FontSize = 10.5,
+                        FontWeight = FontWeights.Bold,
+                        Foreground = (Brush)C(NavyL),
+                        VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                        Margin = new Thickness(0, 0, 10, 0),
+                    });
+                    Action<string, string, double> addDrop = (label, hop, drop) => btlWrap.Children.Add(new TextBlock
+                    {
+                        Text = label + " " + hop + " · " + drop.ToString("0") + "ms",
+                        FontSize = 10.5,
+                        Foreground = (Brush)C(Tx2),
+                        VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                        Margin = new Thickness(0, 0, 10, 0),
+                    });
+
+                    addDrop("Connection", "#1", testRun.Offset);
+                    addDrop("LAN", "#2", testRun.Scale);
+                    addDrop("ISP", "#3", testRun.Tolerance);
+                    btlStrip.Child = btlWrap;
+                    stack.Children.Add(btlStrip);
+
+                    var notesCard = new Border
+                    {
+                        Background = (Brush)C(PnlDark),
+                        BorderBrush = (Brush)C(DxSep),
+                        BorderThickness = new Thickness(1),
+                        CornerRadius = new CornerRadius(9),
+                        Padding = new Thickness(13, 10, 13, 10),
+                        Margin = new Thickness(0, 10, 0, 0),
+                    };
+                    var notesStack = new StackPanel();
+                    notesStack.Children.Add(new TextBlock
+                    {
+                        Text = testRun.Notes,
+                        FontSize = 12.5,
+                        FontWeight = FontWeights.Bold,
+                        Foreground = (Brush)C(Tx1),
+                    });
+                    notesStack.Children.Add(new TextBlock
+                    {
+                        Text = testRun.Comment,
+                        FontSize = 11.5,
+                        Foreground = (Brush)C(Tx1),
+                        TextWrapping = TextWrapping.Wrap,
+                        Margin = new Thickness(0, 3, 0, 0),
+                    });
+                    foreach (string note in testRun.Items.Take(4))
+                    {
+                        notesStack.Children.Add(new TextBlock
+                        {
+                            Text = "• " + note,
+                            FontSize = 11,
+                            Foreground = (Brush)C(Tx0),
+                            TextWrapping = TextWrapping.Wrap,
+                            Margin = new Thickness(4, 3, 0, 0),
+                        });
+                    }
+                    notesCard.Child = notesStack;
+                    stack.Children.Add(notesCard);
+                }
+                else if (!string.IsNullOrEmpty(lastNetTest.Footer))
+                {
+                    stack.Children.Add(new TextBlock
+                    {
+                        Text = lastNetTest.Footer,
+                        FontSize = 11.5,
+                        Foreground = (Brush)C(NetAmberFg),
+                        Margin = new Thickness(0, 10, 0, 0),
+                        TextWrapping = TextWrapping.Wrap,
+                    });
+                }
+            }
+
+            card.Child = stack;
+            return card;
+        }
+
+        private static string FormatDelta(double value, string unit, bool higherIsWorse)
+        {
+            if (Math.Abs(value) < 0.2) return "No material change";
+            string sign = value > 0 ? "+" : "";
+            bool worse = higherIsWorse ? value > 0 : value < 0;
+            return (worse ? "Worse " : "Improved ") + sign + value.ToString("0") + unit + " vs previous run";
+        }
+
+        private void ConfirmAndRunNetTest()
+        {
+            if (netTestRunning || isBusy) { return; }
+            var q = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
+            if (q != MessageBoxResult.Yes) { return; }
+            netTestRunning = true;
+            netTestStatus = AppTr.NetTestProbingTargets;
+            RebuildTweaksList();
+            var profile = BenchmarkStore.Profile;
+            var catalogSnapshot = new List<ComponentStatus>(tweaks);
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                StringBuilder cmdLog = new StringBuilder(); if (!string.IsNullOrEmpty(profile.TargetHost)) cmdLog.AppendLine("TARGET: ping " + profile.TargetHost);
+                TuningSnapshot r = ZenithNetworkPipeline.FromSnapshot(catalogSnapshot, cmdLog);
+                Dispatcher.Invoke(delegate
+                {
+                    lastNetTest = r; netTestRunning = false;
+                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save(); AddLog("i", AppTr.NetTestCompletedLog); LogCmds(cmdLog, AppTr.NetTestTitle); RebuildTweaksList(); UpdateUnifiedUndoBar();
+                    SaveNetSnapshot(r);
+                    LoadingOverlay.Visibility = Visibility.Collapsed;
+                });
+            });
+        }
+
+        // Aplica uma lista de tweaks de rede em lote
+        private void ConfirmAndApplyTweaks(System.Collections.Generic.List<string> names)
+        {
+            if (isBusy || netTestRunning) { return; }
+            if (names == null || names.Count == 0) { return; }
+            var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && names.Contains(t.Nm)).ToList();
+            if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
+            var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
+                AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (q != MessageBoxResult.Yes) { return; }
+            isBusy = true;
+            LoadingOverlay.Visibility = System.Windows.Visibility.Visible;
+            LoadingSubText.Text = AppTr.NetApplyingBatch.Replace("{n}", validTweaks.Count.ToString());
+            var snapshot = validTweaks.ToList();
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                PendingUnifiedUndoSnapshot = null;
+                var batchSnapshot = new List<UnifiedChangeSnapshot>();
+                var realizedSnapshot = new List<UnifiedChangeSnapshot>();
+                int done = 0, failed = 0;
+                for (int i = 0; i < snapshot.Count; i++)
+                {
+                    var t = snapshot[i];
+                    bool ok = false;
+                    try
+                    {
+                        var result = ZenithTweakCatalog.Control(t.Nm, TweakAction.Apply);
+                        ok = result.Success;
+                        if (result.UndoSnapshot != null) batchSnapshot.AddRange(result.UndoSnapshot);
+                        if (result.RealizedSnapshot != null) realizedSnapshot.AddRange(result.RealizedSnapshot);
+                    }
+                    catch { ok = false; }
+                    if (ok) { done++; }
+                    else
+                    {
+                        failed++;
+                        PreviousSignificantPendingSnapshot = new List<UnifiedChangeSnapshot>(batchSnapshot);
+                        Dispatcher.Invoke(delegate
+                        {
+                            AddLog("!", $"REVERT: {string.Join(", ", batchSnapshot.Select(snapshotItem => snapshotItem.Key + "→" + snapshotItem.OriginalStateDescription))}");
+                            PopLatestUnified();
+                            batchSnapshot.Clear();
+                            realizedSnapshot.Clear();
+                            AddLog("!", AppTr.NetTweakBatchFailed + t.Nm + ".");
+                        });
+                        break;
+                    }
+                    int idx = i + 1;
+                    Dispatcher.Invoke(delegate
+                    {
+                        LoadingSubText.Text = AppTr.NetApplyingTweak.Replace("{i}", idx.ToString()).Replace("{n}", snapshot.Count.ToString()).Replace("{nm}", t.Nm);
+                    });
+                }
+                Dispatcher.Invoke(delegate
+                {
+                    if (batchSnapshot.Count > 0)
+                    {
+                        PendingUnifiedUndoSnapshot = null;
+                        ActivityHistory.Add(new ActivityEntry(AppTr.Networking, ActivityStatus.Success, AppTr.NetRecommendationsApplied));
+                        ActivityHistory.Save();
+                        PushUndoEntry(unifiedUndoStack,
+                            AppTr.NetApplied.Replace("{n}", done.ToString()),
+                            "net-apply_recommended",
+                            batchSnapshot, null, realizedSnapshot);
+                    }
+                    AddLog("i", failed == 0
+                        ? AppTr.NetApplied.Replace("{n}", done.ToString())
+                        : AppTr.NetAppliedPartial.Replace("{done}", done.ToString()).Replace("{fail}", failed.ToString()));
+                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save();
+                    isBusy = false;
+                    if (lastNetTest != null) { tweaks = ZenithTweakCatalog.BuildDefaultCatalog(); RebuildTweaksList(); }
+                    LoadingOverlay.Visibility = System.Windows.Visibility.Collapsed;
+                });
+            });
+        }
+
+        // ── Low Processes & Services ───────────────────────────
+
+        private void PopulateLessProcsPanel()
+        {
+            if (LessProcsTweaksPanel == null) { return; }
+            LessProcsTweaksPanel.Children.Clear();
+            var ppTweaks = tweaks
+                .Where(t => !t.Applied && AppPolicy.IsBoostSystemInitial(t.Nm))
+                .OrderByDescending(t => t.SP)
+                .ToList();
+            if (ppTweaks.Count == 0) { return; }
+            RenderTweakSection(LessProcsTweaksPanel, AppTr.LowProcessesTweak, ppTweaks);
+        }
+        private void PopulateBloatList()
+        {
+            BloatListPanel.Children.Clear();
+            if (bloatItems.Count == 0)
+            {
+                BloatSummaryTxt.Text = AppTr.NoPendingApps;
+                BtnRemoveBloat.IsEnabled = false;
+                BloatListPanel.Children.Add(new TextBlock
+                {
+                    Text = AppTr.QuickNoAppxChecked,
+                    FontSize = 12, Foreground = (Brush)C(Tx2),
+                    Margin = new Thickness(16, 12, 16, 12),
+                });
+                return;
+            }
+            BloatSummaryTxt.Text = AppTr.AppsAvailableForRemoval.Replace("{0}", bloatItems.Count.ToString());
+            BtnRemoveBloat.IsEnabled = true;
+
+            for (int i = 0; i < bloatItems.Count; i++)
+            {
+                var item = bloatItems[i];
+                bool isLast = i == bloatItems.Count - 1;
+                var border = new Border
+                {
+                    Background = System.Windows.Media.Brushes.Transparent,
+                    BorderBrush = (Brush)C(Strk2),
+                    BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1),
+                    Padding = new Thickness(16, 10, 16, 10),
+                };
+
+                var grid = new Grid();
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+                var left = new StackPanel
+                {
+                    Orientation = System.Windows.Controls.Orientation.Horizontal,
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                };
+                var bloatBadgeFg = item.Type == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeBg = item.Type == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.Type, bloatBadgeFg, bloatBadgeBg, 0));
+                left.Children.Add(new TextBlock
+                {
+                    Text = item.Name,
+                    FontSize = 12.5, FontWeight = FontWeights.SemiBold,
+                    Foreground = (Brush)C(Tx0),
+                    Margin = new Thickness(9, 0, 0, 0),
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                });
+                left.Children.Add(new TextBlock
+                {
+                    Text = AppTr.LabelPackage + item.Package,
+                    FontSize = 11,
+                    Foreground = (Brush)C(Strk2),
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                    TextTrimming = TextTrimming.CharacterEllipsis,
+                });
+
+                var itemCheck = new CheckBox
+                {
+                    Style = (Style)FindResource("Check"),
+                    IsChecked = item.Checked,
+                };
+                itemCheck.Click += delegate { item.Checked = itemCheck.IsChecked == true; };
+                Grid.SetColumn(itemCheck, 1);
+
+                grid.Children.Add(left);
+                grid.Children.Add(itemCheck);
+                border.Child = grid;
+                BloatListPanel.Children.Add(border);
+            }
+        }
+        // ─────────────────────── App Uninstaller ───────────────
+
+        private List<ReportInfo> GetFilteredApps()
+        {
+            var query = TxtAppSearch != null && TxtAppSearch.Text != null ? TxtAppSearch.Text.Trim() : "";
+            IEnumerable<ReportInfo> items = installedApps;
+            if (!string.IsNullOrEmpty(query))
+            {
+                items = items.Where(a =>
+                    ((a.FirstAltLabel ?? "").IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0) ||
+                    ((a.SecondLabel ?? "").IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0));
+            }
+            bool sortByName = SortAppsName != null && SortAppsName.IsChecked == true;
+            return sortByName
+                ? items.OrderBy(a => a.SixthAltLabel).ThenBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList()
+                : items.OrderBy(a => a.SixthAltLabel).ThenByDescending(a => a.StartedTicks).ThenBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList();
+        }
+
+        private void UpdateDeepUninstallButton()
+        {
+            if (BtnDeepUninstall == null) { return; }
+            var identified = installedApps.Where(a => a.IsHidden).ToList();
+            long identifiedSize = identified.Sum(a => a.StartedTicks);
+            string identifiedSizeText = identifiedSize > 0
+                ? " · ~" + StartupScanner.FormatBytes(identifiedSize)
+                : "";
+            BtnDeepUninstall.Content = AppTr.AppPipelineCount.Replace("{0}", identified.Count.ToString()) + identifiedSizeText;
+            BtnDeepUninstall.IsEnabled = !appUninstallBusy && !isBusy && identified.Count > 0;
+        }
+
+        private void PopulateInstalledApps()
+        {
+            if (InstalledAppsPanel == null) { return; }
+            InstalledAppsPanel.Children.Clear();
+            var filtered = GetFilteredApps();
+            int identified = installedApps.Count(a => a.IsHidden);
+            int review = installedApps.Count(a => a.IsLocked);
+            if (AppUninstallerSummaryTxt != null)
+            {
+                AppUninstallerSummaryTxt.Text = installedApps.Count == 0
+                    ? AppTr.AppNoListLoaded
+                    : AppTr.AppPipelineIdentified.Replace("{0}", identified.ToString()).Replace("{1}", review.ToString());
+            }
+            UpdateDeepUninstallButton();
+            if (filtered.Count == 0)
+            {
+                InstalledAppsPanel.Children.Add(new TextBlock
+                {
+                    Text = installedApps.Count == 0
+                        ? "Nenhum app instalado carregado. Use Recarregar."
+                        : "Nenhum resultado para a busca atual.",
+                    FontSize = 12,
+                    Foreground = (Brush)C(Strk2),
+                    Margin = new Thickness(8, 10, 8, 10),
+                });
+                return;
+            }
+            foreach (var app in filtered)
+            {
+                var item = app;
+                var rowBorderBrush    = item.IsHidden ? C(CrimsonL) : item.IsLocked ? C(Amber) : C(Strk2);
+                var rowBackgroundBrush = item.IsHidden ? C(CrimsonL) : C(ZX.Elev1);
+                var rowBorder = new Border
+                {
+                    Background = (Brush)rowBackgroundBrush,
+                    BorderBrush = (Brush)rowBorderBrush,
+                    BorderThickness = new Thickness(1),
+                    CornerRadius = new CornerRadius(8),
+                    Padding = new Thickness(12, 9, 12, 9),
+                    Margin = new Thickness(0, 0, 0, 6),
+                    Cursor = item.IsLocked ? Cursors.Arrow : Cursors.Hand,
+                };
+                var grid = new Grid();
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                var left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
+                var top = new WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
+                var badgeFg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
+                var badgeBg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
+                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeFg, badgeBg, 0));
+                top.Children.Add(new TextBlock
+                {
+                    Text = item.FirstAltLabel,
+                    FontSize = 13,
+                    FontWeight = FontWeights.SemiBold,
+                    Foreground = (Brush)(item.IsLocked ? C(Tx2) : C(Tx0)),
+                    Margin = new Thickness(8, 0, 0, 0),
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                });
+                if (!string.IsNullOrEmpty(item.SecondAltLabel))
+                {
+                    top.Children.Add(new TextBlock
+                    {
+                        Text = AppTr.AppPublisherDot + item.SecondAltLabel,
+                        FontSize = 10.5,
+                        Foreground = (Brush)C(Strk2),
+                        Margin = new Thickness(7, 0, 0, 0),
+                        VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                    });
+                }
+                left.Children.Add(top);
+                var metaParts = new List<string>();
+                if (!string.IsNullOrEmpty(item.SecondLabel)) { metaParts.Add(item.SecondLabel); }
+                if (!string.IsNullOrEmpty(item.ThirdLabel)) { metaParts.Add(item.ThirdLabel); }
+                else if (item.IsVerified) { metaParts.Add(AppTr.AppVendorUninstallerAvailable); }
+                if (item.IsLocked) { metaParts.Add(AppTr.AppManualReviewNoAction); }
+                left.Children.Add(new TextBlock
+                {
+                    Text = string.Join(" · ", metaParts),
+                    FontSize = 11,
+                    Foreground = (Brush)C(Tx2),
+                    TextTrimming = TextTrimming.CharacterEllipsis,
+                    Margin = new Thickness(0, 3, 0, 0),
+                });
+                var rightStack = new StackPanel
+                {
+                    Orientation = System.Windows.Controls.Orientation.Horizontal,
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                };
+                if (item.StartedTicks > 0)
+                {
+                    rightStack.Children.Add(new TextBlock
+                    {
+                        Text = StartupScanner.FormatBytes(item.StartedTicks),
+                        FontSize = 11.5,
+                        FontWeight = FontWeights.SemiBold,
+                        Foreground = (Brush)C(Tx1),
+                        VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                        Margin = new Thickness(0, 0, 12, 0),
+                    });
+                }
+                if (item.IsLocked)
+                {
+                    rightStack.Children.Add(CreateBadge(AppTr.ReviewBadge, AmberL, Strk2, 0));
+                }
+                else
+                {
+                    var itemCheck = new CheckBox
+                    {
+                        Style = (Style)FindResource("Check"),
+                        IsChecked = item.IsHidden,
+                        IsEnabled = !appUninstallBusy,
+                    };
+                    Action restyleRow = () =>
+                    {
+                        rowBorder.BorderBrush = (Brush)(item.IsHidden ? C(CrimsonL) : C(Strk2));
+                        rowBorder.Background = (Brush)(item.IsHidden ? C(CrimsonL) : C(ZX.Elev1));
+                        UpdateDeepUninstallButton();
+                    };
+                    itemCheck.Click += delegate
+                    {
+                        item.IsHidden = itemCheck.IsChecked == true;
+                        restyleRow();
+                    };
+                    rowBorder.MouseLeftButtonUp += delegate(object sender, MouseButtonEventArgs e)
+                    {
+                        if (e.OriginalSource is System.Windows.Controls.Primitives.ButtonBase || itemCheck.IsMouseOver || !itemCheck.IsEnabled) { return; }
+                        itemCheck.IsChecked = itemCheck.IsChecked != true;
+                        item.IsHidden = itemCheck.IsChecked == true;
+                        restyleRow();
+                    };
+                    rightStack.Children.Add(itemCheck);
+                }
+                Grid.SetColumn(rightStack, 1);
+                grid.Children.Add(left);
+                grid.Children.Add(rightStack);
+                rowBorder.Child = grid;
+                InstalledAppsPanel.Children.Add(rowBorder);
+            }
+        }
+    }
+}

@@ -1,0 +1,893 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Windows;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using System.Windows.Threading;
+using Acceleration;
+using App.Data;
+using Benchmarking;
+
+namespace Zenith
+{
+    public partial class MainWindow
+    {
+        private static bool IsCvlEnabled(PerformanceMetrics metrics)
+        {
+            return metrics.IsActive;
+        }
+
+        private static double ReadCValue(PerformanceMetrics metrics)
+        {
+            return metrics.P90Latency;
+        }
+
+        private static double ReadCvdValue(PerformanceMetrics metrics)
+        {
+            return metrics.AverageLatency;
+        }
+
+        private static double ReadCvsOrBase(PerformanceMetrics metrics)
+        {
+            if (!metrics.IsComplete)
+            {
+                return metrics.MaxLatency;
+            }
+            return metrics.ThrottleCount;
+        }
+
+        private static double ToDouble(int value)
+        {
+            return value;
+        }
+
+        private static bool IsJoMatch(Order order)
+        {
+            return order.Tag == Resources2.Strings.Jo();
+        }
+
+        private static string GetMainGpuName(Trade trade)
+        {
+            return trade.Symbol;
+        }
+
+        private static bool IsNotCdMatch(Order order)
+        {
+            return order.Tag != Resources2.Strings.CD();
+        }
+
+        private static bool IsBjMatch(Annotation annotation)
+        {
+            return annotation.Reference == Resources2.Strings.Gt();
+        }
+
+        private static bool IsGUMatch(Annotation annotation)
+        {
+            return annotation.Reference == Resources2.Strings.GU();
+        }
+
+        private static bool IsJPMatch(Annotation annotation)
+        {
+            return annotation.Reference == Resources2.Strings.JP();
+        }
+
+        private static bool IsGuMatch(Annotation annotation)
+        {
+            return annotation.Reference == Resources2.Strings.Gu();
+        }
+
+        private static bool IsJoMatchAlt(Order order)
+        {
+            return order.Tag == Resources2.Strings.Jo();
+        }
+
+        private static void ResetLibraryState(object state)
+        {
+            Installer.ReportInstallation((string)null);
+        }
+
+        private static bool IsCtpEnabled(ConfigEntry entry)
+        {
+            return entry != null && entry.IsEnabled;
+        }
+
+        private static bool IsCleanTargetFlagged(CleanupTarget target)
+        {
+            return target.IsTemporary;
+        }
+
+        private static bool IsTweakFlagged(ComponentStatus tweak)
+        {
+            return tweak.IsEnabled;
+        }
+
+        private void BuildCleanupReport(object state)
+        {
+            MemoryPurgeResult result = new MemoryPurgeResult();
+            result.Window = this;
+            result.FreedBytes = 0L;
+            IEnumerable<CleanupTarget> targets = cleanTargets;
+            if (CleanTargetFilter == null)
+            {
+                CleanTargetFilter = new System.Func<CleanupTarget, bool>(MainWindow.IsCleanTargetFlagged);
+            }
+            IEnumerable<CleanupTarget> flagged = System.Linq.Enumerable.Where<CleanupTarget>(targets, CleanTargetFilter);
+            IEnumerator<CleanupTarget> enumerator = System.Linq.Enumerable.ToList<CleanupTarget>(flagged).GetEnumerator();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    CleanupTarget target = enumerator.Current;
+                    try
+                    {
+                        result.FreedBytes = result.FreedBytes + StartupScanner.CleanTarget(target);
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                    ((IDisposable)enumerator).Dispose();
+            }
+            result.ReclaimedBytes = boost.PurgeStandby(false);
+            result.Targets = StartupScanner.GetCleanupTargets();
+            this.Dispatcher.BeginInvoke(new Action(result.ShowResult));
+        }
+
+        private void RunTweaksAsync(object state)
+        {
+            ConfigLoadApplier applier = new ConfigLoadApplier();
+            applier.Window = this;
+            applier.ItemCount = BenchmarkStore.A(tweaks, systemInfo);
+            applier.ItemCount = applier.ItemCount + ProfileConfigurator.CountAppliedProfiles(systemInfo);
+            IEnumerator<ComponentStatus> enumerator = tweaks.GetEnumerator();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    ComponentStatus tweak = enumerator.Current;
+                    tweak.Refresh();
+                }
+            }
+            finally
+            {
+                if (enumerator != null)
+                    ((IDisposable)enumerator).Dispose();
+            }
+            applier.StartupItems = StartupScanner.CollectEntries();
+            applier.BloatItems = BloatRemover.E();
+            applier.GameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
+            this.Dispatcher.BeginInvoke(new Action(applier.ApplyLoadedConfig));
+        }
+
+        private void ApplyBoostSettings(AppSettings settings)
+        {
+            settings.ShowNotifications = boost.LimitBackgroundHogs;
+            settings.AllowPrerelease = boost.PinGameCores;
+            settings.Verbose = boost.GameLaunchCleaner;
+        }
+
+        private void RefreshBoostState(object state)
+        {
+            MemoryPurgeNotice notice = new MemoryPurgeNotice();
+            notice.Window = this;
+            notice.Bytes = boost.PurgeStandby(false);
+            this.Dispatcher.BeginInvoke(new Action(notice.ShowNotice));
+        }
+
+        private void LoadSettingsAsync(object state)
+        {
+            ScanLogger logger = new ScanLogger();
+            logger.can = this;
+            logger.Path = NativeSystemInfo.RunCommand(Resources2.Strings.Jp());
+            this.Dispatcher.BeginInvoke(new Action(logger.LogResult));
+        }
+
+        private void ScanGamesAsync(object state)
+        {
+            OptionsContext context = new OptionsContext();
+            context.Window = this;
+            context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
+            context.cap = SystemProfile.Collect();
+            context.Items = context.cap.GetWarnings();
+            this.Dispatcher.BeginInvoke(new Action(context.A));
+        }
+        private void OnProgressReported(string message, int percent)
+        {
+            bei update = new bei();
+            update.cas = message;
+            update.cat = percent;
+            update.cau = this;
+            this.Dispatcher.BeginInvoke(new Action(update.A));
+        }
+
+        private bool IsStarColorMatch(string value)
+        {
+            return value.Equals(starsColor, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool IsStarSpeedMatch(string value)
+        {
+            return value.Equals(starsSpeed, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private void PingHudAsync(object state)
+        {
+            try
+            {
+                using (Ping ping = new Ping())
+                {
+                    PingReply reply = ping.Send(Resources2.Strings.DQ(), 900);
+                    if (reply != null && reply.Status == IPStatus.Success)
+                    {
+                        lastHudPingMs = (int)reply.RoundtripTime;
+                    }
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+                hudPinging = false;
+            }
+        }
+        private void HideLoadingOverlay(object sender, EventArgs e)
+        {
+            LoadingOverlay.Visibility = Visibility.Collapsed;
+            LoadingOverlay.BeginAnimation(UIElement.OpacityProperty, null);
+            LoadingOverlay.Opacity = 1.0;
+        }
+        private void HideToastBanner(object sender, EventArgs e)
+        {
+            if (toastTimer == null || !toastTimer.IsEnabled)
+            {
+                ToastBanner.Visibility = Visibility.Collapsed;
+            }
+        }
+    }
+
+    public partial class MainWindow
+    {
+        /* Navigation */
+        private void SelectOverviewNav()
+        {
+            NavOverview.IsChecked = true;
+        }
+        private void SelectTweaksNav()
+        {
+            NavTweaks.IsChecked = true;
+            if (ModeSimpleBtn != null)
+            {
+                ModeSimpleBtn.IsChecked = true;
+            }
+        }
+        private void SelectTweaksCpuTab()
+        {
+            NavTweaks.IsChecked = true;
+            if (ModeAdvancedBtn != null)
+            {
+                ModeAdvancedBtn.IsChecked = true;
+            }
+            TabCpu.IsChecked = true;
+        }
+        private void SelectTweaksGpuTab()
+        {
+            NavTweaks.IsChecked = true;
+            if (ModeAdvancedBtn != null)
+            {
+                ModeAdvancedBtn.IsChecked = true;
+            }
+            TabGpu.IsChecked = true;
+        }
+
+        private void SelectTweaksDebloatTab()
+        {
+            NavTweaks.IsChecked = true;
+            if (ModeAdvancedBtn != null)
+            {
+                ModeAdvancedBtn.IsChecked = true;
+            }
+            TabAppsDebloat.IsChecked = true;
+        }
+        private void SelectBenchmark3DTab()
+        {
+            NavBenchmark.IsChecked = true;
+            if (BenchTab3D != null)
+            {
+                BenchTab3D.IsChecked = true;
+            }
+        }
+        private void SelectBenchmarkLatencyTab()
+        {
+            NavBenchmark.IsChecked = true;
+            if (BenchTabLatency != null)
+            {
+                BenchTabLatency.IsChecked = true;
+            }
+        }
+        private void SelectBiosAuditTab()
+        {
+            NavBios.IsChecked = true;
+            if (BiosTabAudit != null)
+            {
+                BiosTabAudit.IsChecked = true;
+            }
+        }
+        private void SelectBiosOcTab()
+        {
+            NavBios.IsChecked = true;
+            if (BiosTabOc != null)
+            {
+                BiosTabOc.IsChecked = true;
+            }
+        }
+
+        private void SelectSafetyNav()
+        {
+            NavSafety.IsChecked = true;
+        }
+
+        private static string TrimText2(string text)
+        {
+            return text.Trim();
+        }
+        private static void ResetBoostDefaults(AppSettings settings)
+        {
+            settings.ExcludedFiles = Resources2.Strings.DefaultText();
+            settings.LastRunTicks = 0L;
+        }
+
+        private void AppendLogEntry(string message, int level, FpsReading reading)
+        {
+            bep entry = new bep();
+            entry.cbn = message;
+            entry.cbo = level;
+            entry.cbp = this;
+            this.Dispatcher.BeginInvoke(new Action(entry.A));
+        }
+
+        private void ShowDetailedResult(ScoreCard card)
+        {
+            beq view = new beq();
+            view.cbq = card;
+            view.cbr = this;
+            this.Dispatcher.BeginInvoke(new Action(view.A));
+        }
+
+        private static bool IsBjMatch(Finding finding)
+        {
+            return finding.Severity == Resources2.Strings.BJ();
+        }
+
+        private void ApplyVrrCap(AppSettings settings)
+        {
+            settings.Silent = applyVrrCapInConfigs;
+        }
+
+        private void RunProbeAsync(object state)
+        {
+            try
+            {
+                ber probe = new ber();
+                probe.cbt = this;
+                probe.cbs = BenchmarkHistory.RunBenchmark(15, new Func<bool>(IsProbeCancelled), new Action<int, string>(ReportProbeStatus));
+                this.Dispatcher.BeginInvoke(new Action(probe.A));
+            }
+            catch (Exception ex)
+            {
+                bet failure = new bet();
+                failure.cbx = ex;
+                failure.cby = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.A));
+            }
+        }
+
+        private bool IsProbeCancelled()
+        {
+            return dpcProbeCancel || realExit;
+        }
+
+        private void ReportProbeStatus(int percent, string message)
+        {
+            bes status = new bes();
+            status.cbu = percent;
+            status.cbv = message;
+            status.cbw = this;
+            this.Dispatcher.BeginInvoke(new Action(status.A));
+        }
+
+        private void RunCleanupAsync(object state)
+        {
+            try
+            {
+                beu result = new beu();
+                result.ccb = this;
+                result.cbz = ConfigExporter.A(Resources2.Strings.JQ(), systemInfo, boost);
+                foreach (ComponentStatus tweak in tweaks)
+                {
+                    tweak.Refresh();
+                }
+                result.cca = BenchmarkStore.b();
+                this.Dispatcher.BeginInvoke(new Action(result.A));
+            }
+            catch (Exception ex)
+            {
+                bev failure = new bev();
+                failure.ccc = ex;
+                failure.ccd = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.A));
+            }
+        }
+
+        private void RunRevertAsync(object state)
+        {
+            try
+            {
+                bew result = new bew();
+                result.ccg = this;
+                result.cce = ConfigExporter.A(Resources2.Strings.iz(), systemInfo, boost);
+                foreach (ComponentStatus tweak in tweaks)
+                {
+                    tweak.Refresh();
+                }
+                result.ccf = BenchmarkStore.b();
+                this.Dispatcher.BeginInvoke(new Action(result.A));
+            }
+            catch (Exception ex)
+            {
+                bex failure = new bex();
+                failure.cch = ex;
+                failure.cci = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.A));
+            }
+        }
+    }
+
+    public partial class MainWindow
+    {
+        private static readonly string[] StarColors = { Resources2.Strings.N(), Resources2.Strings.Jq(), Resources2.Strings.JR(), Resources2.Strings.Jr() };
+        private static readonly string[] StarColorHex = { Resources2.Strings.Cb(), Resources2.Strings.JS(), Resources2.Strings.Js(), Resources2.Strings.bQ() };
+        private static readonly string[] StarSpeeds = { Resources2.Strings.JT(), Resources2.Strings.n(), Resources2.Strings.Jt() };
+
+        private class FrameStats
+        {
+            public string ReportName;
+            public string SourceName;
+            public string GameSlug;
+            public System.DateTime StartedUtc;
+            private static System.Func<char, bool> IsLetterOrDigitFilter;
+            public readonly List<int> FrameTimesMs = new List<int>();
+            public readonly List<int> FrameTimesLowMs = new List<int>();
+            public readonly List<int> FrameTimesSmoothedMs = new List<int>();
+            public readonly List<int> FrameTimesSmoothedLowMs = new List<int>();
+            public readonly List<int> CpuLoadSeries = new List<int>();
+            public readonly List<int> RamLoadSeries = new List<int>();
+            public int SampleCount;
+            public int AllFrameCount;
+            public int KeptFrameCount;
+            public int SummaryCount;
+            public double AllFrameSum;
+            public double AllFrameMax;
+            public double AllLowSum;
+            public double AllExtraSum;
+            public double InputSum;
+            public double WeightSum;
+            public double KeptFrameSum;
+            public double KeptFrameMax;
+            public double KeptLowSum;
+            public double KeptExtraSum;
+            public double LastFrame;
+            public double LastLow;
+            public double LastExtra;
+            public int MaxInfoCount;
+            public long TotalCountSum;
+            public int MaxListStore;
+            public static FrameStats CreateFromName(string name)
+            {
+                FrameStats stats = new FrameStats();
+                DateTime now = System.DateTime.UtcNow;
+                if (IsLetterOrDigitFilter == null)
+                {
+                    IsLetterOrDigitFilter = new System.Func<char, bool>(IsLetterOrDigit);
+                }
+                string slug = new string(System.Linq.Enumerable.Take(System.Linq.Enumerable.Where(name.ToLowerInvariant(), IsLetterOrDigitFilter), 18).ToArray<char>());
+                stats.ReportName = now.ToString(Resources2.Strings.BdZ(), System.Globalization.CultureInfo.InvariantCulture) + Resources2.Strings.Fv() + (string.IsNullOrEmpty(slug) ? Resources2.Strings.Bdz() : slug);
+                stats.SourceName = name;
+                stats.GameSlug = InstallLocator.GetProductCategory(name);
+                stats.StartedUtc = now;
+                return stats;
+            }
+            private static void AddDownsampled(List<int> series, int value)
+            {
+                series.Add(value);
+                if (series.Count >= 72)
+                {
+                    List<int> tmp = new List<int>(36);
+                    for (int i = 0; i < series.Count; i += 2)
+                        tmp.Add(series[i]);
+                    series.Clear();
+                    series.AddRange(tmp);
+                }
+            }
+            public void AddSample(double input, ScanSummary summary, FpsReading reading, bool include)
+            {
+                if (!include)
+                {
+                    return;
+                }
+                SampleCount++;
+                InputSum = InputSum + input;
+                bool lowWeight = false;
+                if (summary != null && summary.IsFlagged)
+                {
+                    SummaryCount++;
+                    WeightSum = WeightSum + summary.Weight;
+                    TotalCountSum = TotalCountSum + (long)summary.TotalCount;
+                    if (summary.InfoCount > MaxInfoCount)
+                    {
+                        MaxInfoCount = summary.InfoCount;
+                    }
+                    if (summary.ListStore > MaxListStore)
+                    {
+                        MaxListStore = summary.ListStore;
+                    }
+                    AddDownsampled(CpuLoadSeries, (summary.InfoCount > 0) ? summary.InfoCount : summary.WarningCount);
+                    AddDownsampled(RamLoadSeries, summary.TotalCount);
+                    lowWeight = summary.Weight < 15;
+                }
+                if (reading.A && reading.dfk >= 5.0 && reading.dfk <= 5000.0)
+                {
+                    bool skipKept = lowWeight && reading.dfk <= 31.5;
+                    AllFrameCount++;
+                    AllFrameSum = AllFrameSum + reading.dfk;
+                    if (reading.dfk > AllFrameMax)
+                    {
+                        AllFrameMax = reading.dfk;
+                    }
+                    if (reading.B > 0.0)
+                    {
+                        AllLowSum = AllLowSum + reading.B;
+                    }
+                    AllExtraSum = AllExtraSum + reading.a;
+                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.dfk));
+                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
+                    if (!skipKept)
+                    {
+                        KeptFrameCount++;
+                        KeptFrameSum = KeptFrameSum + reading.dfk;
+                        if (reading.dfk > KeptFrameMax)
+                        {
+                            KeptFrameMax = reading.dfk;
+                        }
+                        if (reading.B > 0.0)
+                        {
+                            KeptLowSum = KeptLowSum + reading.B;
+                        }
+                        KeptExtraSum = KeptExtraSum + reading.a;
+                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.dfk));
+                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
+                        LastFrame = reading.dfk;
+                        LastLow = reading.B;
+                        LastExtra = reading.a;
+                    }
+                    else if (KeptFrameCount == 0)
+                    {
+                        LastFrame = reading.dfk;
+                        LastLow = reading.B;
+                        LastExtra = reading.a;
+                    }
+                }
+            }
+            private static System.Collections.Generic.List<int> DownsampleTo36(System.Collections.Generic.List<int> series)
+            {
+                if (series.Count <= 36)
+                {
+                    return new System.Collections.Generic.List<int>(series);
+                }
+                System.Collections.Generic.List<int> result = new System.Collections.Generic.List<int>(36);
+                for (int i = 0; i < 36; i++)
+                {
+                    int index = (int)System.Math.Round(i * (series.Count - 1) / 35.0);
+                    result.Add(series[index]);
+                }
+                return result;
+            }
+            public HistoryEntry BuildSummary(bool isFavorite)
+            {
+                System.DateTime now = System.DateTime.UtcNow;
+                int seconds = System.Math.Max(1, (int)System.Math.Round((now - StartedUtc).TotalSeconds));
+                bool useKept = KeptFrameCount > 0;
+                int count = useKept ? KeptFrameCount : AllFrameCount;
+                double frameSum = useKept ? KeptFrameSum : AllFrameSum;
+                double frameMax = useKept ? KeptFrameMax : AllFrameMax;
+                double lowSum = useKept ? KeptLowSum : AllLowSum;
+                double extraSum = useKept ? KeptExtraSum : AllExtraSum;
+                System.Collections.Generic.List<int> frames = useKept ? FrameTimesSmoothedMs : FrameTimesMs;
+                System.Collections.Generic.List<int> lowFrames = useKept ? FrameTimesSmoothedLowMs : FrameTimesLowMs;
+                HistoryEntry entry = new HistoryEntry();
+                entry.Id = ReportName;
+                entry.Path = this.SourceName;
+                entry.Title = this.GameSlug;
+                entry.Author = StartedUtc.ToString(Resources2.Strings.BEA(), System.Globalization.CultureInfo.InvariantCulture);
+                entry.Description = now.ToString(Resources2.Strings.BEA(), System.Globalization.CultureInfo.InvariantCulture);
+                entry.Hits = seconds;
+                entry.Progress = (count > 0) ? System.Math.Round(frameSum / count, 1) : 0.0;
+                entry.Speed = System.Math.Round(frameMax, 1);
+                entry.Distance = (count > 0) ? System.Math.Round(lowSum / count, 1) : 0.0;
+                entry.Duration = (count > 0) ? System.Math.Round(extraSum / count, 1) : 0.0;
+                entry.Volume = (SampleCount > 0) ? System.Math.Round(InputSum / SampleCount, 1) : 0.0;
+                entry.Rating = (SummaryCount > 0) ? System.Math.Round(WeightSum / SummaryCount, 1) : 0.0;
+                entry.Page = (SummaryCount > 0) ? (int)(TotalCountSum / SummaryCount) : 0;
+                entry.Zoom = MaxInfoCount;
+                entry.Rotation = MaxListStore;
+                entry.Tags = DownsampleTo36(frames);
+                entry.Bookmarks = DownsampleTo36(lowFrames);
+                entry.Notes = DownsampleTo36(CpuLoadSeries);
+                entry.Links = DownsampleTo36(RamLoadSeries);
+                entry.IsFavorite = isFavorite;
+                return entry;
+            }
+            private static bool IsLetterOrDigit(char value)
+            {
+                return char.IsLetterOrDigit(value);
+            }
+        }
+        private sealed class LogAppender
+        {
+            public string LogText;
+            public MainWindow OwnerWindow;
+            public void AppendLog()
+            {
+                OwnerWindow.LogTextBox.AppendText(LogText + System.Environment.NewLine);
+                OwnerWindow.LogTextBox.ScrollToEnd();
+            }
+        }
+        private sealed class BenchBadgeUpdater
+        {
+            public string GameName;
+            public MainWindow OwnerWindow;
+            public void ShowBenchBadge()
+            {
+                OwnerWindow.BadgeBench.Visibility = Visibility.Visible;
+                OwnerWindow.BadgeBenchTxt.Text = Resources2.Strings.ca();
+                OwnerWindow.BenchGameTitle.Text = Resources2.Strings.es() + " " + this.GameName;
+                OwnerWindow.ShowBenchView(Resources2.Strings.eo());
+                OwnerWindow.ShowToast(Resources2.Strings.aU() + " " + this.GameName + Resources2.Strings.BEa(), false);
+            }
+        }
+        private sealed class ApplyReportHandler
+        {
+            public PerformanceMetrics Report;
+            public MainWindow OwnerWindow;
+            public void ApplyReport()
+            {
+                OwnerWindow.UpdateBenchLiveView(Report);
+            }
+        }
+        private sealed class BenchFinisher
+        {
+            public SessionReport Result;
+            public MainWindow OwnerWindow;
+            public void FinishBench()
+            {
+                OwnerWindow.BadgeBench.Visibility = Visibility.Collapsed;
+                if (Result.EventCount == 0)
+                {
+                    OwnerWindow.ShowBenchView(Resources2.Strings.en());
+                    OwnerWindow.RefreshBenchHistory();
+                    OwnerWindow.ShowToast(Resources2.Strings.BEB(), false);
+                    return;
+                }
+                OwnerWindow.lastReport = Result;
+                GpuTuner.SaveCalibration(Result);
+                ActivitySummary.Save(Result);
+                SessionMonitor.BuildAdvice(OwnerWindow.lastReport, OwnerWindow.systemInfo, OwnerWindow.tweaks, OwnerWindow.boost, (TuningSnapshot)null);
+                OwnerWindow.RefreshReportView();
+                OwnerWindow.RefreshBenchHistory();
+                OwnerWindow.RefreshGpuStatus();
+                OwnerWindow.ShowBenchView(Resources2.Strings.eP());
+                OwnerWindow.NavBenchmark.IsChecked = true;
+                SoundPlayer.Play(LogLevel.C);
+                OwnerWindow.ShowToast(Resources2.Strings.BEb(), false);
+                OwnerWindow.PushCloudData(true, null);
+            }
+        }
+        private sealed class VrrToggleHandler
+        {
+            public bool Enabled;
+            public MainWindow OwnerWindow;
+            public void SetVrrCap(AppSettings settings)
+            {
+                settings.Enabled = this.Enabled;
+            }
+            public void ShowVrrStatus()
+            {
+                OwnerWindow.ShowToast(Enabled ? Resources2.Strings.BEc() : Resources2.Strings.BEC(), false);
+            }
+        }
+        private sealed class ApplyLoadedState
+        {
+            public SystemProfile SystemInfo;
+            public List<ScanResult> Games;
+            public SystemTweaks.ApplyResult RestoreResult;
+            public List<ComponentStatus> Tweaks;
+            public List<StartupEntry> StartupItems;
+            public List<CleanupTarget> CleanTargets;
+            public List<PlatformInfo> HardwareAlerts;
+            public List<ConfigEntry> BloatItems;
+            public List<ReportInfo> InstalledApps;
+            public List<UpdateOptions> ProGameConfigs;
+            public List<ReportOptions> GameProfiles;
+            public List<UpdateInfo2> HwaApps;
+            public List<ProcessEntry> CpuPriorityItems;
+            public BackupInfo LatestDriverBackup;
+            public ReportSummary HardwareAudit;
+            public ComponentReport OcGuideReport;
+            public Tuple<string, string> LoadStatus;
+            public MainWindow OwnerWindow;
+            private static System.Func<ScanResult, bool> PreferredGameFilter;
+            public void ApplyState()
+            {
+                OwnerWindow.systemInfo = SystemInfo;
+                OwnerWindow.boost.CachedSysInfo = SystemInfo;
+                OwnerWindow.games = Games;
+                OwnerWindow.tweaks = Tweaks;
+                OwnerWindow.startupItems = StartupItems;
+                OwnerWindow.cleanTargets = CleanTargets;
+                OwnerWindow.hwAlerts = HardwareAlerts;
+                OwnerWindow.hwAudit = HardwareAudit;
+                OwnerWindow.ocGuideReport = OcGuideReport;
+                OwnerWindow.bloatItems = BloatItems;
+                OwnerWindow.installedApps = InstalledApps;
+                OwnerWindow.proGameConfigs = ProGameConfigs;
+                OwnerWindow.gameProfiles = GameProfiles;
+                OwnerWindow.hwaApps = HwaApps;
+                OwnerWindow.cpuPrioItems = CpuPriorityItems;
+                OwnerWindow.latestDriverBackup = LatestDriverBackup;
+                if (OwnerWindow.selectedBenchGame == null && OwnerWindow.games.Count > 0)
+                {
+                    MainWindow window = OwnerWindow;
+                    System.Collections.Generic.List<ScanResult> gameList = OwnerWindow.games;
+                    if (PreferredGameFilter == null)
+                    {
+                        PreferredGameFilter = new System.Func<ScanResult, bool>(MainWindow.ApplyLoadedState.IsGameMatch);
+                    }
+                    window.selectedBenchGame = (System.Linq.Enumerable.FirstOrDefault<ScanResult>(gameList, PreferredGameFilter) ?? OwnerWindow.games[0]);
+                }
+                if (RestoreResult != null && RestoreResult.Messages.Count > 0)
+                {
+                    if (RestoreResult.RebootRequired)
+                    {
+                        OwnerWindow.rebootNeeded = true;
+                    }
+                    OwnerWindow.ShowToast(Resources2.Strings.BED() + RestoreResult.Messages.Count + Resources2.Strings.BEd() + OwnerWindow.systemInfo.HardwareProfileTag + (RestoreResult.RebootRequired ? Resources2.Strings.BEE() : Resources2.Strings.Gj()), false);
+                }
+                OwnerWindow.RefreshDashboard(LoadStatus.Item2);
+                OwnerWindow.RefreshRebootVerification();
+                OwnerWindow.FadeOutLoading();
+                OwnerWindow.isBusy = false;
+                Logger.Write(Resources2.Strings.BEe() + OwnerWindow.systemInfo.CpuName + Resources2.Strings.Nb() + OwnerWindow.systemInfo.MainGpu.A + Resources2.Strings.Nb() + OwnerWindow.games.Count + Resources2.Strings.BEF() + OwnerWindow.hwAlerts.Count + Resources2.Strings.BEf());
+                OwnerWindow.RefreshTelemetryTick(null, null);
+                if (!OwnerWindow.isCaptureMode)
+                {
+                    OwnerWindow.OnPollTick(null, null);
+                }
+                OwnerWindow.InitStartupTasks();
+            }
+            private static bool IsGameMatch(ScanResult game)
+            {
+                return game.DisplayName.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+        }
+        private sealed class LoadFailureHandler
+        {
+            public System.Exception Error;
+            public MainWindow OwnerWindow;
+            public void ShowFailure()
+            {
+                OwnerWindow.FadeOutLoading();
+                OwnerWindow.isBusy = false;
+                Logger.Write(Resources2.Strings.BEG() + this.Error.Message);
+                OwnerWindow.ShowToast(Resources2.Strings.BEG() + this.Error.Message, true);
+            }
+        }
+        private sealed class ScoreAnimator
+        {
+            public int StartScore;
+            public DateTime StartTime;
+            public double DurationMs;
+            public MainWindow OwnerWindow;
+            public int TargetScore;
+            public void TickScoreAnimation(object sender, EventArgs e)
+            {
+                double progress = (DateTime.UtcNow - this.StartTime).TotalMilliseconds / this.DurationMs;
+                if (progress >= 1.0)
+                {
+                    this.OwnerWindow.scoreAnimTimer.Stop();
+                    this.OwnerWindow.scoreAnimTimer = null;
+                    this.OwnerWindow.ScoreNumText.Text = this.TargetScore.ToString();
+                    this.OwnerWindow.UpdateScoreRing(this.TargetScore);
+                    return;
+                }
+                double eased = 1.0 - Math.Pow(1.0 - progress, 3.0);
+                double current = (double)this.StartScore + (double)(this.TargetScore - this.StartScore) * eased;
+                this.OwnerWindow.ScoreNumText.Text = ((int)Math.Round(current)).ToString();
+                this.OwnerWindow.DrawScoreRing(current);
+            }
+        }
+        private sealed class ReportClickHandler
+        {
+            public ProfileSettings Entry;
+            public MainWindow OwnerWindow;
+            public void OnReportClicked(object sender, System.Windows.RoutedEventArgs e)
+            {
+                this.OwnerWindow.RunSingleStutterFix(this.Entry);
+            }
+        }
+    }
+
+    public partial class MainWindow
+    {
+        private sealed class GameRowContext
+        {
+            public UpdateOptions ProfileConfig;
+            public MainWindow OwnerWindow;
+            public void OnApplyProfileClicked(object sender, System.Windows.RoutedEventArgs e)
+            {
+                System.Tuple<bool, string> result = ProfileConfigurator.RestoreProfile(this.ProfileConfig);
+                this.OwnerWindow.proGameConfigs = ProfileConfigurator.GetAllProfiles(this.OwnerWindow.systemInfo);
+                this.OwnerWindow.RefreshTweakCounts();
+                this.OwnerWindow.RefreshTweakSummary();
+                this.OwnerWindow.RefreshLicenseUi();
+                SoundPlayer.Play(result.Item1 ? LogLevel.v : LogLevel.bH);
+                this.OwnerWindow.ShowToast(result.Item2, !result.Item1);
+            }
+            public void OnRevertProfileClicked(object sender, System.Windows.RoutedEventArgs e)
+            {
+                if (!this.OwnerWindow.RequireProLicense(this.ProfileConfig.Message + Resources2.Strings.BEg()))
+                {
+                    return;
+                }
+                System.Tuple<bool, string> result = ProfileConfigurator.ApplyProfileSettings(this.ProfileConfig, this.OwnerWindow.systemInfo, this.OwnerWindow.applyVrrCapInConfigs);
+                this.OwnerWindow.proGameConfigs = ProfileConfigurator.GetAllProfiles(this.OwnerWindow.systemInfo);
+                this.OwnerWindow.RefreshTweakCounts();
+                this.OwnerWindow.RefreshTweakSummary();
+                this.OwnerWindow.RefreshLicenseUi();
+                SoundPlayer.Play(result.Item1 ? LogLevel.I : LogLevel.bH);
+                this.OwnerWindow.ShowToast(result.Item2, !result.Item1);
+            }
+        }
+        private sealed class ConfigPresetHandler
+        {
+            public Tuple<string, string> Preset;
+            public MainWindow OwnerWindow;
+            public void ApplyPreset(AppSettings settings)
+            {
+                settings.ShowNotifications = this.OwnerWindow.boost.LimitBackgroundHogs;
+                settings.Enabled = true;
+                if (this.Preset != null && !string.IsNullOrEmpty(this.Preset.Item1))
+                {
+                    settings.TargetFolder = this.Preset.Item1;
+                }
+            }
+        }
+    }
+
+    public partial class MainWindow
+    {
+        private sealed partial class OptimizeAllJob
+        {
+            public List<ComponentStatus> PendingTweaks;
+            public int DoneCount;
+            public int TotalCount;
+            public MainWindow Owner;
+        }
+    }
+}
