@@ -494,7 +494,7 @@ namespace App.Data
                     sample.IsSecure = true;
                     sample.MaxLatency = NativeSystemInfo.GetCpuUsage();
                     MemoryInfo memory = NativeSystemInfo.GetMemoryInfo();
-                    sample.TotalBytesIn = memory.CommittedMb;
+                    sample.TotalBytesIn = memory.UsedMb;
                     sample.TotalBytesOut = memory.AvailableMb;
                     sample.RequestCount = memory.LoadPercent;
                     double resolution = NativeSystemInfo.GetUserCpuSeconds();

@@ -284,7 +284,7 @@ namespace App.Data
 
             if (boostActive)
             {
-                if (AutoPurgeStandby && reading.Source.FreeMB < 1024)
+                if (AutoPurgeStandby && reading.Source.AvailableMb < 1024)
                 {
                     if (reading.Source.StandbyMB >= (ulong)StandbyLimitMB)
                     {

@@ -40,12 +40,12 @@ namespace Acceleration
                 catch { }
                 try
                 {
-                    Register(LogLevel.A, new[] { CreateClick(0.985, 11), CreateClick(1.000, 29), CreateClick(1.016, 47) });
-                    Register(LogLevel.a, new[] { CreateTap(0.984, 71), CreateTap(1.000, 97), CreateTap(1.017, 131) });
-                    Register(LogLevel.B, new[] { CreateRiseTone(1.000, 157), CreateRiseTone(1.010, 173) });
-                    Register(LogLevel.b, new[] { CreateFallTone(1.000, 193), CreateFallTone(0.990, 211) });
-                    Register(LogLevel.C, new[] { CreateSuccessChime() });
-                    Register(LogLevel.c, new[] { CreateErrorTone() });
+                    Register(LogLevel.Click, new[] { CreateClick(0.985, 11), CreateClick(1.000, 29), CreateClick(1.016, 47) });
+                    Register(LogLevel.Select, new[] { CreateTap(0.984, 71), CreateTap(1.000, 97), CreateTap(1.017, 131) });
+                    Register(LogLevel.ToggleOn, new[] { CreateRiseTone(1.000, 157), CreateRiseTone(1.010, 173) });
+                    Register(LogLevel.ToggleOff, new[] { CreateFallTone(1.000, 193), CreateFallTone(0.990, 211) });
+                    Register(LogLevel.Success, new[] { CreateSuccessChime() });
+                    Register(LogLevel.Error, new[] { CreateErrorTone() });
                 }
                 catch { }
             }
@@ -76,7 +76,7 @@ namespace Acceleration
             if (!enabled) return;
             if (!initialized) Initialize();
             long now = Environment.TickCount;
-            if (sound == LogLevel.A || sound == LogLevel.a)
+            if (sound == LogLevel.Click || sound == LogLevel.Select)
             {
                 if (Math.Abs(now - lastPlayTick) < 30) return; // 30 ms rapid-click guard
             }
