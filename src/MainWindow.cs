@@ -382,12 +382,12 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeFg = item.Type == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeBg = item.Type == AppTr.Bloatware ? Amber : AccL;
-                left.Children.Add(CreateBadge(item.Type, bloatBadgeFg, bloatBadgeBg, 0));
+                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeFg, bloatBadgeBg, 0));
                 left.Children.Add(new TextBlock
                 {
-                    Text = item.Name,
+                    Text = item.LabelPrimary,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
                     Foreground = (Brush)C(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
@@ -395,7 +395,7 @@ namespace Zenith
                 });
                 left.Children.Add(new TextBlock
                 {
-                    Text = AppTr.LabelPackage + item.Package,
+                    Text = AppTr.LabelPackage + item.ValuePrimary,
                     FontSize = 11,
                     Foreground = (Brush)C(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
@@ -405,9 +405,9 @@ namespace Zenith
                 var itemCheck = new CheckBox
                 {
                     Style = (Style)FindResource("Check"),
-                    IsChecked = item.Checked,
+                    IsChecked = item.IsEnabled,
                 };
-                itemCheck.Click += delegate { item.Checked = itemCheck.IsChecked == true; };
+                itemCheck.Click += delegate { item.IsEnabled = itemCheck.IsChecked == true; };
                 Grid.SetColumn(itemCheck, 1);
 
                 grid.Children.Add(left);

@@ -163,7 +163,7 @@ namespace Benchmarking
             if (profile.IsAmdCpu)
             {
                 bool hasMarker = cpuName.IndexOf(Resources2.Strings.BBO(), StringComparison.OrdinalIgnoreCase) >= 0;
-                bool flagged = BloatRemover.A(profile);
+                bool flagged = BloatRemover.HasVCache(profile);
                 bool firstSeries = Regex.IsMatch(cpuName, Resources2.Strings.BBo(), RegexOptions.IgnoreCase);
                 bool secondSeries = Regex.IsMatch(cpuName, Resources2.Strings.BBP(), RegexOptions.IgnoreCase);
                 section.Label = (hasMarker ? Resources2.Strings.BBQ() : Resources2.Strings.BBp());

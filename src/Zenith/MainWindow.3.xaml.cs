@@ -186,7 +186,7 @@ namespace Zenith
                 state.StartupEntries = StartupScanner.CollectEntries();
                 state.CleanupTargets = StartupScanner.GetCleanupTargets();
                 state.Warnings = state.SystemInfo.GetWarnings();
-                state.BloatCheck = BloatRemover.E();
+                state.BloatCheck = BloatRemover.LoadItems();
                 state.InstalledApps = UninstallCleaner.GetInstalledApps();
                 state.Profiles = ProfileConfigurator.GetAllProfiles(state.SystemInfo);
                 state.Entries = EntryStore.LoadEntries(state.Games);

@@ -161,7 +161,7 @@ namespace Zenith
                     ((IDisposable)enumerator).Dispose();
             }
             applier.StartupItems = StartupScanner.CollectEntries();
-            applier.BloatItems = BloatRemover.E();
+            applier.BloatItems = BloatRemover.LoadItems();
             applier.GameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
             this.Dispatcher.BeginInvoke(new Action(applier.ApplyLoadedConfig));
         }

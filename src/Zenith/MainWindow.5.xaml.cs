@@ -248,7 +248,7 @@ namespace Zenith
                     try
                     {
                         if (Owner.bloatItems != null && System.Linq.Enumerable.Any<ConfigEntry>((System.Collections.Generic.IEnumerable<ConfigEntry>)Owner.bloatItems, (System.Func<ConfigEntry, bool>)(item => item.IsEnabled)))
-                            BloatRemover.A(Owner.bloatItems);
+                            BloatRemover.RemoveSelected(Owner.bloatItems, null);
                     }
                     catch
                     {
@@ -288,7 +288,7 @@ namespace Zenith
                 Owner.LoadHardwareProfile();
                 Owner.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.bloatItems = BloatRemover.E();
+                Owner.bloatItems = BloatRemover.LoadItems();
                 Owner.startupItems = StartupScanner.CollectEntries();
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
                 foreach (ComponentStatus bg in Owner.tweaks)

@@ -219,7 +219,7 @@ namespace Zenith
                 ShowToast(Strings.HK(), false);
                 return;
             }
-            bool bd = BloatRemover.B(systemInfo);
+            bool bd = BloatRemover.ApplyRecommended(systemInfo);
             RebuildTweaksList();
             RefreshLicenseUi();
             if (bd)

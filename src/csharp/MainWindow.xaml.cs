@@ -285,7 +285,7 @@ namespace Zenith
                     completion.InstalledApps = UninstallCleaner.GetInstalledApps();
                     completion.StartupItems = StartupScanner.CollectEntries();
                     completion.CleanTargets = StartupScanner.GetCleanupTargets();
-                    completion.BloatItems = BloatRemover.CollectItems();
+                    completion.BloatItems = BloatRemover.LoadItems();
                 }
                 catch (Exception ex)
                 {

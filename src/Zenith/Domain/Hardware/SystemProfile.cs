@@ -131,7 +131,7 @@ namespace App.Data
 				string cpu = CpuCoreCount > 0 ? CpuCoreCount + Resources2.Strings.ms() : Resources2.Strings.mS();
 				if (IsLowCoreCpu)
 					cpu += Resources2.Strings.mT();
-				else if (BloatRemover.A(this))
+				else if (BloatRemover.HasVCache(this))
 					cpu += Resources2.Strings.mt();
 				else if (IsIntelHybridCpu)
 					cpu += Resources2.Strings.mU();
@@ -157,7 +157,7 @@ namespace App.Data
 					notes.Add(RamGB + Resources2.Strings.mw());
 				if (IsLowVramGpu)
 					notes.Add(MainGpuVramGB + Resources2.Strings.mX());
-				if (BloatRemover.A(this))
+				if (BloatRemover.HasVCache(this))
 					notes.Add(Resources2.Strings.mx());
 				if (IsIntelHybridCpu)
 					notes.Add(Resources2.Strings.mY());

@@ -163,7 +163,7 @@ namespace Acceleration
             return set;
         }
 
-        public static List<ProcessEntry> GetProcessEntries(List<ScanResult> scanResults)
+        public static List<ProcessEntry> GetProcessEntries(List<App.Data.ScanResult> scanResults)
         {
             List<ProcessEntry> list = new List<ProcessEntry>();
             HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -173,7 +173,7 @@ namespace Acceleration
 
             if (scanResults != null)
             {
-                foreach (ScanResult pr in scanResults)
+                foreach (App.Data.ScanResult pr in scanResults)
                 {
                     if (string.IsNullOrEmpty(pr.FilePath)) continue;
                     string exe = Path.GetFileName(pr.FilePath);
@@ -328,14 +328,14 @@ namespace Acceleration
             catch { }
         }
 
-        public static int ApplyDefaultPriorities(SystemProfile profile, List<ScanResult> scanResults)
+        public static int ApplyDefaultPriorities(SystemProfile profile, List<App.Data.ScanResult> scanResults)
         {
             int n = 0;
             CpuPriorityLevel state = (profile != null && profile.IsLowCoreCpu) ? CpuPriorityLevel.AboveNormal : CpuPriorityLevel.High;
 
             if (scanResults != null)
             {
-                foreach (ScanResult pr in scanResults)
+                foreach (App.Data.ScanResult pr in scanResults)
                 {
                     if (string.IsNullOrEmpty(pr.FilePath)) continue;
                     string exe = Path.GetFileName(pr.FilePath);
