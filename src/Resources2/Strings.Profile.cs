@@ -164,7 +164,7 @@ namespace Resources2
         public static string OP() { return "Graphics driver"; }
         public static string Op() { return "Version "; }
         public static string OQ() { return "unknown"; }
-        public static string af() { return " | "; }
+        public static string af() { return " · "; }
         public static string OR() { return "Older than 4 months: update recommended"; }
         public static string Oq() { return "Recent"; }
         public static string Os() { return "AMD Software: Adrenalin Edition"; }
@@ -309,11 +309,12 @@ namespace Resources2
         // Rules, registry and labels
         public static string aWd() { return "cpu_priority_rules.txt"; }
         public static string aWE() { return "anticheat"; }
-        public static string yQ() { return "zenith"; }
+        public static string yQ() { return "easyanticheat"; }
         public static string aWe() { return "Low"; }
         public static string aWF() { return "Below normal"; }
         public static string aWf() { return "Above normal"; }
         public static string aWG() { return "High"; }
+        public static string Cu() { return "Default"; } // no rule: Windows decides (i6 has "Normal", i13 "Default")
         public static string Wh() { return "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Image File Execution Options\\"; }
         public static string WI() { return "\\PerfOptions"; }
         public static string uk() { return "CpuPriorityClass"; }
@@ -331,7 +332,7 @@ namespace Resources2
         public static string aWk() { return "Cleared "; }
         public static string aWL() { return " CPU priority rules"; }
 
-        // Also defined (same values) in i6's Strings.Boost.cs: keep one copy when both land
+        // Also defined with the same values in i6's Strings.Boost.cs (and aF in i13's window strings): keep one copy when both land
         public static string mP() { return "AMD"; }
         public static string mQ() { return "Intel"; }
         public static string aF() { return " · "; }
@@ -340,7 +341,6 @@ namespace Resources2
         public static string Nj() { return "DriverDesc"; }
         public static string NM() { return "ConfigManagerErrorCode"; }
         public static string Oo() { return "https://www.amd.com/en/support/download/drivers.html"; }
-        public static string Cu() { return "Normal"; }
         public static string nv() { return " → "; }
     }
 }

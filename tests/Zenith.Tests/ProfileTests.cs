@@ -94,7 +94,7 @@ namespace Zenith.Tests
             var games = new List<App.Data.ScanResult> { new App.Data.ScanResult { DisplayName = "Game", FilePath = "/games/" + game } };
             using (new TestFolder())
             {
-                List<string> existing = new[] { game, "chrome.exe", "Discord.exe" }.Where(exe => RegistryHelper.KeyExists("HKLM\\" + Ifeo + exe)).ToList();
+                string[] existing = RegistryHelper.ListSubKeyNames("HKLM\\" + Ifeo);
                 List<string> written = new List<string>();
                 try
                 {
