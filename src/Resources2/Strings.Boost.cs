@@ -8,7 +8,6 @@ namespace Resources2
         public static string Sg() { return "ExcludeWUDriversInQualityUpdate"; }
         public static string aKI() { return "Checking devices for driver problems…"; }
         public static string aKi() { return "SELECT Name, ConfigManagerErrorCode, PNPDeviceID FROM Win32_PnPEntity WHERE ConfigManagerErrorCode <> 0"; }
-        public static string NM() { return "ConfigManagerErrorCode"; }
         public static string aKJ() { return "Unknown device"; }
         public static string aKj() { return "PNPDeviceID"; }
         public static string aKK() { return "no device ID"; }
@@ -43,7 +42,6 @@ namespace Resources2
         public static string BFV() { return "Windows update"; }
         public static string BFw() { return "Driver from Windows Update"; }
         public static string BFW() { return "Update from Windows Update"; }
-        public static string aF() { return " · "; }
         public static string eI() { return "Available"; }
         public static string BFY() { return "Windows Update: everything is up to date."; }
         public static string aU() { return "Found "; }
@@ -113,7 +111,6 @@ namespace Resources2
         public static string akc() { return "(NVIDIA|AMD|Radeon|Intel|Realtek|Driver|DirectX|VCRedist|Visual C\\+\\+|\\.NET|Runtime)"; }
         public static string eb() { return "Runtime"; }
         public static string akD() { return "Installed "; }
-        public static string nv() { return " → "; }
         public static string akd() { return " (winget id: "; }
         public static string akE() { return "winget"; }
         public static string mH() { return "Error: "; }
@@ -151,8 +148,6 @@ namespace Resources2
         public static string aNS() { return "NVIDIA driver settings reset to the driver defaults."; }
         // GpuTuner: ADL / NVML libraries and functions, tuning messages, vendor tools, presets, saved files
         public static string aaQ() { return "atiadlxx.dll"; }
-        public static string Nf() { return "(R)"; }
-        public static string NF() { return "(TM)"; }
         public static string aaq() { return "Radeon.*\\b(RX|PRO|VII)\\b"; } // a discrete Radeon adapter
         public static string aaR() { return "nvml.dll"; }
         public static string aar() { return "NVIDIA Corporation\\NVSMI\\nvml.dll"; }
@@ -181,10 +176,7 @@ namespace Resources2
         public static string aBb() { return "GPU tuner: NVIDIA clock offsets and power limit reset to stock"; }
         public static string aBC() { return "NVIDIA GPU reset to stock clocks and power limit."; }
         public static string aBc() { return "NVIDIA reset failed: "; }
-        public static string mP() { return "AMD"; }
         public static string wG() { return "NVIDIA"; }
-        public static string mQ() { return "Intel"; }
-        public static string Nj() { return "DriverDesc"; }
         public static string aBD() { return "AMD|Radeon"; }
         public static string aBd() { return "PP_DisableOverDrive"; } // AMD OverDrive switches kept as binary values in the display class key
         public static string aBE() { return "PP_OverDriveEnable"; }
@@ -207,7 +199,6 @@ namespace Resources2
         public static string aBk() { return " mV · "; }
         public static string aBL() { return " MHz memory · zero RPM "; }
         public static string eK() { return "On"; }
-        public static string Cu() { return "Normal"; }
         public static string aBl() { return " · power +"; }
         public static string aBM() { return "% · automatic fan "; }
         public static string ej() { return "Off"; }
@@ -221,7 +212,6 @@ namespace Resources2
         public static string aBQ() { return "AMD reset failed: "; }
         public static string aBq() { return "AMD\\CNext\\CNext\\RadeonSettings.exe"; }
         public static string aBR() { return "AMD Software: Adrenalin Edition"; }
-        public static string Oo() { return "https://www.amd.com/en/support/download/drivers.html"; }
         public static string aBr() { return "NVIDIA Corporation\\NVIDIA app\\CEF\\NVIDIA app.exe"; }
         public static string aBS() { return "NVIDIA Corporation\\NVIDIA GeForce Experience\\NVIDIA GeForce Experience.exe"; }
         public static string aBs() { return "NVIDIA Corporation\\Control Panel Client\\nvcplui.exe"; }
@@ -303,10 +293,8 @@ namespace Resources2
         public static string aCa() { return " driver download page is open in your browser."; }
         // BoostController: background hogs (process names), known games (exe name -> game), protected processes, launch cleaner, game folders, log lines
         public static string Xa() { return "vivaldi"; }
-        public static string XB() { return "brave"; }
         public static string Xb() { return "Slack"; }
         public static string XC() { return "Dropbox"; }
-        public static string Xc() { return "Discord"; }
         public static string XD() { return "Zoom"; }
         public static string Xd() { return "GoogleDriveFS"; }
         public static string XE() { return "Creative Cloud"; }
@@ -478,7 +466,6 @@ namespace Resources2
         public static string yL() { return "Insurgency: Sandstorm"; }
         public static string yl() { return "SquadGame"; }
         public static string yM() { return "Squad"; }
-        public static string yQ() { return "easyanticheat"; } // anti-cheat and system processes that are never re-prioritised or pinned
         public static string yR() { return "beservice"; }
         public static string yr() { return "vgc"; }
         public static string yS() { return "faceitclient"; }

@@ -85,7 +85,7 @@ namespace Zenith
                 Owner.boost.AutoPurgeStandby = true;
                 try
                 {
-                    bg = Owner.boost.B(false);
+                    bg = Owner.boost.PurgeStandby(false);
                     if (bg > 0L)
                         bi.SavedBytes = bg;
                 }
@@ -278,7 +278,7 @@ namespace Zenith
                     Owner.boost.LimitBackgroundHogs = true;
                     try
                     {
-                        Owner.boost.B(false);
+                        Owner.boost.PurgeStandby(false);
                     }
                     catch
                     {

@@ -157,7 +157,7 @@ namespace Zenith
                         else if (order.Tag == Strings.aHH())
                         {
                             Window.boost.AutoPurgeStandby = true;
-                            Window.boost.Save(false);
+                            Window.boost.PurgeStandby(false);
                             context.AppliedCount++;
                         }
                         else if (order.Tag == Strings.aHj())
@@ -650,8 +650,8 @@ namespace Zenith
                     {
                         window.boost.ManualBoost = false;
                         window.boost.AutoBoostOnGame = false;
-                        window.boost.SetActive(false);
-                        window.boost.Save();
+                        window.boost.SetTimerLock(false);
+                        window.boost.ResetAll();
                     }
                     catch { }
                     window.isBusy = true;
@@ -746,8 +746,8 @@ namespace Zenith
                     {
                         window.boost.ManualBoost = false;
                         window.boost.AutoBoostOnGame = false;
-                        window.boost.SetActive(false);
-                        window.boost.Save();
+                        window.boost.SetTimerLock(false);
+                        window.boost.ResetAll();
                     }
                     catch { }
                     window.isBusy = true;
