@@ -94,17 +94,21 @@ namespace Acceleration
             Logger.Write("GPU driver tweaks applied");
         }
 
-        // At start: a driver update resets the adapter's key, so the GPU tweaks the user applied before are written
-        // again, and on a PC with two GPUs each detected game gets the fast GPU once.
+        // At start: a driver update resets the adapter's key, so the GPU tweaks the user applied before (those whose
+        // original value Zenith keeps) are written again; on a PC with two GPUs each detected game then gets the fast GPU.
         public static ApplyResult ApplyOptimizations(SystemProfile profile, List<global::App.Data.ScanResult> games)
         {
             var result = new ApplyResult();
-            if (profile == null || !KeyValueStore.FindKeys("reg|" + DisplayClassKey).Any())
+            if (profile == null)
                 return result;
+            bool applied = false;
             foreach (GpuInfo gpu in profile.Gpus)
             {
                 foreach (Tuple<string, string, object, string> tweak in TweaksFor(gpu))
                 {
+                    if (!KeyValueStore.Contains("reg|" + tweak.Item1 + "|" + tweak.Item2))
+                        continue;
+                    applied = true;
                     if (Equals(RegistryHelper.ReadLongValue(tweak.Item1, tweak.Item2), Convert.ToInt64(tweak.Item3)))
                         continue;
                     try
@@ -116,7 +120,7 @@ namespace Acceleration
                     catch { }
                 }
             }
-            if (profile.HasHybridGpu && games != null)
+            if (applied && profile.HasHybridGpu && games != null)
             {
                 foreach (global::App.Data.ScanResult game in games)
                 {

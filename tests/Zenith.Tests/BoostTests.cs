@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Acceleration;
 using App.Data;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Zenith.Tests
@@ -64,6 +66,98 @@ namespace Zenith.Tests
             {
                 Assert.Null(Zenith.BackupService.FindLatestBackup());
                 Assert.False(Zenith.BackupService.RestoreLatestBackup(null).Item1);
+            }
+        }
+
+        [Fact]
+        public void SavedGpuTuningIsReadBackAsSaved()
+        {
+            using (new TestFolder())
+            {
+                UsageThresholds tuning = GpuTuner.BuildTuningProfile(new GpuInfo { Name = "AMD Radeon RX 7800 XT" }, "Performance", 0, 85);
+                GpuTuner.SaveOcProfile(tuning);
+
+                UsageThresholds loaded = GpuTuner.LoadSavedOcProfile();
+
+                Assert.True(GpuTuner.HasSavedOcProfile());
+                Assert.Equal(new object[] { "AMD", "AMD Radeon RX 7800 XT", "Performance", 2500, 2600, 1090, 2600, 15, true },
+                    new object[] { loaded.Manufacturer, loaded.Model, loaded.Product, loaded.CurrentValue, loaded.PeakValue, loaded.AverageValue, loaded.MinimumValue, loaded.Percent, loaded.IsCritical });
+                Assert.Equal(new[] { 30, 48, 62, 74, 82 }, loaded.WarningLevels);
+                Assert.Equal(new[] { 35, 58, 80, 95, 100 }, loaded.CriticalLevels);
+                GpuTuner.ResetNvidiaOffsets();
+                Assert.False(GpuTuner.HasSavedOcProfile());
+                Assert.Null(GpuTuner.LoadSavedOcProfile());
+            }
+        }
+
+        [Fact]
+        public void GpuDriverTweaksAreWrittenReappliedAfterADriverResetAndReverted()
+        {
+            const string key = "HKCU\\Software\\ZenithTests\\Gpu\\0000";
+            using (new TestFolder())
+            {
+                RegistryHelper.WriteValue(key, "DriverDesc", "NVIDIA GeForce RTX 4070", RegistryValueKind.String);
+                RegistryHelper.ApplyValue(key, "PowerMizerEnable", 0, RegistryValueKind.DWord, false, null);
+                var profile = new SystemProfile();
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", Driver = key });
+                profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = key + "\\Missing" });
+
+                Assert.Empty(SystemTweaks.ApplyOptimizations(profile, null).Messages);
+                SystemTweaks.ApplyGpuDriverTweaks(profile);
+                Assert.Equal(1L, RegistryHelper.ReadLongValue(key, "PowerMizerEnable"));
+                Assert.Equal(0x2222L, RegistryHelper.ReadLongValue(key, "PerfLevelSrc"));
+                Assert.Null(RegistryHelper.ReadValue(key, "PP_SclkDeepSleepDisable"));
+
+                RegistryHelper.ApplyValue(key, "PowerMizerEnable", 0, RegistryValueKind.DWord, false, null);
+                SystemTweaks.ApplyResult reapplied = SystemTweaks.ApplyOptimizations(profile, null);
+                Assert.Single(reapplied.Messages);
+                Assert.True(reapplied.RebootRequired);
+                Assert.Equal(1L, RegistryHelper.ReadLongValue(key, "PowerMizerEnable"));
+
+                foreach (string backup in KeyValueStore.FindKeys("reg|"))
+                    RegistryHelper.RestoreEntry(backup);
+                Assert.Equal(0L, RegistryHelper.ReadLongValue(key, "PowerMizerEnable"));
+                Assert.Null(RegistryHelper.ReadValue(key, "PerfLevelSrc"));
+                Registry.CurrentUser.DeleteSubKeyTree("Software\\ZenithTests\\Gpu", false);
+            }
+        }
+
+        [Fact]
+        public void CleaningTempAndShaderCachesEmptiesTempAndEndsTheUpdatedGameBanner()
+        {
+            using (var folder = new TestFolder())
+            {
+                string temp = Path.Combine(folder.Path, "tmp") + "/";
+                Write(Path.Combine(temp, "setup.log"), 20);
+                Write(Path.Combine(temp, "installer", "part.bin"), 20);
+                string patched = Path.Combine(folder.Path, "games", "Patched.exe"), old = Path.Combine(folder.Path, "games", "Old.exe");
+                Write(patched, 1);
+                Write(old, 1);
+                File.SetLastWriteTimeUtc(old, DateTime.UtcNow.AddDays(-30));
+                var games = new List<global::App.Data.ScanResult>
+                {
+                    new global::App.Data.ScanResult { DisplayName = "Old Game", FilePath = old },
+                    new global::App.Data.ScanResult { DisplayName = "Patched Game", FilePath = patched }
+                };
+                string label;
+                Assert.True(SystemTweaks.TryFindRecentBackup(games, out label));
+                Assert.Equal("Patched Game", label);
+
+                // Mono reads the temp folder once per process: the clean runs in a child process whose TMPDIR (and
+                // home) is this test's folder, and only if the child sees that folder as its temp folder.
+                string script = Path.Combine(folder.Path, "clean.cs");
+                File.WriteAllText(script, "if (System.IO.Path.GetTempPath() == \"" + temp + "\") Acceleration.SystemTweaks.CleanTempFiles();");
+                var start = new ProcessStartInfo("csharp", "-r:\"" + typeof(SystemTweaks).Assembly.Location + "\" \"" + script + "\"") { UseShellExecute = false };
+                start.EnvironmentVariables["TMPDIR"] = temp;
+                start.EnvironmentVariables["TMP"] = temp;
+                start.EnvironmentVariables["HOME"] = folder.Path;
+                start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(folder.Path, "home");
+                using (Process child = Process.Start(start))
+                    Assert.True(child.WaitForExit(120000));
+                StorageLocation.DataFolder = Path.Combine(folder.Path, "home", "Zenith");
+
+                Assert.Empty(Directory.GetFileSystemEntries(temp));
+                Assert.False(SystemTweaks.TryFindRecentBackup(games, out label));
             }
         }
 
