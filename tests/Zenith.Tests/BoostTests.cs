@@ -15,6 +15,53 @@ namespace Zenith.Tests
     public class BoostTests
     {
         [Fact]
+        public void BoostPinsOnlyWithEnoughCoresAndLimitsOnlyBackgroundHogsUntilRestored()
+        {
+            var hybrid = new SystemProfile { CpuName = "13th Gen Intel(R) Core(TM) i7-13700K", CpuCoreCount = 16, CpuThreadCount = 24 };
+            string description;
+            IntPtr mask = BoostController.ComputeAffinityMask(hybrid, out description);
+            Assert.Equal(Environment.ProcessorCount > 16 ? 0xFFFFL : 0L, mask.ToInt64());
+            Assert.Equal(IntPtr.Zero, BoostController.ComputeAffinityMask(new SystemProfile { CpuName = "Intel Core i5-4460", CpuCoreCount = 4, CpuThreadCount = 4 }, out description));
+
+            // The constructor reads the CPU load through kernel32, which Mono lacks: its field set-up has run by then.
+            var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
+            try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (TargetInvocationException) { }
+            using (var folder = new TestFolder())
+            using (Process hog = StartNamed(folder.Path, "Slack"))
+            using (Process game = StartNamed(folder.Path, "cs2"))
+            {
+                try
+                {
+                    typeof(BoostController).GetMethod("ThrottleBackgroundHogs", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(boost, null);
+                    hog.Refresh();
+                    game.Refresh();
+                    Assert.Equal(ProcessPriorityClass.Idle, hog.PriorityClass);
+                    Assert.Equal(ProcessPriorityClass.Normal, game.PriorityClass);
+                    Assert.True(boost.ThrottledBgCount >= 1);
+
+                    boost.RestoreThrottled();
+                    hog.Refresh();
+                    Assert.Equal(ProcessPriorityClass.Normal, hog.PriorityClass);
+                    Assert.Equal(0, boost.ThrottledBgCount);
+                }
+                finally
+                {
+                    hog.Kill();
+                    game.Kill();
+                }
+            }
+        }
+
+        private static Process StartNamed(string folder, string name)
+        {
+            string exe = Path.Combine(folder, name);
+            File.Copy("/bin/sleep", exe);
+            Process process = Process.Start(new ProcessStartInfo(exe, "120") { UseShellExecute = false });
+            System.Threading.Thread.Sleep(300);
+            return process;
+        }
+
+        [Fact]
         public void PackageManagerTableBecomesUpdatesRuntimesFirstWithoutZenithItself()
         {
             string output = "\r   - \r   \\ \r" +
