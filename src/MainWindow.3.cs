@@ -10,7 +10,7 @@ using App.Data;
 
 namespace Zenith
 {
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : System.Windows.Window
     {
         private void BeginCapture(string phase)
         {

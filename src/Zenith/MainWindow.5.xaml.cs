@@ -18,7 +18,7 @@ using Acceleration;
 
 namespace Zenith
 {
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : System.Windows.Window
     {
 
         private sealed partial class OptimizeAllJob

@@ -24,7 +24,7 @@ using Benchmarking;
 
 namespace Zenith
 {
-	public partial class MainWindow : Window, IComponentConnector
+	public partial class MainWindow : Window
 	{
 		private sealed partial class OptionsContext
 		{

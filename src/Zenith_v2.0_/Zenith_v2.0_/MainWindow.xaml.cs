@@ -11,6 +11,7 @@ namespace Zenith
         internal Border RootBorder;
         internal StarfieldControl ZenithStarfield;
         internal TextBlock SideVersionTxt;
+        internal TextBlock VersionTxt;
         internal RadioButton NavOverview;
         internal RadioButton NavTweaks;
         internal Border BadgeTweaks;
@@ -369,12 +370,17 @@ namespace Zenith
         internal Ellipse ToastDot;
         internal TextBlock ToastText;
 
+        private void InitializeComponent()
+        {
+            CreateLayoutElements();
+        }
+
         private void CreateLayoutElements()
         {
             RootBorder = new Border();
             ZenithStarfield = new StarfieldControl();
             SideVersionTxt = new TextBlock();
-            NavOverview = new RadioButton();
+            NavOverview = new RadioButton { Content = "Overview", IsChecked = true };
             NavOverview.Checked += OnNavigationChanged;
             NavTweaks = new RadioButton();
             NavTweaks.Checked += OnNavigationChanged;
@@ -388,53 +394,53 @@ namespace Zenith
             NavBios.Checked += OnNavigationChanged;
             BadgeBios = new Border();
             BadgeBiosTxt = new TextBlock();
-            NavSafety = new RadioButton();
+            NavSafety = new RadioButton { Content = "Safety & backup" };
             NavSafety.Checked += OnNavigationChanged;
             SideRestartCard = new Border();
             SideRestartSlide = new TranslateTransform();
-            SideRestartDot = new Ellipse();
-            Button sideRestoreDefaultsButton = new Button();
+            SideRestartDot = new Ellipse { Width = 8, Height = 8, Fill = Brushes.Orange };
+            Button sideRestoreDefaultsButton = new Button { Content = "Restart now" };
             sideRestoreDefaultsButton.Click += OnRestoreDefaultsClick;
-            TopPageTitle = new TextBlock();
+            TopPageTitle = new TextBlock { FontSize = 20, FontWeight = FontWeights.SemiBold };
             TopSpecPill = new Border();
             TopSpecText = new TextBlock();
-            BtnUpdateReady = new Button();
+            BtnUpdateReady = new Button { Content = "Install update" };
             BtnUpdateReady.Click += ApplyUpdateClick;
             BtnHudToggle = new Button();
             BtnHudToggle.Click += HudToggleClick;
             BtnHudToggle.MouseRightButtonUp += HudMiniMouseDown;
-            HudToggleTxt = new TextBlock();
+            HudToggleTxt = new TextBlock { Text = "HUD" };
             BtnSoundToggle = new Button();
             BtnSoundToggle.Click += SoundToggleClick;
-            SoundOnIcon = new Path();
-            SoundOffIcon = new Path();
-            Button primaryActionButton = new Button();
+            SoundOnIcon = new Path { Data = Geometry.Parse("M0,5 H3 L7,1 V13 L3,9 H0 Z M9,4 Q11,7 9,10 M11,2 Q14,7 11,12"), Stroke = Brushes.WhiteSmoke, StrokeThickness = 1.4 };
+            SoundOffIcon = new Path { Data = Geometry.Parse("M0,5 H3 L7,1 V13 L3,9 H0 Z M9,5 L13,9 M13,5 L9,9"), Stroke = Brushes.WhiteSmoke, StrokeThickness = 1.4 };
+            Button primaryActionButton = new Button { Content = "Reload" };
             primaryActionButton.Click += PrimaryActionClick;
-            Button secondaryActionButton = new Button();
+            Button secondaryActionButton = new Button { Content = "Hide to tray" };
             secondaryActionButton.Click += SecondaryActionClick;
-            Button minimizeButton = new Button();
+            Button minimizeButton = new Button { Content = "Minimise" };
             minimizeButton.Click += MinimizeWindowClick;
-            Button maximizeButton = new Button();
+            Button maximizeButton = new Button { Content = "Maximise" };
             maximizeButton.Click += ToggleMaximizeClick;
-            Button runPrimaryActionButton = new Button();
+            Button runPrimaryActionButton = new Button { Content = "Exit" };
             runPrimaryActionButton.Click += RunPrimaryActionClick;
             BroadcastBanner = new Border();
             BroadcastTextTxt = new TextBlock();
-            BtnBroadcastOpen = new Button();
+            BtnBroadcastOpen = new Button { Content = "Open" };
             BtnBroadcastOpen.Click += BroadcastOpenClick;
-            Button broadcastDismissButton = new Button();
+            Button broadcastDismissButton = new Button { Content = "Dismiss" };
             broadcastDismissButton.Click += BroadcastDismissClick;
             PageOverview = new ScrollViewer();
-            ScoreRingPath = new Path();
-            ScoreNumText = new TextBlock();
+            ScoreRingPath = new Path { Stroke = Brushes.SpringGreen, StrokeThickness = 6 };
+            ScoreNumText = new TextBlock { FontSize = 30, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             ScoreStatusLabel = new TextBlock();
             HomeHeadlineTxt = new TextBlock();
             HomeSubTxt = new TextBlock();
             TelPlanSub = new TextBlock();
             RebootBanner = new Border();
-            BtnOptimizeAll = new Button();
+            BtnOptimizeAll = new Button { Content = "Optimize all" };
             BtnOptimizeAll.Click += OnOptimizeAllClick;
-            BtnHomeOpenTweaks = new Button();
+            BtnHomeOpenTweaks = new Button { Content = "Open tweaks" };
             BtnHomeOpenTweaks.Click += OnSimpleModeChecked;
             HomeProgressPanel = new StackPanel();
             HomeProgressTxt = new TextBlock();
@@ -442,23 +448,23 @@ namespace Zenith
             HomeProofBanner = new Border();
             HomeProofTxt = new TextBlock();
             HomeFreeModeBanner = new Border();
-            Button homeCopyReportButton = new Button();
+            Button homeCopyReportButton = new Button { Content = "Copy machine ID" };
             homeCopyReportButton.Click += OnCopyReportClick;
-            Button homeActivateButton = new Button();
+            Button homeActivateButton = new Button { Content = "Activate licence" };
             homeActivateButton.Click += OnLicenseActivateClick;
             HomeRebootVerifyBanner = new Border();
             HomeRebootVerifyTitle = new TextBlock();
             HomeRebootVerifyTxt = new TextBlock();
-            Button rebootVerifyDismissButton = new Button();
+            Button rebootVerifyDismissButton = new Button { Content = "Dismiss" };
             rebootVerifyDismissButton.Click += DismissRebootBanner;
             HomeHwAlertBanner = new Border();
             HomeHwAlertTitle = new TextBlock();
             HomeHwAlertTxt = new TextBlock();
-            Button hwAlertOpenButton = new Button();
+            Button hwAlertOpenButton = new Button { Content = "Open BIOS audit" };
             hwAlertOpenButton.Click += ShowBiosAudit;
             HomeShaderBanner = new Border();
             HomeShaderTxt = new TextBlock();
-            BtnHomeClearShaders = new Button();
+            BtnHomeClearShaders = new Button { Content = "Clear shader caches" };
             BtnHomeClearShaders.Click += OnClearShadersClick;
             TelCpuVal = new TextBlock();
             TelRamPct = new TextBlock();
@@ -466,67 +472,67 @@ namespace Zenith
             TelGpuPct = new TextBlock();
             TelGpuSub = new TextBlock();
             TelProcVal = new TextBlock();
-            Button homeStartScanButton = new Button();
+            Button homeStartScanButton = new Button { Content = "Clean junk & free RAM" };
             homeStartScanButton.Click += OnStartScanClick;
             HomeGamesHintTxt = new TextBlock();
-            Button homeGamesOpenTweaksButton = new Button();
+            Button homeGamesOpenTweaksButton = new Button { Content = "Optimize games" };
             homeGamesOpenTweaksButton.Click += OnSimpleModeChecked;
-            Button homeBenchmarkButton = new Button();
+            Button homeBenchmarkButton = new Button { Content = "Run benchmark" };
             homeBenchmarkButton.Click += BenchmarkNavClick;
             HomeUserLabel = new TextBlock();
             HomeEditionText = new TextBlock();
-            Button homeCopyFullReportButton = new Button();
+            Button homeCopyFullReportButton = new Button { Content = "Copy full report" };
             homeCopyFullReportButton.Click += CopyFullReport;
-            BtnQuickLowerProcs = new Button();
+            BtnQuickLowerProcs = new Button { Content = "Lower background services" };
             BtnQuickLowerProcs.Click += OnQuickLowerProcsClick;
-            Button homeRestoreDefaultsButton = new Button();
+            Button homeRestoreDefaultsButton = new Button { Content = "Restart PC" };
             homeRestoreDefaultsButton.Click += OnRestoreDefaultsClick;
-            Button homeInfoButton = new Button();
+            Button homeInfoButton = new Button { Content = "Help & info" };
             homeInfoButton.Click += OnShowInfoClick;
             PageTweaks = new Grid();
-            ModeSimpleBtn = new RadioButton();
+            ModeSimpleBtn = new RadioButton { Content = "Simple", IsChecked = true };
             ModeSimpleBtn.Checked += OnModeChanged;
-            ModeAdvancedBtn = new RadioButton();
+            ModeAdvancedBtn = new RadioButton { Content = "Advanced" };
             ModeAdvancedBtn.Checked += OnModeChanged;
             TweaksModeHintTxt = new TextBlock();
             TweaksSimpleView = new ScrollViewer();
             SimpleOverallSubTxt = new TextBlock();
-            BtnSimpleApplyAll = new Button();
+            BtnSimpleApplyAll = new Button { Content = "Apply all recommended" };
             BtnSimpleApplyAll.Click += OnOptimizeAllClick;
             SimpleFpsCountTxt = new TextBlock();
-            BtnSimpleFps = new Button();
+            BtnSimpleFps = new Button { Content = "Apply FPS tweaks" };
             BtnSimpleFps.Click += OnSafeTweaksClick;
             SimpleLagCountTxt = new TextBlock();
-            BtnSimpleStutterScan = new Button();
+            BtnSimpleStutterScan = new Button { Content = "Scan for stutter" };
             BtnSimpleStutterScan.Click += OnRefreshClick;
-            BtnSimpleLag = new Button();
+            BtnSimpleLag = new Button { Content = "Apply input-lag tweaks" };
             BtnSimpleLag.Click += OnRevertClick;
             SimpleStutterPanel = new StackPanel();
             SimpleCleanCountTxt = new TextBlock();
-            BtnSimpleClean = new Button();
+            BtnSimpleClean = new Button { Content = "Clean up" };
             BtnSimpleClean.Click += OnRestoreClick;
             SimpleGamesCard = new Border();
             SimpleGamesSubTxt = new TextBlock();
-            BtnSimpleOptimizeGames = new Button();
+            BtnSimpleOptimizeGames = new Button { Content = "Optimize game settings" };
             BtnSimpleOptimizeGames.Click += OnResetGameConfigsClick;
             SimpleVrrHintTxt = new TextBlock();
-            ChkApplyVrrCap = new CheckBox();
+            ChkApplyVrrCap = new CheckBox { Content = "Cap FPS below the refresh rate in game configs (VRR)" };
             ChkApplyVrrCap.Click += OnApplyVrrCapToggled;
             SimpleGamesPanel = new StackPanel();
-            Button simpleAdvancedButton = new Button();
+            Button simpleAdvancedButton = new Button { Content = "All tweaks (advanced)" };
             simpleAdvancedButton.Click += OnAdvancedModeChecked;
             TweaksAdvancedView = new Grid();
-            TabCpu = new RadioButton();
+            TabCpu = new RadioButton { Content = "CPU", IsChecked = true };
             TabCpu.Checked += ShowSelectedTweaksView;
-            TabGpu = new RadioButton();
+            TabGpu = new RadioButton { Content = "GPU" };
             TabGpu.Checked += ShowSelectedTweaksView;
-            TabRamSsd = new RadioButton();
+            TabRamSsd = new RadioButton { Content = "RAM & SSD" };
             TabRamSsd.Checked += ShowSelectedTweaksView;
-            TabInputAudio = new RadioButton();
+            TabInputAudio = new RadioButton { Content = "Input & audio" };
             TabInputAudio.Checked += ShowSelectedTweaksView;
-            TabAppsDebloat = new RadioButton();
+            TabAppsDebloat = new RadioButton { Content = "Apps & debloat" };
             TabAppsDebloat.Checked += ShowSelectedTweaksView;
-            TabDrivers = new RadioButton();
+            TabDrivers = new RadioButton { Content = "Drivers" };
             TabDrivers.Checked += ShowSelectedTweaksView;
             TweaksStandardView = new StackPanel();
             SecTitleTxt = new TextBlock();
@@ -535,38 +541,38 @@ namespace Zenith
             SecHwProfileTxt = new TextBlock();
             SecSubTxt = new TextBlock();
             SecHwTailorNote = new TextBlock();
-            BtnApplySection = new Button();
+            BtnApplySection = new Button { Content = "Apply this section" };
             BtnApplySection.Click += OnApplyCategoryClick;
             CpuPrioCard = new Border();
             CpuPrioBadgeTxt = new TextBlock();
             CpuPrioSummaryTxt = new TextBlock();
-            Button cpuPrioCardButton = new Button();
-            cpuPrioCardButton.Click += HideLoadingOverlay;
-            BtnToggleCpuPrio = new Button();
+            Button cpuPrioCardButton = new Button { Content = "Apply recommended priorities" };
+            cpuPrioCardButton.Click += OnApplyCpuPrioritiesClick;
+            BtnToggleCpuPrio = new Button { Content = "Show apps" };
             BtnToggleCpuPrio.Click += OnToggleCpuPrioClick;
             CpuPrioExpandBody = new StackPanel();
-            Button cpuPrioListActionButton = new Button();
-            cpuPrioListActionButton.Click += OnCpuPrioListActionClick;
-            Button cpuPrioBodyButton = new Button();
-            cpuPrioBodyButton.Click += HideToastBanner;
+            Button cpuPrioListActionButton = new Button { Content = "Add app…" };
+            cpuPrioListActionButton.Click += OnAddCpuPriorityAppClick;
+            Button cpuPrioBodyButton = new Button { Content = "Clear all rules" };
+            cpuPrioBodyButton.Click += OnResetCpuPrioritiesClick;
             CpuPrioListPanel = new StackPanel();
             TweaksListPanel = new StackPanel();
             TweaksLessProcsView = new StackPanel();
             ProcCountPillTxt = new TextBlock();
             LowerProcSubTxt = new TextBlock();
-            ChkBgLimiter = new CheckBox();
+            ChkBgLimiter = new CheckBox { Content = "Limit background apps while a game runs" };
             ChkBgLimiter.Click += OnBoostToggleChanged;
-            SubTabBloat = new RadioButton();
+            SubTabBloat = new RadioButton { Content = "Bloatware", IsChecked = true };
             SubTabBloat.Checked += UpdateAppsSubTabVisibility;
-            SubTabHwa = new RadioButton();
+            SubTabHwa = new RadioButton { Content = "Hardware acceleration" };
             SubTabHwa.Checked += UpdateAppsSubTabVisibility;
-            SubTabUninstaller = new RadioButton();
+            SubTabUninstaller = new RadioButton { Content = "Uninstaller" };
             SubTabUninstaller.Checked += UpdateAppsSubTabVisibility;
-            SubTabStartup = new RadioButton();
+            SubTabStartup = new RadioButton { Content = "Startup" };
             SubTabStartup.Checked += UpdateAppsSubTabVisibility;
             AppsPanelBloat = new StackPanel();
             BloatSummaryTxt = new TextBlock();
-            BtnRemoveBloat = new Button();
+            BtnRemoveBloat = new Button { Content = "Remove selected" };
             BtnRemoveBloat.Click += OnRemoveBloatClick;
             BloatProgressPanel = new Border();
             BloatProgressTxt = new TextBlock();
@@ -576,42 +582,42 @@ namespace Zenith
             AppsPanelHwa = new StackPanel();
             HwaBadgeTxt = new TextBlock();
             HwaSummaryTxt = new TextBlock();
-            Button hwaScanButton = new Button();
+            Button hwaScanButton = new Button { Content = "Scan apps" };
             hwaScanButton.Click += OnScanButtonClick;
-            BtnDisableAllHwa = new Button();
+            BtnDisableAllHwa = new Button { Content = "Turn off for all" };
             BtnDisableAllHwa.Click += OnDisableAllHwaClick;
             HwaAppsPanel = new StackPanel();
             AppsPanelUninstaller = new StackPanel();
             AppUninstallerSummaryTxt = new TextBlock();
-            BtnDeepUninstall = new Button();
+            BtnDeepUninstall = new Button { Content = "Uninstall selected" };
             BtnDeepUninstall.Click += OnDeepUninstallClicked;
-            TxtAppSearchHint = new TextBlock();
+            TxtAppSearchHint = new TextBlock { Text = "Search apps", Foreground = Brushes.Gray, IsHitTestVisible = false, Margin = new Thickness(8, 3, 0, 0) };
             TxtAppSearch = new TextBox();
             TxtAppSearch.TextChanged += OnAppSearchChanged;
-            SortAppsSize = new RadioButton();
+            SortAppsSize = new RadioButton { Content = "By size", IsChecked = true };
             SortAppsSize.Checked += OnAppsPanelLoaded;
-            SortAppsName = new RadioButton();
+            SortAppsName = new RadioButton { Content = "By name" };
             SortAppsName.Checked += OnAppsPanelLoaded;
-            Button selectAllAppsButton = new Button();
+            Button selectAllAppsButton = new Button { Content = "Select all" };
             selectAllAppsButton.Click += OnSelectAllAppsClicked;
-            Button deselectAllAppsButton = new Button();
+            Button deselectAllAppsButton = new Button { Content = "Select none" };
             deselectAllAppsButton.Click += OnDeselectAllAppsClicked;
-            BtnRescanApps = new Button();
+            BtnRescanApps = new Button { Content = "Rescan" };
             BtnRescanApps.Click += OnRescanAppsClicked;
             AppUninstallProgressPanel = new StackPanel();
             AppUninstallProgressTxt = new TextBlock();
             AppUninstallProgressBar = new ProgressBar();
             InstalledAppsPanel = new StackPanel();
             AppsPanelStartup = new StackPanel();
-            CleanerGrid = new UniformGrid();
+            CleanerGrid = new UniformGrid { Columns = 2 };
             StartupSummaryTxt = new TextBlock();
-            Button cleanStartupButton = new Button();
+            Button cleanStartupButton = new Button { Content = "Clean up startup" };
             cleanStartupButton.Click += OnCleanStartupClick;
             StartupListPanel = new StackPanel();
-            ChkGameLaunchCleaner = new CheckBox();
+            ChkGameLaunchCleaner = new CheckBox { Content = "Close launchers and updaters when a game starts" };
             ChkGameLaunchCleaner.Click += OnBoostToggleChanged;
             CorePinHintTxt = new TextBlock();
-            ChkPinGameCores = new CheckBox();
+            ChkPinGameCores = new CheckBox { Content = "Pin the game to its best CPU cores" };
             ChkPinGameCores.Click += OnBoostToggleChanged;
             GameProfilesSummaryTxt = new TextBlock();
             GameProfilesPanel = new StackPanel();
@@ -620,42 +626,42 @@ namespace Zenith
             GpuOcStatusBadge = new Border();
             GpuOcStatusPill = new TextBlock();
             GpuOcDriverTxt = new TextBlock();
-            BtnSyncGpuTuning = new Button();
+            BtnSyncGpuTuning = new Button { Content = "Apply AMD tuning" };
             BtnSyncGpuTuning.Click += OnSyncGpuTuningClicked;
-            BtnOpenGpuApp = new Button();
+            BtnOpenGpuApp = new Button { Content = "Open GPU app" };
             BtnOpenGpuApp.Click += OnOpenGpuAppClicked;
-            BtnInstallGpuDriver = new Button();
+            BtnInstallGpuDriver = new Button { Content = "Install latest GPU driver" };
             BtnInstallGpuDriver.Click += OnInstallGpuDriverClicked;
             DriverBackupStatusTxt = new TextBlock();
-            BtnRestoreDrivers = new Button();
+            BtnRestoreDrivers = new Button { Content = "Restore drivers" };
             BtnRestoreDrivers.Click += OnRestoreDriversClick;
-            BtnBackupDrivers = new Button();
+            BtnBackupDrivers = new Button { Content = "Back up drivers" };
             BtnBackupDrivers.Click += OnBackupDriversClick;
             UpdateSummaryPill = new TextBlock();
             UpdateHeaderSub = new TextBlock();
-            BtnCheckAppUpdate = new Button();
+            BtnCheckAppUpdate = new Button { Content = "Check for Zenith update" };
             BtnCheckAppUpdate.Click += CheckUpdateClick;
-            BtnScanOnly = new Button();
+            BtnScanOnly = new Button { Content = "Scan for updates" };
             BtnScanOnly.Click += OnScanAndUpdateClicked;
-            BtnScanAndUpdate = new Button();
+            BtnScanAndUpdate = new Button { Content = "Scan and install" };
             BtnScanAndUpdate.Click += OnScanOnlyClicked;
             UpdateProgressPanel = new StackPanel();
             UpdateProgressText = new TextBlock();
             UpdateProgressBar = new ProgressBar();
             UpdateActionStrip = new Border();
             UpdateActionTxt = new TextBlock();
-            BtnInstallFound = new Button();
+            BtnInstallFound = new Button { Content = "Install selected" };
             BtnInstallFound.Click += OnInstallFoundClicked;
             UpdatesListPanel = new StackPanel();
             PageBenchmark = new ScrollViewer();
-            BenchTab3D = new RadioButton();
+            BenchTab3D = new RadioButton { Content = "3D benchmark", IsChecked = true };
             BenchTab3D.Checked += SwitchBenchView;
-            BenchTabLatency = new RadioButton();
+            BenchTabLatency = new RadioButton { Content = "Latency & proof" };
             BenchTabLatency.Checked += SwitchBenchView;
             BenchLatencyProofView = new StackPanel();
-            BtnSaveDpcBase = new Button();
+            BtnSaveDpcBase = new Button { Content = "Save as baseline" };
             BtnSaveDpcBase.Click += OnSaveDpcBaselineClick;
-            BtnRunDpcProbe = new Button();
+            BtnRunDpcProbe = new Button { Content = "Run DPC latency test" };
             BtnRunDpcProbe.Click += OnRunDpcProbeClick;
             DpcProgressPanel = new StackPanel();
             DpcProgressTxt = new TextBlock();
@@ -673,12 +679,12 @@ namespace Zenith
             DpcDriversSection = new StackPanel();
             DpcEventsCountTxt = new TextBlock();
             DpcDriversPanel = new StackPanel();
-            BtnRunMousePoll = new Button();
+            BtnRunMousePoll = new Button { Content = "Test mouse polling" };
             BtnRunMousePoll.Click += RunMousePollClick;
             MousePollProgressPanel = new StackPanel();
             MousePollProgressTxt = new TextBlock();
             MousePollProgressBar = new ProgressBar();
-            MousePollStatsGrid = new UniformGrid();
+            MousePollStatsGrid = new UniformGrid { Columns = 4 };
             MouseHzVal = new TextBlock();
             MouseHzSub = new TextBlock();
             MouseMedVal = new TextBlock();
@@ -687,11 +693,11 @@ namespace Zenith
             MouseMaxSub = new TextBlock();
             MouseJitterVal = new TextBlock();
             MousePollVerdictTxt = new TextBlock();
-            BtnCapBefore = new Button();
+            BtnCapBefore = new Button { Content = "Capture before" };
             BtnCapBefore.Click += OnCaptureBeforeClick;
-            BtnCapAfter = new Button();
+            BtnCapAfter = new Button { Content = "Capture after" };
             BtnCapAfter.Click += OnCaptureAfterClick;
-            BtnCapStop = new Button();
+            BtnCapStop = new Button { Content = "Stop capture" };
             BtnCapStop.Click += OnCaptureStopClick;
             ProofCapProgressPanel = new StackPanel();
             ProofCapStatusTxt = new TextBlock();
@@ -701,43 +707,43 @@ namespace Zenith
             ProofAfterMain = new TextBlock();
             ProofAfterSub = new TextBlock();
             ProofDeltaSummaryTxt = new TextBlock();
-            BtnClearProof = new Button();
+            BtnClearProof = new Button { Content = "Clear proof" };
             BtnClearProof.Click += OnResetClick;
-            BtnExportProofPng = new Button();
+            BtnExportProofPng = new Button { Content = "Copy proof image" };
             BtnExportProofPng.Click += OnCopyImageClick;
             Bench3DContainer = new Grid();
             BenchSetupView = new StackPanel();
             BenchHeroTitleTxt = new TextBlock();
             BenchHeroBadgeTxt = new TextBlock();
-            BtnStart3DBench = new Button();
+            BtnStart3DBench = new Button { Content = "Start 3D benchmark" };
             BtnStart3DBench.Click += OnStartBenchClicked;
-            Dur3D5m = new RadioButton();
+            Dur3D5m = new RadioButton { Content = "5 min", GroupName = "Dur3D" };
             Dur3D5m.Checked += OnDurationSelectionChanged;
-            Dur3D10m = new RadioButton();
+            Dur3D10m = new RadioButton { Content = "10 min", GroupName = "Dur3D", IsChecked = true };
             Dur3D10m.Checked += OnDurationSelectionChanged;
-            Dur3D20m = new RadioButton();
+            Dur3D20m = new RadioButton { Content = "20 min", GroupName = "Dur3D" };
             Dur3D20m.Checked += OnDurationSelectionChanged;
-            BtnBenchMoreOpts = new Button();
+            BtnBenchMoreOpts = new Button { Content = "More options" };
             BtnBenchMoreOpts.Click += OnToggleBenchExtraOptsClick;
             BenchExtraOptsPanel = new StackPanel();
-            Dur3D30m = new RadioButton();
+            Dur3D30m = new RadioButton { Content = "30 min", GroupName = "Dur3D" };
             Dur3D30m.Checked += OnDurationSelectionChanged;
-            Dur3DCustom = new RadioButton();
+            Dur3DCustom = new RadioButton { Content = "Custom (minutes):", GroupName = "Dur3D" };
             Dur3DCustom.Checked += OnDurationSelectionChanged;
-            TxtCustomBenchMin = new TextBox();
+            TxtCustomBenchMin = new TextBox { Width = 48 };
             TxtCustomBenchMin.GotFocus += OnSelectCustomDurationClicked;
             TxtCustomBenchMin.TextChanged += OnCustomBenchMinutesChanged;
-            Qual3DStd = new RadioButton();
-            Qual3DUltra = new RadioButton();
+            Qual3DStd = new RadioButton { Content = "Standard quality", GroupName = "Qual3D", IsChecked = true };
+            Qual3DUltra = new RadioButton { Content = "Ultra quality", GroupName = "Qual3D" };
             BenchHeroWarnTxt = new TextBlock();
             BenchHistorySection = new StackPanel();
             BenchHistoryPanel = new StackPanel();
             BenchWaitingView = new Border();
             RadarTitleTxt = new TextBlock();
             RadarSubTxt = new TextBlock();
-            Button radarStartButton = new Button();
+            Button radarStartButton = new Button { Content = "Start monitoring now" };
             radarStartButton.Click += StartBenchRun;
-            Button radarStopButton = new Button();
+            Button radarStopButton = new Button { Content = "Cancel" };
             radarStopButton.Click += OnStopBenchClick;
             BenchLiveView = new StackPanel();
             BenchHeroCard = new Border();
@@ -747,7 +753,7 @@ namespace Zenith
             BenchAdviceBanner = new TextBlock();
             BenchTimerCountdown = new TextBlock();
             BenchPausedSubTxt = new TextBlock();
-            BtnStopBench = new Button();
+            BtnStopBench = new Button { Content = "Finish now" };
             BtnStopBench.Click += OnPauseBenchClick;
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
@@ -761,19 +767,19 @@ namespace Zenith
             LiveWheaVal = new TextBlock();
             LivePingSub = new TextBlock();
             GraphFrameMs = new Canvas();
-            LineFrameMs = new Polyline();
+            LineFrameMs = new Polyline { Stroke = Brushes.SpringGreen, StrokeThickness = 1.5 };
             GraphJitter = new Canvas();
-            LineJitter = new Polyline();
+            LineJitter = new Polyline { Stroke = Brushes.Orange, StrokeThickness = 1.5 };
             GraphGpu = new Canvas();
-            LineGpu = new Polyline();
+            LineGpu = new Polyline { Stroke = Brushes.DeepSkyBlue, StrokeThickness = 1.5 };
             BenchResultsView = new StackPanel();
             ResScoreNum = new TextBlock();
             ResHeadline = new TextBlock();
             ResMetricsLine = new TextBlock();
             ResDeltaLine = new TextBlock();
-            BtnApplyBenchFixes = new Button();
+            BtnApplyBenchFixes = new Button { Content = "Apply recommended fixes" };
             BtnApplyBenchFixes.Click += OnApplyFixesClick;
-            Button resetBenchButton = new Button();
+            Button resetBenchButton = new Button { Content = "New benchmark" };
             resetBenchButton.Click += OnResetBenchClick;
             ResStabilityBadge = new Border();
             ResStabilityBadgeTxt = new TextBlock();
@@ -782,11 +788,11 @@ namespace Zenith
             ResGraphFpsExplain = new TextBlock();
             ResOcWarningBanner = new Border();
             ResOcWarningTxt = new TextBlock();
-            ChkIncludeBenchOc = new CheckBox();
-            BtnResetBenchGpuStock = new Button();
+            ChkIncludeBenchOc = new CheckBox { Content = "Include the GPU overclock" };
+            BtnResetBenchGpuStock = new Button { Content = "Reset GPU to stock" };
             BtnResetBenchGpuStock.Click += OnApplyGpuSettingsClicked;
             ResRecommendationsPanel = new StackPanel();
-            BtnToggleBenchDetails = new Button();
+            BtnToggleBenchDetails = new Button { Content = "Show details" };
             BtnToggleBenchDetails.Click += OnToggleBenchDetailsClick;
             BenchDetailsPanel = new StackPanel();
             ResGraphGpuLegend = new TextBlock();
@@ -821,13 +827,13 @@ namespace Zenith
             PageBios = new ScrollViewer();
             BiosBoardBadge = new TextBlock();
             BiosHeaderSub = new TextBlock();
-            Button biosCopyReportButton = new Button();
+            Button biosCopyReportButton = new Button { Content = "Copy full report" };
             biosCopyReportButton.Click += CopyFullReport;
-            BtnBiosAutoFix = new Button();
+            BtnBiosAutoFix = new Button { Content = "Auto-fix what Windows can" };
             BtnBiosAutoFix.Click += OnBiosAutoFixClick;
-            BiosTabAudit = new RadioButton();
+            BiosTabAudit = new RadioButton { Content = "Audit", IsChecked = true };
             BiosTabAudit.Checked += SwitchBiosView;
-            BiosTabOc = new RadioButton();
+            BiosTabOc = new RadioButton { Content = "Overclocking guide" };
             BiosTabOc.Checked += SwitchBiosView;
             BiosProgressPanel = new StackPanel();
             BiosProgressTxt = new TextBlock();
@@ -838,9 +844,9 @@ namespace Zenith
             BiosUefiStepsSection = new Border();
             BiosUefiStepsTitle = new TextBlock();
             BiosUefiStepsPanel = new StackPanel();
-            BtnBiosRebootNow = new Button();
+            BtnBiosRebootNow = new Button { Content = "Restart into BIOS" };
             BtnBiosRebootNow.Click += OnBiosRevertClick;
-            Button copyBiosCommandButton = new Button();
+            Button copyBiosCommandButton = new Button { Content = "Copy command" };
             copyBiosCommandButton.Click += OnCopyBiosCommandClick;
             BiosAlertsPanel = new StackPanel();
             HwAuditSummaryTxt = new TextBlock();
@@ -848,60 +854,173 @@ namespace Zenith
             FullSpecList = new StackPanel();
             BiosOcGuideView = new StackPanel();
             OcGuideHeaderSub = new TextBlock();
-            Button copyOcGuideButton = new Button();
+            Button copyOcGuideButton = new Button { Content = "Copy guide" };
             copyOcGuideButton.Click += CopyOcGuideReport;
             OcGuidePanel = new StackPanel();
             PageSafety = new ScrollViewer();
             BackupStatusTxt = new TextBlock();
-            Button safetyRefreshButton = new Button();
+            Button safetyRefreshButton = new Button { Content = "Refresh" };
             safetyRefreshButton.Click += OnSafetyRefreshClick;
-            BtnSafetyRevert = new Button();
+            BtnSafetyRevert = new Button { Content = "Revert all changes" };
             BtnSafetyRevert.Click += OnConfirmLoadingClick;
             ProfileModeBadgeTxt = new TextBlock();
-            BtnModeGaming = new Button();
+            BtnModeGaming = new Button { Content = "Gaming mode" };
             BtnModeGaming.Click += OnApplyGamingClick;
-            BtnModeQuiet = new Button();
+            BtnModeQuiet = new Button { Content = "Quiet mode" };
             BtnModeQuiet.Click += OnApplyQuietClick;
-            Button exportButton = new Button();
+            Button exportButton = new Button { Content = "Export settings" };
             exportButton.Click += OnExportClick;
-            Button importButton = new Button();
+            Button importButton = new Button { Content = "Import settings" };
             importButton.Click += OnImportClick;
             LicBadgeTxt = new TextBlock();
             LicDetailsTxt = new TextBlock();
-            Button safetyCopyReportButton = new Button();
+            Button safetyCopyReportButton = new Button { Content = "Copy machine ID" };
             safetyCopyReportButton.Click += OnCopyReportClick;
-            BtnSafetyActivate = new Button();
+            BtnSafetyActivate = new Button { Content = "Activate licence" };
             BtnSafetyActivate.Click += OnLicenseActivateClick;
-            BtnSafetyDeactivate = new Button();
+            BtnSafetyDeactivate = new Button { Content = "Deactivate licence" };
             BtnSafetyDeactivate.Click += OnRevertBackupClick;
-            BtnToggleSafetyLog = new Button();
+            BtnToggleSafetyLog = new Button { Content = "Show log & tools" };
             BtnToggleSafetyLog.Click += ToggleSafetyLog;
             SafetyAdvancedPanel = new StackPanel();
-            Button exportReportButton = new Button();
+            Button exportReportButton = new Button { Content = "Export report to desktop" };
             exportReportButton.Click += OnExportReportClick;
-            Button openFolderButton = new Button();
+            Button openFolderButton = new Button { Content = "Open data folder" };
             openFolderButton.Click += OnOpenFolderClick;
-            Button copyLogButton = new Button();
+            Button copyLogButton = new Button { Content = "Copy log" };
             copyLogButton.Click += OnCopyLogClick;
-            LogTextBox = new TextBox();
-            BenchGateOverlay = new Border();
-            BenchGateCard = new Border();
+            LogTextBox = new TextBox { Height = 220, IsReadOnly = true, TextWrapping = TextWrapping.Wrap, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+            BenchGateOverlay = new Border { Background = new SolidColorBrush(Color.FromArgb(0xCC, 0, 0, 0)) };
+            BenchGateCard = new Border { Width = 480, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             BenchGateStep1 = new StackPanel();
-            Button benchGateNextButton = new Button();
+            Button benchGateNextButton = new Button { Content = "Next" };
             benchGateNextButton.Click += BenchGateStepClick;
-            Button benchGateStep1DismissButton = new Button();
+            Button benchGateStep1DismissButton = new Button { Content = "Benchmark now" };
             benchGateStep1DismissButton.Click += BenchGateDismissClick;
             BenchGateStep2 = new StackPanel();
-            Button benchGateHideButton = new Button();
+            Button benchGateHideButton = new Button { Content = "Skip" };
             benchGateHideButton.Click += BenchGateOverlayHide;
-            Button benchGateStep2DismissButton = new Button();
+            Button benchGateStep2DismissButton = new Button { Content = "Benchmark now" };
             benchGateStep2DismissButton.Click += BenchGateDismissClick;
-            LoadingOverlay = new Border();
+            LoadingOverlay = new Border { Background = new SolidColorBrush(Color.FromArgb(0xCC, 0, 0, 0)) };
             LoadingSubText = new TextBlock();
-            ToastBanner = new Border();
+            ToastBanner = new Border { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom, Margin = new Thickness(0, 0, 0, 24) };
             ToastSlide = new TranslateTransform();
-            ToastDot = new Ellipse();
+            ToastDot = new Ellipse { Width = 8, Height = 8 };
             ToastText = new TextBlock();
+            VersionTxt = new TextBlock();
+
+            // The layout: side navigation | top bar, broadcast banner and the pages (one shown at a time); the overlays above.
+            Title = "Zenith"; Width = 1240; Height = 820; MinWidth = 960; MinHeight = 620; Content = RootBorder;
+            SetResourceReference(BackgroundProperty, "BgBrush"); SetResourceReference(ForegroundProperty, "TxBrush");
+            SideRestartCard.RenderTransform = SideRestartSlide; ToastBanner.RenderTransform = ToastSlide;
+            StackPanel side = Place(new StackPanel { Width = 220 }, new TextBlock { Text = "ZENITH", FontSize = 22, FontWeight = FontWeights.Bold }, SideVersionTxt, NavOverview,
+                Place(NavTweaks, Across("Tweaks", Place(BadgeTweaks, BadgeTweaksTxt))), Place(NavBenchmark, Across("Benchmark", Place(BadgeBench, BadgeBenchTxt))),
+                Place(NavBios, Across("BIOS & hardware", Place(BadgeBios, BadgeBiosTxt))), NavSafety,
+                Place(SideRestartCard, Across(SideRestartDot, "Restart needed"), "Some changes take effect after a restart.", sideRestoreDefaultsButton));
+            WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, VersionTxt, Place(BtnHudToggle, HudToggleTxt), Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
+                primaryActionButton, secondaryActionButton, minimizeButton, maximizeButton, runPrimaryActionButton);
+            Place(BroadcastBanner, BroadcastTextTxt, Across(BtnBroadcastOpen, broadcastDismissButton));
+            Place(PageOverview, Across(Place(new Grid { Width = 124, Height = 124 }, ScoreRingPath, ScoreNumText), Place(new StackPanel { Width = 560 }, ScoreStatusLabel, HomeHeadlineTxt, HomeSubTxt, TelPlanSub)),
+                Place(RebootBanner, "Restart Windows to finish applying the last changes."), Across(BtnOptimizeAll, BtnHomeOpenTweaks), Place(HomeProgressPanel, HomeProgressTxt, HomeProgressBar),
+                Place(HomeProofBanner, HomeProofTxt), Place(HomeFreeModeBanner, "Free Basic licence: the Pro actions need an activated licence.", Across(homeCopyReportButton, homeActivateButton)),
+                Place(HomeRebootVerifyBanner, HomeRebootVerifyTitle, HomeRebootVerifyTxt, rebootVerifyDismissButton), Place(HomeHwAlertBanner, HomeHwAlertTitle, HomeHwAlertTxt, hwAlertOpenButton),
+                Place(HomeShaderBanner, HomeShaderTxt, BtnHomeClearShaders),
+                Place(new UniformGrid { Columns = 4 }, Place(new Border(), "CPU", TelCpuVal), Place(new Border(), "RAM", TelRamPct, TelRamVal), Place(new Border(), "GPU", TelGpuPct, TelGpuSub), Place(new Border(), "Processes", TelProcVal)),
+                homeStartScanButton, Place(new Border(), HomeGamesHintTxt, Across(homeGamesOpenTweaksButton, homeBenchmarkButton)),
+                Place(new Border(), HomeUserLabel, HomeEditionText, Across(homeCopyFullReportButton, BtnQuickLowerProcs, homeRestoreDefaultsButton, homeInfoButton)));
+            Place(PageTweaks, Place(new DockPanel(), Across(ModeSimpleBtn, ModeAdvancedBtn, TweaksModeHintTxt), Place(new Grid(), TweaksSimpleView, TweaksAdvancedView)));
+            Place(TweaksSimpleView, SimpleOverallSubTxt, BtnSimpleApplyAll, Place(new Border(), "More FPS", SimpleFpsCountTxt, BtnSimpleFps),
+                Place(new Border(), "Less input lag and stutter", SimpleLagCountTxt, Across(BtnSimpleStutterScan, BtnSimpleLag), SimpleStutterPanel), Place(new Border(), "Clean-up", SimpleCleanCountTxt, BtnSimpleClean),
+                Place(SimpleGamesCard, "Game settings", SimpleGamesSubTxt, BtnSimpleOptimizeGames, SimpleVrrHintTxt, ChkApplyVrrCap, SimpleGamesPanel), simpleAdvancedButton);
+            Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
+            Place(TweaksStandardView, Across(SecTitleTxt, SecCountPill, Place(SecHwProfilePill, SecHwProfileTxt)), SecSubTxt, SecHwTailorNote, BtnApplySection,
+                Place(CpuPrioCard, Across(CpuPrioBadgeTxt, "CPU priority per app"), CpuPrioSummaryTxt, Across(cpuPrioCardButton, BtnToggleCpuPrio),
+                    Place(CpuPrioExpandBody, Across(cpuPrioListActionButton, cpuPrioBodyButton), CpuPrioListPanel)), TweaksListPanel);
+            Place(TweaksLessProcsView, Across(ProcCountPillTxt, "Background apps and processes"), LowerProcSubTxt, ChkBgLimiter, Across(SubTabBloat, SubTabHwa, SubTabUninstaller, SubTabStartup),
+                Place(AppsPanelBloat, BloatSummaryTxt, BtnRemoveBloat, Place(BloatProgressPanel, BloatProgressTxt, BloatProgressBar), BloatListPanel, LessProcsTweaksPanel),
+                Place(AppsPanelHwa, Across(HwaBadgeTxt, "Hardware acceleration per app"), HwaSummaryTxt, Across(hwaScanButton, BtnDisableAllHwa), HwaAppsPanel),
+                Place(AppsPanelUninstaller, AppUninstallerSummaryTxt, BtnDeepUninstall, Place(new Grid(), TxtAppSearch, TxtAppSearchHint), Across(SortAppsSize, SortAppsName, selectAllAppsButton, deselectAllAppsButton, BtnRescanApps),
+                    Place(AppUninstallProgressPanel, AppUninstallProgressTxt, AppUninstallProgressBar), InstalledAppsPanel),
+                Place(AppsPanelStartup, CleanerGrid, StartupSummaryTxt, cleanStartupButton, StartupListPanel), ChkGameLaunchCleaner, CorePinHintTxt, ChkPinGameCores, GameProfilesSummaryTxt, GameProfilesPanel);
+            Place(TweaksDriversView, Place(new Border(), "Graphics card", GpuOcModelTxt, Across(Place(GpuOcStatusBadge, GpuOcStatusPill)), GpuOcDriverTxt, Across(BtnSyncGpuTuning, BtnOpenGpuApp, BtnInstallGpuDriver)),
+                Place(new Border(), "Driver backup", DriverBackupStatusTxt, Across(BtnRestoreDrivers, BtnBackupDrivers)),
+                Place(new Border(), Across("Driver and Windows updates", UpdateSummaryPill), UpdateHeaderSub, Across(BtnCheckAppUpdate, BtnScanOnly, BtnScanAndUpdate),
+                    Place(UpdateProgressPanel, UpdateProgressText, UpdateProgressBar), Place(UpdateActionStrip, UpdateActionTxt, BtnInstallFound), UpdatesListPanel));
+            Place(PageBenchmark, Across(BenchTab3D, BenchTabLatency), BenchLatencyProofView, Bench3DContainer);
+            Place(BenchLatencyProofView, Place(new Border(), "DPC latency", Across(BtnSaveDpcBase, BtnRunDpcProbe), Place(DpcProgressPanel, DpcProgressTxt, DpcProgressBar),
+                    Place(new UniformGrid { Columns = 4 }, Down("Timer", DpcTimerVal, DpcTimerSub), Down("Jitter", DpcJitterVal, DpcJitterSub), Down("Load", DpcLoadVal, DpcLoadSub), Down("CPU 0", DpcCpu0Val, DpcCpu0Sub)),
+                    DpcVerdictTxt, DpcDeltaTxt, Place(DpcDriversSection, DpcEventsCountTxt, DpcDriversPanel)),
+                Place(new Border(), "Mouse polling", BtnRunMousePoll, Place(MousePollProgressPanel, MousePollProgressTxt, MousePollProgressBar),
+                    Place(MousePollStatsGrid, Down("Rate", MouseHzVal, MouseHzSub), Down("Median", MouseMedVal, MousePktSub), Down("99th percentile", MouseP99Val, MouseMaxSub), Down("Jitter", MouseJitterVal)), MousePollVerdictTxt),
+                Place(new Border(), "In-game FPS proof", Across(BtnCapBefore, BtnCapAfter, BtnCapStop), Place(ProofCapProgressPanel, ProofCapStatusTxt, ProofCapProgressBar),
+                    Place(new UniformGrid { Columns = 2 }, Place(new Border(), "Before", ProofBeforeMain, ProofBeforeSub), Place(new Border(), "After", ProofAfterMain, ProofAfterSub)), ProofDeltaSummaryTxt, Across(BtnClearProof, BtnExportProofPng)));
+            Place(Bench3DContainer, BenchSetupView, BenchWaitingView, BenchLiveView, BenchResultsView);
+            Place(BenchSetupView, Place(new Border(), BenchHeroTitleTxt, BenchHeroBadgeTxt, BtnStart3DBench, Across(Dur3D5m, Dur3D10m, Dur3D20m, BtnBenchMoreOpts),
+                    Place(BenchExtraOptsPanel, Across(Dur3D30m, Dur3DCustom, TxtCustomBenchMin), Across(Qual3DStd, Qual3DUltra)), BenchHeroWarnTxt), Place(BenchHistorySection, "Earlier runs", BenchHistoryPanel));
+            Place(BenchWaitingView, RadarTitleTxt, RadarSubTxt, Across(radarStartButton, radarStopButton));
+            Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, BtnStopBench, BenchProgressBar),
+                Place(new UniformGrid { Columns = 4 }, Place(new Border(), "FPS", LiveFpsVal, LiveFrameMsSub), Place(new Border(), "GPU", LiveGpuClk, LiveHotspotCpuSub), Place(new Border(), "DPC latency", LiveJitterVal, LiveDpcSub),
+                    Place(new Border(), "Page faults", LivePageFaultVal), Place(new Border(), "Memory", LiveStandbyVal), Place(new Border(), "WHEA hardware errors", LiveWheaVal), Place(new Border(), "Network", LivePingSub)),
+                Place(new Border(), "Frame time (ms)", Place(GraphFrameMs, LineFrameMs)), Place(new Border(), "DPC jitter (µs)", Place(GraphJitter, LineJitter)), Place(new Border(), "GPU load (%)", Place(GraphGpu, LineGpu)));
+            Place(BenchResultsView, Place(new Border(), ResScoreNum, ResHeadline, ResMetricsLine, ResDeltaLine, Across(BtnApplyBenchFixes, resetBenchButton, Place(ResStabilityBadge, ResStabilityBadgeTxt))),
+                Place(new Border(), ResGraphFpsLegend, ResGraphFps, ResGraphFpsExplain), Place(ResOcWarningBanner, ResOcWarningTxt, ChkIncludeBenchOc, BtnResetBenchGpuStock), ResRecommendationsPanel, BtnToggleBenchDetails,
+                Place(BenchDetailsPanel, ResGraphGpuLegend, ResGraphGpu, ResGraphGpuSub, ResGraphLatLegend, ResDistBarsPanel, ResGraphLat, ResGraphFrameMsLegend, ResGraphFrameMs, ResGraphCpuLegend, ResGraphCpu),
+                Place(new UniformGrid { Columns = 4 }, Place(CardPillar1, ResP1Main, ResP1Sub, ResP1Verdict), Place(CardPillar2, ResP2Main, ResP2Sub, ResP2Verdict), Place(CardPillar3, ResP3Main, ResP3Sub, ResP3Verdict), Place(CardPillar4, ResP4Main, ResP4Sub, ResP4Verdict)),
+                Place(ResTweakAuditSection, ResTweakAuditSummaryTxt, ResTweakAuditPanel));
+            Place(PageBios, Across(BiosBoardBadge, biosCopyReportButton, BtnBiosAutoFix), BiosHeaderSub, Across(BiosTabAudit, BiosTabOc), Place(BiosProgressPanel, BiosProgressTxt, BiosProgressBar),
+                Place(BiosAuditView, Place(BiosAutoResultCard, "Fixed automatically", BiosAutoFixedPanel), Place(BiosUefiStepsSection, BiosUefiStepsTitle, BiosUefiStepsPanel, Across(BtnBiosRebootNow, copyBiosCommandButton)),
+                    BiosAlertsPanel, HwAuditSummaryTxt, HwAuditPanel, "Full specifications", FullSpecList),
+                Place(BiosOcGuideView, OcGuideHeaderSub, copyOcGuideButton, OcGuidePanel));
+            Place(PageSafety, Place(new Border(), "Backups", BackupStatusTxt, Across(safetyRefreshButton, BtnSafetyRevert)),
+                Place(new Border(), Across("Profile", ProfileModeBadgeTxt), Across(BtnModeGaming, BtnModeQuiet, exportButton, importButton)),
+                Place(new Border(), Across("Licence", LicBadgeTxt), LicDetailsTxt, Across(safetyCopyReportButton, BtnSafetyActivate, BtnSafetyDeactivate)),
+                BtnToggleSafetyLog, Place(SafetyAdvancedPanel, Across(exportReportButton, openFolderButton, copyLogButton), LogTextBox));
+            Place(BenchGateOverlay, Place(BenchGateCard, Place(BenchGateStep1, "Benchmark first", "Measure this PC before changing anything: the baseline shows what each optimisation really gains.",
+                    Across(benchGateNextButton, benchGateStep1DismissButton)),
+                Place(BenchGateStep2, "Without a baseline there is nothing to compare the results with. The benchmark stays on its page for later.", Across(benchGateHideButton, benchGateStep2DismissButton))));
+            Place(LoadingOverlay, Place(new StackPanel { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center }, "Loading…", LoadingSubText));
+            Place(ToastBanner, Across(ToastDot, ToastText));
+            DockPanel body = Place(new DockPanel(), side, Place(new DockPanel(), top, BroadcastBanner, Place(new Grid(), PageOverview, PageTweaks, PageBenchmark, PageBios, PageSafety)));
+            DockPanel.SetDock(side, Dock.Left);
+            Place(RootBorder, Place(new Grid(), ZenithStarfield, body, BenchGateOverlay, LoadingOverlay, ToastBanner));
+            foreach (UIElement hidden in new UIElement[] { BtnUpdateReady, SideRestartCard, BadgeBench, BroadcastBanner, RebootBanner, HomeProgressPanel, HomeProofBanner, HomeRebootVerifyBanner,
+                HomeHwAlertBanner, HomeShaderBanner, TweaksAdvancedView, SimpleStutterPanel, CpuPrioExpandBody, TweaksLessProcsView, TweaksDriversView, BloatProgressPanel, AppsPanelHwa,
+                AppsPanelUninstaller, AppUninstallProgressPanel, AppsPanelStartup, BtnRestoreDrivers, UpdateProgressPanel, UpdateActionStrip, BenchLatencyProofView, DpcProgressPanel, DpcDeltaTxt,
+                DpcDriversSection, MousePollProgressPanel, MousePollStatsGrid, MousePollVerdictTxt, BtnCapStop, ProofCapProgressPanel, BenchExtraOptsPanel, BenchWaitingView, BenchLiveView,
+                BenchResultsView, ResDeltaLine, BenchDetailsPanel, ResTweakAuditSection, BiosProgressPanel, BiosAutoResultCard, BiosUefiStepsSection, BiosOcGuideView, SafetyAdvancedPanel,
+                BenchGateStep2, ToastBanner })
+            {
+                hidden.Visibility = Visibility.Collapsed;
+            }
+            OnNavigationChanged(null, null);
         }
+
+        /// <summary>
+        /// Puts the elements into a host: a panel takes them all (a dock panel docks all but the last at the top), a border or
+        /// a content control one (several go into a stack). A string becomes a label; borders take the "Card" style.
+        /// </summary>
+        private static T Place<T>(T host, params object[] items) where T : FrameworkElement
+        {
+            UIElement[] kids = System.Array.ConvertAll(items, item => item as UIElement ?? new TextBlock { Text = (string)item });
+            foreach (UIElement kid in kids)
+            {
+                FrameworkElement element = (FrameworkElement)kid;
+                if (element.Margin == default(Thickness)) element.Margin = new Thickness(4);
+                if (kid is Border && element.Style == null) element.SetResourceReference(StyleProperty, "Card");
+                if (kid is TextBlock) ((TextBlock)kid).TextWrapping = TextWrapping.Wrap;
+                if (kid is ProgressBar || kid is Canvas) element.Height = kid is Canvas ? 110 : 6;
+                if (host is DockPanel && kid != kids[kids.Length - 1]) DockPanel.SetDock(kid, Dock.Top);
+                if (host is Panel) ((Panel)(object)host).Children.Add(kid);
+            }
+            UIElement content = host is Panel ? null : kids.Length == 1 ? kids[0] : Down(kids);
+            if (host is Decorator) ((Decorator)(object)host).Child = content;
+            else if (host is ContentControl) ((ContentControl)(object)host).Content = content;
+            return host;
+        }
+
+        private static WrapPanel Across(params object[] items) => Place(new WrapPanel(), items);
+
+        private static StackPanel Down(params object[] items) => Place(new StackPanel(), items);
     }
 }
