@@ -6,7 +6,6 @@ namespace Resources2
         public static string az() { return "BtnReset"; } // secondary button style (App.xaml)
         public static string aZ() { return "BtnPrimary"; } // call-to-action button style (App.xaml)
         public static string cm() { return "CheckBoxDark"; } // on/off toggle style (App.xaml)
-        public static string eL() { return "Card"; } // card border style (App.xaml)
         public static string R() { return "pack://application:,,,/Assets/zenith.ico"; }
         public static string r() { return "Zenith"; } // tray tooltip; the program's own process name
         public static string S() { return "Open Zenith"; }
@@ -15,7 +14,6 @@ namespace Resources2
         public static string U() { return "Free RAM now"; }
         public static string u() { return "Start with Windows"; }
         public static string V() { return "Exit"; }
-        public static string hr() { return "stars.cfg"; } // star field "colour|speed", in the data folder
         public static string N() { return "SpringGreen"; } // star colours: WPF colour names the star field draws with
         public static string Jq() { return "DeepSkyBlue"; }
         public static string JR() { return "MediumPurple"; }
