@@ -205,7 +205,7 @@ namespace Resources2
         public static string ht() { return "broadcast_seen.txt"; }
         public static string hU() { return "https://"; }
         public static string hu() { return "Opening the announcement …"; }
-        public static string p() { return "hud.flag"; }
+        public static string p() { return "hud.on"; }
         public static string hv() { return "Mini HUD on"; }
         public static string hV() { return "Mini HUD off"; }
         public static string hW() { return "Mini HUD moved to the next corner"; }
