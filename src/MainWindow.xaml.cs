@@ -404,7 +404,7 @@ namespace Zenith
                 }
             }
 
-            a(gameName);
+            ApplyGameProfile(gameName);
             if (Visibility != Visibility.Visible) return;
 
             ScanSummary gpu = GpuTuner.ReadGpuTelemetry();
@@ -412,9 +412,9 @@ namespace Zenith
             ProcCountPillTxt.Text = procCount + Strings.Y();
             TelProcVal.Text = procCount + Strings.y();
             TelCpuVal.Text = snapshot.Minimum.ToString(Strings.Z()) + Strings.z();
-            double usedGb = snapshot.Source.a / 1024d;
-            double totalGb = snapshot.Source.A / 1024d;
-            TelRamPct.Text = snapshot.Source.cgj + Strings.z();
+            double usedGb = snapshot.Source.UsedMb / 1024d;
+            double totalGb = snapshot.Source.TotalMb / 1024d;
+            TelRamPct.Text = snapshot.Source.LoadPercent + Strings.z();
             TelRamVal.Text = Strings.aA() + usedGb.ToString(Strings.Z()) + Strings.aa() + totalGb.ToString(Strings.aB()) + Strings.ab();
             if (gpu.IsFlagged)
             {
@@ -443,14 +443,14 @@ namespace Zenith
             if (systemInfo == null) return;
             if (planName == null)
             {
-                planName = BenchmarkStore.b().Item2;
+                planName = BenchmarkStore.GetSummary().Item2;
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;
             string gpuLine = gpu.VramSizeMb > 0
                 ? gpu.BusWidth + Strings.ae() + gpu.ClockMhz + Strings.aF() + gpu.VramSizeMb + Strings.ad()
                 : "";
-            TopSpecText.Text = systemInfo.cht + Strings.af() + gpu.Name + (gpuLine.Length > 0 ? Strings.af() + gpuLine : "");
+            TopSpecText.Text = systemInfo.CpuName + Strings.af() + gpu.Name + (gpuLine.Length > 0 ? Strings.af() + gpuLine : "");
             TelPlanSub.Text = planName;
             RefreshTweakSummary();
             RefreshTweakCounts();

@@ -28,7 +28,7 @@ namespace Zenith
                 return;
             }
 
-            int high = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.High);
+            int high = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.Low);
             if (CpuPrioBadgeTxt != null)
                 CpuPrioBadgeTxt.Text = high > 0 ? $"{high}{Strings.CQ()}" : Strings.Cp();
             if (CpuPrioSummaryTxt != null)
@@ -39,11 +39,11 @@ namespace Zenith
 
             var priOptions = new[]
             {
-                Tuple.Create(CpuPriorityLevel.High,    Strings.Cr(), Strings.CS(), Strings.Cs()),
-                Tuple.Create(CpuPriorityLevel.Auto,    Strings.CT(), Strings.Ct(), Strings.CU()),
-                Tuple.Create(CpuPriorityLevel.Normal,  Strings.Cu(), Strings.CV(), Strings.bk()),
-                Tuple.Create(CpuPriorityLevel.Custom,  Strings.Cv(), Strings.CW(), Strings.Cw()),
-                Tuple.Create(CpuPriorityLevel.Skipped, Strings.CX(), Strings.Cx(), Strings.CY()),
+                Tuple.Create(CpuPriorityLevel.Low,    Strings.Cr(), Strings.CS(), Strings.Cs()),
+                Tuple.Create(CpuPriorityLevel.BelowNormal,    Strings.CT(), Strings.Ct(), Strings.CU()),
+                Tuple.Create(CpuPriorityLevel.NoInfluence,  Strings.Cu(), Strings.CV(), Strings.bk()),
+                Tuple.Create(CpuPriorityLevel.AboveNormal,  Strings.Cv(), Strings.CW(), Strings.Cw()),
+                Tuple.Create(CpuPriorityLevel.High, Strings.CX(), Strings.Cx(), Strings.CY()),
             };
 
             foreach (var entry in cpuPrioItems.Take(22))
@@ -54,8 +54,8 @@ namespace Zenith
 
                 var card = new Border
                 {
-                    Background       = C(Strings.Cy()),
-                    BorderBrush      = C(item.Priority != CpuPriorityLevel.Normal ? Strings.Cz() : Strings.CZ()),
+                    Background       = CreateBrush(Strings.Cy()),
+                    BorderBrush      = C(item.Priority != CpuPriorityLevel.NoInfluence ? Strings.Cz() : Strings.CZ()),
                     BorderThickness  = new Thickness(1),
                     CornerRadius     = new CornerRadius(9),
                     Padding          = new Thickness(12, 8, 12, 8),
@@ -69,14 +69,14 @@ namespace Zenith
                 // Left: process info
                 var left = new StackPanel { Margin = new Thickness(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center };
                 var nameRow = new StackPanel { Orientation = Orientation.Horizontal };
-                nameRow.Children.Add(new TextBlock { Text = item.DisplayName, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = C(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
+                nameRow.Children.Add(new TextBlock { Text = item.DisplayName, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
                 string pColor = item.Source == Strings.cA() ? Strings.CS() : Strings.CV();
                 string pText = item.Source == Strings.cA() ? Strings.Cw() : Strings.bk();
                 nameRow.Children.Add(CreateBadge(item.Source, pColor, pText, 7));
                 if (item.IsRunning)
                     nameRow.Children.Add(CreateBadge(Strings.ca(), Strings.cB(), Strings.cb(), 5));
                 left.Children.Add(nameRow);
-                left.Children.Add(new TextBlock { Text = item.FileName, FontSize = 10, Foreground = C(Strings.cC()), Margin = new Thickness(0, 2, 0, 0) });
+                left.Children.Add(new TextBlock { Text = item.FileName, FontSize = 10, Foreground = CreateBrush(Strings.cC()), Margin = new Thickness(0, 2, 0, 0) });
 
                 // Right: priority buttons
                 var right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
@@ -88,7 +88,7 @@ namespace Zenith
                     buttonContext.Owner = this;
                     buttonContext.Profile = option.Item1;
                     var pri = buttonContext.Profile;
-                    bool selected = item.Priority == pri || (pri == CpuPriorityLevel.Normal && item.Priority == CpuPriorityLevel.Default);
+                    bool selected = item.Priority == pri || (pri == CpuPriorityLevel.NoInfluence && item.Priority == CpuPriorityLevel.Normal);
                     var btn = new Button
                     {
                         Content           = option.Item2,
@@ -97,18 +97,18 @@ namespace Zenith
                         FontSize          = 10.5,
                         FontWeight        = selected ? FontWeights.Bold : FontWeights.Normal,
                         Background        = C(selected
-                            ? (pri == CpuPriorityLevel.Skipped ? Strings.CA()
-                             : pri == CpuPriorityLevel.Custom  ? Strings.cd()
-                             : pri == CpuPriorityLevel.High    ? Strings.cD() : Strings.Cb())
+                            ? (pri == CpuPriorityLevel.High ? Strings.CA()
+                             : pri == CpuPriorityLevel.AboveNormal  ? Strings.cd()
+                             : pri == CpuPriorityLevel.Low    ? Strings.cD() : Strings.Cb())
                             : Strings.cc()),
                         Foreground        = C(selected
-                            ? (pri == CpuPriorityLevel.Normal || pri == CpuPriorityLevel.Auto ? Strings.ce() : Strings.Cb())
+                            ? (pri == CpuPriorityLevel.NoInfluence || pri == CpuPriorityLevel.BelowNormal ? Strings.ce() : Strings.Cb())
                             : Strings.cE()),
                         BorderBrush       = C(selected ? Strings.Cb() : Strings.cF()),
                         BorderThickness   = new Thickness(1),
                         Cursor            = System.Windows.Input.Cursors.Hand,
                     };
-                    btn.Click += buttonContext.OnLevelClick;
+                    btn.Click += buttonContext.OnClick;
                     right.Children.Add(btn);
                 }
 
@@ -121,8 +121,8 @@ namespace Zenith
             }
         }
 
-        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(ApplyCpuPriorityDefaults); }
-        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(ClearCpuPriorityRules); }
+        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(LoadPriorityData); }
+        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(LoadPriorityCounts); }
         private void OnAddCpuPriorityAppClick(object s, RoutedEventArgs e)
         {
             if (!RequireProLicense(Strings.cf())) return;
@@ -134,7 +134,7 @@ namespace Zenith
                 if (dlg.ShowDialog() != true) return;
                 handler.Path = Path.GetFileName(dlg.FileName);
                 if (PriorityManager.IsExcluded(handler.Path)) { ShowToast(handler.Path + Strings.cH(), true); return; }
-                ThreadPool.QueueUserWorkItem(handler.Execute);
+                ThreadPool.QueueUserWorkItem(handler.Restore);
             }
             catch { }
         }
@@ -147,7 +147,7 @@ namespace Zenith
 
             if (gameProfiles == null || gameProfiles.Count == 0)
             {
-                GameProfilesPanel.Children.Add(new TextBlock { Text = Strings.ch(), FontSize = 11.5, Foreground = C(Strings.cC()) });
+                GameProfilesPanel.Children.Add(new TextBlock { Text = Strings.ch(), FontSize = 11.5, Foreground = CreateBrush(Strings.cC()) });
                 return;
             }
 
@@ -167,8 +167,8 @@ namespace Zenith
 
                 var card = new Border
                 {
-                    Background      = C(Strings.bX()),
-                    BorderBrush     = isActive ? C(Strings.cJ()) : p.ScanMemory ? C(Strings.ci()) : C(Strings.bx()),
+                    Background      = CreateBrush(Strings.bX()),
+                    BorderBrush     = isActive ? CreateBrush(Strings.cJ()) : p.ScanMemory ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
                     BorderThickness = new Thickness(1),
                     CornerRadius    = new CornerRadius(9),
                     Padding         = new Thickness(12, 9, 12, 9),
@@ -181,21 +181,21 @@ namespace Zenith
 
                 var left = new StackPanel { Margin = new Thickness(0, 0, 12, 0) };
                 var nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                nameRow.Children.Add(new TextBlock { Text = p.Headline, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = p.ScanMemory ? C(Strings.Cb()) : C(Strings.bk()), VerticalAlignment = VerticalAlignment.Center });
+                nameRow.Children.Add(new TextBlock { Text = p.Headline, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = p.ScanMemory ? CreateBrush(Strings.Cb()) : CreateBrush(Strings.bk()), VerticalAlignment = VerticalAlignment.Center });
                 if (isActive) nameRow.Children.Add(CreateBadge(Strings.cj(), Strings.cJ(), Strings.ce(), 8));
                 else if (p.ScanMemory) nameRow.Children.Add(CreateBadge(Strings.cK(), Strings.Cb(), Strings.ce(), 8));
                 left.Children.Add(nameRow);
 
                 var opts = new WrapPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 5, 0, 0) };
                 Func<string, bool, Action<bool>, CheckBox> optChk = CreateCheckBox;
-                opts.Children.Add(optChk(Strings.ck(), p.ScanStorage, ctx.OnHudChanged));
-                opts.Children.Add(optChk(Strings.cL(), p.ScanGpu, ctx.OnBoostChanged));
-                opts.Children.Add(optChk(Strings.cl(), p.ScanNetwork, ctx.OnCleanRamChanged));
-                opts.Children.Add(optChk(Strings.cM(), p.ScanSecurity, ctx.OnStopBackgroundChanged));
+                opts.Children.Add(optChk(Strings.ck(), p.ScanStorage, ctx.SetScanStorage));
+                opts.Children.Add(optChk(Strings.cL(), p.ScanGpu, ctx.SetScanGpu));
+                opts.Children.Add(optChk(Strings.cl(), p.ScanNetwork, ctx.SetScanNetwork));
+                opts.Children.Add(optChk(Strings.cM(), p.ScanSecurity, ctx.SetScanSecurity));
                 left.Children.Add(opts);
 
                 ctx.CheckBox = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = p.ScanMemory, VerticalAlignment = VerticalAlignment.Center };
-                ctx.CheckBox.Click += ctx.OnAutoApplyClick;
+                ctx.CheckBox.Click += ctx.OnCheckChanged;
 
                 Grid.SetColumn(ctx.CheckBox, 1);
                 grid.Children.Add(left);
@@ -296,8 +296,8 @@ namespace Zenith
 
             var card = new Border
             {
-                Background      = C(Strings.cU()),
-                BorderBrush     = C(Strings.cu()),
+                Background      = CreateBrush(Strings.cU()),
+                BorderBrush     = CreateBrush(Strings.cu()),
                 BorderThickness = new Thickness(1),
                 CornerRadius    = new CornerRadius(12),
                 Padding         = new Thickness(18, 15, 18, 15),
@@ -305,9 +305,9 @@ namespace Zenith
             };
 
             var panel = new StackPanel();
-            configHandler.Configs = proGameConfigs.Where(IsAutoConfig).ToList();
+            configHandler.Configs = proGameConfigs.Where(IsOptionActive).ToList();
             var autoConfigs   = configHandler.Configs;
-            var manualConfigs = proGameConfigs.Where(IsManualConfig).ToList();
+            var manualConfigs = proGameConfigs.Where(IsOptionDisabled).ToList();
 
             var headerGrid = new Grid();
             headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -315,17 +315,17 @@ namespace Zenith
 
             var headerLeft = new StackPanel();
             var titleRow = new StackPanel { Orientation = Orientation.Horizontal };
-            titleRow.Children.Add(new TextBlock { Text = Strings.cV(), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = C(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
+            titleRow.Children.Add(new TextBlock { Text = Strings.cV(), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
             titleRow.Children.Add(CreateBadge(autoConfigs.Count + Strings.cv(), autoConfigs.Count > 0 ? Strings.Cb() : Strings.cW(), autoConfigs.Count > 0 ? Strings.ce() : Strings.bk(), 9));
             titleRow.Children.Add(CreateBadge(Strings.cw(), Strings.cW(), Strings.ah(), 7));
             headerLeft.Children.Add(titleRow);
-            headerLeft.Children.Add(new TextBlock { Text = Strings.cX(), FontSize = 11.5, Foreground = C(Strings.bu()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 14, 0) });
+            headerLeft.Children.Add(new TextBlock { Text = Strings.cX(), FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 14, 0) });
             headerGrid.Children.Add(headerLeft);
 
-            if (autoConfigs.Any(IsToggleableConfig))
+            if (autoConfigs.Any(IsNotSilentOption))
             {
-                var toggleBtn = new Button { Content = Strings.cx() + autoConfigs.Count(IsConfigEnabled) + Strings.aY(), Style = (Style)FindResource(Strings.aZ()), Padding = new Thickness(13, 7, 13, 7), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
-                toggleBtn.Click += configHandler.OnToggleAllClick;
+                var toggleBtn = new Button { Content = Strings.cx() + autoConfigs.Count(IsNotSilentEntry) + Strings.aY(), Style = (Style)FindResource(Strings.aZ()), Padding = new Thickness(13, 7, 13, 7), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
+                toggleBtn.Click += configHandler.OnApplyAllClick;
                 Grid.SetColumn(toggleBtn, 1);
                 headerGrid.Children.Add(toggleBtn);
             }
@@ -343,8 +343,8 @@ namespace Zenith
 
                     var cardBorder = new Border
                     {
-                        Background      = C(Strings.bX()),
-                        BorderBrush     = p.IsSilent ? C(Strings.ci()) : C(Strings.bx()),
+                        Background      = CreateBrush(Strings.bX()),
+                        BorderBrush     = p.IsSilent ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
                         BorderThickness = new Thickness(1),
                         CornerRadius    = new CornerRadius(9),
                         Padding         = new Thickness(13, 9, 13, 9),
@@ -357,22 +357,22 @@ namespace Zenith
 
                     var cardLeft = new StackPanel { Margin = new Thickness(0, 0, 12, 0) };
                     var cardTitleRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                    cardTitleRow.Children.Add(new TextBlock { Text = p.Message, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = C(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
+                    cardTitleRow.Children.Add(new TextBlock { Text = p.Message, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
                     cardTitleRow.Children.Add(CreateBadge(p.Link, Strings.bZ(), Strings.bk(), 8));
                     if (p.IsSilent)
                         cardTitleRow.Children.Add(CreateBadge(Strings.cY(), Strings.Cb(), Strings.ce(), 6));
                     cardLeft.Children.Add(cardTitleRow);
-                    cardLeft.Children.Add(new TextBlock { Text = p.Footer, FontSize = 11, Foreground = C(Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
+                    cardLeft.Children.Add(new TextBlock { Text = p.Footer, FontSize = 11, Foreground = CreateBrush(Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
 
                     var actionPanel = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
                     if (p.IsForced)
                     {
                         var dlBtn = new Button { Content = Strings.BP(), Style = (Style)FindResource(Strings.az()), Padding = new Thickness(10, 5, 10, 5), FontSize = 11, Margin = new Thickness(0, 0, 7, 0) };
-                        dlBtn.Click += cardContext.OnDownloadClick;
+                        dlBtn.Click += cardContext.OnRestoreClick;
                         actionPanel.Children.Add(dlBtn);
                     }
                     var enableBtn = new Button { Content = p.IsSilent ? Strings.cz() : Strings.cZ(), Style = (Style)FindResource(p.IsSilent ? Strings.az() : Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5 };
-                    enableBtn.Click += cardContext.OnToggleClick;
+                    enableBtn.Click += cardContext.OnApplyClick;
                     actionPanel.Children.Add(enableBtn);
 
                     Grid.SetColumn(actionPanel, 1);
@@ -385,12 +385,12 @@ namespace Zenith
             }
             else
             {
-                panel.Children.Add(new TextBlock { Text = Strings.DA(), FontSize = 11.5, Foreground = C(Strings.cC()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 10, 0, 0) });
+                panel.Children.Add(new TextBlock { Text = Strings.DA(), FontSize = 11.5, Foreground = CreateBrush(Strings.cC()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 10, 0, 0) });
             }
 
             if (manualConfigs.Count > 0 && autoConfigs.Count > 0)
             {
-                panel.Children.Add(new TextBlock { Text = Strings.Da() + string.Join(Strings.aF(), manualConfigs.Select(GetConfigName).ToArray()), FontSize = 10.5, Foreground = C(Strings.DB()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 4, 0, 0) });
+                panel.Children.Add(new TextBlock { Text = Strings.Da() + string.Join(Strings.aF(), manualConfigs.Select(GetOptionMessage).ToArray()), FontSize = 10.5, Foreground = CreateBrush(Strings.DB()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 4, 0, 0) });
             }
 
             card.Child = panel;

@@ -172,30 +172,30 @@ namespace Zenith
                 state.Games = InstallLocator.FindInstallations();
                 NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.c();
                 BenchmarkStore.cky = state.Games;
-                BenchmarkStore.ckz = fastRamConfigBeforeSafeMode;
-                state.OptimizationResult = null;
+                BenchmarkStore.Profile = fastRamConfigBeforeSafeMode;
+                state.RestoreResult = null;
                 if (!isCaptureMode)
                 {
-                    state.OptimizationResult = SystemTweaks.ApplyOptimizations(state.SystemInfo, state.Games);
+                    state.RestoreResult = SystemTweaks.ApplyOptimizations(state.SystemInfo, state.Games);
                 }
                 state.Tweaks = BenchmarkStore.A(state.SystemInfo);
                 foreach (ComponentStatus k in state.Tweaks)
                 {
                     k.Refresh();
                 }
-                state.StartupEntries = StartupScanner.CollectEntries();
-                state.CleanupTargets = StartupScanner.GetCleanupTargets();
-                state.Warnings = state.SystemInfo.GetWarnings();
-                state.BloatCheck = BloatRemover.E();
+                state.StartupItems = StartupScanner.CollectEntries();
+                state.CleanTargets = StartupScanner.GetCleanupTargets();
+                state.HardwareAlerts = state.SystemInfo.GetWarnings();
+                state.BloatItems = BloatRemover.LoadItems();
                 state.InstalledApps = UninstallCleaner.GetInstalledApps();
-                state.Profiles = ProfileConfigurator.GetAllProfiles(state.SystemInfo);
-                state.Entries = EntryStore.LoadEntries(state.Games);
-                state.AccelerationTargets = AccelerationSwitcher.GetAccelerationTargets();
-                state.ProcessEntries = PriorityManager.GetProcessEntries(state.Games);
-                state.LatestBackup = BackupService.FindLatestBackup();
-                state.ReportSource = ReportBuilder2.A(state.SystemInfo);
-                state.Report = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.ReportSource);
-                state.StoredResults = BenchmarkStore.b();
+                state.ProGameConfigs = ProfileConfigurator.GetAllProfiles(state.SystemInfo);
+                state.GameProfiles = EntryStore.LoadEntries(state.Games);
+                state.HwaApps = AccelerationSwitcher.GetAccelerationTargets();
+                state.CpuPriorityItems = PriorityManager.GetProcessEntries(state.Games);
+                state.LatestDriverBackup = BackupService.FindLatestBackup();
+                state.HardwareAudit = ReportBuilder2.A(state.SystemInfo);
+                state.OcGuideReport = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.HardwareAudit);
+                state.LoadStatus = BenchmarkStore.GetSummary();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));
             }
             catch (Exception ex)
@@ -510,7 +510,7 @@ namespace Zenith
 
         private static bool HasCustomPriority(ProcessEntry ba)
         {
-            return !(ba.Priority == CpuPriorityLevel.Default);
+            return !(ba.Priority == CpuPriorityLevel.Normal);
         }
 
         private void LoadPriorityData(object ba)
@@ -829,7 +829,7 @@ namespace Zenith
             {
                 BoostSettingsApplier applier = new BoostSettingsApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.b();
+                applier.Result = BenchmarkStore.GetSummary();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyBoostSettings));
             }
             catch { }
@@ -884,7 +884,7 @@ namespace Zenith
             completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
             completion.Gpu = SystemProfile.Collect();
 
-            if (completion.Result.A > 0 && completion.Gpu.MainGpu != null)
+            if (completion.Result.Minimum > 0 && completion.Gpu.MainGpu != null)
             {
                 try
                 {
@@ -911,7 +911,7 @@ namespace Zenith
             {
                 UpdateBoostApplier applier = new UpdateBoostApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.b();
+                applier.Result = BenchmarkStore.GetSummary();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyUpdateBoost));
             }
             catch { }
@@ -961,6 +961,127 @@ namespace Zenith
         private static bool IsUserProcessName(string ba)
         {
             return !string.IsNullOrEmpty(ba) && !ba.StartsWith(Resources2.Strings.JN(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.Jn(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.JO(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        #endregion
+
+        #region Tweak and app lists, stutter fixes
+
+        private void RebuildTweaksList()
+        {
+            if (TweaksListPanel == null) return;
+            TweaksListPanel.Children.Clear();
+            SectionFilterState section = new SectionFilterState();
+            section.Category = activeCategory;
+            List<ComponentStatus> items = tweaks.Where(section.Matches).OrderByDescending(GetRequiredRank).ThenBy(GetParentOrder).ToList();
+            List<ComponentStatus> shown = items.Where(IsVisibleTweak).ToList();
+            List<ComponentStatus> optional = items.Where(IsHiddenTweak).ToList();
+            int pending = shown.Count(IsVisiblePending);
+            if (SecTitleTxt != null) SecTitleTxt.Text = activeCategory;
+            if (SecCountPill != null) SecCountPill.Text = items.Count(IsReadyComponent) + " / " + items.Count;
+            if (SecSubTxt != null) SecSubTxt.Text = pending == 0 ? "Every tweak of this category is applied." : pending + " tweaks of this category are not applied yet.";
+            if (SecHwProfileTxt != null && systemInfo != null) SecHwProfileTxt.Text = systemInfo.HardwareProfileTag;
+            if (BtnApplySection != null) BtnApplySection.IsEnabled = !isBusy && pending > 0;
+            for (int i = 0; i < shown.Count; i++)
+                TweaksListPanel.Children.Add(BuildSettingRow(shown[i], i == shown.Count - 1 && optional.Count == 0));
+            if (optional.Count == 0) return;
+
+            CategoryGroupContext group = new CategoryGroupContext();
+            group.Window = this;
+            group.CategoryName = activeCategory;
+            bool expanded = expandedOptionalCats.Contains(activeCategory);
+            CategoryHeaderState header = new CategoryHeaderState();
+            header.State = group;
+            header.Label = new TextBlock { Text = expanded ? Resources2.Strings.bm() : Resources2.Strings.bM(), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Resources2.Strings.bk()) };
+            header.Border = new Border { Background = System.Windows.Media.Brushes.Transparent, Padding = new Thickness(16, 10, 16, 10), Cursor = Cursors.Hand, Child = header.Label };
+            header.Panel = new StackPanel { Visibility = expanded ? Visibility.Visible : Visibility.Collapsed };
+            header.Border.MouseEnter += header.OnMouseEnter;
+            header.Border.MouseLeave += header.OnMouseLeave;
+            header.Border.MouseDown += header.OnMouseDown;
+            for (int i = 0; i < optional.Count; i++)
+                header.Panel.Children.Add(BuildSettingRow(optional[i], i == optional.Count - 1));
+            TweaksListPanel.Children.Add(header.Border);
+            TweaksListPanel.Children.Add(header.Panel);
+        }
+
+        private void RenderHwaApps()
+        {
+            if (HwaAppsPanel == null) return;
+            HwaAppsPanel.Children.Clear();
+            List<UpdateInfo2> apps = hwaApps ?? new List<UpdateInfo2>();
+            int pending = apps.Count(IsHwaAppEnabled);
+            if (HwaBadgeTxt != null) HwaBadgeTxt.Text = pending.ToString();
+            if (HwaSummaryTxt != null)
+                HwaSummaryTxt.Text = apps.Count == 0 ? "No installed app with a hardware acceleration setting was found."
+                    : pending == 0 ? "Hardware acceleration is off in all " + apps.Count + " apps."
+                    : pending + " of " + apps.Count + " apps still use hardware acceleration and take GPU time from your games.";
+            if (BtnDisableAllHwa != null) BtnDisableAllHwa.IsEnabled = pending > 0 && !isBusy;
+            for (int i = 0; i < apps.Count; i++)
+            {
+                HwaAppContext context = new HwaAppContext();
+                context.Entry = apps[i];
+                context.Owner = this;
+                UpdateInfo2 app = context.Entry;
+                Border row = new Border { BorderBrush = CreateBrush(Resources2.Strings.BN()), BorderThickness = new Thickness(0, 0, 0, i == apps.Count - 1 ? 0 : 1), Padding = new Thickness(16, 11, 16, 11) };
+                Grid grid = new Grid();
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center };
+                WrapPanel nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
+                nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsDefault ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
+                if (!string.IsNullOrEmpty(app.DownloadUrl)) nameRow.Children.Add(CreateBadge(app.DownloadUrl.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
+                if (app.IsRequired) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
+                left.Children.Add(nameRow);
+                if (!string.IsNullOrEmpty(app.Notes)) left.Children.Add(new TextBlock { Text = app.Notes, FontSize = 11, Foreground = CreateBrush(Resources2.Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
+                Button button = new Button { Content = app.IsDefault ? "Turn back on" : "Turn off", Style = (Style)FindResource(app.IsDefault ? Resources2.Strings.az() : Resources2.Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
+                button.Click += context.OnClick;
+                Grid.SetColumn(button, 1);
+                grid.Children.Add(left);
+                grid.Children.Add(button);
+                row.Child = grid;
+                HwaAppsPanel.Children.Add(row);
+            }
+        }
+
+        private void StartStutterScan()
+        {
+            if (stutterScanning || isBusy || systemInfo == null) return;
+            stutterScanning = true;
+            RefreshTweakCounts();
+            ShowToast("Scanning for stutter causes...", false);
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshWindowState));
+        }
+
+        private void ApplyAllStutterFixes()
+        {
+            if (isBusy || systemInfo == null || lastStutterScan == null) return;
+            ScanAllJob job = new ScanAllJob();
+            job.Owner = this;
+            job.Items = lastStutterScan.Items.Where(IsProfileActive).ToList();
+            if (job.Items.Count == 0) return;
+            isBusy = true;
+            LoadingOverlay.Visibility = Visibility.Visible;
+            LoadingSubText.Text = "Fixing " + job.Items.Count + " stutter causes...";
+            ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
+        }
+
+        private void RunSingleStutterFix(ProfileSettings entry)
+        {
+            if (isBusy || systemInfo == null || entry == null) return;
+            ScanBoostJob job = new ScanBoostJob();
+            job.Owner = this;
+            job.Profile = entry;
+            isBusy = true;
+            ShowToast("Fixing " + entry.ProfileId + "...", false);
+            ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
+        }
+
+        private void ToggleSafetyLog(object ba, RoutedEventArgs bb)
+        {
+            if (SafetyAdvancedPanel == null) return;
+            bool show = SafetyAdvancedPanel.Visibility != Visibility.Visible;
+            SafetyAdvancedPanel.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+            if (BtnToggleSafetyLog != null) BtnToggleSafetyLog.Content = show ? "Hide log and tools" : "Show log and tools";
         }
 
         #endregion

@@ -161,7 +161,7 @@ namespace Zenith
                     ((IDisposable)enumerator).Dispose();
             }
             applier.StartupItems = StartupScanner.CollectEntries();
-            applier.BloatItems = BloatRemover.E();
+            applier.BloatItems = BloatRemover.LoadItems();
             applier.GameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
             this.Dispatcher.BeginInvoke(new Action(applier.ApplyLoadedConfig));
         }
@@ -184,7 +184,7 @@ namespace Zenith
         private void LoadSettingsAsync(object state)
         {
             ScanLogger logger = new ScanLogger();
-            logger.can = this;
+            logger.Window = this;
             logger.Path = NativeSystemInfo.RunCommand(Resources2.Strings.Jp());
             this.Dispatcher.BeginInvoke(new Action(logger.LogResult));
         }
@@ -194,17 +194,17 @@ namespace Zenith
             OptionsContext context = new OptionsContext();
             context.Window = this;
             context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
-            context.cap = SystemProfile.Collect();
-            context.Items = context.cap.GetWarnings();
-            this.Dispatcher.BeginInvoke(new Action(context.A));
+            context.Profile = SystemProfile.Collect();
+            context.Items = context.Profile.GetWarnings();
+            this.Dispatcher.BeginInvoke(new Action(context.Apply));
         }
         private void OnProgressReported(string message, int percent)
         {
-            bei update = new bei();
-            update.cas = message;
-            update.cat = percent;
-            update.cau = this;
-            this.Dispatcher.BeginInvoke(new Action(update.A));
+            BiosProgressUpdate update = new BiosProgressUpdate();
+            update.msg = message;
+            update.pct = percent;
+            update.window = this;
+            this.Dispatcher.BeginInvoke(new Action(update.Apply));
         }
 
         private bool IsStarColorMatch(string value)
@@ -346,19 +346,19 @@ namespace Zenith
 
         private void AppendLogEntry(string message, int level, FpsReading reading)
         {
-            bep entry = new bep();
-            entry.cbn = message;
-            entry.cbo = level;
-            entry.cbp = this;
-            this.Dispatcher.BeginInvoke(new Action(entry.A));
+            ProofCaptureProgress entry = new ProofCaptureProgress();
+            entry.msg = message;
+            entry.pct = level;
+            entry.window = this;
+            this.Dispatcher.BeginInvoke(new Action(entry.Apply));
         }
 
         private void ShowDetailedResult(ScoreCard card)
         {
-            beq view = new beq();
-            view.cbq = card;
-            view.cbr = this;
-            this.Dispatcher.BeginInvoke(new Action(view.A));
+            ProofCaptureCompletion view = new ProofCaptureCompletion();
+            view.snapshot = card;
+            view.window = this;
+            this.Dispatcher.BeginInvoke(new Action(view.Apply));
         }
 
         private static bool IsBjMatch(Finding finding)
@@ -375,17 +375,17 @@ namespace Zenith
         {
             try
             {
-                ber probe = new ber();
-                probe.cbt = this;
-                probe.cbs = BenchmarkHistory.RunBenchmark(15, new Func<bool>(IsProbeCancelled), new Action<int, string>(ReportProbeStatus));
-                this.Dispatcher.BeginInvoke(new Action(probe.A));
+                DpcProbeCompletion probe = new DpcProbeCompletion();
+                probe.window = this;
+                probe.probeResult = BenchmarkHistory.RunBenchmark(15, new Func<bool>(IsProbeCancelled), new Action<int, string>(ReportProbeStatus));
+                this.Dispatcher.BeginInvoke(new Action(probe.Apply));
             }
             catch (Exception ex)
             {
-                bet failure = new bet();
-                failure.cbx = ex;
-                failure.cby = this;
-                this.Dispatcher.BeginInvoke(new Action(failure.A));
+                DpcProbeFailure failure = new DpcProbeFailure();
+                failure.ex = ex;
+                failure.window = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.Apply));
             }
         }
 
@@ -396,33 +396,33 @@ namespace Zenith
 
         private void ReportProbeStatus(int percent, string message)
         {
-            bes status = new bes();
-            status.cbu = percent;
-            status.cbv = message;
-            status.cbw = this;
-            this.Dispatcher.BeginInvoke(new Action(status.A));
+            DpcProbeProgress status = new DpcProbeProgress();
+            status.pct = percent;
+            status.msg = message;
+            status.window = this;
+            this.Dispatcher.BeginInvoke(new Action(status.Apply));
         }
 
         private void RunCleanupAsync(object state)
         {
             try
             {
-                beu result = new beu();
-                result.ccb = this;
-                result.cbz = ConfigExporter.A(Resources2.Strings.JQ(), systemInfo, boost);
+                DriverUpdateCompletion result = new DriverUpdateCompletion();
+                result.window = this;
+                result.message = ConfigExporter.A(Resources2.Strings.JQ(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();
                 }
-                result.cca = BenchmarkStore.b();
-                this.Dispatcher.BeginInvoke(new Action(result.A));
+                result.updRes = BenchmarkStore.GetSummary();
+                this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)
             {
-                bev failure = new bev();
-                failure.ccc = ex;
-                failure.ccd = this;
-                this.Dispatcher.BeginInvoke(new Action(failure.A));
+                DriverUpdateFailure failure = new DriverUpdateFailure();
+                failure.ex = ex;
+                failure.window = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.Apply));
             }
         }
 
@@ -430,22 +430,22 @@ namespace Zenith
         {
             try
             {
-                bew result = new bew();
-                result.ccg = this;
-                result.cce = ConfigExporter.A(Resources2.Strings.iz(), systemInfo, boost);
+                GpuDriverUpdateCompletion result = new GpuDriverUpdateCompletion();
+                result.window = this;
+                result.message = ConfigExporter.A(Resources2.Strings.iz(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();
                 }
-                result.ccf = BenchmarkStore.b();
-                this.Dispatcher.BeginInvoke(new Action(result.A));
+                result.updRes = BenchmarkStore.GetSummary();
+                this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)
             {
-                bex failure = new bex();
-                failure.cch = ex;
-                failure.cci = this;
-                this.Dispatcher.BeginInvoke(new Action(failure.A));
+                GpuDriverUpdateFailure failure = new GpuDriverUpdateFailure();
+                failure.ex = ex;
+                failure.window = this;
+                this.Dispatcher.BeginInvoke(new Action(failure.Apply));
             }
         }
     }
@@ -489,6 +489,14 @@ namespace Zenith
             public int MaxInfoCount;
             public long TotalCountSum;
             public int MaxListStore;
+            private double Mean(double keptSum, double allSum)
+            {
+                int count = KeptFrameCount > 0 ? KeptFrameCount : AllFrameCount;
+                return count > 0 ? (KeptFrameCount > 0 ? keptSum : allSum) / count : 0.0;
+            }
+            public double AverageFps { get { return Mean(KeptFrameSum, AllFrameSum); } }
+            public double LowFps { get { return Mean(KeptLowSum, AllLowSum); } }
+            public double FrameTimeMs { get { return Mean(KeptExtraSum, AllExtraSum); } }
             public static FrameStats CreateFromName(string name)
             {
                 FrameStats stats = new FrameStats();
@@ -542,46 +550,46 @@ namespace Zenith
                     AddDownsampled(RamLoadSeries, summary.TotalCount);
                     lowWeight = summary.Weight < 15;
                 }
-                if (reading.A && reading.dfk >= 5.0 && reading.dfk <= 5000.0)
+                if (reading.HasData && reading.Fps >= 5.0 && reading.Fps <= 5000.0)
                 {
-                    bool skipKept = lowWeight && reading.dfk <= 31.5;
+                    bool skipKept = lowWeight && reading.Fps <= 31.5;
                     AllFrameCount++;
-                    AllFrameSum = AllFrameSum + reading.dfk;
-                    if (reading.dfk > AllFrameMax)
+                    AllFrameSum = AllFrameSum + reading.Fps;
+                    if (reading.Fps > AllFrameMax)
                     {
-                        AllFrameMax = reading.dfk;
+                        AllFrameMax = reading.Fps;
                     }
-                    if (reading.B > 0.0)
+                    if (reading.LowFps > 0.0)
                     {
-                        AllLowSum = AllLowSum + reading.B;
+                        AllLowSum = AllLowSum + reading.LowFps;
                     }
-                    AllExtraSum = AllExtraSum + reading.a;
-                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.dfk));
-                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
+                    AllExtraSum = AllExtraSum + reading.FrameTimeMs;
+                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.Fps));
+                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.LowFps > 0.0) ? reading.LowFps : reading.Fps));
                     if (!skipKept)
                     {
                         KeptFrameCount++;
-                        KeptFrameSum = KeptFrameSum + reading.dfk;
-                        if (reading.dfk > KeptFrameMax)
+                        KeptFrameSum = KeptFrameSum + reading.Fps;
+                        if (reading.Fps > KeptFrameMax)
                         {
-                            KeptFrameMax = reading.dfk;
+                            KeptFrameMax = reading.Fps;
                         }
-                        if (reading.B > 0.0)
+                        if (reading.LowFps > 0.0)
                         {
-                            KeptLowSum = KeptLowSum + reading.B;
+                            KeptLowSum = KeptLowSum + reading.LowFps;
                         }
-                        KeptExtraSum = KeptExtraSum + reading.a;
-                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.dfk));
-                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
-                        LastFrame = reading.dfk;
-                        LastLow = reading.B;
-                        LastExtra = reading.a;
+                        KeptExtraSum = KeptExtraSum + reading.FrameTimeMs;
+                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.Fps));
+                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.LowFps > 0.0) ? reading.LowFps : reading.Fps));
+                        LastFrame = reading.Fps;
+                        LastLow = reading.LowFps;
+                        LastExtra = reading.FrameTimeMs;
                     }
                     else if (KeptFrameCount == 0)
                     {
-                        LastFrame = reading.dfk;
-                        LastLow = reading.B;
-                        LastExtra = reading.a;
+                        LastFrame = reading.Fps;
+                        LastLow = reading.LowFps;
+                        LastExtra = reading.FrameTimeMs;
                     }
                 }
             }
@@ -694,7 +702,7 @@ namespace Zenith
                 OwnerWindow.RefreshGpuStatus();
                 OwnerWindow.ShowBenchView(Resources2.Strings.eP());
                 OwnerWindow.NavBenchmark.IsChecked = true;
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
                 OwnerWindow.ShowToast(Resources2.Strings.BEb(), false);
                 OwnerWindow.PushCloudData(true, null);
             }
@@ -773,7 +781,7 @@ namespace Zenith
                 OwnerWindow.RefreshRebootVerification();
                 OwnerWindow.FadeOutLoading();
                 OwnerWindow.isBusy = false;
-                Logger.Write(Resources2.Strings.BEe() + OwnerWindow.systemInfo.CpuName + Resources2.Strings.Nb() + OwnerWindow.systemInfo.MainGpu.A + Resources2.Strings.Nb() + OwnerWindow.games.Count + Resources2.Strings.BEF() + OwnerWindow.hwAlerts.Count + Resources2.Strings.BEf());
+                Logger.Write(Resources2.Strings.BEe() + OwnerWindow.systemInfo.CpuName + Resources2.Strings.Nb() + OwnerWindow.systemInfo.MainGpu.Name + Resources2.Strings.Nb() + OwnerWindow.games.Count + Resources2.Strings.BEF() + OwnerWindow.hwAlerts.Count + Resources2.Strings.BEf());
                 OwnerWindow.RefreshTelemetryTick(null, null);
                 if (!OwnerWindow.isCaptureMode)
                 {
@@ -846,7 +854,7 @@ namespace Zenith
                 this.OwnerWindow.RefreshTweakCounts();
                 this.OwnerWindow.RefreshTweakSummary();
                 this.OwnerWindow.RefreshLicenseUi();
-                SoundPlayer.Play(result.Item1 ? LogLevel.v : LogLevel.bH);
+                SoundPlayer.Play(result.Item1 ? LogLevel.ToggleOff : LogLevel.Error);
                 this.OwnerWindow.ShowToast(result.Item2, !result.Item1);
             }
             public void OnRevertProfileClicked(object sender, System.Windows.RoutedEventArgs e)
@@ -860,7 +868,7 @@ namespace Zenith
                 this.OwnerWindow.RefreshTweakCounts();
                 this.OwnerWindow.RefreshTweakSummary();
                 this.OwnerWindow.RefreshLicenseUi();
-                SoundPlayer.Play(result.Item1 ? LogLevel.I : LogLevel.bH);
+                SoundPlayer.Play(result.Item1 ? LogLevel.Success : LogLevel.Error);
                 this.OwnerWindow.ShowToast(result.Item2, !result.Item1);
             }
         }

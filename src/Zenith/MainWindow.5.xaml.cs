@@ -85,7 +85,7 @@ namespace Zenith
                 Owner.boost.AutoPurgeStandby = true;
                 try
                 {
-                    bg = Owner.boost.B(false);
+                    bg = Owner.boost.PurgeStandby(false);
                     if (bg > 0L)
                         bi.SavedBytes = bg;
                 }
@@ -98,7 +98,7 @@ namespace Zenith
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
                 foreach (ComponentStatus bh in Owner.tweaks)
                     bh.Refresh();
-                bi.Result = BenchmarkStore.b();
+                bi.Result = BenchmarkStore.GetSummary();
                 bi.DetectedCount = ServiceManager.CountProcesses();
                 bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
                 bi.Score = NativeSystemInfo.GetUserCpuSeconds();
@@ -152,7 +152,7 @@ namespace Zenith
                     Job.Owner.RefreshDashboard(Result.Item2);
                     Job.Owner.RefreshTelemetryTick((System.Object)null, (System.EventArgs)null);
                     Job.Owner.PushCloudData(true, (HistoryEntry)null);
-                    SoundPlayer.Play(LogLevel.C);
+                    SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(SuccessCount > 0 ? Resources2.Strings.BfS() + SuccessCount + Resources2.Strings.Bfs() : Resources2.Strings.Bfr(), false);
                 }
             }
@@ -278,7 +278,7 @@ namespace Zenith
                     Owner.boost.LimitBackgroundHogs = true;
                     try
                     {
-                        Owner.boost.B(false);
+                        Owner.boost.PurgeStandby(false);
                     }
                     catch
                     {
@@ -288,12 +288,12 @@ namespace Zenith
                 Owner.LoadHardwareProfile();
                 Owner.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.bloatItems = BloatRemover.E();
+                Owner.bloatItems = BloatRemover.LoadItems();
                 Owner.startupItems = StartupScanner.CollectEntries();
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
                 foreach (ComponentStatus bg in Owner.tweaks)
                     bg.Refresh();
-                bh.Result = BenchmarkStore.b();
+                bh.Result = BenchmarkStore.GetSummary();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bh.ShowSummary));
             }
 
@@ -314,7 +314,7 @@ namespace Zenith
                     Job.Owner.isBusy = false;
                     Job.Owner.RefreshDashboard(Result.Item2);
                     Job.Owner.RefreshTelemetryTick((System.Object)null, (System.EventArgs)null);
-                    SoundPlayer.Play(LogLevel.C);
+                    SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(Job.Label + Resources2.Strings.BfT() + (SuccessCount > 0 ? Resources2.Strings.cP() + SuccessCount + Resources2.Strings.Bft() : Resources2.Strings.Gj()), false);
                 }
             }
@@ -362,7 +362,7 @@ namespace Zenith
 
             public void OnMouseDown(object ba, System.Windows.Input.MouseButtonEventArgs bb)
             {
-                SoundPlayer.Play(LogLevel.A);
+                SoundPlayer.Play(LogLevel.Click);
                 if (State.Window.expandedOptionalCats.Contains(State.CategoryName))
                 {
                     State.Window.expandedOptionalCats.Remove(State.CategoryName);
@@ -424,7 +424,7 @@ namespace Zenith
                     bb = new Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure();
                     bb.Summary = bd;
                     bb.Job = this;
-                    bb.Result = BenchmarkStore.b();
+                    bb.Result = BenchmarkStore.GetSummary();
                     SettingsStore.Update((Action<AppSettings>)bb.Apply);
                 }
                 catch
@@ -502,7 +502,7 @@ namespace Zenith
                     bc = new Zenith.MainWindow.ScanAllJob.ScanAllConfigure();
                     bc.Summary = be;
                     bc.Job = this;
-                    bc.Result = BenchmarkStore.b();
+                    bc.Result = BenchmarkStore.GetSummary();
                     SettingsStore.Update((Action<AppSettings>)bc.Apply);
                 }
                 catch
@@ -534,7 +534,7 @@ namespace Zenith
                     Job.Owner.isBusy = false;
                     Job.Owner.FadeOutLoading();
                     Job.Owner.RefreshDashboard((string)null);
-                    SoundPlayer.Play(LogLevel.C);
+                    SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
                 }
             }
@@ -567,7 +567,7 @@ namespace Zenith
             public void Apply()
             {
                 Owner.RenderHwaApps();
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
                 Owner.ShowToast(Resources2.Strings.atz() + Count + Resources2.Strings.BEl(), false);
             }
         }
@@ -635,7 +635,7 @@ namespace Zenith
             {
                 Owner.hwaApps = Apps;
                 Owner.RenderHwaApps();
-                SoundPlayer.Play(LogLevel.A);
+                SoundPlayer.Play(LogLevel.Click);
                 Owner.ShowToast(Resources2.Strings.BEN() + Owner.hwaApps.Count + Resources2.Strings.BEn(), false);
             }
         }
@@ -650,7 +650,7 @@ namespace Zenith
             {
                 Owner.hwaApps = Apps;
                 Owner.RenderHwaApps();
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
                 string ba = Counts.Item3.Count > 0 ? Resources2.Strings.BEO() + string.Join(Resources2.Strings.aQ(), Counts.Item3.ToArray()) + Resources2.Strings.BEo() : Resources2.Strings.DefaultText();
                 Owner.ShowToast(Resources2.Strings.BEP() + Counts.Item1 + Resources2.Strings.BEp() + Counts.Item2 + Resources2.Strings.BEQ() + ba, false);
             }
@@ -709,7 +709,7 @@ namespace Zenith
             {
                 Owner.cpuPrioItems = Items;
                 Owner.RebuildCpuPriorityList();
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
                 string ba = Owner.systemInfo != null && Owner.systemInfo.IsLowCoreCpu ? Resources2.Strings.aMr() : Resources2.Strings.CX();
                 Owner.ShowToast(Resources2.Strings.BEq() + Count + Resources2.Strings.BER() + ba + Resources2.Strings.BEr(), false);
             }
@@ -725,7 +725,7 @@ namespace Zenith
             {
                 Owner.cpuPrioItems = Items;
                 Owner.RebuildCpuPriorityList();
-                SoundPlayer.Play(LogLevel.A);
+                SoundPlayer.Play(LogLevel.Click);
                 Owner.ShowToast(Resources2.Strings.aWk() + Count + Resources2.Strings.BES(), false);
             }
         }
@@ -739,7 +739,7 @@ namespace Zenith
             {
                 Zenith.MainWindow.CpuPriorityRestoreHandler.CpuPriorityRestoreFinish bb = new Zenith.MainWindow.CpuPriorityRestoreHandler.CpuPriorityRestoreFinish();
                 bb.Worker = this;
-                PriorityManager.ApplyPriority(Path, CpuPriorityLevel.B, 1 != 0);
+                PriorityManager.ApplyPriority(Path, CpuPriorityLevel.High, 1 != 0);
                 bb.Items = PriorityManager.GetProcessEntries(Owner.games);
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
             }
@@ -753,7 +753,7 @@ namespace Zenith
                 {
                     Worker.Owner.cpuPrioItems = Items;
                     Worker.Owner.RebuildCpuPriorityList();
-                    SoundPlayer.Play(LogLevel.C);
+                    SoundPlayer.Play(LogLevel.Success);
                     Worker.Owner.ShowToast(Resources2.Strings.Bfx() + Worker.Path + Resources2.Strings.BfY(), false);
                 }
             }
@@ -894,7 +894,7 @@ namespace Zenith
                 Owner.RebuildTweaksList();
                 Owner.RefreshLicenseUi();
                 if (bc > 0)
-                    SoundPlayer.Play(LogLevel.C);
+                    SoundPlayer.Play(LogLevel.Success);
                 Owner.ShowToast(Resources2.Strings.BEt() + bc + Resources2.Strings.BEU(), bc == 0);
             }
         }
@@ -954,7 +954,7 @@ namespace Zenith
 
             public void AddResultBadge(string ba, string bb, double bc)
             {
-                bool bd = System.String.Equals(Group.dom, bb, System.StringComparison.OrdinalIgnoreCase);
+                bool bd = System.String.Equals(Group.Source, bb, System.StringComparison.OrdinalIgnoreCase);
                 string be = bc >= 900.0 ? Resources2.Strings.RQ() : bc.ToString(Resources2.Strings.aB()) + Resources2.Strings.Dh();
                 Panel.Children.Add(Zenith.MainWindow.CreateBadge(ba + Resources2.Strings.cP() + bb + Resources2.Strings.wH() + be + (bd ? Resources2.Strings.BEu() : Resources2.Strings.DefaultText()), bd ? Resources2.Strings.Cb() : Resources2.Strings.cW(), bd ? Resources2.Strings.ce() : Resources2.Strings.bk(), 6.0));
             }

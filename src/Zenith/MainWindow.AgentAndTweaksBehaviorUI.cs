@@ -223,7 +223,7 @@ namespace Zenith
             RebuildTweaksList();
             RefreshLicenseUi();
             if (bd)
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
             ShowToast(bd ? Strings.HL() : Strings.Hk(), !bd);
         }
 
@@ -281,11 +281,11 @@ namespace Zenith
             };
             MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
             cloudMetrics.b = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
-            cloudMetrics.c = bi.cgj;
-            cloudMetrics.D = Math.Round((double)bi.a / 1024.0, 1);
-            cloudMetrics.d = Math.Round((double)bi.A / 1024.0, 0);
-            cloudMetrics.E = Math.Round((double)bi.b / 1024.0, 2);
-            cloudMetrics.e = Math.Round((double)bi.B / 1024.0, 2);
+            cloudMetrics.c = bi.LoadPercent;
+            cloudMetrics.D = Math.Round((double)bi.UsedMb / 1024.0, 1);
+            cloudMetrics.d = Math.Round((double)bi.TotalMb / 1024.0, 0);
+            cloudMetrics.E = Math.Round((double)bi.StandbyMB / 1024.0, 2);
+            cloudMetrics.e = Math.Round((double)bi.AvailableMb / 1024.0, 2);
             try
             {
                 HealthReading probeStats = liveHealthProbe.a();
@@ -323,11 +323,11 @@ namespace Zenith
                 if (bc && liveGameFps.IsActive)
                 {
                     FpsReading liveFps = liveGameFps.a();
-                    if (liveFps.A)
+                    if (liveFps.HasData)
                     {
-                        cloudMetrics.cdb = Math.Round(liveFps.dfk, 1);
-                        cloudMetrics.cdc = Math.Round(liveFps.B, 1);
-                        cloudMetrics.cdd = Math.Round(liveFps.a, 1);
+                        cloudMetrics.cdb = Math.Round(liveFps.Fps, 1);
+                        cloudMetrics.cdc = Math.Round(liveFps.LowFps, 1);
+                        cloudMetrics.cdd = Math.Round(liveFps.FrameTimeMs, 1);
                         flag = true;
                     }
                 }
@@ -347,7 +347,7 @@ namespace Zenith
                     cloudMetrics.I = Math.Round(bg.AverageValue, 1);
                     cloudMetrics.i = Math.Round(bg.LowerBound, 1);
                     cloudMetrics.cdm = bg.Category ?? Strings.DefaultText();
-                    cloudMetrics.cdn = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.dom + Strings.aY()));
+                    cloudMetrics.cdn = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.Source + Strings.aY()));
                 }
             }
             try
@@ -375,9 +375,9 @@ namespace Zenith
             writer.Notes = cachedActivePlanName;
             FrameStats gameClientState = activeGameSession;
             writer.IncludeDetails = boost.IsRunningGameFocused;
-            writer.MinValue = (gameClientState != null) ? gameClientState.F : 0.0;
-            writer.MaxValue = (gameClientState != null) ? gameClientState.f : 0.0;
-            writer.Scale = (gameClientState != null) ? gameClientState.G : 0.0;
+            writer.MinValue = (gameClientState != null) ? gameClientState.AverageFps : 0.0;
+            writer.MaxValue = (gameClientState != null) ? gameClientState.LowFps : 0.0;
+            writer.Scale = (gameClientState != null) ? gameClientState.FrameTimeMs : 0.0;
             writer.Theme = lastNetTest;
             ThreadPool.QueueUserWorkItem(new WaitCallback(writer.WriteReport));
         }
@@ -412,9 +412,9 @@ namespace Zenith
             publisher.Filter = lastReport;
             FrameStats bg = activeGameSession;
             publisher.IncludeDetails = boost.IsRunningGameFocused;
-            publisher.MinValue = (bg != null) ? bg.F : 0.0;
-            publisher.MaxValue = (bg != null) ? bg.f : 0.0;
-            publisher.Scale = (bg != null) ? bg.G : 0.0;
+            publisher.MinValue = (bg != null) ? bg.AverageFps : 0.0;
+            publisher.MaxValue = (bg != null) ? bg.LowFps : 0.0;
+            publisher.Scale = (bg != null) ? bg.FrameTimeMs : 0.0;
             publisher.Theme = lastNetTest;
             publisher.Exclusions = bb ?? ((bg != null) ? bg.BuildSummary(true) : null);
             publisher.IncludeExclusions = !syncedInitialGameHistory || bb != null;
@@ -628,7 +628,7 @@ namespace Zenith
 
         private void OnBiosRevertClick(object ba, RoutedEventArgs bb)
         {
-            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.chu) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.hH());

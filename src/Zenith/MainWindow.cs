@@ -77,5 +77,18 @@ namespace Zenith
         private DateTime mousePollStartUtc;
         private bool mouseHookAttached = false;
         private bool applyVrrCapInConfigs = false;
+
+        // Cached delegates of the list filters (the predicates themselves are the Is* methods in Zenith/MainWindow.3.xaml.cs).
+        private static Func<ComponentStatus, bool> tweakRevertibleFilter, tweakAdvancedFilter, tweakSafeFilter, tweakRecommendedFilter, tweakPendingFilter, tweakLockedFilter,
+            tweakHiddenFilter, tweakDisabledFilter, tweakStatusFilter, tweakSelectedFilter, tweakCompletedFilter, tweakFailedFilter, tweakAppliedFilter, managedTweakFilter, activeTweakFilter;
+        private static Func<ConfigEntry, bool> serviceEntryFilter;
+        private static Func<Acceleration.UpdateInfo2, bool> profileItemFinder, profileItemCheck;
+        private static Func<Acceleration.ProfileSettings, bool> startupEntryFilter;
+        private static Func<UpdateOptions, bool> processRecordPredicate, processRecordCheck, processRecordSelector;
+        private static Func<CleanupTarget, bool> CleanTargetFilter;
+        private static Func<Annotation, bool> auditCriticalPredicate, auditWarningPredicate, auditInfoPredicate, auditOtherPredicate;
+        private static Func<Order, bool> ocWarningPredicate, benchOcPredicate, fixableCountPredicate;
+        private static Func<Trade, string> entryLabelSelector;
+        private static System.Threading.WaitCallback cachedWorkCallback;
     }
 }

@@ -24,12 +24,12 @@ namespace Zenith
 			}
 			if (tweakRevertibleFilter == null)
 			{
-				tweakRevertibleFilter = new Func<ComponentStatus, bool>(b);
+				tweakRevertibleFilter = new Func<ComponentStatus, bool>(IsShownInMainGroup);
 			}
 			List<ComponentStatus> list = tweaks.Where(tweakRevertibleFilter).ToList();
 			if (tweakAdvancedFilter == null)
 			{
-				tweakAdvancedFilter = new Func<ComponentStatus, bool>(C);
+				tweakAdvancedFilter = new Func<ComponentStatus, bool>(IsReadyTweak);
 			}
 			int num = list.Count(tweakAdvancedFilter);
 			int num2 = list.Count - num;
@@ -43,12 +43,12 @@ namespace Zenith
 			}
 			if (tweakSafeFilter == null)
 			{
-				tweakSafeFilter = new Func<ComponentStatus, bool>(c);
+				tweakSafeFilter = new Func<ComponentStatus, bool>(IsShownInSecondGroup);
 			}
 			List<ComponentStatus> list2 = tweaks.Where(tweakSafeFilter).ToList();
 			if (tweakRecommendedFilter == null)
 			{
-				tweakRecommendedFilter = new Func<ComponentStatus, bool>(D);
+				tweakRecommendedFilter = new Func<ComponentStatus, bool>(IsReadyStatus);
 			}
 			int num3 = list2.Count(tweakRecommendedFilter);
 			int num4 = list2.Count - num3;
@@ -62,22 +62,22 @@ namespace Zenith
 			}
 			if (tweakPendingFilter == null)
 			{
-				tweakPendingFilter = new Func<ComponentStatus, bool>(d);
+				tweakPendingFilter = new Func<ComponentStatus, bool>(IsShownInThirdGroup);
 			}
 			List<ComponentStatus> list3 = tweaks.Where(tweakPendingFilter).ToList();
 			if (tweakLockedFilter == null)
 			{
-				tweakLockedFilter = new Func<ComponentStatus, bool>(E);
+				tweakLockedFilter = new Func<ComponentStatus, bool>(IsNotReady);
 			}
 			int num5 = list3.Count(tweakLockedFilter);
 			if (serviceEntryFilter == null)
 			{
-				serviceEntryFilter = new Func<ConfigEntry, bool>(A);
+				serviceEntryFilter = new Func<ConfigEntry, bool>(IsConfigEntryEnabled);
 			}
 			int num6 = bloatItems?.Count(serviceEntryFilter) ?? 0;
 			if (profileItemFinder == null)
 			{
-				profileItemFinder = new Func<UpdateInfo2, bool>(a);
+				profileItemFinder = new Func<UpdateInfo2, bool>(IsCustomUpdate);
 			}
 			int num7 = hwaApps?.Count(profileItemFinder) ?? 0;
 			int num8 = num5 + num6 + num7;
@@ -91,12 +91,12 @@ namespace Zenith
 			}
 			if (tweakHiddenFilter == null)
 			{
-				tweakHiddenFilter = new Func<ComponentStatus, bool>(e);
+				tweakHiddenFilter = new Func<ComponentStatus, bool>(IsDetectedAndVisible);
 			}
 			int num9 = tweaks.Count(tweakHiddenFilter);
 			if (tweakDisabledFilter == null)
 			{
-				tweakDisabledFilter = new Func<ComponentStatus, bool>(F);
+				tweakDisabledFilter = new Func<ComponentStatus, bool>(IsVisibleAndReady);
 			}
 			int num10 = tweaks.Count(tweakDisabledFilter);
 			if (SimpleOverallSubTxt != null)
@@ -145,17 +145,17 @@ namespace Zenith
 					});
 					grid.Children.Add(new TextBlock
 					{
-						Text = ((lastStutterScan.a != 0) ? (Resources2.Strings.BF() + lastStutterScan.a + Resources2.Strings.Bf() + lastStutterScan.dri + Resources2.Strings.BG()) : (Resources2.Strings.Bg() + lastStutterScan.dri + Resources2.Strings.BG())),
+						Text = ((lastStutterScan.Fps != 0) ? (Resources2.Strings.BF() + lastStutterScan.Fps + Resources2.Strings.Bf() + lastStutterScan.Threshold + Resources2.Strings.BG()) : (Resources2.Strings.Bg() + lastStutterScan.Threshold + Resources2.Strings.BG())),
 						FontSize = 12.0,
 						FontWeight = FontWeights.SemiBold,
-						Foreground = CreateBrush((lastStutterScan.a == 0) ? Resources2.Strings.Bh() : Resources2.Strings.BH()),
+						Foreground = CreateBrush((lastStutterScan.Fps == 0) ? Resources2.Strings.Bh() : Resources2.Strings.BH()),
 						VerticalAlignment = VerticalAlignment.Center
 					});
-					if (lastStutterScan.B > 0)
+					if (lastStutterScan.Ping > 0)
 					{
 						Button button = new Button
 						{
-							Content = Resources2.Strings.BI() + lastStutterScan.B + Resources2.Strings.aY(),
+							Content = Resources2.Strings.BI() + lastStutterScan.Ping + Resources2.Strings.aY(),
 							Style = (Style)FindResource(Resources2.Strings.aZ()),
 							Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 							FontSize = 11.5
@@ -167,9 +167,9 @@ namespace Zenith
 					SimpleStutterPanel.Children.Add(grid);
 					if (startupEntryFilter == null)
 					{
-						startupEntryFilter = new Func<ProfileSettings, bool>(a);
+						startupEntryFilter = new Func<ProfileSettings, bool>(IsMatchingProfileDefault);
 					}
-					foreach (ProfileSettings item2 in lastStutterScan.drj.Where(startupEntryFilter))
+					foreach (ProfileSettings item2 in lastStutterScan.Items.Where(startupEntryFilter))
 					{
 						ReportClickHandler handler = new ReportClickHandler();
 						handler.OwnerWindow = this;
@@ -238,12 +238,12 @@ namespace Zenith
 				SimpleGamesPanel.Children.Clear();
 				if (processRecordPredicate == null)
 				{
-					processRecordPredicate = new Func<UpdateOptions, bool>(B);
+					processRecordPredicate = new Func<UpdateOptions, bool>(IsOptionEnabled);
 				}
 				List<UpdateOptions> list5 = ((proGameConfigs != null) ? proGameConfigs.Where(processRecordPredicate).ToList() : new List<UpdateOptions>());
 				if (processRecordCheck == null)
 				{
-					processRecordCheck = new Func<UpdateOptions, bool>(b);
+					processRecordCheck = new Func<UpdateOptions, bool>(IsNotSilent);
 				}
 				int num12 = list5.Count(processRecordCheck);
 				if (BtnSimpleOptimizeGames != null)
@@ -359,7 +359,7 @@ namespace Zenith
 			{
 				ConfigPresetHandler handler = new ConfigPresetHandler();
 				handler.OwnerWindow = this;
-				handler.Preset = BenchmarkStore.b();
+				handler.Preset = BenchmarkStore.GetSummary();
 				SettingsStore.Update(new Action<AppSettings>(handler.ApplyPreset));
 			}
 			catch
@@ -379,12 +379,12 @@ namespace Zenith
 			}
 			if (tweakStatusFilter == null)
 			{
-				tweakStatusFilter = new Func<ComponentStatus, bool>(f);
+				tweakStatusFilter = new Func<ComponentStatus, bool>(IsVisibleAndPending);
 			}
 			sender2.PendingTweaks = tweaks.Where(tweakStatusFilter).ToList();
 			if (profileItemCheck == null)
 			{
-				profileItemCheck = new Func<UpdateInfo2, bool>(B);
+				profileItemCheck = new Func<UpdateInfo2, bool>(IsNotDefaultUpdate);
 			}
 			int value = hwaApps?.Count(profileItemCheck) ?? 0;
 			string messageBoxText = ((sender2.PendingTweaks.Count > 0 || value > 0) ? (Resources2.Strings.Br() + sender2.PendingTweaks.Count + Resources2.Strings.BS()) : Resources2.Strings.BR());
@@ -444,7 +444,7 @@ namespace Zenith
 		{
 			if (tweakSelectedFilter == null)
 			{
-				tweakSelectedFilter = new Func<ComponentStatus, bool>(G);
+				tweakSelectedFilter = new Func<ComponentStatus, bool>(IsInMainGroup);
 			}
 			RunTweakBatch(Resources2.Strings.Bu(), tweakSelectedFilter, enableHotPlug: true, skipReboot: false, isGameOptMode: false);
 		}
@@ -453,7 +453,7 @@ namespace Zenith
 		{
 			if (tweakCompletedFilter == null)
 			{
-				tweakCompletedFilter = new Func<ComponentStatus, bool>(g);
+				tweakCompletedFilter = new Func<ComponentStatus, bool>(IsInSecondGroup);
 			}
 			RunTweakBatch(Resources2.Strings.BV(), tweakCompletedFilter, enableHotPlug: false, skipReboot: true, isGameOptMode: false);
 		}
@@ -467,7 +467,7 @@ namespace Zenith
 		{
 			if (tweakFailedFilter == null)
 			{
-				tweakFailedFilter = new Func<ComponentStatus, bool>(H);
+				tweakFailedFilter = new Func<ComponentStatus, bool>(IsInThirdGroup);
 			}
 			RunTweakBatch(Resources2.Strings.Bv(), tweakFailedFilter, enableHotPlug: false, skipReboot: false, isGameOptMode: true);
 		}
@@ -481,7 +481,7 @@ namespace Zenith
 			int num = 0;
 			if (processRecordSelector == null)
 			{
-				processRecordSelector = new Func<UpdateOptions, bool>(C);
+				processRecordSelector = new Func<UpdateOptions, bool>(IsEnabledAndAudible);
 			}
 			foreach (UpdateOptions item in proGameConfigs.Where(processRecordSelector).ToList())
 			{
@@ -496,7 +496,7 @@ namespace Zenith
 			RefreshLicenseUi();
 			if (num > 0)
 			{
-				SoundPlayer.Play(LogLevel.C);
+				SoundPlayer.Play(LogLevel.Success);
 			}
 			ShowToast((num > 0) ? (Resources2.Strings.BX() + num + Resources2.Strings.Bx()) : Resources2.Strings.Bw(), false);
 		}
