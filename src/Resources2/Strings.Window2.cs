@@ -39,7 +39,6 @@ namespace Resources2
         public static string Bm() { return "#7F927F"; }
         public static string BN() { return "#1A2620"; }
         public static string Bn() { return "APPLIED"; }
-        public static string BO() { return "Fortnite"; }
         public static string Bo() { return "Performance rendering mode, frame cap at your refresh rate, shadows and motion blur off."; }
         public static string BP() { return "Restore original"; }
         public static string BQ() { return "Re-apply"; }
@@ -79,7 +78,6 @@ namespace Resources2
         public static string CT() { return "Below normal"; }
         public static string Ct() { return "#123324"; }
         public static string CU() { return "#5CF2A4"; }
-        public static string Cu() { return "Default"; }
         public static string CV() { return "#17221C"; }
         public static string bk() { return "#9AB09A"; }
         public static string Cv() { return "Above normal"; }
@@ -91,7 +89,6 @@ namespace Resources2
         public static string Cz() { return "#1F6B45"; }
         public static string CZ() { return "#1E2B23"; }
         public static string Cb() { return "#00E87A"; }
-        public static string cA() { return "Game"; }
         public static string ca() { return "RUNNING"; }
         public static string cB() { return "#0F3A24"; }
         public static string cb() { return "#00E87A"; }
@@ -150,7 +147,6 @@ namespace Resources2
         public static string cZ() { return "Apply"; }
         public static string DA() { return "None of your detected games has a config file Zenith can edit yet."; }
         public static string Da() { return "Set in-game only: "; }
-        public static string aF() { return " · "; }
         public static string DB() { return "#6F8374"; }
         public static string h() { return "--minimized"; }
         public static string JI() { return "Saved GPU tuning re-applied: "; }
@@ -201,7 +197,6 @@ namespace Resources2
         public static string eo() { return "live"; }
         public static string aU() { return "Found "; }
         public static string BEa() { return ": session measurement started"; }
-        public static string en() { return "setup"; }
         public static string BEB() { return "The game closed before any frame was measured, nothing to report"; }
         public static string eP() { return "result"; }
         public static string BEb() { return "Session report ready"; }
@@ -210,29 +205,23 @@ namespace Resources2
         public static string BED() { return "Re-checked "; }
         public static string BEd() { return " startup optimizations for "; }
         public static string BEE() { return ". Restart to finish."; }
-        public static string Gj() { return "."; }
         public static string BEe() { return "Ready: "; }
-        public static string Nb() { return " · "; }
         public static string BEF() { return " games, "; }
         public static string BEf() { return " hardware alerts"; }
         public static string BEG() { return "Loading the system data failed: "; }
         public static string BEg() { return " config optimization"; }
         public static string BEH() { return "Applied: "; }
         public static string BEh() { return "Failed: "; }
-        public static string aAS() { return ": "; }
         public static string BEI() { return "Applying CPU priorities, app settings and boost..."; }
         public static string Bfo() { return "Score "; }
-        public static string il() { return " → "; }
         public static string bq() { return "/100"; }
         public static string arS() { return "Applied "; }
         public static string BfP() { return " tweak"; }
         public static string al() { return "s"; }
         public static string Bfp() { return "Timer resolution "; }
-        public static string FF() { return "0.00"; }
         public static string Dh() { return " ms"; }
         public static string BfQ() { return "Background processes "; }
-        public static string Bfq() { return "Freed "; }
-        public static string Beh() { return " MB of standby RAM"; }
+        public static string Bfq() { return "Standby list: "; }
         public static string BfR() { return "Done: "; }
         public static string BfS() { return "Optimization complete: "; }
         public static string Bfs() { return " tweaks applied. Restart to finish."; }
@@ -240,10 +229,6 @@ namespace Resources2
         public static string acn() { return "Applying: "; }
         public static string BEi() { return "Batch "; }
         public static string BEJ() { return " failed on "; }
-        public static string Hv() { return "Updater"; }
-        public static string HW() { return "Launcher"; }
-        public static string Hw() { return "Helper"; }
-        public static string HX() { return "Tray app"; }
         public static string BfT() { return " done"; }
         public static string Bft() { return " applied). Restart to finish."; }
         public static string BEj() { return "#14211A"; }
@@ -265,7 +250,6 @@ namespace Resources2
         public static string BEN() { return "Found "; }
         public static string BEn() { return " apps with hardware acceleration settings"; }
         public static string BEO() { return " (could not change: "; }
-        public static string aQ() { return ", "; }
         public static string BEo() { return ")"; }
         public static string BEP() { return "Hardware acceleration off: "; }
         public static string BEp() { return " apps changed, "; }
@@ -276,7 +260,6 @@ namespace Resources2
         public static string BEq() { return "Default priorities set for "; }
         public static string BER() { return " apps (games on "; }
         public static string BEr() { return ", background apps lowered)"; }
-        public static string aWk() { return "Cleared "; }
         public static string BES() { return " priority rules, Windows defaults restored"; }
         public static string Bfx() { return "CPU priority for "; }
         public static string BfY() { return " set to High"; }
@@ -284,8 +267,6 @@ namespace Resources2
         public static string BEs() { return "Auto profile off for "; }
         public static string BEt() { return "Optimized "; }
         public static string BEU() { return " game configs"; }
-        public static string RQ() { return "N/A"; }
-        public static string aB() { return "0"; }
         public static string wH() { return " · "; }
         public static string BEu() { return " ★"; }
         public static string bN() { return "#8FA595"; }
@@ -350,7 +331,6 @@ namespace Resources2
         public static string Hx() { return "No startup entry needed disabling"; }
         public static string HZ() { return "Creating a restore point..."; }
         public static string Hz() { return "BIOS auto-fix"; }
-        public static string hA() { return "Checking BIOS and Windows settings..."; }
         public static string ha() { return "✓ "; }
         public static string hB() { return "• "; }
         public static string hb() { return "Finish in the "; }
@@ -371,7 +351,6 @@ namespace Resources2
         public static string hJ() { return "System report saved: "; }
         public static string hj() { return "System report saved to your desktop"; }
         public static string hK() { return "Could not save the report: "; }
-        public static string hk() { return "explorer.exe"; }
         public static string hL() { return "Log copied to the clipboard"; }
         public static string hl() { return "Overview"; }
         public static string hM() { return "Tweaks"; }
@@ -397,18 +376,13 @@ namespace Resources2
         public static string x() { return "Reading your hardware, games and tweaks..."; }
         public static string Y() { return " processes"; }
         public static string y() { return " running"; }
-        public static string Z() { return "0.0"; }
         public static string z() { return "%"; }
         public static string aA() { return "RAM "; }
-        public static string aa() { return " / "; }
         public static string ab() { return " GB"; }
         public static string aC() { return " °C · "; }
         public static string ac() { return " MHz"; }
         public static string aD() { return "--"; }
-        public static string ad() { return " Hz"; }
         public static string ae() { return " x "; }
-        public static string af() { return " · "; }
-        public static string aG() { return "Optimized"; }
         public static string aH() { return "Good"; }
         public static string aI() { return "Needs attention"; }
         public static string aj() { return "NVIDIA "; }
@@ -445,7 +419,6 @@ namespace Resources2
         public static string fk() { return " ms"; }
         public static string fL() { return "Ping "; }
         public static string fl() { return "Network received "; }
-        public static string Fk() { return " GB"; }
         public static string FT() { return "Avg "; }
         public static string fM() { return " FPS · 1% low "; }
         public static string fm() { return " · max "; }
@@ -475,7 +448,6 @@ namespace Resources2
         public static string fX() { return " W · fan "; }
         public static string Fu() { return "%"; }
         public static string fx() { return " · CPU throttle / min clock "; }
-        public static string et() { return " / "; }
         public static string fY() { return "No GPU sensor data · CPU throttle "; }
         public static string fy() { return "%, min clock "; }
         public static string fZ() { return " MHz"; }
@@ -537,7 +509,6 @@ namespace Resources2
         public static string gB() { return "Apply fixes"; }
         public static string gC() { return "Applying fixes and GPU tuning..."; }
         public static string gb() { return "Applying fixes..."; }
-        public static string gc() { return "Motherboard"; }
         public static string gD() { return " · BIOS "; }
         public static string gd() { return "Firmware and Windows settings that hold your hardware back, and how to fix them"; }
         public static string ge() { return "Fix automatically"; }
@@ -549,7 +520,6 @@ namespace Resources2
         public static string dd() { return "#17221C"; }
         public static string gf() { return "How to fix"; }
         public static string gG() { return "Windows"; }
-        public static string gg() { return " (build "; }
         public static string gH() { return "Processor"; }
         public static string gh() { return " cores / "; }
         public static string gI() { return " threads)"; }

@@ -248,7 +248,7 @@ namespace Zenith
                     try
                     {
                         if (Owner.bloatItems != null && System.Linq.Enumerable.Any<ConfigEntry>((System.Collections.Generic.IEnumerable<ConfigEntry>)Owner.bloatItems, (System.Func<ConfigEntry, bool>)(item => item.IsEnabled)))
-                            BloatRemover.A(Owner.bloatItems);
+                            BloatRemover.RemoveSelected(Owner.bloatItems, null);
                     }
                     catch
                     {
