@@ -51,7 +51,6 @@ namespace Resources2
         public static string Bs() { return "Preparing optimizations..."; }
         public static string BT() { return "Optimizing your PC, this takes a few seconds..."; }
         public static string Bt() { return "Applying "; }
-        public static string BU() { return "..."; }
         public static string Bu() { return "FPS tweaks"; }
         public static string BV() { return "Input lag tweaks"; }
         public static string Bv() { return "Clean-up"; }
@@ -153,7 +152,6 @@ namespace Resources2
         public static string Ji() { return "Clear shader caches"; }
         public static string JJ() { return "Shader caches and temporary files cleared"; }
         public static string o() { return "CPU"; }
-        public static string bD() { return "GPU"; }
         public static string bd() { return "RAM/SSD"; }
         public static string bE() { return "Input/Audio"; }
         public static string dB() { return "Windows"; }
@@ -162,10 +160,7 @@ namespace Resources2
         public static string Jj() { return "#1E2B23"; }
         public static string ew() { return "#4FD1C5"; }
         public static string JK() { return "Also listed as "; }
-        public static string JL() { return "Safe"; }
-        public static string Jk() { return "Balanced"; }
         public static string Jl() { return "GPU tuning failed: "; }
-        public static string Ez() { return "Skipped"; }
         public static string JM() { return "GPU driver power tweaks"; }
         public static string Jm() { return "NVIDIA driver profile"; }
         public static string JN() { return "svchost"; }
@@ -190,12 +185,10 @@ namespace Resources2
         public static string JT() { return "Slow"; }
         public static string Jt() { return "Fast"; }
         public static string BdZ() { return "yyyyMMdd-HHmmss"; }
-        public static string Fv() { return "/"; }
         public static string Bdz() { return "game"; }
         public static string BEA() { return "yyyy-MM-dd HH:mm:ss"; }
         public static string es() { return "Benchmarking"; }
         public static string eo() { return "live"; }
-        public static string aU() { return "Found "; }
         public static string BEa() { return ": session measurement started"; }
         public static string BEB() { return "The game closed before any frame was measured, nothing to report"; }
         public static string eP() { return "result"; }
@@ -219,7 +212,6 @@ namespace Resources2
         public static string BfP() { return " tweak"; }
         public static string al() { return "s"; }
         public static string Bfp() { return "Timer resolution "; }
-        public static string Dh() { return " ms"; }
         public static string BfQ() { return "Background processes "; }
         public static string Bfq() { return "Standby list: "; }
         public static string BfR() { return "Done: "; }
@@ -238,7 +230,6 @@ namespace Resources2
         public static string BEK() { return " stutter causes, "; }
         public static string BEk() { return " can be fixed automatically"; }
         public static string Bfu() { return "Fixed: "; }
-        public static string Hu() { return "."; }
         public static string BfU() { return "Could not fix: "; }
         public static string BfV() { return "Fixed "; }
         public static string Bfv() { return " stutter causes · new latency score "; }
@@ -267,26 +258,13 @@ namespace Resources2
         public static string BEs() { return "Auto profile off for "; }
         public static string BEt() { return "Optimized "; }
         public static string BEU() { return " game configs"; }
-        public static string wH() { return " · "; }
         public static string BEu() { return " ★"; }
         public static string bN() { return "#8FA595"; }
         public static string bL() { return "Consolas"; }
-        public static string gv() { return "Zenith Pro unlocks: "; }
-        public static string gW() { return "Zenith Pro activated: "; }
-        public static string gw() { return "Pro"; }
-        public static string gX() { return "all Pro optimizations"; }
-        public static string gx() { return "ID: "; }
-        public static string gY() { return " · "; }
-        public static string aT() { return "Free Basic license"; }
-        public static string gy() { return " · not activated"; }
         public static string gz() { return " change"; }
         public static string HA() { return " backed up and reversible"; }
         public static string gZ() { return "No changes to revert"; }
         public static string av() { return "gameconfig-backups.json"; }
-        public static string Ha() { return "Machine ID copied: "; }
-        public static string HB() { return "Deactivate the Zenith Pro licence on this PC?\n\nYou can activate it again later with the same key."; }
-        public static string Hb() { return "Deactivate licence"; }
-        public static string HC() { return "Licence deactivated. Zenith now runs as Free Basic license."; }
         public static string Hc() { return "Bloatware removal"; }
         public static string HD() { return "Select at least one app to remove"; }
         public static string Hd() { return "Removing "; }
@@ -315,8 +293,6 @@ namespace Resources2
         public static string HP() { return "Revert every change Zenith made?\n\nRegistry values, services, startup entries, game configs and app settings go back to what they were before Zenith. A restart is recommended afterwards."; }
         public static string Hp() { return "Revert all changes"; }
         public static string HQ() { return "Reverting all changes..."; }
-        public static string EF() { return "gpu|amd-oc"; }
-        public static string Ef() { return "gpu|nvidia-oc"; }
         public static string Hq() { return "Game boost"; }
         public static string Hr() { return "Game boost on: timer resolution locked, standby RAM purged"; }
         public static string HR() { return "Game boost off"; }
@@ -354,7 +330,6 @@ namespace Resources2
         public static string hL() { return "Log copied to the clipboard"; }
         public static string hl() { return "Overview"; }
         public static string hM() { return "Tweaks"; }
-        public static string hm() { return "Benchmark"; }
         public static string hN() { return "BIOS"; }
         public static string hn() { return "Safety"; }
         public static string O() { return "ZenithFpsTrace"; }
@@ -380,7 +355,6 @@ namespace Resources2
         public static string aA() { return "RAM "; }
         public static string ab() { return " GB"; }
         public static string aC() { return " °C · "; }
-        public static string ac() { return " MHz"; }
         public static string aD() { return "--"; }
         public static string ae() { return " x "; }
         public static string aH() { return "Good"; }
@@ -427,7 +401,6 @@ namespace Resources2
         public static string fO() { return " · idle "; }
         public static string fo() { return " s · stutters "; }
         public static string fP() { return " · stability "; }
-        public static string FH() { return "%"; }
         public static string fp() { return "Smooth: steady frame pacing"; }
         public static string fQ() { return "#1F6B45"; }
         public static string fS() { return "Unsteady frame rate: large swings between frames"; }
