@@ -18,7 +18,7 @@ namespace Zenith
     public partial class MainWindow : Window
     {
         private List<ComponentStatus> tweaks = new List<ComponentStatus>();
-        private List<ScanResult> games = new List<ScanResult>();
+        private List<global::App.Data.ScanResult> games = new List<global::App.Data.ScanResult>();
         private List<StartupEntry> startupItems = new List<StartupEntry>();
         private List<CleanupTarget> cleanTargets = new List<CleanupTarget>();
         private List<PlatformInfo> hwAlerts = new List<PlatformInfo>();

@@ -723,7 +723,7 @@ namespace Zenith
         private sealed class ApplyLoadedState
         {
             public SystemProfile SystemInfo;
-            public List<ScanResult> Games;
+            public List<global::App.Data.ScanResult> Games;
             public SystemTweaks.ApplyResult RestoreResult;
             public List<ComponentStatus> Tweaks;
             public List<StartupEntry> StartupItems;
@@ -740,7 +740,7 @@ namespace Zenith
             public ComponentReport OcGuideReport;
             public Tuple<string, string> LoadStatus;
             public MainWindow OwnerWindow;
-            private static System.Func<ScanResult, bool> PreferredGameFilter;
+            private static System.Func<global::App.Data.ScanResult, bool> PreferredGameFilter;
             public void ApplyState()
             {
                 OwnerWindow.systemInfo = SystemInfo;
@@ -762,12 +762,12 @@ namespace Zenith
                 if (OwnerWindow.selectedBenchGame == null && OwnerWindow.games.Count > 0)
                 {
                     MainWindow window = OwnerWindow;
-                    System.Collections.Generic.List<ScanResult> gameList = OwnerWindow.games;
+                    System.Collections.Generic.List<global::App.Data.ScanResult> gameList = OwnerWindow.games;
                     if (PreferredGameFilter == null)
                     {
-                        PreferredGameFilter = new System.Func<ScanResult, bool>(MainWindow.ApplyLoadedState.IsGameMatch);
+                        PreferredGameFilter = new System.Func<global::App.Data.ScanResult, bool>(MainWindow.ApplyLoadedState.IsGameMatch);
                     }
-                    window.selectedBenchGame = (System.Linq.Enumerable.FirstOrDefault<ScanResult>(gameList, PreferredGameFilter) ?? OwnerWindow.games[0]);
+                    window.selectedBenchGame = (System.Linq.Enumerable.FirstOrDefault<global::App.Data.ScanResult>(gameList, PreferredGameFilter) ?? OwnerWindow.games[0]);
                 }
                 if (RestoreResult != null && RestoreResult.Messages.Count > 0)
                 {
@@ -789,7 +789,7 @@ namespace Zenith
                 }
                 OwnerWindow.InitStartupTasks();
             }
-            private static bool IsGameMatch(ScanResult game)
+            private static bool IsGameMatch(global::App.Data.ScanResult game)
             {
                 return game.DisplayName.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0;
             }

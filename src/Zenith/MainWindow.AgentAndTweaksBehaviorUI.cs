@@ -503,7 +503,7 @@ namespace Zenith
             games = InstallLocator.FindInstallations();
             BenchmarkStore.cky = games;
             BenchmarkStore.A(matcher.Dialog.FileName);
-            selectedBenchGame = games.FirstOrDefault(new Func<ScanResult, bool>(matcher.MatchesSelectedFile)) ?? selectedBenchGame;
+            selectedBenchGame = games.FirstOrDefault(new Func<global::App.Data.ScanResult, bool>(matcher.MatchesSelectedFile)) ?? selectedBenchGame;
             Logger.Write(Strings.Ht() + matcher.Dialog.FileName);
             DoNothing();
             RefreshLicenseUi();
