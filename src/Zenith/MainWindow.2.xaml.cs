@@ -55,7 +55,7 @@ namespace Zenith
                 var card = new Border
                 {
                     Background       = CreateBrush(Strings.Cy()),
-                    BorderBrush      = C(item.Priority != CpuPriorityLevel.NoInfluence ? Strings.Cz() : Strings.CZ()),
+                    BorderBrush      = CreateBrush(item.Priority != CpuPriorityLevel.NoInfluence ? Strings.Cz() : Strings.CZ()),
                     BorderThickness  = new Thickness(1),
                     CornerRadius     = new CornerRadius(9),
                     Padding          = new Thickness(12, 8, 12, 8),
@@ -96,15 +96,15 @@ namespace Zenith
                         Margin            = new Thickness(3, 0, 0, 0),
                         FontSize          = 10.5,
                         FontWeight        = selected ? FontWeights.Bold : FontWeights.Normal,
-                        Background        = C(selected
+                        Background        = CreateBrush(selected
                             ? (pri == CpuPriorityLevel.High ? Strings.CA()
                              : pri == CpuPriorityLevel.AboveNormal  ? Strings.cd()
                              : pri == CpuPriorityLevel.Low    ? Strings.cD() : Strings.Cb())
                             : Strings.cc()),
-                        Foreground        = C(selected
+                        Foreground        = CreateBrush(selected
                             ? (pri == CpuPriorityLevel.NoInfluence || pri == CpuPriorityLevel.BelowNormal ? Strings.ce() : Strings.Cb())
                             : Strings.cE()),
-                        BorderBrush       = C(selected ? Strings.Cb() : Strings.cF()),
+                        BorderBrush       = CreateBrush(selected ? Strings.Cb() : Strings.cF()),
                         BorderThickness   = new Thickness(1),
                         Cursor            = System.Windows.Input.Cursors.Hand,
                     };
