@@ -559,13 +559,13 @@ namespace Zenith
                     {
                         AllFrameMax = reading.Fps;
                     }
-                    if (reading.LowFps > 0.0)
+                    if (reading.OnePercentLow > 0.0)
                     {
-                        AllLowSum = AllLowSum + reading.LowFps;
+                        AllLowSum = AllLowSum + reading.OnePercentLow;
                     }
                     AllExtraSum = AllExtraSum + reading.FrameTimeMs;
                     AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.Fps));
-                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.LowFps > 0.0) ? reading.LowFps : reading.Fps));
+                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                     if (!skipKept)
                     {
                         KeptFrameCount++;
@@ -574,21 +574,21 @@ namespace Zenith
                         {
                             KeptFrameMax = reading.Fps;
                         }
-                        if (reading.LowFps > 0.0)
+                        if (reading.OnePercentLow > 0.0)
                         {
-                            KeptLowSum = KeptLowSum + reading.LowFps;
+                            KeptLowSum = KeptLowSum + reading.OnePercentLow;
                         }
                         KeptExtraSum = KeptExtraSum + reading.FrameTimeMs;
                         AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.Fps));
-                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.LowFps > 0.0) ? reading.LowFps : reading.Fps));
+                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                         LastFrame = reading.Fps;
-                        LastLow = reading.LowFps;
+                        LastLow = reading.OnePercentLow;
                         LastExtra = reading.FrameTimeMs;
                     }
                     else if (KeptFrameCount == 0)
                     {
                         LastFrame = reading.Fps;
-                        LastLow = reading.LowFps;
+                        LastLow = reading.OnePercentLow;
                         LastExtra = reading.FrameTimeMs;
                     }
                 }
