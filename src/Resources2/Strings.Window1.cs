@@ -9,7 +9,6 @@ namespace Resources2
         public static string R() { return "pack://application:,,,/Assets/zenith.ico"; }
         public static string r() { return "Zenith"; } // tray tooltip; the program's own process name
         public static string S() { return "Open Zenith"; }
-        public static string T() { return "Toggle in-game HUD"; }
         public static string t() { return "Move HUD to next corner"; }
         public static string U() { return "Free RAM now"; }
         public static string u() { return "Start with Windows"; }

@@ -10,8 +10,6 @@ namespace Resources2
         public static string ai() { return "#FFB347"; }
         public static string ay() { return "All applied"; }
         public static string ax() { return "Apply pending ("; }
-        public static string az() { return "BtnSecondary"; }
-        public static string aZ() { return "BtnAccent"; }
         public static string Ba() { return "Nothing to clean up"; }
         public static string BA() { return " items to clean up"; }
         public static string Bb() { return "All clean"; }
@@ -115,7 +113,6 @@ namespace Resources2
         public static string cL() { return "Boost + timer lock"; }
         public static string cl() { return "Free RAM"; }
         public static string cM() { return "Limit background apps"; }
-        public static string cm() { return "ToggleSwitch"; }
         public static string cN() { return "Game profile ended for "; }
         public static string cn() { return ", previous settings restored"; }
         public static string cO() { return "Game profile applied: "; }
@@ -175,15 +172,9 @@ namespace Resources2
         public static string Jp() { return "try { Checkpoint-Computer -Description 'Zenith safety point' -RestorePointType MODIFY_SETTINGS -ErrorAction Stop; 'RESTORE_POINT_OK' } catch { 'RESTORE_POINT_FAILED: ' + $_.Exception.Message }"; }
         public static string JQ() { return "gaming"; }
         public static string iz() { return "quiet"; }
-        public static string N() { return "Green"; }
-        public static string Jq() { return "White"; }
-        public static string JR() { return "Cyan"; }
-        public static string Jr() { return "Amber"; }
         public static string JS() { return "#E6F4EA"; }
         public static string Js() { return "#4FD1FF"; }
         public static string bQ() { return "#FFB347"; }
-        public static string JT() { return "Slow"; }
-        public static string Jt() { return "Fast"; }
         public static string BdZ() { return "yyyyMMdd-HHmmss"; }
         public static string Bdz() { return "game"; }
         public static string BEA() { return "yyyy-MM-dd HH:mm:ss"; }
@@ -336,14 +327,7 @@ namespace Resources2
         public static string a() { return "--capture"; }
         public static string P() { return "v2.2.7"; }
         public static string q() { return "Zenith 2.2.7 started"; }
-        public static string R() { return "pack://application:,,,/Zenith;component/zenith.ico"; }
-        public static string r() { return "Zenith"; }
-        public static string S() { return "Show Zenith"; }
         public static string T() { return "Optimize all"; }
-        public static string t() { return "Move HUD to next corner"; }
-        public static string U() { return "Free RAM now"; }
-        public static string u() { return "Start with Windows"; }
-        public static string V() { return "Exit"; }
         public static string v() { return "Zenith keeps running"; }
         public static string X() { return "The benchmark keeps measuring in the background."; }
         public static string w() { return "Game boost stays active in the background."; }
