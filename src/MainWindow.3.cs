@@ -122,7 +122,7 @@ namespace Zenith
                 catch
                 {
                 }
-                global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.C);
+                global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.Success);
                 this.ShowToast(Resources2.Strings.iy(), false);
             }
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace Zenith
                 {
                     string contents = global::Benchmarking.ConfigExporter.A(this.tweaks, global::Acceleration.SettingsStore.Load());
                     File.WriteAllText(saveFileDialog.FileName, contents, new UTF8Encoding(false));
-                    global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.C);
+                    global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.Success);
                     this.ShowToast(Resources2.Strings.Je() + Path.GetFileName(saveFileDialog.FileName) + Resources2.Strings.Gj(), false);
                 }
             }

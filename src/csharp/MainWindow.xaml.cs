@@ -51,7 +51,7 @@ namespace Zenith
                     }
                     if (string.IsNullOrEmpty(Result.Footer))
                     {
-                        SoundPlayer.Play(LogLevel.Telemetry);
+                        SoundPlayer.Play(LogLevel.Success);
                         Parent.Owner.ShowToast(string.Concat(new string[] {
                             Strings.NetLatencyLabel(), Result.MinimumValue.ToString(Strings.DecimalFormat()),
                             Strings.NetJitterLabel(), Result.MaximumValue.ToString(Strings.DecimalFormat()),
@@ -142,7 +142,7 @@ namespace Zenith
                     Parent.Owner.isBusy = false;
                     Parent.Owner.FadeOutLoading();
                     Parent.Owner.RefreshDashboard(null);
-                    SoundPlayer.Play(LogLevel.Telemetry);
+                    SoundPlayer.Play(LogLevel.Success);
                     Parent.Owner.ShowToast(string.Concat(Strings.TweaksAppliedPrefix(), AppliedCount, Strings.TweaksAppliedSuffix()), false);
                 }
             }
@@ -336,7 +336,7 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.AppsUninstallErrorPrefix(), ErrorMessage), true);
                         return;
                     }
-                    SoundPlayer.Play(Result.FirstCount > 0 ? LogLevel.Success : LogLevel.Failure);
+                    SoundPlayer.Play(Result.FirstCount > 0 ? LogLevel.Success : LogLevel.Error);
                     string freedText = Result.ElapsedTicks > 0L ? string.Concat(Strings.AppsFreedPrefix(), StartupScanner.FormatBytes(Result.ElapsedTicks)) : Strings.DefaultText();
                     string bloatText = Result.FirstTotal > 0 ? string.Concat(Strings.AppsBloatPrefix(), Result.FirstTotal, Strings.AppsBloatSuffix()) : Strings.DefaultText();
                     string message = string.Concat(new object[] {
@@ -381,7 +381,7 @@ namespace Zenith
                 }
                 Owner.RefreshGpuStatus();
                 Owner.RefreshLicenseUi();
-                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Failure);
+                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Error);
                 Owner.ShowToast(Result.Item2, !Result.Item1);
             }
         }
@@ -399,7 +399,7 @@ namespace Zenith
                 Owner.BtnInstallGpuDriver.IsEnabled = true;
                 Owner.UpdateProgressPanel.Visibility = Visibility.Collapsed;
                 Owner.RefreshDashboard(null);
-                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Failure);
+                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Error);
                 Owner.ShowToast(Result.Item2, !Result.Item1);
             }
         }
@@ -493,7 +493,7 @@ namespace Zenith
                     Parent.Owner.RefreshGpuStatus();
                     Parent.Owner.ShowBenchView(Strings.BenchViewKey());
                     Parent.Owner.NavBenchmark.IsChecked = true;
-                    SoundPlayer.Play(LogLevel.Telemetry);
+                    SoundPlayer.Play(LogLevel.Success);
                     Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Count, Strings.BenchDoneMid(), Report.Tier, Strings.BenchDoneSuffix() }), false);
                     Parent.Owner.PushCloudData(true, (HistoryEntry)null);
                 }
@@ -635,7 +635,7 @@ namespace Zenith
             private sealed class UpdateScanCompletion
             {
                 public UpdateScanContext Parent;
-                public ScanResult Scan;
+                public Acceleration.ScanResult Scan;
                 public int FoundCount;
 
                 public void ApplyScanResult()
@@ -729,7 +729,7 @@ namespace Zenith
                 Owner.RefreshDashboard(null);
                 if (Result.Minimum > 0)
                 {
-                    SoundPlayer.Play(LogLevel.Telemetry);
+                    SoundPlayer.Play(LogLevel.Success);
                 }
                 Owner.ShowToast(string.Concat(new object[] {
                     Strings.UpdatesInstalledPrefix(), Result.Minimum, Strings.UpdatesInstalledSuffix(),
@@ -846,7 +846,7 @@ namespace Zenith
                     Parent.Owner.RebuildTweaksList();
                     Parent.Owner.PopulateLessProcsPanel();
                     Parent.Owner.RefreshLicenseUi();
-                    SoundPlayer.Play(ErrorMessage == null ? LogLevel.Success : LogLevel.Failure);
+                    SoundPlayer.Play(ErrorMessage == null ? LogLevel.Success : LogLevel.Error);
                     Parent.Owner.ShowToast(ErrorMessage != null ? string.Concat(Strings.ErrorPrefix(), ErrorMessage) : string.Concat(Strings.AppliedPrefix(), Parent.Tweak.Description), ErrorMessage != null);
                 }
             }

@@ -309,7 +309,7 @@ namespace Zenith
 			{
 				window.isBusy = false;
 				window.RefreshDashboard(updRes.Item2);
-				SoundPlayer.Play(LogLevel.Notice);
+				SoundPlayer.Play(LogLevel.Success);
 				window.ShowToast(message, false);
 			}
 		}

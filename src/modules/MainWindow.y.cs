@@ -176,7 +176,7 @@ namespace Zenith
                 ? GpuTuner.ResetNvidiaOffsets() : GpuTuner.ResetAmdDirectTune();
             RefreshGpuStatus();
             if (lastReport != null) { SessionMonitor.BuildAdvice(lastReport, systemInfo, tweaks, boost, null); RefreshReportView(); }
-            SoundPlayer.Play(restore.Item1 ? LogLevel.Success : LogLevel.Info);
+            SoundPlayer.Play(restore.Item1 ? LogLevel.Success : LogLevel.Select);
             ShowToast(restore.Item1 ? restore.Item2 : "No extra GPU tuning to reset", false);
         }
 
@@ -244,7 +244,7 @@ namespace Zenith
 
         private void RefreshUpdatesList()
         {
-            ScanResult scan = lastUpdateScan;
+            Acceleration.ScanResult scan = lastUpdateScan;
             UpdatesListPanel.Children.Clear();
             if (scan == null)
             {

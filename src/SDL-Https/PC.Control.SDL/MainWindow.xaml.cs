@@ -370,7 +370,7 @@ namespace Zenith
                         window.ShowToast(Strings.BGl() + ErrorMessage, true);
                         return;
                     }
-                    SoundPlayer.Play(RemovedCount > 0 ? LogLevel.Complete : LogLevel.Notice);
+                    SoundPlayer.Play(RemovedCount > 0 ? LogLevel.Success : LogLevel.Select);
                     string skipped = SkippedCount > 0 ? Strings.aF() + SkippedCount + Strings.BGM() : Strings.DefaultText();
                     window.ShowToast(Strings.BGm() + RemovedCount + Strings.BGN() + skipped + Strings.Gj(), RemovedCount == 0 && SkippedCount > 0);
                 }
@@ -691,7 +691,6 @@ namespace Zenith
                             SoundPlayer.Play(LogLevel.Error);
                             string reason = string.IsNullOrEmpty(Handler.LicenseResult.Reason) ? Strings.f() : Handler.LicenseResult.Reason;
                             MessageBox.Show(reason + Strings.i() + ErrorCode + Strings.J(), Strings.j(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            window.realExit = true;
                             window.Close();
                         }
                     }
@@ -720,14 +719,14 @@ namespace Zenith
 
             public void CheckLicense(object state)
             {
-                LicenseCheckResult check = new LicenseCheckResult();
+                LicenseCheck check = new LicenseCheck();
                 check.Handler = this;
                 check.LicenseResult = LicenseManager.RequestLicense(LicenseKey, null, null, null, null, null, true);
                 if (!check.LicenseResult.Responded || check.LicenseResult.IsValid) return;
                 Window.Dispatcher.BeginInvoke(new Action(check.BeginRevocation));
             }
 
-            private sealed class LicenseCheckResult
+            private sealed class LicenseCheck
             {
                 public LicenseRevocationHandler Handler;
                 public global::App.Data.LicenseCheckResult LicenseResult;
@@ -759,7 +758,7 @@ namespace Zenith
 
                 private sealed class LicenseRevocationWorker
                 {
-                    public LicenseCheckResult Check;
+                    public LicenseCheck Check;
                     public LicenseRevocationHandler Handler;
                     public SystemProfile Info;
 
@@ -776,7 +775,7 @@ namespace Zenith
                     private sealed class LicenseRevocationMessage
                     {
                         public LicenseRevocationWorker Worker;
-                        public LicenseCheckResult Check;
+                        public LicenseCheck Check;
                         public LicenseRevocationHandler Handler;
                         public int ErrorCode;
 
@@ -787,7 +786,6 @@ namespace Zenith
                             SoundPlayer.Play(LogLevel.Error);
                             string reason = string.IsNullOrEmpty(Check.LicenseResult.Reason) ? Strings.f() : Check.LicenseResult.Reason;
                             MessageBox.Show(reason + Strings.i() + ErrorCode + Strings.J(), Strings.j(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            window.realExit = true;
                             window.Close();
                         }
                     }
@@ -826,7 +824,7 @@ namespace Zenith
         {
             public OpenFileDialog Dialog;
 
-            public bool MatchesSelectedFile(ScanResult result)
+            public bool MatchesSelectedFile(global::App.Data.ScanResult result)
             {
                 return string.Equals(result.FilePath, Dialog.FileName, StringComparison.OrdinalIgnoreCase);
             }
