@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+
+namespace App.Data
+{
+	public class ActivationFilter
+	{
+		public double Metric1;
+
+		public double Metric2;
+
+		public double Metric3;
+
+		public double Metric4;
+
+		public double Metric5;
+
+		public double Metric6;
+
+		public double Metric7;
+
+		public double Metric8;
+
+		public double Metric9;
+
+		public double Metric10;
+
+		public int Count1;
+
+		public int Count2;
+
+		public int Count3;
+
+		public int Count4;
+
+		public int Count5;
+
+		public double Metric11;
+
+		public double Metric12;
+
+		public double Metric13;
+
+		public double Metric14;
+
+		public int Count6;
+
+		public int Count7;
+
+		public bool Flag;
+
+		public double Metric15;
+
+		public double Metric16;
+
+		public double Metric17;
+
+		public double Metric18;
+
+		public string Text1 = "";
+
+		public string Text2 = "";
+
+		public string Text3 = "";
+
+		public string Text4 = "";
+
+		public List<global::Acceleration.ProcessUsage> Processes = new List<global::Acceleration.ProcessUsage>();
+	}
+}
