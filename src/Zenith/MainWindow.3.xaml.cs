@@ -108,6 +108,7 @@ namespace Zenith
                 }
                 ThreadPool.QueueUserWorkItem(cachedWorkCallback);
             }
+            else BoostController.SetAutostart(false);
             Dispatcher.BeginInvoke(new Action(handler.ShowVrrStatus));
         }
 

@@ -60,8 +60,6 @@ namespace Zenith
         {
             get
             {
-                if (isCaptureMode)
-                    return true;
                 Badge bc = LicenseManager.ActiveLicense;
                 return bc != null && bc.IsPinned;
             }
@@ -272,26 +270,26 @@ namespace Zenith
         {
             var cloudMetrics = new ActivationFilter
             {
-                A = (bb ?? Strings.DefaultText()),
-                a = (string.IsNullOrEmpty(bb) ? Strings.DefaultText() : InstallLocator.GetProductCategory(bb)),
-                cdk = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.A(tweaks) : 0),
-                cdl = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
-                cdi = ServiceManager.CountProcesses(),
-                F = NativeSystemInfo.GetUserCpuSeconds()
+                Text1 = (bb ?? Strings.DefaultText()),
+                Text2 = (string.IsNullOrEmpty(bb) ? Strings.DefaultText() : InstallLocator.GetProductCategory(bb)),
+                Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.A(tweaks) : 0),
+                Flag = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
+                Count5 = ServiceManager.CountProcesses(),
+                Metric11 = NativeSystemInfo.GetUserCpuSeconds()
             };
             MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
-            cloudMetrics.b = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
-            cloudMetrics.c = bi.cgj;
-            cloudMetrics.D = Math.Round((double)bi.a / 1024.0, 1);
-            cloudMetrics.d = Math.Round((double)bi.A / 1024.0, 0);
-            cloudMetrics.E = Math.Round((double)bi.b / 1024.0, 2);
-            cloudMetrics.e = Math.Round((double)bi.B / 1024.0, 2);
+            cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
+            cloudMetrics.Metric2 = bi.cgj;
+            cloudMetrics.Metric3 = Math.Round((double)bi.a / 1024.0, 1);
+            cloudMetrics.Metric4 = Math.Round((double)bi.A / 1024.0, 0);
+            cloudMetrics.Metric5 = Math.Round((double)bi.b / 1024.0, 2);
+            cloudMetrics.Metric6 = Math.Round((double)bi.B / 1024.0, 2);
             try
             {
                 HealthReading probeStats = liveHealthProbe.a();
-                cloudMetrics.f = Math.Round(probeStats.A + probeStats.a, 1);
-                cloudMetrics.G = Math.Round(probeStats.b, 1);
-                cloudMetrics.g = Math.Round(probeStats.C, 1);
+                cloudMetrics.Metric12 = Math.Round(probeStats.A + probeStats.a, 1);
+                cloudMetrics.Metric13 = Math.Round(probeStats.b, 1);
+                cloudMetrics.Metric14 = Math.Round(probeStats.C, 1);
             }
             catch
             {
@@ -307,15 +305,15 @@ namespace Zenith
                 {
                 }
             }
-            cloudMetrics.cdj = cachedWhea24h;
+            cloudMetrics.Count6 = cachedWhea24h;
             ScanSummary cpuTemp = GpuTuner.ReadGpuTelemetry();
             if (cpuTemp.IsFlagged)
             {
-                cloudMetrics.C = cpuTemp.Weight;
-                cloudMetrics.cde = cpuTemp.TotalCount;
-                cloudMetrics.cdf = cpuTemp.WarningCount;
-                cloudMetrics.cdg = cpuTemp.InfoCount;
-                cloudMetrics.cdh = cpuTemp.ListStore;
+                cloudMetrics.Metric10 = cpuTemp.Weight;
+                cloudMetrics.Count1 = cpuTemp.TotalCount;
+                cloudMetrics.Count2 = cpuTemp.WarningCount;
+                cloudMetrics.Count3 = cpuTemp.InfoCount;
+                cloudMetrics.Count4 = cpuTemp.ListStore;
             }
             if (!string.IsNullOrEmpty(bb))
             {
@@ -325,36 +323,36 @@ namespace Zenith
                     FpsReading liveFps = liveGameFps.a();
                     if (liveFps.A)
                     {
-                        cloudMetrics.cdb = Math.Round(liveFps.dfk, 1);
-                        cloudMetrics.cdc = Math.Round(liveFps.B, 1);
-                        cloudMetrics.cdd = Math.Round(liveFps.a, 1);
+                        cloudMetrics.Metric7 = Math.Round(liveFps.dfk, 1);
+                        cloudMetrics.Metric8 = Math.Round(liveFps.B, 1);
+                        cloudMetrics.Metric9 = Math.Round(liveFps.a, 1);
                         flag = true;
                     }
                 }
                 if (!flag && bd > 0.0)
                 {
-                    cloudMetrics.cdb = Math.Round(bd, 1);
-                    cloudMetrics.cdc = Math.Round(be, 1);
-                    cloudMetrics.cdd = Math.Round(bf, 1);
+                    cloudMetrics.Metric7 = Math.Round(bd, 1);
+                    cloudMetrics.Metric8 = Math.Round(be, 1);
+                    cloudMetrics.Metric9 = Math.Round(bf, 1);
                 }
             }
             if (bg != null)
             {
                 if (string.IsNullOrEmpty(bg.Footer))
                 {
-                    cloudMetrics.H = Math.Round(bg.MinimumValue, 1);
-                    cloudMetrics.h = Math.Round(bg.MaximumValue, 1);
-                    cloudMetrics.I = Math.Round(bg.AverageValue, 1);
-                    cloudMetrics.i = Math.Round(bg.LowerBound, 1);
-                    cloudMetrics.cdm = bg.Category ?? Strings.DefaultText();
-                    cloudMetrics.cdn = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.dom + Strings.aY()));
+                    cloudMetrics.Metric15 = Math.Round(bg.MinimumValue, 1);
+                    cloudMetrics.Metric16 = Math.Round(bg.MaximumValue, 1);
+                    cloudMetrics.Metric17 = Math.Round(bg.AverageValue, 1);
+                    cloudMetrics.Metric18 = Math.Round(bg.LowerBound, 1);
+                    cloudMetrics.Text3 = bg.Category ?? Strings.DefaultText();
+                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.dom + Strings.aY()));
                 }
             }
             try
             {
                 uint num;
                 string activeThrottlePlan = NativeSystemInfo.GetForegroundProcessName(out num);
-                cloudMetrics.cdo = ProcessSampler.GetTopProcesses((int)Math.Round(cloudMetrics.C), bb, activeThrottlePlan);
+                cloudMetrics.Processes = ProcessSampler.GetTopProcesses((int)Math.Round(cloudMetrics.Metric10), bb, activeThrottlePlan);
             }
             catch
             {
@@ -406,7 +404,7 @@ namespace Zenith
             if (bc == null || !bc.IsPinned || string.IsNullOrEmpty(bc.Subtitle))
                 return;
             publisher.FilePath = bc.Subtitle;
-            publisher.Summary = CloudPayloadBuilder.A(systemInfo, tweaks, cachedActivePlanName);
+            publisher.Summary = CloudPayloadBuilder.Build(systemInfo, tweaks, cachedActivePlanName);
             publisher.Settings = lastTelSnap;
             publisher.Label = boost.RunningGameName ?? Strings.DefaultText();
             publisher.Filter = lastReport;

@@ -2,6 +2,11 @@ using System.Collections.Generic;
 
 namespace App.Data
 {
+	/// <summary>The live telemetry snapshot of the cloud report (MainWindow.BuildSnapshot). Metric1 CPU %, Metric2 RAM load %,
+	/// Metric3-6 RAM figures in GB, Metric7-9 FPS, 1 % low FPS, frame time ms, Metric10 and Count1-4 GPU telemetry,
+	/// Count5 processes, Metric11 user CPU seconds, Metric12-14 DPC/interrupt health, Count6 WHEA
+	/// errors in 24 h, Count7 tweak score, Flag GPU OC active, Metric15-18 net test (min, max, avg ping, lower bound),
+	/// Text1 game, Text2 its category, Text3 net grade, Text4 best route, Processes the top processes.</summary>
 	public class ActivationFilter
 	{
 		public double Metric1;

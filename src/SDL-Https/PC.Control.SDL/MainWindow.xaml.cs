@@ -579,7 +579,7 @@ namespace Zenith
             {
                 try
                 {
-                    CloudPayloadBuilder payload = CloudPayloadBuilder.Create(Info, Tweaks, Notes);
+                    CloudPayloadBuilder payload = CloudPayloadBuilder.Build(Info, Tweaks, Notes);
                     ActivationFilter snapshot = Window.BuildSnapshot(Settings, Label, IncludeDetails, MinValue, MaxValue, Scale, Theme);
                     LicenseManager.QueueReport(FilePath, payload, snapshot);
                 }
@@ -617,17 +617,17 @@ namespace Zenith
                 List<HistoryEntry> history = IncludeExclusions ? HistoryEntry.Load() : null;
                 handler.LicenseResult = LicenseManager.RequestLicense(FilePath, Summary, snapshot, activity, Exclusions, history, false);
 
-                if (handler.LicenseResult.Responded && !string.IsNullOrEmpty(handler.LicenseResult.BroadcastTitle))
+                if (handler.LicenseResult.Responded && !string.IsNullOrEmpty(handler.LicenseResult.Note))
                 {
                     StatusNotifier notifier = new StatusNotifier();
                     notifier.Handler = handler;
                     notifier.Publisher = this;
-                    notifier.Message = handler.LicenseResult.BroadcastMessage;
-                    notifier.Title = handler.LicenseResult.BroadcastTitle;
-                    notifier.Detail = handler.LicenseResult.BroadcastDetail;
+                    notifier.Message = handler.LicenseResult.Reference;
+                    notifier.Title = handler.LicenseResult.Note;
+                    notifier.Detail = handler.LicenseResult.Detail;
                     Window.Dispatcher.BeginInvoke(new Action(notifier.NotifyStatus));
                 }
-                if (!handler.LicenseResult.Responded || handler.LicenseResult.IsValid) return;
+                if (!handler.LicenseResult.Responded || handler.LicenseResult.Valid) return;
                 Window.Dispatcher.BeginInvoke(new Action(handler.BeginRevocation));
             }
 
@@ -673,7 +673,7 @@ namespace Zenith
                         message.Worker = this;
                         message.Handler = Handler;
                         message.Publisher = Publisher;
-                        message.ErrorCode = LicenseManager.StartSession(Handler.LicenseResult.Reason, Publisher.Window.tweaks, Info);
+                        message.ErrorCode = LicenseManager.StartSession(Handler.LicenseResult.Message, Publisher.Window.tweaks, Info);
                         Publisher.Window.Dispatcher.BeginInvoke(new Action(message.ShowRevocationError));
                     }
 
@@ -689,7 +689,7 @@ namespace Zenith
                             MainWindow window = Publisher.Window;
                             window.FadeOutLoading();
                             SoundPlayer.Play(LogLevel.Error);
-                            string reason = string.IsNullOrEmpty(Handler.LicenseResult.Reason) ? Strings.f() : Handler.LicenseResult.Reason;
+                            string reason = string.IsNullOrEmpty(Handler.LicenseResult.Message) ? Strings.f() : Handler.LicenseResult.Message;
                             MessageBox.Show(reason + Strings.i() + ErrorCode + Strings.J(), Strings.j(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             window.realExit = true;
                             window.Close();
@@ -723,7 +723,7 @@ namespace Zenith
                 LicenseCheckResult check = new LicenseCheckResult();
                 check.Handler = this;
                 check.LicenseResult = LicenseManager.RequestLicense(LicenseKey, null, null, null, null, null, true);
-                if (!check.LicenseResult.Responded || check.LicenseResult.IsValid) return;
+                if (!check.LicenseResult.Responded || check.LicenseResult.Valid) return;
                 Window.Dispatcher.BeginInvoke(new Action(check.BeginRevocation));
             }
 
@@ -769,7 +769,7 @@ namespace Zenith
                         message.Worker = this;
                         message.Check = Check;
                         message.Handler = Handler;
-                        message.ErrorCode = LicenseManager.StartSession(Check.LicenseResult.Reason, Handler.Window.tweaks, Info);
+                        message.ErrorCode = LicenseManager.StartSession(Check.LicenseResult.Message, Handler.Window.tweaks, Info);
                         Handler.Window.Dispatcher.BeginInvoke(new Action(message.ShowRevocationError));
                     }
 
@@ -785,7 +785,7 @@ namespace Zenith
                             MainWindow window = Handler.Window;
                             window.FadeOutLoading();
                             SoundPlayer.Play(LogLevel.Error);
-                            string reason = string.IsNullOrEmpty(Check.LicenseResult.Reason) ? Strings.f() : Check.LicenseResult.Reason;
+                            string reason = string.IsNullOrEmpty(Check.LicenseResult.Message) ? Strings.f() : Check.LicenseResult.Message;
                             MessageBox.Show(reason + Strings.i() + ErrorCode + Strings.J(), Strings.j(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             window.realExit = true;
                             window.Close();

@@ -200,38 +200,38 @@ namespace Zenith {
         private void StartUpdateCheck(bool ba) {
             if (ba && BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = false;
             ThreadPool.QueueUserWorkItem(delegate(object bb) {
-                var bc = AppUpdater.CheckForUpdate();
+                var bc = UpdateService.CheckForUpdate();
                 Dispatcher.Invoke(delegate() {
                     if (BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = true;
-                    pendingAppUpdate = bc.IsAvailable ? bc : null;
-                    if (!bc.IsAvailable) {
+                    pendingAppUpdate = bc.IsUpdateAvailable ? bc : null;
+                    if (!bc.IsUpdateAvailable) {
                         if (VersionTxt != null) VersionTxt.Text = Strings.DefaultText();
                         if (!ba) return;
-                        if (bc.Version != null && bc.Version.StartsWith(Strings.cP())) ShowToast(Strings.hw() + bc.Version + Strings.hx(), false);
+                        if (!string.IsNullOrEmpty(bc.ErrorMessage)) ShowToast(Strings.hw() + bc.ErrorMessage + Strings.hx(), false);
                         else ShowToast(Strings.hv() + VERSION + Strings.hy(), false);
                         return;
                     }
-                    if (VersionTxt != null) VersionTxt.Text = Strings.DefaultText() + bc.Version;
-                    ShowToast(Strings.hz() + bc.Version + Strings.hA(), true);
+                    if (VersionTxt != null) VersionTxt.Text = Strings.DefaultText() + bc.LatestVersion;
+                    ShowToast(Strings.hz() + bc.LatestVersion + Strings.hA(), true);
                 });
             });
         }
         private void ApplyUpdateClick(object ba, RoutedEventArgs bb) {
-            if (isBusy || pendingAppUpdate == null || !pendingAppUpdate.IsAvailable) return;
-            string bc = Strings.hx() + pendingAppUpdate.Version + Strings.hY() + (string.IsNullOrEmpty(pendingAppUpdate.ReleaseNotes) ? Strings.DefaultText() : Strings.hy() + pendingAppUpdate.ReleaseNotes + Strings.hZ()) + Strings.hz();
+            if (isBusy || pendingAppUpdate == null || !pendingAppUpdate.IsUpdateAvailable) return;
+            string bc = Strings.hx() + pendingAppUpdate.LatestVersion + Strings.hY() + (string.IsNullOrEmpty(pendingAppUpdate.ReleaseNotes) ? Strings.DefaultText() : Strings.hy() + pendingAppUpdate.ReleaseNotes + Strings.hZ()) + Strings.hz();
             if (MessageBox.Show(bc, Strings.IA(), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
             isBusy = true;
             LoadingOverlay.Visibility = Visibility.Visible;
-            LoadingSubText.Text = Strings.Ia() + pendingAppUpdate.Version + Strings.BU();
+            LoadingSubText.Text = Strings.Ia() + pendingAppUpdate.LatestVersion + Strings.BU();
             var be = pendingAppUpdate;
             ThreadPool.QueueUserWorkItem(delegate(object bd) {
                 try {
-                    AppUpdater.InstallUpdate(be);
+                    Tuple<bool, string> bf = UpdateService.DownloadAndInstall(be, null); if (!bf.Item1) throw new InvalidOperationException(bf.Item2);
                     Dispatcher.Invoke(delegate() {
                         LoadingOverlay.Visibility = Visibility.Collapsed;
                         isBusy = false;
                         pendingAppUpdate = null;
-                        ShowToast(Strings.hG() + be.Version + Strings.BV(), false);
+                        ShowToast(Strings.hG() + be.LatestVersion + Strings.BV(), false);
                     });
                 } catch(Exception ex) {
                     Dispatcher.Invoke(delegate() {
