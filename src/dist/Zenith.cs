@@ -90,7 +90,7 @@ namespace Zenith
 						}
 						if (showSnack)
 						{
-							window.ShowToast("Launcher update available! You are on v" + result.LatestVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
+							window.ShowToast("Launcher update available! You are on v" + LicenseManager.AppVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
 						}
 					}
 					else if (showSnack)

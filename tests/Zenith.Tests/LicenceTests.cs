@@ -59,6 +59,28 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void DeactivatingRemovesTheStoredLicence()
+        {
+            using (new TestFolder())
+            {
+                string stored = StorageLocation.ResolvePath("license.key");
+                File.WriteAllText(stored, "stored key");
+                Assert.NotNull(LicenseManager.ActiveLicense);
+
+                LicenseManager.DeactivateLicense();
+
+                Assert.False(File.Exists(stored));
+                Assert.Null(LicenseManager.ActiveLicense);
+            }
+        }
+
+        [Fact]
+        public void TheMachineIdHasTheFormTheLicenceWindowCopies()
+        {
+            Assert.Matches("^ZEN-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}$", LicenseManager.ComputeMachineId());
+        }
+
+        [Fact]
         public void TheNewestInstallerOfferedIsFoundNewerDownloadedAndChecked()
         {
             using (var folder = new TestFolder())
