@@ -120,8 +120,8 @@ namespace Resources2
         public static string BeL() { return "Startup cleaned"; }
         public static string BGq() { return "Checking your licence …"; }
         public static string f() { return "The licence could not be verified."; }
-        public static string i() { return " (code "; }
-        public static string J() { return ")"; }
+        public static string i() { return "\n\nZenith restored "; } // + the settings LicenseManager.StartSession restored
+        public static string J() { return " settings to their state before Pro and will now close."; }
         public static string j() { return "Zenith licence"; }
         public static string Bel() { return "Freed "; }
         public static string BeM() { return " MB of standby memory"; }

@@ -32,20 +32,5 @@ namespace Zenith.Tests
                 }
             }
         }
-
-        [Fact]
-        public void AQueuedReportReachesTheServer()
-        {
-            using (var folder = new TestFolder())
-            using (var server = new StubServer(folder.Path))
-            {
-                LicenseManager.QueueReport("ZEN-TEST", null, new ActivationFilter { Text1 = "Cyberpunk 2077", Metric1 = 41.5 });
-
-                string received = File.ReadAllText(server.Reports);
-                Assert.Contains("\"kind\": \"report\"", received);
-                Assert.Contains("\"id\": \"ZEN-TEST\"", received);
-                Assert.Contains("Cyberpunk 2077", received);
-            }
-        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -78,6 +79,26 @@ namespace Zenith.Tests
         public void TheMachineIdHasTheFormTheLicenceWindowCopies()
         {
             Assert.Matches("^ZEN-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}$", LicenseManager.ComputeMachineId());
+        }
+
+        [Fact]
+        public void TheLiveReportIsQueuedToTheServer()
+        {
+            using (var folder = new TestFolder())
+            using (var server = new StubServer(folder.Path))
+            {
+                var profile = new SystemProfile { CpuName = " AMD Ryzen 7 7800X3D ", TotalRamBytes = 32L << 30 };
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", Vendor = "NVIDIA" });
+                CloudPayloadBuilder payload = CloudPayloadBuilder.Build(profile, new List<ComponentStatus>(), "Ultimate Performance");
+
+                LicenseManager.QueueReport("ZEN-TEST", payload, new ActivationFilter { Text1 = "Cyberpunk 2077", Metric1 = 41.5 });
+
+                string received = File.ReadAllText(server.Reports);
+                Assert.Contains("\"kind\": \"report\"", received);
+                Assert.Contains("\"id\": \"ZEN-TEST\"", received);
+                Assert.Contains("\"CpuName\": \"AMD Ryzen 7 7800X3D\"", received);
+                Assert.Contains("Cyberpunk 2077", received);
+            }
         }
 
         [Fact]
