@@ -41,25 +41,5 @@ namespace Zenith
             catch { }
             return result;
         }
-
-        /// <summary>
-        /// Runs when the server revokes the licence, before Zenith closes: undoes the Pro changes (as Revert all does),
-        /// removes the stored licence and returns how many settings were restored.
-        /// </summary>
-        public static int StartSession(string reason, List<ComponentStatus> tweaks, SystemProfile profile)
-        {
-            Logger.Write("Licence revoked by the server: " + (string.IsNullOrEmpty(reason) ? "no reason given" : reason));
-            int restored = 0;
-            try
-            {
-                if (tweaks != null) restored = BenchmarkStore.A(tweaks, profile);
-            }
-            catch (Exception ex)
-            {
-                Logger.Write("Restoring the Pro changes failed: " + ex.Message);
-            }
-            DeactivateLicense();
-            return restored;
-        }
     }
 }
