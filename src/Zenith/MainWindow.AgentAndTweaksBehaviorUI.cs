@@ -221,7 +221,7 @@ namespace Zenith
             RebuildTweaksList();
             RefreshLicenseUi();
             if (bd)
-                SoundPlayer.Play(LogLevel.C);
+                SoundPlayer.Play(LogLevel.Success);
             ShowToast(bd ? Strings.HL() : Strings.Hk(), !bd);
         }
 
@@ -279,17 +279,17 @@ namespace Zenith
             };
             MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
             cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
-            cloudMetrics.Metric2 = bi.cgj;
-            cloudMetrics.Metric3 = Math.Round((double)bi.a / 1024.0, 1);
-            cloudMetrics.Metric4 = Math.Round((double)bi.A / 1024.0, 0);
-            cloudMetrics.Metric5 = Math.Round((double)bi.b / 1024.0, 2);
-            cloudMetrics.Metric6 = Math.Round((double)bi.B / 1024.0, 2);
+            cloudMetrics.Metric2 = bi.LoadPercent;
+            cloudMetrics.Metric3 = Math.Round((double)bi.UsedMb / 1024.0, 1);
+            cloudMetrics.Metric4 = Math.Round((double)bi.TotalMb / 1024.0, 0);
+            cloudMetrics.Metric5 = Math.Round((double)bi.StandbyMB / 1024.0, 2);
+            cloudMetrics.Metric6 = Math.Round((double)bi.AvailableMb / 1024.0, 2);
             try
             {
-                HealthReading probeStats = liveHealthProbe.a();
-                cloudMetrics.Metric12 = Math.Round(probeStats.A + probeStats.a, 1);
-                cloudMetrics.Metric13 = Math.Round(probeStats.b, 1);
-                cloudMetrics.Metric14 = Math.Round(probeStats.C, 1);
+                HealthReading probeStats = liveHealthProbe.Read();
+                cloudMetrics.Metric12 = Math.Round(probeStats.DpcPercent + probeStats.InterruptPercent, 1);
+                cloudMetrics.Metric13 = Math.Round(probeStats.BackgroundCpuPercent, 1);
+                cloudMetrics.Metric14 = Math.Round(probeStats.HardFaultRate, 1);
             }
             catch
             {
@@ -299,7 +299,7 @@ namespace Zenith
                 lastWheaPollUtc = DateTime.UtcNow;
                 try
                 {
-                    cachedWhea24h = LiveHealthProbe.A(DateTime.UtcNow.AddHours(-24.0)).Item1;
+                    cachedWhea24h = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24.0)).Item1;
                 }
                 catch
                 {
@@ -320,12 +320,12 @@ namespace Zenith
                 bool flag = false;
                 if (bc && liveGameFps.IsActive)
                 {
-                    FpsReading liveFps = liveGameFps.a();
-                    if (liveFps.A)
+                    FpsReading liveFps = liveGameFps.ReadCurrent();
+                    if (liveFps.HasData)
                     {
-                        cloudMetrics.Metric7 = Math.Round(liveFps.dfk, 1);
-                        cloudMetrics.Metric8 = Math.Round(liveFps.B, 1);
-                        cloudMetrics.Metric9 = Math.Round(liveFps.a, 1);
+                        cloudMetrics.Metric7 = Math.Round(liveFps.Fps, 1);
+                        cloudMetrics.Metric8 = Math.Round(liveFps.OnePercentLow, 1);
+                        cloudMetrics.Metric9 = Math.Round(liveFps.FrameTimeMs, 1);
                         flag = true;
                     }
                 }
@@ -345,7 +345,7 @@ namespace Zenith
                     cloudMetrics.Metric17 = Math.Round(bg.AverageValue, 1);
                     cloudMetrics.Metric18 = Math.Round(bg.LowerBound, 1);
                     cloudMetrics.Text3 = bg.Category ?? Strings.DefaultText();
-                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.dom + Strings.aY()));
+                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.Source + Strings.aY()));
                 }
             }
             try
@@ -373,9 +373,9 @@ namespace Zenith
             writer.Notes = cachedActivePlanName;
             FrameStats gameClientState = activeGameSession;
             writer.IncludeDetails = boost.IsRunningGameFocused;
-            writer.MinValue = (gameClientState != null) ? gameClientState.F : 0.0;
-            writer.MaxValue = (gameClientState != null) ? gameClientState.f : 0.0;
-            writer.Scale = (gameClientState != null) ? gameClientState.G : 0.0;
+            writer.MinValue = (gameClientState != null) ? gameClientState.AverageFps : 0.0;
+            writer.MaxValue = (gameClientState != null) ? gameClientState.LowFps : 0.0;
+            writer.Scale = (gameClientState != null) ? gameClientState.FrameTimeMs : 0.0;
             writer.Theme = lastNetTest;
             ThreadPool.QueueUserWorkItem(new WaitCallback(writer.WriteReport));
         }
@@ -410,9 +410,9 @@ namespace Zenith
             publisher.Filter = lastReport;
             FrameStats bg = activeGameSession;
             publisher.IncludeDetails = boost.IsRunningGameFocused;
-            publisher.MinValue = (bg != null) ? bg.F : 0.0;
-            publisher.MaxValue = (bg != null) ? bg.f : 0.0;
-            publisher.Scale = (bg != null) ? bg.G : 0.0;
+            publisher.MinValue = (bg != null) ? bg.AverageFps : 0.0;
+            publisher.MaxValue = (bg != null) ? bg.LowFps : 0.0;
+            publisher.Scale = (bg != null) ? bg.FrameTimeMs : 0.0;
             publisher.Theme = lastNetTest;
             publisher.Exclusions = bb ?? ((bg != null) ? bg.BuildSummary(true) : null);
             publisher.IncludeExclusions = !syncedInitialGameHistory || bb != null;
@@ -501,7 +501,7 @@ namespace Zenith
             games = InstallLocator.FindInstallations();
             BenchmarkStore.cky = games;
             BenchmarkStore.A(matcher.Dialog.FileName);
-            selectedBenchGame = games.FirstOrDefault(new Func<ScanResult, bool>(matcher.MatchesSelectedFile)) ?? selectedBenchGame;
+            selectedBenchGame = games.FirstOrDefault(new Func<global::App.Data.ScanResult, bool>(matcher.MatchesSelectedFile)) ?? selectedBenchGame;
             Logger.Write(Strings.Ht() + matcher.Dialog.FileName);
             DoNothing();
             RefreshLicenseUi();
@@ -626,7 +626,7 @@ namespace Zenith
 
         private void OnBiosRevertClick(object ba, RoutedEventArgs bb)
         {
-            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.chu) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.hH());
