@@ -30,9 +30,9 @@ namespace Resources2
         public static string mO() { return "Intel.*Arc|Arc\\s*A\\d{3}|Arc\\s*B\\d{3}"; }
 
         // SystemCheckup severities
-        public static string acZ() { return "Info"; }
-        public static string BJ() { return "Critical"; }
-        public static string Ix() { return "Warning"; }
+        public static string acZ() { return "ok"; }
+        public static string BJ() { return "critical"; }
+        public static string Ix() { return "warn"; }
 
         // ProcessSampler
         public static string aKg() { return "pid_(\\d+)_"; }

@@ -126,10 +126,10 @@ namespace Resources2
         public static string Bel() { return "Freed "; }
         public static string BeM() { return " MB of standby memory"; }
         public static string Bem() { return "Could not free memory: run Zenith as administrator."; }
-        public static string BeN() { return "Disabled"; }
-        public static string Ben() { return "Memory compression: "; }
-        public static string Beo() { return "Memory compression is on"; }
-        public static string BeO() { return "Memory compression is off"; }
+        public static string BeN() { return "FAILED"; }
+        public static string Ben() { return "Restore point: "; }
+        public static string Beo() { return "Restore point created"; }
+        public static string BeO() { return "Could not create a restore point: is System Protection on?"; }
 
         // csharp/MainWindow.xaml.cs: network card, app list, benchmark, updates, tweak rows
         public static string NetworkCategory() { return "Network"; }
