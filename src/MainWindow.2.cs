@@ -142,7 +142,7 @@ namespace Zenith
                 if (eff != IntPtr.Zero)
                     CorePinHintTxt.Text = "Pin mask: " + defaultMask + " (balloon, lowest latency)";
                 else
-                    CorePinHintTxt.Text = "Pin mask: detecting P-cores… (8G7K fallback: " + systemInfo.GameCorePinMask + ")";
+                    CorePinHintTxt.Text = "Pin mask: detecting P-cores… (8G7K fallback: " + systemInfo.CpuCoreCount + "C/" + systemInfo.CpuThreadCount + "T)";
             }
 
             RenderHwAuditPanel();
@@ -238,11 +238,11 @@ namespace Zenith
             if (OcGuidePanel == null || systemInfo == null) return;
             if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
 
-            if (OcGuideHeaderSub != null) OcGuideHeaderSub.Text = "Match your AsRock BIOS to SO7F87P_Pro.bin (" + ocGuideReport.dxi;
+            if (OcGuideHeaderSub != null) OcGuideHeaderSub.Text = "Match your AsRock BIOS to SO7F87P_Pro.bin (" + ocGuideReport.Summary;
 
             OcGuidePanel.Children.Clear();
 
-            foreach (var group in ocGuideReport.dxk)
+            foreach (var group in ocGuideReport.Sections)
             {
                 var card = new Border
                 {
@@ -354,7 +354,7 @@ namespace Zenith
             if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
             try
             {
-                System.Windows.Clipboard.SetText(ocGuideReport.a);
+                System.Windows.Clipboard.SetText(ocGuideReport.Text);
                 SoundPlayer.Play(LogLevel.Success);
                 ShowToast("Guia BIOS copiado — cole com atenção TalroVex", false);
             }

@@ -234,10 +234,7 @@ namespace Zenith
             this.isBusy = true;
             this.ShowToast(Resources2.Strings.JH(), false);
 
-            System.Threading.ThreadPool.QueueUserWorkItem(delegate (object state)
-            {
-                this.ImportConfiguration(json);
-            });
+            System.Threading.ThreadPool.QueueUserWorkItem(new ConfigImportWorker { configPath = dlg.FileName, window = this }.Run);
         }
     }
 }

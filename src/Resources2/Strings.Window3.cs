@@ -223,16 +223,16 @@ namespace Resources2
         public static string IB() { return "Could not open the link: "; }
         public static string IC() { return ":"; }
         public static string Ic() { return "#33FFFFFF"; }
-        public static string ID() { return "Overview"; }
-        public static string Id() { return "Tweaks"; }
-        public static string IE() { return "Tweaks › CPU"; }
-        public static string Ie() { return "Tweaks › GPU"; }
-        public static string IF() { return "Tweaks › Debloat"; }
-        public static string If() { return "Benchmark › 3D"; }
-        public static string IG() { return "Benchmark › Latency"; }
-        public static string Ig() { return "BIOS › Audit"; }
-        public static string IH() { return "BIOS › Overclocking guide"; }
-        public static string Ih() { return "Safety"; }
+        public static string ID() { return "overview.png"; } // capture-mode screenshot file
+        public static string Id() { return "tweaks.png"; } // capture-mode screenshot file
+        public static string IE() { return "tweaks-cpu.png"; } // capture-mode screenshot file
+        public static string Ie() { return "tweaks-gpu.png"; } // capture-mode screenshot file
+        public static string IF() { return "tweaks-debloat.png"; } // capture-mode screenshot file
+        public static string If() { return "benchmark-3d.png"; } // capture-mode screenshot file
+        public static string IG() { return "benchmark-latency.png"; } // capture-mode screenshot file
+        public static string Ig() { return "bios-audit.png"; } // capture-mode screenshot file
+        public static string IH() { return "bios-oc-guide.png"; } // capture-mode screenshot file
+        public static string Ih() { return "safety.png"; } // capture-mode screenshot file
         public static string II() { return "Mouse test could not start: raw input is unavailable."; }
         public static string Ii() { return "Testing …"; }
         public static string IJ() { return "Move your mouse in fast circles for 5 seconds …"; }

@@ -199,22 +199,7 @@ namespace Zenith {
         private void CheckUpdateClick(object ba, RoutedEventArgs bb) => StartUpdateCheck(true);
         private void StartUpdateCheck(bool ba) {
             if (ba && BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(delegate(object bb) {
-                var bc = UpdateService.CheckForUpdate();
-                Dispatcher.Invoke(delegate() {
-                    if (BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = true;
-                    pendingAppUpdate = bc.IsUpdateAvailable ? bc : null;
-                    if (!bc.IsUpdateAvailable) {
-                        if (VersionTxt != null) VersionTxt.Text = Strings.DefaultText();
-                        if (!ba) return;
-                        if (!string.IsNullOrEmpty(bc.ErrorMessage)) ShowToast(Strings.hw() + bc.ErrorMessage + Strings.hx(), false);
-                        else ShowToast(Strings.hv() + VERSION + Strings.hy(), false);
-                        return;
-                    }
-                    if (VersionTxt != null) VersionTxt.Text = Strings.DefaultText() + bc.LatestVersion;
-                    ShowToast(Strings.hz() + bc.LatestVersion + Strings.hA(), true);
-                });
-            });
+            ThreadPool.QueueUserWorkItem(new UpdateCheckWorker { window = this, showSnack = ba }.Run);
         }
         private void ApplyUpdateClick(object ba, RoutedEventArgs bb) {
             if (isBusy || pendingAppUpdate == null || !pendingAppUpdate.IsUpdateAvailable) return;
@@ -223,24 +208,7 @@ namespace Zenith {
             isBusy = true;
             LoadingOverlay.Visibility = Visibility.Visible;
             LoadingSubText.Text = Strings.Ia() + pendingAppUpdate.LatestVersion + Strings.BU();
-            var be = pendingAppUpdate;
-            ThreadPool.QueueUserWorkItem(delegate(object bd) {
-                try {
-                    Tuple<bool, string> bf = UpdateService.DownloadAndInstall(be, null); if (!bf.Item1) throw new InvalidOperationException(bf.Item2);
-                    Dispatcher.Invoke(delegate() {
-                        LoadingOverlay.Visibility = Visibility.Collapsed;
-                        isBusy = false;
-                        pendingAppUpdate = null;
-                        ShowToast(Strings.hG() + be.LatestVersion + Strings.BV(), false);
-                    });
-                } catch(Exception ex) {
-                    Dispatcher.Invoke(delegate() {
-                        LoadingOverlay.Visibility = Visibility.Collapsed;
-                        isBusy = false;
-                        MessageBox.Show(Strings.Ib() + ex.Message, Strings.BW());
-                    });
-                }
-            });
+            ThreadPool.QueueUserWorkItem(new UpdateApplyWorker { update = pendingAppUpdate, window = this }.Run);
         }
         private void SlideInElement(UIElement ba, double bb) {
             if (ba == null) return;
@@ -302,22 +270,9 @@ namespace Zenith {
             string bd = ba[bb + 1];
             Directory.CreateDirectory(bd);
             Tuple<string, Action>[] be = new Tuple<string, Action>[] { Tuple.Create<string, Action>(Strings.ID(), SelectOverviewNav), Tuple.Create<string, Action>(Strings.Id(), SelectTweaksNav), Tuple.Create<string, Action>(Strings.IE(), SelectTweaksCpuTab), Tuple.Create<string, Action>(Strings.Ie(), SelectTweaksGpuTab), Tuple.Create<string, Action>(Strings.IF(), SelectTweaksDebloatTab), Tuple.Create<string, Action>(Strings.If(), SelectBenchmark3DTab), Tuple.Create<string, Action>(Strings.IG(), SelectBenchmarkLatencyTab), Tuple.Create<string, Action>(Strings.Ig(), SelectBiosAuditTab), Tuple.Create<string, Action>(Strings.IH(), SelectBiosOcTab), Tuple.Create<string, Action>(Strings.Ih(), SelectSafetyNav) };
-            int bf = 0; bool bg = false;
-            DispatcherTimer bh = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) };
-            bh.Tick += delegate(object bi, EventArgs bj) {
-                if (bg) { isCaptureMode = false; Close(); return; }
-                isCaptureMode = true; ApplyCaptureState();
-                while (bf < be.Length) {
-                    var tc = be[bf];
-                    string ss = System.IO.Path.Combine(bd, bf.ToString(System.Globalization.CultureInfo.InvariantCulture) + Strings.bw());
-                    try { if (tc.Item2 != null) tc.Item2(); } catch { }
-                    MatchesExpectedName(ss);
-                    bf++;
-                    return;
-                }
-                bg = true;
-            };
-            bh.Start();
+            LaunchSetupWorker bf = new LaunchSetupWorker { profilesDir = bd, shotQueue = be, window = this, shotTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) } };
+            bf.shotTimer.Tick += bf.OnTick;
+            bf.shotTimer.Start();
         }
         private void AttachMouseHook(IntPtr ba) {
             if (mouseHookAttached || ba == IntPtr.Zero) return;

@@ -26,7 +26,7 @@ namespace Zenith
             var l = new StackPanel { Margin = new Thickness(16, 12, 16, 12) };
             var h = new WrapPanel { Orientation = Orientation.Horizontal };
             h.Children.Add(new TextBlock { Text = tweak.Description, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
-            var tg = new List<string>(); if (tweak.IsRequired) tg.Add(Strings.ef()); if (tweak.Parent == RowKind.B) tg.Add(Strings.eG()); else if (tweak.Parent == RowKind.a) tg.Add(Strings.eg()); if (!tweak.IsVisible) tg.Add(Strings.eH()); if (tweak.IsInstalled) tg.Add(Strings.eh());
+            var tg = new List<string>(); if (tweak.IsRequired) tg.Add(Strings.ef()); if (tweak.Parent == RowKind.High) tg.Add(Strings.eG()); else if (tweak.Parent == RowKind.Low) tg.Add(Strings.eg()); if (!tweak.IsVisible) tg.Add(Strings.eH()); if (tweak.IsInstalled) tg.Add(Strings.eh());
             if (tg.Count > 0) h.Children.Add(new TextBlock { Text = string.Join(" · ", tg.ToArray()), FontFamily = new FontFamily(Strings.bL()), FontSize = 10.5, Foreground = CreateBrush(tweak.IsVisible ? Strings.Bm() : Strings.bl()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 1, 0, 0) });
             l.Children.Add(h);
             l.Children.Add(new TextBlock { Text = tweak.Target, FontSize = 11.5, Foreground = CreateBrush(Strings.ai()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
