@@ -112,7 +112,7 @@ namespace Zenith
                 boost.LimitBackgroundHogs = rtb.ShowNotifications;
                 boost.PinGameCores = rtb.AllowPrerelease;
                 boost.GameLaunchCleaner = rtb.Verbose;
-                applyVrrCapInConfigs = rtb.Silent;
+                applyVrrCapInConfigs = rtb.ApplyVrrCapInConfigs;
                 if (!isCaptureMode && rtb.RunAtStartup)
                 {
                     boost.ManualBoost = true;
@@ -443,7 +443,7 @@ namespace Zenith
             if (systemInfo == null) return;
             if (planName == null)
             {
-                planName = BenchmarkStore.b().Item2;
+                planName = BenchmarkStore.GetSummary().Item2;
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;

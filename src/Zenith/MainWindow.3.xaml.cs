@@ -172,7 +172,7 @@ namespace Zenith
                 state.Games = InstallLocator.FindInstallations();
                 NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.c();
                 BenchmarkStore.cky = state.Games;
-                BenchmarkStore.ckz = fastRamConfigBeforeSafeMode;
+                BenchmarkStore.Profile = fastRamConfigBeforeSafeMode;
                 state.OptimizationResult = null;
                 if (!isCaptureMode)
                 {
@@ -195,7 +195,7 @@ namespace Zenith
                 state.LatestBackup = BackupService.FindLatestBackup();
                 state.ReportSource = ReportBuilder2.A(state.SystemInfo);
                 state.Report = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.ReportSource);
-                state.StoredResults = BenchmarkStore.b();
+                state.StoredResults = BenchmarkStore.GetSummary();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));
             }
             catch (Exception ex)
@@ -829,7 +829,7 @@ namespace Zenith
             {
                 BoostSettingsApplier applier = new BoostSettingsApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.b();
+                applier.Result = BenchmarkStore.GetSummary();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyBoostSettings));
             }
             catch { }
@@ -911,7 +911,7 @@ namespace Zenith
             {
                 UpdateBoostApplier applier = new UpdateBoostApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.b();
+                applier.Result = BenchmarkStore.GetSummary();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyUpdateBoost));
             }
             catch { }

@@ -368,7 +368,7 @@ namespace Zenith
 
         private void ApplyVrrCap(AppSettings settings)
         {
-            settings.Silent = applyVrrCapInConfigs;
+            settings.ApplyVrrCapInConfigs = applyVrrCapInConfigs;
         }
 
         private void RunProbeAsync(object state)
@@ -414,7 +414,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.cca = BenchmarkStore.b();
+                result.cca = BenchmarkStore.GetSummary();
                 this.Dispatcher.BeginInvoke(new Action(result.A));
             }
             catch (Exception ex)
@@ -437,7 +437,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.ccf = BenchmarkStore.b();
+                result.ccf = BenchmarkStore.GetSummary();
                 this.Dispatcher.BeginInvoke(new Action(result.A));
             }
             catch (Exception ex)

@@ -98,7 +98,7 @@ namespace Zenith
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
                 foreach (ComponentStatus bh in Owner.tweaks)
                     bh.Refresh();
-                bi.Result = BenchmarkStore.b();
+                bi.Result = BenchmarkStore.GetSummary();
                 bi.DetectedCount = ServiceManager.CountProcesses();
                 bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
                 bi.Score = NativeSystemInfo.GetUserCpuSeconds();
@@ -293,7 +293,7 @@ namespace Zenith
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
                 foreach (ComponentStatus bg in Owner.tweaks)
                     bg.Refresh();
-                bh.Result = BenchmarkStore.b();
+                bh.Result = BenchmarkStore.GetSummary();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bh.ShowSummary));
             }
 
@@ -424,7 +424,7 @@ namespace Zenith
                     bb = new Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure();
                     bb.Summary = bd;
                     bb.Job = this;
-                    bb.Result = BenchmarkStore.b();
+                    bb.Result = BenchmarkStore.GetSummary();
                     SettingsStore.Update((Action<AppSettings>)bb.Apply);
                 }
                 catch
@@ -502,7 +502,7 @@ namespace Zenith
                     bc = new Zenith.MainWindow.ScanAllJob.ScanAllConfigure();
                     bc.Summary = be;
                     bc.Job = this;
-                    bc.Result = BenchmarkStore.b();
+                    bc.Result = BenchmarkStore.GetSummary();
                     SettingsStore.Update((Action<AppSettings>)bc.Apply);
                 }
                 catch

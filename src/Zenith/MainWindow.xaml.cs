@@ -359,7 +359,7 @@ namespace Zenith
 			{
 				ConfigPresetHandler handler = new ConfigPresetHandler();
 				handler.OwnerWindow = this;
-				handler.Preset = BenchmarkStore.b();
+				handler.Preset = BenchmarkStore.GetSummary();
 				SettingsStore.Update(new Action<AppSettings>(handler.ApplyPreset));
 			}
 			catch

@@ -344,7 +344,7 @@ namespace Zenith
 					{
 						item.Refresh();
 					}
-					Tuple<string, string> browserRes = BenchmarkStore.b();
+					Tuple<string, string> browserRes = BenchmarkStore.GetSummary();
 					window.Dispatcher.BeginInvoke((Action)delegate
 					{
 						window.isBusy = false;

@@ -42,14 +42,14 @@ namespace Zenith
         {
             if (isBusy) return; if (!RequireProLicense(tweak.Description)) return; isBusy = true; b.IsEnabled = false;
             ShowToast("Running " + tweak.Description + "...", false);
-            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.A(tweak); if (s.A && tweak.Parent == RowKind.B) tweak.IsReady = true; Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? "Done — " : "Failed — ") + s.D, false); isBusy = false; RebuildTweaksList(); })); });
+            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.Run(tweak); if (s.A && tweak.Parent == RowKind.B) tweak.IsReady = true; Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? "Done — " : "Failed — ") + s.D, false); isBusy = false; RebuildTweaksList(); })); });
         }
         void HandleToggleClick(ComponentStatus tweak, CheckBox c)
         {
             if (isBusy) { c.IsChecked = tweak.IsReady; return; }
             bool on = c.IsChecked == true; if (on && !RequireProLicense(tweak.Description)) { c.IsChecked = tweak.IsReady; return; }
             isBusy = true; c.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.A(tweak); Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? (tweak.IsReady ? "Enabled" : "Disabled") : "Failed") + ": " + s.D, false); isBusy = false; RebuildTweaksList(); })); });
+            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.Run(tweak); Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? (tweak.IsReady ? "Enabled" : "Disabled") : "Failed") + ": " + s.D, false); isBusy = false; RebuildTweaksList(); })); });
         }
         void RefreshCleanTargets() { CleanerGrid.Children.Clear(); int i = 0;
             foreach (var c in cleanTargets) { var card = new Border { Style = (Style)FindResource(Strings.eL()), Padding = new Thickness(18, 15, 18, 15), Margin = i == 0 ? new Thickness(0, 0, 6, 0) : new Thickness(6, 0, 0, 0) }; i++;

@@ -1,0 +1,37 @@
+using System;
+using Acceleration;
+using App.Data;
+
+namespace Zenith
+{
+    // Runs one tweak from its row: an action tweak is run, a toggle is applied when off and reverted when on.
+    public static class A
+    {
+        public static S Run(ComponentStatus tweak)
+        {
+            try
+            {
+                bool wasReady = tweak.IsReady;
+                if (tweak.IsAvailable || !wasReady)
+                    tweak.onInstall();
+                else
+                    tweak.onRemove();
+                tweak.Refresh();
+                bool done = tweak.IsAvailable || tweak.IsReady != wasReady;
+                if (done && tweak.IsReady && !wasReady && tweak.IsInstalled)
+                    SettingsStore.ExcludeFiles(new[] { tweak.Name });
+                Logger.Write((done ? (tweak.IsAvailable ? "Ran: " : tweak.IsReady ? "Applied: " : "Reverted: ") : "No effect: ") + tweak.Description);
+                return new S
+                {
+                    A = done,
+                    D = tweak.Description + (!done ? " did not take effect" : tweak.IsInstalled && !tweak.IsAvailable ? " (restart Windows to finish)" : "")
+                };
+            }
+            catch (Exception ex)
+            {
+                Logger.Write("Tweak failed: " + tweak.Description + ": " + ex.Message);
+                return new S { A = false, D = tweak.Description + ": " + ex.Message };
+            }
+        }
+    }
+}
