@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Acceleration;
+using App.Data;
+using Benchmarking;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Zenith.Tests
+{
+    [Collection("Static")]
+    public class CatalogueTests
+    {
+        private const string GameBarKey = "Software\\Microsoft\\GameBar";
+        private const string BackgroundAppsKey = "Software\\Microsoft\\Windows\\CurrentVersion\\BackgroundAccessApplications";
+
+        // Runs the test, then deletes the catalogue's registry keys the test created.
+        private static void WithKeys(Action test)
+        {
+            var created = new[] { GameBarKey, BackgroundAppsKey }.Where(k => Registry.CurrentUser.OpenSubKey(k) == null).ToList();
+            try { test(); }
+            finally { foreach (string key in created) Registry.CurrentUser.DeleteSubKeyTree(key, false); }
+        }
+
+        private static ComponentStatus Find(List<ComponentStatus> tweaks, string name)
+        {
+            ComponentStatus tweak = tweaks.Single(t => t.Name == name);
+            tweak.Refresh();
+            return tweak;
+        }
+
+        private static BoostController NewBoost()
+        {
+            var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
+            try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (TargetInvocationException) { }
+            return boost;
+        }
+
+        [Fact]
+        public void ATweakTogglesOnAndOffFromItsRow()
+        {
+            using (new TestFolder())
+                WithKeys(() =>
+                {
+                    ComponentStatus gameMode = Find(BenchmarkStore.A(new SystemProfile()), Resources2.Strings.Tj());
+                    Assert.Equal("Windows", gameMode.Location);
+                    Assert.False(gameMode.IsReady);
+
+                    S on = A.Run(gameMode);
+                    Assert.True(on.A);
+                    Assert.True(gameMode.IsReady);
+                    Assert.Equal(1L, RegistryHelper.ReadLongValue("HKCU\\" + GameBarKey, "AutoGameModeEnabled"));
+
+                    S off = A.Run(gameMode);
+                    Assert.True(off.A);
+                    Assert.False(gameMode.IsReady);
+                    Assert.Null(RegistryHelper.ReadValue("HKCU\\" + GameBarKey, "AutoGameModeEnabled"));
+                });
+        }
+
+        [Fact]
+        public void RevertEverythingPutsBackWhatWasApplied()
+        {
+            using (new TestFolder())
+                WithKeys(() =>
+                {
+                    var profile = new SystemProfile();
+                    List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                    RegistryHelper.WriteValue("HKCU\\" + BackgroundAppsKey, "GlobalUserDisabled", "0", RegistryValueKind.DWord);
+                    Find(tweaks, Resources2.Strings.Tj()).onInstall();
+                    Find(tweaks, Resources2.Strings.tF()).onInstall();
+
+                    Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                    Assert.False(Find(tweaks, Resources2.Strings.Tj()).IsReady);
+                    Assert.False(Find(tweaks, Resources2.Strings.tF()).IsReady);
+                    Assert.Null(RegistryHelper.ReadValue("HKCU\\" + GameBarKey, "AllowAutoGameMode"));
+                    Assert.Equal(0L, RegistryHelper.ReadLongValue("HKCU\\" + BackgroundAppsKey, "GlobalUserDisabled"));
+                    Assert.Equal(0, KeyValueStore.Count);
+                });
+        }
+
+        [Fact]
+        public void SettingsAreWrittenAndLoadedBack()
+        {
+            using (new TestFolder())
+            {
+                SettingsStore.Update(s => { s.LogLevel = 2; s.Language = "quiet"; s.ShowNotifications = true; });
+                SettingsStore.ExcludeFiles(new[] { "a", "b" });
+                SettingsStore.ExcludeFiles(new[] { "B", "c" });
+
+                AppSettings loaded = SettingsStore.Load();
+                Assert.Equal(2, loaded.LogLevel);
+                Assert.Equal("quiet", loaded.Language);
+                Assert.True(loaded.ShowNotifications);
+                Assert.False(loaded.Enabled);
+                Assert.Equal("a,b,c", loaded.ExcludedFiles);
+                Assert.True(loaded.LastRunTicks > 0);
+                Assert.True(File.Exists(StorageLocation.ResolvePath("settings.ini")));
+            }
+        }
+
+        [Fact]
+        public void AnExportedConfigurationIsImportedAndApplied()
+        {
+            using (var folder = new TestFolder())
+                WithKeys(() =>
+                {
+                    List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                    ComponentStatus gameMode = Find(tweaks, Resources2.Strings.Tj());
+                    gameMode.onInstall();
+                    gameMode.Refresh();
+                    SettingsStore.Update(s => { s.ShowNotifications = true; s.Language = "quiet"; });
+                    string file = Path.Combine(folder.Path, "zenith-config.json");
+                    File.WriteAllText(file, ConfigExporter.A(tweaks, SettingsStore.Load()));
+
+                    gameMode.onRemove();
+                    SettingsStore.Update(s => { s.ShowNotifications = false; s.Language = "gaming"; });
+                    BoostController boost = NewBoost();
+
+                    Tuple<int, int, string> result = ConfigExporter.A(file, tweaks, boost);
+                    Assert.Equal(1, result.Item1);
+                    Assert.Equal(0, result.Item2);
+                    Assert.True(gameMode.IsReady);
+                    Assert.True(SettingsStore.Load().ShowNotifications);
+                    Assert.Equal("quiet", SettingsStore.Load().Language);
+                    Assert.True(boost.LimitBackgroundHogs);
+                    gameMode.onRemove();
+
+                    Assert.Equal(0, ConfigExporter.A("{\"tweaks\": []}", tweaks, boost).Item1);
+                });
+        }
+
+        [Fact]
+        public void QuietAndGamingModesSetTheBoostAndAreRemembered()
+        {
+            using (new TestFolder())
+            {
+                BoostController boost = NewBoost();
+                ConfigExporter.A("quiet", new SystemProfile(), boost);
+                Assert.False(boost.AutoBoostOnGame);
+                Assert.False(boost.LimitBackgroundHogs);
+                Assert.Equal("quiet", SettingsStore.Load().Language);
+
+                ConfigExporter.A("gaming", new SystemProfile(), boost);
+                Assert.True(boost.AutoBoostOnGame && boost.LockTimer && boost.LimitBackgroundHogs);
+                Assert.Equal("gaming", SettingsStore.Load().Language);
+                Assert.True(SettingsStore.Load().ShowNotifications);
+            }
+        }
+    }
+}
