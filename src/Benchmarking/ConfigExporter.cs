@@ -103,11 +103,11 @@ namespace Benchmarking
             return Tuple.Create(applied, failed, applied + " tweak" + (applied == 1 ? "" : "s") + " applied from the configuration" + (failed > 0 ? ", " + failed + " failed" : "") + "; settings loaded.");
         }
 
-        // The Gaming ("gaming") and Quiet ("quiet") modes: the boost's options and the power plan for each, kept in the
+        // The Gaming (Strings.JQ) and Quiet (Strings.iz) modes: the boost's options and the power plan for each, kept in the
         // settings with the mode's name. Returns the message to show.
         public static string A(string name, SystemProfile profile, BoostController boost)
         {
-            bool gaming = !string.Equals(name, "quiet", StringComparison.OrdinalIgnoreCase);
+            bool gaming = !string.Equals(name, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
             boost.AutoBoostOnGame = gaming;
             boost.LockTimer = gaming;
             boost.AutoPurgeStandby = gaming;
@@ -126,7 +126,7 @@ namespace Benchmarking
                     && BenchmarkStore.GetSummary().Item1.Length > 0;
             SettingsStore.Update(settings =>
             {
-                settings.Language = gaming ? "gaming" : "quiet";
+                settings.Language = gaming ? Resources2.Strings.JQ() : Resources2.Strings.iz();
                 settings.ShowNotifications = boost.LimitBackgroundHogs;
                 settings.AllowPrerelease = boost.PinGameCores;
                 settings.Verbose = boost.GameLaunchCleaner;

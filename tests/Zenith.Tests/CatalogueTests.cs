@@ -46,7 +46,7 @@ namespace Zenith.Tests
                 WithKeys(() =>
                 {
                     ComponentStatus gameMode = Find(BenchmarkStore.A(new SystemProfile()), Resources2.Strings.Tj());
-                    Assert.Equal("Windows", gameMode.Location);
+                    Assert.Equal(Resources2.Strings.dB(), gameMode.Location);
                     Assert.False(gameMode.IsReady);
 
                     S on = A.Run(gameMode);

@@ -23,8 +23,8 @@ namespace App.Data
         // The games found, for the tweaks made per game.
         public static List<ScanResult> cky = new List<ScanResult>();
 
-        // Categories, as the window's tabs and filters name them (Strings o, bD, bd, bE, dB, ss).
-        private const string Cpu = "CPU", Gpu = "GPU", RamSsd = "RAM/SSD", InputAudio = "Input/Audio", Windows = "Windows", Network = "Network";
+        // Categories, as the window's tabs and filters name them.
+        private static readonly string Cpu = Resources2.Strings.o(), Gpu = Resources2.Strings.bD(), RamSsd = Resources2.Strings.bd(), InputAudio = Resources2.Strings.bE(), Windows = Resources2.Strings.dB(), Network = Resources2.Strings.ss();
 
         private const string SystemProfileKey = "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Multimedia\\SystemProfile";
         private const string GpuPreferenceKey = "HKCU\\Software\\Microsoft\\DirectX\\UserGpuPreferences";
@@ -79,7 +79,7 @@ namespace App.Data
                     () => ProcessRunner.RunProcess("bcdedit", "/deletevalue disabledynamictick", 8000)),
 
                 // GPU
-                Tweak(Resources2.Strings.DriverTweakName(), Gpu, "GPU driver power tweaks", "Keeps the graphics driver at full clocks while a game runs and turns on MSI interrupts for the GPU.", RowKind.Medium, Kind.Recommended | Kind.Reboot, dedicatedGpu, null,
+                Tweak(Resources2.Strings.JM(), Gpu, "GPU driver power tweaks", "Keeps the graphics driver at full clocks while a game runs and turns on MSI interrupts for the GPU.", RowKind.Medium, Kind.Recommended | Kind.Reboot, dedicatedGpu, null,
                     () => DriverTweakGpus(profile).Any() && DriverTweakGpus(profile).All(g => KeyValueStore.FindKeys("reg|" + g.Driver + "|").Any()),
                     () => SystemTweaks.ApplyGpuDriverTweaks(profile),
                     () =>
@@ -88,7 +88,7 @@ namespace App.Data
                             foreach (string key in KeyValueStore.FindKeys("reg|" + gpu.Driver + "|").Concat(KeyValueStore.FindKeys("reg|HKLM\\SYSTEM\\CurrentControlSet\\Enum\\" + gpu.Description + "\\")))
                                 RegistryHelper.RestoreEntry(key);
                     }),
-                Tweak(Resources2.Strings.DriverProfileTweakName(), Gpu, "NVIDIA driver profile", "Sets the NVIDIA driver's global profile for games: low latency, maximum performance power, no V-Sync forced.", RowKind.Low, Kind.Recommended, profile.Gpus.Any(g => g.IsNvidia),
+                Tweak(Resources2.Strings.Jm(), Gpu, "NVIDIA driver profile", "Sets the NVIDIA driver's global profile for games: low latency, maximum performance power, no V-Sync forced.", RowKind.Low, Kind.Recommended, profile.Gpus.Any(g => g.IsNvidia),
                     DriverSettings.IsSupported, DriverSettings.AreSettingsApplied, DriverSettings.ApplySettings, DriverSettings.SyncSettings),
                 RegistryTweak(Resources2.Strings.rA(), Gpu, "Hardware-accelerated GPU scheduling", "Lets " + (mainGpu.Name.Length > 0 ? mainGpu.Name : "the GPU") + " schedule its own frames, which lowers the latency between CPU and GPU.", RowKind.Low, Kind.Recommended | Kind.Reboot, dedicatedGpu,
                     Dword("HKLM\\SYSTEM\\CurrentControlSet\\Control\\GraphicsDrivers", "HwSchMode", 2)),
@@ -102,7 +102,7 @@ namespace App.Data
                     () => GameFiles().All(file => string.Equals(RegistryHelper.ReadString(GpuPreferenceKey, file), "GpuPreference=2;", StringComparison.OrdinalIgnoreCase)),
                     () => { foreach (string file in GameFiles()) RegistryHelper.WriteValueWithBackup(GpuPreferenceKey, file, "GpuPreference=2;", RegistryValueKind.String); },
                     () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|")) RegistryHelper.RestoreEntry(key); }),
-                Tweak("shader_cache", Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
+                Tweak(Resources2.Strings.Ji(), Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
                     () => { string game; return !SystemTweaks.TryFindRecentBackup(cky, out game); },
                     SystemTweaks.CleanTempFiles, null),
 
