@@ -1,0 +1,15 @@
+namespace Acceleration
+{
+    /// <summary>One app whose hardware acceleration AccelerationSwitcher can switch off and back on.</summary>
+    public class UpdateInfo2
+    {
+        public string Key;
+        public string DisplayName;
+        public string DownloadUrl;  // the group the app is listed under
+        public string Checksum;     // the process name of the app
+        public string Notes;
+        public bool IsEnabled;
+        public bool IsDefault;      // acceleration is already off
+        public bool IsRequired;     // the app is running now
+    }
+}
