@@ -4,7 +4,6 @@ namespace Resources2
     public static partial class Strings
     {
         // Shared bits
-        public static string DefaultText() { return ""; }
         public static string KeySeparator() { return "|"; }
         public static string TrueText() { return "true"; }
         public static string FalseText() { return "false"; }
