@@ -22,8 +22,8 @@ namespace Resources2
         public static string StartupBackupPrefix() { return "hwa_run|"; } // KeyValueStore: prefix + key + "|" + run key + "|" + value name
 
         // Log and result texts
-        public static string ClosedProcessesPrefix() { return "Hardware acceleration: closed "; }
-        public static string ClosedProcessesSuffix() { return " background app process(es) so their new settings load on the next start"; }
+        public static string ClosedProcessesPrefix() { return "Closed "; }
+        public static string ClosedProcessesSuffix() { return " background app process(es) that use the GPU"; }
         public static string RestoredAppsPrefix() { return "Hardware acceleration: switched it off again for "; }
         public static string RestoredAppsSuffix() { return " app(s) that had turned it back on"; }
         public static string DisabledText() { return "Hardware acceleration off"; }
