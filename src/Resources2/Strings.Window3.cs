@@ -167,8 +167,8 @@ namespace Resources2
         public static string BenchDoneSuffix() { return ""; }
         public static string InstallFoundPrefix() { return "Install found ("; }
         public static string HiddenCategory() { return "Hidden"; }
-        public static string DriverTweakName() { return "gpu_driver_tweaks"; }
-        public static string DriverProfileTweakName() { return "nvidia_profile"; }
+        public static string DriverTweakName() { return "GPU driver power tweaks"; } // the catalogue names this tweak JM()
+        public static string DriverProfileTweakName() { return "NVIDIA driver profile"; } // the catalogue names this tweak Jm()
         public static string UpdatesFoundSuffix() { return " updates"; }
         public static string NoUpdatesFound() { return "Everything is up to date."; }
         public static string UpdatesInstalledPrefix() { return "Installed "; }
