@@ -104,7 +104,7 @@ namespace Zenith
 
             if (HomeHwAlertBanner != null && HomeHwAlertTitle != null && HomeHwAlertTxt != null)
             {
-                var crit = hwAudit?.dwi.FirstOrDefault(h => h.Severity == "critical");
+                var crit = hwAudit?.Findings.FirstOrDefault(h => h.Severity == "Critical");
                 if (crit != null)
                 {
                     HomeHwAlertTitle.Text = crit.Location + " — " + crit.Category + " not in High Performance";
@@ -157,7 +157,7 @@ namespace Zenith
             if (HwAuditPanel == null) return;
             HwAuditPanel.Children.Clear();
 
-            if (hwAudit == null || hwAudit.dwi.Count == 0)
+            if (hwAudit == null || hwAudit.Findings.Count == 0)
             {
                 var empty = new TextBlock
                 {
@@ -175,20 +175,20 @@ namespace Zenith
                 int bad = hwAudit.CriticalCount + hwAudit.WarnCount;
                 if (bad == 0)
                 {
-                    HwAuditSummaryTxt.Text = "✓ " + hwAudit.dwi.Count + " OS power settings verified";
+                    HwAuditSummaryTxt.Text = "✓ " + hwAudit.Findings.Count + " OS power settings verified";
                     HwAuditSummaryTxt.Foreground = (Brush)CreateBrush("GreenBrush");
                 }
                 else
                 {
-                    HwAuditSummaryTxt.Text = bad + " OS setting(s) need attention (" + hwAudit.dwi.Count + " checked)";
+                    HwAuditSummaryTxt.Text = bad + " OS setting(s) need attention (" + hwAudit.Findings.Count + " checked)";
                     HwAuditSummaryTxt.Foreground = (Brush)CreateBrush(hwAudit.CriticalCount > 0 ? "CriticalBrush" : "WarnBrush");
                 }
             }
 
-            for (int i = 0; i < hwAudit.dwi.Count; i++)
+            for (int i = 0; i < hwAudit.Findings.Count; i++)
             {
-                var item = hwAudit.dwi[i];
-                bool last = i == hwAudit.dwi.Count - 1;
+                var item = hwAudit.Findings[i];
+                bool last = i == hwAudit.Findings.Count - 1;
 
                 var row = new Border
                 {
@@ -201,8 +201,8 @@ namespace Zenith
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-                string badgeTxt = item.Severity == "critical" ? "GAP" : item.Severity == "warn" ? "REVIEW" : "OK";
-                string badgeCol = item.Severity == "critical" ? "CriticalBrush" : item.Severity == "warn" ? "WarnBrush" : "GreenBrush";
+                string badgeTxt = item.Severity == "Critical" ? "GAP" : item.Severity == "Warning" ? "REVIEW" : "OK";
+                string badgeCol = item.Severity == "Critical" ? "CriticalBrush" : item.Severity == "Warning" ? "WarnBrush" : "GreenBrush";
                 var badge = CreateBadge(item.Severity, badgeTxt, badgeCol, 0);
                 badge.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                 badge.VerticalAlignment = System.Windows.VerticalAlignment.Top;

@@ -790,7 +790,7 @@ namespace Zenith
                 ReportOptions bd = Option;
                 System.Nullable<bool> bc = CheckBox.IsChecked;
                 bd.ScanMemory = bc.GetValueOrDefault() && bc.HasValue;
-                EntryStore.LoadEntries(Owner.gameProfiles);
+                EntryStore.SaveEntries(Owner.gameProfiles);
                 Owner.RebuildGameProfileList();
                 Owner.ShowToast((Option.ScanMemory ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.Headline, false);
             }
@@ -807,7 +807,7 @@ namespace Zenith
                 System.Action<bool> bd = Callback;
                 System.Nullable<bool> bc = CheckBox.IsChecked;
                 bd.Invoke(bc.GetValueOrDefault() && bc.HasValue);
-                EntryStore.LoadEntries(Owner.gameProfiles);
+                EntryStore.SaveEntries(Owner.gameProfiles);
             }
         }
 

@@ -68,8 +68,8 @@ namespace Zenith
                 ShowToast(L.Get("applist_none_checked"), false);
                 return;
             }
-            long totalStorage = selected.Sum(a => a.diEstimatedMB);
-            List<string> namePool = selected.Take(10).Select(a => a.diName).ToList();
+            long totalStorage = selected.Sum(a => a.StartedTicks);
+            List<string> namePool = selected.Take(10).Select(a => a.FirstAltLabel).ToList();
             if (selected.Count > 10) namePool.Add(L.Get("applist_confirm_more", selected.Count - 10));
             MessageBoxResult appConfirm = MessageBox.Show(
                 L.Get("applist_bench_confirm_body",

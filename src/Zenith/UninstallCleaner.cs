@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using App.Data;
+using Microsoft.Win32;
+
+namespace Zenith
+{
+    /// <summary>
+    /// An installed program as the Uninstall registry keys list it. FirstAltLabel = name, SecondAltLabel = publisher,
+    /// SecondLabel = version, ThirdLabel = install folder, SixthAltLabel = removal rating ("High" bloat/trialware, "Medium"
+    /// vendor utility, "Low" ordinary app, "System" driver/runtime), StartedTicks = size in bytes, IsVerified = the vendor's
+    /// uninstaller is registered, IsLocked = left to manual review (system part or no uninstaller), IsHidden = chosen for removal.
+    /// </summary>
+    public class ReportInfo
+    {
+        public string FirstAltLabel, SecondAltLabel, SecondLabel, ThirdLabel, SixthAltLabel;
+        public long StartedTicks;
+        public bool IsVerified, IsLocked, IsHidden;
+        public string RegistryPath, UninstallCommand, QuietUninstallCommand, InstallLocation;
+    }
+
+    /// <summary>
+    /// What an uninstall run did: FirstCount apps removed of the SecondCount chosen, ThirdCount failed; ThirdTotal leftover files
+    /// and folders deleted, FirstTotal leftover registry keys deleted, ElapsedTicks bytes freed.
+    /// </summary>
+    public class MetricsSnapshot
+    {
+        public int FirstCount, SecondCount, ThirdCount, FirstTotal, ThirdTotal;
+        public long ElapsedTicks;
+    }
+
+    /// <summary>Lists the programs Windows can uninstall and removes the chosen ones with their vendor uninstaller, then the leftovers.</summary>
+    public static class UninstallCleaner
+    {
+        private static readonly string[] UninstallRoots =
+        {
+            @"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
+            @"HKLM\SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall",
+            @"HKCU\Software\Microsoft\Windows\CurrentVersion\Uninstall"
+        };
+
+        private static readonly Regex SystemPattern = new Regex(
+            @"Visual C\+\+|\.NET (Framework|Runtime|Desktop Runtime)|Redistributable|DirectX|WebView2|Microsoft Edge|Windows (SDK|Driver|Software Development)|Update Health|" +
+            @"Driver|Chipset|PhysX|Graphics|Realtek|Intel\(R\)|AMD Software|Radeon|NVIDIA|Microsoft Update|Windows PC Health",
+            RegexOptions.IgnoreCase);
+
+        private static readonly Regex BloatPattern = new Regex(
+            @"McAfee|Norton|Avast|AVG |WildTangent|Candy Crush|Booking\.com|ExpressVPN|Toolbar|Driver Booster|Driver Easy|DriverPack|Advanced SystemCare|" +
+            @"Reimage|Restoro|Segurazo|Web Companion|OneLaunch|Wave Browser|Shift Browser|ByteFence|PC App Store|Trial|WinZip|Dropbox Promotion",
+            RegexOptions.IgnoreCase);
+
+        private static readonly Regex UtilityPattern = new Regex(
+            @"Armoury Crate|MyASUS|ASUS (GPU Tweak|AI Suite)|Dragon Center|MSI Center|Lenovo Vantage|HP (Support|Sure|Wolf|Documentation)|Dell (SupportAssist|Update|Digital Delivery)|" +
+            @"Acer (Care|Jumpstart)|Omen Gaming Hub|iCUE|Razer (Synapse|Cortex)|Logitech G HUB|Aura|RGB Fusion|Mystic Light|Game Booster|Cortex|Overwolf",
+            RegexOptions.IgnoreCase);
+
+        public static List<ReportInfo> GetInstalledApps()
+        {
+            var apps = new List<ReportInfo>();
+            foreach (string root in UninstallRoots)
+            {
+                foreach (string sub in RegistryHelper.ListSubKeyNames(root))
+                {
+                    string path = root + "\\" + sub;
+                    string name = (RegistryHelper.ReadString(path, "DisplayName") ?? "").Trim();
+                    if (name.Length == 0 || RegistryHelper.ReadLongValue(path, "SystemComponent") == 1
+                        || !string.IsNullOrEmpty(RegistryHelper.ReadString(path, "ParentKeyName"))
+                        || Regex.IsMatch(RegistryHelper.ReadString(path, "ReleaseType") ?? "", "Update|Hotfix", RegexOptions.IgnoreCase))
+                        continue;
+                    if (apps.Any(a => string.Equals(a.FirstAltLabel, name, StringComparison.OrdinalIgnoreCase))) continue;
+
+                    string version = RegistryHelper.ReadString(path, "DisplayVersion");
+                    string location = (RegistryHelper.ReadString(path, "InstallLocation") ?? "").Trim().Trim('"');
+                    var app = new ReportInfo
+                    {
+                        FirstAltLabel = name,
+                        SecondAltLabel = (RegistryHelper.ReadString(path, "Publisher") ?? "").Trim(),
+                        SecondLabel = string.IsNullOrEmpty(version) ? "" : "v" + version.Trim(),
+                        ThirdLabel = location,
+                        StartedTicks = (RegistryHelper.ReadLongValue(path, "EstimatedSize") ?? 0L) * 1024L,
+                        RegistryPath = path,
+                        UninstallCommand = RegistryHelper.ReadString(path, "UninstallString"),
+                        QuietUninstallCommand = RegistryHelper.ReadString(path, "QuietUninstallString"),
+                        InstallLocation = location
+                    };
+                    app.IsVerified = !string.IsNullOrEmpty(app.UninstallCommand) || !string.IsNullOrEmpty(app.QuietUninstallCommand);
+                    bool bloat = BloatPattern.IsMatch(name), system = !bloat && SystemPattern.IsMatch(name);
+                    app.IsLocked = system || !app.IsVerified;
+                    app.SixthAltLabel = system ? "System" : bloat ? RowKind.High.ToString()
+                        : UtilityPattern.IsMatch(name) ? RowKind.Medium.ToString() : RowKind.Low.ToString();
+                    apps.Add(app);
+                }
+            }
+            return apps.OrderBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList();
+        }
+
+        public static MetricsSnapshot UninstallAll(List<ReportInfo> apps, Action<string, int> progress)
+        {
+            var result = new MetricsSnapshot();
+            List<ReportInfo> targets = apps.Where(a => !a.IsLocked && a.IsVerified).ToList();
+            result.SecondCount = targets.Count;
+            for (int i = 0; i < targets.Count; i++)
+            {
+                ReportInfo app = targets[i];
+                progress?.Invoke("Uninstalling " + app.FirstAltLabel + " (" + (i + 1) + "/" + targets.Count + ")…", 5 + 90 * i / targets.Count);
+                if (!RunUninstaller(app))
+                {
+                    result.ThirdCount++;
+                    Logger.Write("Uninstall failed: " + app.FirstAltLabel);
+                    continue;
+                }
+                result.FirstCount++;
+                Logger.Write("Uninstalled " + app.FirstAltLabel);
+                progress?.Invoke("Removing leftovers of " + app.FirstAltLabel + "…", 5 + 90 * (i + 1) / targets.Count);
+                CleanLeftovers(app, result);
+            }
+            progress?.Invoke("Done", 100);
+            return result;
+        }
+
+        /// <summary>Runs the vendor uninstaller (silent where the program offers it); done when its Uninstall key is gone.</summary>
+        private static bool RunUninstaller(ReportInfo app)
+        {
+            string command = !string.IsNullOrEmpty(app.QuietUninstallCommand) ? app.QuietUninstallCommand : app.UninstallCommand;
+            string file, args;
+            Match msi = Regex.Match(command, @"msiexec(\.exe)?\s+/[IX]\s*(\{[0-9A-F-]+\})", RegexOptions.IgnoreCase);
+            if (msi.Success)
+            {
+                file = "msiexec.exe";
+                args = "/x " + msi.Groups[2].Value + " /qn /norestart";
+            }
+            else if (command.StartsWith("\""))
+            {
+                int end = command.IndexOf('"', 1);
+                file = end > 0 ? command.Substring(1, end - 1) : command.Trim('"');
+                args = end > 0 ? command.Substring(end + 1).Trim() : "";
+            }
+            else
+            {
+                int exe = command.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                file = exe > 0 ? command.Substring(0, exe + 4) : command;
+                args = exe > 0 ? command.Substring(exe + 4).Trim() : "";
+            }
+            ProcessRunner.RunProcess(file, args, 900000);
+            // Many uninstallers hand over to a copy of themselves and return at once: give them a minute to finish.
+            for (int wait = 0; wait < 60 && RegistryHelper.KeyExists(app.RegistryPath); wait++)
+                Thread.Sleep(1000);
+            return !RegistryHelper.KeyExists(app.RegistryPath);
+        }
+
+        private static void CleanLeftovers(ReportInfo app, MetricsSnapshot result)
+        {
+            var folders = new List<string>();
+            if (!string.IsNullOrEmpty(app.InstallLocation) && Path.IsPathRooted(app.InstallLocation) && app.InstallLocation.Length > 3)
+                folders.Add(app.InstallLocation);
+            string name = Regex.Replace(app.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim();
+            foreach (Environment.SpecialFolder root in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolder.CommonApplicationData })
+            {
+                string baseDir = Environment.GetFolderPath(root);
+                if (!string.IsNullOrEmpty(baseDir) && name.Length > 2) folders.Add(Path.Combine(baseDir, name));
+            }
+            foreach (string folder in folders.Distinct(StringComparer.OrdinalIgnoreCase))
+            {
+                if (!Directory.Exists(folder)) continue;
+                try
+                {
+                    var files = new DirectoryInfo(folder).GetFiles("*", SearchOption.AllDirectories);
+                    long bytes = files.Sum(f => f.Length);
+                    Directory.Delete(folder, true);
+                    result.ThirdTotal += files.Length + 1;
+                    result.ElapsedTicks += bytes;
+                }
+                catch (Exception ex)
+                {
+                    Logger.Write("Leftover folder kept: " + folder + " (" + ex.Message + ")");
+                }
+            }
+            if (string.IsNullOrEmpty(app.SecondAltLabel) || name.Length <= 2) return;
+            foreach (RegistryKey hive in new[] { Registry.CurrentUser, Registry.LocalMachine })
+            {
+                string sub = @"Software\" + app.SecondAltLabel + @"\" + name;
+                try
+                {
+                    using (RegistryKey key = hive.OpenSubKey(sub))
+                        if (key == null) continue;
+                    hive.DeleteSubKeyTree(sub, false);
+                    result.FirstTotal++;
+                }
+                catch { }
+            }
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using App.Data;
+using Microsoft.Win32;
+using Xunit;
+using ScanResult = App.Data.ScanResult;
+
+namespace Zenith.Tests
+{
+    [Collection("Static")]
+    public class AuditTests
+    {
+        private const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+
+        [Fact]
+        public void InstalledAppsAreReadFromTheUninstallKeys()
+        {
+            string tag = Guid.NewGuid().ToString("N");
+            var written = new List<string>();
+            Action<string, Dictionary<string, object>> add = (name, values) =>
+            {
+                string sub = UninstallKey + @"\ZenithTest" + name + tag;
+                written.Add(sub);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(sub))
+                    foreach (var value in values) key.SetValue(value.Key, value.Value);
+            };
+            try
+            {
+                add("App", new Dictionary<string, object> { { "DisplayName", "Test Recorder " + tag }, { "Publisher", "Test Soft" }, { "DisplayVersion", "2.1" },
+                    { "EstimatedSize", 2048 }, { "InstallLocation", "\"C:\\Program Files\\Test Recorder\"" }, { "UninstallString", "\"C:\\Program Files\\Test Recorder\\uninst.exe\"" } });
+                add("Bloat", new Dictionary<string, object> { { "DisplayName", "McAfee LiveSafe " + tag }, { "UninstallString", "C:\\McAfee\\remove.exe /x" } });
+                add("Driver", new Dictionary<string, object> { { "DisplayName", "Realtek Audio Driver " + tag }, { "UninstallString", "C:\\Realtek\\setup.exe -u" } });
+                add("NoUninstaller", new Dictionary<string, object> { { "DisplayName", "Orphan Tool " + tag } });
+                add("Hidden", new Dictionary<string, object> { { "DisplayName", "Hidden Part " + tag }, { "SystemComponent", 1 }, { "UninstallString", "x.exe" } });
+                add("Update", new Dictionary<string, object> { { "DisplayName", "Update for Test Recorder " + tag }, { "ParentKeyName", "ZenithTestApp" + tag }, { "UninstallString", "x.exe" } });
+
+                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.FirstAltLabel.EndsWith(tag)).ToList();
+
+                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.FirstAltLabel.Replace(" " + tag, "")).ToArray());
+                ReportInfo app = apps.Single(a => a.FirstAltLabel.StartsWith("Test Recorder"));
+                Assert.Equal(new object[] { "Test Soft", "v2.1", "C:\\Program Files\\Test Recorder", 2048L * 1024, "Low", true, false },
+                    new object[] { app.SecondAltLabel, app.SecondLabel, app.ThirdLabel, app.StartedTicks, app.SixthAltLabel, app.IsVerified, app.IsLocked });
+                ReportInfo bloat = apps.Single(a => a.FirstAltLabel.StartsWith("McAfee"));
+                Assert.Equal("High", bloat.SixthAltLabel);
+                Assert.False(bloat.IsLocked);
+                ReportInfo driver = apps.Single(a => a.FirstAltLabel.StartsWith("Realtek"));
+                Assert.True(driver.IsLocked);
+                Assert.Equal("System", driver.SixthAltLabel);
+                // Nothing to run it with: left to manual review.
+                Assert.True(apps.Single(a => a.FirstAltLabel.StartsWith("Orphan")).IsLocked);
+            }
+            finally
+            {
+                foreach (string sub in written) Registry.CurrentUser.DeleteSubKeyTree(sub, false);
+            }
+        }
+
+        [Fact]
+        public void GameProfileIsSavedAndFoundForItsGameWhenSetToApplyAutomatically()
+        {
+            using (new TestFolder())
+            {
+                var games = new List<ScanResult> { new ScanResult { DisplayName = "VALORANT" }, new ScanResult { DisplayName = "Fortnite" } };
+                List<ReportOptions> profiles = EntryStore.LoadEntries(games);
+                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.Headline).ToArray());
+                Assert.Null(EntryStore.FindEntry(profiles, "VALORANT"));
+
+                ReportOptions valorant = profiles[0];
+                valorant.ScanMemory = true;
+                valorant.ScanStorage = false;
+                valorant.ScanSecurity = true;
+                EntryStore.SaveEntries(profiles);
+
+                List<ReportOptions> reloaded = EntryStore.LoadEntries(new List<ScanResult> { games[1] });
+                ReportOptions found = EntryStore.FindEntry(reloaded, "valorant");
+                Assert.NotNull(found);
+                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.ScanMemory, found.ScanStorage, found.ScanGpu, found.ScanNetwork, found.ScanSecurity });
+                Assert.Null(EntryStore.FindEntry(reloaded, "Fortnite"));
+            }
+        }
+
+        [Fact]
+        public void GameConfigGetsTheRecommendedSettingsAndIsRestoredByteForByte()
+        {
+            using (var folder = new TestFolder())
+            {
+                string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder.Path);
+                try
+                {
+                    string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                        "FortniteGame\\Saved\\Config\\WindowsClient\\GameUserSettings.ini".Replace('\\', Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    byte[] original = System.Text.Encoding.UTF8.GetBytes(
+                        "[/Script/FortniteGame.FortGameUserSettings]\r\nbMotionBlur=True\r\nFrameRateLimit=0.000000\r\nResolutionSizeX=1920\r\n\r\n" +
+                        "[ScalabilityGroups]\r\nsg.ShadowQuality=3\r\nsg.ViewDistanceQuality=2\r\n");
+                    File.WriteAllBytes(path, original);
+                    var profile = new SystemProfile();
+
+                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.True(config.IsEnabled);
+                    Assert.False(config.IsSilent);
+                    Assert.False(config.IsForced);
+
+                    Tuple<bool, string> applied = ProfileConfigurator.ApplyProfileSettings(config, profile, true);
+                    Assert.True(applied.Item1, applied.Item2);
+                    int cap = ProfileConfigurator.BuildRenderSettings(profile).FpsCap;
+                    string[] lines = File.ReadAllText(path).Split(new[] { "\r\n" }, StringSplitOptions.None);
+                    Assert.Equal(new[] { "[/Script/FortniteGame.FortGameUserSettings]", "bMotionBlur=False", "FrameRateLimit=" + cap + ".000000", "ResolutionSizeX=1920",
+                        "bShowGrass=False", "bUseVSync=False", "", "[ScalabilityGroups]", "sg.ShadowQuality=0", "sg.ViewDistanceQuality=2", "sg.PostProcessQuality=0", "" }, lines);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.True(config.IsSilent);
+                    Assert.True(config.IsForced);
+
+                    // A second apply must not replace the saved original with the changed file.
+                    Assert.True(ProfileConfigurator.ApplyProfileSettings(config, profile, false).Item1);
+                    Tuple<bool, string> restored = ProfileConfigurator.RestoreProfile(config);
+                    Assert.True(restored.Item1, restored.Item2);
+                    Assert.Equal(original, File.ReadAllBytes(path));
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.False(config.IsSilent);
+                    Assert.False(config.IsForced);
+                    Assert.False(ProfileConfigurator.RestoreProfile(config).Item1);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
+                }
+            }
+        }
+    }
+}
