@@ -194,9 +194,9 @@ namespace Zenith
             OptionsContext context = new OptionsContext();
             context.Window = this;
             context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
-            context.cap = SystemProfile.Collect();
-            context.Items = context.cap.GetWarnings();
-            this.Dispatcher.BeginInvoke(new Action(context.A));
+            context.Profile = SystemProfile.Collect();
+            context.Items = context.Profile.GetWarnings();
+            this.Dispatcher.BeginInvoke(new Action(context.Apply));
         }
         private void OnProgressReported(string message, int percent)
         {

@@ -31,7 +31,7 @@ namespace Zenith
 			internal void Apply()
 			{
 				Window.lastBiosFix = Options;
-				Window.systemInfo = cap;
+				Window.systemInfo = Profile;
 				Window.hwAlerts = Items;
 				if (Options.dpm)
 				{

@@ -130,5 +130,42 @@ namespace Zenith.Tests
                 }
             }
         }
+
+        [Fact]
+        public void BiosAutoFixSetsGamesToTheDedicatedGpuAndWritesTheBoardsUefiSteps()
+        {
+            using (var folder = new TestFolder())
+            {
+                var profile = new SystemProfile { GpuVendor = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, ReBarSizeBytes = 12884901888L, ReBarSizeMb = 256 });
+                profile.Gpus.Add(new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true });
+                string exe = Path.Combine(folder.Path, "Game", "game.exe");
+                var games = new List<ScanResult> { new ScanResult { DisplayName = "Game", FilePath = exe } };
+                const string preferences = @"HKCU\Software\Microsoft\DirectX\UserGpuPreferences";
+                try
+                {
+                    var steps = new List<int>();
+                    Acceleration.BiosFixResult result = Acceleration.h.A(profile, games, (text, percent) => steps.Add(percent));
+
+                    Assert.Equal("GpuPreference=2;", RegistryHelper.ReadString(preferences, exe));
+                    Assert.Contains("1 games set to run on NVIDIA GeForce RTX 4070", result.A);
+                    Assert.Equal("dedicated GPU + Resizable BAR + XMP + iGPU off", result.dpj);
+                    Assert.Equal(5, result.B.Count);
+                    Assert.Contains("Advanced › PCI Subsystem Settings › Above 4G Decoding: Enabled, Re-Size BAR Support: Auto", result.B);
+                    Assert.Contains("Ai Tweaker › Ai Overclock Tuner: XMP I", result.B);
+                    Assert.True(result.dpl && result.dpm);
+                    Assert.Equal(100, steps.Last());
+
+                    // Run again: the game is set already, and a PC with nothing to fix gets nothing to do.
+                    Assert.Empty(Acceleration.h.A(profile, games, null).A);
+                    Acceleration.BiosFixResult clean = Acceleration.h.A(new SystemProfile(), games, null);
+                    Assert.False(clean.dpl || clean.dpm);
+                }
+                finally
+                {
+                    RegistryHelper.RestoreValue(preferences, exe);
+                }
+            }
+        }
     }
 }
