@@ -104,7 +104,7 @@ namespace Zenith
 
             if (HomeHwAlertBanner != null && HomeHwAlertTitle != null && HomeHwAlertTxt != null)
             {
-                var crit = hwAudit?.Findings.FirstOrDefault(h => h.Severity == "Critical");
+                var crit = hwAudit?.Findings.FirstOrDefault(h => h.Severity == "critical");
                 if (crit != null)
                 {
                     HomeHwAlertTitle.Text = crit.Location + " — " + crit.Category + " not in High Performance";
@@ -201,8 +201,8 @@ namespace Zenith
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-                string badgeTxt = item.Severity == "Critical" ? "GAP" : item.Severity == "Warning" ? "REVIEW" : "OK";
-                string badgeCol = item.Severity == "Critical" ? "CriticalBrush" : item.Severity == "Warning" ? "WarnBrush" : "GreenBrush";
+                string badgeTxt = item.Severity == "critical" ? "GAP" : item.Severity == "warn" ? "REVIEW" : "OK";
+                string badgeCol = item.Severity == "critical" ? "CriticalBrush" : item.Severity == "warn" ? "WarnBrush" : "GreenBrush";
                 var badge = CreateBadge(item.Severity, badgeTxt, badgeCol, 0);
                 badge.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                 badge.VerticalAlignment = System.Windows.VerticalAlignment.Top;
