@@ -120,16 +120,16 @@ namespace Resources2
         public static string BeL() { return "Startup cleaned"; }
         public static string BGq() { return "Checking your licence …"; }
         public static string f() { return "The licence could not be verified."; }
-        public static string i() { return " (code "; }
-        public static string J() { return ")"; }
+        public static string i() { return "\n\nZenith restored "; } // + the settings LicenseManager.StartSession restored
+        public static string J() { return " settings to their state before Pro and will now close."; }
         public static string j() { return "Zenith licence"; }
         public static string Bel() { return "Freed "; }
         public static string BeM() { return " MB of standby memory"; }
         public static string Bem() { return "Could not free memory: run Zenith as administrator."; }
-        public static string BeN() { return "Disabled"; }
-        public static string Ben() { return "Memory compression: "; }
-        public static string Beo() { return "Memory compression is on"; }
-        public static string BeO() { return "Memory compression is off"; }
+        public static string BeN() { return "FAILED"; }
+        public static string Ben() { return "Restore point: "; }
+        public static string Beo() { return "Restore point created"; }
+        public static string BeO() { return "Could not create a restore point: is System Protection on?"; }
 
         // csharp/MainWindow.xaml.cs: network card, app list, benchmark, updates, tweak rows
         public static string NetworkCategory() { return "Network"; }
@@ -205,7 +205,7 @@ namespace Resources2
         public static string ht() { return "broadcast_seen.txt"; }
         public static string hU() { return "https://"; }
         public static string hu() { return "Opening the announcement …"; }
-        public static string p() { return "hud.flag"; }
+        public static string p() { return "hud.on"; }
         public static string hv() { return "Mini HUD on"; }
         public static string hV() { return "Mini HUD off"; }
         public static string hW() { return "Mini HUD moved to the next corner"; }

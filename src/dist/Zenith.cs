@@ -24,7 +24,7 @@ using Benchmarking;
 
 namespace Zenith
 {
-	public partial class MainWindow : Window, IComponentConnector
+	public partial class MainWindow : Window
 	{
 		private sealed partial class OptionsContext
 		{
@@ -90,7 +90,7 @@ namespace Zenith
 						}
 						if (showSnack)
 						{
-							window.ShowToast("Launcher update available! You are on v" + result.LatestVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
+							window.ShowToast("Launcher update available! You are on v" + LicenseManager.AppVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
 						}
 					}
 					else if (showSnack)
@@ -435,25 +435,9 @@ namespace Zenith
 		}
 	}
 
-	public class LicenseWindow : Window, IComponentConnector
+	public partial class LicenseWindow : Window, IComponentConnector
 	{
 		private const string DiscordInviteUrl = "https://support-chat.example/invite";
-
-		internal Border RootBorder;
-
-		internal TextBlock HwidText;
-
-		internal Button BtnCopyHwid;
-
-		internal TextBox KeyInputBox;
-
-		internal Border StatusBanner;
-
-		internal TextBlock StatusText;
-
-		internal Button BtnActivate;
-
-		private bool _contentLoaded;
 
 		public bool ActivatedOk
 		{
@@ -598,231 +582,5 @@ namespace Zenith
 			base.DialogResult = false;
 			Close();
 		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (!_contentLoaded)
-			{
-				_contentLoaded = true;
-				Uri resourceLocator = new Uri("/Zenith;v2.2.7;Component/ui/license.xaml", UriKind.Relative);
-				Application.LoadComponent(this, resourceLocator);
-			}
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[DebuggerNonUserCode]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				RootBorder = (Border)target;
-				break;
-			case 2:
-				((ButtonBase)target).Click += CloseWindow_Click;
-				break;
-			case 3:
-				HwidText = (TextBlock)target;
-				break;
-			case 4:
-				BtnCopyHwid = (Button)target;
-				BtnCopyHwid.Click += CopyHwid_Click;
-				break;
-			case 5:
-				KeyInputBox = (TextBox)target;
-				KeyInputBox.KeyDown += KeyInputBox_KeyDown;
-				break;
-			case 6:
-				StatusBanner = (Border)target;
-				break;
-			case 7:
-				StatusText = (TextBlock)target;
-				break;
-			case 8:
-				((ButtonBase)target).Click += PasteFromClipboard_Click;
-				break;
-			case 9:
-				((ButtonBase)target).Click += DiscordLink_Click;
-				break;
-			case 10:
-				BtnActivate = (Button)target;
-				BtnActivate.Click += Activate_Click;
-				break;
-			case 11:
-				((ButtonBase)target).Click += CloseWindow_Click;
-				break;
-			default:
-				_contentLoaded = true;
-				break;
-			}
-		}
-	}
-}
-namespace App.Data
-{
-	public class LicenseCheckResult
-	{
-		public bool Responded;
-
-		public bool Flag;
-
-		public bool Valid = true;
-
-		public string PlanName = "Free Basic license";
-
-		public string Message = "";
-
-		public string Detail = "";
-
-		public string Note = "";
-
-		public string Reference = "";
-	}
-	public class CloudPayloadBuilder
-	{
-		public string CpuName = "";
-
-		public string GpuName = "";
-
-		public string RamText = "";
-
-		public string GpuPowerText = "";
-
-		public string BoardText = "";
-
-		public string TweakRatio = "";
-
-		public string GpuVendor = "";
-
-		public string CapStatus = "";
-
-		public string GpuOcText = "";
-
-		public string ReBarText = "";
-
-		public string RamSpeedText = "";
-
-		public string MissingTweaks = "";
-
-		public static CloudPayloadBuilder Build(SystemProfile sys, List<ComponentStatus> tweaks, string ldcCapStatus = "")
-		{
-			if (sys == null)
-			{
-				return null;
-			}
-			CloudPayloadBuilder obj = new CloudPayloadBuilder
-			{
-				CpuName = (sys.CpuName ?? "").Trim()
-			};
-			GpuInfo mainGpu = sys.MainGpu;
-			obj.GpuName = ((mainGpu != null) ? (mainGpu.Name ?? "").Trim() : "");
-			obj.GpuVendor = ((mainGpu != null) ? (mainGpu.Vendor ?? "").Trim() : "");
-			obj.CapStatus = (ldcCapStatus ?? "").Trim();
-			obj.GpuOcText = ((sys.GpuVendor ?? "") + " OC: " + (sys.GpuModel ?? "")).Trim();
-			if (mainGpu != null && mainGpu.ReBarSupported)
-			{
-				obj.ReBarText = (mainGpu.ReBarEnabled ? ("| ReBAR ON (" + mainGpu.ReBarSizeMb + " MB)") : ("| ReBAR OFF (" + mainGpu.ReBarSizeMb + " MB)"));
-			}
-			string text = SystemProfile.FormatGb(sys.TotalRamBytes, 0);
-			obj.RamText = ((sys.RamConfiguredMhz > 0) ? (text + " x" + sys.RamConfiguredMhz + " MHz") : text);
-			obj.RamSpeedText = ((sys.RamRatedMhz > 0) ? (sys.RamRatedMhz + " MHz " + ((sys.RamGeneration > 0) ? ("| " + sys.RamGeneration) : "")) : "");
-			if (mainGpu != null && mainGpu.BusWidth > 0 && mainGpu.ClockMhz > 0)
-			{
-				obj.GpuPowerText = string.Concat(mainGpu.BusWidth, "W / ", mainGpu.ClockMhz, (mainGpu.VramSizeMb > 0) ? (" Max: " + mainGpu.VramSizeMb + "W") : "");
-			}
-			obj.BoardText = (sys.BoardModel ?? "").Trim() + ((sys.BoardInstanceId > 0) ? (" [DPC: " + sys.BoardInstanceId + " us]") : "");
-			if (tweaks != null && tweaks.Count > 0)
-			{
-				int num = 0;
-				int num2 = 0;
-				List<string> list = new List<string>();
-				foreach (ComponentStatus tweak in tweaks)
-				{
-					if (tweak == null || !tweak.IsDetected)
-					{
-						continue;
-					}
-					num2++;
-					if (tweak.IsReady)
-					{
-						num++;
-					}
-					else if (tweak.IsVisible)
-					{
-						list.Add(tweak.Name);
-					}
-				}
-				obj.TweakRatio = num + "/" + num2;
-				obj.MissingTweaks = ((list.Count > 0) ? string.Join(", ", list.Take(16).ToArray()) : "none");
-			}
-			return obj;
-		}
-	}
-	public class ActivationFilter
-	{
-		public double Metric1;
-
-		public double Metric2;
-
-		public double Metric3;
-
-		public double Metric4;
-
-		public double Metric5;
-
-		public double Metric6;
-
-		public double Metric7;
-
-		public double Metric8;
-
-		public double Metric9;
-
-		public double Metric10;
-
-		public int Count1;
-
-		public int Count2;
-
-		public int Count3;
-
-		public int Count4;
-
-		public int Count5;
-
-		public double Metric11;
-
-		public double Metric12;
-
-		public double Metric13;
-
-		public double Metric14;
-
-		public int Count6;
-
-		public int Count7;
-
-		public bool Flag;
-
-		public double Metric15;
-
-		public double Metric16;
-
-		public double Metric17;
-
-		public double Metric18;
-
-		public string Text1 = "";
-
-		public string Text2 = "";
-
-		public string Text3 = "";
-
-		public string Text4 = "";
-
-		public List<global::Acceleration.ProcessUsage> Processes = new List<global::Acceleration.ProcessUsage>();
 	}
 }
