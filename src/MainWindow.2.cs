@@ -236,7 +236,7 @@ namespace Zenith
         private void RenderOcGuidePanel()
         {
             if (OcGuidePanel == null || systemInfo == null) return;
-            if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
+            if (ocGuideReport == null) ocGuideReport = global::Benchmarking.ReportBuilder.BuildReport(systemInfo, hwAudit);
 
             if (OcGuideHeaderSub != null) OcGuideHeaderSub.Text = "Match your AsRock BIOS to SO7F87P_Pro.bin (" + ocGuideReport.dxi;
 
@@ -351,7 +351,7 @@ namespace Zenith
         private void CopyOcGuideReport(object s, RoutedEventArgs e)
         {
             if (systemInfo == null) return;
-            if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
+            if (ocGuideReport == null) ocGuideReport = global::Benchmarking.ReportBuilder.BuildReport(systemInfo, hwAudit);
             try
             {
                 System.Windows.Clipboard.SetText(ocGuideReport.a);
