@@ -368,7 +368,7 @@ namespace Zenith
 
         private void ApplyVrrCap(AppSettings settings)
         {
-            settings.Silent = applyVrrCapInConfigs;
+            settings.ApplyVrrCapInConfigs = applyVrrCapInConfigs;
         }
 
         private void RunProbeAsync(object state)

@@ -167,5 +167,37 @@ namespace Zenith.Tests
                 }
             }
         }
+
+        [Fact]
+        public void StutterScanFindsWhatTheTweaksBoostAndProfileLeaveOpenAndFixesIt()
+        {
+            using (new TestFolder())
+            {
+                bool timerSet = false;
+                var tweaks = new List<ComponentStatus>
+                {
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true },
+                    new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
+                    new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
+                    new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
+                };
+                foreach (ComponentStatus tweak in tweaks) tweak.Refresh();
+                // The constructor ends in a Windows call: its settings are set by then.
+                var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
+                try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (System.Reflection.TargetInvocationException) { }
+                boost.LockTimer = false;
+                var profile = new SystemProfile { RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+
+                Acceleration.MetricsHistory scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
+
+                Assert.Equal(new[] { "Precise timer for games", "Timer lock off", "RAM below its rated speed" }, scan.Items.Select(f => f.ProfileId).ToArray());
+                Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+                Assert.Equal(new[] { true, true, false }, scan.Items.Select(f => Acceleration.ReportBuilder.TryApplyFix(f, profile, tweaks, boost)).ToArray());
+                Assert.True(timerSet && tweaks[0].IsReady && boost.LockTimer);
+
+                scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
+                Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+            }
+        }
     }
 }
