@@ -199,5 +199,33 @@ namespace Zenith.Tests
                 Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
             }
         }
+
+        [Fact]
+        public void CopiedReportHoldsWhatItWasGiven()
+        {
+            var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 34359738368L, RamConfiguredMhz = 4800, RamRatedMhz = 6000, BoardModel = "B650 AORUS ELITE" };
+            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = "31.0.24027" });
+            var tweaks = new List<ComponentStatus>
+            {
+                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Location = "Windows", IsReady = true },
+                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Location = "GPU" }
+            };
+            var audit = new Acceleration.ReportSummary();
+            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
+            var apps = new List<Acceleration.UpdateInfo2> { new Acceleration.UpdateInfo2 { DisplayName = "Discord", IsDefault = true } };
+            var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
+            dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
+
+            string text = ReportBuilder2.Build(profile, tweaks, audit, apps, dpc);
+
+            foreach (string expected in new[] { "CPU: AMD Ryzen 7 7800X3D (8 cores / 16 threads)", "GPU: AMD Radeon RX 7800 XT · driver 31.0.24027", "32 GB", "4800 MT/s (rated 6000)",
+                "B650 AORUS ELITE", "1 of 2 applied", "pending: Multiplane overlay off [GPU]", "1 critical, 0 warnings",
+                "PCI Express › Link State Power Management: AC value 2 — Set it to Off", "Discord: off", "median 38 µs · p99 412 µs · max 1890 µs · 3 spikes in 60 s",
+                "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800" })
+                Assert.Contains(expected, text);
+            Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
+            Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
+                ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+        }
     }
 }
