@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using App.Data;
+using Microsoft.Win32;
+using Xunit;
+using ScanResult = App.Data.ScanResult;
+
+namespace Zenith.Tests
+{
+    [Collection("Static")]
+    public class AuditTests
+    {
+        private const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+
+        [Fact]
+        public void InstalledAppsAreReadFromTheUninstallKeys()
+        {
+            string tag = Guid.NewGuid().ToString("N");
+            var written = new List<string>();
+            Action<string, Dictionary<string, object>> add = (name, values) =>
+            {
+                string sub = UninstallKey + @"\ZenithTest" + name + tag;
+                written.Add(sub);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(sub))
+                    foreach (var value in values) key.SetValue(value.Key, value.Value);
+            };
+            try
+            {
+                add("App", new Dictionary<string, object> { { "DisplayName", "Test Recorder " + tag }, { "Publisher", "Test Soft" }, { "DisplayVersion", "2.1" },
+                    { "EstimatedSize", 2048 }, { "InstallLocation", "\"C:\\Program Files\\Test Recorder\"" }, { "UninstallString", "\"C:\\Program Files\\Test Recorder\\uninst.exe\"" } });
+                add("Bloat", new Dictionary<string, object> { { "DisplayName", "McAfee LiveSafe " + tag }, { "UninstallString", "C:\\McAfee\\remove.exe /x" } });
+                add("Driver", new Dictionary<string, object> { { "DisplayName", "Realtek Audio Driver " + tag }, { "UninstallString", "C:\\Realtek\\setup.exe -u" } });
+                add("NoUninstaller", new Dictionary<string, object> { { "DisplayName", "Orphan Tool " + tag } });
+                add("Hidden", new Dictionary<string, object> { { "DisplayName", "Hidden Part " + tag }, { "SystemComponent", 1 }, { "UninstallString", "x.exe" } });
+                add("Update", new Dictionary<string, object> { { "DisplayName", "Update for Test Recorder " + tag }, { "ParentKeyName", "ZenithTestApp" + tag }, { "UninstallString", "x.exe" } });
+
+                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.FirstAltLabel.EndsWith(tag)).ToList();
+
+                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.FirstAltLabel.Replace(" " + tag, "")).ToArray());
+                ReportInfo app = apps.Single(a => a.FirstAltLabel.StartsWith("Test Recorder"));
+                Assert.Equal(new object[] { "Test Soft", "v2.1", "C:\\Program Files\\Test Recorder", 2048L * 1024, "Low", true, false },
+                    new object[] { app.SecondAltLabel, app.SecondLabel, app.ThirdLabel, app.StartedTicks, app.SixthAltLabel, app.IsVerified, app.IsLocked });
+                ReportInfo bloat = apps.Single(a => a.FirstAltLabel.StartsWith("McAfee"));
+                Assert.Equal("High", bloat.SixthAltLabel);
+                Assert.False(bloat.IsLocked);
+                ReportInfo driver = apps.Single(a => a.FirstAltLabel.StartsWith("Realtek"));
+                Assert.True(driver.IsLocked);
+                Assert.Equal("System", driver.SixthAltLabel);
+                // Nothing to run it with: left to manual review.
+                Assert.True(apps.Single(a => a.FirstAltLabel.StartsWith("Orphan")).IsLocked);
+            }
+            finally
+            {
+                foreach (string sub in written) Registry.CurrentUser.DeleteSubKeyTree(sub, false);
+            }
+        }
+
+        [Fact]
+        public void GameProfileIsSavedAndFoundForItsGameWhenSetToApplyAutomatically()
+        {
+            using (new TestFolder())
+            {
+                var games = new List<ScanResult> { new ScanResult { DisplayName = "VALORANT" }, new ScanResult { DisplayName = "Fortnite" } };
+                List<ReportOptions> profiles = EntryStore.LoadEntries(games);
+                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.Headline).ToArray());
+                Assert.Null(EntryStore.FindEntry(profiles, "VALORANT"));
+
+                ReportOptions valorant = profiles[0];
+                valorant.ScanMemory = true;
+                valorant.ScanStorage = false;
+                valorant.ScanSecurity = true;
+                EntryStore.SaveEntries(profiles);
+
+                List<ReportOptions> reloaded = EntryStore.LoadEntries(new List<ScanResult> { games[1] });
+                ReportOptions found = EntryStore.FindEntry(reloaded, "valorant");
+                Assert.NotNull(found);
+                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.ScanMemory, found.ScanStorage, found.ScanGpu, found.ScanNetwork, found.ScanSecurity });
+                Assert.Null(EntryStore.FindEntry(reloaded, "Fortnite"));
+            }
+        }
+
+        [Fact]
+        public void GameConfigGetsTheRecommendedSettingsAndIsRestoredByteForByte()
+        {
+            using (var folder = new TestFolder())
+            {
+                string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder.Path);
+                try
+                {
+                    string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                        "FortniteGame\\Saved\\Config\\WindowsClient\\GameUserSettings.ini".Replace('\\', Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    byte[] original = System.Text.Encoding.UTF8.GetBytes(
+                        "[/Script/FortniteGame.FortGameUserSettings]\r\nbMotionBlur=True\r\nFrameRateLimit=0.000000\r\nResolutionSizeX=1920\r\n\r\n" +
+                        "[ScalabilityGroups]\r\nsg.ShadowQuality=3\r\nsg.ViewDistanceQuality=2\r\n");
+                    File.WriteAllBytes(path, original);
+                    var profile = new SystemProfile();
+
+                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.True(config.IsEnabled);
+                    Assert.False(config.IsSilent);
+                    Assert.False(config.IsForced);
+
+                    Tuple<bool, string> applied = ProfileConfigurator.ApplyProfileSettings(config, profile, true);
+                    Assert.True(applied.Item1, applied.Item2);
+                    int cap = ProfileConfigurator.BuildRenderSettings(profile).FpsCap;
+                    string[] lines = File.ReadAllText(path).Split(new[] { "\r\n" }, StringSplitOptions.None);
+                    Assert.Equal(new[] { "[/Script/FortniteGame.FortGameUserSettings]", "bMotionBlur=False", "FrameRateLimit=" + cap + ".000000", "ResolutionSizeX=1920",
+                        "bShowGrass=False", "bUseVSync=False", "", "[ScalabilityGroups]", "sg.ShadowQuality=0", "sg.ViewDistanceQuality=2", "sg.PostProcessQuality=0", "" }, lines);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.True(config.IsSilent);
+                    Assert.True(config.IsForced);
+
+                    // A second apply must not replace the saved original with the changed file.
+                    Assert.True(ProfileConfigurator.ApplyProfileSettings(config, profile, false).Item1);
+                    Tuple<bool, string> restored = ProfileConfigurator.RestoreProfile(config);
+                    Assert.True(restored.Item1, restored.Item2);
+                    Assert.Equal(original, File.ReadAllBytes(path));
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
+                    Assert.False(config.IsSilent);
+                    Assert.False(config.IsForced);
+                    Assert.False(ProfileConfigurator.RestoreProfile(config).Item1);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
+                }
+            }
+        }
+
+        [Fact]
+        public void BiosAutoFixSetsGamesToTheDedicatedGpuAndWritesTheBoardsUefiSteps()
+        {
+            using (var folder = new TestFolder())
+            {
+                var profile = new SystemProfile { GpuVendor = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, ReBarSizeBytes = 12884901888L, ReBarSizeMb = 256 });
+                profile.Gpus.Add(new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true });
+                string exe = Path.Combine(folder.Path, "Game", "game.exe");
+                var games = new List<ScanResult> { new ScanResult { DisplayName = "Game", FilePath = exe } };
+                const string preferences = @"HKCU\Software\Microsoft\DirectX\UserGpuPreferences";
+                try
+                {
+                    var steps = new List<int>();
+                    Acceleration.BiosFixResult result = Acceleration.h.A(profile, games, (text, percent) => steps.Add(percent));
+
+                    Assert.Equal("GpuPreference=2;", RegistryHelper.ReadString(preferences, exe));
+                    Assert.Contains("1 games set to run on NVIDIA GeForce RTX 4070", result.A);
+                    Assert.Equal("dedicated GPU + Resizable BAR + XMP + iGPU off", result.dpj);
+                    Assert.Equal(5, result.B.Count);
+                    Assert.Contains("Advanced › PCI Subsystem Settings › Above 4G Decoding: Enabled, Re-Size BAR Support: Auto", result.B);
+                    Assert.Contains("Ai Tweaker › Ai Overclock Tuner: XMP I", result.B);
+                    Assert.True(result.dpl && result.dpm);
+                    Assert.Equal(100, steps.Last());
+
+                    // Run again: the game is set already, and a PC with nothing to fix gets nothing to do.
+                    Assert.Empty(Acceleration.h.A(profile, games, null).A);
+                    Acceleration.BiosFixResult clean = Acceleration.h.A(new SystemProfile(), games, null);
+                    Assert.False(clean.dpl || clean.dpm);
+                }
+                finally
+                {
+                    RegistryHelper.RestoreValue(preferences, exe);
+                }
+            }
+        }
+
+        [Fact]
+        public void StutterScanFindsWhatTheTweaksBoostAndProfileLeaveOpenAndFixesIt()
+        {
+            using (new TestFolder())
+            {
+                bool timerSet = false;
+                var tweaks = new List<ComponentStatus>
+                {
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true },
+                    new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
+                    new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
+                    new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
+                };
+                foreach (ComponentStatus tweak in tweaks) tweak.Refresh();
+                // The constructor ends in a Windows call: its settings are set by then.
+                var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
+                try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (System.Reflection.TargetInvocationException) { }
+                boost.LockTimer = false;
+                var profile = new SystemProfile { RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+
+                Acceleration.MetricsHistory scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
+
+                Assert.Equal(new[] { "Precise timer for games", "Timer lock off", "RAM below its rated speed" }, scan.Items.Select(f => f.ProfileId).ToArray());
+                Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+                Assert.Equal(new[] { true, true, false }, scan.Items.Select(f => Acceleration.ReportBuilder.TryApplyFix(f, profile, tweaks, boost)).ToArray());
+                Assert.True(timerSet && tweaks[0].IsReady && boost.LockTimer);
+
+                scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
+                Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+            }
+        }
+
+        [Fact]
+        public void CopiedReportHoldsWhatItWasGiven()
+        {
+            var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 34359738368L, RamConfiguredMhz = 4800, RamRatedMhz = 6000, BoardModel = "B650 AORUS ELITE" };
+            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = "31.0.24027" });
+            var tweaks = new List<ComponentStatus>
+            {
+                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Location = "Windows", IsReady = true },
+                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Location = "GPU" }
+            };
+            var audit = new Acceleration.ReportSummary();
+            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
+            var apps = new List<Acceleration.UpdateInfo2> { new Acceleration.UpdateInfo2 { DisplayName = "Discord", IsDefault = true } };
+            var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
+            dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
+
+            string text = ReportBuilder2.Build(profile, tweaks, audit, apps, dpc);
+
+            foreach (string expected in new[] { "CPU: AMD Ryzen 7 7800X3D (8 cores / 16 threads)", "GPU: AMD Radeon RX 7800 XT · driver 31.0.24027", "32 GB", "4800 MT/s (rated 6000)",
+                "B650 AORUS ELITE", "1 of 2 applied", "pending: Multiplane overlay off [GPU]", "1 critical, 0 warnings",
+                "PCI Express › Link State Power Management: AC value 2 — Set it to Off", "Discord: off", "median 38 µs · p99 412 µs · max 1890 µs · 3 spikes in 60 s",
+                "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800" })
+                Assert.Contains(expected, text);
+            Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
+            Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
+                ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+        }
+    }
+}
