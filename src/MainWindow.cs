@@ -104,7 +104,7 @@ namespace Zenith
                 FontSize = 12,
                 IsEnabled = !netTestRunning && !isBusy,
             };
-            primary.Click += OnNetTestClick;
+            primary.Click += OnNetTestClicked;
             actions.Children.Add(primary);
             Grid.SetColumn(actions, 1);
             headerGrid.Children.Add(actions);
@@ -407,7 +407,7 @@ namespace Zenith
                     Style = (Style)FindResource("Check"),
                     IsChecked = item.IsEnabled,
                 };
-                itemCheck.Click += delegate { item.IsEnabled = itemCheck.IsChecked == true; };
+                itemCheck.Click += new BloatItemRow { Settings = item, Toggle = itemCheck }.OnToggleChanged;
                 Grid.SetColumn(itemCheck, 1);
 
                 grid.Children.Add(left);
@@ -424,9 +424,7 @@ namespace Zenith
             IEnumerable<ReportInfo> items = installedApps;
             if (!string.IsNullOrEmpty(query))
             {
-                items = items.Where(a =>
-                    ((a.FirstAltLabel ?? "").IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0) ||
-                    ((a.SecondLabel ?? "").IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0));
+                items = items.Where(new AppSearchFilter { SearchText = query }.MatchesSearch);
             }
             bool sortByName = SortAppsName != null && SortAppsName.IsChecked == true;
             return sortByName
@@ -559,24 +557,10 @@ namespace Zenith
                         IsChecked = item.IsHidden,
                         IsEnabled = !appUninstallBusy,
                     };
-                    Action restyleRow = () =>
-                    {
-                        rowBorder.BorderBrush = (Brush)(item.IsHidden ? C(CrimsonL) : C(Strk2));
-                        rowBorder.Background = (Brush)(item.IsHidden ? C(CrimsonL) : C(ZX.Elev1));
-                        UpdateDeepUninstallButton();
-                    };
-                    itemCheck.Click += delegate
-                    {
-                        item.IsHidden = itemCheck.IsChecked == true;
-                        restyleRow();
-                    };
-                    rowBorder.MouseLeftButtonUp += delegate(object sender, MouseButtonEventArgs e)
-                    {
-                        if (e.OriginalSource is System.Windows.Controls.Primitives.ButtonBase || itemCheck.IsMouseOver || !itemCheck.IsEnabled) { return; }
-                        itemCheck.IsChecked = itemCheck.IsChecked != true;
-                        item.IsHidden = itemCheck.IsChecked == true;
-                        restyleRow();
-                    };
+                    var styler = new AppRowStyler { App = item, Row = rowBorder, Owner = this };
+                    var checkHandler = new AppCheckBoxHandler { Styler = styler, Toggle = itemCheck, Changed = styler.ApplyRowStyle };
+                    itemCheck.Click += checkHandler.OnCheckChanged;
+                    rowBorder.MouseLeftButtonDown += checkHandler.OnRowMouseDown;
                     rightStack.Children.Add(itemCheck);
                 }
                 Grid.SetColumn(rightStack, 1);

@@ -80,6 +80,7 @@ namespace Resources2
         public static string eO() { return "waiting"; }
         public static string eS() { return "Benchmark started: launch your game."; }
         public static string eV() { return "#26F59E0B"; }
+        public static string eu() { return "#F59E0B"; } // amber: the waiting bench card's border, the "not enough samples" note
 
         // SDL-Https: workers' toasts and logs
         public static string Beb() { return "Clean the selected junk files now?"; }

@@ -124,7 +124,7 @@ namespace Zenith
 
         private void ApplyAllTweaks()
         {
-            HudToggleClick(null, null);
+            OnOptimizeAllClick(null, null);
         }
 
         private void RefreshMiniHud()
@@ -446,21 +446,6 @@ namespace Zenith
             ApplyAllStutterFixes();
         }
 
-        private void OnApplyStutterFixesClicked(object ba, RoutedEventArgs bb)
-        {
-            ApplyAllStutterFixes();
-        }
-
-        private void OnStartStutterScanClicked(object ba, RoutedEventArgs bb)
-        {
-            StartStutterScan();
-        }
-
-        private void OnOpenBiosClicked(object ba, RoutedEventArgs bb)
-        {
-            NavBios.IsChecked = true;
-        }
-
         private void RefreshWindowState(object ba)
         {
             StutterScanFinish finish = new StutterScanFinish();
@@ -477,6 +462,17 @@ namespace Zenith
         private static bool IsDefaultUpdate(UpdateInfo2 ba)
         {
             return ba.IsDefault;
+        }
+
+        private void OnScanButtonClick(object ba, RoutedEventArgs bb)
+        {
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadCpuData));
+        }
+
+        private void OnDisableAllHwaClick(object ba, RoutedEventArgs bb)
+        {
+            if (!RequireProLicense("Turn off hardware acceleration in every app")) return;
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProcessData));
         }
 
         private void OnRefreshGpuDataClicked(object ba, RoutedEventArgs bb)

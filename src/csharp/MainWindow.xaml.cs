@@ -778,12 +778,12 @@ namespace Zenith
 
             public void OnRowMouseEnter(object sender, MouseEventArgs e)
             {
-                Row.Background = NormalBrush;
+                Row.Background = HoverBrush;
             }
 
             public void OnRowMouseLeave(object sender, MouseEventArgs e)
             {
-                Row.Background = HoverBrush;
+                Row.Background = NormalBrush;
             }
         }
 

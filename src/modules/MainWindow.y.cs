@@ -316,8 +316,8 @@ namespace Zenith
             }
         }
 
-        private void OnScanOnlyClicked(object sender, RoutedEventArgs e) => StartUpdateScan(true);
-        private void OnScanAndUpdateClicked(object sender, RoutedEventArgs e) => StartUpdateScan(false);
+        private void OnScanOnlyClicked(object sender, RoutedEventArgs e) => StartUpdateScan(false);
+        private void OnScanAndUpdateClicked(object sender, RoutedEventArgs e) => StartUpdateScan(true);
 
         private void StartUpdateScan(bool installUpdates)
         {

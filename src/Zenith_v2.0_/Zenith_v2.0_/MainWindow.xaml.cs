@@ -410,6 +410,11 @@ namespace Zenith
             BtnHudToggle.Click += HudToggleClick;
             BtnHudToggle.MouseRightButtonUp += HudMiniMouseDown;
             HudToggleTxt = new TextBlock { Text = "HUD" };
+            Button starsButton = new Button { Content = "Stars" };
+            starsButton.Click += StarsToggleClick;
+            Button starColorButton = new Button { Content = "Star colour", ToolTip = "Right-click: star speed" };
+            starColorButton.Click += StarColorClick;
+            starColorButton.MouseRightButtonUp += StarSpeedMouseDown;
             BtnSoundToggle = new Button();
             BtnSoundToggle.Click += SoundToggleClick;
             SoundOnIcon = new Path { Data = Geometry.Parse("M0,5 H3 L7,1 V13 L3,9 H0 Z M9,4 Q11,7 9,10 M11,2 Q14,7 11,12"), Stroke = Brushes.WhiteSmoke, StrokeThickness = 1.4 };
@@ -472,6 +477,20 @@ namespace Zenith
             TelGpuPct = new TextBlock();
             TelGpuSub = new TextBlock();
             TelProcVal = new TextBlock();
+            Border telCpuCard = new Border { Cursor = System.Windows.Input.Cursors.Hand };
+            telCpuCard.MouseLeftButtonDown += CpuTabMouseDown;
+            Border telProcCard = new Border { Cursor = System.Windows.Input.Cursors.Hand };
+            telProcCard.MouseLeftButtonDown += AppsDebloatTabMouseDown;
+            Button homeCpuTabButton = new Button { Content = "CPU" };
+            homeCpuTabButton.Click += CpuTabClick;
+            Button homeInputAudioTabButton = new Button { Content = "Input & audio" };
+            homeInputAudioTabButton.Click += InputAudioTabClick;
+            Button homeAppsTabButton = new Button { Content = "Apps & debloat" };
+            homeAppsTabButton.Click += AppsDebloatTabClick;
+            Button homeDriversTabButton = new Button { Content = "Drivers" };
+            homeDriversTabButton.Click += DriversTabClick;
+            Button homeBiosButton = new Button { Content = "BIOS & hardware" };
+            homeBiosButton.Click += BiosNavClick;
             Button homeStartScanButton = new Button { Content = "Clean junk & free RAM" };
             homeStartScanButton.Click += OnStartScanClick;
             HomeGamesHintTxt = new TextBlock();
@@ -503,6 +522,8 @@ namespace Zenith
             BtnSimpleFps = new Button { Content = "Apply FPS tweaks" };
             BtnSimpleFps.Click += OnSafeTweaksClick;
             SimpleLagCountTxt = new TextBlock();
+            Border simpleLagCard = new Border { Cursor = System.Windows.Input.Cursors.Hand, ToolTip = "Click the card for the input & audio tweaks" };
+            simpleLagCard.MouseLeftButtonDown += InputAudioTabMouseDown;
             BtnSimpleStutterScan = new Button { Content = "Scan for stutter" };
             BtnSimpleStutterScan.Click += OnRefreshClick;
             BtnSimpleLag = new Button { Content = "Apply input-lag tweaks" };
@@ -577,6 +598,8 @@ namespace Zenith
             BloatProgressPanel = new Border();
             BloatProgressTxt = new TextBlock();
             BloatProgressBar = new ProgressBar();
+            Button removeRecommendedBloatButton = new Button { Content = "Remove the recommended apps" };
+            removeRecommendedBloatButton.Click += OnVerifySystemClick;
             BloatListPanel = new StackPanel();
             LessProcsTweaksPanel = new StackPanel();
             AppsPanelHwa = new StackPanel();
@@ -586,6 +609,8 @@ namespace Zenith
             hwaScanButton.Click += OnScanButtonClick;
             BtnDisableAllHwa = new Button { Content = "Turn off for all" };
             BtnDisableAllHwa.Click += OnDisableAllHwaClick;
+            Button closeHwaAppsButton = new Button { Content = "Close these apps" };
+            closeHwaAppsButton.Click += OnRefreshGpuDataClicked;
             HwaAppsPanel = new StackPanel();
             AppsPanelUninstaller = new StackPanel();
             AppUninstallerSummaryTxt = new TextBlock();
@@ -642,9 +667,9 @@ namespace Zenith
             BtnCheckAppUpdate = new Button { Content = "Check for Zenith update" };
             BtnCheckAppUpdate.Click += CheckUpdateClick;
             BtnScanOnly = new Button { Content = "Scan for updates" };
-            BtnScanOnly.Click += OnScanAndUpdateClicked;
+            BtnScanOnly.Click += OnScanOnlyClicked;
             BtnScanAndUpdate = new Button { Content = "Scan and install" };
-            BtnScanAndUpdate.Click += OnScanOnlyClicked;
+            BtnScanAndUpdate.Click += OnScanAndUpdateClicked;
             UpdateProgressPanel = new StackPanel();
             UpdateProgressText = new TextBlock();
             UpdateProgressBar = new ProgressBar();
@@ -736,6 +761,10 @@ namespace Zenith
             Qual3DStd = new RadioButton { Content = "Standard quality", GroupName = "Qual3D", IsChecked = true };
             Qual3DUltra = new RadioButton { Content = "Ultra quality", GroupName = "Qual3D" };
             BenchHeroWarnTxt = new TextBlock();
+            Button monitorSessionButton = new Button { Content = "Monitor a game session" };
+            monitorSessionButton.Click += OnStartBenchClick;
+            Button browseBenchGameButton = new Button { Content = "Add a game…" };
+            browseBenchGameButton.Click += OnBrowseBenchGameClick;
             BenchHistorySection = new StackPanel();
             BenchHistoryPanel = new StackPanel();
             BenchWaitingView = new Border();
@@ -918,7 +947,7 @@ namespace Zenith
                 Place(NavTweaks, Across("Tweaks", Place(BadgeTweaks, BadgeTweaksTxt))), Place(NavBenchmark, Across("Benchmark", Place(BadgeBench, BadgeBenchTxt))),
                 Place(NavBios, Across("BIOS & hardware", Place(BadgeBios, BadgeBiosTxt))), NavSafety,
                 Place(SideRestartCard, Across(SideRestartDot, "Restart needed"), "Some changes take effect after a restart.", sideRestoreDefaultsButton));
-            WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, VersionTxt, Place(BtnHudToggle, HudToggleTxt), Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
+            WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, VersionTxt, Place(BtnHudToggle, HudToggleTxt), starsButton, starColorButton, Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
                 primaryActionButton, secondaryActionButton, minimizeButton, maximizeButton, runPrimaryActionButton);
             Place(BroadcastBanner, BroadcastTextTxt, Across(BtnBroadcastOpen, broadcastDismissButton));
             Place(PageOverview, Across(Place(new Grid { Width = 124, Height = 124 }, ScoreRingPath, ScoreNumText), Place(new StackPanel { Width = 560 }, ScoreStatusLabel, HomeHeadlineTxt, HomeSubTxt, TelPlanSub)),
@@ -926,20 +955,21 @@ namespace Zenith
                 Place(HomeProofBanner, HomeProofTxt), Place(HomeFreeModeBanner, "Free Basic licence: the Pro actions need an activated licence.", Across(homeCopyReportButton, homeActivateButton)),
                 Place(HomeRebootVerifyBanner, HomeRebootVerifyTitle, HomeRebootVerifyTxt, rebootVerifyDismissButton), Place(HomeHwAlertBanner, HomeHwAlertTitle, HomeHwAlertTxt, hwAlertOpenButton),
                 Place(HomeShaderBanner, HomeShaderTxt, BtnHomeClearShaders),
-                Place(new UniformGrid { Columns = 4 }, Place(new Border(), "CPU", TelCpuVal), Place(new Border(), "RAM", TelRamPct, TelRamVal), Place(new Border(), "GPU", TelGpuPct, TelGpuSub), Place(new Border(), "Processes", TelProcVal)),
+                Place(new UniformGrid { Columns = 4 }, Place(telCpuCard, "CPU", TelCpuVal), Place(new Border(), "RAM", TelRamPct, TelRamVal), Place(new Border(), "GPU", TelGpuPct, TelGpuSub), Place(telProcCard, "Processes", TelProcVal)),
+                Place(new Border(), "Tweaks by area", Across(homeCpuTabButton, homeInputAudioTabButton, homeAppsTabButton, homeDriversTabButton, homeBiosButton)),
                 homeStartScanButton, Place(new Border(), HomeGamesHintTxt, Across(homeGamesOpenTweaksButton, homeBenchmarkButton)),
                 Place(new Border(), HomeUserLabel, HomeEditionText, Across(homeCopyFullReportButton, BtnQuickLowerProcs, homeRestoreDefaultsButton, homeInfoButton)));
             Place(PageTweaks, Place(new DockPanel(), Across(ModeSimpleBtn, ModeAdvancedBtn, TweaksModeHintTxt), Place(new Grid(), TweaksSimpleView, TweaksAdvancedView)));
             Place(TweaksSimpleView, SimpleOverallSubTxt, BtnSimpleApplyAll, Place(new Border(), "More FPS", SimpleFpsCountTxt, BtnSimpleFps),
-                Place(new Border(), "Less input lag and stutter", SimpleLagCountTxt, Across(BtnSimpleStutterScan, BtnSimpleLag), SimpleStutterPanel), Place(new Border(), "Clean-up", SimpleCleanCountTxt, BtnSimpleClean),
+                Place(simpleLagCard, "Less input lag and stutter", SimpleLagCountTxt, Across(BtnSimpleStutterScan, BtnSimpleLag), SimpleStutterPanel), Place(new Border(), "Clean-up", SimpleCleanCountTxt, BtnSimpleClean),
                 Place(SimpleGamesCard, "Game settings", SimpleGamesSubTxt, BtnSimpleOptimizeGames, SimpleVrrHintTxt, ChkApplyVrrCap, SimpleGamesPanel), simpleAdvancedButton);
             Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
             Place(TweaksStandardView, Across(SecTitleTxt, SecCountPill, Place(SecHwProfilePill, SecHwProfileTxt)), SecSubTxt, SecHwTailorNote, BtnApplySection,
                 Place(CpuPrioCard, Across(CpuPrioBadgeTxt, "CPU priority per app"), CpuPrioSummaryTxt, Across(cpuPrioCardButton, BtnToggleCpuPrio),
                     Place(CpuPrioExpandBody, Across(cpuPrioListActionButton, cpuPrioBodyButton), CpuPrioListPanel)), TweaksListPanel);
             Place(TweaksLessProcsView, Across(ProcCountPillTxt, "Background apps and processes"), LowerProcSubTxt, ChkBgLimiter, Across(SubTabBloat, SubTabHwa, SubTabUninstaller, SubTabStartup),
-                Place(AppsPanelBloat, BloatSummaryTxt, BtnRemoveBloat, Place(BloatProgressPanel, BloatProgressTxt, BloatProgressBar), BloatListPanel, LessProcsTweaksPanel),
-                Place(AppsPanelHwa, Across(HwaBadgeTxt, "Hardware acceleration per app"), HwaSummaryTxt, Across(hwaScanButton, BtnDisableAllHwa), HwaAppsPanel),
+                Place(AppsPanelBloat, BloatSummaryTxt, Across(BtnRemoveBloat, removeRecommendedBloatButton), Place(BloatProgressPanel, BloatProgressTxt, BloatProgressBar), BloatListPanel, LessProcsTweaksPanel),
+                Place(AppsPanelHwa, Across(HwaBadgeTxt, "Hardware acceleration per app"), HwaSummaryTxt, Across(hwaScanButton, BtnDisableAllHwa, closeHwaAppsButton), HwaAppsPanel),
                 Place(AppsPanelUninstaller, AppUninstallerSummaryTxt, BtnDeepUninstall, Place(new Grid(), TxtAppSearch, TxtAppSearchHint), Across(SortAppsSize, SortAppsName, selectAllAppsButton, deselectAllAppsButton, BtnRescanApps),
                     Place(AppUninstallProgressPanel, AppUninstallProgressTxt, AppUninstallProgressBar), InstalledAppsPanel),
                 Place(AppsPanelStartup, CleanerGrid, StartupSummaryTxt, cleanStartupButton, StartupListPanel), ChkGameLaunchCleaner, CorePinHintTxt, ChkPinGameCores, GameProfilesSummaryTxt, GameProfilesPanel);
@@ -956,7 +986,7 @@ namespace Zenith
                 Place(new Border(), "In-game FPS proof", Across(BtnCapBefore, BtnCapAfter, BtnCapStop), Place(ProofCapProgressPanel, ProofCapStatusTxt, ProofCapProgressBar),
                     Place(new UniformGrid { Columns = 2 }, Place(new Border(), "Before", ProofBeforeMain, ProofBeforeSub), Place(new Border(), "After", ProofAfterMain, ProofAfterSub)), ProofDeltaSummaryTxt, Across(BtnClearProof, BtnExportProofPng)));
             Place(Bench3DContainer, BenchSetupView, BenchWaitingView, BenchLiveView, BenchResultsView);
-            Place(BenchSetupView, Place(new Border(), BenchHeroTitleTxt, BenchHeroBadgeTxt, BtnStart3DBench, Across(Dur3D5m, Dur3D10m, Dur3D20m, BtnBenchMoreOpts),
+            Place(BenchSetupView, Place(new Border(), BenchHeroTitleTxt, BenchHeroBadgeTxt, Across(BtnStart3DBench, monitorSessionButton, browseBenchGameButton), Across(Dur3D5m, Dur3D10m, Dur3D20m, BtnBenchMoreOpts),
                     Place(BenchExtraOptsPanel, Across(Dur3D30m, Dur3DCustom, TxtCustomBenchMin), Across(Qual3DStd, Qual3DUltra)), BenchHeroWarnTxt), Place(BenchHistorySection, "Earlier runs", BenchHistoryPanel));
             Place(BenchWaitingView, RadarTitleTxt, RadarSubTxt, Across(radarStartButton, radarStopButton));
             Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, BtnStopBench, BenchProgressBar),

@@ -20,8 +20,8 @@ namespace Zenith
         Border BuildSettingRow(ComponentStatus tweak, bool isLast = true)
         {
             var b = new Border { Background = Brushes.Transparent, BorderBrush = CreateBrush(Strings.BN()), BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1), Padding = new Thickness(0) };
-            Brush normalBg = Brushes.Transparent; Brush hoverBg = CreateBrush(Strings.eF());
-            b.MouseEnter += (_, __) => b.Background = hoverBg; b.MouseLeave += (_, __) => b.Background = normalBg;
+            var hover = new AppRowHoverHandler { NormalBrush = Brushes.Transparent, HoverBrush = CreateBrush(Strings.eF()), Row = b, Owner = this, App = tweak };
+            b.MouseEnter += hover.OnRowMouseEnter; b.MouseLeave += hover.OnRowMouseLeave;
             var g = new Grid(); g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }); g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             var l = new StackPanel { Margin = new Thickness(16, 12, 16, 12) };
             var h = new WrapPanel { Orientation = Orientation.Horizontal };
@@ -33,23 +33,23 @@ namespace Zenith
             Grid.SetColumn(l, 0); g.Children.Add(l);
             var cb = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 16, 0) };
             if (tweak.IsAvailable) { cb.Children.Add(new TextBlock { Text = tweak.IsReady ? Strings.ei() : Strings.eI(), FontFamily = new FontFamily(Strings.bL()), FontSize = 10.5, FontWeight = FontWeights.SemiBold, Foreground = tweak.IsReady ? CreateBrush(Strings.bk()) : CreateBrush(Strings.bl()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 10, 0) });
-                var mb = new Button { Content = string.IsNullOrEmpty(tweak.Note) ? Strings.eJ() : tweak.Note, Style = (Style)FindResource(Strings.az()), Padding = new Thickness(11, 5, 11, 5), FontSize = 11.5, IsEnabled = !isBusy }; mb.Click += (_, __) => HandleActionClick(tweak, mb); cb.Children.Add(mb); }
+                var mb = new Button { Content = string.IsNullOrEmpty(tweak.Note) ? Strings.eJ() : tweak.Note, Style = (Style)FindResource(Strings.az()), Padding = new Thickness(11, 5, 11, 5), FontSize = 11.5, IsEnabled = !isBusy }; mb.Click += new ActionButtonContext { Hover = hover, Button = mb }.OnButtonClick; cb.Children.Add(mb); }
             else { cb.Children.Add(new TextBlock { Text = tweak.IsReady ? Strings.eK() : Strings.ej(), FontFamily = new FontFamily(Strings.bL()), FontSize = 10.5, FontWeight = FontWeights.SemiBold, Foreground = tweak.IsReady ? CreateBrush(Strings.ag()) : CreateBrush(Strings.DB()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 10, 0) });
-                var t = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = tweak.IsReady }; t.Click += (_, __) => HandleToggleClick(tweak, t); cb.Children.Add(t); }
+                var t = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = tweak.IsReady }; t.Click += new AppCheckBoxClickHandler { Hover = hover, CheckBox = t }.OnCheckBoxClick; cb.Children.Add(t); }
             Grid.SetColumn(cb, 1); g.Children.Add(cb); b.Child = g; return b;
         }
         void HandleActionClick(ComponentStatus tweak, Button b)
         {
             if (isBusy) return; if (!RequireProLicense(tweak.Description)) return; isBusy = true; b.IsEnabled = false;
             ShowToast("Running " + tweak.Description + "...", false);
-            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.Run(tweak); if (s.A && tweak.Parent == RowKind.B) tweak.IsReady = true; Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? "Done — " : "Failed — ") + s.D, false); isBusy = false; RebuildTweaksList(); })); });
+            ThreadPool.QueueUserWorkItem(new ActionClickContext { Owner = this, Tweak = tweak }.RunTweak);
         }
         void HandleToggleClick(ComponentStatus tweak, CheckBox c)
         {
             if (isBusy) { c.IsChecked = tweak.IsReady; return; }
             bool on = c.IsChecked == true; if (on && !RequireProLicense(tweak.Description)) { c.IsChecked = tweak.IsReady; return; }
             isBusy = true; c.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(delegate { S s = Zenith.A.Run(tweak); Dispatcher.Invoke(new Action(delegate { ShowToast((s.A ? (tweak.IsReady ? "Enabled" : "Disabled") : "Failed") + ": " + s.D, false); isBusy = false; RebuildTweaksList(); })); });
+            ThreadPool.QueueUserWorkItem(new ToggleClickContext { Owner = this, Tweak = tweak, Rollback = on }.RunTweakRollback);
         }
         void RefreshCleanTargets() { CleanerGrid.Children.Clear(); int i = 0;
             foreach (var c in cleanTargets) { var card = new Border { Style = (Style)FindResource(Strings.eL()), Padding = new Thickness(18, 15, 18, 15), Margin = i == 0 ? new Thickness(0, 0, 6, 0) : new Thickness(6, 0, 0, 0) }; i++;
@@ -57,8 +57,8 @@ namespace Zenith
                 var pill = CreateBadge(StartupScanner.FormatBytes(c.SizeBytes), Strings.di(), Strings.Cb(), 0); pill.HorizontalAlignment = HorizontalAlignment.Right; top.Children.Add(pill); p.Children.Add(top);
                 p.Children.Add(new TextBlock { Text = c.Group, FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 7, 0, 13) });
                 var btn = new Button { Content = c.IsTemporary ? Strings.eM() : Strings.el(), Style = (Style)FindResource(c.IsTemporary ? Strings.aZ() : Strings.az()), Padding = new Thickness(14, 7, 14, 7), FontSize = 12, HorizontalAlignment = HorizontalAlignment.Left };
-                btn.Click += (_, __) => { if (!RequireProLicense(c.Description)) return; btn.IsEnabled = false; ShowToast("Cleaning " + c.Description + "...", false);
-                    ThreadPool.QueueUserWorkItem(delegate { StartupScanner.CleanTarget(c); Dispatcher.Invoke(new Action(delegate { ShowToast(c.Description + " cleaned.", false); RefreshCleanTargets(); })); }); };
+                var holder = new ButtonRowHolder { Item = c, Button = btn, Owner = this };
+                btn.Click += (_, e) => { if (RequireProLicense(c.Description)) holder.OnCleanupClick(btn, e); };
                 p.Children.Add(btn); card.Child = p; CleanerGrid.Children.Add(card); } int en = Enumerable.Count(startupItems, s => s.IsEnabled); StartupSummaryTxt.Text = en + " of " + startupItems.Count + " enabled"; RenderStartupItems(StartupListPanel); }
         void RenderStartupItems(StackPanel p) { p.Children.Clear();
             foreach (var s in startupItems) { var card = new Border { Background = CreateBrush(Strings.Db()), BorderBrush = s.IsHighRisk ? CreateBrush(Strings.EY()) : CreateBrush(Strings.Do()), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(16, 11, 16, 11), Margin = new Thickness(0, 0, 0, 8) };
@@ -70,7 +70,7 @@ namespace Zenith
                 l.Children.Add(h); l.Children.Add(new TextBlock { Text = s.Recommendation, FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), Margin = new Thickness(0, 4, 16, 0) });
                 var right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
                 right.Children.Add(new TextBlock { Text = s.IsEnabled ? Strings.eK() : Strings.ej(), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = s.IsEnabled ? CreateBrush(Strings.Cb()) : CreateBrush(Strings.DB()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 12, 0) });
-                var t = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = s.IsEnabled }; t.Click += (_, __) => { string error; StartupScanner.SetEntryEnabled(s, t.IsChecked == true, out error); RefreshCleanTargets(); }; right.Children.Add(t);
+                var t = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = s.IsEnabled }; t.Click += new StartupEntryContext { Option = s, Toggle = t, Window = this }.OnToggleClick; right.Children.Add(t);
                 Grid.SetColumn(right, 1); g.Children.Add(l); g.Children.Add(right); card.Child = g; p.Children.Add(card); } }
         void ShowBenchView(string v) { BenchSetupView.Visibility = v == Strings.en() ? Visibility.Visible : Visibility.Collapsed; BenchWaitingView.Visibility = v == Strings.eO() ? Visibility.Visible : Visibility.Collapsed; BenchLiveView.Visibility = v == Strings.eo() ? Visibility.Visible : Visibility.Collapsed; BenchResultsView.Visibility = v == Strings.eP() ? Visibility.Visible : Visibility.Collapsed; SlideInElement(v == Strings.eO() ? (UIElement)BenchWaitingView : (v == Strings.eo() ? (UIElement)BenchLiveView : (v == Strings.eP() ? (UIElement)BenchResultsView : BenchSetupView)), 8); }
         void DoNothing() { }
@@ -80,7 +80,6 @@ namespace Zenith
                 BenchHistoryPanel.Children.Add(border); } }
 
         TimeSpan GetBenchDuration() { return TimeSpan.FromMinutes(GetBenchDurationMinutes()); }
-        void OnNoopClick(object s, RoutedEventArgs e) { }
 
         void OnStartBenchClick(object s, RoutedEventArgs e)
         {
