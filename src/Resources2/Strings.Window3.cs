@@ -217,7 +217,7 @@ namespace Resources2
         public static string hy() { return "\n\nWhat's new:\n"; }
         public static string hZ() { return "\n"; }
         public static string hz() { return "\n\nDownload and install it now?"; }
-        public static string hA() { return " could not be downloaded."; }
+        public static string hA() { return "Checking the power plan, HPET and the GPU each game uses …"; } // BIOS auto-fix: first progress line
         public static string IA() { return "Zenith update"; }
         public static string Ia() { return "Downloading Zenith "; }
         public static string Ib() { return "00"; }
