@@ -91,7 +91,7 @@ namespace Zenith.Tests
         public void DefaultPrioritiesRaiseGamesAndLowerBackgroundApps()
         {
             string game = "zgame" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".exe";
-            var games = new List<App.Data.ScanResult> { new App.Data.ScanResult { DisplayName = "Game", FilePath = "/games/" + game } };
+            var games = new List<global::App.Data.ScanResult> { new global::App.Data.ScanResult { DisplayName = "Game", FilePath = "/games/" + game } };
             using (new TestFolder())
             {
                 string[] existing = RegistryHelper.ListSubKeyNames("HKLM\\" + Ifeo);
