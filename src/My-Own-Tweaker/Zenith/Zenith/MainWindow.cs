@@ -264,6 +264,7 @@ namespace Zenith {
             return new Border() { Background = CreateBrush(bb), BorderBrush = CreateBrush(Strings.Ic()), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(4), Padding = new Thickness(6, 1.5, 6, 1.5), Margin = new Thickness(bd, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center, Child = new TextBlock() { Text = ba, FontFamily = new FontFamily(Strings.bL()), FontSize = 9.5, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(bc) } };
         }
         private void InitStartupTasks() {
+            if (!isCaptureMode && BenchGateOverlay != null && SessionMonitor.ReadRecentLog().Count == 0) BenchGateOverlay.Visibility = Visibility.Visible; // no benchmark yet: "Benchmark first"
             string[] ba = Environment.GetCommandLineArgs();
             int bb = Array.IndexOf(ba, Strings.a());
             if (bb < 0 || bb + 1 >= ba.Length) return;
