@@ -251,7 +251,7 @@ namespace Zenith
             {
                 lock (liveFpsLock)
                 {
-                    liveGameFps.b();
+                    liveGameFps.Stop();
                 }
             }
             catch { }
@@ -305,7 +305,7 @@ namespace Zenith
                     ThreadPool.QueueUserWorkItem(PollLiveGameFps);
                     return;
                 }
-                liveGameFps.A(focusedPid);
+                liveGameFps.SetTargetProcess(focusedPid);
                 return;
             }
             if (liveGameFps.IsActive)
@@ -352,7 +352,7 @@ namespace Zenith
                     ScanSummary gpuSample = Visibility == Visibility.Visible || activeGameSession.SampleCount % 2 == 0
                         ? GpuTuner.ReadGpuTelemetry()
                         : null;
-                    FpsReading fps = liveGameFps.IsActive ? liveGameFps.a() : default(FpsReading);
+                    FpsReading fps = liveGameFps.IsActive ? liveGameFps.ReadCurrent() : default(FpsReading);
                     activeGameSession.AddSample(snapshot.Minimum, gpuSample, fps, true);
                     if (activeGameSession.SampleCount > 0 && activeGameSession.SampleCount % 36 == 0)
                     {

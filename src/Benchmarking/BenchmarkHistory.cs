@@ -110,7 +110,7 @@ namespace Benchmarking
             created.MemoryUsage = NativeSystemInfo.GetKernelCpuSeconds();
             BenchmarkResult result = created;
             LiveHealthProbe probe = new LiveHealthProbe();
-            probe.A();
+            probe.Start();
             d tracer = new d();
             tracer.A();
             List<double> latencies = new List<double>();
@@ -140,17 +140,17 @@ namespace Benchmarking
                     if (sampleTimer.ElapsedMilliseconds >= 500)
                     {
                         sampleTimer.Restart();
-                        HealthReading reading = probe.a();
-                        cpuLoads.Add(reading.A);
-                        memoryLoads.Add(reading.a);
-                        gpuLoads.Add(reading.b);
-                        gpuTemps.Add(reading.B);
+                        HealthReading reading = probe.Read();
+                        cpuLoads.Add(reading.DpcPercent);
+                        memoryLoads.Add(reading.InterruptPercent);
+                        gpuLoads.Add(reading.BackgroundCpuPercent);
+                        gpuTemps.Add(reading.ThrottlePercent);
                         int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / (double)seconds));
                         if (percent != lastPercent && progress != null)
                         {
                             lastPercent = percent;
                             int remaining = Math.Max(0, seconds - (int)total.Elapsed.TotalSeconds);
-                            progress(percent, Resources2.Strings.BCN() + remaining + Resources2.Strings.BCn() + reading.A.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCO() + excess.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCo());
+                            progress(percent, Resources2.Strings.BCN() + remaining + Resources2.Strings.BCn() + reading.DpcPercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCO() + excess.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCo());
                         }
                     }
                 }

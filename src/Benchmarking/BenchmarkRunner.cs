@@ -49,22 +49,22 @@ namespace Benchmarking {
                     Boolean isGame = IsGameProcess(processName, processId, out displayName);
                     if (isGame && processId > 0) {
                         if (String.IsNullOrEmpty(gameName)) gameName = displayName;
-                        monitor.Track(processId);
-                        FpsReading reading = monitor.Read();
-                        if (reading.IsValid) measured += elapsed;
+                        monitor.SetTargetProcess(processId);
+                        FpsReading reading = monitor.ReadCurrent();
+                        if (reading.HasData) measured += elapsed;
                         Int32 percent = Math.Min(99, (Int32)Math.Round(100 * measured / durationSeconds));
-                        String status = reading.IsValid
+                        String status = reading.HasData
                             ? String.Concat(Strings.BDK(), displayName, Strings.cP(), (Int32)measured, Strings.BDk(), durationSeconds, Strings.BDL(), reading.Fps.ToString(Strings.aB()), Strings.BDl(), reading.AverageFps.ToString(Strings.aB()), Strings.FB())
                             : Strings.BDJ() + displayName + Strings.BDj();
                         Action<String, Int32, FpsReading> progress = Progress;
                         if (progress != null) progress(status, percent, reading); }
                     else {
-                        monitor.Track(0);
+                        monitor.SetTargetProcess(0);
                         Int32 waitPercent = Math.Min(99, (Int32)Math.Round(100 * measured / durationSeconds));
                         String waitStatus = measured > 0 ? String.Concat(Strings.BDm(), (Int32)measured, Strings.BDk(), durationSeconds, Strings.BDN()) : Strings.BDM();
                         Action<String, Int32, FpsReading> waitProgress = Progress;
                         if (waitProgress != null) waitProgress(waitStatus, waitPercent, default(FpsReading)); } }
-                FpsSummary summary = monitor.Summarize();
+                ScoreCard summary = monitor.Summarize();
                 card.Details = String.IsNullOrEmpty(gameName) ? Strings.BDn() : gameName;
                 card.Attempts = Math.Max(1, (Int32)Math.Round(measured));
                 card.SampleCount = summary.SampleCount;

@@ -224,7 +224,7 @@ namespace Benchmarking
 
         private static global::Acceleration.ReportSection BuildMemorySection(SystemProfile profile, global::Acceleration.ReportSummary summary)
         {
-            bool fastMemory = (summary != null && summary.State.A > 0) ? summary.State.B : (Math.Max(profile.RamConfiguredMhz, profile.RamRatedMhz) >= 4400);
+            bool fastMemory = (summary != null && summary.State.FilesScanned > 0) ? summary.State.IsPaused : (Math.Max(profile.RamConfiguredMhz, profile.RamRatedMhz) >= 4400);
             string partNumber = string.IsNullOrEmpty(profile.RamPartNumber) ? Resources2.Strings.Bbi() : profile.RamPartNumber;
             string description = string.IsNullOrEmpty(profile.RamDescription) ? Resources2.Strings.DefaultText() : (Resources2.Strings.go() + profile.RamDescription);
             global::Acceleration.ReportSection section = new global::Acceleration.ReportSection

@@ -217,9 +217,9 @@ namespace Zenith
                     return;
 
                 if (!liveGameFps.IsActive)
-                    liveGameFps.A();
+                    liveGameFps.Start();
 
-                liveGameFps.A(boost.IsRunningGameFocused ? boost.RunningGamePid : 0u);
+                liveGameFps.SetTargetProcess(boost.IsRunningGameFocused ? boost.RunningGamePid : 0u);
             }
             finally
             {
@@ -235,7 +235,7 @@ namespace Zenith
             {
                 Monitor.Enter(liveFpsLock, ref lockTaken);
                 if (liveGameFps.IsActive)
-                    liveGameFps.b();
+                    liveGameFps.Stop();
             }
             finally
             {

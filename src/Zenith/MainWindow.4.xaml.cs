@@ -542,46 +542,46 @@ namespace Zenith
                     AddDownsampled(RamLoadSeries, summary.TotalCount);
                     lowWeight = summary.Weight < 15;
                 }
-                if (reading.A && reading.dfk >= 5.0 && reading.dfk <= 5000.0)
+                if (reading.HasData && reading.Fps >= 5.0 && reading.Fps <= 5000.0)
                 {
-                    bool skipKept = lowWeight && reading.dfk <= 31.5;
+                    bool skipKept = lowWeight && reading.Fps <= 31.5;
                     AllFrameCount++;
-                    AllFrameSum = AllFrameSum + reading.dfk;
-                    if (reading.dfk > AllFrameMax)
+                    AllFrameSum = AllFrameSum + reading.Fps;
+                    if (reading.Fps > AllFrameMax)
                     {
-                        AllFrameMax = reading.dfk;
+                        AllFrameMax = reading.Fps;
                     }
-                    if (reading.B > 0.0)
+                    if (reading.OnePercentLow > 0.0)
                     {
-                        AllLowSum = AllLowSum + reading.B;
+                        AllLowSum = AllLowSum + reading.OnePercentLow;
                     }
-                    AllExtraSum = AllExtraSum + reading.a;
-                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.dfk));
-                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
+                    AllExtraSum = AllExtraSum + reading.FrameTimeMs;
+                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.Fps));
+                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                     if (!skipKept)
                     {
                         KeptFrameCount++;
-                        KeptFrameSum = KeptFrameSum + reading.dfk;
-                        if (reading.dfk > KeptFrameMax)
+                        KeptFrameSum = KeptFrameSum + reading.Fps;
+                        if (reading.Fps > KeptFrameMax)
                         {
-                            KeptFrameMax = reading.dfk;
+                            KeptFrameMax = reading.Fps;
                         }
-                        if (reading.B > 0.0)
+                        if (reading.OnePercentLow > 0.0)
                         {
-                            KeptLowSum = KeptLowSum + reading.B;
+                            KeptLowSum = KeptLowSum + reading.OnePercentLow;
                         }
-                        KeptExtraSum = KeptExtraSum + reading.a;
-                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.dfk));
-                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.B > 0.0) ? reading.B : reading.dfk));
-                        LastFrame = reading.dfk;
-                        LastLow = reading.B;
-                        LastExtra = reading.a;
+                        KeptExtraSum = KeptExtraSum + reading.FrameTimeMs;
+                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.Fps));
+                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
+                        LastFrame = reading.Fps;
+                        LastLow = reading.OnePercentLow;
+                        LastExtra = reading.FrameTimeMs;
                     }
                     else if (KeptFrameCount == 0)
                     {
-                        LastFrame = reading.dfk;
-                        LastLow = reading.B;
-                        LastExtra = reading.a;
+                        LastFrame = reading.Fps;
+                        LastLow = reading.OnePercentLow;
+                        LastExtra = reading.FrameTimeMs;
                     }
                 }
             }

@@ -288,10 +288,10 @@ namespace Zenith
             cloudMetrics.e = Math.Round((double)bi.B / 1024.0, 2);
             try
             {
-                HealthReading probeStats = liveHealthProbe.a();
-                cloudMetrics.f = Math.Round(probeStats.A + probeStats.a, 1);
-                cloudMetrics.G = Math.Round(probeStats.b, 1);
-                cloudMetrics.g = Math.Round(probeStats.C, 1);
+                HealthReading probeStats = liveHealthProbe.Read();
+                cloudMetrics.f = Math.Round(probeStats.DpcPercent + probeStats.InterruptPercent, 1);
+                cloudMetrics.G = Math.Round(probeStats.BackgroundCpuPercent, 1);
+                cloudMetrics.g = Math.Round(probeStats.HardFaultRate, 1);
             }
             catch
             {
@@ -301,7 +301,7 @@ namespace Zenith
                 lastWheaPollUtc = DateTime.UtcNow;
                 try
                 {
-                    cachedWhea24h = LiveHealthProbe.A(DateTime.UtcNow.AddHours(-24.0)).Item1;
+                    cachedWhea24h = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24.0)).Item1;
                 }
                 catch
                 {
@@ -322,12 +322,12 @@ namespace Zenith
                 bool flag = false;
                 if (bc && liveGameFps.IsActive)
                 {
-                    FpsReading liveFps = liveGameFps.a();
-                    if (liveFps.A)
+                    FpsReading liveFps = liveGameFps.ReadCurrent();
+                    if (liveFps.HasData)
                     {
-                        cloudMetrics.cdb = Math.Round(liveFps.dfk, 1);
-                        cloudMetrics.cdc = Math.Round(liveFps.B, 1);
-                        cloudMetrics.cdd = Math.Round(liveFps.a, 1);
+                        cloudMetrics.cdb = Math.Round(liveFps.Fps, 1);
+                        cloudMetrics.cdc = Math.Round(liveFps.OnePercentLow, 1);
+                        cloudMetrics.cdd = Math.Round(liveFps.FrameTimeMs, 1);
                         flag = true;
                     }
                 }

@@ -505,14 +505,14 @@ namespace App.Data
                     double actualMs = (Stopwatch.GetTimestamp() - sleepStart) * 1000.0 / Stopwatch.Frequency;
                     sample.AverageLatency = Math.Max(0.0, (actualMs - expectedMs) * 1000.0);
                     HealthReading reading = monitor.Read();
-                    sample.ThroughputMean = reading.PrimaryLoad + reading.SecondaryLoad;
-                    sample.ThroughputMax = reading.PeakLoad;
-                    sample.ThroughputMin = reading.FloorLoad;
-                    payloadTotal += reading.WorkUnits;
-                    sample.SkippedCount = reading.SkippedCount;
-                    sample.PendingCount = reading.PendingCount;
-                    sample.QueuedCount = reading.QueuedCount;
-                    sample.HasErrors = reading.HasErrors;
+                    sample.ThroughputMean = reading.DpcPercent + reading.InterruptPercent;
+                    sample.ThroughputMax = reading.BackgroundCpuPercent;
+                    sample.ThroughputMin = reading.HardFaultRate;
+                    payloadTotal += reading.PageFaultCount;
+                    sample.SkippedCount = reading.ThrottlePercent;
+                    sample.PendingCount = reading.MaxClockMhz;
+                    sample.QueuedCount = reading.MinClockMhz;
+                    sample.HasErrors = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
                     lastSample = telemetry;
                     if (telemetry.IsFlagged)

@@ -180,7 +180,7 @@ namespace Zenith {
             double be = 0, bf = 0, bg = 0;
             if (liveGameFps.IsActive) {
                 var bd = liveGameFps.ReadCurrent();
-                if (bd.HasData) { be = bd.Fps; bf = bd.LowFps; bg = bd.FrameTimeMs; }
+                if (bd.HasData) { be = bd.Fps; bf = bd.OnePercentLow; bg = bd.FrameTimeMs; }
             }
             if (be < 5 && activeGameSession != null && activeGameSession.AverageFps >= 5) { be = activeGameSession.AverageFps; bf = activeGameSession.LowFps; bg = activeGameSession.FrameTimeMs; }
             int bh = 0, bi = 0;

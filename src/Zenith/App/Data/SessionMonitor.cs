@@ -449,7 +449,7 @@ namespace App.Data
                     var userCpu = NativeSystemInfo.GetUserCpuSeconds();
                     var gpuTelemetry = GpuTuner.ReadGpuTelemetry();
                     var healthReading = healthProbe.Read();
-                    var fpsReading = fpsMonitor.GetCurrent();
+                    var fpsReading = fpsMonitor.ReadCurrent();
                     accumulatedFaults += healthReading.PageFaultCount;
                     var title = targetGame != null && IsTargetRunning() ? targetGame.DisplayName : FindRunningLibraryGame() ?? foregroundName;
                     var underLoad = !string.IsNullOrEmpty(title)
