@@ -99,5 +99,39 @@ namespace Resources2
         public static string aqL() { return "Apex Legends"; }
         public static string BDu() { return "\\xboxgames\\"; }
         public static string BDV() { return "\\ea games\\"; }
+        // FPS proof card (ReportRenderer)
+        public static string BDW() { return "Zenith-FPS-proof-"; }
+        public static string BDw() { return "yyyyMMdd-HHmmss"; }
+        public static string BDX() { return ".png"; }
+        public static string aIu() { return "Segoe UI"; }
+        public static string bL() { return "Consolas"; }
+        public static string BDx() { return "ZENITH · IN-GAME FPS PROOF"; }
+        public static string BDY() { return "Captured "; }
+        public static string BDy() { return "In-game capture"; }
+        public static string BDZ() { return " — before vs after"; }
+        public static string BdA() { return " · "; }
+        public static string BAL() { return " GB · "; }
+        public static string gp() { return " MT/s"; }
+        public static string BDz() { return "System details unavailable"; }
+        public static string Bda() { return "AVERAGE FPS"; }
+        public static string Bdb() { return "1% LOW FPS"; }
+        public static string BdC() { return "0.1% LOW FPS"; }
+        public static string BdB() { return "FPS"; }
+        public static string BdD() { return "Before: "; }
+        public static string BdF() { return "After: "; }
+        public static string iq() { return " frames in "; }
+        public static string Bdd() { return " s · avg frame time "; }
+        public static string BdE() { return " ms · stutters "; }
+        public static string Bdc() { return "Before: not captured yet"; }
+        public static string Bde() { return "After: not captured yet"; }
+        public static string Bdf() { return "Measured from the game's own frames (DirectX Present events)"; }
+        public static string BdG() { return "Same game, same scene, before and after Zenith"; }
+        public static string Bdg() { return "FPS proof image saved: "; }
+        public static string BdH() { return "—"; }
+        public static string Dm() { return "+"; }
+        public static string agh() { return "%)"; }
+        public static string Bdh() { return "Capture both sides to see the change"; }
+        public static string BdI() { return "Before"; }
+        public static string Bdi() { return "After"; }
     }
 }
