@@ -133,5 +133,158 @@ namespace Resources2
         public static string Bdh() { return "Capture both sides to see the change"; }
         public static string BdI() { return "Before"; }
         public static string Bdi() { return "After"; }
+        // hardware tuning guide (ReportBuilder): layout
+        public static string Bag() { return "ZENITH — HARDWARE TUNING GUIDE"; }
+        public static string BaH() { return "System: "; }
+        public static string LD() { return "■ "; }
+        public static string iB() { return "   Status: "; }
+        public static string Bah() { return "   What this means:"; }
+        public static string BaI() { return "     • "; }
+        public static string Bai() { return "   Steps:"; }
+        public static string EX() { return "     "; }
+        public static string iD() { return ". "; }
+        public static string BaJ() { return "   Tips:"; }
+        public static string Baj() { return "     → "; }
+        public static string ab() { return " GB"; }
+        public static string o() { return "CPU"; }
+        // graphics card
+        public static string BaK() { return "Graphics card"; }
+        public static string Bak() { return "Integrated graphics"; }
+        public static string BaL() { return "No dedicated GPU found"; }
+        public static string Bal() { return "No overclocking headroom"; }
+        public static string BaM() { return "Integrated graphics share the system RAM: fast dual-channel memory with XMP/EXPO on is the biggest gain."; }
+        public static string Bam() { return "Keep the graphics driver current and give the memory its fastest stable profile."; }
+        public static string BaN() { return "RTX\\s*(40|50)\\d{2}"; } // NVIDIA tiers: Ada / Blackwell
+        public static string Ban() { return "RTX\\s*30\\d{2}"; } // Ampere
+        public static string BaO() { return "RTX\\s*20\\d{2}|GTX\\s*16\\d{2}"; } // Turing
+        public static string BaP() { return "NVIDIA laptop GPU"; }
+        public static string Bao() { return "NVIDIA desktop GPU"; }
+        public static string BaQ() { return "Undervolt only, within the laptop's power limit"; }
+        public static string Bap() { return "Good tuning headroom"; }
+        public static string Baq() { return "RTX 40/50 cards gain most from an undervolt: the same boost clock at about 0.95 V runs cooler, quieter and holds its clock longer."; }
+        public static string BaR() { return "Memory usually takes +1000 to +1500 MHz; test each step in a game you play."; }
+        public static string Bar() { return "RTX 30 cards run hot on GDDR6X: flatten the voltage curve near 0.9 V and watch the memory temperature."; }
+        public static string BaS() { return "Core +100 to +150 MHz and memory +500 to +1000 MHz are typical stable gains."; }
+        public static string Bas() { return "RTX 20 / GTX 16: raise the power limit to its maximum, then add core clock in +15 MHz steps."; }
+        public static string BaT() { return "Memory +400 to +800 MHz is usually stable."; }
+        public static string Bat() { return "Older GeForce cards gain little from clocks: keep the driver current and the cooler clean."; }
+        public static string BaU() { return "Raise the power and temperature limits first; clock offsets add only a few percent."; }
+        public static string Bau() { return "Note the stock clocks and temperatures in a game (Zenith's GPU tuning or MSI Afterburner)."; }
+        public static string BaV() { return "Raise the power limit and the temperature limit to their maximum."; }
+        public static string Bav() { return "Add core clock in +15 to +25 MHz steps, playing 10 minutes of a demanding game after each."; }
+        public static string BaW() { return "Add memory clock in +100 MHz steps; at the first artefact or FPS drop go back two steps."; }
+        public static string Baw() { return "In the NVIDIA Control Panel set Power management mode to Prefer maximum performance for your games."; }
+        public static string BaX() { return "Keep the GPU under 83 °C: a custom fan curve helps more than a bigger offset."; }
+        public static string Bax() { return "Run the 3D benchmark before and after to prove the gain."; }
+        public static string BaY() { return "RX\\s*(7|9)\\d{3}"; } // AMD tiers: RDNA 3/4
+        public static string Bay() { return "RX\\s*6\\d{3}"; } // RDNA 2
+        public static string BaZ() { return "RX\\s*5\\d{3}|Vega"; } // RDNA 1 / Vega
+        public static string BBA() { return "AMD Radeon laptop GPU"; }
+        public static string Baz() { return "AMD Radeon desktop GPU"; }
+        public static string BBB() { return "Undervolt only, within the laptop's power limit"; }
+        public static string BBa() { return "Good undervolt and memory headroom"; }
+        public static string BBb() { return "RX 7000/9000 cards respond best to an undervolt (-50 to -100 mV) with the power limit raised 10-15 %."; }
+        public static string BBC() { return "Set VRAM to Fast Timing; memory pushed too far loses FPS to error correction before it crashes."; }
+        public static string BBc() { return "RX 6000: undervolt to about 1.1 V and set the maximum frequency 2-3 % above stock."; }
+        public static string BBD() { return "Memory: Fast Timing plus +50 to +100 MHz."; }
+        public static string BBd() { return "Turn on Smart Access Memory (Resizable BAR) if the board supports it."; }
+        public static string BBE() { return "RX 5000 / Vega: an undervolt lowers temperature and keeps the boost clock up."; }
+        public static string BBe() { return "Raise the power limit to its maximum."; }
+        public static string BBF() { return "Watch the junction (hotspot) temperature: keep it under 100 °C."; }
+        public static string BBf() { return "Older Radeon cards gain little from tuning: keep the driver current."; }
+        public static string BBG() { return "Raise the power limit first and watch the temperatures."; }
+        public static string BBg() { return "Open AMD Software → Performance → Tuning and choose Custom."; }
+        public static string BBH() { return "Lower the voltage in 10 mV steps, playing 10 minutes after each."; }
+        public static string BBh() { return "Raise the power limit to its maximum."; }
+        public static string BBI() { return "Set memory timing to Fast and try memory in +50 MHz steps."; }
+        public static string BBi() { return "Turn Radeon Chill and Radeon Boost off in competitive games for steady frame times."; }
+        public static string BBJ() { return "Use Radeon Anti-Lag in games without their own latency mode."; }
+        public static string BBj() { return "Run the 3D benchmark before and after to prove the gain."; }
+        public static string BBK() { return "Intel or other GPU"; }
+        public static string BBk() { return "Little tuning headroom"; }
+        public static string BBL() { return "Intel Arc needs Resizable BAR on and the newest driver; both matter more than clocks."; }
+        public static string BBl() { return "Turn on Resizable BAR (and Above 4G Decoding) in the BIOS."; }
+        public static string BBM() { return "Install the newest Intel Arc driver."; }
+        public static string BBm() { return "Prefer DirectX 12 or Vulkan in games that offer them."; }
+        // processor
+        public static string BBN() { return "Processor"; }
+        public static string BAI() { return " cores / "; }
+        public static string BBn() { return " threads)"; }
+        public static string BBO() { return "X3D"; }
+        public static string BBo() { return "Ryzen\\s*\\d\\s*9\\d{3}"; } // Ryzen 9000
+        public static string BBP() { return "Ryzen\\s*\\d\\s*7\\d{3}"; } // Ryzen 7000
+        public static string BBQ() { return "AMD Ryzen with 3D V-Cache"; }
+        public static string BBp() { return "AMD Ryzen"; }
+        public static string BBr() { return "Curve Optimizer only (no clock offset)"; }
+        public static string BBR() { return "PBO and Curve Optimizer"; }
+        public static string BBq() { return "PBO"; }
+        public static string BBS() { return "Ryzen boosts on its own: Precision Boost Overdrive (PBO) and Curve Optimizer gain more than a fixed all-core overclock."; }
+        public static string BBs() { return "The "; }
+        public static string BBT() { return " has its V-Cache on one of two core dies: games run best on that die, and Game boost pins them there."; }
+        public static string BBt() { return "Keep the AMD chipset driver and Xbox Game Bar installed: they park the other die's cores while you play."; }
+        public static string BBU() { return "X3D chips take no clock offset: the gain comes from Curve Optimizer (-10 to -20 all-core) and lower temperatures."; }
+        public static string BBu() { return "Keep it under 80 °C: V-Cache chips lower their clocks earlier than others."; }
+        public static string BBV() { return "Turn PBO on in the BIOS and start Curve Optimizer at -10 on all cores."; }
+        public static string BBv() { return "Go further per core only, and back off any core that errors."; }
+        public static string BBW() { return "Update the BIOS and the AMD chipset driver."; }
+        public static string BBw() { return "BIOS: set PBO to Advanced and Curve Optimizer to All Cores, Negative."; }
+        public static string BBX() { return "Start at -10, test with games and a stress test, then go on in steps of -5."; }
+        public static string BBx() { return "At the first crash or WHEA error go back one step."; }
+        public static string BBY() { return "Use the Balanced power plan: Ryzen boosts best with it."; }
+        public static string BBy() { return "Turn on EXPO for the RAM (see the memory section)."; }
+        public static string BBZ() { return "Keep the CPU under 85 °C in games."; }
+        public static string BBz() { return "Watch for hardware (WHEA) errors in the session report: they mean the curve went too far."; }
+        public static string Bba() { return "Intel hybrid CPU (P- and E-cores)"; }
+        public static string BbA() { return "Intel Core CPU"; }
+        public static string BbB() { return "Power limits and undervolt"; }
+        public static string Bbb() { return "Intel chips gain most from sane power limits (PL1/PL2) and a small undervolt."; }
+        public static string BbC() { return "13th/14th gen: install the newest BIOS (microcode 0x12B or later) before any tuning."; }
+        public static string Bbc() { return "Games belong on the P-cores: Windows 11 with Game Mode lets Thread Director place them."; }
+        public static string BbD() { return "Update the BIOS."; }
+        public static string Bbd() { return "Set PL1 and PL2 to what your cooler can hold."; }
+        public static string BbE() { return "Try a -50 mV core voltage offset and test."; }
+        public static string Bbe() { return "Keep the CPU under 90 °C in games."; }
+        public static string BbF() { return "Use the High performance power plan while gaming."; }
+        public static string Bbf() { return "Turn C-states off only if the latency probe shows spikes."; }
+        public static string BbG() { return "Run the latency probe after each change."; }
+        public static string Bbg() { return "Processor"; }
+        public static string BbH() { return "No tuning advice"; }
+        public static string Bbh() { return "Zenith has no tuning notes for this processor."; }
+        public static string BbI() { return "Keep the BIOS and the chipset drivers current."; }
+        // memory
+        public static string BbJ() { return "System memory"; }
+        public static string Bbi() { return "RAM"; }
+        public static string aYI() { return "DDR5"; }
+        public static string aYh() { return "DDR4"; }
+        public static string Bbj() { return " MT/s ("; }
+        public static string Bbk() { return "DDR5 on Ryzen"; }
+        public static string BbK() { return "DDR5 on Intel"; }
+        public static string Bbl() { return "EXPO on, 6000-6400 MT/s at 1:1"; }
+        public static string BbL() { return "XMP on"; }
+        public static string BbM() { return "Ryzen 7000/9000 run memory best at 6000-6400 MT/s with the memory controller at 1:1 (UCLK = MEMCLK)."; }
+        public static string Bbm() { return "Above 6400 MT/s the controller drops to 2:1 and latency gets worse."; }
+        public static string BbN() { return "Intel runs DDR5 at the kit's XMP speed; 13th/14th gen boards handle 7200 MT/s and more."; }
+        public static string Bbn() { return "Without EXPO/XMP, DDR5 runs at 4800 MT/s: turning the profile on is free performance."; }
+        public static string BbO() { return "Tighter timings (tRFC, tREFI) lift the 1 % lows more than extra MT/s."; }
+        public static string Bbo() { return "After each change, test memory stability for at least an hour (TestMem5, Karhu)."; }
+        public static string BbP() { return "Enter the BIOS and turn on the EXPO or XMP profile."; }
+        public static string Bbp() { return "Check in Task Manager → Performance → Memory that the speed is the rated MT/s."; }
+        public static string BbQ() { return "Run the 3D benchmark to compare."; }
+        public static string Bbq() { return "If it is unstable, raise VSOC (AMD) or VDD2 (Intel) a little or go one speed step down."; }
+        public static string Bbr() { return "DDR4 on Ryzen"; }
+        public static string BbR() { return "DDR4 on Intel"; }
+        public static string BbS() { return "XMP / DOCP on"; }
+        public static string Bbs() { return "Ryzen 3000/5000 like 3600 MT/s with FCLK at 1800 MHz (1:1); 3800 if the chip allows."; }
+        public static string BbT() { return "Intel runs DDR4 at the kit's XMP speed, in Gear 1 up to 3600-4000 MT/s."; }
+        public static string Bbt() { return "Two sticks in slots A2/B2 run dual channel; a single stick halves the bandwidth."; }
+        public static string BbU() { return "Without XMP/DOCP, DDR4 runs at 2133-2666 MT/s."; }
+        public static string Bbu() { return "Tighter primary timings (CL, tRCD) give a few percent in CPU-bound games."; }
+        public static string BbV() { return "Enter the BIOS and turn on XMP / DOCP."; }
+        public static string Bbv() { return "Check the speed in Task Manager → Performance → Memory."; }
+        public static string BbW() { return "Test stability for an hour (TestMem5 or MemTest86)."; }
+        public static string Bbw() { return "Use one matched kit: mixed kits often won't run their XMP/EXPO profile."; }
+        public static string BbX() { return "Two sticks beat four for speed and stability."; }
+        public static string Bbx() { return "Keep DDR5 under 50 °C: airflow over the sticks helps."; }
+        public static string BbY() { return "Run the benchmark again after each memory change."; }
     }
 }
