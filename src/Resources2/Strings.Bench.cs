@@ -124,7 +124,7 @@ namespace Resources2
         public static string BdE() { return " ms · stutters "; }
         public static string Bdc() { return "Before: not captured yet"; }
         public static string Bde() { return "After: not captured yet"; }
-        public static string Bdf() { return "Measured from the game's own frames (DirectX Present events)"; }
+        public static string Bdf() { return "Measured from the game's own frames"; }
         public static string BdG() { return "Same game, same scene, before and after Zenith"; }
         public static string Bdg() { return "FPS proof image saved: "; }
         public static string BdH() { return "—"; }

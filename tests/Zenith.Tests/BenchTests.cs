@@ -1,0 +1,154 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using App.Data;
+using Benchmarking;
+using Xunit;
+
+namespace Zenith.Tests
+{
+    [Collection("Static")]
+    public class BenchTests
+    {
+        private static void Present(LiveFpsMonitor monitor, uint pid, long timestamp)
+        {
+            typeof(LiveFpsMonitor).GetMethod("OnPresent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(monitor, new object[] { pid, timestamp });
+        }
+
+        [Fact]
+        public void FpsStatisticsComeFromTheTrackedProcessFrameTimes()
+        {
+            var monitor = new LiveFpsMonitor("test", true);
+            long tick = Stopwatch.Frequency / 100; // 10 ms
+            long t = Stopwatch.GetTimestamp() - 1100 * tick;
+            monitor.SetTargetProcess(42);
+            Present(monitor, 42, t);
+            for (int i = 0; i < 10; i++) Present(monitor, 42, t += 4 * tick); // ten 40 ms stutters
+            monitor.SetTargetProcess(0); // tabbed out: neither these presents nor the gap count
+            Present(monitor, 42, t += 50 * tick);
+            monitor.SetTargetProcess(42);
+            Present(monitor, 42, t += 3 * tick);
+            for (int i = 0; i < 990; i++)
+            {
+                Present(monitor, 7, t + tick / 2); // another process
+                Present(monitor, 42, t += tick);
+            }
+
+            FpsSummary summary = monitor.GetSummary();
+            Assert.True(summary.HasData);
+            Assert.Equal(1000, summary.FrameCount);
+            Assert.Equal(1000 / 10.3, summary.AverageFps, 3);
+            Assert.Equal(100, summary.MedianFps, 3);
+            Assert.Equal(25, summary.OnePercentLowFps, 3);
+            Assert.Equal(25, summary.PointOnePercentLowFps, 3);
+            Assert.Equal(100, summary.MaxFps, 3);
+            Assert.Equal(25 * 10.3 / 10, summary.StabilityPercent, 3);
+            Assert.Equal(10, summary.StutterCount);
+            Assert.Equal(Math.Sqrt(0.01 * 29.7 * 29.7 + 0.99 * 0.3 * 0.3), summary.FrameTimeVariance, 3);
+
+            ScoreCard card = monitor.Summarize();
+            Assert.Equal(1000, card.SampleCount);
+            Assert.Equal(summary.AverageFps, card.Throughput, 6);
+            Assert.Equal(25, card.Stability, 3);
+            Assert.Equal(10.3, card.Efficiency, 3);
+            Assert.Equal(40, card.Reliability, 3);
+            Assert.Equal(10, card.Rank);
+            Assert.True(card.IsValid);
+
+            FpsReading now = monitor.ReadCurrent();
+            Assert.True(now.HasData);
+            Assert.Equal(100, now.Fps, 3);
+            Assert.Equal(10, now.FrameTimeMs, 3);
+            Assert.Equal(1000 / 19.0, now.OnePercentLow, 3); // the last 10 s hold 3 of the stutters
+            Assert.Equal(summary.AverageFps, now.AverageFps, 6);
+        }
+
+        [Fact]
+        public void TheLiveMonitorKeepsOnlyTheLastSecondsAndGoesStale()
+        {
+            var monitor = new LiveFpsMonitor("test", false);
+            long tick = Stopwatch.Frequency / 100;
+            long t = Stopwatch.GetTimestamp() - 3000 * tick - 2 * Stopwatch.Frequency;
+            monitor.SetTargetProcess(9);
+            for (int i = 0; i <= 1000; i++) Present(monitor, 9, t += 2 * tick); // 20 s at 50 FPS
+            for (int i = 0; i < 1000; i++) Present(monitor, 9, t += tick); // 10 s at 100 FPS
+            Assert.InRange(monitor.GetSummary().AverageFps, 99.8, 100.0);
+            Assert.False(monitor.ReadCurrent().HasData); // the last frame is 2 s old
+
+            monitor.SetTargetProcess(10); // another game starts afresh
+            Assert.Equal(0, monitor.GetSummary().FrameCount);
+        }
+
+        [Fact]
+        public void FpsProofIsSavedLoadedAndDeleted()
+        {
+            using (new TestFolder())
+            {
+                var before = new ScoreCard { Headline = "before", Details = "Cyber\tpunk", Recorded = new DateTime(2025, 3, 1, 20, 15, 0, DateTimeKind.Local), Attempts = 60, SampleCount = 8400, Throughput = 140.04, Stability = 95.5, Responsiveness = 80.25, Efficiency = 7.141, Reliability = 41.5, Rank = 3 };
+                BenchmarkRunner.SaveProof(before);
+                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 5, Throughput = 150 }); // too few frames: not kept
+                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 9000, Throughput = 150, Stability = 110 });
+
+                Tuple<ScoreCard, ScoreCard> proofs = BenchmarkRunner.LoadProofs();
+                Assert.Equal("Cyber punk", proofs.Item1.Details);
+                Assert.Equal(before.Recorded, proofs.Item1.Recorded);
+                Assert.Equal(new object[] { 60, 8400, 140.04, 95.5, 80.25, 7.14, 41.5, 3 },
+                    new object[] { proofs.Item1.Attempts, proofs.Item1.SampleCount, proofs.Item1.Throughput, proofs.Item1.Stability, proofs.Item1.Responsiveness, proofs.Item1.Efficiency, proofs.Item1.Reliability, proofs.Item1.Rank });
+                Assert.Equal(9000, proofs.Item2.SampleCount);
+                Assert.Equal(110, proofs.Item2.Stability);
+
+                BenchmarkRunner.DeleteProof();
+                proofs = BenchmarkRunner.LoadProofs();
+                Assert.Null(proofs.Item1);
+                Assert.Null(proofs.Item2);
+            }
+        }
+
+        [Fact]
+        public void TheProofCardIsAPngOfTheBeforeAfterPair()
+        {
+            using (var folder = new TestFolder())
+            {
+                var before = new ScoreCard { Headline = "before", Details = "Fortnite", SampleCount = 6000, Attempts = 60, Throughput = 100, Stability = 60, Responsiveness = 45, Efficiency = 10, Rank = 4 };
+                var after = new ScoreCard { Headline = "after", Details = "Fortnite", SampleCount = 7200, Attempts = 60, Throughput = 120, Stability = 80, Responsiveness = 66, Efficiency = 8.3, Rank = 1 };
+                var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", TotalRamBytes = 32L << 30, RamConfiguredMhz = 6000 };
+                string path = Path.Combine(folder.Path, "proof.png");
+
+                Assert.Equal(path, ReportRenderer.RenderReport(profile, before, after, path));
+
+                byte[] bytes = File.ReadAllBytes(path);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { bytes[0], bytes[1], bytes[2], bytes[3] });
+                using (var image = new Bitmap(path))
+                {
+                    Assert.Equal(new Size(1080, 560), image.Size);
+                    Assert.Equal(Color.FromArgb(9, 9, 11).ToArgb(), image.GetPixel(5, 5).ToArgb());
+                    Assert.Equal(Color.FromArgb(17, 17, 20).ToArgb(), image.GetPixel(50, 400).ToArgb()); // a panel
+                }
+            }
+        }
+
+        [Fact]
+        public void TheDpcBaselineIsReadBackAsWritten()
+        {
+            using (new TestFolder())
+            {
+                Assert.Null(BenchmarkHistory.LoadHistory());
+                var probe = new BenchmarkResult
+                {
+                    Completed = true, Timestamp = new DateTime(2025, 3, 1, 21, 0, 0, DateTimeKind.Local), DurationSeconds = 20, CpuUsage = 0.5, MemoryUsage = 15.625,
+                    MedianLatency = 80.5, P99Latency = 1150.25, MaxLatency = 3100, SpikeCount = 4, AverageCpu = 0.85, PeakCpu = 2.75, AverageMemory = 0.42,
+                    AverageGpuLoad = 3.5, AverageGpuTemp = 12
+                };
+                BenchmarkHistory.SaveHistory(probe);
+
+                BenchmarkResult loaded = BenchmarkHistory.LoadHistory();
+                Assert.Equal(new object[] { probe.Timestamp, 20, 0.5, 15.625, 80.5, 1150.25, 3100.0, 4, 0.85, 2.75, 0.42, 3.5, 12.0 },
+                    new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.CpuUsage, loaded.MemoryUsage, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
+                        loaded.SpikeCount, loaded.AverageCpu, loaded.PeakCpu, loaded.AverageMemory, loaded.AverageGpuLoad, loaded.AverageGpuTemp });
+                Assert.StartsWith("Clean", loaded.Summary); // DPC under 1 % and p99 under 1.2 ms
+            }
+        }
+    }
+}
