@@ -112,7 +112,7 @@ namespace Zenith
                 boost.LimitBackgroundHogs = rtb.ShowNotifications;
                 boost.PinGameCores = rtb.AllowPrerelease;
                 boost.GameLaunchCleaner = rtb.Verbose;
-                applyVrrCapInConfigs = rtb.Silent;
+                applyVrrCapInConfigs = rtb.ApplyVrrCapInConfigs;
                 if (!isCaptureMode && rtb.RunAtStartup)
                 {
                     boost.ManualBoost = true;
