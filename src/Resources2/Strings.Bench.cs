@@ -84,8 +84,7 @@ namespace Resources2
         public static string BDv() { return "Could not save the FPS proof: "; }
         public static string mB() { return "\t"; }
         // foreground programs that are not games
-        public static string r() { return "Zenith"; } // the program's own process name (also the tray text)
-        public static string aIr() { return "dwm"; }
+        public static string aIr() { return "SearchHost"; }
         public static string BDR() { return "ApplicationFrameHost"; }
         public static string aVU() { return "steamwebhelper"; }
         public static string BDr() { return "EpicGamesLauncher"; }
@@ -104,14 +103,12 @@ namespace Resources2
         public static string BDw() { return "yyyyMMdd-HHmmss"; }
         public static string BDX() { return ".png"; }
         public static string aIu() { return "Segoe UI"; }
-        public static string bL() { return "Consolas"; }
         public static string BDx() { return "ZENITH · IN-GAME FPS PROOF"; }
         public static string BDY() { return "Captured "; }
         public static string BDy() { return "In-game capture"; }
         public static string BDZ() { return " — before vs after"; }
         public static string BdA() { return " · "; }
         public static string BAL() { return " GB · "; }
-        public static string gp() { return " MT/s"; }
         public static string BDz() { return "System details unavailable"; }
         public static string Bda() { return "AVERAGE FPS"; }
         public static string Bdb() { return "1% LOW FPS"; }
@@ -145,8 +142,6 @@ namespace Resources2
         public static string iD() { return ". "; }
         public static string BaJ() { return "   Tips:"; }
         public static string Baj() { return "     → "; }
-        public static string ab() { return " GB"; }
-        public static string o() { return "CPU"; }
         // graphics card
         public static string BaK() { return "Graphics card"; }
         public static string Bak() { return "Integrated graphics"; }
@@ -286,5 +281,284 @@ namespace Resources2
         public static string BbX() { return "Two sticks beat four for speed and stability."; }
         public static string Bbx() { return "Keep DDR5 under 50 °C: airflow over the sticks helps."; }
         public static string BbY() { return "Run the benchmark again after each memory change."; }
+        // in-game session monitor (SessionMonitor): processes left out of the background count
+        public static string aIl() { return "smss"; }
+        public static string aIM() { return "csrss"; }
+        public static string aIm() { return "wininit"; }
+        public static string aIN() { return "winlogon"; }
+        public static string aIn() { return "services"; }
+        public static string aIO() { return "lsass"; }
+        public static string aIP() { return "svchost"; }
+        public static string aIp() { return "fontdrvhost"; }
+        public static string aIQ() { return "sihost"; }
+        public static string aIq() { return "taskhostw"; }
+        public static string aIR() { return "RuntimeBroker"; }
+        public static string aIS() { return "audiodg"; }
+        public static string aIs() { return "MsMpEng"; }
+        public static string aIT() { return "conhost"; }
+        public static string agC() { return "ShellExperienceHost"; } // foreground but not a game
+        public static string agc() { return "Valorant"; }
+        public static string agD() { return "-Win64-Shipping"; } // Unreal Engine game executables
+        public static string agd() { return "_dx12"; }
+        // log lines and names
+        public static string aGy() { return "Session monitor waiting for "; }
+        public static string eQ() { return " to start"; }
+        public static string aGZ() { return "Session monitor started for "; }
+        public static string aGz() { return " min"; }
+        public static string agA() { return "Zenith Session Monitor"; }
+        public static string aga() { return "Session monitor stopped"; }
+        public static string agB() { return "Session monitor interrupted"; }
+        public static string agE() { return "Game found: "; }
+        public static string age() { return ", measuring "; }
+        public static string agF() { return " min"; }
+        public static string agf() { return "Desktop session"; }
+        // report captions and the comparison with the last run
+        public static string agG() { return "GPU-bound: the GPU averaged "; }
+        public static string agg() { return " % load"; }
+        public static string agH() { return "CPU-bound: the GPU waited for the CPU (load "; }
+        public static string agj() { return "vs last run: "; }
+        public static string agI() { return " % avg FPS"; }
+        public static string agi() { return " % 1% low"; }
+        public static string agJ() { return " °C GPU hotspot"; }
+        // advice rows: Name, Alias (what to do), Title (what was measured), Subtitle (badge), Tag (the fix the window runs)
+        public static string aSw() { return "tweak"; }
+        public static string agt() { return "bloat"; }
+        public static string agX() { return "timer"; }
+        public static string aHH() { return "standby"; }
+        public static string aHj() { return "background"; }
+        public static string aHv() { return "hwaccel"; }
+        public static string agK() { return "Hardware errors: "; }
+        public static string agL() { return " during this session"; }
+        public static string agk() { return " in the last 24 hours"; }
+        public static string agl() { return "Check cooling, undo CPU/GPU/RAM overclocks and undervolts, and update the BIOS."; }
+        public static string agM() { return "Windows logged WHEA hardware errors (CPU, memory or PCIe)."; }
+        public static string agm() { return "Hardware"; }
+        public static string agN() { return "Background programs took "; }
+        public static string agn() { return " % of the CPU: the games scheduling profile gives the game the first claim on it."; }
+        public static string agO() { return " % of the CPU: with network throttling off they no longer delay game packets."; }
+        public static string ago() { return " hard page faults/s ("; }
+        public static string agP() { return " pages read back from disk): with this much RAM the kernel and drivers can stay in memory."; }
+        public static string agp() { return "Frequent hard page faults: the search indexer competes with the game for the disk."; }
+        public static string agQ() { return "Remove preinstalled bloatware"; }
+        public static string agR() { return "Recommended for this PC: few cores or little RAM are shared with everything that runs."; }
+        public static string agq() { return "Optional: frees some RAM and background CPU."; }
+        public static string agS() { return "CPU load averaged "; }
+        public static string ags() { return " % (peak "; }
+        public static string agr() { return "Preinstalled apps run in the background and wake up during games."; }
+        public static string agT() { return "Windows"; }
+        public static string agU() { return "Lock the Windows timer at 0.5 ms in games"; }
+        public static string agu() { return "Turn on Game boost with the timer lock: games then sleep and wake on time."; }
+        public static string agv() { return "Timer averaged "; }
+        public static string agW() { return " ms · sleep overshoot p99 "; }
+        public static string fB() { return " µs · DPC/ISR "; }
+        public static string agV() { return "The Windows timer is at "; }
+        public static string agw() { return "CPU"; }
+        public static string agx() { return "Timer and DPC latency are high: shorter input queues cut mouse and keyboard delay."; }
+        public static string agY() { return "USB power saving adds wake-up delay to the mouse and keyboard."; }
+        public static string agy() { return "Raw 1:1 mouse input skips Windows' pointer acceleration."; }
+        public static string agZ() { return "A 0.5 ms system timer lets the game wake on time."; }
+        public static string agz() { return "Network throttling holds packets back while DPC load is high."; }
+        public static string aHA() { return "Gives the game in front more CPU time than background tasks."; }
+        public static string aHa() { return "Dynamic tick lets the timer drift while cores idle: turning it off steadies latency (reboot)."; }
+        public static string aHB() { return "1% low of "; }
+        public static string aHb() { return " FPS against an average of "; }
+        public static string aHC() { return " FPS: the GPU drops its clocks between frames."; }
+        public static string aHc() { return "Game Mode keeps Windows Update and background work away from the game."; }
+        public static string aHD() { return "Background recording (Game DVR) costs frames and causes stutter."; }
+        public static string aHd() { return "Stutter can come from a stale shader cache: clearing it makes games build a fresh one."; }
+        public static string aHE() { return "Free RAM during games"; }
+        public static string aHe() { return "Turn on the automatic standby purge in Game boost."; }
+        public static string aHF() { return "Free RAM fell to "; }
+        public static string aHf() { return " MB with "; }
+        public static string aHG() { return " GB in use (memory load "; }
+        public static string aHg() { return "RAM"; }
+        public static string aHh() { return "Limit background programs while gaming"; }
+        public static string aHI() { return "Turn on Limit background apps in Game boost: they drop to low priority while you play."; }
+        public static string aHi() { return "Busiest during the session: "; }
+        public static string aHJ() { return "Windows"; }
+        public static string aHK() { return "Flip-model presentation for windowed and borderless games: lower latency, and VRR works."; }
+        public static string aHk() { return "The "; }
+        public static string aHL() { return " supports hardware-accelerated GPU scheduling: less CPU overhead per frame (and frame generation needs it)."; }
+        public static string aHm() { return "GPU clock fell to "; }
+        public static string aHN() { return " MHz under load (peak "; }
+        public static string aHn() { return " MHz): keep the GPU in its highest power state while you play."; }
+        public static string aHl() { return "Keeps the "; }
+        public static string aHM() { return " at full clocks in games instead of idling down between frames."; }
+        public static string aHO() { return "Applies the low-latency NVIDIA profile (maximum performance power, low latency mode) to your games."; }
+        public static string aHo() { return "Windows picks the GPU for each game: pin games to the dedicated GPU."; }
+        public static string aHP() { return "Multiplane overlays cause flicker and stutter with some drivers; turning them off fixes it."; }
+        public static string aHp() { return "Store apps stop running in the background."; }
+        public static string aHQ() { return "Steadier timer interrupts (reboot needed)."; }
+        public static string aHq() { return "Fewer window animations: the desktop reacts at once."; }
+        public static string aHR() { return "Install the AMD chipset driver"; }
+        public static string aHr() { return "Get it from amd.com: it brings the Ryzen power plan and core parking for your CPU."; }
+        public static string aHS() { return "AMD's chipset software was not found for the "; }
+        public static string aHs() { return "CPU"; }
+        public static string aHT() { return "Switch off hardware acceleration in "; }
+        public static string aHt() { return " apps"; }
+        public static string aHU() { return "Apps such as Discord and browsers draw on the GPU and take frames from the game."; }
+        public static string aHu() { return " apps still draw on the GPU in the background."; }
+        public static string aHV() { return "Apps"; }
+        public static string aHw() { return "Enter the BIOS and turn on EXPO (or DOCP)."; }
+        public static string aHW() { return "Enter the BIOS and turn on XMP."; }
+        public static string aHX() { return "Turn on "; }
+        public static string aHY() { return "EXPO"; }
+        public static string aHx() { return "XMP"; }
+        public static string aHy() { return ": RAM runs at "; }
+        public static string IT() { return "Your "; }
+        public static string aHZ() { return " runs at "; }
+        public static string aHz() { return " MT/s but is rated for "; }
+        public static string ahA() { return " MT/s."; }
+        public static string aha() { return "BIOS"; }
+        public static string ahB() { return "Turn on Resizable BAR (Intel Arc needs it)"; }
+        public static string ahc() { return "BIOS: enable Above 4G Decoding and Re-Size BAR Support; Arc cards lose a lot of FPS without it."; }
+        public static string ahb() { return "The GPU shows only "; }
+        public static string ahC() { return " of its memory to the CPU: enable Above 4G Decoding and Re-Size BAR Support in the BIOS."; }
+        public static string ahD() { return "Resizable BAR lets the CPU reach all of the GPU's memory at once."; }
+        public static string ahe() { return "CPU is throttling: check cooling and the PBO limits"; }
+        public static string ahE() { return "CPU is throttling: check cooling and the power limits"; }
+        public static string ahd() { return "CPU is throttling: check cooling"; }
+        public static string ahG() { return "Reseat the cooler or raise the fan curve; keep PBO limits at Motherboard and back off Curve Optimizer if errors appear."; }
+        public static string ahf() { return "Improve cooling or set PL1/PL2 to what the cooler can hold; a small undervolt helps too."; }
+        public static string ahF() { return "Improve cooling and use the High performance power plan."; }
+        public static string ahg() { return "Cores dropped to "; }
+        public static string ahH() { return " MHz (peak "; }
+        public static string ahh() { return " MHz) under a power or thermal limit."; }
+        public static string ahI() { return "CPU"; }
+        public static string ahj() { return "Clock "; }
+        public static string ahK() { return "–"; }
+        public static string ahk() { return " MHz, memory "; }
+        public static string ahL() { return " MHz, "; }
+        public static string ahl() { return " mV, power limit +"; }
+        public static string ahM() { return "%"; }
+        public static string ahi() { return " MHz core, +"; }
+        public static string ahJ() { return " MHz memory"; }
+        public static string ahm() { return "Apply the "; }
+        public static string ahN() { return "AMD"; }
+        public static string ahn() { return " GPU tuning ("; }
+        public static string ahO() { return " · measured: peak "; }
+        public static string aho() { return " MHz, hotspot "; }
+        public static string ahP() { return " °C"; }
+        public static string ahp() { return "The GPU ran without hardware errors and below 90 °C: a tuned profile is safe to try."; }
+        public static string ahQ() { return "GPU"; }
+        public static string ahq() { return "Network test: ping "; }
+        public static string ahR() { return "–"; }
+        public static string ahr() { return " ms, average "; }
+        public static string ahS() { return " ms ("; }
+        // why a tweak does not apply to this PC (by tweak name)
+        public static string ahs() { return "Only matters on laptops and hybrid Intel CPUs."; }
+        public static string ahT() { return "Only for Ryzen X3D CPUs with two core dies."; }
+        public static string aht() { return "Keeping the cores awake adds heat: not while hardware errors appear."; }
+        public static string ahU() { return "nagle_off"; }
+        public static string ahu() { return "No active network adapter was found."; }
+        public static string ahV() { return "Needs more than a few cores to be worth it."; }
+        public static string ahv() { return "Only for AMD Radeon graphics cards."; }
+        public static string ahW() { return "No network adapter with power saving was found."; }
+        public static string ahw() { return "No network adapter with interrupt moderation was found."; }
+        public static string ahX() { return "gpu_hardware_scheduling"; }
+        public static string ahx() { return "Needs a dedicated NVIDIA or AMD graphics card."; }
+        public static string ahY() { return "No audio output device was found."; }
+        public static string ahy() { return "NVIDIA driver profile"; }
+        public static string ahZ() { return "Only for NVIDIA graphics cards."; }
+        public static string ahz() { return "Only for PCs with both integrated and dedicated graphics."; }
+        public static string aIA() { return "Needs 16 GB of RAM or more."; }
+        public static string aIB() { return "On a laptop the balanced plan keeps heat and battery in check."; }
+        public static string aIa() { return "Already handled by the power plan Windows uses here."; }
+        public static string aIb() { return "telemetry_services_off"; }
+        public static string aIC() { return "Covered by Remove bloatware, which suits this PC better."; }
+        public static string aIc() { return "Laptops run cooler and longer on the balanced plan."; }
+        public static string aID() { return "Does not apply to this PC's hardware."; }
+        public static string aId() { return "Undo: "; }
+        public static string aIE() { return "It does not suit this PC: undo it."; }
+        public static string aIF() { return "Applied (recommended for this PC)"; }
+        public static string aIe() { return "Applied"; }
+        public static string aIf() { return "Not applied yet on this PC with "; }
+        // the session log: one line per session
+        public static string aIg() { return "FPS {0:0} / {1:0} / {2:0}"; }
+        public static string aIG() { return "GPU {0} MHz, {1} °C"; }
+        public static string aII() { return "consistency {0:0.0}%"; }
+        public static string aIh() { return "ping {0:0} ms"; }
+        public static string aIH() { return "memory {0:0.0} GB/s"; }
+        public static string aIi() { return "{0} | {1} | {2} s | score {3} | {4} | latency p99 {5:0} µs | DPC/ISR {6:0.0}% | WHEA {7} | {8}"; }
+        public static string je() { return "yyyy-MM-dd HH:mm"; }
+        public static string aIJ() { return "Session"; }
+        public static string kD() { return "session_log.txt"; }
+
+        // built-in 3D benchmark (Benchmark)
+        public static string BenchCrashApp() { return "3D benchmark crashed: "; }
+        public static string BenchWinTitle() { return "Zenith 3D Benchmark"; }
+        public static string BenchUltraTitle() { return "ZENITH 3D BENCHMARK"; }
+        public static string BenchUltraSub() { return "Starting… keep this window in front · Esc stops"; }
+        public static string FontSegoeUi() { return "Segoe UI"; }
+        public static string FontLucidaConsole() { return "Lucida Console"; }
+        public static string BenchPhaseFmt() { return "{0}:{1:00} left"; }
+        public static string OpenGlTierUnknown() { return "Unknown OpenGL renderer"; }
+        public static string IgnoredProcess1() { return "Idle"; }
+        public static string IgnoredProcess2() { return "System"; }
+        public static string IgnoredProcess3() { return "Registry"; }
+        public static string IgnoredProcess4() { return "Memory Compression"; }
+        public static string IgnoredProcess5() { return "smss"; }
+        public static string IgnoredProcess6() { return "csrss"; }
+        public static string IgnoredProcess7() { return "wininit"; }
+        public static string IgnoredProcess8() { return "winlogon"; }
+        public static string IgnoredProcess9() { return "services"; }
+        public static string IgnoredProcess10() { return "lsass"; }
+        public static string IgnoredProcess11() { return "svchost"; }
+        public static string IgnoredProcess12() { return "dwm"; }
+        public static string IgnoredProcess13() { return "explorer"; }
+        public static string IgnoredProcess14() { return "Zenith"; }
+        public static string IgnoredProcess15() { return "fontdrvhost"; }
+        public static string IgnoredProcess16() { return "sihost"; }
+        public static string IgnoredProcess17() { return "taskhostw"; }
+        public static string IgnoredProcess18() { return "RuntimeBroker"; }
+        public static string IgnoredProcess19() { return "SearchHost"; }
+        public static string IgnoredProcess20() { return "audiodg"; }
+        public static string IgnoredProcess21() { return "MsMpEng"; }
+        public static string IgnoredProcess22() { return "ctfmon"; }
+        public static string IgnoredProcess23() { return "conhost"; }
+        public static string IgnoredProcess24() { return "easyanticheat"; }
+        public static string IgnoredProcess25() { return "beservice"; }
+        public static string IgnoredProcess26() { return "vgc"; }
+        public static string IgnoredProcess27() { return "faceitclient"; }
+        public static string SampleSource() { return "Zenith 3D Benchmark"; }
+        public static string FuncWglSwapIntervalEXT() { return "wglSwapIntervalEXT"; }
+        public static string FuncGlCreateShader() { return "glCreateShader"; }
+        public static string FuncGlShaderSource() { return "glShaderSource"; }
+        public static string FuncGlCompileShader() { return "glCompileShader"; }
+        public static string FuncGlGetShaderiv() { return "glGetShaderiv"; }
+        public static string FuncGlCreateProgram() { return "glCreateProgram"; }
+        public static string FuncGlAttachShader() { return "glAttachShader"; }
+        public static string FuncGlLinkProgram() { return "glLinkProgram"; }
+        public static string FuncGlGetProgramiv() { return "glGetProgramiv"; }
+        public static string FuncGlUseProgram() { return "glUseProgram"; }
+        public static string FuncGlGetUniformLocation() { return "glGetUniformLocation"; }
+        public static string FuncGlUniform1f() { return "glUniform1f"; }
+        public static string FuncGlUniform2f() { return "glUniform2f"; }
+        public static string FuncGlDeleteShader() { return "glDeleteShader"; }
+        public static string FuncGlDeleteProgram() { return "glDeleteProgram"; }
+        public static string GlslUniResolution() { return "u_res"; }
+        public static string GlslUniTime() { return "u_time"; }
+        public static string GlslUniPhase() { return "u_phase"; }
+        public static string GlslUniUltra() { return "u_ultra"; }
+        public static string BenchPhase1Tag() { return "1/5 · WARM-UP"; }
+        public static string BenchPhase2Tag() { return "2/5 · GPU LOAD"; }
+        public static string BenchPhase3Tag() { return "3/5 · GPU SUSTAINED"; }
+        public static string BenchPhase4Tag() { return "4/5 · CPU + GPU"; }
+        public static string BenchPhase5Tag() { return "5/5 · CPU + GPU STRESS"; }
+        public static string BenchPhaseLabel() { return "ZENITH 3D BENCHMARK · PHASE "; }
+        public static string TelemetrySeparator1() { return " MHz · "; }
+        public static string TelemetrySeparator2() { return " °C · hotspot "; }
+        public static string TelemetrySeparator3() { return " °C · "; }
+        public static string TelemetryTail() { return " W"; }
+        public static string BenchSubStatsFmt() { return "{0} FPS · 1% low {1} · {2}"; }
+        public static string BenchUltraLabel() { return "Zenith 3D Benchmark (Ultra)"; }
+        public static string BenchStandardLabel() { return "Zenith 3D Benchmark"; }
+        public static string CaptionHighPrefix() { return "GPU-bound: the GPU averaged "; }
+        public static string CaptionHighSuffix() { return " % load"; }
+        public static string CaptionLowPrefix() { return "CPU-bound: the GPU waited for the CPU (load "; }
+        public static string CaptionLowSuffix() { return "%)"; }
+        public static string CaptionNormal() { return "Balanced"; }
+        public static string NumberFormat() { return "0"; }
+        public static string BenchLogFmt() { return "3D benchmark on {0}: score {1}, {2:0} FPS avg, {3:0} 1% low, consistency {4:0.0}%, memory {5:0.0} GB/s, GPU {6} MHz, hotspot {7} °C, WHEA {8}"; }
     }
 }

@@ -6,7 +6,7 @@ using System.Text;
 namespace App.Data
 {
     /// <summary>The last benchmark or session with frame data, kept as the baseline the next one is compared with:
-    /// Name = the game, Distance = average FPS, ElevationGain = 1 % low FPS, Effort = peak GPU load (%).</summary>
+    /// Name = the game, Distance = average FPS, ElevationGain = 1 % low FPS, Effort = peak GPU hotspot temperature (°C).</summary>
     public class ActivitySummary
     {
         public string Name;
