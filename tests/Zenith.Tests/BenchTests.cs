@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -148,6 +151,87 @@ namespace Zenith.Tests
                     new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.CpuUsage, loaded.MemoryUsage, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
                         loaded.SpikeCount, loaded.AverageCpu, loaded.PeakCpu, loaded.AverageMemory, loaded.AverageGpuLoad, loaded.AverageGpuTemp });
                 Assert.StartsWith("Clean", loaded.Summary); // DPC under 1 % and p99 under 1.2 ms
+            }
+        }
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
+        [Fact]
+        public void SessionReportAndAdviceComeFromTheSamples()
+        {
+            using (var folder = new TestFolder())
+            {
+                string[] names = { "XDG_CONFIG_HOME", "XDG_DATA_HOME", "APPDATA", "LOCALAPPDATA" };
+                string[] old = names.Select(Environment.GetEnvironmentVariable).ToArray();
+                foreach (string name in names) Environment.SetEnvironmentVariable(name, Path.Combine(folder.Path, "apps"));
+                try
+                {
+                    ActivitySummary.Save(new SessionReport { IsReplay = true, Label = "Fortnite", MeanFps = 80, MinFps = 20, Gaps = 90 });
+                    var monitor = new SessionMonitor();
+                    SetField(monitor, "activeSeconds", 60.0);
+                    List<PerformanceMetrics> samples = Field<List<PerformanceMetrics>>(monitor, "samples");
+                    for (int i = 0; i < 20; i++)
+                    {
+                        samples.Add(new PerformanceMetrics
+                        {
+                            AverageLatency = i == 7 ? 3000 : 200, MinLatency = 1.0, MaxLatency = 50, ThroughputMean = 2, ThroughputMax = 40, ThroughputMin = 5,
+                            IsSecure = true, IsComplete = true, ErrorCount = 2500, SuccessCount = 96, ThrottleCount = 97, TotalBytesIn = 14000, TotalBytesOut = 900, RequestCount = 85
+                        });
+                    }
+                    Field<Dictionary<string, int>>(monitor, "titleSampleCounts")["Fortnite"] = 20;
+                    Field<Dictionary<string, Trade>>(monitor, "backgroundProcesses")["chrome"] = new Trade { Symbol = "chrome", Price = 6, Volume = 900, Quantity = 5 };
+                    LiveFpsMonitor fps = Field<LiveFpsMonitor>(monitor, "fpsMonitor");
+                    long tick = Stopwatch.Frequency / 100, t = 0;
+                    fps.SetTargetProcess(42);
+                    Present(fps, 42, t += tick);
+                    for (int i = 0; i < 510; i++) Present(fps, 42, t += i < 10 ? 4 * tick : tick);
+
+                    var report = (SessionReport)typeof(SessionMonitor).GetMethod("BuildReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(monitor, null);
+
+                    Assert.Equal("Fortnite", report.Label);
+                    Assert.Equal(510, report.Frames);
+                    Assert.Equal(1000 / (5400 / 510.0), report.MeanFps, 3);
+                    Assert.Equal(25, report.MinFps, 3);
+                    Assert.Equal(3000, report.RttMax);
+                    Assert.Equal(40, report.MemoryPeak);
+                    Assert.True(report.Compressed); // GPU hotspot at 96 °C
+                    Assert.StartsWith("GPU-bound", report.Caption);
+                    Assert.Equal(100 - 18 - 5 - 12 - 14, report.Tier); // frame pacing, stutters, hot GPU, latency spikes
+                    Assert.Equal("vs last run: +18.1 % avg FPS · +25.0 % 1% low · +6 °C GPU hotspot", report.Summary);
+
+                    var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D 8-Core Processor", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 32L << 30, Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" } } };
+                    var tweaks = new List<ComponentStatus>
+                    {
+                        new ComponentStatus { Name = Resources2.Strings.TU(), Description = "Games scheduled first", Location = "CPU", Target = "MMCSS" },
+                        new ComponentStatus { Name = Resources2.Strings.Tw(), Description = "Kernel kept in RAM", Location = "RAM/SSD", IsVisible = false }
+                    };
+                    var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
+                    SessionMonitor.BuildAdvice(report, profile, tweaks, boost);
+
+                    Assert.Equal("standby", report.Orders[0].Tag); // little free RAM, 14 GB used: the high-priority row comes first
+                    Assert.Equal(RowKind.High, report.Orders[0].Details);
+                    Assert.Contains(report.Orders, order => order.Tag == "timer");
+                    Assert.Contains(report.Orders, order => order.Tag == "background" && order.Title.Contains("chrome (900 MB)"));
+                    Order scheduling = report.Orders.Single(order => order.Category == Resources2.Strings.TU());
+                    Assert.Equal("tweak", scheduling.Tag);
+                    Assert.Contains("40 %", scheduling.Title);
+                    Assert.Equal("watch", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Reference);
+                    Assert.Equal("Needs 16 GB of RAM or more.", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Comment);
+
+                    SessionMonitor.AppendToLog(report);
+                    Assert.Contains("| Fortnite | 60 s | score 51 |", SessionMonitor.ReadRecentLog().Single());
+                }
+                finally
+                {
+                    for (int i = 0; i < names.Length; i++) Environment.SetEnvironmentVariable(names[i], old[i]);
+                }
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Diagnostics.Eventing.Reader;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace App.Data
 {
@@ -85,26 +86,29 @@ namespace App.Data
         /// text.</summary>
         public static Tuple<int, string> CountEventsSince(DateTime sinceUtc)
         {
+            try { return ReadHardwareErrors(sinceUtc); }
+            catch { return Tuple.Create(0, ""); } // no event log reader (not Windows)
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static Tuple<int, string> ReadHardwareErrors(DateTime sinceUtc)
+        {
             int count = 0;
             string detail = "";
-            try
+            string query = "*[System[Provider[@Name='Microsoft-Windows-WHEA-Logger'] and TimeCreated[@SystemTime>='"
+                + sinceUtc.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) + "']]]";
+            EventLogQuery logQuery = new EventLogQuery("System", PathType.LogName, query) { ReverseDirection = true };
+            using (EventLogReader reader = new EventLogReader(logQuery))
             {
-                string query = "*[System[Provider[@Name='Microsoft-Windows-WHEA-Logger'] and TimeCreated[@SystemTime>='"
-                    + sinceUtc.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) + "']]]";
-                EventLogQuery logQuery = new EventLogQuery("System", PathType.LogName, query) { ReverseDirection = true };
-                using (EventLogReader reader = new EventLogReader(logQuery))
+                for (EventRecord record = reader.ReadEvent(); record != null; record = reader.ReadEvent())
                 {
-                    for (EventRecord record = reader.ReadEvent(); record != null; record = reader.ReadEvent())
+                    using (record)
                     {
-                        using (record)
-                        {
-                            count++;
-                            if (count == 1) detail = Describe(record);
-                        }
+                        count++;
+                        if (count == 1) detail = Describe(record);
                     }
                 }
             }
-            catch { }
             return Tuple.Create(count, detail);
         }
 
