@@ -44,7 +44,7 @@ namespace Zenith
 
                 foreach (var pendingKey in keySet)
                 {
-                    var tweak = tweaks.FirstOrDefault(t => t.K == pendingKey);
+                    var tweak = tweaks.FirstOrDefault(t => t.Name == pendingKey);
                     if (tweak == null || !tweak.IsDetected) continue;
 
                     if (tweak.IsReady) verified.Add(tweak.Description);

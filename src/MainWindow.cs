@@ -19,13 +19,18 @@ namespace Zenith
 {
     public partial class MainWindow : Window
     {
+        // Colours of the cards drawn here (D: dark, for backgrounds; L: light, for text and marks).
+        private const string Tx0 = "#E8F0EA", Tx1 = "#D2DDD5", Tx2 = "#7E8C82", Strk2 = "#5A6A5A", PnlDark = "#0B120E", DxSep = "#1E2B23";
+        private const string AccD = "#0F2A1C", AccL = "#00E87A", Amber = "#FFB347", AmberD = "#261D0F", AmberL = "#FFD9A0";
+        private const string CrimsonL = "#40FF3B2F", Navy = "#C8D4FF", NavyL = "#8FA8E8", NetPurpleBg = "#241B3D", NetPurpleFg = "#C9B6FF", NetAmberFg = "#FFB347";
+
         // ── Cards / controles comuns ──────────────────────────────────────────
         private Border BuildResultCard()
         {
             var card = new Border
             {
-                Background = (Brush)C(ZX.Elev1),
-                BorderBrush = (Brush)C(ZX.Strk),
+                Background = (Brush)CreateBrush(ZX.Elev1),
+                BorderBrush = (Brush)CreateBrush(ZX.Strk),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(12),
                 Padding = new Thickness(18, 16, 18, 16),
@@ -48,7 +53,7 @@ namespace Zenith
                 Text = "Network diagnostic and repair",
                 FontSize = 15,
                 FontWeight = FontWeights.Bold,
-                Foreground = (Brush)C(Tx1),
+                Foreground = (Brush)CreateBrush(Tx1),
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             });
             headerTitle.Children.Add(CreateBadge(infoText.ToUpperInvariant(), AccD, Tx0, 10));
@@ -65,7 +70,7 @@ namespace Zenith
                         ? "Last run " + type + ": " + lastNetTest.Timestamp.ToString("dd/MM/yyyy HH:mm")
                         : "No network diagnostic was performed yet.",
                 FontSize = 11.5,
-                Foreground = (Brush)C(Tx2),
+                Foreground = (Brush)CreateBrush(Tx2),
                 TextWrapping = TextWrapping.Wrap,
                 Margin = new Thickness(0, 4, 14, 0),
             });
@@ -79,7 +84,7 @@ namespace Zenith
 
             if (!netTestRunning && lastNetTest != null && lastNetTest.Tags.Count > 0)
             {
-                int applicableCount = lastNetTest.Tags.Count(r => tweaks.Any(t => AppPolicy.IsNetTweak(t) && t.Nm == r));
+                int applicableCount = lastNetTest.Tags.Count(r => tweaks.Any(t => AppPolicy.IsNetTweak(t) && t.Name == r));
                 if (applicableCount > 0)
                 {
                     var btnApplyCat = new Button
@@ -134,8 +139,8 @@ namespace Zenith
 
                     var btlStrip = new Border
                     {
-                        Background = (Brush)C(PnlDark),
-                        BorderBrush = (Brush)C(DxSep),
+                        Background = (Brush)CreateBrush(PnlDark),
+                        BorderBrush = (Brush)CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(8),
                         Padding = new Thickness(12, 8, 12, 8),
@@ -147,7 +152,7 @@ namespace Zenith
                         Text = "Bottleneck timeline:",
                         FontSize = 10.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)C(NavyL),
+                        Foreground = (Brush)CreateBrush(NavyL),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -155,7 +160,7 @@ namespace Zenith
                     {
                         Text = label + " " + hop + " · " + drop.ToString("0") + "ms",
                         FontSize = 10.5,
-                        Foreground = (Brush)C(Tx2),
+                        Foreground = (Brush)CreateBrush(Tx2),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -168,8 +173,8 @@ namespace Zenith
 
                     var notesCard = new Border
                     {
-                        Background = (Brush)C(PnlDark),
-                        BorderBrush = (Brush)C(DxSep),
+                        Background = (Brush)CreateBrush(PnlDark),
+                        BorderBrush = (Brush)CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(9),
                         Padding = new Thickness(13, 10, 13, 10),
@@ -181,13 +186,13 @@ namespace Zenith
                         Text = testRun.Notes,
                         FontSize = 12.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)C(Tx1),
+                        Foreground = (Brush)CreateBrush(Tx1),
                     });
                     notesStack.Children.Add(new TextBlock
                     {
                         Text = testRun.Comment,
                         FontSize = 11.5,
-                        Foreground = (Brush)C(Tx1),
+                        Foreground = (Brush)CreateBrush(Tx1),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 3, 0, 0),
                     });
@@ -197,7 +202,7 @@ namespace Zenith
                         {
                             Text = "• " + note,
                             FontSize = 11,
-                            Foreground = (Brush)C(Tx0),
+                            Foreground = (Brush)CreateBrush(Tx0),
                             TextWrapping = TextWrapping.Wrap,
                             Margin = new Thickness(4, 3, 0, 0),
                         });
@@ -211,7 +216,7 @@ namespace Zenith
                     {
                         Text = lastNetTest.Footer,
                         FontSize = 11.5,
-                        Foreground = (Brush)C(NetAmberFg),
+                        Foreground = (Brush)CreateBrush(NetAmberFg),
                         Margin = new Thickness(0, 10, 0, 0),
                         TextWrapping = TextWrapping.Wrap,
                     });
@@ -243,7 +248,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 StringBuilder cmdLog = new StringBuilder(); if (!string.IsNullOrEmpty(profile.TargetHost)) cmdLog.AppendLine("TARGET: ping " + profile.TargetHost);
-                TuningSnapshot r = ZenithNetworkPipeline.FromSnapshot(catalogSnapshot, cmdLog);
+                TuningSnapshot r = NetTester.Run(profile, catalogSnapshot, line => cmdLog.AppendLine(line));
                 Dispatcher.Invoke(delegate
                 {
                     lastNetTest = r; netTestRunning = false;
@@ -259,7 +264,7 @@ namespace Zenith
         {
             if (isBusy || netTestRunning) { return; }
             if (names == null || names.Count == 0) { return; }
-            var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && names.Contains(t.Nm)).ToList();
+            var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && names.Contains(t.Name)).ToList();
             if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
             var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
                 AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -280,7 +285,7 @@ namespace Zenith
                     bool ok = false;
                     try
                     {
-                        var result = ZenithTweakCatalog.Control(t.Nm, TweakAction.Apply);
+                        var result = ZenithTweakCatalog.Control(t.Name, TweakAction.Apply);
                         ok = result.Success;
                         if (result.UndoSnapshot != null) batchSnapshot.AddRange(result.UndoSnapshot);
                         if (result.RealizedSnapshot != null) realizedSnapshot.AddRange(result.RealizedSnapshot);
@@ -297,14 +302,14 @@ namespace Zenith
                             PopLatestUnified();
                             batchSnapshot.Clear();
                             realizedSnapshot.Clear();
-                            AddLog("!", AppTr.NetTweakBatchFailed + t.Nm + ".");
+                            AddLog("!", AppTr.NetTweakBatchFailed + t.Name + ".");
                         });
                         break;
                     }
                     int idx = i + 1;
                     Dispatcher.Invoke(delegate
                     {
-                        LoadingSubText.Text = AppTr.NetApplyingTweak.Replace("{i}", idx.ToString()).Replace("{n}", snapshot.Count.ToString()).Replace("{nm}", t.Nm);
+                        LoadingSubText.Text = AppTr.NetApplyingTweak.Replace("{i}", idx.ToString()).Replace("{n}", snapshot.Count.ToString()).Replace("{nm}", t.Name);
                     });
                 }
                 Dispatcher.Invoke(delegate
@@ -337,8 +342,8 @@ namespace Zenith
             if (LessProcsTweaksPanel == null) { return; }
             LessProcsTweaksPanel.Children.Clear();
             var ppTweaks = tweaks
-                .Where(t => !t.Applied && AppPolicy.IsBoostSystemInitial(t.Nm))
-                .OrderByDescending(t => t.SP)
+                .Where(t => !t.IsReady && AppPolicy.IsBoostSystemInitial(t.Name))
+                .OrderByDescending(t => t.Parent)
                 .ToList();
             if (ppTweaks.Count == 0) { return; }
             RenderTweakSection(LessProcsTweaksPanel, AppTr.LowProcessesTweak, ppTweaks);
@@ -353,7 +358,7 @@ namespace Zenith
                 BloatListPanel.Children.Add(new TextBlock
                 {
                     Text = AppTr.QuickNoAppxChecked,
-                    FontSize = 12, Foreground = (Brush)C(Tx2),
+                    FontSize = 12, Foreground = (Brush)CreateBrush(Tx2),
                     Margin = new Thickness(16, 12, 16, 12),
                 });
                 return;
@@ -368,7 +373,7 @@ namespace Zenith
                 var border = new Border
                 {
                     Background = System.Windows.Media.Brushes.Transparent,
-                    BorderBrush = (Brush)C(Strk2),
+                    BorderBrush = (Brush)CreateBrush(Strk2),
                     BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1),
                     Padding = new Thickness(16, 10, 16, 10),
                 };
@@ -389,7 +394,7 @@ namespace Zenith
                 {
                     Text = item.LabelPrimary,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)C(Tx0),
+                    Foreground = (Brush)CreateBrush(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -397,7 +402,7 @@ namespace Zenith
                 {
                     Text = AppTr.LabelPackage + item.ValuePrimary,
                     FontSize = 11,
-                    Foreground = (Brush)C(Strk2),
+                    Foreground = (Brush)CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     TextTrimming = TextTrimming.CharacterEllipsis,
                 });
@@ -468,7 +473,7 @@ namespace Zenith
                         ? "Nenhum app instalado carregado. Use Recarregar."
                         : "Nenhum resultado para a busca atual.",
                     FontSize = 12,
-                    Foreground = (Brush)C(Strk2),
+                    Foreground = (Brush)CreateBrush(Strk2),
                     Margin = new Thickness(8, 10, 8, 10),
                 });
                 return;
@@ -476,8 +481,8 @@ namespace Zenith
             foreach (var app in filtered)
             {
                 var item = app;
-                var rowBorderBrush    = item.IsHidden ? C(CrimsonL) : item.IsLocked ? C(Amber) : C(Strk2);
-                var rowBackgroundBrush = item.IsHidden ? C(CrimsonL) : C(ZX.Elev1);
+                var rowBorderBrush    = item.IsHidden ? CreateBrush(CrimsonL) : item.IsLocked ? CreateBrush(Amber) : CreateBrush(Strk2);
+                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1);
                 var rowBorder = new Border
                 {
                     Background = (Brush)rowBackgroundBrush,
@@ -501,7 +506,7 @@ namespace Zenith
                     Text = item.FirstAltLabel,
                     FontSize = 13,
                     FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)(item.IsLocked ? C(Tx2) : C(Tx0)),
+                    Foreground = (Brush)(item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
                     Margin = new Thickness(8, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -511,7 +516,7 @@ namespace Zenith
                     {
                         Text = AppTr.AppPublisherDot + item.SecondAltLabel,
                         FontSize = 10.5,
-                        Foreground = (Brush)C(Strk2),
+                        Foreground = (Brush)CreateBrush(Strk2),
                         Margin = new Thickness(7, 0, 0, 0),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     });
@@ -526,7 +531,7 @@ namespace Zenith
                 {
                     Text = string.Join(" · ", metaParts),
                     FontSize = 11,
-                    Foreground = (Brush)C(Tx2),
+                    Foreground = (Brush)CreateBrush(Tx2),
                     TextTrimming = TextTrimming.CharacterEllipsis,
                     Margin = new Thickness(0, 3, 0, 0),
                 });
@@ -542,7 +547,7 @@ namespace Zenith
                         Text = StartupScanner.FormatBytes(item.StartedTicks),
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
-                        Foreground = (Brush)C(Tx1),
+                        Foreground = (Brush)CreateBrush(Tx1),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 12, 0),
                     });
@@ -561,8 +566,8 @@ namespace Zenith
                     };
                     Action restyleRow = () =>
                     {
-                        rowBorder.BorderBrush = (Brush)(item.IsHidden ? C(CrimsonL) : C(Strk2));
-                        rowBorder.Background = (Brush)(item.IsHidden ? C(CrimsonL) : C(ZX.Elev1));
+                        rowBorder.BorderBrush = (Brush)(item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(Strk2));
+                        rowBorder.Background = (Brush)(item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1));
                         UpdateDeepUninstallButton();
                     };
                     itemCheck.Click += delegate

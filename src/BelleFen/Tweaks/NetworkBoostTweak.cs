@@ -60,6 +60,8 @@ namespace App.Data
         public string DescriptionSuffix;
         public string ProfileRoot;
         public string ProfileName;
+        // The host the network test measures; the public resolver (Strings.DQ) when empty.
+        public string TargetHost;
 
         public bool IsWifi => Regex.IsMatch((DescriptionPrefix ?? Resources2.Strings.DefaultText()) + Resources2.Strings.go() + (DescriptionSuffix ?? Resources2.Strings.DefaultText()), Resources2.Strings.Rq(), RegexOptions.IgnoreCase);
 

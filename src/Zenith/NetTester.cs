@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Threading;
+using Acceleration;
+using App.Data;
+
+namespace Zenith
+{
+    /// <summary>The network test: latency, jitter and loss to the target host, the first hops on the way and the DNS
+    /// server; a grade, and the network tweaks it recommends.</summary>
+    public static class NetTester
+    {
+        private const int Probes = 20;
+        private const int TimeoutMs = 1000;
+        private const int IntervalMs = 100;
+
+        /// <summary>The kind of connection ("Ethernet", "Wi-Fi"), the adapter's name, its link speed and whether it is wireless.</summary>
+        public static void GetNetworkInfo(NetworkAdapter adapter, out string type, out string connection, out string mediaText, out bool isWifi)
+        {
+            isWifi = adapter != null && adapter.IsWifi;
+            type = adapter == null ? "network" : isWifi ? "Wi-Fi" : "Ethernet";
+            connection = adapter == null ? "No network adapter" : adapter.DescriptionSuffix ?? adapter.DescriptionPrefix ?? "Network adapter";
+            NetworkInterface nic = FindInterface(adapter);
+            mediaText = nic == null || nic.Speed <= 0 ? "" : nic.Speed >= 1000000000L ? (nic.Speed / 1e9).ToString("0.#") + " Gbps" : (nic.Speed / 1e6).ToString("0") + " Mbps";
+        }
+
+        public static TuningSnapshot Run(NetworkAdapter adapter, List<ComponentStatus> tweaks, Action<string> progress)
+        {
+            progress = progress ?? (_ => { });
+            string host = adapter != null && !string.IsNullOrEmpty(adapter.TargetHost) ? adapter.TargetHost : Resources2.Strings.DQ();
+            string type, connection, mediaText;
+            bool isWifi;
+            GetNetworkInfo(adapter, out type, out connection, out mediaText, out isWifi);
+            var result = new TuningSnapshot { Timestamp = DateTime.Now, Source = host, Title = host, Description = type, Author = connection };
+            try
+            {
+                progress("Measuring latency to " + host + " (" + Probes + " pings) …");
+                List<long> times = PingTimes(host, Probes);
+                if (times.Count == 0)
+                {
+                    result.Footer = "No reply from " + host + ": the connection is down or a firewall blocks ping.";
+                    return result;
+                }
+                result.UpperBound = Probes;
+                result.LowerBound = Probes - times.Count;
+                result.MinimumValue = times.Average();
+                result.MaximumValue = times.Count < 2 ? 0 : Enumerable.Range(1, times.Count - 1).Average(i => Math.Abs(times[i] - times[i - 1]));
+                result.AverageValue = 100.0 * result.LowerBound / Probes;
+
+                progress("Tracing the first hops to " + host + " …");
+                double[] hops = HopLatencies(host);
+                result.Offset = hops[0];
+                result.Scale = hops[1];
+                result.Tolerance = hops[2];
+
+                double dnsMs = -1;
+                IPAddress dns = FindDnsServer(adapter);
+                if (dns != null)
+                {
+                    progress("Measuring the DNS server " + dns + " …");
+                    List<long> dnsTimes = PingTimes(dns.ToString(), 5);
+                    dnsMs = dnsTimes.Count == 0 ? 999 : dnsTimes.Average();
+                }
+
+                Grade(result, isWifi, dns, dnsMs);
+                Recommend(result, tweaks, dnsMs >= 40);
+            }
+            catch (Exception ex)
+            {
+                result.Footer = "The network test failed: " + ex.Message;
+            }
+            return result;
+        }
+
+        // Score 0-100: latency above 20 ms, jitter above 4 ms and any loss take points off.
+        private static void Grade(TuningSnapshot result, bool isWifi, IPAddress dns, double dnsMs)
+        {
+            double score = 100 - Math.Min(40, Math.Max(0, result.MinimumValue - 20) * 0.5) - Math.Min(30, Math.Max(0, result.MaximumValue - 4) * 2) - Math.Min(30, result.AverageValue * 10);
+            result.Ratio = Math.Round(Math.Max(0, score));
+            result.Weight = result.Ratio / 10;
+            result.Category = result.Ratio >= 95 ? "A+" : result.Ratio >= 85 ? "A" : result.Ratio >= 70 ? "B" : result.Ratio >= 55 ? "C" : result.Ratio >= 40 ? "D" : "F";
+            result.Notes = result.Ratio >= 85 ? "Your connection is ready for online games" : result.Ratio >= 55 ? "Your connection is playable, with room to improve" : "Your connection will be felt in online games";
+            result.Comment = result.AverageValue > 0 ? "Packets were lost on the way: expect rubber-banding and missed hits."
+                : result.MaximumValue >= 10 ? "The ping varies a lot from one packet to the next: expect stutter in fast games."
+                : result.MinimumValue >= 60 ? "The round trip is long: the server or your provider's route is far away."
+                : "Latency, jitter and loss are all within what competitive games need.";
+            result.Items.Clear();
+            result.Items.Add(result.Title + ": " + result.MinimumValue.ToString("0") + " ms average, " + result.MaximumValue.ToString("0.0") + " ms jitter over " + Probes + " pings");
+            if (dns != null)
+                result.Items.Add(dnsMs >= 999 ? "DNS server " + dns + " did not answer ping" : "DNS server " + dns + ": " + dnsMs.ToString("0") + " ms");
+            if (isWifi && (result.MaximumValue >= 5 || result.AverageValue > 0))
+                result.Items.Add("Wi-Fi adds latency and jitter: a network cable gives the steadiest ping");
+            if (result.Scale > 20)
+                result.Items.Add("The second hop adds " + result.Scale.ToString("0") + " ms: the router or the modem is busy");
+        }
+
+        // Pending network tweaks: those the catalogue marks as recommended always; all of them when the grade is below A;
+        // the fastest-DNS tweak when the DNS server answers slowly.
+        private static void Recommend(TuningSnapshot result, List<ComponentStatus> tweaks, bool slowDns)
+        {
+            result.Tags.Clear();
+            foreach (ComponentStatus tweak in tweaks ?? new List<ComponentStatus>())
+            {
+                if (!AppPolicy.IsNetTweak(tweak))
+                    continue;
+                try { tweak.Refresh(); } catch { }
+                if (tweak.IsReady || !tweak.IsDetected)
+                    continue;
+                if (tweak.IsRequired || result.Ratio < 85 || (slowDns && tweak.Name == Resources2.Strings.DnsTweakName()))
+                    result.Tags.Add(tweak.Name);
+            }
+            if (result.Tags.Count > 0)
+                result.Items.Add(result.Tags.Count + " network tweak" + (result.Tags.Count == 1 ? "" : "s") + " can lower the ping and the jitter");
+        }
+
+        // Round-trip times of the replies.
+        private static List<long> PingTimes(string host, int count)
+        {
+            var times = new List<long>();
+            using (var ping = new Ping())
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    try
+                    {
+                        PingReply reply = ping.Send(host, TimeoutMs);
+                        if (reply != null && reply.Status == IPStatus.Success)
+                            times.Add(reply.RoundtripTime);
+                    }
+                    catch (PingException) { }
+                    if (i < count - 1)
+                        Thread.Sleep(IntervalMs);
+                }
+            }
+            return times;
+        }
+
+        // The latency each of the first three hops adds: the hop is found with a ping whose TTL runs out there, then pinged.
+        private static double[] HopLatencies(string host)
+        {
+            var added = new double[3];
+            double previous = 0;
+            try
+            {
+                using (var ping = new Ping())
+                {
+                    for (int ttl = 1; ttl <= 3; ttl++)
+                    {
+                        PingReply reply = ping.Send(host, TimeoutMs, new byte[32], new PingOptions(ttl, true));
+                        if (reply == null || reply.Address == null || (reply.Status != IPStatus.Success && reply.Status != IPStatus.TtlExpired))
+                            break;
+                        List<long> times = PingTimes(reply.Address.ToString(), 3);
+                        double ms = times.Count == 0 ? previous : times.Average();
+                        added[ttl - 1] = Math.Max(0, ms - previous);
+                        previous = Math.Max(previous, ms);
+                        if (reply.Status == IPStatus.Success)
+                            break;
+                    }
+                }
+            }
+            catch (PingException) { }
+            return added;
+        }
+
+        private static NetworkInterface FindInterface(NetworkAdapter adapter)
+        {
+            if (adapter == null || string.IsNullOrEmpty(adapter.ProfileName))
+                return null;
+            try
+            {
+                return NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n => string.Equals(n.Id, adapter.ProfileName, StringComparison.OrdinalIgnoreCase));
+            }
+            catch (NetworkInformationException)
+            {
+                return null;
+            }
+        }
+
+        // The adapter's first IPv4 DNS server.
+        private static IPAddress FindDnsServer(NetworkAdapter adapter)
+        {
+            NetworkInterface nic = FindInterface(adapter);
+            return nic == null ? null : nic.GetIPProperties().DnsAddresses.FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
+        }
+    }
+}
