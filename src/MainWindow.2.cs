@@ -104,7 +104,7 @@ namespace Zenith
 
             if (HomeHwAlertBanner != null && HomeHwAlertTitle != null && HomeHwAlertTxt != null)
             {
-                var crit = hwAudit?.dwi.FirstOrDefault(h => h.Severity == "critical");
+                var crit = hwAudit?.Findings.FirstOrDefault(h => h.Severity == "critical");
                 if (crit != null)
                 {
                     HomeHwAlertTitle.Text = crit.Location + " — " + crit.Category + " not in High Performance";
@@ -157,7 +157,7 @@ namespace Zenith
             if (HwAuditPanel == null) return;
             HwAuditPanel.Children.Clear();
 
-            if (hwAudit == null || hwAudit.dwi.Count == 0)
+            if (hwAudit == null || hwAudit.Findings.Count == 0)
             {
                 var empty = new TextBlock
                 {
@@ -175,20 +175,20 @@ namespace Zenith
                 int bad = hwAudit.CriticalCount + hwAudit.WarnCount;
                 if (bad == 0)
                 {
-                    HwAuditSummaryTxt.Text = "✓ " + hwAudit.dwi.Count + " OS power settings verified";
+                    HwAuditSummaryTxt.Text = "✓ " + hwAudit.Findings.Count + " OS power settings verified";
                     HwAuditSummaryTxt.Foreground = (Brush)CreateBrush("GreenBrush");
                 }
                 else
                 {
-                    HwAuditSummaryTxt.Text = bad + " OS setting(s) need attention (" + hwAudit.dwi.Count + " checked)";
+                    HwAuditSummaryTxt.Text = bad + " OS setting(s) need attention (" + hwAudit.Findings.Count + " checked)";
                     HwAuditSummaryTxt.Foreground = (Brush)CreateBrush(hwAudit.CriticalCount > 0 ? "CriticalBrush" : "WarnBrush");
                 }
             }
 
-            for (int i = 0; i < hwAudit.dwi.Count; i++)
+            for (int i = 0; i < hwAudit.Findings.Count; i++)
             {
-                var item = hwAudit.dwi[i];
-                bool last = i == hwAudit.dwi.Count - 1;
+                var item = hwAudit.Findings[i];
+                bool last = i == hwAudit.Findings.Count - 1;
 
                 var row = new Border
                 {
@@ -236,7 +236,7 @@ namespace Zenith
         private void RenderOcGuidePanel()
         {
             if (OcGuidePanel == null || systemInfo == null) return;
-            if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
+            if (ocGuideReport == null) ocGuideReport = global::Benchmarking.ReportBuilder.BuildReport(systemInfo, hwAudit);
 
             if (OcGuideHeaderSub != null) OcGuideHeaderSub.Text = "Match your AsRock BIOS to SO7F87P_Pro.bin (" + ocGuideReport.dxi;
 
@@ -351,7 +351,7 @@ namespace Zenith
         private void CopyOcGuideReport(object s, RoutedEventArgs e)
         {
             if (systemInfo == null) return;
-            if (ocGuideReport == null) ocGuideReport = ReportBuilder.BuildReport(systemInfo, hwAudit);
+            if (ocGuideReport == null) ocGuideReport = global::Benchmarking.ReportBuilder.BuildReport(systemInfo, hwAudit);
             try
             {
                 System.Windows.Clipboard.SetText(ocGuideReport.a);

@@ -31,7 +31,7 @@ namespace Zenith
 			internal void Apply()
 			{
 				Window.lastBiosFix = Options;
-				Window.systemInfo = cap;
+				Window.systemInfo = Profile;
 				Window.hwAlerts = Items;
 				if (Options.dpm)
 				{
@@ -344,7 +344,7 @@ namespace Zenith
 					{
 						item.Refresh();
 					}
-					Tuple<string, string> browserRes = BenchmarkStore.b();
+					Tuple<string, string> browserRes = BenchmarkStore.GetSummary();
 					window.Dispatcher.BeginInvoke((Action)delegate
 					{
 						window.isBusy = false;
