@@ -10,5 +10,11 @@ namespace Zenith
         {
             return tweak.Location == Resources2.Strings.NetworkCategory() && tweak.IsDetected && tweak.IsVisible;
         }
+
+        /// <summary>A tweak of the "fewer processes and services" panel (Apps/Debloat tab): it stops background services or apps.</summary>
+        public static bool IsBoostSystemInitial(string name)
+        {
+            return name == "telemetry_services_off" || name == Resources2.Strings.sz() || name == Resources2.Strings.tF() || name == Resources2.Strings.Td();
+        }
     }
 }

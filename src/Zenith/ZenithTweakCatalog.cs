@@ -38,26 +38,17 @@ namespace Zenith
                 return result;
             tweak.Refresh();
             bool apply = action == TweakAction.Apply;
-            if (!tweak.IsDetected)
+            if (!tweak.IsDetected || tweak.IsAvailable || (apply ? tweak.onInstall : tweak.onRemove) == null)
                 return result;
             if (tweak.IsReady == apply)
             {
                 result.Success = true;
                 return result;
             }
-            Action change = apply ? tweak.onInstall : tweak.onRemove;
-            if (change == null)
-                return result;
 
+            // The row's own runner applies or reverts it (and notes the tweaks that wait for a restart).
             var before = new HashSet<string>(KeyValueStore.FindKeys(""), StringComparer.OrdinalIgnoreCase);
-            try
-            {
-                change();
-            }
-            catch (Exception ex)
-            {
-                Logger.Write((apply ? "Apply failed: " : "Revert failed: ") + tweak.Description + ": " + ex.Message);
-            }
+            S outcome = A.Run(tweak);
             List<string> added = KeyValueStore.FindKeys("").Where(k => !before.Contains(k)).ToList();
             foreach (string backup in added.Where(k => k.StartsWith(RegistryPrefix, StringComparison.OrdinalIgnoreCase)))
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = backup, OriginalStateDescription = KeyValueStore.Get(backup) });
@@ -66,8 +57,7 @@ namespace Zenith
             if (!apply || result.UndoSnapshot.Count == 0 || added.Count > result.UndoSnapshot.Count)
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
             result.RealizedSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
-            tweak.Refresh();
-            result.Success = tweak.IsReady == apply;
+            result.Success = outcome.A && tweak.IsReady == apply;
             return result;
         }
 

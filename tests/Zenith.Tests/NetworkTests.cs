@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
+using Acceleration;
+using App.Data;
+using Xunit;
+
+namespace Zenith.Tests
+{
+    [Collection("Static")]
+    public class NetworkTests
+    {
+        private const string SystemProfileKey = "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Multimedia\\SystemProfile";
+
+        private static TuningSnapshot TestThisMachine(List<ComponentStatus> tweaks, List<string> statuses)
+        {
+            return NetTester.Run(new NetworkAdapter { TargetHost = "127.0.0.1" }, tweaks, statuses.Add);
+        }
+
+        [Fact]
+        public void NetworkTestOfThisMachineGivesLatencyGradeAndThePendingNetworkTweaks()
+        {
+            using (new TestFolder())
+            {
+                var statuses = new List<string>();
+                List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+
+                TuningSnapshot result = TestThisMachine(tweaks, statuses);
+
+                Assert.True(string.IsNullOrEmpty(result.Footer), result.Footer);
+                Assert.Equal("127.0.0.1", result.Source);
+                Assert.InRange(result.MinimumValue, 0, 20);
+                Assert.Equal(0, result.AverageValue);
+                Assert.Equal(0, result.LowerBound);
+                Assert.Equal("A+", result.Category);
+                Assert.Contains(statuses, s => s.Contains("127.0.0.1"));
+                Assert.Contains(Resources2.Strings.sS(), result.Tags);
+                Assert.All(result.Tags, name => Assert.Contains(tweaks, t => t.Name == name && AppPolicy.IsNetTweak(t)));
+            }
+        }
+
+        [Fact]
+        public void RecommendedTweaksApplyAndUndoThroughTheCatalogue()
+        {
+            using (new TestFolder())
+            {
+                object throttling = RegistryHelper.ReadValue(SystemProfileKey, "NetworkThrottlingIndex");
+                object responsiveness = RegistryHelper.ReadValue(SystemProfileKey, "SystemResponsiveness");
+                List<ComponentStatus> tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
+                TuningSnapshot result = TestThisMachine(tweaks, new List<string>());
+                Assert.NotEmpty(result.Tags);
+
+                var undo = new List<UnifiedChangeSnapshot>();
+                foreach (string name in result.Tags)
+                {
+                    TweakControlResult applied = ZenithTweakCatalog.Control(name, TweakAction.Apply);
+                    Assert.True(applied.Success, name);
+                    undo.AddRange(applied.UndoSnapshot);
+                }
+                Assert.Equal(0xFFFFFFFFL, RegistryHelper.ReadLongValue(SystemProfileKey, "NetworkThrottlingIndex"));
+                Assert.Equal(10L, RegistryHelper.ReadLongValue(SystemProfileKey, "SystemResponsiveness"));
+                Assert.Empty(TestThisMachine(tweaks, new List<string>()).Tags);
+
+                ZenithTweakCatalog.Undo(undo);
+
+                Assert.Equal(throttling, RegistryHelper.ReadValue(SystemProfileKey, "NetworkThrottlingIndex"));
+                Assert.Equal(responsiveness, RegistryHelper.ReadValue(SystemProfileKey, "SystemResponsiveness"));
+                Assert.Empty(KeyValueStore.FindKeys("reg|"));
+                Assert.Equal(result.Tags, TestThisMachine(tweaks, new List<string>()).Tags);
+            }
+        }
+    }
+}
