@@ -22,7 +22,7 @@ namespace Zenith
         {
             isWifi = adapter != null && adapter.IsWifi;
             type = adapter == null ? "network" : isWifi ? "Wi-Fi" : "Ethernet";
-            connection = adapter == null ? "No network adapter" : adapter.DescriptionSuffix ?? adapter.DescriptionPrefix ?? "Network adapter";
+            connection = adapter == null ? "No network adapter" : !string.IsNullOrEmpty(adapter.DescriptionSuffix) ? adapter.DescriptionSuffix : !string.IsNullOrEmpty(adapter.DescriptionPrefix) ? adapter.DescriptionPrefix : "Network adapter";
             NetworkInterface nic = FindInterface(adapter);
             mediaText = nic == null || nic.Speed <= 0 ? "" : nic.Speed >= 1000000000L ? (nic.Speed / 1e9).ToString("0.#") + " Gbps" : (nic.Speed / 1e6).ToString("0") + " Mbps";
         }
