@@ -133,12 +133,12 @@ namespace Resources2
 
         // csharp/MainWindow.xaml.cs: network card, app list, benchmark, updates, tweak rows
         public static string NetworkCategory() { return "Network"; }
-        public static string NetLatencyLabel() { return "Latency "; }
-        public static string NetJitterLabel() { return " ms · jitter "; }
-        public static string NetLossLabel() { return " ms · loss "; }
+        public static string NetLatencyLabel() { return "Network test done (latency "; }
+        public static string NetJitterLabel() { return " ms, jitter "; }
+        public static string NetLossLabel() { return " ms, loss "; }
         public static string DecimalFormat() { return "0.0"; }
-        public static string NetGradeLabel() { return "% · grade "; }
-        public static string Suffix() { return ""; }
+        public static string NetGradeLabel() { return "%, grade "; }
+        public static string Suffix() { return ")"; }
         public static string TweakErrorPrefix() { return "Network tweak failed: "; }
         public static string TweakErrorSeparator() { return " — "; }
         public static string NetTargetsHardened() { return "All recommended network tweaks are applied."; }
@@ -152,19 +152,19 @@ namespace Resources2
         public static string AppsCountSuffix() { return " installed apps"; }
         public static string AppsUninstallErrorLog() { return "Uninstall failed: "; }
         public static string AppsUninstallErrorPrefix() { return "Uninstall failed: "; }
-        public static string AppsFreedPrefix() { return " · freed "; }
+        public static string AppsFreedPrefix() { return "freed "; }
         public static string AppsBloatPrefix() { return " · "; }
         public static string AppsBloatSuffix() { return " leftovers cleaned"; }
         public static string AppsUninstallDone() { return "Uninstalled "; }
         public static string AppsUninstallDoneMid1() { return " of "; }
         public static string AppsUninstallDoneMid2() { return " apps · "; }
         public static string AppsUninstallDoneMid3() { return " failed · "; }
-        public static string AppsUninstallDoneSuffix() { return " leftover items removed"; }
+        public static string AppsUninstallDoneSuffix() { return " leftover items removed ("; }
         public static string Period() { return "."; }
         public static string BenchFailed() { return "Benchmark failed: no frames were recorded."; }
         public static string BenchViewKey() { return "results"; }
         public static string BenchDoneMid() { return "-second benchmark done · tier "; }
-        public static string BenchDoneSuffix() { return ""; }
+        public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
         public static string HiddenCategory() { return "Hidden"; }
         public static string DriverTweakName() { return "GPU driver power tweaks"; } // the catalogue names this tweak JM()
