@@ -243,20 +243,7 @@ namespace Zenith
             netTestRunning = true;
             netTestStatus = AppTr.NetTestProbingTargets;
             RebuildTweaksList();
-            var profile = BenchmarkStore.Profile;
-            var catalogSnapshot = new List<ComponentStatus>(tweaks);
-            ThreadPool.QueueUserWorkItem(_ =>
-            {
-                StringBuilder cmdLog = new StringBuilder(); if (!string.IsNullOrEmpty(profile.TargetHost)) cmdLog.AppendLine("TARGET: ping " + profile.TargetHost);
-                TuningSnapshot r = NetTester.Run(profile, catalogSnapshot, line => cmdLog.AppendLine(line));
-                Dispatcher.Invoke(delegate
-                {
-                    lastNetTest = r; netTestRunning = false;
-                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save(); AddLog("i", AppTr.NetTestCompletedLog); LogCmds(cmdLog, AppTr.NetTestTitle); RebuildTweaksList(); UpdateUnifiedUndoBar();
-                    SaveNetSnapshot(r);
-                    LoadingOverlay.Visibility = Visibility.Collapsed;
-                });
-            });
+            ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest);
         }
 
         // Aplica uma lista de tweaks de rede em lote
@@ -574,6 +561,57 @@ namespace Zenith
                 rowBorder.Child = grid;
                 InstalledAppsPanel.Children.Add(rowBorder);
             }
+        }
+
+        // ── Undo of the last batch of network recommendations ─────────────
+
+        private readonly Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>> unifiedUndoStack = new Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>>();
+        private List<UnifiedChangeSnapshot> PendingUnifiedUndoSnapshot, PreviousSignificantPendingSnapshot;
+
+        private void AddLog(string level, string text)
+        {
+            Logger.Write((level == "!" ? "Warning: " : "") + text);
+        }
+
+        private void PushUndoEntry(Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>> stack, string label, string id, List<UnifiedChangeSnapshot> changes, object extra, List<UnifiedChangeSnapshot> realized)
+        {
+            stack.Push(Tuple.Create(label, id, new List<UnifiedChangeSnapshot>(changes)));
+            AddLog("i", "Undo kept for " + realized.Count + " tweaks (" + id + ")");
+            UpdateUnifiedUndoBar();
+        }
+
+        // Puts back the changes of a batch that failed half way, or else the last batch kept for undo.
+        private void PopLatestUnified()
+        {
+            List<UnifiedChangeSnapshot> changes = PreviousSignificantPendingSnapshot;
+            PreviousSignificantPendingSnapshot = null;
+            if (changes == null && unifiedUndoStack.Count > 0) changes = unifiedUndoStack.Pop().Item3;
+            ZenithTweakCatalog.Undo(changes);
+            UpdateUnifiedUndoBar();
+        }
+
+        private void UpdateUnifiedUndoBar()
+        {
+            if (BtnUndoUnified == null) return;
+            BtnUndoUnified.Visibility = unifiedUndoStack.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            if (unifiedUndoStack.Count > 0) BtnUndoUnified.Content = "Undo: " + unifiedUndoStack.Peek().Item1;
+        }
+
+        private void OnUndoUnifiedClick(object sender, RoutedEventArgs e)
+        {
+            if (isBusy || unifiedUndoStack.Count == 0) return;
+            string label = unifiedUndoStack.Peek().Item1;
+            PopLatestUnified();
+            tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
+            RebuildTweaksList();
+            AddLog("i", "Undone: " + label);
+            ShowToast("Undone: " + label, false);
+        }
+
+        private void RenderTweakSection(StackPanel panel, string title, List<ComponentStatus> items)
+        {
+            panel.Children.Add(new TextBlock { Text = title, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush(Tx2), Margin = new Thickness(16, 12, 16, 6) });
+            for (int i = 0; i < items.Count; i++) panel.Children.Add(BuildSettingRow(items[i], i == items.Count - 1));
         }
     }
 }

@@ -30,6 +30,7 @@ namespace Zenith
         internal Border TopSpecPill;
         internal TextBlock TopSpecText;
         internal Button BtnUpdateReady;
+        internal Button BtnUndoUnified;
         internal Button BtnHudToggle;
         internal TextBlock HudToggleTxt;
         internal Button BtnSoundToggle;
@@ -406,6 +407,8 @@ namespace Zenith
             TopSpecText = new TextBlock();
             BtnUpdateReady = new Button { Content = "Install update" };
             BtnUpdateReady.Click += ApplyUpdateClick;
+            BtnUndoUnified = new Button { Content = "Undo" };
+            BtnUndoUnified.Click += OnUndoUnifiedClick;
             BtnHudToggle = new Button();
             BtnHudToggle.Click += HudToggleClick;
             BtnHudToggle.MouseRightButtonUp += HudMiniMouseDown;
@@ -947,7 +950,7 @@ namespace Zenith
                 Place(NavTweaks, Across("Tweaks", Place(BadgeTweaks, BadgeTweaksTxt))), Place(NavBenchmark, Across("Benchmark", Place(BadgeBench, BadgeBenchTxt))),
                 Place(NavBios, Across("BIOS & hardware", Place(BadgeBios, BadgeBiosTxt))), NavSafety,
                 Place(SideRestartCard, Across(SideRestartDot, "Restart needed"), "Some changes take effect after a restart.", sideRestoreDefaultsButton));
-            WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, VersionTxt, Place(BtnHudToggle, HudToggleTxt), starsButton, starColorButton, Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
+            WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, BtnUndoUnified, VersionTxt, Place(BtnHudToggle, HudToggleTxt), starsButton, starColorButton, Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
                 primaryActionButton, secondaryActionButton, minimizeButton, maximizeButton, runPrimaryActionButton);
             Place(BroadcastBanner, BroadcastTextTxt, Across(BtnBroadcastOpen, broadcastDismissButton));
             Place(PageOverview, Across(Place(new Grid { Width = 124, Height = 124 }, ScoreRingPath, ScoreNumText), Place(new StackPanel { Width = 560 }, ScoreStatusLabel, HomeHeadlineTxt, HomeSubTxt, TelPlanSub)),
@@ -1014,7 +1017,7 @@ namespace Zenith
             DockPanel body = Place(new DockPanel(), side, Place(new DockPanel(), top, BroadcastBanner, Place(new Grid(), PageOverview, PageTweaks, PageBenchmark, PageBios, PageSafety)));
             DockPanel.SetDock(side, Dock.Left);
             Place(RootBorder, Place(new Grid(), ZenithStarfield, body, BenchGateOverlay, LoadingOverlay, ToastBanner));
-            foreach (UIElement hidden in new UIElement[] { BtnUpdateReady, SideRestartCard, BadgeBench, BroadcastBanner, RebootBanner, HomeProgressPanel, HomeProofBanner, HomeRebootVerifyBanner,
+            foreach (UIElement hidden in new UIElement[] { BtnUpdateReady, BtnUndoUnified, SideRestartCard, BadgeBench, BroadcastBanner, RebootBanner, HomeProgressPanel, HomeProofBanner, HomeRebootVerifyBanner,
                 HomeHwAlertBanner, HomeShaderBanner, TweaksAdvancedView, SimpleStutterPanel, CpuPrioExpandBody, TweaksLessProcsView, TweaksDriversView, BloatProgressPanel, AppsPanelHwa,
                 AppsPanelUninstaller, AppUninstallProgressPanel, AppsPanelStartup, BtnRestoreDrivers, UpdateProgressPanel, UpdateActionStrip, BenchLatencyProofView, DpcProgressPanel, DpcDeltaTxt,
                 DpcDriversSection, MousePollProgressPanel, MousePollStatsGrid, MousePollVerdictTxt, BtnCapStop, ProofCapProgressPanel, BenchExtraOptsPanel, BenchWaitingView, BenchLiveView,
