@@ -79,6 +79,7 @@ namespace Resources2
         public static string eN() { return "#1A8B93A7"; }
         public static string eO() { return "waiting"; }
         public static string eS() { return "Benchmark started: launch your game."; }
+        public static string eu() { return "#7A8499"; }
         public static string eV() { return "#26F59E0B"; }
 
         // SDL-Https: workers' toasts and logs
