@@ -66,13 +66,13 @@ namespace Zenith
                     {
                         HomeRebootVerifyTitle.Text = "ℹ️ Reboot verified — " + verified.Count + " / " + total + " setting(s) persisted";
                         HomeRebootVerifyTxt.Text = "Your pending tweaks survived the reboot in the registry/BCD. No action required.";
-                        HomeRebootVerifyBanner.BorderBrush = (Brush)CreateBrush("WarnBrush");
+                        HomeRebootVerifyBanner.BorderBrush = (Brush)FindResource("WarnBrush");
                     }
                     else
                     {
                         HomeRebootVerifyTitle.Text = "⚠️ Reboot partial — " + verified.Count + " / " + total + " persisted, " + unverified.Count + " not retained";
                         HomeRebootVerifyTxt.Text = "After reboot: " + string.Join(", ", unverified.ToArray()) + ". Open Tweaks to re-apply.";
-                        HomeRebootVerifyBanner.BorderBrush = (Brush)CreateBrush("CriticalBrush");
+                        HomeRebootVerifyBanner.BorderBrush = (Brush)FindResource("CriticalBrush");
                     }
                     HomeRebootVerifyBanner.Visibility = Visibility.Visible;
                 }
@@ -163,7 +163,7 @@ namespace Zenith
                 {
                     Text = "No measurable gaps — this box matches the reference setup.",
                     FontSize = 12,
-                    Foreground = (Brush)CreateBrush("GreenBrush"),
+                    Foreground = (Brush)FindResource("GreenBrush"),
                     Margin = new Thickness(16, 12, 16, 12)
                 };
                 HwAuditPanel.Children.Add(empty);
@@ -176,12 +176,12 @@ namespace Zenith
                 if (bad == 0)
                 {
                     HwAuditSummaryTxt.Text = "✓ " + hwAudit.Findings.Count + " OS power settings verified";
-                    HwAuditSummaryTxt.Foreground = (Brush)CreateBrush("GreenBrush");
+                    HwAuditSummaryTxt.Foreground = (Brush)FindResource("GreenBrush");
                 }
                 else
                 {
                     HwAuditSummaryTxt.Text = bad + " OS setting(s) need attention (" + hwAudit.Findings.Count + " checked)";
-                    HwAuditSummaryTxt.Foreground = (Brush)CreateBrush(hwAudit.CriticalCount > 0 ? "CriticalBrush" : "WarnBrush");
+                    HwAuditSummaryTxt.Foreground = (Brush)FindResource(hwAudit.CriticalCount > 0 ? "CriticalBrush" : "WarnBrush");
                 }
             }
 
@@ -192,7 +192,7 @@ namespace Zenith
 
                 var row = new Border
                 {
-                    BorderBrush = (Brush)CreateBrush("TxBrush"),
+                    BorderBrush = (Brush)FindResource("TxBrush"),
                     BorderThickness = new Thickness(0, 0, 0, last ? 0 : 1),
                     Padding = new Thickness(16, 11, 16, 11)
                 };
@@ -210,15 +210,15 @@ namespace Zenith
                 grid.Children.Add(badge);
 
                 var mid = new StackPanel { Margin = new Thickness(6, 0, 14, 0) };
-                mid.Children.Add(new TextBlock { Text = item.Location, FontSize = 12.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush("TxSecBrush") });
-                mid.Children.Add(new TextBlock { Text = item.Recommendation + (!string.IsNullOrEmpty(item.Reference) ? "  —  " + item.Reference : ""), FontSize = 11.5, Foreground = (Brush)CreateBrush("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 0) });
+                mid.Children.Add(new TextBlock { Text = item.Location, FontSize = 12.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource("TxSecBrush") });
+                mid.Children.Add(new TextBlock { Text = item.Recommendation + (!string.IsNullOrEmpty(item.Reference) ? "  —  " + item.Reference : ""), FontSize = 11.5, Foreground = (Brush)FindResource("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 0) });
                 Grid.SetColumn(mid, 1);
                 grid.Children.Add(mid);
 
                 var val = new TextBlock
                 {
                     Text = item.Category, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11,
-                    Foreground = (Brush)CreateBrush("TxSecBrush"),
+                    Foreground = (Brush)FindResource("TxSecBrush"),
                     VerticalAlignment = System.Windows.VerticalAlignment.Top,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                     TextAlignment = TextAlignment.Right,
@@ -246,8 +246,8 @@ namespace Zenith
             {
                 var card = new Border
                 {
-                    Background = (Brush)CreateBrush("Surface2Brush"),
-                    BorderBrush = (Brush)CreateBrush("GlassBrush"),
+                    Background = (Brush)FindResource("Surface2Brush"),
+                    BorderBrush = (Brush)FindResource("GlassBrush"),
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(6),
                     Padding = new Thickness(18, 15, 18, 15),
@@ -258,47 +258,47 @@ namespace Zenith
 
                 var headRow = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 8) };
                 headRow.Children.Add(CreateBadge(group.Subheading, "BIOS", "AccentBrush", 0));
-                headRow.Children.Add(new TextBlock { Text = group.Label, FontSize = 14, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush("TxSecBrush"), Margin = new Thickness(10, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
+                headRow.Children.Add(new TextBlock { Text = group.Label, FontSize = 14, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource("TxSecBrush"), Margin = new Thickness(10, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
                 stack.Children.Add(headRow);
 
-                stack.Children.Add(new TextBlock { Text = group.Value, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, Foreground = (Brush)CreateBrush("TxMutedBrush"), Margin = new Thickness(0, 0, 0, 8) });
+                stack.Children.Add(new TextBlock { Text = group.Value, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, Foreground = (Brush)FindResource("TxMutedBrush"), Margin = new Thickness(0, 0, 0, 8) });
 
                 var rbBox = new Border
                 {
-                    Background = (Brush)CreateBrush("WarnBgBrush"),
-                    BorderBrush = (Brush)CreateBrush("WarnBrushSoft"),
+                    Background = (Brush)FindResource("WarnBgBrush"),
+                    BorderBrush = (Brush)FindResource("WarnBrushSoft"),
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(4),
                     Padding = new Thickness(11, 8, 11, 8),
                     Margin = new Thickness(0, 0, 0, 10)
                 };
-                rbBox.Child = new TextBlock { Text = "⚠ Reboot required: " + group.Status, FontSize = 11.5, Foreground = (Brush)CreateBrush("WarnBrush"), TextWrapping = TextWrapping.Wrap };
+                rbBox.Child = new TextBlock { Text = "⚠ Reboot required: " + group.Status, FontSize = 11.5, Foreground = (Brush)FindResource("WarnBrush"), TextWrapping = TextWrapping.Wrap };
                 stack.Children.Add(rbBox);
 
                 if (group.Notes.Count > 0)
                 {
-                    stack.Children.Add(new TextBlock { Text = "DO IN BIOS (Main chain — exact values stay EE-protected):", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)CreateBrush("TxMutedBrush"), Margin = new Thickness(0, 0, 0, 4) });
+                    stack.Children.Add(new TextBlock { Text = "DO IN BIOS (Main chain — exact values stay EE-protected):", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)FindResource("TxMutedBrush"), Margin = new Thickness(0, 0, 0, 4) });
                     foreach (var bullet in group.Notes)
                     {
-                        stack.Children.Add(new TextBlock { Text = "• " + bullet, FontSize = 11.5, Foreground = (Brush)CreateBrush("TxSecBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
+                        stack.Children.Add(new TextBlock { Text = "• " + bullet, FontSize = 11.5, Foreground = (Brush)FindResource("TxSecBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
                     }
                 }
 
                 if (group.Items.Count > 0)
                 {
-                    stack.Children.Add(new TextBlock { Text = "SAFE PATH (before changing Main):", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)CreateBrush("TxMutedBrush"), Margin = new Thickness(0, 10, 0, 4) });
+                    stack.Children.Add(new TextBlock { Text = "SAFE PATH (before changing Main):", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)FindResource("TxMutedBrush"), Margin = new Thickness(0, 10, 0, 4) });
                     for (int i = 0; i < group.Items.Count; i++)
                     {
-                        stack.Children.Add(new TextBlock { Text = (i + 1) + ". " + group.Items[i], FontSize = 11.5, Foreground = (Brush)CreateBrush("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
+                        stack.Children.Add(new TextBlock { Text = (i + 1) + ". " + group.Items[i], FontSize = 11.5, Foreground = (Brush)FindResource("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
                     }
                 }
 
                 if (group.Advice.Count > 0)
                 {
-                    stack.Children.Add(new TextBlock { Text = "AFTER BIOS:", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)CreateBrush("TxMutedBrush"), Margin = new Thickness(0, 10, 0, 4) });
+                    stack.Children.Add(new TextBlock { Text = "AFTER BIOS:", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10, Foreground = (Brush)FindResource("TxMutedBrush"), Margin = new Thickness(0, 10, 0, 4) });
                     foreach (var line in group.Advice)
                     {
-                        stack.Children.Add(new TextBlock { Text = "✓ " + line, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, Foreground = (Brush)CreateBrush("TxSecBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
+                        stack.Children.Add(new TextBlock { Text = "✓ " + line, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, Foreground = (Brush)FindResource("TxSecBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(2, 2, 0, 2) });
                     }
                 }
 
@@ -431,7 +431,7 @@ namespace Zenith
                         bool last = i == active.Hotspots.Count - 1;
                         var row = new Border
                         {
-                            BorderBrush = (Brush)CreateBrush("TxBrush"),
+                            BorderBrush = (Brush)FindResource("TxBrush"),
                             BorderThickness = new Thickness(0, 0, 0, last ? 0 : 1),
                             Padding = new Thickness(12, 7, 12, 7)
                         };
@@ -441,14 +441,14 @@ namespace Zenith
                         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(110) });
                         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(90) });
 
-                        grid.Children.Add(new TextBlock { Text = drv.ProcessName, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush(drv.ElapsedMs >= 1000 ? "AccentBrush" : "TxSecBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center });
-                        var mid = new TextBlock { Text = drv.ProcessPath, FontSize = 11, Foreground = (Brush)CreateBrush("TxMutedBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                        grid.Children.Add(new TextBlock { Text = drv.ProcessName, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.ElapsedMs >= 1000 ? "AccentBrush" : "TxSecBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center });
+                        var mid = new TextBlock { Text = drv.ProcessPath, FontSize = 11, Foreground = (Brush)FindResource("TxMutedBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center };
                         Grid.SetColumn(mid, 1);
                         grid.Children.Add(mid);
-                        var peak = new TextBlock { Text = "peak " + drv.ElapsedMs.ToString("F0") + " µs", FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush(drv.ElapsedMs >= 1000 ? "AccentBrush" : drv.ElapsedMs >= 400 ? "WarnBrush" : "GreenBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                        var peak = new TextBlock { Text = "peak " + drv.ElapsedMs.ToString("F0") + " µs", FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.ElapsedMs >= 1000 ? "AccentBrush" : drv.ElapsedMs >= 400 ? "WarnBrush" : "GreenBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
                         Grid.SetColumn(peak, 2);
                         grid.Children.Add(peak);
-                        var cnt = new TextBlock { Text = drv.Count.ToString("D0") + " ints", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10.5, Foreground = (Brush)CreateBrush("TxMutedBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                        var cnt = new TextBlock { Text = drv.Count.ToString("D0") + " ints", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10.5, Foreground = (Brush)FindResource("TxMutedBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
                         Grid.SetColumn(cnt, 3);
                         grid.Children.Add(cnt);
 
@@ -524,12 +524,12 @@ namespace Zenith
                     double ftPct = (after.Stability - before.Stability) / Math.Max(1, before.Stability) * 100.0;
                     double p99Pct = (after.Responsiveness - before.Responsiveness) / Math.Max(1, before.Responsiveness) * 100.0;
                     ProofDeltaSummaryTxt.Text = "AVG Δ " + (fpsPct >= 0 ? "+" : "") + fpsPct.ToString("F0") + "%  •  frame time Δ " + (ftPct >= 0 ? "+" : "") + ftPct.ToString("F0") + "%  •  p99 Δ " + (p99Pct >= 0 ? "+" : "") + p99Pct.ToString("F0") + "% (lower frame time / p99 = better)";
-                    ProofDeltaSummaryTxt.Foreground = (Brush)CreateBrush("GreenBrush");
+                    ProofDeltaSummaryTxt.Foreground = (Brush)FindResource("GreenBrush");
                 }
                 else
                 {
                     ProofDeltaSummaryTxt.Text = "Capture equal game session on both sides for a valid delta.";
-                    ProofDeltaSummaryTxt.Foreground = (Brush)CreateBrush("TxMutedBrush");
+                    ProofDeltaSummaryTxt.Foreground = (Brush)FindResource("TxMutedBrush");
                 }
             }
         }

@@ -785,8 +785,8 @@ namespace Zenith
             BenchAdviceBanner = new TextBlock();
             BenchTimerCountdown = new TextBlock();
             BenchPausedSubTxt = new TextBlock();
-            BtnStopBench = new Button { Content = "Finish now" };
-            BtnStopBench.Click += OnPauseBenchClick;
+            BtnStopBench = new Button { Content = "Stop" };
+            BtnStopBench.Click += OnStopBenchClick;
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
             LiveFrameMsSub = new TextBlock();
