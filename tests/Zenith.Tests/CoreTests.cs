@@ -14,12 +14,13 @@ namespace Zenith.Tests
     [Collection("Static")]
     public class CoreTests
     {
-        private const string Key = "HKCU\\Software\\ZenithTests\\Core";
+        private static readonly string Key = "HKCU\\Software\\ZenithTests-" + Guid.NewGuid().ToString("N") + "\\Core";
 
         [Fact]
         public void WriteWithBackupThenRestorePutsBackTheOldValueOrRemovesANewOne()
         {
             using (new TestFolder())
+            using (new CreatedKeys(Key))
             {
                 RegistryHelper.WriteValue(Key, "Kept", "old", RegistryValueKind.String);
                 RegistryHelper.WriteValueWithBackup(Key, "Kept", 7, RegistryValueKind.DWord);
@@ -33,7 +34,6 @@ namespace Zenith.Tests
                 Assert.Equal("old", RegistryHelper.ReadString(Key, "Kept"));
                 Assert.Null(RegistryHelper.ReadValue(Key, "New"));
                 Assert.Equal(0, KeyValueStore.Count);
-                Registry.CurrentUser.DeleteSubKeyTree("Software\\ZenithTests\\Core", false);
             }
         }
 
@@ -55,7 +55,9 @@ namespace Zenith.Tests
         [Fact]
         public void AudioTweaksApplyAndRevert()
         {
+            const string tasks = "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Multimedia\\SystemProfile\\Tasks\\";
             using (new TestFolder())
+            using (new CreatedKeys("HKCU\\Software\\Microsoft\\Multimedia\\Audio", tasks + "Audio", tasks + "Pro Audio"))
             {
                 const string audio = "HKCU\\Software\\Microsoft\\Multimedia\\Audio";
                 object before = RegistryHelper.ReadValue(audio, "SystemResponsiveness");

@@ -138,6 +138,7 @@ namespace Zenith.Tests
                 const string sub = "SYSTEM\\CurrentControlSet\\Services\\RetailDemo";
                 string key = "HKLM\\" + sub;
                 Assert.False(RegistryHelper.KeyExists(key));
+                using (new CreatedKeys(key))
                 try
                 {
                     RegistryHelper.WriteValue(key, "Start", "3", RegistryValueKind.DWord);
@@ -166,9 +167,10 @@ namespace Zenith.Tests
                 string name = "StartupTest_" + Guid.NewGuid().ToString("N");
                 const string run = "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Run";
                 const string approved = "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\StartupApproved\\Run";
-                RegistryHelper.WriteValue(run, name, "\"C:\\Users\\me\\AppData\\Local\\Discord\\Update.exe\" --processStart Discord.exe", RegistryValueKind.String);
+                using (new CreatedKeys(run, approved))
                 try
                 {
+                    RegistryHelper.WriteValue(run, name, "\"C:\\Users\\me\\AppData\\Local\\Discord\\Update.exe\" --processStart Discord.exe", RegistryValueKind.String);
                     StartupEntry entry = StartupScanner.CollectEntries().Single(e => e.Name == name);
                     Assert.True(entry.IsEnabled);
                     Assert.Equal(StartupSource.Registry, entry.Kind);

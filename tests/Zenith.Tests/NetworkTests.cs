@@ -42,6 +42,7 @@ namespace Zenith.Tests
         public void RecommendedTweaksApplyAndUndoThroughTheCatalogue()
         {
             using (new TestFolder())
+            using (new CreatedKeys(SystemProfileKey))
             {
                 object throttling = RegistryHelper.ReadValue(SystemProfileKey, "NetworkThrottlingIndex");
                 object responsiveness = RegistryHelper.ReadValue(SystemProfileKey, "SystemResponsiveness");

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Zenith.Tests
@@ -22,6 +24,30 @@ namespace Zenith.Tests
         public void Dispose()
         {
             try { Directory.Delete(Path, true); } catch { }
+        }
+    }
+
+    /// <summary>Registry keys (HKCU\… or HKLM\…) a test writes under Windows' own paths: afterwards the part of each path
+    /// that did not exist before is deleted again, so Mono's registry is left as the test found it.</summary>
+    public sealed class CreatedKeys : IDisposable
+    {
+        private readonly List<string> created = new List<string>();
+
+        public CreatedKeys(params string[] paths)
+        {
+            foreach (string path in paths)
+            {
+                string top = null;
+                for (string key = path; key.IndexOf('\\') > 0 && !global::App.Data.RegistryHelper.KeyExists(key); key = key.Substring(0, key.LastIndexOf('\\')))
+                    top = key;
+                if (top != null) created.Add(top);
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (string key in created)
+                try { (key.StartsWith("HKLM") ? Registry.LocalMachine : Registry.CurrentUser).DeleteSubKeyTree(key.Substring(5), false); } catch { }
         }
     }
 }
