@@ -178,6 +178,7 @@ namespace Zenith
                 if (!isCaptureMode)
                 {
                     state.RestoreResult = SystemTweaks.ApplyOptimizations(state.SystemInfo, state.Games);
+                    AccelerationSwitcher.RestoreLockedApps(); PriorityManager.RestorePriorities(); // an app or Windows update may have undone them
                 }
                 state.Tweaks = BenchmarkStore.A(state.SystemInfo);
                 foreach (ComponentStatus k in state.Tweaks)

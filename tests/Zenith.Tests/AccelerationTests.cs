@@ -70,6 +70,11 @@ namespace Zenith.Tests
                 Assert.True(Target("spotify").IsDefault);
                 Assert.Equal(new[] { "spotify" }, File.ReadAllLines(StorageLocation.ResolvePath("hwa_locked.txt")));
 
+                // An app update turns it back on: the next start of Zenith turns it off again.
+                File.WriteAllText(prefs, original);
+                Assert.Equal(1, AccelerationSwitcher.RestoreLockedApps());
+                Assert.True(Target("spotify").IsDefault);
+
                 Tuple<bool, string> on = AccelerationSwitcher.ApplyTargetChange("spotify", false);
                 Assert.True(on.Item1, on.Item2);
                 Assert.Equal(original, File.ReadAllText(prefs));
@@ -83,8 +88,7 @@ namespace Zenith.Tests
         {
             // The Game DVR target is always listed: the keys it creates are removed afterwards.
             string[] systemKeys = { "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\GameDVR", "HKCU\\System\\GameConfigStore", "HKCU\\Software\\Microsoft\\GameBar", "HKLM\\SOFTWARE\\Policies\\Microsoft\\Windows\\GameDVR" };
-            bool[] existed = systemKeys.Select(RegistryHelper.KeyExists).ToArray();
-            try
+            using (new CreatedKeys(systemKeys))
             {
                 using (var apps = new AppFolders())
                 {
@@ -133,11 +137,6 @@ namespace Zenith.Tests
                     Assert.Contains("\"enableHardwareAcceleration\": true", File.ReadAllText(Path.Combine(apps.AppData, "discordptb\\settings.json")));
                 }
             }
-            finally
-            {
-                for (int i = 0; i < systemKeys.Length; i++)
-                    if (!existed[i]) DeleteKey(systemKeys[i]);
-            }
         }
 
         [Fact]
@@ -176,7 +175,7 @@ namespace Zenith.Tests
             const string run = "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Run";
             const string name = "ZenithTestOverwolf";
             const string command = "\"C:\\Program Files (x86)\\Overwolf\\OverwolfLauncher.exe\" -launchapp";
-            bool existed = RegistryHelper.KeyExists(run);
+            using (new CreatedKeys(run))
             using (var apps = new AppFolders())
             {
                 try
@@ -194,14 +193,8 @@ namespace Zenith.Tests
                     Assert.Equal(command, RegistryHelper.ReadString(run, name));
                     Assert.Empty(KeyValueStore.FindKeys("hwa_run|"));
                 }
-                finally { if (existed) RegistryHelper.DeleteValue(run, name); else DeleteKey(run); }
+                finally { RegistryHelper.DeleteValue(run, name); }
             }
-        }
-
-        private static void DeleteKey(string path)
-        {
-            RegistryKey root = path.StartsWith("HKLM") ? Registry.LocalMachine : Registry.CurrentUser;
-            try { root.DeleteSubKeyTree(path.Substring(5), false); } catch { }
         }
     }
 }

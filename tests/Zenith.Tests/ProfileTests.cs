@@ -68,6 +68,7 @@ namespace Zenith.Tests
         {
             string exe = "zgame" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".exe";
             using (new TestFolder())
+            using (new CreatedKeys("HKLM\\" + Ifeo.TrimEnd('\\')))
             {
                 try
                 {
@@ -77,6 +78,11 @@ namespace Zenith.Tests
                     Assert.Equal(CpuPriorityLevel.High, PriorityManager.ReadSavedPriority(exe));
                     Assert.Equal(CpuPriorityLevel.High, PriorityManager.LoadRules()[exe]);
                     Assert.False(PriorityManager.ApplyPriority("explorer.exe", CpuPriorityLevel.High));
+
+                    // Something removed the Windows setting: the next start of Zenith writes it again from the saved rules.
+                    Registry.LocalMachine.DeleteSubKeyTree(Ifeo + exe, false);
+                    PriorityManager.RestorePriorities();
+                    Assert.Equal(CpuPriorityLevel.High, PriorityManager.ReadSavedPriority(exe));
 
                     Assert.Equal(1, PriorityManager.ClearAllRules());
                     Assert.Equal(CpuPriorityLevel.NoInfluence, PriorityManager.ReadSavedPriority(exe));
@@ -93,6 +99,7 @@ namespace Zenith.Tests
             string game = "zgame" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".exe";
             var games = new List<global::App.Data.ScanResult> { new global::App.Data.ScanResult { DisplayName = "Game", FilePath = "/games/" + game } };
             using (new TestFolder())
+            using (new CreatedKeys("HKLM\\" + Ifeo.TrimEnd('\\')))
             {
                 string[] existing = RegistryHelper.ListSubKeyNames("HKLM\\" + Ifeo);
                 List<string> written = new List<string>();
