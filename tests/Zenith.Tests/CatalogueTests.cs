@@ -20,9 +20,8 @@ namespace Zenith.Tests
         // Runs the test, then deletes the catalogue's registry keys the test created.
         private static void WithKeys(Action test)
         {
-            var created = new[] { GameBarKey, BackgroundAppsKey }.Where(k => Registry.CurrentUser.OpenSubKey(k) == null).ToList();
-            try { test(); }
-            finally { foreach (string key in created) Registry.CurrentUser.DeleteSubKeyTree(key, false); }
+            using (new CreatedKeys("HKCU\\" + GameBarKey, "HKCU\\" + BackgroundAppsKey))
+                test();
         }
 
         private static ComponentStatus Find(List<ComponentStatus> tweaks, string name)
@@ -72,6 +71,7 @@ namespace Zenith.Tests
                     RegistryHelper.WriteValue("HKCU\\" + BackgroundAppsKey, "GlobalUserDisabled", "0", RegistryValueKind.DWord);
                     Find(tweaks, Resources2.Strings.Tj()).onInstall();
                     Find(tweaks, Resources2.Strings.tF()).onInstall();
+                    KeyValueStore.AddIfMissing(Resources2.Strings.ZU() + "ZenithTestService", "3"); // switched off in the startup manager
 
                     Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
                     Assert.False(Find(tweaks, Resources2.Strings.Tj()).IsReady);

@@ -161,7 +161,8 @@ namespace App.Data
             return (int)Math.Round(100.0 * applicable.Count(t => t.IsReady) / applicable.Count);
         }
 
-        // Reverts everything Zenith applied: every applied tweak, and the NVIDIA driver profile entries Zenith recorded.
+        // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, and the
+        // startup tasks and services it switched off.
         // Returns how many tweaks were reverted.
         public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
         {
@@ -186,6 +187,7 @@ namespace App.Data
             }
             if (profile != null && profile.Gpus.Any(g => g.IsNvidia))
                 DriverSettings.SyncSettings();
+            StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
             return reverted;
         }
 
