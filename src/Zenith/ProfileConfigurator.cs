@@ -157,6 +157,7 @@ namespace Zenith
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(backup));
                     File.Copy(path, backup);
+                    WriteBackupIndex();
                 }
                 int changes = 0;
                 foreach (Setting setting in SettingsFor(game, profile))
@@ -191,6 +192,7 @@ namespace Zenith
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.Copy(backup, path, true);
                 File.Delete(backup);
+                WriteBackupIndex();
                 Logger.Write("Game config restored: " + game.Game);
                 return Tuple.Create(true, game.Game + ": original config restored");
             }
@@ -233,6 +235,15 @@ namespace Zenith
             if (!game.Root.HasValue) return relative;
             string root = Environment.GetFolderPath(game.Root.Value);
             return string.IsNullOrEmpty(root) ? null : Path.Combine(root, relative);
+        }
+
+        // The games whose original config is saved, in the file the window looks for to keep "revert all" on.
+        private static void WriteBackupIndex()
+        {
+            string[] saved = Games.Where(g => File.Exists(BackupPathOf(g.Game))).Select(g => "\"" + g.Game + "\"").ToArray();
+            string index = StorageLocation.ResolvePath(Resources2.Strings.av());
+            if (saved.Length > 0) File.WriteAllText(index, "[" + string.Join(", ", saved) + "]");
+            else File.Delete(index);
         }
 
         private static string BackupPathOf(string gameName)

@@ -19,6 +19,7 @@ namespace Zenith.Tests
         {
             string tag = Guid.NewGuid().ToString("N");
             var written = new List<string>();
+            var created = new CreatedKeys("HKCU\\" + UninstallKey);
             Action<string, Dictionary<string, object>> add = (name, values) =>
             {
                 string sub = UninstallKey + @"\ZenithTest" + name + tag;
@@ -54,6 +55,7 @@ namespace Zenith.Tests
             finally
             {
                 foreach (string sub in written) Registry.CurrentUser.DeleteSubKeyTree(sub, false);
+                created.Dispose();
             }
         }
 
@@ -113,12 +115,15 @@ namespace Zenith.Tests
                     config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
                     Assert.True(config.IsSilent);
                     Assert.True(config.IsForced);
+                    string backups = StorageLocation.ResolvePath(Resources2.Strings.av()); // keeps the window's "revert all" on
+                    Assert.Equal("[\"Fortnite\"]", File.ReadAllText(backups));
 
                     // A second apply must not replace the saved original with the changed file.
                     Assert.True(ProfileConfigurator.ApplyProfileSettings(config, profile, false).Item1);
                     Tuple<bool, string> restored = ProfileConfigurator.RestoreProfile(config);
                     Assert.True(restored.Item1, restored.Item2);
                     Assert.Equal(original, File.ReadAllBytes(path));
+                    Assert.False(File.Exists(backups));
                     config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
                     Assert.False(config.IsSilent);
                     Assert.False(config.IsForced);
@@ -142,6 +147,7 @@ namespace Zenith.Tests
                 string exe = Path.Combine(folder.Path, "Game", "game.exe");
                 var games = new List<ScanResult> { new ScanResult { DisplayName = "Game", FilePath = exe } };
                 const string preferences = @"HKCU\Software\Microsoft\DirectX\UserGpuPreferences";
+                using (new CreatedKeys(preferences))
                 try
                 {
                     var steps = new List<int>();
