@@ -62,6 +62,26 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void WithWindowsZenithStartsInTheTray()
+        {
+            const string run = "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Run";
+            string old = RegistryHelper.ReadString(run, "Zenith");
+            using (new TestFolder())
+            using (new CreatedKeys(run))
+            {
+                try
+                {
+                    BoostController.SetAutostart(true);
+                    Assert.True(BoostController.IsAutostartEnabled());
+                    Assert.EndsWith("\" " + Resources2.Strings.h(), RegistryHelper.ReadString(run, "Zenith"));
+                    BoostController.SetAutostart(false);
+                    Assert.False(BoostController.IsAutostartEnabled());
+                }
+                finally { if (old != null) RegistryHelper.WriteValue(run, "Zenith", old, RegistryValueKind.String); }
+            }
+        }
+
+        [Fact]
         public void PackageManagerTableBecomesUpdatesRuntimesFirstWithoutZenithItself()
         {
             string output = "\r   - \r   \\ \r" +
@@ -140,8 +160,9 @@ namespace Zenith.Tests
         [Fact]
         public void GpuDriverTweaksAreWrittenReappliedAfterADriverResetAndReverted()
         {
-            const string key = "HKCU\\Software\\ZenithTests\\Gpu\\0000";
+            string key = "HKCU\\Software\\ZenithTests-" + Guid.NewGuid().ToString("N") + "\\Gpu\\0000";
             using (new TestFolder())
+            using (new CreatedKeys(key))
             {
                 RegistryHelper.WriteValue(key, "DriverDesc", "NVIDIA GeForce RTX 4070", RegistryValueKind.String);
                 RegistryHelper.ApplyValue(key, "PowerMizerEnable", 0, RegistryValueKind.DWord, false, null);
@@ -165,7 +186,6 @@ namespace Zenith.Tests
                     RegistryHelper.RestoreEntry(backup);
                 Assert.Equal(0L, RegistryHelper.ReadLongValue(key, "PowerMizerEnable"));
                 Assert.Null(RegistryHelper.ReadValue(key, "PerfLevelSrc"));
-                Registry.CurrentUser.DeleteSubKeyTree("Software\\ZenithTests\\Gpu", false);
             }
         }
 
