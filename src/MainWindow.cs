@@ -84,7 +84,7 @@ namespace Zenith
 
             if (!netTestRunning && lastNetTest != null && lastNetTest.Tags.Count > 0)
             {
-                int applicableCount = lastNetTest.Tags.Count(r => tweaks.Any(t => AppPolicy.IsNetTweak(t) && t.Name == r));
+                int applicableCount = lastNetTest.Tags.Count(HasMatchingTweak);
                 if (applicableCount > 0)
                 {
                     var btnApplyCat = new Button
@@ -96,7 +96,7 @@ namespace Zenith
                         Margin = new Thickness(0, 0, 8, 0),
                     };
                     var netRecs = new List<string>(lastNetTest.Tags);
-                    btnApplyCat.Click += (_, __) => ConfirmAndApplyTweaks(netRecs);
+                    btnApplyCat.Click += new ListClickHandler { Items = netRecs, Owner = this }.OnClick;
                     actions.Children.Add(btnApplyCat);
                 }
             }
@@ -251,7 +251,8 @@ namespace Zenith
         {
             if (isBusy || netTestRunning) { return; }
             if (names == null || names.Count == 0) { return; }
-            var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && names.Contains(t.Name)).ToList();
+            var applier = new TweakApplier { Owner = this, TweakNames = names };
+            var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && applier.IsNamedTweakEnabled(t)).ToList();
             if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
             var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
                 AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -314,11 +315,12 @@ namespace Zenith
                     AddLog("i", failed == 0
                         ? AppTr.NetApplied.Replace("{n}", done.ToString())
                         : AppTr.NetAppliedPartial.Replace("{done}", done.ToString()).Replace("{fail}", failed.ToString()));
-                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save();
                     isBusy = false;
                     if (lastNetTest != null) { tweaks = ZenithTweakCatalog.BuildDefaultCatalog(); RebuildTweaksList(); }
                     LoadingOverlay.Visibility = System.Windows.Visibility.Collapsed;
                 });
+                applier.AppliedCount = failed == 0 ? done : 0;
+                applier.ApplyTweaks(null);
             });
         }
 
@@ -606,6 +608,13 @@ namespace Zenith
             RebuildTweaksList();
             AddLog("i", "Undone: " + label);
             ShowToast("Undone: " + label, false);
+        }
+
+        // Keeps every network test in nettest.log in the data folder: time, target, latency, jitter, loss, grade, or why it failed.
+        private void SaveNetSnapshot(TuningSnapshot r)
+        {
+            try { System.IO.File.AppendAllText(StorageLocation.ResolvePath("nettest.log"), string.Join("\t", r.Timestamp.ToString("o"), r.Source, r.MinimumValue.ToString("0"), r.MaximumValue.ToString("0.0"), r.AverageValue.ToString("0"), r.Category, r.Footer) + Environment.NewLine); }
+            catch (Exception ex) { Logger.Write("Network test not saved: " + ex.Message); }
         }
 
         private void RenderTweakSection(StackPanel panel, string title, List<ComponentStatus> items)

@@ -140,8 +140,6 @@ namespace Resources2
         public static string DecimalFormat() { return "0.0"; }
         public static string NetGradeLabel() { return "%, grade "; }
         public static string Suffix() { return ")"; }
-        public static string TweakErrorPrefix() { return "Network tweak failed: "; }
-        public static string TweakErrorSeparator() { return " — "; }
         public static string NetTargetsHardened() { return "All recommended network tweaks are applied."; }
         public static string TweaksAppliedPrefix() { return "Applied "; }
         public static string TweaksAppliedSuffix() { return " network tweaks"; }

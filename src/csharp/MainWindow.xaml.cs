@@ -25,6 +25,7 @@ namespace Zenith
 
             private void ShowNetTestStatus(string status)
             {
+                Logger.Write(status);
                 var update = new NetTestStatusUpdate();
                 update.Parent = this;
                 update.Status = status;
@@ -45,6 +46,9 @@ namespace Zenith
                     Parent.Owner.lastNetTest = Result;
                     Parent.Owner.netTestRunning = false;
                     Parent.Owner.netTestStatus = Strings.DefaultText();
+                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save();
+                    Parent.Owner.AddLog("i", AppTr.NetTestCompletedLog);
+                    Parent.Owner.SaveNetSnapshot(Result);
                     if (Parent.Owner.activeCategory == Strings.NetworkCategory())
                     {
                         Parent.Owner.RebuildTweaksList();
@@ -80,9 +84,11 @@ namespace Zenith
             }
         }
 
+        // The end of a batch of network recommendations (ConfirmAndApplyTweaks applies them through the catalogue, with undo):
+        // fresh states, the applied tweaks struck off the test's recommendations, the dashboard and a toast.
         private sealed class TweakApplier
         {
-            public List<ComponentStatus> Tweaks;
+            public int AppliedCount;
             public MainWindow Owner;
             public List<string> TweakNames;
 
@@ -95,19 +101,7 @@ namespace Zenith
             {
                 var completion = new TweakApplyCompletion();
                 completion.Parent = this;
-                completion.AppliedCount = 0;
-                foreach (ComponentStatus tweak in Tweaks)
-                {
-                    try
-                    {
-                        tweak.onInstall();
-                        completion.AppliedCount++;
-                    }
-                    catch (Exception ex)
-                    {
-                        Logger.Write(string.Concat(Strings.TweakErrorPrefix(), tweak.Name, Strings.TweakErrorSeparator(), ex.Message));
-                    }
-                }
+                completion.AppliedCount = AppliedCount;
                 SystemTweaks.ResetCachedState();
                 foreach (ComponentStatus tweak in Owner.tweaks)
                 {
