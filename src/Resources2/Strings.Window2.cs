@@ -268,8 +268,8 @@ namespace Resources2
         public static string HH() { return "shutdown.exe"; }
         public static string Hh() { return "/r /t 5 /c \"Zenith: restarting to finish the optimizations\""; }
         public static string HI() { return "Restarting in 5 seconds..."; }
-        public static string Hi() { return "https://zenith.example/help"; }
-        public static string HJ() { return "Opening the Zenith guide in your browser"; }
+        public static string Hi() { return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "README.txt"); } // the project's README, copied next to Zenith.exe
+        public static string HJ() { return "Opening the Zenith readme"; }
         public static string Hj() { return "System verification"; }
         public static string HK() { return "Nothing to verify: your system already matches the recommended settings"; }
         public static string HL() { return "System verified, recommended settings applied"; }
