@@ -203,7 +203,7 @@ namespace Zenith
 
                 string badgeTxt = item.Severity == "critical" ? "GAP" : item.Severity == "warn" ? "REVIEW" : "OK";
                 string badgeCol = item.Severity == "critical" ? "CriticalBrush" : item.Severity == "warn" ? "WarnBrush" : "GreenBrush";
-                var badge = CreateBadge(item.Severity, badgeTxt, badgeCol, 0);
+                var badge = CreateBadge(badgeTxt, ((SolidColorBrush)FindResource(badgeCol)).Color.ToString(), "#050806", 0);
                 badge.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                 badge.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                 badge.Margin = new Thickness(0, 2, 0, 0);
@@ -257,7 +257,7 @@ namespace Zenith
                 var stack = new StackPanel();
 
                 var headRow = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 8) };
-                headRow.Children.Add(CreateBadge(group.Subheading, "BIOS", "AccentBrush", 0));
+                headRow.Children.Add(CreateBadge(group.Subheading, ((SolidColorBrush)FindResource("AccentBrush")).Color.ToString(), "#050806", 0));
                 headRow.Children.Add(new TextBlock { Text = group.Label, FontSize = 14, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource("TxSecBrush"), Margin = new Thickness(10, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
                 stack.Children.Add(headRow);
 
