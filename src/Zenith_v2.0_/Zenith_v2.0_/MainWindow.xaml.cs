@@ -786,7 +786,7 @@ namespace Zenith
             BenchTimerCountdown = new TextBlock();
             BenchPausedSubTxt = new TextBlock();
             BtnStopBench = new Button { Content = "Stop" };
-            BtnStopBench.Click += OnStopBenchClick;
+            BtnStopBench.Click += OnPauseBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report (Stop also cancels the wait for a game)
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
             LiveFrameMsSub = new TextBlock();
