@@ -134,12 +134,12 @@ namespace Resources2
 
         // csharp/MainWindow.xaml.cs: network card, app list, benchmark, updates, tweak rows
         public static string NetworkCategory() { return "Network"; }
-        public static string NetLatencyLabel() { return "Latency "; }
-        public static string NetJitterLabel() { return " ms · jitter "; }
-        public static string NetLossLabel() { return " ms · loss "; }
+        public static string NetLatencyLabel() { return "Network test done (latency "; }
+        public static string NetJitterLabel() { return " ms, jitter "; }
+        public static string NetLossLabel() { return " ms, loss "; }
         public static string DecimalFormat() { return "0.0"; }
-        public static string NetGradeLabel() { return "% · grade "; }
-        public static string Suffix() { return ""; }
+        public static string NetGradeLabel() { return "%, grade "; }
+        public static string Suffix() { return ")"; }
         public static string TweakErrorPrefix() { return "Network tweak failed: "; }
         public static string TweakErrorSeparator() { return " — "; }
         public static string NetTargetsHardened() { return "All recommended network tweaks are applied."; }
@@ -153,19 +153,19 @@ namespace Resources2
         public static string AppsCountSuffix() { return " installed apps"; }
         public static string AppsUninstallErrorLog() { return "Uninstall failed: "; }
         public static string AppsUninstallErrorPrefix() { return "Uninstall failed: "; }
-        public static string AppsFreedPrefix() { return " · freed "; }
+        public static string AppsFreedPrefix() { return "freed "; }
         public static string AppsBloatPrefix() { return " · "; }
         public static string AppsBloatSuffix() { return " leftovers cleaned"; }
         public static string AppsUninstallDone() { return "Uninstalled "; }
         public static string AppsUninstallDoneMid1() { return " of "; }
         public static string AppsUninstallDoneMid2() { return " apps · "; }
         public static string AppsUninstallDoneMid3() { return " failed · "; }
-        public static string AppsUninstallDoneSuffix() { return " leftover items removed"; }
+        public static string AppsUninstallDoneSuffix() { return " leftover items removed ("; }
         public static string Period() { return "."; }
         public static string BenchFailed() { return "Benchmark failed: no frames were recorded."; }
         public static string BenchViewKey() { return "results"; }
         public static string BenchDoneMid() { return "-second benchmark done · tier "; }
-        public static string BenchDoneSuffix() { return ""; }
+        public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
         public static string HiddenCategory() { return "Hidden"; }
         public static string DriverTweakName() { return "GPU driver power tweaks"; } // the catalogue names this tweak JM()
@@ -217,7 +217,7 @@ namespace Resources2
         public static string hy() { return "\n\nWhat's new:\n"; }
         public static string hZ() { return "\n"; }
         public static string hz() { return "\n\nDownload and install it now?"; }
-        public static string hA() { return " could not be downloaded."; }
+        public static string hA() { return "Checking the power plan, HPET and the GPU each game uses …"; } // BIOS auto-fix: first progress line
         public static string IA() { return "Zenith update"; }
         public static string Ia() { return "Downloading Zenith "; }
         public static string Ib() { return "00"; }
