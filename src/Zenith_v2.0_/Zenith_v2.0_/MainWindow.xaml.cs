@@ -102,6 +102,7 @@ namespace Zenith
         internal RadioButton TabInputAudio;
         internal RadioButton TabAppsDebloat;
         internal RadioButton TabDrivers;
+        internal RadioButton TabWindows, TabNetwork; // the catalogue's Windows and Network categories (Windows is the list shown first)
         internal StackPanel TweaksStandardView;
         internal TextBlock SecTitleTxt;
         internal TextBlock SecCountPill;
@@ -546,7 +547,11 @@ namespace Zenith
             Button simpleAdvancedButton = new Button { Content = "All tweaks (advanced)" };
             simpleAdvancedButton.Click += OnAdvancedModeChecked;
             TweaksAdvancedView = new Grid();
-            TabCpu = new RadioButton { Content = "CPU", IsChecked = true };
+            TabWindows = new RadioButton { Content = "Windows", IsChecked = true };
+            TabWindows.Checked += ShowSelectedTweaksView;
+            TabNetwork = new RadioButton { Content = "Network" };
+            TabNetwork.Checked += ShowSelectedTweaksView;
+            TabCpu = new RadioButton { Content = "CPU" };
             TabCpu.Checked += ShowSelectedTweaksView;
             TabGpu = new RadioButton { Content = "GPU" };
             TabGpu.Checked += ShowSelectedTweaksView;
@@ -966,7 +971,7 @@ namespace Zenith
             Place(TweaksSimpleView, SimpleOverallSubTxt, BtnSimpleApplyAll, Place(new Border(), "More FPS", SimpleFpsCountTxt, BtnSimpleFps),
                 Place(simpleLagCard, "Less input lag and stutter", SimpleLagCountTxt, Across(BtnSimpleStutterScan, BtnSimpleLag), SimpleStutterPanel), Place(new Border(), "Clean-up", SimpleCleanCountTxt, BtnSimpleClean),
                 Place(SimpleGamesCard, "Game settings", SimpleGamesSubTxt, BtnSimpleOptimizeGames, SimpleVrrHintTxt, ChkApplyVrrCap, SimpleGamesPanel), simpleAdvancedButton);
-            Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
+            Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabWindows, TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabNetwork, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
             Place(TweaksStandardView, Across(SecTitleTxt, SecCountPill, Place(SecHwProfilePill, SecHwProfileTxt)), SecSubTxt, SecHwTailorNote, BtnApplySection,
                 Place(CpuPrioCard, Across(CpuPrioBadgeTxt, "CPU priority per app"), CpuPrioSummaryTxt, Across(cpuPrioCardButton, BtnToggleCpuPrio),
                     Place(CpuPrioExpandBody, Across(cpuPrioListActionButton, cpuPrioBodyButton), CpuPrioListPanel)), TweaksListPanel);

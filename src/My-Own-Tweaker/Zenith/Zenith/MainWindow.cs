@@ -28,6 +28,7 @@ namespace Zenith {
             else if (TabGpu.IsChecked == true) { activeCategory = Strings.bD(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
             else if (TabRamSsd.IsChecked == true) { activeCategory = Strings.bd(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
             else if (TabInputAudio.IsChecked == true) { activeCategory = Strings.bE(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
+            else if (TabWindows.IsChecked == true || TabNetwork.IsChecked == true) { activeCategory = TabNetwork.IsChecked == true ? Strings.NetworkCategory() : Strings.dB(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
             else if (TabAppsDebloat.IsChecked == true) { TweaksLessProcsView.Visibility = Visibility.Visible; bc = TweaksLessProcsView; }
             else if (TabDrivers.IsChecked == true) { TweaksDriversView.Visibility = Visibility.Visible; bc = TweaksDriversView; }
             if (bc != null) SlideInElement(bc, 6.0);
