@@ -501,7 +501,7 @@ namespace Resources2
         public static string wR() { return ": freed "; }
         public static string wr() { return " MB of standby memory"; }
         public static string ws() { return "Zenith"; }
-        public static string wT() { return "\""; } // closes the quoted exe path of the Run value
+        public static string wT() { return "\" --minimized"; } // closes the quoted exe path of the Run value; an autostart opens in the tray (the window's hide switch, Strings.h())
         public static string wt() { return "Zenith starts with Windows"; }
         public static string wU() { return "Zenith no longer starts with Windows"; }
         public static string wu() { return "V-Cache CCD (CPU 0-"; }
