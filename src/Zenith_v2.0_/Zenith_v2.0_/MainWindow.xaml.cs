@@ -791,7 +791,9 @@ namespace Zenith
             BenchTimerCountdown = new TextBlock();
             BenchPausedSubTxt = new TextBlock();
             BtnStopBench = new Button { Content = "Stop" };
-            BtnStopBench.Click += OnPauseBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report (Stop also cancels the wait for a game)
+            BtnStopBench.Click += OnStopBenchClick;
+            Button finishBenchButton = new Button { Content = "Finish now" };
+            finishBenchButton.Click += OnPauseBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
             LiveFrameMsSub = new TextBlock();
@@ -997,7 +999,7 @@ namespace Zenith
             Place(BenchSetupView, Place(new Border(), BenchHeroTitleTxt, BenchHeroBadgeTxt, Across(BtnStart3DBench, monitorSessionButton, browseBenchGameButton), Across(Dur3D5m, Dur3D10m, Dur3D20m, BtnBenchMoreOpts),
                     Place(BenchExtraOptsPanel, Across(Dur3D30m, Dur3DCustom, TxtCustomBenchMin), Across(Qual3DStd, Qual3DUltra)), BenchHeroWarnTxt), Place(BenchHistorySection, "Earlier runs", BenchHistoryPanel));
             Place(BenchWaitingView, RadarTitleTxt, RadarSubTxt, Across(radarStartButton, radarStopButton));
-            Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, BtnStopBench, BenchProgressBar),
+            Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, Across(BtnStopBench, finishBenchButton), BenchProgressBar),
                 Place(new UniformGrid { Columns = 4 }, Place(new Border(), "FPS", LiveFpsVal, LiveFrameMsSub), Place(new Border(), "GPU", LiveGpuClk, LiveHotspotCpuSub), Place(new Border(), "DPC latency", LiveJitterVal, LiveDpcSub),
                     Place(new Border(), "Page faults", LivePageFaultVal), Place(new Border(), "Memory", LiveStandbyVal), Place(new Border(), "WHEA hardware errors", LiveWheaVal), Place(new Border(), "Network", LivePingSub)),
                 Place(new Border(), "Frame time (ms)", Place(GraphFrameMs, LineFrameMs)), Place(new Border(), "DPC jitter (µs)", Place(GraphJitter, LineJitter)), Place(new Border(), "GPU load (%)", Place(GraphGpu, LineGpu)));
