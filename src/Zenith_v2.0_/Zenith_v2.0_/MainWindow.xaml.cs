@@ -102,6 +102,7 @@ namespace Zenith
         internal RadioButton TabInputAudio;
         internal RadioButton TabAppsDebloat;
         internal RadioButton TabDrivers;
+        internal RadioButton TabWindows, TabNetwork; // the catalogue's Windows and Network categories (Windows is the list shown first)
         internal StackPanel TweaksStandardView;
         internal TextBlock SecTitleTxt;
         internal TextBlock SecCountPill;
@@ -546,7 +547,11 @@ namespace Zenith
             Button simpleAdvancedButton = new Button { Content = "All tweaks (advanced)" };
             simpleAdvancedButton.Click += OnAdvancedModeChecked;
             TweaksAdvancedView = new Grid();
-            TabCpu = new RadioButton { Content = "CPU", IsChecked = true };
+            TabWindows = new RadioButton { Content = "Windows", IsChecked = true };
+            TabWindows.Checked += ShowSelectedTweaksView;
+            TabNetwork = new RadioButton { Content = "Network" };
+            TabNetwork.Checked += ShowSelectedTweaksView;
+            TabCpu = new RadioButton { Content = "CPU" };
             TabCpu.Checked += ShowSelectedTweaksView;
             TabGpu = new RadioButton { Content = "GPU" };
             TabGpu.Checked += ShowSelectedTweaksView;
@@ -787,6 +792,8 @@ namespace Zenith
             BenchPausedSubTxt = new TextBlock();
             BtnStopBench = new Button { Content = "Stop" };
             BtnStopBench.Click += OnStopBenchClick;
+            Button finishBenchButton = new Button { Content = "Finish now" };
+            finishBenchButton.Click += OnPauseBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
             LiveFrameMsSub = new TextBlock();
@@ -966,7 +973,7 @@ namespace Zenith
             Place(TweaksSimpleView, SimpleOverallSubTxt, BtnSimpleApplyAll, Place(new Border(), "More FPS", SimpleFpsCountTxt, BtnSimpleFps),
                 Place(simpleLagCard, "Less input lag and stutter", SimpleLagCountTxt, Across(BtnSimpleStutterScan, BtnSimpleLag), SimpleStutterPanel), Place(new Border(), "Clean-up", SimpleCleanCountTxt, BtnSimpleClean),
                 Place(SimpleGamesCard, "Game settings", SimpleGamesSubTxt, BtnSimpleOptimizeGames, SimpleVrrHintTxt, ChkApplyVrrCap, SimpleGamesPanel), simpleAdvancedButton);
-            Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
+            Place(TweaksAdvancedView, Place(new DockPanel(), Across(TabWindows, TabCpu, TabGpu, TabRamSsd, TabInputAudio, TabNetwork, TabAppsDebloat, TabDrivers), Place(new ScrollViewer(), TweaksStandardView, TweaksLessProcsView, TweaksDriversView)));
             Place(TweaksStandardView, Across(SecTitleTxt, SecCountPill, Place(SecHwProfilePill, SecHwProfileTxt)), SecSubTxt, SecHwTailorNote, BtnApplySection,
                 Place(CpuPrioCard, Across(CpuPrioBadgeTxt, "CPU priority per app"), CpuPrioSummaryTxt, Across(cpuPrioCardButton, BtnToggleCpuPrio),
                     Place(CpuPrioExpandBody, Across(cpuPrioListActionButton, cpuPrioBodyButton), CpuPrioListPanel)), TweaksListPanel);
@@ -992,7 +999,7 @@ namespace Zenith
             Place(BenchSetupView, Place(new Border(), BenchHeroTitleTxt, BenchHeroBadgeTxt, Across(BtnStart3DBench, monitorSessionButton, browseBenchGameButton), Across(Dur3D5m, Dur3D10m, Dur3D20m, BtnBenchMoreOpts),
                     Place(BenchExtraOptsPanel, Across(Dur3D30m, Dur3DCustom, TxtCustomBenchMin), Across(Qual3DStd, Qual3DUltra)), BenchHeroWarnTxt), Place(BenchHistorySection, "Earlier runs", BenchHistoryPanel));
             Place(BenchWaitingView, RadarTitleTxt, RadarSubTxt, Across(radarStartButton, radarStopButton));
-            Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, BtnStopBench, BenchProgressBar),
+            Place(BenchLiveView, Place(BenchHeroCard, Across(Place(BenchStatePill, BenchStatePillTxt), BenchGameTitle), BenchAdviceBanner, BenchTimerCountdown, BenchPausedSubTxt, Across(BtnStopBench, finishBenchButton), BenchProgressBar),
                 Place(new UniformGrid { Columns = 4 }, Place(new Border(), "FPS", LiveFpsVal, LiveFrameMsSub), Place(new Border(), "GPU", LiveGpuClk, LiveHotspotCpuSub), Place(new Border(), "DPC latency", LiveJitterVal, LiveDpcSub),
                     Place(new Border(), "Page faults", LivePageFaultVal), Place(new Border(), "Memory", LiveStandbyVal), Place(new Border(), "WHEA hardware errors", LiveWheaVal), Place(new Border(), "Network", LivePingSub)),
                 Place(new Border(), "Frame time (ms)", Place(GraphFrameMs, LineFrameMs)), Place(new Border(), "DPC jitter (µs)", Place(GraphJitter, LineJitter)), Place(new Border(), "GPU load (%)", Place(GraphGpu, LineGpu)));
