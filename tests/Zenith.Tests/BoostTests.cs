@@ -82,6 +82,26 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void BoostSwitchedOffAndSavedDoesNotComeBackAtTheNextStart()
+        {
+            using (new TestFolder())
+            {
+                var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
+                try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (TargetInvocationException) { }
+                boost.ManualBoost = true;
+                boost.PinGameCores = true;
+                boost.Save();
+                Assert.True(SettingsStore.Load().RunAtStartup);
+
+                boost.SetActive(false);
+                boost.Save();
+                Assert.False(boost.ManualBoost);
+                Assert.False(SettingsStore.Load().RunAtStartup);
+                Assert.True(SettingsStore.Load().AllowPrerelease);
+            }
+        }
+
+        [Fact]
         public void PackageManagerTableBecomesUpdatesRuntimesFirstWithoutZenithItself()
         {
             string output = "\r   - \r   \\ \r" +

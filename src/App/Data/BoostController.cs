@@ -550,6 +550,25 @@ namespace App.Data
             this.SetTimerLock(false);
         }
 
+        /// <summary>Switches the manual boost on or off; off also releases what the boost holds.</summary>
+        public void SetActive(bool active)
+        {
+            ManualBoost = active;
+            if (!active) ResetAll();
+        }
+
+        /// <summary>Keeps the boost options in the settings file, where the window loads them at start.</summary>
+        public void Save()
+        {
+            Acceleration.SettingsStore.Update(settings =>
+            {
+                settings.RunAtStartup = ManualBoost;
+                settings.ShowNotifications = LimitBackgroundHogs;
+                settings.AllowPrerelease = PinGameCores;
+                settings.Verbose = GameLaunchCleaner;
+            });
+        }
+
         
         private bool timerLocked = false;
 

@@ -650,8 +650,8 @@ namespace Zenith
                     {
                         window.boost.ManualBoost = false;
                         window.boost.AutoBoostOnGame = false;
-                        window.boost.SetTimerLock(false);
-                        window.boost.ResetAll();
+                        window.boost.SetActive(false);
+                        window.boost.Save();
                     }
                     catch { }
                     window.isBusy = true;
@@ -745,8 +745,8 @@ namespace Zenith
                     {
                         window.boost.ManualBoost = false;
                         window.boost.AutoBoostOnGame = false;
-                        window.boost.SetTimerLock(false);
-                        window.boost.ResetAll();
+                        window.boost.SetActive(false);
+                        window.boost.Save();
                     }
                     catch { }
                     window.isBusy = true;
