@@ -119,8 +119,8 @@ namespace Zenith {
         }
         private void HideStarfield() {
             if (ZenithStarfield != null) {
-                ZenithStarfield.Visibility = Visibility.Collapsed;
-                ZenithStarfield.SetPaused(true);
+                ZenithStarfield.Visibility = starsEnabled ? Visibility.Visible : Visibility.Collapsed;
+                ZenithStarfield.SetPaused(!starsEnabled);
             }
         }
         private void CheckBroadcast() {
