@@ -378,17 +378,6 @@ namespace Zenith
             }
         }
 
-        private sealed class ProfileItemHandler
-        {
-            public ProfileSettings Item;
-            public Zenith.MainWindow Owner;
-
-            public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
-            {
-                Owner.RunSingleStutterFix(Item);
-            }
-        }
-
         private sealed class StutterScanFinish
         {
             public MetricsHistory Result;
