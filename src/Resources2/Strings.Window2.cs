@@ -270,10 +270,10 @@ namespace Resources2
         public static string HI() { return "Restarting in 5 seconds..."; }
         public static string Hi() { return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "README.txt"); } // the project's README, copied next to Zenith.exe
         public static string HJ() { return "Opening the Zenith readme"; }
-        public static string Hj() { return "System verification"; }
-        public static string HK() { return "Nothing to verify: your system already matches the recommended settings"; }
-        public static string HL() { return "System verified, recommended settings applied"; }
-        public static string Hk() { return "Verification could not apply the recommended settings"; }
+        public static string Hj() { return "Removal of the recommended apps"; } // the "Remove the recommended apps" button (OnVerifySystemClick)
+        public static string HK() { return "No recommended apps left to remove"; }
+        public static string HL() { return "Recommended apps removed"; }
+        public static string Hk() { return "Some recommended apps could not be removed"; }
         public static string Hl() { return "Apply "; }
         public static string HM() { return " tweaks"; }
         public static string Hm() { return "All "; }

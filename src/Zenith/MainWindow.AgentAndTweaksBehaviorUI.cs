@@ -218,6 +218,7 @@ namespace Zenith
                 return;
             }
             bool bd = BloatRemover.ApplyRecommended(systemInfo);
+            bloatItems = BloatRemover.LoadItems(); PopulateBloatList(); // the list next to the button still showed the removed apps
             RebuildTweaksList();
             RefreshLicenseUi();
             if (bd)
