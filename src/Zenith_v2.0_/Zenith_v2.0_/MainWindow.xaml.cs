@@ -898,7 +898,7 @@ namespace Zenith
             OcGuidePanel = new StackPanel();
             PageSafety = new ScrollViewer();
             BackupStatusTxt = new TextBlock();
-            Button safetyRefreshButton = new Button { Content = "Refresh" };
+            Button safetyRefreshButton = new Button { Content = "Create restore point" };
             safetyRefreshButton.Click += OnSafetyRefreshClick;
             BtnSafetyRevert = new Button { Content = "Revert all changes" };
             BtnSafetyRevert.Click += OnConfirmLoadingClick;
