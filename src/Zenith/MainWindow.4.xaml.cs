@@ -163,6 +163,7 @@ namespace Zenith
             applier.StartupItems = StartupScanner.CollectEntries();
             applier.BloatItems = BloatRemover.LoadItems();
             applier.GameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
+            SettingsStore.Update(new Action<AppSettings>(ResetBoostDefaults)); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             this.Dispatcher.BeginInvoke(new Action(applier.ApplyLoadedConfig));
         }
 
