@@ -99,7 +99,9 @@ namespace Zenith
 
             try
             {
-                starsEnabled = false;
+                starsEnabled = File.Exists(StorageLocation.ResolvePath(Strings.hQ())) && File.ReadAllText(StorageLocation.ResolvePath(Strings.hQ())).Trim() == Strings.Q();
+                string[] starLook = File.Exists(StorageLocation.ResolvePath(Strings.hr())) ? File.ReadAllText(StorageLocation.ResolvePath(Strings.hr())).Trim().Split(Strings.hS()[0]) : new string[0];
+                if (starLook.Length > 1) { starsColor = starLook[0]; starsSpeed = starLook[1]; } // the next colour/speed click goes on from the saved look
                 if (SideVersionTxt != null)
                 {
                     SideVersionTxt.Text = Strings.P();
