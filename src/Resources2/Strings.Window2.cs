@@ -152,7 +152,7 @@ namespace Resources2
         public static string bd() { return "RAM/SSD"; }
         public static string bE() { return "Input/Audio"; }
         public static string dB() { return "Windows"; }
-        public static string bw() { return ".png"; }
+        public static string bw() { return "warn"; } // the stutter-scan severity listed beside "critical"
         public static string dP() { return "#0D1511"; }
         public static string Jj() { return "#1E2B23"; }
         public static string ew() { return "#4FD1C5"; }

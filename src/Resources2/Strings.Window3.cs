@@ -73,7 +73,7 @@ namespace Resources2
         public static string eL() { return "Card"; }
         public static string di() { return "#1A22C55E"; }
         public static string eM() { return "Clean"; }
-        public static string el() { return "Open folder"; }
+        public static string el() { return "Clean caches"; } // button of the cache target (it cleans after a confirm) and that confirm's caption
         public static string Do() { return "#262B38"; }
         public static string DD() { return "#26EF4444"; }
         public static string eN() { return "#1A8B93A7"; }
@@ -165,7 +165,7 @@ namespace Resources2
         public static string BenchDoneMid() { return "-second benchmark done · tier "; }
         public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
-        public static string HiddenCategory() { return "Hidden"; }
+        public static string HiddenCategory() { return "Installed"; } // entries the update scan already installed
         public static string DriverTweakName() { return "GPU driver power tweaks"; } // the catalogue names this tweak JM()
         public static string DriverProfileTweakName() { return "NVIDIA driver profile"; } // the catalogue names this tweak Jm()
         public static string UpdatesFoundSuffix() { return " updates"; }
