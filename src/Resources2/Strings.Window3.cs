@@ -89,12 +89,12 @@ namespace Resources2
         public static string Bec() { return " is marked as important for Windows or your drivers. Disable it anyway?"; }
         public static string BeD() { return "Disable startup item"; }
         public static string Bed() { return "Could not change "; }
-        public static string BeE() { return "Tuning the network adapter …"; }
-        public static string Bee() { return "Network adapter tuned"; }
-        public static string BeF() { return "Network adapter already tuned"; }
+        public static string BeE() { return "AMD GPU tuning applied"; }
+        public static string Bee() { return "NVIDIA GPU tuning applied"; }
+        public static string BeF() { return "NVIDIA driver tweaks applied (direct GPU tuning unavailable)"; }
         public static string Bef() { return "Batch tweak failed: "; }
-        public static string BGk() { return " tweaks applied · "; }
-        public static string BGL() { return " tweaks applied · "; }
+        public static string BGk() { return " tweaks · "; }
+        public static string BGL() { return " tweaks · "; }
         public static string BEZ() { return " · restart Windows to finish"; }
         public static string BeG() { return "Opening the download page …"; }
         public static string Beg() { return "Bloatware scan failed: "; }
@@ -104,8 +104,8 @@ namespace Resources2
         public static string BGN() { return " apps"; }
         public static string BGn() { return "Lowered "; }
         public static string BGO() { return " services (of "; }
-        public static string BGo() { return ") and "; }
-        public static string BGP() { return " background processes · "; }
+        public static string BGo() { return ") · "; }
+        public static string BGP() { return " background processes running (was "; } // process count after, then before
         public static string BeH() { return " · "; }
         public static string Beh() { return " MB of RAM reclaimed"; }
         public static string BeI() { return " freed"; }
@@ -115,7 +115,7 @@ namespace Resources2
         public static string aPB() { return "Tweak failed: "; }
         public static string ss() { return "Network"; }
         public static string BGp() { return " failed)"; }
-        public static string BGQ() { return " tweaks applied"; }
+        public static string BGQ() { return " tweaks"; }
         public static string BeK() { return "Startup cleanup: "; }
         public static string Bek() { return " items disabled"; }
         public static string BeL() { return "Startup cleaned"; }
