@@ -84,7 +84,7 @@ namespace Resources2
 
         // SDL-Https: workers' toasts and logs
         public static string Beb() { return "Clean the selected junk files now?"; }
-        public static string BGK() { return ") freed"; }
+        public static string BGK() { return " freed)"; }
         public static string BeC() { return "Disabling startup items"; }
         public static string Bec() { return " is marked as important for Windows or your drivers. Disable it anyway?"; }
         public static string BeD() { return "Disable startup item"; }
