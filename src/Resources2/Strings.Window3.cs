@@ -40,7 +40,7 @@ namespace Resources2
         public static string FS() { return "#F59E0B"; }
         public static string Fs() { return "Cap {0:0} · avg {1:0.0} · 1% low {2:0.0} · max {3:0} · 0.1% low {4:0.0} FPS"; }
         public static string Ft() { return "Peak GPU clock "; }
-        public static string FU() { return " MHz · peak load "; }
+        public static string FU() { return " MHz · hot spot "; } // Gaps is the hottest GPU temperature; aC adds °C
         public static string FV() { return "Clock under load "; }
         public static string FW() { return " MHz · load "; }
         public static string Fw() { return "% · hot spot "; }
@@ -52,7 +52,7 @@ namespace Resources2
         public static string FZ() { return "Noticeable stutter"; }
         public static string Fz() { return "Severe stutter"; }
         public static string fA() { return "#EF4444"; }
-        public static string fa() { return "Ping p99 "; }
+        public static string fa() { return "Sleep overshoot p99 "; } // RttMax is the p99 timer overshoot in µs
         public static string fb() { return " ms"; }
         public static string fC() { return " FPS median · frame-time variance "; }
         public static string fc() { return " ms² · "; }
@@ -73,7 +73,7 @@ namespace Resources2
         public static string eL() { return "Card"; }
         public static string di() { return "#1A22C55E"; }
         public static string eM() { return "Clean"; }
-        public static string el() { return "Open folder"; }
+        public static string el() { return "Clean caches"; } // button of the cache target (it cleans after a confirm) and that confirm's caption
         public static string Do() { return "#262B38"; }
         public static string DD() { return "#26EF4444"; }
         public static string eN() { return "#1A8B93A7"; }
@@ -84,17 +84,17 @@ namespace Resources2
 
         // SDL-Https: workers' toasts and logs
         public static string Beb() { return "Clean the selected junk files now?"; }
-        public static string BGK() { return ") freed"; }
+        public static string BGK() { return " freed)"; }
         public static string BeC() { return "Disabling startup items"; }
         public static string Bec() { return " is marked as important for Windows or your drivers. Disable it anyway?"; }
         public static string BeD() { return "Disable startup item"; }
         public static string Bed() { return "Could not change "; }
-        public static string BeE() { return "Tuning the network adapter …"; }
-        public static string Bee() { return "Network adapter tuned"; }
-        public static string BeF() { return "Network adapter already tuned"; }
+        public static string BeE() { return "AMD GPU tuning applied"; }
+        public static string Bee() { return "NVIDIA GPU tuning applied"; }
+        public static string BeF() { return "NVIDIA driver tweaks applied (direct GPU tuning unavailable)"; }
         public static string Bef() { return "Batch tweak failed: "; }
-        public static string BGk() { return " tweaks applied · "; }
-        public static string BGL() { return " tweaks applied · "; }
+        public static string BGk() { return " tweaks · "; }
+        public static string BGL() { return " tweaks · "; }
         public static string BEZ() { return " · restart Windows to finish"; }
         public static string BeG() { return "Opening the download page …"; }
         public static string Beg() { return "Bloatware scan failed: "; }
@@ -104,8 +104,8 @@ namespace Resources2
         public static string BGN() { return " apps"; }
         public static string BGn() { return "Lowered "; }
         public static string BGO() { return " services (of "; }
-        public static string BGo() { return ") and "; }
-        public static string BGP() { return " background processes · "; }
+        public static string BGo() { return ") · "; }
+        public static string BGP() { return " background processes running (was "; } // process count after, then before
         public static string BeH() { return " · "; }
         public static string Beh() { return " MB of RAM reclaimed"; }
         public static string BeI() { return " freed"; }
@@ -115,7 +115,7 @@ namespace Resources2
         public static string aPB() { return "Tweak failed: "; }
         public static string ss() { return "Network"; }
         public static string BGp() { return " failed)"; }
-        public static string BGQ() { return " tweaks applied"; }
+        public static string BGQ() { return " tweaks"; }
         public static string BeK() { return "Startup cleanup: "; }
         public static string Bek() { return " items disabled"; }
         public static string BeL() { return "Startup cleaned"; }
@@ -165,7 +165,7 @@ namespace Resources2
         public static string BenchDoneMid() { return "-second benchmark done · tier "; }
         public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
-        public static string HiddenCategory() { return "Hidden"; }
+        public static string HiddenCategory() { return "Installed"; } // entries the update scan already installed
         public static string DriverTweakName() { return "GPU driver power tweaks"; } // the catalogue names this tweak JM()
         public static string DriverProfileTweakName() { return "NVIDIA driver profile"; } // the catalogue names this tweak Jm()
         public static string UpdatesFoundSuffix() { return " updates"; }
