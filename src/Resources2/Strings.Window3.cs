@@ -63,11 +63,11 @@ namespace Resources2
 
         // VELMEDOR: tweak rows, clean cards, startup cards, benchmark views
         public static string eF() { return "#14FFFFFF"; }
-        public static string ef() { return "REBOOT"; }
+        public static string ef() { return "RECOMMENDED"; }
         public static string eG() { return "HIGH RISK"; }
         public static string eg() { return "LOW RISK"; }
         public static string eH() { return "NOT AVAILABLE"; }
-        public static string eh() { return "ADMIN"; }
+        public static string eh() { return "NEEDS RESTART"; }
         public static string ei() { return "APPLIED"; }
         public static string eJ() { return "Apply"; }
         public static string eL() { return "Card"; }

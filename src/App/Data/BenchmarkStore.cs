@@ -255,6 +255,7 @@ namespace App.Data
                 Parent = risk,
                 IsInstalled = (kind & Kind.Reboot) != 0,
                 IsRequired = (kind & Kind.Recommended) != 0,
+                IsEnabled = risk == RowKind.High, // flagged: a category batch asks before applying it
                 IsAvailable = (kind & Kind.Action) != 0,
                 IsVisible = visible,
                 availabilityCheck = available,
