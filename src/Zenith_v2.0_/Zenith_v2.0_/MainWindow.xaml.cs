@@ -1029,7 +1029,7 @@ namespace Zenith
                 AppsPanelUninstaller, AppUninstallProgressPanel, AppsPanelStartup, BtnRestoreDrivers, UpdateProgressPanel, UpdateActionStrip, BenchLatencyProofView, DpcProgressPanel, DpcDeltaTxt,
                 DpcDriversSection, MousePollProgressPanel, MousePollStatsGrid, MousePollVerdictTxt, BtnCapStop, ProofCapProgressPanel, BenchExtraOptsPanel, BenchWaitingView, BenchLiveView,
                 BenchResultsView, ResDeltaLine, BenchDetailsPanel, ResTweakAuditSection, BiosProgressPanel, BiosAutoResultCard, BiosUefiStepsSection, BiosOcGuideView, SafetyAdvancedPanel,
-                BenchGateStep2, ToastBanner })
+                BenchGateOverlay, BenchGateStep2, ToastBanner })
             {
                 hidden.Visibility = Visibility.Collapsed;
             }
