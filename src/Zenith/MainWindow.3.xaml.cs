@@ -1055,7 +1055,7 @@ namespace Zenith
 
         private void ApplyAllStutterFixes()
         {
-            if (isBusy || systemInfo == null || lastStutterScan == null) return;
+            if (isBusy || systemInfo == null || lastStutterScan == null || !RequireProLicense("Fix all stutter causes")) return;
             ScanAllJob job = new ScanAllJob();
             job.Owner = this;
             job.Items = lastStutterScan.Items.Where(IsProfileActive).ToList();
@@ -1068,7 +1068,7 @@ namespace Zenith
 
         private void RunSingleStutterFix(ProfileSettings entry)
         {
-            if (isBusy || systemInfo == null || entry == null) return;
+            if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.ProfileId)) return;
             ScanBoostJob job = new ScanBoostJob();
             job.Owner = this;
             job.Profile = entry;
