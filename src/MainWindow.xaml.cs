@@ -188,7 +188,7 @@ namespace Zenith
                 menu.Items.Add(Strings.U(), null, OnTrayRestoreClicked);
                 trayAutoStartItem = new System.Windows.Forms.ToolStripMenuItem(Strings.u());
                 trayAutoStartItem.CheckOnClick = true;
-                trayAutoStartItem.Checked = SettingsStore.Load().Enabled;
+                trayAutoStartItem.Checked = BoostController.IsAutostartEnabled();
                 trayAutoStartItem.Click += OnTrayAutoStartToggled;
                 menu.Items.Add(trayAutoStartItem);
                 menu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
