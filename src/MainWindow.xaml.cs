@@ -407,6 +407,7 @@ namespace Zenith
             }
 
             ApplyGameProfile(gameName);
+            if (trayBoostItem != null) trayBoostItem.Text = boost.ManualBoost ? "Disable boost" : "Boost now";   // tray reflects lock state
             if (Visibility != Visibility.Visible) return;
 
             ScanSummary gpu = GpuTuner.ReadGpuTelemetry();
@@ -437,7 +438,6 @@ namespace Zenith
             suppressToggle = true;
             ChkBgLimiter.IsChecked = boost.LimitBackgroundHogs;
             suppressToggle = false;
-            if (trayBoostItem != null) trayBoostItem.Text = boost.ManualBoost ? "Disable boost" : "Boost now";   // tray reflects lock state
         }
 
         private void RefreshDashboard(string planName = null)
