@@ -103,8 +103,8 @@ namespace Resources2
         public static string BGm() { return "Removed "; }
         public static string BGN() { return " apps"; }
         public static string BGn() { return "Lowered "; }
-        public static string BGO() { return " services (of "; }
-        public static string BGo() { return ") · "; }
+        public static string BGO() { return " services, stopped "; }
+        public static string BGo() { return " processes · "; }
         public static string BGP() { return " background processes running (was "; } // process count after, then before
         public static string BeH() { return " · "; }
         public static string Beh() { return " MB of RAM reclaimed"; }

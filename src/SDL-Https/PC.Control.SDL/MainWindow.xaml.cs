@@ -407,6 +407,7 @@ namespace Zenith
                 result.Worker = this;
                 result.Counts = ServiceManager.CleanUpServices();
                 Window.boost.LimitBackgroundHogs = true;
+                SettingsStore.Update(Window.ApplyBoostSettings); // kept at restart, as the check box keeps it
                 Window.boost.AutoPurgeStandby = true;
                 foreach (ComponentStatus tweak in Window.tweaks)
                 {
