@@ -111,7 +111,7 @@ namespace Resources2
         public static string BeI() { return " freed"; }
         public static string Bei() { return "["; }
         public static string BeJ() { return "] applied: "; }
-        public static string Bej() { return "] already applied: "; }
+        public static string Bej() { return "] did not take effect: "; }
         public static string aPB() { return "Tweak failed: "; }
         public static string ss() { return "Network"; }
         public static string BGp() { return " failed)"; }
