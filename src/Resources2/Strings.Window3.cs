@@ -116,9 +116,9 @@ namespace Resources2
         public static string ss() { return "Network"; }
         public static string BGp() { return " failed)"; }
         public static string BGQ() { return " tweaks"; }
-        public static string BeK() { return "Startup cleanup: "; }
-        public static string Bek() { return " items disabled"; }
-        public static string BeL() { return "Startup cleaned"; }
+        public static string BeK() { return "Revert all: "; }
+        public static string Bek() { return " changes reverted"; }
+        public static string BeL() { return "Zenith's changes reverted"; }
         public static string BGq() { return "Checking your licence …"; }
         public static string f() { return "The licence could not be verified."; }
         public static string i() { return "\n\nZenith restored "; } // + the settings LicenseManager.StartSession restored
