@@ -11,8 +11,8 @@ namespace Resources2
         public static string iY() { return "Capture failed: no frames were recorded."; }
         public static string iy() { return "FPS proof saved."; }
         public static string iZ() { return "Could not save the FPS proof: "; }
-        public static string Ja() { return "GAMING MODE"; }
-        public static string JA() { return "QUIET MODE"; }
+        public static string Ja() { return "QUIET MODE"; }
+        public static string JA() { return "GAMING MODE"; }
         public static string JB() { return "Gaming mode"; }
         public static string Jb() { return "Quiet mode"; }
         public static string JC() { return "Export Zenith configuration"; }
