@@ -115,6 +115,7 @@ namespace Zenith
                 boost.PinGameCores = rtb.AllowPrerelease;
                 boost.GameLaunchCleaner = rtb.Verbose;
                 applyVrrCapInConfigs = rtb.ApplyVrrCapInConfigs;
+                boost.AutoBoostOnGame = boost.LockTimer = boost.AutoPurgeStandby = boost.BoostGamePriority = !string.Equals(rtb.Language, Strings.iz(), StringComparison.OrdinalIgnoreCase); // Quiet stays in force, as Gaming does
                 if (!isCaptureMode && rtb.RunAtStartup)
                 {
                     boost.ManualBoost = true;

@@ -98,6 +98,7 @@ namespace Benchmarking
                 boost.LimitBackgroundHogs = loaded.ShowNotifications;
                 boost.PinGameCores = loaded.AllowPrerelease;
                 boost.GameLaunchCleaner = loaded.Verbose;
+                boost.AutoBoostOnGame = boost.LockTimer = boost.AutoPurgeStandby = boost.BoostGamePriority = !string.Equals(loaded.Language, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase); // Quiet keeps them off
             }
             Logger.Write("Configuration imported: " + applied + " tweaks applied, " + failed + " failed");
             return Tuple.Create(applied, failed, applied + " tweak" + (applied == 1 ? "" : "s") + " applied from the configuration" + (failed > 0 ? ", " + failed + " failed" : "") + "; settings loaded.");

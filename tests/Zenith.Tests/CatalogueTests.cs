@@ -127,6 +127,7 @@ namespace Zenith.Tests
                     Assert.True(SettingsStore.Load().ShowNotifications);
                     Assert.Equal("quiet", SettingsStore.Load().Language);
                     Assert.True(boost.LimitBackgroundHogs);
+                    Assert.False(boost.AutoBoostOnGame || boost.LockTimer || boost.AutoPurgeStandby || boost.BoostGamePriority); // the quiet configuration is in force
                     gameMode.onRemove();
 
                     Assert.Equal(0, ConfigExporter.A("{\"tweaks\": []}", tweaks, boost).Item1);
