@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using App.Data;
 using Benchmarking;
 using Xunit;
@@ -232,6 +233,23 @@ namespace Zenith.Tests
                 {
                     for (int i = 0; i < names.Length; i++) Environment.SetEnvironmentVariable(names[i], old[i]);
                 }
+            }
+        }
+
+        [Fact]
+        public void RestartDuringTheGameWaitLeavesOneWorker()
+        {
+            using (new TestFolder())
+            {
+                var monitor = new SessionMonitor();
+                var game = new ScanResult { DisplayName = "Nova Strike", FilePath = "novastrike-not-running.exe" };
+                monitor.Start(TimeSpan.FromSeconds(6), null, game, true);
+                Thread first = Field<Thread>(monitor, "worker");
+                monitor.Stop();
+                monitor.Start(TimeSpan.FromSeconds(6), null, game, true); // both runs wait for the game: no Windows call, no ping
+                Assert.False(first.IsAlive); // the stopped worker has ended: it cannot run the session a second time
+                monitor.Stop();
+                Field<Thread>(monitor, "worker").Join();
             }
         }
     }

@@ -121,6 +121,7 @@ namespace App.Data
                 return;
             }
 
+            worker?.Join();
             lock (syncRoot)
             {
                 samples.Clear();
