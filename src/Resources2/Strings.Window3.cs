@@ -161,7 +161,7 @@ namespace Resources2
         public static string AppsUninstallDoneSuffix() { return " leftover items removed ("; }
         public static string Period() { return "."; }
         public static string BenchFailed() { return "Benchmark failed: no frames were recorded."; }
-        public static string BenchViewKey() { return "results"; }
+        public static string BenchViewKey() { return "result"; }
         public static string BenchDoneMid() { return "-second benchmark done · tier "; }
         public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
