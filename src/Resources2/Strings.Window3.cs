@@ -162,7 +162,7 @@ namespace Resources2
         public static string Period() { return "."; }
         public static string BenchFailed() { return "Benchmark failed: no frames were recorded."; }
         public static string BenchViewKey() { return "result"; }
-        public static string BenchDoneMid() { return "-second benchmark done · tier "; }
+        public static string BenchDoneMid() { return "-minute benchmark done · tier "; }
         public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
         public static string HiddenCategory() { return "Installed"; } // entries the update scan already installed
