@@ -400,10 +400,10 @@ namespace Resources2
         public static string fV() { return "GPU clock "; }
         public static string fv() { return " MHz · peak temperature "; }
         public static string Fd() { return " °C"; }
-        public static string fW() { return "Memory "; }
-        public static string fw() { return " MHz · power "; }
-        public static string fX() { return " W · fan "; }
-        public static string Fu() { return "%"; }
+        public static string fW() { return "Edge temp "; }
+        public static string fw() { return " °C · fan "; }
+        public static string fX() { return " RPM · power "; }
+        public static string Fu() { return " W"; }
         public static string fx() { return " · CPU throttle / min clock "; }
         public static string fY() { return "No GPU sensor data · CPU throttle "; }
         public static string fy() { return "%, min clock "; }
