@@ -367,7 +367,7 @@ namespace Resources2
         public static string ff() { return " °C in this session: the GPU tuning is left out of the fixes by default."; }
         public static string fG() { return "The GPU peaked at "; }
         public static string fg() { return " °C: there is thermal room for the GPU tuning included below."; }
-        public static string fH() { return "p"; }
+        public static string fH() { return " s tabbed out"; }
         public static string fh() { return " ("; }
         public static string fI() { return "Frames "; }
         public static string fi() { return "N0"; }
