@@ -51,7 +51,7 @@ namespace Resources2
         public static string BCu() { return "High DPC/interrupt load or spikes over 3 ms: expect audio crackle and frame drops. Update network, audio and storage drivers, disable devices you don't use, and probe again."; }
         public static string BCV() { return "Windows timer is at "; }
         public static string BCv() { return " ms: turn on the timer lock in Game boost (0.5 ms) for steadier frame pacing."; }
-        public static string BCW() { return "Clean: DPC and interrupt load is low and no spike reached 1.2 ms."; }
+        public static string BCW() { return "Clean: DPC and interrupt load is low and 99 % of timer overshoots stayed under 1.2 ms."; }
         public static string BCX() { return " Busiest driver: "; }
         public static string BCx() { return " (longest "; }
         public static string BCY() { return " µs)."; }
