@@ -6,7 +6,7 @@ namespace Resources2
         // MainWindow.3.cs: proof capture, modes, export/import
         public static string iV() { return "Capturing "; }
         public static string iv() { return " run …"; }
-        public static string iX() { return "Before run captured. Apply your tweaks, then capture the after run."; }
+        public static string iX() { return "Proof cleared. Capture a new before run to start again."; }
         public static string ix() { return "Unnamed game"; }
         public static string iY() { return "Capture failed: no frames were recorded."; }
         public static string iy() { return "FPS proof saved."; }
