@@ -698,6 +698,7 @@ namespace Zenith
             {
                 PageBenchmark.Visibility = Visibility.Visible;
                 TopPageTitle.Text = Strings.hm();
+                RefreshBenchPanel();
                 SlideInElement(PageBenchmark, 8.0);
                 return;
             }
