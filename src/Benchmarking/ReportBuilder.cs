@@ -64,7 +64,7 @@ namespace Benchmarking
                 section.Advice.Add(Resources2.Strings.Bam());
                 return section;
             }
-            section.Value = gpu.Name + Resources2.Strings.cP() + profile.MainGpuVramGB + Resources2.Strings.ab();
+            section.Value = gpu.Name + Resources2.Strings.cP() + profile.MainGpuVramGB + Resources2.Strings.ab() + Resources2.Strings.aY();
             string gpuName = gpu.Name ?? Resources2.Strings.DefaultText();
             if (gpu.IsNvidia)
             {
