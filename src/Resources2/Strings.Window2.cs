@@ -367,7 +367,7 @@ namespace Resources2
         public static string ff() { return " °C in this session: the GPU tuning is left out of the fixes by default."; }
         public static string fG() { return "The GPU peaked at "; }
         public static string fg() { return " °C: there is thermal room for the GPU tuning included below."; }
-        public static string fH() { return "p"; }
+        public static string fH() { return " s tabbed out"; }
         public static string fh() { return " ("; }
         public static string fI() { return "Frames "; }
         public static string fi() { return "N0"; }
@@ -400,10 +400,10 @@ namespace Resources2
         public static string fV() { return "GPU clock "; }
         public static string fv() { return " MHz · peak temperature "; }
         public static string Fd() { return " °C"; }
-        public static string fW() { return "Memory "; }
-        public static string fw() { return " MHz · power "; }
-        public static string fX() { return " W · fan "; }
-        public static string Fu() { return "%"; }
+        public static string fW() { return "Edge temp "; }
+        public static string fw() { return " °C · fan "; }
+        public static string fX() { return " RPM · power "; }
+        public static string Fu() { return " W"; }
         public static string fx() { return " · CPU throttle / min clock "; }
         public static string fY() { return "No GPU sensor data · CPU throttle "; }
         public static string fy() { return "%, min clock "; }

@@ -6,7 +6,7 @@ namespace Resources2
         // MainWindow.3.cs: proof capture, modes, export/import
         public static string iV() { return "Capturing "; }
         public static string iv() { return " run …"; }
-        public static string iX() { return "Before run captured. Apply your tweaks, then capture the after run."; }
+        public static string iX() { return "Proof cleared. Capture a new before run to start again."; }
         public static string ix() { return "Unnamed game"; }
         public static string iY() { return "Capture failed: no frames were recorded."; }
         public static string iy() { return "FPS proof saved."; }
@@ -161,8 +161,8 @@ namespace Resources2
         public static string AppsUninstallDoneSuffix() { return " leftover items removed ("; }
         public static string Period() { return "."; }
         public static string BenchFailed() { return "Benchmark failed: no frames were recorded."; }
-        public static string BenchViewKey() { return "results"; }
-        public static string BenchDoneMid() { return "-second benchmark done · tier "; }
+        public static string BenchViewKey() { return "result"; }
+        public static string BenchDoneMid() { return "-minute benchmark done · tier "; }
         public static string BenchDoneSuffix() { return " · see the results"; }
         public static string InstallFoundPrefix() { return "Install found ("; }
         public static string HiddenCategory() { return "Installed"; } // entries the update scan already installed
