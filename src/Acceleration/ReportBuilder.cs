@@ -58,7 +58,7 @@ namespace Acceleration
                 if (profile.ReBarMissing)
                     findings.Add(Finding("", "", "Resizable BAR off", profile.MainGpu.Name + " streams textures in small windows (turn it on in the BIOS)", "BIOS", warn, false));
                 if (profile.SystemDriveTotalBytes > 0 && profile.SystemDriveFreeBytes < Math.Min(profile.SystemDriveTotalBytes / 10, 21474836480L))
-                    findings.Add(Finding("", "", "System drive almost full", "Only " + SystemProfile.FormatGb(profile.SystemDriveFreeBytes) + " GB free: the shader cache and page file stall", "Storage", warn, false));
+                    findings.Add(Finding("", "", "System drive almost full", "Only " + SystemProfile.FormatGb(profile.SystemDriveFreeBytes) + " free: the shader cache and page file stall", "Storage", warn, false));
             }
 
             int penalty = findings.Sum(f => f.ProfileDefault == critical ? 15 : 7);

@@ -209,7 +209,8 @@ namespace Zenith.Tests
         [Fact]
         public void CopiedReportHoldsWhatItWasGiven()
         {
-            var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 34359738368L, RamConfiguredMhz = 4800, RamRatedMhz = 6000, BoardModel = "B650 AORUS ELITE" };
+            var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 34359738368L, RamConfiguredMhz = 4800, RamRatedMhz = 6000, BoardModel = "B650 AORUS ELITE",
+                SystemDriveFreeBytes = 200L << 30, SystemDriveTotalBytes = 1000L << 30 };
             profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = "31.0.24027" });
             var tweaks = new List<ComponentStatus>
             {
@@ -227,11 +228,34 @@ namespace Zenith.Tests
             foreach (string expected in new[] { "CPU: AMD Ryzen 7 7800X3D (8 cores / 16 threads)", "GPU: AMD Radeon RX 7800 XT · driver 31.0.24027", "32 GB", "4800 MT/s (rated 6000)",
                 "B650 AORUS ELITE", "1 of 2 applied", "pending: Multiplane overlay off [GPU]", "1 critical, 0 warnings",
                 "PCI Express › Link State Power Management: AC value 2 — Set it to Off", "Discord: off", "median 38 µs · p99 412 µs · max 1890 µs · 3 spikes in 60 s",
-                "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800" })
+                "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800", "system drive 200 GB free of 1000 GB" + Environment.NewLine })
                 Assert.Contains(expected, text);
             Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
             Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
                 ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+        }
+
+        [Fact]
+        public void PowerAuditGapsAreCountedAsCriticalAndWarnings()
+        {
+            using (var folder = new TestFolder())
+            {
+                // Balanced plan; PCIe link saving 2, boost off, minimum state 5 %, no parked cores, USB suspend on.
+                string fake = Path.Combine(folder.Path, "powercfg");
+                File.WriteAllText(fake, "#!/bin/sh\ncase \"$4\" in\n ee12f906*) v=2;; be337238*) v=0;; 893dee8e*) v=5;; 0cc5b647*) v=64;; 48e6b7a6*) v=1;;\n"
+                    + " *) echo 'Power Scheme GUID: 381b4222-f694-41f0-9685-ff5bb260df2e  (Balanced)'; exit;;\nesac\n"
+                    + "printf 'Current AC Power Setting Index: 0x%08x\\nCurrent DC Power Setting Index: 0x%08x\\n' 0x$v 0x$v\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + fake).WaitForExit();
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", folder.Path + Path.PathSeparator + path);
+                try
+                {
+                    Acceleration.ReportSummary audit = ReportBuilder2.A(new SystemProfile());
+                    Assert.Equal(new[] { "warn", "critical", "critical", "warn", "ok", "warn" }, audit.Findings.Select(f => f.Severity).ToArray());
+                    Assert.Contains("== OS POWER AUDIT == 2 critical, 3 warnings", ReportBuilder2.Build(null, null, audit, null, null));
+                }
+                finally { Environment.SetEnvironmentVariable("PATH", path); }
+            }
         }
     }
 }
