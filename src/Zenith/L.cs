@@ -66,7 +66,7 @@ namespace Zenith
             { "updater_nothing_error_fallback", "The scan found no driver, Windows or app update." },
             { "updater_pill_available_suffix", " updates available" },
             { "updater_pill_all_current", "Up to date" },
-            { "updater_strip_text_format", "{0} updates found · {1} checked · {2} failed{3}" },
+            { "updater_strip_text_format", "{0} driver updates · {1} Windows updates · {2} app updates{3}" },
             { "updater_strip_last_run_prefix", " · " },
             { "updater_install_found_format", "Install {0} updates" },
             { "updater_progress_running", "Scanning for updates …" },

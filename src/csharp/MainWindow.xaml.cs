@@ -523,7 +523,7 @@ namespace Zenith
                 Owner.BtnInstallFound.IsEnabled = count > 0;
             }
 
-            private static bool IsInstallable(ServiceEntry entry)
+            internal static bool IsInstallable(ServiceEntry entry)
             {
                 return entry.Enabled && entry.Category != Strings.HiddenCategory() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
             }

@@ -258,14 +258,13 @@ namespace Zenith
                 return;
             }
 
-            int available = scan.Entries.Count(r => r.Name == L.Get("update_tag_update") || r.Name == L.Get("update_tag_wsa"));
+            int available = scan.Entries.Count(FoundUpdatesToggle.IsInstallable);
             UpdateSummaryPill.Text = available > 0 ? available + L.Get("updater_pill_available_suffix") : L.Get("updater_pill_all_current");
             if (available > 0 && !updateBusy)
             {
                 UpdateActionStrip.Visibility = Visibility.Visible;
                 UpdateActionTxt.Text = L.Get("updater_strip_text_format", scan.Found, scan.Checked, scan.Failed, string.IsNullOrEmpty(scan.Message) ? Resources2.Strings.DefaultText() : L.Get("updater_strip_last_run_prefix") + scan.Message);
-                BtnInstallFound.Content = L.Get("updater_install_found_format",
-                    scan.Entries.Count(r => r.Name == L.Get("update_tag_update") || r.Name == L.Get("update_tag_wsa")));
+                BtnInstallFound.Content = L.Get("updater_install_found_format", available);
                 BtnInstallFound.IsEnabled = true;
             }
             else UpdateActionStrip.Visibility = Visibility.Collapsed;
