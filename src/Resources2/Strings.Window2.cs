@@ -300,10 +300,10 @@ namespace Resources2
         public static string Hz() { return "BIOS auto-fix"; }
         public static string ha() { return "✓ "; }
         public static string hB() { return "• "; }
-        public static string hb() { return "Finish in the "; }
-        public static string hC() { return " setup:"; }
+        public static string hb() { return "Finish in the UEFI setup for "; }
+        public static string hC() { return ":"; }
         public static string hc() { return ". "; }
-        public static string hD() { return "Restart into "; }
+        public static string hD() { return "Restart into the UEFI setup for "; }
         public static string hd() { return " now"; }
         public static string hE() { return "Restart now"; }
         public static string he() { return "Command for "; }
