@@ -29,7 +29,7 @@ namespace Zenith
             { "gpu_open_app", "Open {0}" },
             { "gpu_btn_update", "Update the driver ({0})" },
             { "gpu_btn_install", "Install {0}" },
-            { "gpu_sync_reset", "Reset the GPU tuning" },
+            { "gpu_sync_reset", "Re-apply the saved GPU tuning" },
             { "gpu_sync_apply", "Apply the GPU tuning" },
             { "gpu_oc_bench_flag", Strings.EF() },
             { "gpu_oc_game_flag", Strings.Ef() },
