@@ -117,12 +117,12 @@ namespace Resources2
         public static string cn() { return ", previous settings restored"; }
         public static string cO() { return "Game profile applied: "; }
         public static string co() { return "Last backup: "; }
-        public static string cp() { return " drivers, "; }
+        public static string cp() { return " files, "; }
         public static string cQ() { return ")"; }
         public static string cq() { return "No driver backup yet. Back up your drivers before installing new ones."; }
         public static string cR() { return "Exporting third-party drivers..."; }
         public static string cr() { return "Restore "; }
-        public static string cS() { return " drivers from backup "; }
+        public static string cS() { return " driver files from backup "; }
         public static string cs() { return "?\n\nWindows will reinstall them; a restart is needed afterwards."; }
         public static string cT() { return "Restore drivers"; }
         public static string ct() { return "Restoring drivers..."; }
