@@ -31,7 +31,7 @@ namespace Zenith
                 info.FileName = Path.GetFileName(LicenseManager.Text(answer, "file"));
                 info.Sha256 = LicenseManager.Text(answer, "sha256");
                 info.DownloadUrl = new Uri(new Uri(LicenseManager.ServerUrl), LicenseManager.Text(answer, "url")).AbsoluteUri;
-                info.IsUpdateAvailable = latest > Version.Parse(LicenseManager.AppVersion) && info.FileName.Length > 0;
+                info.IsUpdateAvailable = latest > typeof(LicenseManager).Assembly.GetName().Version && info.FileName.Length > 0;
             }
             catch (Exception ex)
             {

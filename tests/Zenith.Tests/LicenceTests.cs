@@ -109,6 +109,8 @@ namespace Zenith.Tests
             {
                 File.WriteAllText(Path.Combine(server.Updates, "Zenith-Setup-2.2.5.exe"), "older");
                 Assert.False(UpdateService.CheckForUpdate().IsUpdateAvailable);
+                File.WriteAllText(Path.Combine(server.Updates, "Zenith-Setup-2.2.7.0.exe"), "this build");
+                Assert.False(UpdateService.CheckForUpdate().IsUpdateAvailable);
 
                 byte[] installer = Encoding.ASCII.GetBytes("not a real installer, only bytes to download");
                 File.WriteAllBytes(Path.Combine(server.Updates, "Zenith-Setup-2.3.0.exe"), installer);
