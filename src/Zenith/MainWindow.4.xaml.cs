@@ -224,7 +224,7 @@ namespace Zenith
             {
                 using (Ping ping = new Ping())
                 {
-                    PingReply reply = ping.Send(Resources2.Strings.DQ(), 900);
+                    PingReply reply = ping.Send(NetworkAdapter.TargetHost, 900);
                     if (reply != null && reply.Status == IPStatus.Success)
                     {
                         lastHudPingMs = (int)reply.RoundtripTime;

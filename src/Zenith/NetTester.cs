@@ -30,7 +30,7 @@ namespace Zenith
         public static TuningSnapshot Run(NetworkAdapter adapter, List<ComponentStatus> tweaks, Action<string> progress)
         {
             progress = progress ?? (_ => { });
-            string host = adapter != null && !string.IsNullOrEmpty(adapter.TargetHost) ? adapter.TargetHost : Resources2.Strings.DQ();
+            string host = NetworkAdapter.TargetHost;
             string type, connection, mediaText;
             bool isWifi;
             GetNetworkInfo(adapter, out type, out connection, out mediaText, out isWifi);

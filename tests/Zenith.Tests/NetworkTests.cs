@@ -13,7 +13,8 @@ namespace Zenith.Tests
 
         private static TuningSnapshot TestThisMachine(List<ComponentStatus> tweaks, List<string> statuses)
         {
-            return NetTester.Run(new NetworkAdapter { TargetHost = "127.0.0.1" }, tweaks, statuses.Add);
+            System.IO.File.WriteAllText(StorageLocation.ResolvePath("target.txt"), "127.0.0.1\n");
+            return NetTester.Run(new NetworkAdapter(), tweaks, statuses.Add);
         }
 
         [Fact]

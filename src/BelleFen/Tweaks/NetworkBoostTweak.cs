@@ -60,8 +60,24 @@ namespace App.Data
         public string DescriptionSuffix;
         public string ProfileRoot;
         public string ProfileName;
-        // The host the network test measures; the public resolver (Strings.DQ) when empty.
-        public string TargetHost;
+        // The host the network test, the telemetry ping and the session monitor measure: the first line of target.txt in
+        // the data folder (as server.txt is read); the public resolver (Strings.DQ) when none is set.
+        public static string TargetHost
+        {
+            get
+            {
+                try
+                {
+                    string path = StorageLocation.ResolvePath("target.txt");
+                    string host = System.IO.File.Exists(path) ? System.IO.File.ReadAllLines(path).Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0) : null;
+                    return string.IsNullOrEmpty(host) ? Resources2.Strings.DQ() : host;
+                }
+                catch
+                {
+                    return Resources2.Strings.DQ();
+                }
+            }
+        }
 
         public bool IsWifi => Regex.IsMatch((DescriptionPrefix ?? Resources2.Strings.DefaultText()) + Resources2.Strings.go() + (DescriptionSuffix ?? Resources2.Strings.DefaultText()), Resources2.Strings.Rq(), RegexOptions.IgnoreCase);
 

@@ -587,7 +587,7 @@ namespace App.Data
                 using (var ping = new Ping())
                 {
                     pingAttempts++;
-                    var reply = ping.Send(Resources2.Strings.DQ(), 800);
+                    var reply = ping.Send(NetworkAdapter.TargetHost, 800);
                     if (reply != null && reply.Status == IPStatus.Success)
                     {
                         lastPingMs = reply.RoundtripTime;
