@@ -605,6 +605,7 @@ namespace Zenith
             string label = unifiedUndoStack.Peek().Item1;
             PopLatestUnified();
             tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
+            if (lastNetTest != null && !netTestRunning) { netTestRunning = true; netTestStatus = AppTr.NetTestProbingTargets; ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest); }
             RebuildTweaksList();
             AddLog("i", "Undone: " + label);
             ShowToast("Undone: " + label, false);
