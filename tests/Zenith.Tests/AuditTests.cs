@@ -182,7 +182,7 @@ namespace Zenith.Tests
                 bool timerSet = false;
                 var tweaks = new List<ComponentStatus>
                 {
-                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true },
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, IsInstalled = true },
                     new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
                     new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
                     new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
@@ -200,6 +200,7 @@ namespace Zenith.Tests
                 Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
                 Assert.Equal(new[] { true, true, false }, scan.Items.Select(f => Acceleration.ReportBuilder.TryApplyFix(f, profile, tweaks, boost)).ToArray());
                 Assert.True(timerSet && tweaks[0].IsReady && boost.LockTimer);
+                Assert.Equal(Resources2.Strings.SC(), Acceleration.SettingsStore.Load().ExcludedFiles); // needs a restart: checked after it
 
                 scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
                 Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
