@@ -50,9 +50,9 @@ namespace Resources2
         public static string SystemGroup() { return "Overlays & background"; }
 
         // JSON editing: "name": true|false
-        public static string JsonKeyPatternPrefix() { return "\""; }
+        public static string JsonKeyPatternPrefix() { return "(?<!//[^\\n]*)\""; } // not a key in a // comment line
         public static string JsonKeyPatternSeparator() { return "\"\\s*:\\s*"; }
-        public static string JsonKeyReplacePrefix() { return "(\""; }
+        public static string JsonKeyReplacePrefix() { return "(?<!//[^\\n]*)(\""; }
         public static string JsonKeyReplaceSuffix() { return "\"\\s*:\\s*)(true|false)"; }
         public static string NewJsonPrefix() { return "{\n  \""; }
         public static string JsonKeyValueSeparator() { return "\": "; }

@@ -140,6 +140,31 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void VsCodeCommentedKeyCountsAsAbsentAndSwitchingOffWritesAnActiveLine()
+        {
+            using (var apps = new AppFolders())
+            {
+                string argv = apps.Write(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".vscode\\argv.json",
+                    "// NOTE: Changing this file requires a restart of VS Code.\n{\n\t// Use software rendering instead of hardware accelerated rendering.\n\t// \"disable-hardware-acceleration\": true,\n\n\t\"enable-crash-reporter\": true\n}");
+                try
+                {
+                    Assert.False(Target("vscode").IsDefault);
+
+                    Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("vscode", true);
+
+                    Assert.True(off.Item1, off.Item2);
+                    Assert.Contains("{\n  \"disable-hardware-acceleration\": true,", File.ReadAllText(argv));
+                    Assert.Contains("\t// \"disable-hardware-acceleration\": true,", File.ReadAllText(argv));
+                    Assert.True(Target("vscode").IsDefault);
+                }
+                finally
+                {
+                    File.Delete(argv);
+                }
+            }
+        }
+
+        [Fact]
         public void SteamRegistryValuesSwitchedOffAndBackOn()
         {
             // A real Steam key is never touched: the test runs only where there is none (Mono's registry on a build machine).
