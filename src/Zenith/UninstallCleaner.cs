@@ -158,6 +158,8 @@ namespace Zenith
             if (!string.IsNullOrEmpty(app.InstallLocation) && Path.IsPathRooted(app.InstallLocation) && app.InstallLocation.Length > 3)
                 folders.Add(app.InstallLocation);
             string name = Regex.Replace(app.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim();
+            if (GetInstalledApps().Any(a => string.Equals(Regex.Replace(a.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim(), name, StringComparison.OrdinalIgnoreCase)))
+                name = ""; // another installed version still uses the folders and the publisher key of this name
             foreach (Environment.SpecialFolder root in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolder.CommonApplicationData })
             {
                 string baseDir = Environment.GetFolderPath(root);

@@ -60,6 +60,43 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void UninstallLeftoversAnotherInstalledVersionStillUsesAreKept()
+        {
+            string tag = Guid.NewGuid().ToString("N"), name = "Python" + tag;
+            string entry = UninstallKey + @"\ZenithTestPython312" + tag, publisherKey = @"Software\Python Software Foundation\" + name;
+            string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            using (var folder = new TestFolder())
+            using (new CreatedKeys("HKCU\\" + entry, "HKCU\\" + publisherKey))
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder.Path);
+                try
+                {
+                    string data = Path.Combine(folder.Path, name, "Python312", "site-packages");
+                    Directory.CreateDirectory(data);
+                    Registry.CurrentUser.CreateSubKey(publisherKey).Dispose();
+                    using (RegistryKey key = Registry.CurrentUser.CreateSubKey(entry))
+                    {
+                        key.SetValue("DisplayName", name + " 3.12.1 (64-bit)");
+                        key.SetValue("UninstallString", "C:\\Python312\\uninstall.exe");
+                    }
+                    var removed = new ReportInfo { FirstAltLabel = name + " 3.11.4 (64-bit)", SecondAltLabel = "Python Software Foundation" };
+                    var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+                    clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                    Assert.True(Directory.Exists(data) && RegistryHelper.KeyExists("HKCU\\" + publisherKey)); // Python 3.12 still uses them
+
+                    Registry.CurrentUser.DeleteSubKeyTree(entry);
+                    clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                    Assert.False(Directory.Exists(data) || RegistryHelper.KeyExists("HKCU\\" + publisherKey));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+                }
+            }
+        }
+
+        [Fact]
         public void GameProfileIsSavedAndFoundForItsGameWhenSetToApplyAutomatically()
         {
             using (new TestFolder())
