@@ -37,7 +37,7 @@ namespace Resources2
         public static string Bm() { return "#7F927F"; }
         public static string BN() { return "#1A2620"; }
         public static string Bn() { return "APPLIED"; }
-        public static string Bo() { return "Performance rendering mode, frame cap at your refresh rate, shadows and motion blur off."; }
+        public static string Bo() { return "Shadows and post-processing low, motion blur, grass and V-Sync off; low textures on a low-end PC."; }
         public static string BP() { return "Restore original"; }
         public static string BQ() { return "Re-apply"; }
         public static string Bp() { return "Optimize"; }
@@ -231,7 +231,7 @@ namespace Resources2
         public static string BEm() { return "'s settings"; }
         public static string BEN() { return "Found "; }
         public static string BEn() { return " apps with hardware acceleration settings"; }
-        public static string BEO() { return " (could not change: "; }
+        public static string BEO() { return " (restart to apply: "; }
         public static string BEo() { return ")"; }
         public static string BEP() { return "Hardware acceleration off: "; }
         public static string BEp() { return " apps changed, "; }
@@ -361,7 +361,7 @@ namespace Resources2
         public static string @as() { return "No game with an optimizable config detected yet"; }
         public static string au() { return " background services can be switched off"; }
         public static string at() { return "Background services are already lean"; }
-        public static string aV() { return ": a graphics driver change was detected, clear the shader caches to avoid stutter"; }
+        public static string aV() { return ": the game was updated this week, clear the shader caches to avoid stutter"; }
         public static string aW() { return "Clearing shader caches..."; }
         public static string fF() { return "The GPU reached "; }
         public static string ff() { return " °C in this session: the GPU tuning is left out of the fixes by default."; }
