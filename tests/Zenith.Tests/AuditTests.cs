@@ -60,6 +60,43 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void UninstallLeftoversAnotherInstalledVersionStillUsesAreKept()
+        {
+            string tag = Guid.NewGuid().ToString("N"), name = "Python" + tag;
+            string entry = UninstallKey + @"\ZenithTestPython312" + tag, publisherKey = @"Software\Python Software Foundation\" + name;
+            string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            using (var folder = new TestFolder())
+            using (new CreatedKeys("HKCU\\" + entry, "HKCU\\" + publisherKey))
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder.Path);
+                try
+                {
+                    string data = Path.Combine(folder.Path, name, "Python312", "site-packages");
+                    Directory.CreateDirectory(data);
+                    Registry.CurrentUser.CreateSubKey(publisherKey).Dispose();
+                    using (RegistryKey key = Registry.CurrentUser.CreateSubKey(entry))
+                    {
+                        key.SetValue("DisplayName", name + " 3.12.1 (64-bit)");
+                        key.SetValue("UninstallString", "C:\\Python312\\uninstall.exe");
+                    }
+                    var removed = new ReportInfo { FirstAltLabel = name + " 3.11.4 (64-bit)", SecondAltLabel = "Python Software Foundation" };
+                    var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+                    clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                    Assert.True(Directory.Exists(data) && RegistryHelper.KeyExists("HKCU\\" + publisherKey)); // Python 3.12 still uses them
+
+                    Registry.CurrentUser.DeleteSubKeyTree(entry);
+                    clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                    Assert.False(Directory.Exists(data) || RegistryHelper.KeyExists("HKCU\\" + publisherKey));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+                }
+            }
+        }
+
+        [Fact]
         public void GameProfileIsSavedAndFoundForItsGameWhenSetToApplyAutomatically()
         {
             using (new TestFolder())
@@ -182,7 +219,7 @@ namespace Zenith.Tests
                 bool timerSet = false;
                 var tweaks = new List<ComponentStatus>
                 {
-                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true },
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, IsInstalled = true },
                     new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
                     new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
                     new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
@@ -200,6 +237,7 @@ namespace Zenith.Tests
                 Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
                 Assert.Equal(new[] { true, true, false }, scan.Items.Select(f => Acceleration.ReportBuilder.TryApplyFix(f, profile, tweaks, boost)).ToArray());
                 Assert.True(timerSet && tweaks[0].IsReady && boost.LockTimer);
+                Assert.Equal(Resources2.Strings.SC(), Acceleration.SettingsStore.Load().ExcludedFiles); // needs a restart: checked after it
 
                 scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
                 Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
