@@ -145,7 +145,6 @@ namespace Zenith
             ConfigLoadApplier applier = new ConfigLoadApplier();
             applier.Window = this;
             applier.ItemCount = BenchmarkStore.A(tweaks, systemInfo);
-            applier.ItemCount = applier.ItemCount + ProfileConfigurator.CountAppliedProfiles(systemInfo);
             IEnumerator<ComponentStatus> enumerator = tweaks.GetEnumerator();
             try
             {
@@ -163,7 +162,6 @@ namespace Zenith
             applier.StartupItems = StartupScanner.CollectEntries();
             applier.BloatItems = BloatRemover.LoadItems();
             applier.GameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
-            SettingsStore.Update(new Action<AppSettings>(ResetBoostDefaults)); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             this.Dispatcher.BeginInvoke(new Action(applier.ApplyLoadedConfig));
         }
 
@@ -338,11 +336,6 @@ namespace Zenith
         private static string TrimText2(string text)
         {
             return text.Trim();
-        }
-        private static void ResetBoostDefaults(AppSettings settings)
-        {
-            settings.ExcludedFiles = Resources2.Strings.DefaultText();
-            settings.LastRunTicks = 0L;
         }
 
         private void AppendLogEntry(string message, int level, FpsReading reading)

@@ -89,15 +89,15 @@ namespace Zenith.Tests
                 var boost = (BoostController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(BoostController));
                 try { typeof(BoostController).GetConstructor(Type.EmptyTypes).Invoke(boost, null); } catch (TargetInvocationException) { }
                 boost.ManualBoost = true;
-                boost.PinGameCores = true;
+                boost.PinGameCores = boost.LimitBackgroundHogs = boost.GameLaunchCleaner = true;
                 boost.Save();
                 Assert.True(SettingsStore.Load().RunAtStartup);
 
-                boost.SetActive(false);
+                boost.SetActive(false); // as on a revoked or deactivated licence: the Pro options go off too
                 boost.Save();
                 Assert.False(boost.ManualBoost);
-                Assert.False(SettingsStore.Load().RunAtStartup);
-                Assert.True(SettingsStore.Load().AllowPrerelease);
+                AppSettings saved = SettingsStore.Load();
+                Assert.False(saved.RunAtStartup || saved.AllowPrerelease || saved.ShowNotifications || saved.Verbose);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Acceleration;
 using App.Data;
@@ -72,6 +73,33 @@ namespace Zenith.Tests
 
                 Assert.False(File.Exists(stored));
                 Assert.Null(LicenseManager.ActiveLicense);
+            }
+        }
+
+        [Fact]
+        public void RevocationRestoresTheGameConfigsAndEmptiesTheRestartPendingList()
+        {
+            using (var folder = new TestFolder())
+            {
+                string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder.Path);
+                try
+                {
+                    string path = Path.Combine(folder.Path, "FortniteGame\\Saved\\Config\\WindowsClient\\GameUserSettings.ini".Replace('\\', Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.WriteAllText(path, "[ScalabilityGroups]\r\nsg.ShadowQuality=3\r\n");
+                    var profile = new SystemProfile();
+                    Assert.True(ProfileConfigurator.ApplyProfileSettings(ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite"), profile, false).Item1);
+                    SettingsStore.ExcludeFiles(new[] { "timer_resolution" });
+
+                    Assert.Equal(1, LicenseManager.StartSession("revoked", new List<ComponentStatus>(), profile));
+                    Assert.Equal("[ScalabilityGroups]\r\nsg.ShadowQuality=3\r\n", File.ReadAllText(path));
+                    Assert.Equal("", SettingsStore.Load().ExcludedFiles);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
+                }
             }
         }
 

@@ -161,9 +161,9 @@ namespace App.Data
             return (int)Math.Round(100.0 * applicable.Count(t => t.IsReady) / applicable.Count);
         }
 
-        // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, and the
-        // startup tasks and services it switched off.
-        // Returns how many tweaks were reverted.
+        // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, the
+        // startup tasks and services it switched off, and the game configs.
+        // Returns how many tweaks and game configs were reverted.
         public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
         {
             int reverted = 0;
@@ -188,6 +188,8 @@ namespace App.Data
             if (profile != null && profile.Gpus.Any(g => g.IsNvidia))
                 DriverSettings.SyncSettings();
             StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
+            reverted += Zenith.ProfileConfigurator.CountAppliedProfiles(profile); // the game configs
+            SettingsStore.Update(settings => { settings.ExcludedFiles = ""; settings.LastRunTicks = 0L; }); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             return reverted;
         }
 

@@ -550,11 +550,11 @@ namespace App.Data
             this.SetTimerLock(false);
         }
 
-        /// <summary>Switches the manual boost on or off; off also releases what the boost holds.</summary>
+        /// <summary>Switches the manual boost on or off; off also releases what the boost holds and switches its Pro options off.</summary>
         public void SetActive(bool active)
         {
             ManualBoost = active;
-            if (!active) ResetAll();
+            if (!active) { ResetAll(); LimitBackgroundHogs = PinGameCores = GameLaunchCleaner = false; }
         }
 
         /// <summary>Keeps the boost options in the settings file, where the window loads them at start.</summary>
