@@ -137,6 +137,8 @@ namespace Zenith
             if (bc == MessageBoxResult.Yes)
             {
                 LicenseManager.DeactivateLicense();
+                boost.SetActive(false); // as a revocation: the boost and its Pro options off, and off at the next start
+                boost.Save();
                 RefreshTweakSummary();
                 RefreshLicenseUi();
                 ShowToast(Strings.HC(), false);
