@@ -72,8 +72,19 @@ namespace Zenith.Tests
                     Find(tweaks, Resources2.Strings.Tj()).onInstall();
                     Find(tweaks, Resources2.Strings.tF()).onInstall();
                     KeyValueStore.AddIfMissing(Resources2.Strings.ZU() + "ZenithTestService", "3"); // switched off in the startup manager
+                    string approved = Resources2.Strings.aaK(), perf = Resources2.Strings.Wh() + "quake.exe" + Resources2.Strings.WI();
+                    using (new CreatedKeys(approved, perf))
+                    {
+                        Assert.True(StartupScanner.SetEntryEnabled(new StartupEntry { Kind = StartupSource.Registry, Name = "ZenithTestApp", Id = "ZenithTestApp", KeyPath = approved }, false, out string error));
+                        Assert.True(PriorityManager.ApplyPriority("quake.exe", CpuPriorityLevel.High));
+                        SettingsStore.ExcludeFiles(new[] { Resources2.Strings.Tj() }); // waits for a restart
 
-                    Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                        Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                        Assert.Null(RegistryHelper.ReadValue(approved, "ZenithTestApp"));
+                        Assert.Null(RegistryHelper.ReadValue(perf, "CpuPriorityClass"));
+                        Assert.Empty(PriorityManager.LoadRules()); // not set again at the next start
+                        Assert.Equal("", SettingsStore.Load().ExcludedFiles);
+                    }
                     Assert.False(Find(tweaks, Resources2.Strings.Tj()).IsReady);
                     Assert.False(Find(tweaks, Resources2.Strings.tF()).IsReady);
                     Assert.Null(RegistryHelper.ReadValue("HKCU\\" + GameBarKey, "AllowAutoGameMode"));

@@ -162,7 +162,7 @@ namespace App.Data
         }
 
         // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, the
-        // startup tasks and services it switched off, and the game configs.
+        // startup items, tasks and services it switched off, apps' hardware acceleration, CPU priorities and game configs.
         // Returns how many tweaks and game configs were reverted.
         public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
         {
@@ -188,7 +188,10 @@ namespace App.Data
             if (profile != null && profile.Gpus.Any(g => g.IsNvidia))
                 DriverSettings.SyncSettings();
             StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
+            AccelerationSwitcher.ResetLockedTargets(); // apps' hardware acceleration, no longer re-applied at start
+            PriorityManager.ClearAllRules(); // the CPU priority rules, no longer re-applied at start
             reverted += Zenith.ProfileConfigurator.CountAppliedProfiles(profile); // the game configs
+            foreach (string key in KeyValueStore.FindKeys("reg|")) RegistryHelper.RestoreEntry(key); // the other values kept (startup items switched off)
             SettingsStore.Update(settings => { settings.ExcludedFiles = ""; settings.LastRunTicks = 0L; }); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             return reverted;
         }
