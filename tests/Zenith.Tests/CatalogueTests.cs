@@ -94,6 +94,29 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void TheUsersOwnDnsIsNotCountedAsAppliedNorReverted()
+        {
+            NetworkAdapter adapter = BenchmarkStore.Profile;
+            string tcpKey = "HKLM\\SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters\\Interfaces\\{zenith-test}";
+            using (new TestFolder())
+            using (new CreatedKeys(tcpKey))
+                try
+                {
+                    BenchmarkStore.Profile = new NetworkAdapter { ProfileName = "{zenith-test}", DescriptionPrefix = "Test" };
+                    RegistryHelper.WriteValue(tcpKey, "NameServer", "1.1.1.1", RegistryValueKind.String);
+                    List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                    Assert.False(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);
+
+                    KeyValueStore.AddIfMissing("dns|{zenith-test}", ""); // set by Zenith, which kept the servers it replaced
+                    Assert.True(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);
+                }
+                finally
+                {
+                    BenchmarkStore.Profile = adapter;
+                }
+        }
+
+        [Fact]
         public void SettingsAreWrittenAndLoadedBack()
         {
             using (new TestFolder())

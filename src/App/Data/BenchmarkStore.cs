@@ -329,7 +329,7 @@ namespace App.Data
                 () =>
                 {
                     string active = GetSummary().Item1;
-                    return active.Length > 0 && (active == HighPerformancePlan || active == KeyValueStore.Get("powerplan|zenith"));
+                    return active.Length > 0 && active == KeyValueStore.Get("powerplan|zenith"); // only the plan Zenith set
                 },
                 () =>
                 {
@@ -412,7 +412,7 @@ namespace App.Data
                 () =>
                 {
                     string servers = RegistryHelper.ReadString(tcpKey, "NameServer") ?? "";
-                    return DnsResolvers.Any(r => servers.StartsWith(r[1]));
+                    return KeyValueStore.Contains(saved) && DnsResolvers.Any(r => servers.StartsWith(r[1])); // only servers Zenith set
                 },
                 () =>
                 {
