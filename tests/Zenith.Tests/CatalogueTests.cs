@@ -72,14 +72,48 @@ namespace Zenith.Tests
                     Find(tweaks, Resources2.Strings.Tj()).onInstall();
                     Find(tweaks, Resources2.Strings.tF()).onInstall();
                     KeyValueStore.AddIfMissing(Resources2.Strings.ZU() + "ZenithTestService", "3"); // switched off in the startup manager
+                    string approved = Resources2.Strings.aaK(), perf = Resources2.Strings.Wh() + "quake.exe" + Resources2.Strings.WI();
+                    using (new CreatedKeys(approved, perf))
+                    {
+                        Assert.True(StartupScanner.SetEntryEnabled(new StartupEntry { Kind = StartupSource.Registry, Name = "ZenithTestApp", Id = "ZenithTestApp", KeyPath = approved }, false, out string error));
+                        Assert.True(PriorityManager.ApplyPriority("quake.exe", CpuPriorityLevel.High));
+                        SettingsStore.ExcludeFiles(new[] { Resources2.Strings.Tj() }); // waits for a restart
 
-                    Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                        Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                        Assert.Null(RegistryHelper.ReadValue(approved, "ZenithTestApp"));
+                        Assert.Null(RegistryHelper.ReadValue(perf, "CpuPriorityClass"));
+                        Assert.Empty(PriorityManager.LoadRules()); // not set again at the next start
+                        Assert.Equal("", SettingsStore.Load().ExcludedFiles);
+                    }
                     Assert.False(Find(tweaks, Resources2.Strings.Tj()).IsReady);
                     Assert.False(Find(tweaks, Resources2.Strings.tF()).IsReady);
                     Assert.Null(RegistryHelper.ReadValue("HKCU\\" + GameBarKey, "AllowAutoGameMode"));
                     Assert.Equal(0L, RegistryHelper.ReadLongValue("HKCU\\" + BackgroundAppsKey, "GlobalUserDisabled"));
                     Assert.Equal(0, KeyValueStore.Count);
                 });
+        }
+
+        [Fact]
+        public void TheUsersOwnDnsIsNotCountedAsAppliedNorReverted()
+        {
+            NetworkAdapter adapter = BenchmarkStore.Profile;
+            string tcpKey = "HKLM\\SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters\\Interfaces\\{zenith-test}";
+            using (new TestFolder())
+            using (new CreatedKeys(tcpKey))
+                try
+                {
+                    BenchmarkStore.Profile = new NetworkAdapter { ProfileName = "{zenith-test}", DescriptionPrefix = "Test" };
+                    RegistryHelper.WriteValue(tcpKey, "NameServer", "1.1.1.1", RegistryValueKind.String);
+                    List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                    Assert.False(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);
+
+                    KeyValueStore.AddIfMissing("dns|{zenith-test}", ""); // set by Zenith, which kept the servers it replaced
+                    Assert.True(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);
+                }
+                finally
+                {
+                    BenchmarkStore.Profile = adapter;
+                }
         }
 
         [Fact]

@@ -161,9 +161,9 @@ namespace App.Data
             return (int)Math.Round(100.0 * applicable.Count(t => t.IsReady) / applicable.Count);
         }
 
-        // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, and the
-        // startup tasks and services it switched off.
-        // Returns how many tweaks were reverted.
+        // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, the
+        // startup items, tasks and services it switched off, apps' hardware acceleration, CPU priorities and game configs.
+        // Returns how many tweaks and game configs were reverted.
         public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
         {
             int reverted = 0;
@@ -188,6 +188,11 @@ namespace App.Data
             if (profile != null && profile.Gpus.Any(g => g.IsNvidia))
                 DriverSettings.SyncSettings();
             StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
+            AccelerationSwitcher.ResetLockedTargets(); // apps' hardware acceleration, no longer re-applied at start
+            PriorityManager.ClearAllRules(); // the CPU priority rules, no longer re-applied at start
+            reverted += Zenith.ProfileConfigurator.CountAppliedProfiles(profile); // the game configs
+            foreach (string key in KeyValueStore.FindKeys("reg|")) RegistryHelper.RestoreEntry(key); // the other values kept (startup items switched off)
+            SettingsStore.Update(settings => { settings.ExcludedFiles = ""; settings.LastRunTicks = 0L; }); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             return reverted;
         }
 
@@ -324,7 +329,7 @@ namespace App.Data
                 () =>
                 {
                     string active = GetSummary().Item1;
-                    return active.Length > 0 && (active == HighPerformancePlan || active == KeyValueStore.Get("powerplan|zenith"));
+                    return active.Length > 0 && active == KeyValueStore.Get("powerplan|zenith"); // only the plan Zenith set
                 },
                 () =>
                 {
@@ -407,7 +412,7 @@ namespace App.Data
                 () =>
                 {
                     string servers = RegistryHelper.ReadString(tcpKey, "NameServer") ?? "";
-                    return DnsResolvers.Any(r => servers.StartsWith(r[1]));
+                    return KeyValueStore.Contains(saved) && DnsResolvers.Any(r => servers.StartsWith(r[1])); // only servers Zenith set
                 },
                 () =>
                 {
