@@ -189,7 +189,7 @@ namespace Zenith
                 menu.Items.Add(Strings.U(), null, OnTrayRestoreClicked);
                 trayAutoStartItem = new System.Windows.Forms.ToolStripMenuItem(Strings.u());
                 trayAutoStartItem.CheckOnClick = true;
-                trayAutoStartItem.Checked = BoostController.IsAutostartEnabled();
+                menu.Opening += (s, e) => trayAutoStartItem.Checked = BoostController.IsAutostartEnabled(); // the Run value, also when set since
                 trayAutoStartItem.Click += OnTrayAutoStartToggled;
                 menu.Items.Add(trayAutoStartItem);
                 menu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
