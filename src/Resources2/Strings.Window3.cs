@@ -42,9 +42,9 @@ namespace Resources2
         public static string Ft() { return "Peak GPU clock "; }
         public static string FU() { return " MHz · hot spot "; } // Gaps is the hottest GPU temperature; aC adds °C
         public static string FV() { return "Clock under load "; }
-        public static string FW() { return " MHz · load "; }
-        public static string Fw() { return "% · hot spot "; }
-        public static string FX() { return " °C"; }
+        public static string FW() { return " MHz · hot spot "; }
+        public static string Fw() { return " °C · fan "; }
+        public static string FX() { return " RPM"; }
         public static string bl() { return "#8B93A7"; }
         public static string Fx() { return "No GPU clock samples were recorded"; }
         public static string FY() { return "Smooth frames"; }
