@@ -53,6 +53,24 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void KeyValueStoreLockedAtLoadIsReadAgainAndNotOverwritten()
+        {
+            using (var folder = new TestFolder())
+            {
+                KeyValueStore.AddIfMissing("reg|kept", "old");
+                StorageLocation.DataFolder = Path.Combine(folder.Path, "other");
+                KeyValueStore.FindKeys("");
+                StorageLocation.DataFolder = Path.Combine(folder.Path, "data");
+                using (File.Open(StorageLocation.ResolvePath("backup.dat"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) // another program holds it
+                    KeyValueStore.FindKeys("");
+
+                KeyValueStore.AddIfMissing("reg|new", "value");
+                Assert.Equal("old", KeyValueStore.Get("reg|kept"));
+                Assert.Equal(2, File.ReadAllLines(StorageLocation.ResolvePath("backup.dat")).Length);
+            }
+        }
+
+        [Fact]
         public void AudioTweaksApplyAndRevert()
         {
             const string tasks = "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Multimedia\\SystemProfile\\Tasks\\";

@@ -65,12 +65,13 @@ namespace App.Data
                         if (tab > 0) entries[Unescape(line.Substring(0, tab))] = Unescape(line.Substring(tab + 1));
                     }
             }
-            catch { }
+            catch { loadedFrom = null; } // unreadable now (held by another program): read again next time
             return entries;
         }
 
         private static void Save()
         {
+            if (loadedFrom == null) return; // never write over a file that could not be read
             try
             {
                 File.WriteAllLines(FilePath, entries.Select(e => Escape(e.Key) + "\t" + Escape(e.Value)));
