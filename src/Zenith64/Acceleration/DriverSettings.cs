@@ -416,7 +416,6 @@ namespace Acceleration
                                     WriteSetting(session, profile, settingId, value);
                             }
                         }
-                        KeyValueStore.Remove(text);
                     }
                 }
                 else if (!BenchmarkStore.cla)
@@ -425,7 +424,14 @@ namespace Acceleration
                         deleteProfileSetting(session, profile, item.SettingId);
                 }
 
-                saveSettings(session);
+                int result = saveSettings(session);
+                if (result != 0)
+                {
+                    Logger.Write(Resources2.Strings.aNQ() + result + Resources2.Strings.Gj()); // the recorded originals stay for the next restore
+                    return;
+                }
+                foreach (string text in keys)
+                    KeyValueStore.Remove(text);
                 KeyValueStore.Remove(Resources2.Strings.aNo());
                 Logger.Write(Resources2.Strings.aNR());
             }
