@@ -94,6 +94,32 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void RevertingDedicatedGpuGamesKeepsWindowedOptimizations()
+        {
+            const string preferences = "HKCU\\Software\\Microsoft\\DirectX\\UserGpuPreferences";
+            List<global::App.Data.ScanResult> games = BenchmarkStore.cky;
+            using (new TestFolder())
+            using (new CreatedKeys(preferences))
+                try
+                {
+                    BenchmarkStore.cky = new List<global::App.Data.ScanResult> { new global::App.Data.ScanResult { DisplayName = "Quake", FilePath = "C:\\Games\\quake.exe" } };
+                    var profile = new SystemProfile { Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" }, new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true } } };
+                    List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                    Find(tweaks, Resources2.Strings.rC()).onInstall();
+                    ComponentStatus dedicated = Find(tweaks, Resources2.Strings.RX());
+                    dedicated.onInstall();
+
+                    dedicated.onRemove();
+                    Assert.Null(RegistryHelper.ReadValue(preferences, "C:\\Games\\quake.exe"));
+                    Assert.True(Find(tweaks, Resources2.Strings.rC()).IsReady);
+                }
+                finally
+                {
+                    BenchmarkStore.cky = games;
+                }
+        }
+
+        [Fact]
         public void TheUsersOwnDnsIsNotCountedAsAppliedNorReverted()
         {
             NetworkAdapter adapter = BenchmarkStore.Profile;

@@ -101,7 +101,7 @@ namespace App.Data
                     () => GameFiles().Any(),
                     () => GameFiles().All(file => string.Equals(RegistryHelper.ReadString(GpuPreferenceKey, file), "GpuPreference=2;", StringComparison.OrdinalIgnoreCase)),
                     () => { foreach (string file in GameFiles()) RegistryHelper.WriteValueWithBackup(GpuPreferenceKey, file, "GpuPreference=2;", RegistryValueKind.String); },
-                    () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|")) RegistryHelper.RestoreEntry(key); }),
+                    () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Where(k => !k.EndsWith("|DirectXUserGlobalSettings"))) RegistryHelper.RestoreEntry(key); }), // the windowed optimizations' value is its own tweak
                 Tweak(Resources2.Strings.Ji(), Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
                     () => { string game; return !SystemTweaks.TryFindRecentBackup(cky, out game); },
                     SystemTweaks.CleanTempFiles, null),
@@ -199,7 +199,7 @@ namespace App.Data
         // A game added by hand gets the per-game tweaks already applied to the others.
         public static void A(string customGamePath)
         {
-            if (string.IsNullOrEmpty(customGamePath) || !KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Any())
+            if (string.IsNullOrEmpty(customGamePath) || !KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Any(k => !k.EndsWith("|DirectXUserGlobalSettings")))
                 return;
             try
             {
