@@ -624,11 +624,15 @@ namespace Acceleration
                 {
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey1(), Strings.SuitePolicyValue1());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey1(), Strings.SuitePolicyValue2());
+                    RegistryHelper.RestoreValue(Strings.SuitePolicyKey1(), Strings.SuitePolicyValue4());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey2(), Strings.SuitePolicyValue3());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey2(), Strings.SuitePolicyTimeoutValue());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey2(), Strings.SuitePolicyValue2());
+                    RegistryHelper.RestoreValue(Strings.SuitePolicyKey2(), Strings.SuitePolicyValue5());
+                    RegistryHelper.RestoreValue(Strings.SuitePolicyKey2(), Strings.SuitePolicyValue4());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey3(), Strings.SuitePolicyValue1());
                     RegistryHelper.RestoreValue(Strings.SuitePolicyKey3(), Strings.SuitePolicyValue2());
+                    RegistryHelper.RestoreValue(Strings.SuitePolicyKey3(), Strings.SuitePolicyValue4());
                 }
                 return true;
             }
@@ -830,6 +834,7 @@ namespace Acceleration
                     RegistryHelper.RestoreValue(Strings.PolicyKey1(), Strings.PolicyValue1());
                     RegistryHelper.RestoreValue(Strings.PolicyKey2(), Strings.PolicyValue2());
                     RegistryHelper.RestoreValue(Strings.PolicyKey3(), Strings.PolicyValue3());
+                    RegistryHelper.RestoreValue(Strings.PolicyKey4(), Strings.PolicyValue4());
                 }
                 return true;
             }

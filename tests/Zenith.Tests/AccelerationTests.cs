@@ -197,6 +197,45 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void BrowserPoliciesSwitchedOffAndBackOn()
+        {
+            string[] policies = { "HKLM\\SOFTWARE\\Policies\\Google\\Chrome", "HKLM\\SOFTWARE\\Policies\\Microsoft\\Edge", "HKLM\\SOFTWARE\\Policies\\BraveSoftware\\Brave" };
+            using (new CreatedKeys(policies))
+            using (var apps = new AppFolders())
+            {
+                apps.Write(apps.LocalAppData, "Google\\Chrome\\User Data\\Local State", "{}");
+                Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("browser_policies", true);
+                Assert.True(off.Item1, off.Item2);
+                Assert.Equal(0L, RegistryHelper.ReadLongValue(policies[1], "StartupBoostEnabled"));
+
+                Tuple<bool, string> on = AccelerationSwitcher.ApplyTargetChange("browser_policies", false);
+                Assert.True(on.Item1, on.Item2);
+                Assert.All(policies, key => Assert.Null(RegistryHelper.ReadValue(key, "BackgroundModeEnabled")));
+                Assert.Null(RegistryHelper.ReadValue(policies[1], "StartupBoostEnabled"));
+                Assert.Equal(0, KeyValueStore.Count);
+            }
+        }
+
+        [Fact]
+        public void WidgetsPolicySwitchedOffAndBackOn()
+        {
+            const string dsh = "HKLM\\SOFTWARE\\Policies\\Microsoft\\Dsh";
+            using (new CreatedKeys("HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Advanced", dsh, "HKLM\\SOFTWARE\\Microsoft\\PolicyManager\\default\\NewsAndInterests\\AllowNewsAndInterests"))
+            using (var apps = new AppFolders())
+            {
+                Directory.CreateDirectory(Path.Combine(apps.LocalAppData, "Packages\\MicrosoftWindows.Client.WebExperience_cw5n1h2txyewy"));
+                Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("widgets", true);
+                Assert.True(off.Item1, off.Item2);
+                Assert.Equal(1L, RegistryHelper.ReadLongValue(dsh, "DisableWidgetsBoard"));
+
+                Tuple<bool, string> on = AccelerationSwitcher.ApplyTargetChange("widgets", false);
+                Assert.True(on.Item1, on.Item2);
+                Assert.Null(RegistryHelper.ReadValue(dsh, "DisableWidgetsBoard"));
+                Assert.Equal(0, KeyValueStore.Count);
+            }
+        }
+
+        [Fact]
         public void StartupEntryRemovedAndPutBack()
         {
             const string run = "HKCU\\Software\\Microsoft\\Windows\\CurrentVersion\\Run";
