@@ -117,7 +117,10 @@ namespace Acceleration
                         result.Messages.Add(tweak.Item4);
                         result.RebootRequired = true;
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        Logger.Write("GPU driver tweak " + tweak.Item2 + " failed on " + gpu.Name + ": " + ex.Message);
+                    }
                 }
             }
             if (applied && profile.HasHybridGpu && games != null)

@@ -70,7 +70,7 @@ namespace Acceleration
                         RegistryHelper.WriteValueWithBackup(GpuPreferences, game.FilePath, "GpuPreference=2;", RegistryValueKind.String);
                         set++;
                     }
-                    catch { }
+                    catch { result.a.Add(game.DisplayName + " could not be set to run on " + profile.MainGpu.Name + ": pick it in Settings › Display › Graphics"); }
                 }
                 if (set > 0)
                 {
