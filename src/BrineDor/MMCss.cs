@@ -18,7 +18,7 @@ namespace Acceleration
         public static int CountEnabledAudioProfiles()
         {
             int count = 0;
-            string[] paths = { MediaClassKey, "SYSTEM\\CurrentControlSet\\Control\\Class\\{4d36e96c-e325-11ce-bfc1-08002be10318}" };
+            string[] paths = { MediaClassKey };
             foreach (var path in paths)
             {
                 try
@@ -80,7 +80,7 @@ namespace Acceleration
                 }
                 catch { }
             }
-            string[] dispPaths = { MediaClassKey, "SYSTEM\\CurrentControlSet\\Control\\Class\\{4d36e96c-e325-11ce-bfc1-08002be10318}" };
+            string[] dispPaths = { MediaClassKey };
             foreach (var clsPath in dispPaths)
             {
                 try
