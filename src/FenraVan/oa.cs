@@ -304,6 +304,10 @@ namespace App.Data
                     getDefaultPowerLimit = LoadFunction<NvmlGetUintFn>(nvmlLibrary, Resources2.Strings.aav());
                     setPowerLimit = LoadFunction<NvmlSetUintFn>(nvmlLibrary, Resources2.Strings.aaW());
                 }
+                else
+                {
+                    NvmlShutdown();
+                }
             }
             catch
             {
