@@ -129,7 +129,7 @@ namespace Zenith
                     Func<string, string, string, string, int, Border> metric = CreateStatCard;
                     string latencyDelta = previous != null ? FormatDelta(testRun.MinimumValue - previous.MinimumValue, "ms", true) : "";
                     string jitterDelta = previous != null ? FormatDelta(testRun.MaximumValue - previous.MaximumValue, "ms", true) : "";
-                    string lossDelta = previous != null ? FormatDelta(testRun.AverageValue - previous.AverageValue, "%", false) : "";
+                    string lossDelta = previous != null ? FormatDelta(testRun.AverageValue - previous.AverageValue, "%", true) : "";
                     string scoreDelta = previous != null ? FormatDelta(testRun.Ratio - previous.Ratio, "%", false) : "";
                     metricGrid.Children.Add(metric("LATENCY", testRun.MinimumValue.ToString("0") + "ms", testRun.Title + (string.IsNullOrEmpty(testRun.Description) ? "" : " · " + testRun.Description), latencyDelta, 0));
                     metricGrid.Children.Add(metric("JITTER", testRun.MaximumValue.ToString("0") + "ms", testRun.MaximumValue >= 35 ? "Goal: < 35ms" : "< 35ms stable", jitterDelta, 1));
