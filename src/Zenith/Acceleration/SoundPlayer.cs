@@ -73,8 +73,8 @@ namespace Acceleration
 
         public static void Play(LogLevel sound)
         {
-            if (!enabled) return;
             if (!initialized) Initialize();
+            if (!enabled) return;
             long now = Environment.TickCount;
             if (sound == LogLevel.Click || sound == LogLevel.Select)
             {
