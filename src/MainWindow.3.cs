@@ -119,8 +119,10 @@ namespace Zenith
                     bitmapImage.Freeze();
                     System.Windows.Clipboard.SetImage(bitmapImage);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    this.ShowToast("Could not copy the proof image: " + ex.Message, true);
+                    return;
                 }
                 global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.Success);
                 this.ShowToast(Resources2.Strings.iy(), false);
