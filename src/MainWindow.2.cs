@@ -66,7 +66,7 @@ namespace Zenith
                     {
                         HomeRebootVerifyTitle.Text = "ℹ️ Reboot verified — " + verified.Count + " / " + total + " setting(s) persisted";
                         HomeRebootVerifyTxt.Text = "Your pending tweaks survived the reboot in the registry/BCD. No action required.";
-                        HomeRebootVerifyBanner.BorderBrush = (Brush)FindResource("WarnBrush");
+                        HomeRebootVerifyBanner.BorderBrush = (Brush)FindResource("GreenBrush");
                     }
                     else
                     {
@@ -358,7 +358,10 @@ namespace Zenith
                 SoundPlayer.Play(LogLevel.Success);
                 ShowToast("Guia BIOS copiado — cole com atenção TalroVex", false);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ShowToast("Falha exportar: " + ex.Message, true);
+            }
         }
 
         private void CopyFullReport(object s, RoutedEventArgs e)
