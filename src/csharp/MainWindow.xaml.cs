@@ -46,7 +46,7 @@ namespace Zenith
                     Parent.Owner.lastNetTest = Result;
                     Parent.Owner.netTestRunning = false;
                     Parent.Owner.netTestStatus = Strings.DefaultText();
-                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, ActivityStatus.Success, AppTr.NetRecommendationsApplied)); ActivityHistory.Save();
+                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, string.IsNullOrEmpty(Result.Footer) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Footer) ? AppTr.NetRecommendationsApplied : Result.Footer)); ActivityHistory.Save();
                     Parent.Owner.AddLog("i", AppTr.NetTestCompletedLog);
                     Parent.Owner.SaveNetSnapshot(Result);
                     if (Parent.Owner.activeCategory == Strings.NetworkCategory())
