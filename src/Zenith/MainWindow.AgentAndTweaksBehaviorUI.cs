@@ -622,8 +622,9 @@ namespace Zenith
                 Clipboard.SetText(lastBiosFix.dpk);
                 ShowToast(Strings.he() + lastBiosFix.dpj + Strings.hF(), false);
             }
-            catch
+            catch (Exception ex)
             {
+                ShowToast("Could not copy to the clipboard: " + ex.Message, true);
             }
         }
 
@@ -667,8 +668,9 @@ namespace Zenith
                 Clipboard.SetText(this.LogTextBox.Text);
                 ShowToast(Strings.hL(), false);
             }
-            catch
+            catch (Exception ex)
             {
+                ShowToast("Could not copy to the clipboard: " + ex.Message, true);
             }
         }
 
