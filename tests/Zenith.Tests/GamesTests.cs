@@ -224,6 +224,21 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void JunkCleaningLeavesTheFilesOfALinkedFolder()
+        {
+            using (var folder = new TestFolder())
+            {
+                string junk = Path.Combine(folder.Path, "junk"), documents = Path.Combine(folder.Path, "documents");
+                Write(Path.Combine(junk, "a.tmp"), 100);
+                Write(Path.Combine(documents, "thesis.docx"), 5000);
+                System.Diagnostics.Process.Start("ln", "-s " + documents + " " + Path.Combine(junk, "link")).WaitForExit();
+
+                Assert.Equal(100L, StartupScanner.CleanTarget(new CleanupTarget { Label = "Test", Description = "test junk", Paths = new[] { junk } }));
+                Assert.True(File.Exists(Path.Combine(documents, "thesis.docx")));
+            }
+        }
+
+        [Fact]
         public void SizesAreShownInTheLargestFittingUnit()
         {
             Assert.Equal("512 B", StartupScanner.FormatBytes(512));

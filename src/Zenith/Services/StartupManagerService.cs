@@ -581,7 +581,7 @@ namespace App.Data
                 }
                 foreach (string sub in Directory.GetDirectories(folder))
                 {
-                    freed += DeleteFolderContents(sub);
+                    if ((File.GetAttributes(sub) & FileAttributes.ReparsePoint) == 0) freed += DeleteFolderContents(sub);
                     try { Directory.Delete(sub, false); }
                     catch { }
                 }
