@@ -155,11 +155,15 @@ namespace Zenith
         private static void CleanLeftovers(ReportInfo app, MetricsSnapshot result)
         {
             var folders = new List<string>();
-            if (!string.IsNullOrEmpty(app.InstallLocation) && Path.IsPathRooted(app.InstallLocation) && app.InstallLocation.Length > 3)
+            List<ReportInfo> installed = GetInstalledApps();
+            char slash = Path.DirectorySeparatorChar;
+            // Kept when another installed entry lies in it (the same folder, or a vendor folder several programs share).
+            if (!string.IsNullOrEmpty(app.InstallLocation) && Path.IsPathRooted(app.InstallLocation) && app.InstallLocation.Length > 3
+                && !installed.Any(a => (a.InstallLocation.TrimEnd(slash) + slash).StartsWith(app.InstallLocation.TrimEnd(slash) + slash, StringComparison.OrdinalIgnoreCase)))
                 folders.Add(app.InstallLocation);
             string name = Regex.Replace(app.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim();
-            if (GetInstalledApps().Any(a => string.Equals(Regex.Replace(a.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim(), name, StringComparison.OrdinalIgnoreCase)))
-                name = ""; // another installed version still uses the folders and the publisher key of this name
+            if (installed.Any(a => string.Equals(Regex.Replace(a.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim(), name, StringComparison.OrdinalIgnoreCase)))
+            { name = ""; folders.Clear(); } // another installed version still uses the install folder, the folders and the publisher key of this name
             foreach (Environment.SpecialFolder root in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolder.CommonApplicationData })
             {
                 string baseDir = Environment.GetFolderPath(root);

@@ -97,6 +97,33 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void UninstallKeepsAnInstallFolderAnotherInstalledProgramLiesIn()
+        {
+            string tag = Guid.NewGuid().ToString("N"), entry = UninstallKey + @"\ZenithTestPaint" + tag;
+            using (var folder = new TestFolder())
+            using (new CreatedKeys("HKCU\\" + entry))
+            {
+                string vendor = Path.Combine(folder.Path, "Contoso"), paint = Path.Combine(vendor, "Paint");
+                Directory.CreateDirectory(paint);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(entry))
+                {
+                    key.SetValue("DisplayName", "Contoso Paint " + tag);
+                    key.SetValue("InstallLocation", paint);
+                    key.SetValue("UninstallString", "C:\\Contoso\\Paint\\uninstall.exe");
+                }
+                var removed = new ReportInfo { FirstAltLabel = "Contoso Updater " + tag, InstallLocation = vendor };
+                var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+                clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                Assert.True(Directory.Exists(paint)); // Contoso Paint is still installed there
+
+                Registry.CurrentUser.DeleteSubKeyTree(entry);
+                clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
+                Assert.False(Directory.Exists(vendor));
+            }
+        }
+
+        [Fact]
         public void GameProfileIsSavedAndFoundForItsGameWhenSetToApplyAutomatically()
         {
             using (new TestFolder())
