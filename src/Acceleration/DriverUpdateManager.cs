@@ -328,9 +328,9 @@ namespace Acceleration
                     process.ErrorDataReceived += (sender, e) => { if (e.Data != null) errors.AppendLine(e.Data); };
                     process.Start();
                     process.BeginErrorReadLine();
-                    string output = process.StandardOutput.ReadToEnd();
+                    var output = process.StandardOutput.ReadToEndAsync();
                     if (!process.WaitForExit(timeoutMs)) { try { process.Kill(); } catch { } }
-                    return output + errors;
+                    return output.Result + errors;
                 }
             }
             catch (Exception ex) { return Strings.mH() + ex.Message; }

@@ -131,6 +131,27 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void PackageManagerThatHangsIsStoppedAtTheTimeout()
+        {
+            using (var folder = new TestFolder())
+            {
+                string fake = Path.Combine(folder.Path, "winget");
+                File.WriteAllText(fake, "#!/bin/sh\necho 'Searching'\nexec sleep 20\n");
+                Process.Start("chmod", "+x " + fake).WaitForExit();
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", folder.Path + Path.PathSeparator + path);
+                try
+                {
+                    var run = typeof(DriverUpdateManager).GetMethod("RunCommand", BindingFlags.NonPublic | BindingFlags.Static);
+                    var watch = Stopwatch.StartNew();
+                    Assert.Contains("Searching", (string)run.Invoke(null, new object[] { "upgrade", 1000 }));
+                    Assert.True(watch.Elapsed.TotalSeconds < 10);
+                }
+                finally { Environment.SetEnvironmentVariable("PATH", path); }
+            }
+        }
+
+        [Fact]
         public void LatestDriverBackupIsTheNewestFolderHoldingDrivers()
         {
             using (var folder = new TestFolder())
