@@ -64,6 +64,7 @@ namespace Acceleration
                         SetComProperty(session, Strings.BFn(), Strings.BFO());
                         object updateSearcher = InvokeCom(session, Strings.BFo());
                         var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                        string searchError = null;
                         foreach (string criteria in new[] { Strings.BFP(), Strings.BFp() })
                         {
                             try
@@ -84,10 +85,10 @@ namespace Acceleration
                                     result.Entries.Add(new ServiceEntry { Name = isNew ? Strings.ea() : Strings.eB(), Path = string.IsNullOrEmpty(title) ? (isNew ? Strings.BFv() : Strings.BFV()) : title, Hint = (isNew ? Strings.BFw() : Strings.BFW()) + (sizeMb >= 0.1 ? Strings.aF() + sizeMb.ToString(Strings.Z()) + Strings.aai() : Strings.m()), Category = Strings.eI(), Delay = sizeMb, Payload = update, Enabled = true });
                                 }
                             }
-                            catch { }
+                            catch (Exception ex) { searchError = ex.Message; }
                         }
                         int total = result.Found + result.Checked;
-                        result.Message = total == 0 ? Strings.BFY() : Strings.aU() + result.Found + Strings.BFX() + result.Checked + Strings.BFx();
+                        result.Message = total == 0 && searchError != null ? Strings.BFZ() + Shorten(searchError) + Strings.BFz() : total == 0 ? Strings.BFY() : Strings.aU() + result.Found + Strings.BFX() + result.Checked + Strings.BFx();
                         Logger.Write(Strings.BFy() + result.Message);
                     }
                 }
@@ -171,7 +172,7 @@ namespace Acceleration
                                 try { if (Convert.ToBoolean(GetComProperty(installResult, Strings.Bfh()))) result.IsActive = true; } catch { }
                                 for (int i = 0; i < installing.Count; i++)
                                 {
-                                    int code = 2;
+                                    int code = 0;
                                     try { code = Convert.ToInt32(GetComProperty(InvokeCom(installResult, Strings.Bfi(), i), Strings.BfI())); } catch { }
                                     if (code == 2 || code == 3) { installing[i].Category = Strings.Ez(); result.Minimum++; Logger.Write(Strings.BfJ() + installing[i].Path); }
                                     else { installing[i].Category = Strings.eA(); result.Maximum++; Logger.Write(Strings.Bfj() + code + Strings.wH() + installing[i].Path); }
@@ -184,7 +185,8 @@ namespace Acceleration
                 catch (Exception ex)
                 {
                     Logger.Write(Strings.BfK() + ex.Message);
-                    foreach (var item in comItems.Where(u => u.Category != Strings.Ez())) { item.Category = Strings.eA(); result.Maximum += 1; }
+                    foreach (var item in comItems.Where(u => u.Category != Strings.Ez())) item.Category = Strings.eA();
+                    result.Maximum = comItems.Count(u => u.Category != Strings.Ez()); // the failures counted before the error are among them
                 }
             });
 
