@@ -230,8 +230,9 @@ namespace App.Data
                 List<string> savedKeys = KeyValueStore.FindKeys(Resources2.Strings.ZU());
                 var changedByApp = new HashSet<string>(savedKeys.Select(k => k.Substring(12)), StringComparer.OrdinalIgnoreCase);
                 using (var searcher = new ManagementObjectSearcher(Resources2.Strings.Zu()))
+                using (ManagementObjectCollection services = searcher.Get())
                 {
-                    foreach (ManagementObject service in searcher.Get())
+                    foreach (ManagementObject service in services) using (service)
                     {
                         string name = (service[Resources2.Strings.kN()] ?? Resources2.Strings.DefaultText()).ToString().Trim();
                         string displayName = (service[Resources2.Strings.os()] ?? name).ToString().Trim();
