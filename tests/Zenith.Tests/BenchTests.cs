@@ -237,6 +237,18 @@ namespace Zenith.Tests
         }
 
         [Fact]
+        public void AdviceIsBuiltWithoutAHardwareProfile()
+        {
+            using (new TestFolder())
+            {
+                var report = new SessionReport { Verified = true };
+                var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
+                SessionMonitor.BuildAdvice(report, null, new List<ComponentStatus>(), boost);
+                Assert.Contains(report.Orders, order => order.Name == "CPU is throttling: check cooling");
+            }
+        }
+
+        [Fact]
         public void RestartDuringTheGameWaitLeavesOneWorker()
         {
             using (new TestFolder())

@@ -934,6 +934,7 @@ namespace App.Data
 
         public static void BuildAdvice(SessionReport report, SystemProfile profile, List<ComponentStatus> components, BoostController boost, TuningSnapshot tuningSnapshot = null)
         {
+            profile = profile ?? new SystemProfile();
             report.Orders.Clear();
             report.Annotations.Clear();
             Func<string, ComponentStatus> findComponent = name =>
