@@ -61,7 +61,8 @@ namespace Acceleration
                         var m = PidPattern.Match(name);
                         if (m.Success && int.TryParse(m.Groups[1].Value, out int pid) && pid > 4)
                         {
-                            try { var c = new PerformanceCounter(Resources2.Strings.aKB(), Resources2.Strings.aKd(), name, true); c.NextValue(); counters.Add(Tuple.Create(pid, c)); if (counters.Count >= 90) break; } catch { }
+                            PerformanceCounter c = null;
+                            try { c = new PerformanceCounter(Resources2.Strings.aKB(), Resources2.Strings.aKd(), name, true); c.NextValue(); counters.Add(Tuple.Create(pid, c)); if (counters.Count >= 90) break; } catch { c?.Dispose(); }
                         }
                     }
                 }

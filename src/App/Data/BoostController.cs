@@ -359,6 +359,7 @@ namespace App.Data
                     }
                 }
                 catch { }
+                finally { try { process.Dispose(); } catch { } }
             }
             if (throttled > 0) Logger.Write(Resources2.Strings.wn() + throttled + Resources2.Strings.wO());
         }

@@ -145,7 +145,7 @@ namespace App.Data
                     }
                 if (!session.Open())
                 {
-                    Stop(session.sessionHandle, name);
+                    session.Stop();
                     return null;
                 }
                 session.thread = new Thread(session.Pump) { IsBackground = true, Name = name };

@@ -213,6 +213,10 @@ namespace App.Data
                 catch
                 {
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
         }
 
@@ -635,6 +639,10 @@ namespace App.Data
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    process.Dispose();
                 }
             }
 
