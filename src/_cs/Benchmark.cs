@@ -591,7 +591,7 @@ namespace App.Data
                 }
                 catch { return; }
                 IntPtr hdc = GetDC(hwnd);
-                if (hdc == IntPtr.Zero) return;
+                if (hdc == IntPtr.Zero) { try { form.BeginInvoke(new Action(delegate { form.Close(); })); } catch { } return; }
 
                 PixelFormatDescriptor pfd = new PixelFormatDescriptor();
                 pfd.Size = (ushort)Marshal.SizeOf(typeof(PixelFormatDescriptor));
@@ -605,6 +605,7 @@ namespace App.Data
                 if (fmt == 0 || !SetPixelFormat(hdc, fmt, ref pfd))
                 {
                     ReleaseDC(hwnd, hdc);
+                    try { form.BeginInvoke(new Action(delegate { form.Close(); })); } catch { }
                     return;
                 }
                 IntPtr hglrc = wglCreateContext(hdc);
@@ -612,6 +613,7 @@ namespace App.Data
                 {
                     if (hglrc != IntPtr.Zero) wglDeleteContext(hglrc);
                     ReleaseDC(hwnd, hdc);
+                    try { form.BeginInvoke(new Action(delegate { form.Close(); })); } catch { }
                     return;
                 }
                 try
