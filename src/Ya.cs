@@ -322,8 +322,8 @@ namespace App.Data
             foreach (ScanResult item3 in LoadCustomEntries())
             {
                 addCandidate(item3.DisplayName, item3.FilePath, Resources2.Strings.Pq());
-                ScanResult last = list.LastOrDefault();
-                if (last != null && last.FilePath == item3.FilePath)
+                ScanResult last = File.Exists(item3.FilePath) ? list.FirstOrDefault((ScanResult e) => string.Equals(e.FilePath, Path.GetFullPath(item3.FilePath), StringComparison.OrdinalIgnoreCase)) : null;
+                if (last != null)
                 {
                     last.IsCustom = true;
                 }
