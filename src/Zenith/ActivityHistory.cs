@@ -32,6 +32,8 @@ namespace Zenith
         {
             lock (Sync)
             {
+                if (loadedFrom == null)
+                    return; // the log could not be read: writing now would replace it
                 try
                 {
                     File.WriteAllLines(FilePath, Load().Select(e => string.Join("\t", e.Time.ToString("o", CultureInfo.InvariantCulture), e.Status.ToString(), Clean(e.Title), Clean(e.Detail))));
@@ -61,7 +63,7 @@ namespace Zenith
                             entries.Add(new ActivityEntry(parts[2], status, parts[3]) { Time = time });
                     }
             }
-            catch { }
+            catch (Exception ex) { loadedFrom = null; Logger.Write("Activity history not read: " + ex.Message); }
             return entries;
         }
 
