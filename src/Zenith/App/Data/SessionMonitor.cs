@@ -213,6 +213,10 @@ namespace App.Data
                 catch
                 {
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
         }
 
@@ -636,6 +640,10 @@ namespace App.Data
                 catch
                 {
                 }
+                finally
+                {
+                    process.Dispose();
+                }
             }
 
             lock (syncRoot)
@@ -934,6 +942,7 @@ namespace App.Data
 
         public static void BuildAdvice(SessionReport report, SystemProfile profile, List<ComponentStatus> components, BoostController boost, TuningSnapshot tuningSnapshot = null)
         {
+            profile = profile ?? new SystemProfile();
             report.Orders.Clear();
             report.Annotations.Clear();
             Func<string, ComponentStatus> findComponent = name =>
