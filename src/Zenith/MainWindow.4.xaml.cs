@@ -192,7 +192,7 @@ namespace Zenith
         {
             OptionsContext context = new OptionsContext();
             context.Window = this;
-            context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
+            context.Options = Acceleration.BiosAutoFix.Run(systemInfo, games, new Action<string, int>(this.OnProgressReported));
             context.Profile = SystemProfile.Collect();
             context.Items = context.Profile.GetWarnings();
             this.Dispatcher.BeginInvoke(new Action(context.Apply));

@@ -557,7 +557,7 @@ namespace Zenith
                 return;
             }
             BiosAutoFixedPanel.Children.Clear();
-            foreach (string text in a2.A)
+            foreach (string text in a2.Changed)
             {
                 BiosAutoFixedPanel.Children.Add(new TextBlock
                 {
@@ -569,7 +569,7 @@ namespace Zenith
                     Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
                 });
             }
-            foreach (string text2 in a2.a)
+            foreach (string text2 in a2.FirmwareNotes)
             {
                 BiosAutoFixedPanel.Children.Add(new TextBlock
                 {
@@ -581,11 +581,11 @@ namespace Zenith
                 });
             }
             BiosUefiStepsPanel.Children.Clear();
-            if (a2.dpl && a2.B.Count > 0)
+            if (a2.HasFixes && a2.UefiSteps.Count > 0)
             {
                 BiosUefiStepsSection.Visibility = Visibility.Visible;
-                BiosUefiStepsTitle.Text = Strings.hb() + a2.dpj.ToUpperInvariant() + Strings.hC();
-                for (int num = 0; num < a2.B.Count; num++)
+                BiosUefiStepsTitle.Text = Strings.hb() + a2.Summary.ToUpperInvariant() + Strings.hC();
+                for (int num = 0; num < a2.UefiSteps.Count; num++)
                 {
                     BiosUefiStepsPanel.Children.Add(new TextBlock
                     {
@@ -593,7 +593,7 @@ namespace Zenith
                         {
                             num + 1,
                             Strings.hc(),
-                            a2.B[num]
+                            a2.UefiSteps[num]
                         }),
                         FontSize = 12.5,
                         FontWeight = FontWeights.SemiBold,
@@ -602,7 +602,7 @@ namespace Zenith
                         Margin = new Thickness(0.0, 3.0, 0.0, 3.0)
                     });
                 }
-                BtnBiosRebootNow.Content = Strings.hD() + a2.dpj + Strings.hd();
+                BtnBiosRebootNow.Content = Strings.hD() + a2.Summary + Strings.hd();
             }
             else
             {
@@ -615,12 +615,12 @@ namespace Zenith
 
         private void OnCopyBiosCommandClick(object ba, RoutedEventArgs bb)
         {
-            if (lastBiosFix == null || string.IsNullOrEmpty(lastBiosFix.dpk))
+            if (lastBiosFix == null || string.IsNullOrEmpty(lastBiosFix.FirmwareRestartCommand))
                 return;
             try
             {
-                Clipboard.SetText(lastBiosFix.dpk);
-                ShowToast(Strings.he() + lastBiosFix.dpj + Strings.hF(), false);
+                Clipboard.SetText(lastBiosFix.FirmwareRestartCommand);
+                ShowToast(Strings.he() + lastBiosFix.Summary + Strings.hF(), false);
             }
             catch (Exception ex)
             {

@@ -33,7 +33,7 @@ namespace Zenith
 				Window.lastBiosFix = Options;
 				Window.systemInfo = Profile;
 				Window.hwAlerts = Items;
-				if (Options.dpm)
+				if (Options.RestartNeeded)
 				{
 					Window.rebootNeeded = true;
 				}
@@ -45,7 +45,7 @@ namespace Zenith
 				Window.RenderBiosSection();
 				Window.RefreshLicenseUi();
 				SoundPlayer.Play(LogLevel.Success);
-				Window.ShowToast(Options.dpl ? ("BIOS auto-fix applied: " + Options.dpj + ". Restart to finish.") : "BIOS auto-fix found nothing to change.", false);
+				Window.ShowToast(Options.HasFixes ? ("BIOS auto-fix applied: " + Options.Summary + ". Restart to finish.") : "BIOS auto-fix found nothing to change.", false);
 			}
 		}
 

@@ -215,21 +215,21 @@ namespace Zenith.Tests
                 try
                 {
                     var steps = new List<int>();
-                    Acceleration.BiosFixResult result = Acceleration.h.A(profile, games, (text, percent) => steps.Add(percent));
+                    Acceleration.BiosFixResult result = Acceleration.BiosAutoFix.Run(profile, games, (text, percent) => steps.Add(percent));
 
                     Assert.Equal("GpuPreference=2;", RegistryHelper.ReadString(preferences, exe));
-                    Assert.Contains("1 games set to run on NVIDIA GeForce RTX 4070", result.A);
-                    Assert.Equal("dedicated GPU + Resizable BAR + XMP + iGPU off", result.dpj);
-                    Assert.Equal(5, result.B.Count);
-                    Assert.Contains("Advanced › PCI Subsystem Settings › Above 4G Decoding: Enabled, Re-Size BAR Support: Auto", result.B);
-                    Assert.Contains("Ai Tweaker › Ai Overclock Tuner: XMP I", result.B);
-                    Assert.True(result.dpl && result.dpm);
+                    Assert.Contains("1 games set to run on NVIDIA GeForce RTX 4070", result.Changed);
+                    Assert.Equal("dedicated GPU + Resizable BAR + XMP + iGPU off", result.Summary);
+                    Assert.Equal(5, result.UefiSteps.Count);
+                    Assert.Contains("Advanced › PCI Subsystem Settings › Above 4G Decoding: Enabled, Re-Size BAR Support: Auto", result.UefiSteps);
+                    Assert.Contains("Ai Tweaker › Ai Overclock Tuner: XMP I", result.UefiSteps);
+                    Assert.True(result.HasFixes && result.RestartNeeded);
                     Assert.Equal(100, steps.Last());
 
                     // Run again: the game is set already, and a PC with nothing to fix gets nothing to do.
-                    Assert.Empty(Acceleration.h.A(profile, games, null).A);
-                    Acceleration.BiosFixResult clean = Acceleration.h.A(new SystemProfile(), games, null);
-                    Assert.False(clean.dpl || clean.dpm);
+                    Assert.Empty(Acceleration.BiosAutoFix.Run(profile, games, null).Changed);
+                    Acceleration.BiosFixResult clean = Acceleration.BiosAutoFix.Run(new SystemProfile(), games, null);
+                    Assert.False(clean.HasFixes || clean.RestartNeeded);
                 }
                 finally
                 {
