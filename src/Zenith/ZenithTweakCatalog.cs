@@ -48,7 +48,7 @@ namespace Zenith
 
             // The row's own runner applies or reverts it (and notes the tweaks that wait for a restart).
             var before = new HashSet<string>(KeyValueStore.FindKeys(""), StringComparer.OrdinalIgnoreCase);
-            S outcome = A.Run(tweak);
+            TweakRunResult outcome = TweakRunner.Run(tweak);
             List<string> added = KeyValueStore.FindKeys("").Where(k => !before.Contains(k)).ToList();
             foreach (string backup in added.Where(k => k.StartsWith(RegistryPrefix, StringComparison.OrdinalIgnoreCase)))
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = backup, OriginalStateDescription = KeyValueStore.Get(backup) });
@@ -57,7 +57,7 @@ namespace Zenith
             if (!apply || result.UndoSnapshot.Count == 0 || added.Count > result.UndoSnapshot.Count)
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
             result.RealizedSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
-            result.Success = outcome.A && tweak.IsReady == apply;
+            result.Success = outcome.Success && tweak.IsReady == apply;
             return result;
         }
 

@@ -871,7 +871,7 @@ namespace Zenith
                         Logger.Write(string.Concat(Strings.TweakDisabledLog(), Tweak.Description));
                     }
                     Tweak.Refresh();
-                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's A.Run notes it
+                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's TweakRunner.Run notes it
                 }
                 catch (Exception ex)
                 {

@@ -48,13 +48,13 @@ namespace Zenith.Tests
                     Assert.Equal(Resources2.Strings.dB(), gameMode.Location);
                     Assert.False(gameMode.IsReady);
 
-                    S on = A.Run(gameMode);
-                    Assert.True(on.A);
+                    TweakRunResult on = TweakRunner.Run(gameMode);
+                    Assert.True(on.Success);
                     Assert.True(gameMode.IsReady);
                     Assert.Equal(1L, RegistryHelper.ReadLongValue("HKCU\\" + GameBarKey, "AutoGameModeEnabled"));
 
-                    S off = A.Run(gameMode);
-                    Assert.True(off.A);
+                    TweakRunResult off = TweakRunner.Run(gameMode);
+                    Assert.True(off.Success);
                     Assert.False(gameMode.IsReady);
                     Assert.Null(RegistryHelper.ReadValue("HKCU\\" + GameBarKey, "AutoGameModeEnabled"));
                 });

@@ -5,9 +5,9 @@ using App.Data;
 namespace Zenith
 {
     // Runs one tweak from its row: an action tweak is run, a toggle is applied when off and reverted when on.
-    public static class A
+    public static class TweakRunner
     {
-        public static S Run(ComponentStatus tweak)
+        public static TweakRunResult Run(ComponentStatus tweak)
         {
             try
             {
@@ -21,16 +21,16 @@ namespace Zenith
                 if (done && tweak.IsReady && !wasReady && tweak.IsInstalled)
                     SettingsStore.ExcludeFiles(new[] { tweak.Name });
                 Logger.Write((done ? (tweak.IsAvailable ? "Ran: " : tweak.IsReady ? "Applied: " : "Reverted: ") : "No effect: ") + tweak.Description);
-                return new S
+                return new TweakRunResult
                 {
-                    A = done,
-                    D = tweak.Description + (!done ? " did not take effect" : tweak.IsInstalled && !tweak.IsAvailable ? " (restart Windows to finish)" : "")
+                    Success = done,
+                    Message = tweak.Description + (!done ? " did not take effect" : tweak.IsInstalled && !tweak.IsAvailable ? " (restart Windows to finish)" : "")
                 };
             }
             catch (Exception ex)
             {
                 Logger.Write("Tweak failed: " + tweak.Description + ": " + ex.Message);
-                return new S { A = false, D = tweak.Description + ": " + ex.Message };
+                return new TweakRunResult { Success = false, Message = tweak.Description + ": " + ex.Message };
             }
         }
     }
