@@ -40,7 +40,7 @@ namespace Zenith
             var stack = new StackPanel();
             string type, connection, mediaText;
             bool isWifi;
-            NetTester.GetNetworkInfo(BenchmarkStore.Profile, out type, out connection, out mediaText, out isWifi);
+            NetTester.GetNetworkInfo(BenchmarkStore.Adapter, out type, out connection, out mediaText, out isWifi);
             string infoText = string.IsNullOrEmpty(mediaText) ? connection : connection + " · " + mediaText;
 
             var headerGrid = new Grid();
@@ -243,7 +243,7 @@ namespace Zenith
             netTestRunning = true;
             netTestStatus = AppTr.NetTestProbingTargets;
             RebuildTweaksList();
-            ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest);
+            ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Adapter, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest);
         }
 
         // Aplica uma lista de tweaks de rede em lote
@@ -605,7 +605,7 @@ namespace Zenith
             string label = unifiedUndoStack.Peek().Item1;
             PopLatestUnified();
             tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
-            if (lastNetTest != null && !netTestRunning) { netTestRunning = true; netTestStatus = AppTr.NetTestProbingTargets; ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest); }
+            if (lastNetTest != null && !netTestRunning) { netTestRunning = true; netTestStatus = AppTr.NetTestProbingTargets; ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Adapter, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest); }
             RebuildTweaksList();
             AddLog("i", "Undone: " + label);
             ShowToast("Undone: " + label, false);

@@ -477,7 +477,7 @@ namespace Zenith
 
         private void RefreshTweakSummary()
         {
-            int score = BenchmarkStore.A(tweaks);
+            int score = BenchmarkStore.Score(tweaks);
             List<ComponentStatus> applicable = tweaks.Where(IsApplicableTweak).ToList();
             List<ComponentStatus> pending = applicable.Where(IsTweakUnlocked).ToList();
             int hwaCount = hwaApps == null ? 0 : hwaApps.Count(IsHwaAppEnabled);

@@ -16,7 +16,7 @@ namespace Zenith
             int restored = 0;
             try
             {
-                if (tweaks != null) restored = BenchmarkStore.A(tweaks, profile);
+                if (tweaks != null) restored = BenchmarkStore.RevertAll(tweaks, profile);
             }
             catch (Exception ex)
             {

@@ -171,16 +171,16 @@ namespace Zenith
                     }
                 }
                 state.Games = InstallLocator.FindInstallations();
-                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.c();
-                BenchmarkStore.cky = state.Games;
-                BenchmarkStore.Profile = fastRamConfigBeforeSafeMode;
+                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.FindNetworkAdapter();
+                BenchmarkStore.Games = state.Games;
+                BenchmarkStore.Adapter = fastRamConfigBeforeSafeMode;
                 state.RestoreResult = null;
                 if (!isCaptureMode)
                 {
                     state.RestoreResult = SystemTweaks.ApplyOptimizations(state.SystemInfo, state.Games);
                     AccelerationSwitcher.RestoreLockedApps(); PriorityManager.RestorePriorities(); // an app or Windows update may have undone them
                 }
-                state.Tweaks = BenchmarkStore.A(state.SystemInfo);
+                state.Tweaks = BenchmarkStore.BuildCatalog(state.SystemInfo);
                 foreach (ComponentStatus k in state.Tweaks)
                 {
                     k.Refresh();

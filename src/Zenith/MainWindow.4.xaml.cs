@@ -144,7 +144,7 @@ namespace Zenith
         {
             ConfigLoadApplier applier = new ConfigLoadApplier();
             applier.Window = this;
-            applier.ItemCount = BenchmarkStore.A(tweaks, systemInfo);
+            applier.ItemCount = BenchmarkStore.RevertAll(tweaks, systemInfo);
             IEnumerator<ComponentStatus> enumerator = tweaks.GetEnumerator();
             try
             {

@@ -100,7 +100,7 @@ namespace Zenith
                     bh.Refresh();
                 bi.Result = BenchmarkStore.GetSummary();
                 bi.DetectedCount = ServiceManager.CountProcesses();
-                bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
+                bi.TweakCount = BenchmarkStore.Score(Owner.tweaks);
                 bi.Score = NativeSystemInfo.GetUserCpuSeconds();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bi.ShowSummary));
             }

@@ -275,7 +275,7 @@ namespace Zenith
             {
                 Text1 = (bb ?? Strings.DefaultText()),
                 Text2 = (string.IsNullOrEmpty(bb) ? Strings.DefaultText() : InstallLocator.GetProductCategory(bb)),
-                Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.A(tweaks) : 0),
+                Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.Score(tweaks) : 0),
                 Flag = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
                 Count5 = ServiceManager.CountProcesses(),
                 Metric11 = NativeSystemInfo.GetUserCpuSeconds()
@@ -502,8 +502,8 @@ namespace Zenith
                 return;
             InstallLocator.AddCustomEntry(matcher.Dialog.FileName);
             games = InstallLocator.FindInstallations();
-            BenchmarkStore.cky = games;
-            BenchmarkStore.A(matcher.Dialog.FileName);
+            BenchmarkStore.Games = games;
+            BenchmarkStore.ApplyToCustomGame(matcher.Dialog.FileName);
             selectedBenchGame = games.FirstOrDefault(new Func<global::App.Data.ScanResult, bool>(matcher.MatchesSelectedFile)) ?? selectedBenchGame;
             Logger.Write(Strings.Ht() + matcher.Dialog.FileName);
             DoNothing();

@@ -393,7 +393,7 @@ namespace Zenith
 			{
 				isBusy = true;
 				sender2.DoneCount = ServiceManager.CountProcesses();
-				sender2.TotalCount = BenchmarkStore.A(tweaks);
+				sender2.TotalCount = BenchmarkStore.Score(tweaks);
 				if (BtnOptimizeAll != null)
 				{
 					BtnOptimizeAll.IsEnabled = false;

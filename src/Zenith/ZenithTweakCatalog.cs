@@ -5,7 +5,7 @@ using App.Data;
 
 namespace Zenith
 {
-    /// <summary>Applies and reverts the tweaks of the catalogue (BenchmarkStore.A) by name, keeping what each change replaced
+    /// <summary>Applies and reverts the tweaks of the catalogue (BenchmarkStore.BuildCatalog) by name, keeping what each change replaced
     /// so that a batch can be undone.</summary>
     public static class ZenithTweakCatalog
     {
@@ -21,7 +21,7 @@ namespace Zenith
             lock (Sync)
             {
                 profile = profile ?? SystemProfile.Collect();
-                List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(profile);
                 foreach (ComponentStatus tweak in tweaks)
                     tweak.Refresh();
                 return catalog = tweaks;

@@ -123,7 +123,7 @@ namespace Zenith.Tests
                     Assert.Contains("\"Client\": {\n        \"HardwareAcceleration\": \"false\",\n        \"Sound\"", File.ReadAllText(battle));
                     Assert.Contains("user_pref(\"layers.acceleration.disabled\", true);", File.ReadAllText(userJs));
 
-                    BenchmarkStore.A(new System.Collections.Generic.List<ComponentStatus>(), null); // Revert all
+                    BenchmarkStore.RevertAll(new System.Collections.Generic.List<ComponentStatus>(), null); // Revert all
 
                     Assert.All(keys, key => Assert.False(Target(key).IsDefault, key));
                     Assert.False(File.Exists(StorageLocation.ResolvePath("hwa_locked.txt"))); // not switched off again at the next start

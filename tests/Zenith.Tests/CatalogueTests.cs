@@ -44,7 +44,7 @@ namespace Zenith.Tests
             using (new TestFolder())
                 WithKeys(() =>
                 {
-                    ComponentStatus gameMode = Find(BenchmarkStore.A(new SystemProfile()), Resources2.Strings.Tj());
+                    ComponentStatus gameMode = Find(BenchmarkStore.BuildCatalog(new SystemProfile()), Resources2.Strings.Tj());
                     Assert.Equal(Resources2.Strings.dB(), gameMode.Location);
                     Assert.False(gameMode.IsReady);
 
@@ -67,7 +67,7 @@ namespace Zenith.Tests
                 WithKeys(() =>
                 {
                     var profile = new SystemProfile();
-                    List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                    List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(profile);
                     RegistryHelper.WriteValue("HKCU\\" + BackgroundAppsKey, "GlobalUserDisabled", "0", RegistryValueKind.DWord);
                     Find(tweaks, Resources2.Strings.Tj()).onInstall();
                     Find(tweaks, Resources2.Strings.tF()).onInstall();
@@ -79,7 +79,7 @@ namespace Zenith.Tests
                         Assert.True(PriorityManager.ApplyPriority("quake.exe", CpuPriorityLevel.High));
                         SettingsStore.ExcludeFiles(new[] { Resources2.Strings.Tj() }); // waits for a restart
 
-                        Assert.Equal(2, BenchmarkStore.A(tweaks, profile));
+                        Assert.Equal(2, BenchmarkStore.RevertAll(tweaks, profile));
                         Assert.Null(RegistryHelper.ReadValue(approved, "ZenithTestApp"));
                         Assert.Null(RegistryHelper.ReadValue(perf, "CpuPriorityClass"));
                         Assert.Empty(PriorityManager.LoadRules()); // not set again at the next start
@@ -97,14 +97,14 @@ namespace Zenith.Tests
         public void RevertingDedicatedGpuGamesKeepsWindowedOptimizations()
         {
             const string preferences = "HKCU\\Software\\Microsoft\\DirectX\\UserGpuPreferences";
-            List<global::App.Data.ScanResult> games = BenchmarkStore.cky;
+            List<global::App.Data.ScanResult> games = BenchmarkStore.Games;
             using (new TestFolder())
             using (new CreatedKeys(preferences))
                 try
                 {
-                    BenchmarkStore.cky = new List<global::App.Data.ScanResult> { new global::App.Data.ScanResult { DisplayName = "Quake", FilePath = "C:\\Games\\quake.exe" } };
+                    BenchmarkStore.Games = new List<global::App.Data.ScanResult> { new global::App.Data.ScanResult { DisplayName = "Quake", FilePath = "C:\\Games\\quake.exe" } };
                     var profile = new SystemProfile { Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" }, new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true } } };
-                    List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                    List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(profile);
                     Find(tweaks, Resources2.Strings.rC()).onInstall();
                     ComponentStatus dedicated = Find(tweaks, Resources2.Strings.RX());
                     dedicated.onInstall();
@@ -115,22 +115,22 @@ namespace Zenith.Tests
                 }
                 finally
                 {
-                    BenchmarkStore.cky = games;
+                    BenchmarkStore.Games = games;
                 }
         }
 
         [Fact]
         public void TheUsersOwnDnsIsNotCountedAsAppliedNorReverted()
         {
-            NetworkAdapter adapter = BenchmarkStore.Profile;
+            NetworkAdapter adapter = BenchmarkStore.Adapter;
             string tcpKey = "HKLM\\SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters\\Interfaces\\{zenith-test}";
             using (new TestFolder())
             using (new CreatedKeys(tcpKey))
                 try
                 {
-                    BenchmarkStore.Profile = new NetworkAdapter { ProfileName = "{zenith-test}", DescriptionPrefix = "Test" };
+                    BenchmarkStore.Adapter = new NetworkAdapter { ProfileName = "{zenith-test}", DescriptionPrefix = "Test" };
                     RegistryHelper.WriteValue(tcpKey, "NameServer", "1.1.1.1", RegistryValueKind.String);
-                    List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                    List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(new SystemProfile());
                     Assert.False(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);
 
                     KeyValueStore.AddIfMissing("dns|{zenith-test}", ""); // set by Zenith, which kept the servers it replaced
@@ -138,7 +138,7 @@ namespace Zenith.Tests
                 }
                 finally
                 {
-                    BenchmarkStore.Profile = adapter;
+                    BenchmarkStore.Adapter = adapter;
                 }
         }
 
@@ -168,7 +168,7 @@ namespace Zenith.Tests
             using (var folder = new TestFolder())
                 WithKeys(() =>
                 {
-                    List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                    List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(new SystemProfile());
                     ComponentStatus gameMode = Find(tweaks, Resources2.Strings.Tj());
                     gameMode.onInstall();
                     gameMode.Refresh();

@@ -23,7 +23,7 @@ namespace Zenith.Tests
             using (new TestFolder())
             {
                 var statuses = new List<string>();
-                List<ComponentStatus> tweaks = BenchmarkStore.A(new SystemProfile());
+                List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(new SystemProfile());
 
                 TuningSnapshot result = TestThisMachine(tweaks, statuses);
 

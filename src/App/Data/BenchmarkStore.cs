@@ -15,13 +15,13 @@ namespace App.Data
     {
         // When set, DriverSettings.SyncSettings leaves the NVIDIA driver profile alone if Zenith recorded nothing there:
         // the user has NVIDIA's own tools, and the settings there may be theirs.
-        public static bool cla;
+        public static bool HasNvidiaTools;
 
-        // The network adapter in use (c()), for the network tweaks and the window.
-        public static NetworkAdapter Profile;
+        // The network adapter in use (FindNetworkAdapter()), for the network tweaks and the window.
+        public static NetworkAdapter Adapter;
 
         // The games found, for the tweaks made per game.
-        public static List<ScanResult> cky = new List<ScanResult>();
+        public static List<ScanResult> Games = new List<ScanResult>();
 
         // Categories, as the window's tabs and filters name them.
         private static readonly string Cpu = Resources2.Strings.o(), Gpu = Resources2.Strings.bD(), RamSsd = Resources2.Strings.bd(), InputAudio = Resources2.Strings.bE(), Windows = Resources2.Strings.dB(), Network = Resources2.Strings.ss();
@@ -46,11 +46,11 @@ namespace App.Data
         private enum Kind { None = 0, Reboot = 1, Recommended = 2, Action = 4 }
 
         // Builds the catalogue for this PC. Call Refresh() on each tweak to know where it stands.
-        public static List<ComponentStatus> A(SystemProfile profile)
+        public static List<ComponentStatus> BuildCatalog(SystemProfile profile)
         {
             profile = profile ?? new SystemProfile();
-            cla = profile.HasNvidiaTools;
-            NetworkAdapter adapter = Profile ?? (Profile = c());
+            HasNvidiaTools = profile.HasNvidiaTools;
+            NetworkAdapter adapter = Adapter ?? (Adapter = FindNetworkAdapter());
             GpuInfo mainGpu = profile.MainGpu;
             bool dedicatedGpu = profile.Gpus.Any(g => !g.IsIntegrated && (g.IsNvidia || g.IsAmd));
             string tcpKey = adapter == null || string.IsNullOrEmpty(adapter.ProfileName) ? null : TcpInterfacesKey + adapter.ProfileName;
@@ -103,7 +103,7 @@ namespace App.Data
                     () => { foreach (string file in GameFiles()) RegistryHelper.WriteValueWithBackup(GpuPreferenceKey, file, "GpuPreference=2;", RegistryValueKind.String); },
                     () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Where(k => !k.EndsWith("|DirectXUserGlobalSettings"))) RegistryHelper.RestoreEntry(key); }), // the windowed optimizations' value is its own tweak
                 Tweak(Resources2.Strings.Ji(), Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
-                    () => { string game; return !SystemTweaks.TryFindRecentBackup(cky, out game); },
+                    () => { string game; return !SystemTweaks.TryFindRecentBackup(Games, out game); },
                     SystemTweaks.CleanTempFiles, null),
 
                 // RAM/SSD
@@ -153,7 +153,7 @@ namespace App.Data
         }
 
         // The score, 0 to 100: the share of the tweaks that fit this PC that are applied.
-        public static int A(List<ComponentStatus> tweaks)
+        public static int Score(List<ComponentStatus> tweaks)
         {
             List<ComponentStatus> applicable = tweaks.Where(t => t.IsDetected && t.IsVisible).ToList();
             if (applicable.Count == 0)
@@ -164,7 +164,7 @@ namespace App.Data
         // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, the
         // startup items, tasks and services it switched off, apps' hardware acceleration, CPU priorities and game configs.
         // Returns how many tweaks and game configs were reverted.
-        public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
+        public static int RevertAll(List<ComponentStatus> tweaks, SystemProfile profile)
         {
             int reverted = 0;
             foreach (ComponentStatus tweak in tweaks)
@@ -197,7 +197,7 @@ namespace App.Data
         }
 
         // A game added by hand gets the per-game tweaks already applied to the others.
-        public static void A(string customGamePath)
+        public static void ApplyToCustomGame(string customGamePath)
         {
             if (string.IsNullOrEmpty(customGamePath) || !KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Any(k => !k.EndsWith("|DirectXUserGlobalSettings")))
                 return;
@@ -220,7 +220,7 @@ namespace App.Data
 
         // The network adapter in use: up, not a loopback or tunnel, with a gateway first, then the fastest; with its
         // driver key (the network class key whose NetCfgInstanceId is the interface's id).
-        public static NetworkAdapter c()
+        public static NetworkAdapter FindNetworkAdapter()
         {
             try
             {
@@ -471,7 +471,7 @@ namespace App.Data
 
         private static IEnumerable<string> GameFiles()
         {
-            return (cky ?? new List<ScanResult>()).Where(g => !string.IsNullOrEmpty(g.FilePath)).Select(g => g.FilePath).Distinct(StringComparer.OrdinalIgnoreCase);
+            return (Games ?? new List<ScanResult>()).Where(g => !string.IsNullOrEmpty(g.FilePath)).Select(g => g.FilePath).Distinct(StringComparer.OrdinalIgnoreCase);
         }
 
         private static string PowerCfg(string arguments)

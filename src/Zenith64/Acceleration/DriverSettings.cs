@@ -378,7 +378,7 @@ namespace Acceleration
         {
             List<string> keys = KeyValueStore.FindKeys(Resources2.Strings.aNm());
             bool hasMarker = KeyValueStore.Contains(Resources2.Strings.aNo());
-            if (keys.Count == 0 && !hasMarker && BenchmarkStore.cla)
+            if (keys.Count == 0 && !hasMarker && BenchmarkStore.HasNvidiaTools)
                 return;
             if (!EnsureInitialized())
             {
@@ -418,7 +418,7 @@ namespace Acceleration
                         }
                     }
                 }
-                else if (!BenchmarkStore.cla)
+                else if (!BenchmarkStore.HasNvidiaTools)
                 {
                     foreach (SettingDefinition item in Settings)
                         deleteProfileSetting(session, profile, item.SettingId);
