@@ -213,7 +213,7 @@ namespace Zenith
                 return;
             if (!RequireProLicense(Strings.Hj()))
                 return;
-            TagGroup bc = BloatRemover.A(systemInfo, (SessionReport)null);
+            TagGroup bc = BloatRemover.GetRecommendation(systemInfo, (SessionReport)null);
             if (!bc.IsLocked)
             {
                 ShowToast(Strings.HK(), false);

@@ -142,8 +142,8 @@ namespace Zenith.Tests
 
                     var x3dLowRam = new SystemProfile { CpuName = "AMD Ryzen 9 7950X3D", CpuCoreCount = 16, TotalRamBytes = 8L << 30 };
                     var lowRam = new SystemProfile { CpuName = "Intel Core i5-9400F", CpuCoreCount = 6, TotalRamBytes = 8L << 30 };
-                    Assert.Equal(new[] { "Microsoft News" }, BloatRemover.A(x3dLowRam, null).Items.ToArray());
-                    TagGroup plan = BloatRemover.A(lowRam, null);
+                    Assert.Equal(new[] { "Microsoft News" }, BloatRemover.GetRecommendation(x3dLowRam, null).Items.ToArray());
+                    TagGroup plan = BloatRemover.GetRecommendation(lowRam, null);
                     Assert.True(plan.IsLocked);
                     Assert.Equal(new[] { "Microsoft News", "Xbox Game Bar" }, plan.Items.ToArray());
                 }

@@ -67,7 +67,7 @@ namespace App.Data
         }
 
         /// <summary>What the recommended removal would take off this PC: Items are the app names, IsLocked = something to remove.</summary>
-        public static TagGroup A(SystemProfile profile, SessionReport report)
+        public static TagGroup GetRecommendation(SystemProfile profile, SessionReport report)
         {
             List<ConfigEntry> pending = SelectRecommended(profile, LoadItems());
             string load = report != null && report.EventCount > 0 ? " (CPU averaged " + report.Headroom.ToString("F0") + "% in your last session)" : "";
