@@ -379,7 +379,7 @@ namespace Zenith {
             specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.GpuVendor + Resources2.Strings.go() + systemInfo.GpuModel + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
             specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.StorageControllerName) ? Resources2.Strings.gs() : systemInfo.StorageControllerName) + Resources2.Strings.cP() + systemInfo.MainGpu.BusWidth + Resources2.Strings.ae() + systemInfo.MainGpu.ClockMhz + Resources2.Strings.gT() + systemInfo.MainGpu.VramSizeMb + Resources2.Strings.gt()));
             specs.Add(Tuple.Create(Resources2.Strings.gU(), systemInfo.DiskModel + Resources2.Strings.cP() + systemInfo.DiskType + Resources2.Strings.aQ() + SystemProfile.FormatGb(systemInfo.LargestDiskBytes, 0) + Resources2.Strings.aY()));
-            specs.Add(Tuple.Create(Resources2.Strings.gu(), BenchmarkStore.Adapter != null ? BenchmarkStore.Adapter.DescriptionPrefix + Resources2.Strings.cP() + BenchmarkStore.Adapter.DescriptionSuffix + Resources2.Strings.aY() : Resources2.Strings.gV()));
+            specs.Add(Tuple.Create(Resources2.Strings.gu(), BenchmarkStore.Adapter != null ? BenchmarkStore.Adapter.ConnectionName + Resources2.Strings.cP() + BenchmarkStore.Adapter.Description + Resources2.Strings.aY() : Resources2.Strings.gV()));
             for (int index = 0; index < specs.Count; index++) {
                 AddSpecRow(specs[index].Item1, specs[index].Item2, index == specs.Count - 1);
             }

@@ -22,7 +22,7 @@ namespace Zenith
         {
             isWifi = adapter != null && adapter.IsWifi;
             type = adapter == null ? "network" : isWifi ? "Wi-Fi" : "Ethernet";
-            connection = adapter == null ? "No network adapter" : !string.IsNullOrEmpty(adapter.DescriptionSuffix) ? adapter.DescriptionSuffix : !string.IsNullOrEmpty(adapter.DescriptionPrefix) ? adapter.DescriptionPrefix : "Network adapter";
+            connection = adapter == null ? "No network adapter" : !string.IsNullOrEmpty(adapter.Description) ? adapter.Description : !string.IsNullOrEmpty(adapter.ConnectionName) ? adapter.ConnectionName : "Network adapter";
             NetworkInterface nic = FindInterface(adapter);
             mediaText = nic == null || nic.Speed <= 0 ? "" : nic.Speed >= 1000000000L ? (nic.Speed / 1e9).ToString("0.#") + " Gbps" : (nic.Speed / 1e6).ToString("0") + " Mbps";
         }
@@ -167,11 +167,11 @@ namespace Zenith
 
         private static NetworkInterface FindInterface(NetworkAdapter adapter)
         {
-            if (adapter == null || string.IsNullOrEmpty(adapter.ProfileName))
+            if (adapter == null || string.IsNullOrEmpty(adapter.InterfaceId))
                 return null;
             try
             {
-                return NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n => string.Equals(n.Id, adapter.ProfileName, StringComparison.OrdinalIgnoreCase));
+                return NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n => string.Equals(n.Id, adapter.InterfaceId, StringComparison.OrdinalIgnoreCase));
             }
             catch (NetworkInformationException)
             {

@@ -128,7 +128,7 @@ namespace Zenith.Tests
             using (new CreatedKeys(tcpKey))
                 try
                 {
-                    BenchmarkStore.Adapter = new NetworkAdapter { ProfileName = "{zenith-test}", DescriptionPrefix = "Test" };
+                    BenchmarkStore.Adapter = new NetworkAdapter { InterfaceId = "{zenith-test}", ConnectionName = "Test" };
                     RegistryHelper.WriteValue(tcpKey, "NameServer", "1.1.1.1", RegistryValueKind.String);
                     List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(new SystemProfile());
                     Assert.False(Find(tweaks, Resources2.Strings.DnsTweakName()).IsReady);

@@ -53,7 +53,7 @@ namespace App.Data
             NetworkAdapter adapter = Adapter ?? (Adapter = FindNetworkAdapter());
             GpuInfo mainGpu = profile.MainGpu;
             bool dedicatedGpu = profile.Gpus.Any(g => !g.IsIntegrated && (g.IsNvidia || g.IsAmd));
-            string tcpKey = adapter == null || string.IsNullOrEmpty(adapter.ProfileName) ? null : TcpInterfacesKey + adapter.ProfileName;
+            string tcpKey = adapter == null || string.IsNullOrEmpty(adapter.InterfaceId) ? null : TcpInterfacesKey + adapter.InterfaceId;
             string gamesTask = SystemProfileKey + "\\Tasks\\Games";
 
             return new List<ComponentStatus>
@@ -231,12 +231,12 @@ namespace App.Data
                     .FirstOrDefault();
                 if (nic == null)
                     return null;
-                var adapter = new NetworkAdapter { DescriptionPrefix = nic.Name, DescriptionSuffix = nic.Description, ProfileName = nic.Id, ProfileRoot = "" };
+                var adapter = new NetworkAdapter { ConnectionName = nic.Name, Description = nic.Description, InterfaceId = nic.Id, DriverKey = "" };
                 foreach (string sub in RegistryHelper.ListSubKeyNames(NicClassKey))
                 {
                     if (string.Equals(RegistryHelper.ReadString(NicClassKey + "\\" + sub, "NetCfgInstanceId"), nic.Id, StringComparison.OrdinalIgnoreCase))
                     {
-                        adapter.ProfileRoot = NicClassKey + "\\" + sub;
+                        adapter.DriverKey = NicClassKey + "\\" + sub;
                         break;
                     }
                 }
@@ -394,18 +394,18 @@ namespace App.Data
         // Advanced properties of the network card (its driver key) set to 0, where the driver offers them.
         private static ComponentStatus AdapterTweak(string name, string title, string text, RowKind risk, NetworkAdapter adapter, bool visible, params string[] properties)
         {
-            Func<string[]> offered = () => adapter == null || string.IsNullOrEmpty(adapter.ProfileRoot) ? new string[0] : properties.Where(adapter.IsProfileValid).ToArray();
+            Func<string[]> offered = () => adapter == null || string.IsNullOrEmpty(adapter.DriverKey) ? new string[0] : properties.Where(adapter.CanSetToZero).ToArray();
             return Tweak(name, Network, title, text, risk, Kind.Reboot, visible && offered().Length > 0,
-                () => adapter != null && RegistryHelper.KeyExists(adapter.ProfileRoot),
-                () => offered().Length > 0 && offered().All(p => adapter.GetProfileValue(p) == "0"),
-                () => { foreach (string property in offered()) RegistryHelper.WriteValueWithBackup(adapter.ProfileRoot, property, "0", RegistryValueKind.String); },
-                () => { foreach (string property in properties) RegistryHelper.RestoreValue(adapter.ProfileRoot, property); });
+                () => adapter != null && RegistryHelper.KeyExists(adapter.DriverKey),
+                () => offered().Length > 0 && offered().All(p => adapter.GetPropertyValue(p) == "0"),
+                () => { foreach (string property in offered()) RegistryHelper.WriteValueWithBackup(adapter.DriverKey, property, "0", RegistryValueKind.String); },
+                () => { foreach (string property in properties) RegistryHelper.RestoreValue(adapter.DriverKey, property); });
         }
 
         // The resolver that answers fastest from here becomes the adapter's DNS; the servers it had are put back on revert.
         private static ComponentStatus DnsTweak(NetworkAdapter adapter, string tcpKey)
         {
-            string saved = "dns|" + (adapter == null ? "" : adapter.ProfileName);
+            string saved = "dns|" + (adapter == null ? "" : adapter.InterfaceId);
             Func<string, string> netsh = arguments => ProcessRunner.RunProcess("netsh", "interface ipv4 " + arguments, 15000);
             return Tweak(Resources2.Strings.DnsTweakName(), Network, "Fastest DNS", "Measures Cloudflare, Google and Quad9 from your connection and uses the fastest to look up game servers.", RowKind.Low, Kind.None, tcpKey != null,
                 () => tcpKey != null && RegistryHelper.KeyExists(tcpKey),
@@ -430,18 +430,18 @@ namespace App.Data
                     if (best == null)
                         throw new InvalidOperationException("no DNS resolver answered");
                     KeyValueStore.AddIfMissing(saved, RegistryHelper.ReadString(tcpKey, "NameServer") ?? "");
-                    netsh("set dnsservers name=\"" + adapter.DescriptionPrefix + "\" static " + best[1] + " primary validate=no");
-                    netsh("add dnsservers name=\"" + adapter.DescriptionPrefix + "\" " + best[2] + " index=2 validate=no");
+                    netsh("set dnsservers name=\"" + adapter.ConnectionName + "\" static " + best[1] + " primary validate=no");
+                    netsh("add dnsservers name=\"" + adapter.ConnectionName + "\" " + best[2] + " index=2 validate=no");
                     SystemTweaks.BestRouteSummary = best[0] + " (" + best[1] + ", " + bestMs + " ms)";
                 },
                 () =>
                 {
                     string[] previous = (KeyValueStore.Get(saved) ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     if (previous.Length == 0)
-                        netsh("set dnsservers name=\"" + adapter.DescriptionPrefix + "\" source=dhcp");
+                        netsh("set dnsservers name=\"" + adapter.ConnectionName + "\" source=dhcp");
                     else
                         for (int i = 0; i < previous.Length; i++)
-                            netsh((i == 0 ? "set dnsservers name=\"" + adapter.DescriptionPrefix + "\" static " : "add dnsservers name=\"" + adapter.DescriptionPrefix + "\" ") + previous[i] + (i == 0 ? " primary" : " index=" + (i + 1)) + " validate=no");
+                            netsh((i == 0 ? "set dnsservers name=\"" + adapter.ConnectionName + "\" static " : "add dnsservers name=\"" + adapter.ConnectionName + "\" ") + previous[i] + (i == 0 ? " primary" : " index=" + (i + 1)) + " validate=no");
                     KeyValueStore.Remove(saved);
                 });
         }

@@ -56,10 +56,10 @@ namespace App.Data
 
     public class NetworkAdapter
     {
-        public string DescriptionPrefix;
-        public string DescriptionSuffix;
-        public string ProfileRoot;
-        public string ProfileName;
+        public string ConnectionName;
+        public string Description;
+        public string DriverKey;
+        public string InterfaceId;
         // The host the network test, the telemetry ping and the session monitor measure: the first line of target.txt in
         // the data folder (as server.txt is read); the public resolver (Strings.DQ) when none is set.
         public static string TargetHost
@@ -79,33 +79,33 @@ namespace App.Data
             }
         }
 
-        public bool IsWifi => Regex.IsMatch((DescriptionPrefix ?? Resources2.Strings.DefaultText()) + Resources2.Strings.go() + (DescriptionSuffix ?? Resources2.Strings.DefaultText()), Resources2.Strings.Rq(), RegexOptions.IgnoreCase);
+        public bool IsWifi => Regex.IsMatch((ConnectionName ?? Resources2.Strings.DefaultText()) + Resources2.Strings.go() + (Description ?? Resources2.Strings.DefaultText()), Resources2.Strings.Rq(), RegexOptions.IgnoreCase);
 
-        public string GetProfileValue(string name)
+        public string GetPropertyValue(string name)
         {
-            string value = RegistryHelper.ReadString(this.ProfileRoot, name);
+            string value = RegistryHelper.ReadString(this.DriverKey, name);
             if (value != null)
             {
                 return value;
             }
-            string subKeyPath = this.ProfileRoot + Resources2.Strings.RR() + name;
-            return RegistryHelper.ReadString(subKeyPath, Resources2.Strings.Rr());
+            string paramsKey = this.DriverKey + Resources2.Strings.RR() + name;
+            return RegistryHelper.ReadString(paramsKey, Resources2.Strings.Rr());
         }
 
-        public bool IsProfileValid(string value)
+        public bool CanSetToZero(string property)
         {
-            string subKey = ProfileRoot + Resources2.Strings.RR() + value;
-            if (!RegistryHelper.KeyExists(subKey))
+            string paramsKey = DriverKey + Resources2.Strings.RR() + property;
+            if (!RegistryHelper.KeyExists(paramsKey))
             {
                 return false;
             }
-            string subKey2 = subKey + Resources2.Strings.RS();
-            if (RegistryHelper.KeyExists(subKey2))
+            string enumKey = paramsKey + Resources2.Strings.RS();
+            if (RegistryHelper.KeyExists(enumKey))
             {
-                return RegistryHelper.ReadValue(subKey2, Resources2.Strings.FN()) != null;
+                return RegistryHelper.ReadValue(enumKey, Resources2.Strings.FN()) != null;
             }
-            string text = RegistryHelper.ReadString(subKey, Resources2.Strings.Rs());
-            if (!string.IsNullOrEmpty(text) && text != Resources2.Strings.FN())
+            string type = RegistryHelper.ReadString(paramsKey, Resources2.Strings.Rs());
+            if (!string.IsNullOrEmpty(type) && type != Resources2.Strings.FN())
             {
                 return false;
             }

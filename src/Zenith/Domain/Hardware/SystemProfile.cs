@@ -705,19 +705,19 @@ namespace App.Data
 
 			if (adapter != null)
 			{
-				string driverVersion = RegistryHelper.ReadString(adapter.ProfileRoot, Resources2.Strings.NN()) ?? Resources2.Strings.DefaultText();
-				string driverDateText = RegistryHelper.ReadString(adapter.ProfileRoot, Resources2.Strings.NO()) ?? Resources2.Strings.DefaultText();
-				bool firstMaker = adapter.DescriptionSuffix.IndexOf(Resources2.Strings.Oy(), StringComparison.OrdinalIgnoreCase) >= 0;
-				bool secondMaker = adapter.DescriptionSuffix.IndexOf(Resources2.Strings.mQ(), StringComparison.OrdinalIgnoreCase) >= 0
-					|| adapter.DescriptionSuffix.IndexOf(Resources2.Strings.OZ(), StringComparison.OrdinalIgnoreCase) >= 0;
+				string driverVersion = RegistryHelper.ReadString(adapter.DriverKey, Resources2.Strings.NN()) ?? Resources2.Strings.DefaultText();
+				string driverDateText = RegistryHelper.ReadString(adapter.DriverKey, Resources2.Strings.NO()) ?? Resources2.Strings.DefaultText();
+				bool firstMaker = adapter.Description.IndexOf(Resources2.Strings.Oy(), StringComparison.OrdinalIgnoreCase) >= 0;
+				bool secondMaker = adapter.Description.IndexOf(Resources2.Strings.mQ(), StringComparison.OrdinalIgnoreCase) >= 0
+					|| adapter.Description.IndexOf(Resources2.Strings.OZ(), StringComparison.OrdinalIgnoreCase) >= 0;
 				string adapterLink = firstMaker ? Resources2.Strings.oa()
 					: secondMaker ? Resources2.Strings.Ot()
-					: Resources2.Strings.Oz() + Uri.EscapeDataString(adapter.DescriptionSuffix + Resources2.Strings.oA());
+					: Resources2.Strings.Oz() + Uri.EscapeDataString(adapter.Description + Resources2.Strings.oA());
 				rows.Add(new DeviceInfo
 				{
 					Name = Resources2.Strings.oB(),
-					Version = adapter.DescriptionSuffix,
-					Manufacturer = Resources2.Strings.DE() + adapter.DescriptionPrefix
+					Version = adapter.Description,
+					Manufacturer = Resources2.Strings.DE() + adapter.ConnectionName
 						+ (string.IsNullOrEmpty(driverVersion) ? Resources2.Strings.DefaultText() : Resources2.Strings.ob() + driverVersion)
 						+ (string.IsNullOrEmpty(driverDateText) ? Resources2.Strings.DefaultText() : Resources2.Strings.cP() + driverDateText + Resources2.Strings.aY()),
 					Serial = Resources2.Strings.OW(),
