@@ -567,7 +567,7 @@ namespace Zenith
 
             if (HomeShaderBanner != null && HomeShaderTxt != null)
             {
-                bool hasBackup = SystemTweaks.TryFindRecentBackup(games, out string backupLabel);
+                bool hasBackup = SystemTweaks.TryFindUpdatedGame(games, out string backupLabel);
                 HomeShaderBanner.Visibility = hasBackup ? Visibility.Visible : Visibility.Collapsed;
                 if (hasBackup)
                 {

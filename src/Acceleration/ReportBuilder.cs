@@ -84,7 +84,7 @@ namespace Acceleration
                     if (target == null || target.onInstall == null) return false;
                     target.onInstall();
                     target.Refresh();
-                    if (target.IsReady && target.IsInstalled) SettingsStore.ExcludeFiles(new[] { target.Name }); // checked after the restart, as TweakRunner.Run notes it
+                    if (target.IsReady && target.IsInstalled) SettingsStore.MarkPendingReboot(new[] { target.Name }); // checked after the restart, as TweakRunner.Run notes it
                     Logger.Write("Stutter fix applied: " + target.Description);
                     return target.IsReady || target.readyCheck == null;
                 }

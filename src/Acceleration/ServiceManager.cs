@@ -130,7 +130,7 @@ namespace Acceleration
             return Tuple.Create(servicesDisabled, processesStopped);
         }
 
-        public static void DisableServices()
+        public static void RestoreServices()
         {
             foreach (var svc in ServiceDefinitions)
             {

@@ -62,7 +62,7 @@ namespace Acceleration
         }
 
         // Notes tweaks just applied that only take effect after a reboot, for the check after it.
-        public static void ExcludeFiles(IEnumerable<string> tweakNames)
+        public static void MarkPendingReboot(IEnumerable<string> tweakNames)
         {
             Update(settings =>
             {

@@ -35,7 +35,7 @@ namespace Acceleration
         private static List<string> instanceKeys;
 
         // Set by the DNS tweak: the fastest resolver it found, shown in its toast.
-        public static string BestRouteSummary;
+        public static string FastestDnsSummary;
 
         // Forgets what was read from the registry, so the next look-up sees a new or updated driver.
         public static void ResetCachedState()
@@ -142,7 +142,7 @@ namespace Acceleration
             return result;
         }
 
-        // Empties the temp folders and the shader caches, and notes when, for TryFindRecentBackup.
+        // Empties the temp folders and the shader caches, and notes when, for TryFindUpdatedGame.
         public static void CleanTempFiles()
         {
             foreach (CleanupTarget target in StartupScanner.GetCleanupTargets())
@@ -152,7 +152,7 @@ namespace Acceleration
 
         // A game updated in the last week and since the shader caches were last emptied still has shaders
         // compiled for its old version: label names it, for the banner offering to clear the caches.
-        public static bool TryFindRecentBackup(List<global::App.Data.ScanResult> games, out string label)
+        public static bool TryFindUpdatedGame(List<global::App.Data.ScanResult> games, out string label)
         {
             label = null;
             if (games == null)

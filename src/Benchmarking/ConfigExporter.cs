@@ -74,7 +74,7 @@ namespace Benchmarking
                 }
             }
             if (needReboot.Count > 0)
-                SettingsStore.ExcludeFiles(needReboot);
+                SettingsStore.MarkPendingReboot(needReboot);
 
             SettingsStore.Update(settings =>
             {

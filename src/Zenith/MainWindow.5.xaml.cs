@@ -54,7 +54,7 @@ namespace Zenith
                             if (bd.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
+                                SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
                             }
                             Logger.Write(Resources2.Strings.BEH() + bd.Description);
                         }
@@ -211,7 +211,7 @@ namespace Zenith
                             if (bb.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
+                                SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
                             }
                         }
                     }

@@ -19,7 +19,7 @@ namespace Zenith
                 tweak.Refresh();
                 bool done = tweak.IsAvailable || tweak.IsReady != wasReady;
                 if (done && tweak.IsReady && !wasReady && tweak.IsInstalled)
-                    SettingsStore.ExcludeFiles(new[] { tweak.Name });
+                    SettingsStore.MarkPendingReboot(new[] { tweak.Name });
                 Logger.Write((done ? (tweak.IsAvailable ? "Ran: " : tweak.IsReady ? "Applied: " : "Reverted: ") : "No effect: ") + tweak.Description);
                 return new TweakRunResult
                 {

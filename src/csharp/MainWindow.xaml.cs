@@ -871,7 +871,7 @@ namespace Zenith
                         Logger.Write(string.Concat(Strings.TweakDisabledLog(), Tweak.Description));
                     }
                     Tweak.Refresh();
-                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's TweakRunner.Run notes it
+                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.MarkPendingReboot(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's TweakRunner.Run notes it
                 }
                 catch (Exception ex)
                 {
@@ -903,9 +903,9 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.NotApplicablePrefix(), Parent.Tweak.Description, Strings.NotApplicableSuffix()), true);
                         return;
                     }
-                    if (Parent.Rollback && Parent.Tweak.Name == Strings.DnsTweakName() && !string.IsNullOrEmpty(SystemTweaks.BestRouteSummary))
+                    if (Parent.Rollback && Parent.Tweak.Name == Strings.DnsTweakName() && !string.IsNullOrEmpty(SystemTweaks.FastestDnsSummary))
                     {
-                        Parent.Owner.ShowToast(string.Concat(Strings.BestRoutePrefix(), SystemTweaks.BestRouteSummary), false);
+                        Parent.Owner.ShowToast(string.Concat(Strings.BestRoutePrefix(), SystemTweaks.FastestDnsSummary), false);
                         return;
                     }
                     Parent.Owner.ShowToast(string.Concat(Parent.Rollback ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Rollback && Parent.Tweak.IsInstalled ? Strings.RestartHint() : Strings.DefaultText()), false);

@@ -248,7 +248,7 @@ namespace Zenith.Tests
                     new global::App.Data.ScanResult { DisplayName = "Patched Game", FilePath = patched }
                 };
                 string label;
-                Assert.True(SystemTweaks.TryFindRecentBackup(games, out label));
+                Assert.True(SystemTweaks.TryFindUpdatedGame(games, out label));
                 Assert.Equal("Patched Game", label);
 
                 // Mono reads the temp folder once per process: the clean runs in a child process whose TMPDIR (and
@@ -265,7 +265,7 @@ namespace Zenith.Tests
                 StorageLocation.DataFolder = Path.Combine(folder.Path, "home", "Zenith");
 
                 Assert.Empty(Directory.GetFileSystemEntries(temp));
-                Assert.False(SystemTweaks.TryFindRecentBackup(games, out label));
+                Assert.False(SystemTweaks.TryFindUpdatedGame(games, out label));
             }
         }
 

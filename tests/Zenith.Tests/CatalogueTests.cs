@@ -77,7 +77,7 @@ namespace Zenith.Tests
                     {
                         Assert.True(StartupScanner.SetEntryEnabled(new StartupEntry { Kind = StartupSource.Registry, Name = "ZenithTestApp", Id = "ZenithTestApp", KeyPath = approved }, false, out string error));
                         Assert.True(PriorityManager.ApplyPriority("quake.exe", CpuPriorityLevel.High));
-                        SettingsStore.ExcludeFiles(new[] { Resources2.Strings.Tj() }); // waits for a restart
+                        SettingsStore.MarkPendingReboot(new[] { Resources2.Strings.Tj() }); // waits for a restart
 
                         Assert.Equal(2, BenchmarkStore.RevertAll(tweaks, profile));
                         Assert.Null(RegistryHelper.ReadValue(approved, "ZenithTestApp"));
@@ -148,8 +148,8 @@ namespace Zenith.Tests
             using (new TestFolder())
             {
                 SettingsStore.Update(s => { s.LogLevel = 2; s.Language = "quiet"; s.ShowNotifications = true; });
-                SettingsStore.ExcludeFiles(new[] { "a", "b" });
-                SettingsStore.ExcludeFiles(new[] { "B", "c" });
+                SettingsStore.MarkPendingReboot(new[] { "a", "b" });
+                SettingsStore.MarkPendingReboot(new[] { "B", "c" });
 
                 AppSettings loaded = SettingsStore.Load();
                 Assert.Equal(2, loaded.LogLevel);

@@ -148,7 +148,7 @@ namespace Zenith.Tests
                     Assert.Equal(4L, RegistryHelper.ReadLongValue(key, "Start"));
                     Assert.Equal(0, ServiceManager.CleanUpServices().Item1);
 
-                    ServiceManager.DisableServices(); // puts the saved Start values back
+                    ServiceManager.RestoreServices(); // puts the saved Start values back
                     Assert.Equal(3L, RegistryHelper.ReadLongValue(key, "Start"));
                     Assert.Equal(0, KeyValueStore.Count);
                 }

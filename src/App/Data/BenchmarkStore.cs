@@ -103,7 +103,7 @@ namespace App.Data
                     () => { foreach (string file in GameFiles()) RegistryHelper.WriteValueWithBackup(GpuPreferenceKey, file, "GpuPreference=2;", RegistryValueKind.String); },
                     () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Where(k => !k.EndsWith("|DirectXUserGlobalSettings"))) RegistryHelper.RestoreEntry(key); }), // the windowed optimizations' value is its own tweak
                 Tweak(Resources2.Strings.Ji(), Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
-                    () => { string game; return !SystemTweaks.TryFindRecentBackup(Games, out game); },
+                    () => { string game; return !SystemTweaks.TryFindUpdatedGame(Games, out game); },
                     SystemTweaks.CleanTempFiles, null),
 
                 // RAM/SSD
@@ -138,7 +138,7 @@ namespace App.Data
                     () => !NativeSystemInfo.IsAnimationEnabled(), () => NativeSystemInfo.ApplyAnimationSettings(true), () => NativeSystemInfo.ApplyAnimationSettings(false)),
                 Tweak("telemetry_services_off", Windows, "Telemetry and bloat services off", "Disables and stops the telemetry, diagnostics and rarely used services that run in the background.", RowKind.Medium, Kind.Recommended | Kind.Reboot, true,
                     () => ServiceManager.GetServices().Count > 0, () => ServiceManager.GetServices().All(s => s.IsDisabled),
-                    () => ServiceManager.CleanUpServices(), ServiceManager.DisableServices),
+                    () => ServiceManager.CleanUpServices(), ServiceManager.RestoreServices),
 
                 // Network
                 RegistryTweak(Resources2.Strings.sS(), Network, "Network throttling off", "Stops Windows from limiting network packet processing while media plays, and keeps less CPU for background tasks.", RowKind.Low, Kind.Recommended | Kind.Reboot, true,
@@ -432,7 +432,7 @@ namespace App.Data
                     KeyValueStore.AddIfMissing(saved, RegistryHelper.ReadString(tcpKey, "NameServer") ?? "");
                     netsh("set dnsservers name=\"" + adapter.ConnectionName + "\" static " + best[1] + " primary validate=no");
                     netsh("add dnsservers name=\"" + adapter.ConnectionName + "\" " + best[2] + " index=2 validate=no");
-                    SystemTweaks.BestRouteSummary = best[0] + " (" + best[1] + ", " + bestMs + " ms)";
+                    SystemTweaks.FastestDnsSummary = best[0] + " (" + best[1] + ", " + bestMs + " ms)";
                 },
                 () =>
                 {

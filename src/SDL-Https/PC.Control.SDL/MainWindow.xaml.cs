@@ -134,7 +134,7 @@ namespace Zenith
                                 if (tweak.IsInstalled)
                                 {
                                     Window.rebootNeeded = true;
-                                    SettingsStore.ExcludeFiles(new string[] { tweak.Name });
+                                    SettingsStore.MarkPendingReboot(new string[] { tweak.Name });
                                 }
                                 context.AppliedCount++;
                             }
@@ -491,7 +491,7 @@ namespace Zenith
                             if (tweak.IsInstalled)
                             {
                                 Window.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles(new string[] { tweak.Name });
+                                SettingsStore.MarkPendingReboot(new string[] { tweak.Name });
                             }
                             Logger.Write(Strings.Bei() + Category + Strings.BeJ() + tweak.Description);
                         }
