@@ -162,16 +162,16 @@ namespace Acceleration
 
     public class ProfileSettings
     {
-        public string ProfileName = "", ProfileId = "";
-        public string ProfileDefault = "Zenith.exe";
-        public string ProfileNote = "", ProfilePath = "", ProfileAlias = "", ProfileKey = "";
-        public bool IsActive;
+        public string FixKind = "", Title = "";
+        public string Severity = "Zenith.exe";
+        public string Reason = "", FixLabel = "", Category = "", FixTarget = "";
+        public bool IsFixable;
     }
 
     public class MetricsHistory
     {
         public DateTime Timestamp;
-        public int Fps, Ping, Threshold = 100;
+        public int IssueCount, FixableCount, Score = 100;
         public List<ProfileSettings> Items = new List<ProfileSettings>();
     }
 }

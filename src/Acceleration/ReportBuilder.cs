@@ -6,10 +6,10 @@ using App.Data;
 namespace Acceleration
 {
     /// <summary>
-    /// The stutter scan: what on this PC makes frame times uneven. The result is a MetricsHistory (Fps = issues found, Ping = issues
-    /// Zenith can fix, Threshold = score out of 100, Items = the findings). A finding is a ProfileSettings: ProfileName = kind of fix
-    /// ("tweak", "boost" or "" for none), ProfileKey = the tweak or boost setting, ProfileId = title, ProfileNote = why it stutters,
-    /// ProfileAlias = category, ProfileDefault = severity, IsActive = Zenith can fix it.
+    /// The stutter scan: what on this PC makes frame times uneven. The result is a MetricsHistory (IssueCount = issues found, FixableCount = issues
+    /// Zenith can fix, Score = score out of 100, Items = the findings). A finding is a ProfileSettings: FixKind = kind of fix
+    /// ("tweak", "boost" or "" for none), FixTarget = the tweak or boost setting, Title = title, Reason = why it stutters,
+    /// Category = category, Severity = severity, IsFixable = Zenith can fix it.
     /// </summary>
     public static class ReportBuilder
     {
@@ -61,13 +61,13 @@ namespace Acceleration
                     findings.Add(Finding("", "", "System drive almost full", "Only " + SystemProfile.FormatGb(profile.SystemDriveFreeBytes) + " free: the shader cache and page file stall", "Storage", warn, false));
             }
 
-            int penalty = findings.Sum(f => f.ProfileDefault == critical ? 15 : 7);
+            int penalty = findings.Sum(f => f.Severity == critical ? 15 : 7);
             return new MetricsHistory
             {
                 Timestamp = DateTime.Now,
-                Fps = findings.Count,
-                Ping = findings.Count(f => f.IsActive),
-                Threshold = Math.Max(0, 100 - penalty),
+                IssueCount = findings.Count,
+                FixableCount = findings.Count(f => f.IsFixable),
+                Score = Math.Max(0, 100 - penalty),
                 Items = findings
             };
         }
@@ -75,12 +75,12 @@ namespace Acceleration
         /// <summary>Applies the fix of one finding: the tweak it names, or the boost setting; false when it can't be fixed here.</summary>
         public static bool TryApplyFix(ProfileSettings finding, SystemProfile profile, List<ComponentStatus> tweaks, BoostController boost)
         {
-            if (finding == null || !finding.IsActive) return false;
+            if (finding == null || !finding.IsFixable) return false;
             try
             {
-                if (finding.ProfileName == TweakFix)
+                if (finding.FixKind == TweakFix)
                 {
-                    ComponentStatus target = (tweaks ?? new List<ComponentStatus>()).FirstOrDefault(t => t.Name == finding.ProfileKey);
+                    ComponentStatus target = (tweaks ?? new List<ComponentStatus>()).FirstOrDefault(t => t.Name == finding.FixTarget);
                     if (target == null || target.onInstall == null) return false;
                     target.onInstall();
                     target.Refresh();
@@ -88,9 +88,9 @@ namespace Acceleration
                     Logger.Write("Stutter fix applied: " + target.Description);
                     return target.IsReady || target.readyCheck == null;
                 }
-                if (finding.ProfileName == BoostFix && boost != null)
+                if (finding.FixKind == BoostFix && boost != null)
                 {
-                    switch (finding.ProfileKey)
+                    switch (finding.FixTarget)
                     {
                         case "AutoBoostOnGame": boost.AutoBoostOnGame = true; break;
                         case "LockTimer":
@@ -103,13 +103,13 @@ namespace Acceleration
                             break;
                         default: return false;
                     }
-                    Logger.Write("Stutter fix applied: " + finding.ProfileId);
+                    Logger.Write("Stutter fix applied: " + finding.Title);
                     return true;
                 }
             }
             catch (Exception ex)
             {
-                Logger.Write("Stutter fix failed: " + finding.ProfileId + " (" + ex.Message + ")");
+                Logger.Write("Stutter fix failed: " + finding.Title + " (" + ex.Message + ")");
             }
             return false;
         }
@@ -118,14 +118,14 @@ namespace Acceleration
         {
             return new ProfileSettings
             {
-                ProfileName = fix,
-                ProfileKey = key,
-                ProfileId = title,
-                ProfileNote = why,
-                ProfileAlias = category,
-                ProfileDefault = severity,
-                ProfilePath = "",
-                IsActive = fixable
+                FixKind = fix,
+                FixTarget = key,
+                Title = title,
+                Reason = why,
+                Category = category,
+                Severity = severity,
+                FixLabel = "",
+                IsFixable = fixable
             };
         }
     }

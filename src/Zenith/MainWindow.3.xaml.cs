@@ -364,7 +364,7 @@ namespace Zenith
 
         private static bool IsMatchingProfileDefault(ProfileSettings ba)
         {
-            return ba.ProfileDefault == Resources2.Strings.BJ() || ba.ProfileDefault == Resources2.Strings.bw();
+            return ba.Severity == Resources2.Strings.BJ() || ba.Severity == Resources2.Strings.bw();
         }
 
         private static bool IsOptionEnabled(UpdateOptions ba)
@@ -457,7 +457,7 @@ namespace Zenith
 
         private static bool IsProfileActive(ProfileSettings ba)
         {
-            return ba.IsActive;
+            return ba.IsFixable;
         }
 
         private static bool IsDefaultUpdate(UpdateInfo2 ba)
@@ -1068,12 +1068,12 @@ namespace Zenith
 
         private void RunSingleStutterFix(ProfileSettings entry)
         {
-            if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.ProfileId)) return;
+            if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.Title)) return;
             ScanBoostJob job = new ScanBoostJob();
             job.Owner = this;
             job.Profile = entry;
             isBusy = true;
-            ShowToast("Fixing " + entry.ProfileId + "...", false);
+            ShowToast("Fixing " + entry.Title + "...", false);
             ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
         }
 

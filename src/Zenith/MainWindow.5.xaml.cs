@@ -389,10 +389,10 @@ namespace Zenith
                 Owner.stutterScanning = false;
                 Owner.RefreshTweakCounts();
                 Owner.RebuildTweaksList();
-                SoundPlayer.Play((LogLevel)((Result.Fps == 0) ? 4 : 0));
-                Owner.ShowToast((Result.Fps == 0) 
+                SoundPlayer.Play((LogLevel)((Result.IssueCount == 0) ? 4 : 0));
+                Owner.ShowToast((Result.IssueCount == 0) 
                     ? Resources2.Strings.BEL() 
-                    : Resources2.Strings.BF() + Result.Fps + Resources2.Strings.BEK() + Result.Ping + Resources2.Strings.BEk(), false);
+                    : Resources2.Strings.BF() + Result.IssueCount + Resources2.Strings.BEK() + Result.FixableCount + Resources2.Strings.BEk(), false);
             }
         }
 
@@ -445,7 +445,7 @@ namespace Zenith
                     Job.Owner.isBusy = false;
                     Job.Owner.RefreshDashboard((string)null);
                     SoundPlayer.Play((LogLevel)((Enabled ? 4 : 5)));
-                    Job.Owner.ShowToast(Enabled ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, (Enabled ^ true));
+                    Job.Owner.ShowToast(Enabled ? Resources2.Strings.Bfu() + Job.Profile.Title + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.Title, (Enabled ^ true));
                 }
             }
 
@@ -524,7 +524,7 @@ namespace Zenith
                     Job.Owner.FadeOutLoading();
                     Job.Owner.RefreshDashboard((string)null);
                     SoundPlayer.Play(LogLevel.Success);
-                    Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
+                    Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Score + Resources2.Strings.BfW(), false);
                 }
             }
 

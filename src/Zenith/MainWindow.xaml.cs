@@ -145,17 +145,17 @@ namespace Zenith
 					});
 					grid.Children.Add(new TextBlock
 					{
-						Text = ((lastStutterScan.Fps != 0) ? (Resources2.Strings.BF() + lastStutterScan.Fps + Resources2.Strings.Bf() + lastStutterScan.Threshold + Resources2.Strings.BG()) : (Resources2.Strings.Bg() + lastStutterScan.Threshold + Resources2.Strings.BG())),
+						Text = ((lastStutterScan.IssueCount != 0) ? (Resources2.Strings.BF() + lastStutterScan.IssueCount + Resources2.Strings.Bf() + lastStutterScan.Score + Resources2.Strings.BG()) : (Resources2.Strings.Bg() + lastStutterScan.Score + Resources2.Strings.BG())),
 						FontSize = 12.0,
 						FontWeight = FontWeights.SemiBold,
-						Foreground = CreateBrush((lastStutterScan.Fps == 0) ? Resources2.Strings.Bh() : Resources2.Strings.BH()),
+						Foreground = CreateBrush((lastStutterScan.IssueCount == 0) ? Resources2.Strings.Bh() : Resources2.Strings.BH()),
 						VerticalAlignment = VerticalAlignment.Center
 					});
-					if (lastStutterScan.Ping > 0)
+					if (lastStutterScan.FixableCount > 0)
 					{
 						Button button = new Button
 						{
-							Content = Resources2.Strings.BI() + lastStutterScan.Ping + Resources2.Strings.aY(),
+							Content = Resources2.Strings.BI() + lastStutterScan.FixableCount + Resources2.Strings.aY(),
 							Style = (Style)FindResource(Resources2.Strings.aZ()),
 							Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 							FontSize = 11.5
@@ -177,7 +177,7 @@ namespace Zenith
 						Border border2 = new Border
 						{
 							Background = CreateBrush(Resources2.Strings.Bi()),
-							BorderBrush = ((handler.Entry.ProfileDefault == Resources2.Strings.BJ()) ? CreateBrush(Resources2.Strings.BK()) : CreateBrush(Resources2.Strings.Bj())),
+							BorderBrush = ((handler.Entry.Severity == Resources2.Strings.BJ()) ? CreateBrush(Resources2.Strings.BK()) : CreateBrush(Resources2.Strings.Bj())),
 							BorderThickness = new Thickness(1.0),
 							CornerRadius = new CornerRadius(5.0),
 							Padding = new Thickness(12.0, 8.0, 12.0, 8.0),
@@ -198,7 +198,7 @@ namespace Zenith
 						};
 						TextBlock element = new TextBlock
 						{
-							Text = handler.Entry.ProfileId,
+							Text = handler.Entry.Title,
 							FontSize = 12.0,
 							FontWeight = FontWeights.SemiBold,
 							Foreground = CreateBrush(Resources2.Strings.BH())
@@ -206,7 +206,7 @@ namespace Zenith
 						stackPanel.Children.Add(element);
 						TextBlock element2 = new TextBlock
 						{
-							Text = handler.Entry.ProfileNote,
+							Text = handler.Entry.Reason,
 							FontSize = 11.0,
 							Foreground = CreateBrush(Resources2.Strings.Bk()),
 							TextWrapping = TextWrapping.Wrap,
@@ -214,11 +214,11 @@ namespace Zenith
 						};
 						stackPanel.Children.Add(element2);
 						grid2.Children.Add(stackPanel);
-						if (handler.Entry.IsActive)
+						if (handler.Entry.IsFixable)
 						{
 							Button button2 = new Button
 							{
-								Content = ((!string.IsNullOrEmpty(handler.Entry.ProfilePath)) ? handler.Entry.ProfilePath : Resources2.Strings.BL()),
+								Content = ((!string.IsNullOrEmpty(handler.Entry.FixLabel)) ? handler.Entry.FixLabel : Resources2.Strings.BL()),
 								Style = (Style)FindResource(Resources2.Strings.az()),
 								Padding = new Thickness(10.0, 5.0, 10.0, 5.0),
 								FontSize = 11.0,

@@ -260,14 +260,14 @@ namespace Zenith.Tests
 
                 Acceleration.MetricsHistory scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
 
-                Assert.Equal(new[] { "Precise timer for games", "Timer lock off", "RAM below its rated speed" }, scan.Items.Select(f => f.ProfileId).ToArray());
-                Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+                Assert.Equal(new[] { "Precise timer for games", "Timer lock off", "RAM below its rated speed" }, scan.Items.Select(f => f.Title).ToArray());
+                Assert.Equal(new[] { 3, 2, 100 - 15 - 7 - 15 }, new[] { scan.IssueCount, scan.FixableCount, scan.Score });
                 Assert.Equal(new[] { true, true, false }, scan.Items.Select(f => Acceleration.ReportBuilder.TryApplyFix(f, profile, tweaks, boost)).ToArray());
                 Assert.True(timerSet && tweaks[0].IsReady && boost.LockTimer);
                 Assert.Equal(Resources2.Strings.SC(), Acceleration.SettingsStore.Load().ExcludedFiles); // needs a restart: checked after it
 
                 scan = Acceleration.ReportBuilder.BuildReport(profile, tweaks, boost);
-                Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.Fps, scan.Ping, scan.Threshold });
+                Assert.Equal(new[] { 1, 0, 85 }, new[] { scan.IssueCount, scan.FixableCount, scan.Score });
             }
         }
 
