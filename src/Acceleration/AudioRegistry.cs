@@ -15,7 +15,7 @@ namespace Acceleration
         private const string MediaClassKey = "SYSTEM\\CurrentControlSet\\Control\\Class\\{4d36e96c-e325-11ce-bfc1-08002be10318}";
 
         /// <summary>Counts adapters with NdiVersion 1 whose Parameters key has no Affinity value or a zero one.</summary>
-        public static int CountEnabledAudioProfiles()
+        public static int CountUnpinnedAudioAdapters()
         {
             int count = 0;
             string[] paths = { MediaClassKey };
@@ -38,8 +38,8 @@ namespace Acceleration
                                     using (var subKey = adapterKey.OpenSubKey("Parameters"))
                                     {
                                         if (subKey == null) continue;
-                                        var o = subKey.GetValue("Affinity");
-                                        if (o == null || Convert.ToInt32(o) == 0) count++;
+                                        var affinity = subKey.GetValue("Affinity");
+                                        if (affinity == null || Convert.ToInt32(affinity) == 0) count++;
                                     }
                                 }
                             }
@@ -54,20 +54,20 @@ namespace Acceleration
 
         public static bool IsAudioConfigured()
         {
-            long? profileOk = RegistryHelper.ReadLongValue(AudioKey, "SystemResponsiveness");
-            long? gamesOk = RegistryHelper.ReadLongValue(AudioTaskKey, "Priority");
-            string gamesSched = RegistryHelper.ReadString(AudioTaskKey, "Scheduling Category") ?? "";
-            if (profileOk != 3L) return false;
-            if (gamesOk == null || gamesOk.Value < 6L) return false;
-            if (!gamesSched.Equals("High", StringComparison.OrdinalIgnoreCase)) return false;
-            bool prefCores = KeyValueStore.Contains(Resources2.Strings.aSk());
-            return prefCores || CountEnabledAudioProfiles() == 0;
+            long? responsiveness = RegistryHelper.ReadLongValue(AudioKey, "SystemResponsiveness");
+            long? priority = RegistryHelper.ReadLongValue(AudioTaskKey, "Priority");
+            string scheduling = RegistryHelper.ReadString(AudioTaskKey, "Scheduling Category") ?? "";
+            if (responsiveness != 3L) return false;
+            if (priority == null || priority.Value < 6L) return false;
+            if (!scheduling.Equals("High", StringComparison.OrdinalIgnoreCase)) return false;
+            bool applied = KeyValueStore.Contains(Resources2.Strings.aSk());
+            return applied || CountUnpinnedAudioAdapters() == 0;
         }
 
         public static Tuple<int, int> ApplyAudioTweaks()
         {
             RegistryHelper.WriteValueWithBackup(AudioKey, "SystemResponsiveness", (object)3, RegistryValueKind.DWord);
-            int gpuUpdated = 0;
+            int audioPinned = 0;
             string[] mmTargets = { AudioTaskKey, ProAudioTaskKey };
             foreach (var target in mmTargets)
             {
@@ -80,8 +80,8 @@ namespace Acceleration
                 }
                 catch { }
             }
-            string[] dispPaths = { MediaClassKey };
-            foreach (var clsPath in dispPaths)
+            string[] classPaths = { MediaClassKey };
+            foreach (var clsPath in classPaths)
             {
                 try
                 {
@@ -102,7 +102,7 @@ namespace Acceleration
                                     try
                                     {
                                         RegistryHelper.WriteValueWithBackup(affinity, "Affinity", (object)1, RegistryValueKind.DWord);
-                                        gpuUpdated++;
+                                        audioPinned++;
                                     }
                                     catch { }
                                 }
@@ -113,7 +113,7 @@ namespace Acceleration
                 }
                 catch { }
             }
-            int rndisCount = 0;
+            int networkTuned = 0;
             try
             {
                 using (var classKey = Registry.LocalMachine.OpenSubKey(Resources2.Strings.amm()))
@@ -129,7 +129,7 @@ namespace Acceleration
                                 RegistryHelper.WriteValueWithBackup(path, "InterruptMask", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
                                 RegistryHelper.WriteValueWithBackup(path, "TxIntDely", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
                                 RegistryHelper.WriteValueWithBackup(path, "ITR", (object)new byte[] { 0, 0, 0, 0 }, RegistryValueKind.Binary);
-                                rndisCount++;
+                                networkTuned++;
                             }
                             catch { }
                         }
@@ -137,8 +137,8 @@ namespace Acceleration
             }
             catch { }
             KeyValueStore.AddIfMissing(Resources2.Strings.aSk(), Resources2.Strings.Q());
-            Logger.Write(Resources2.Strings.aSM() + gpuUpdated + Resources2.Strings.aSm() + rndisCount + Resources2.Strings.aSN());
-            return Tuple.Create(gpuUpdated, rndisCount);
+            Logger.Write(Resources2.Strings.aSM() + audioPinned + Resources2.Strings.aSm() + networkTuned + Resources2.Strings.aSN());
+            return Tuple.Create(audioPinned, networkTuned);
         }
 
         public static void ResetAudioTweaks()
@@ -153,10 +153,10 @@ namespace Acceleration
                 RegistryHelper.RestoreValue(path, "SFIO Priority");
                 RegistryHelper.RestoreValue(path, "Background Only");
             }
-            foreach (var sub in KeyValueStore.FindKeys(Resources2.Strings.aSn()))
-                RegistryHelper.RestoreEntry(sub);
-            foreach (var ethBase in KeyValueStore.FindKeys(Resources2.Strings.amp()))
-                RegistryHelper.RestoreEntry(ethBase);
+            foreach (var key in KeyValueStore.FindKeys(Resources2.Strings.aSn()))
+                RegistryHelper.RestoreEntry(key);
+            foreach (var key in KeyValueStore.FindKeys(Resources2.Strings.amp()))
+                RegistryHelper.RestoreEntry(key);
         }
     }
 
