@@ -66,17 +66,17 @@ namespace Acceleration
 
         public static Tuple<int, int> ApplyAudioTweaks()
         {
-            RegistryHelper.WriteValueWithBackup(AudioKey, "SystemResponsiveness", (object)3, RegistryValueKind.DWord);
+            RegistryHelper.WriteValueWithBackup(AudioKey, "SystemResponsiveness", 3, RegistryValueKind.DWord);
             int audioPinned = 0;
             string[] mmTargets = { AudioTaskKey, ProAudioTaskKey };
             foreach (var target in mmTargets)
             {
                 try
                 {
-                    RegistryHelper.WriteValueWithBackup(target, "Priority", (object)6, RegistryValueKind.DWord);
-                    RegistryHelper.WriteValueWithBackup(target, "Scheduling Category", (object)"High", RegistryValueKind.String);
-                    RegistryHelper.WriteValueWithBackup(target, "SFIO Priority", (object)"High", RegistryValueKind.String);
-                    RegistryHelper.WriteValueWithBackup(target, "Background Only", (object)"False", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "Priority", 6, RegistryValueKind.DWord);
+                    RegistryHelper.WriteValueWithBackup(target, "Scheduling Category", "High", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "SFIO Priority", "High", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "Background Only", "False", RegistryValueKind.String);
                 }
                 catch { }
             }
@@ -101,7 +101,7 @@ namespace Acceleration
                                     if (!RegistryHelper.KeyExists(affinity)) continue;
                                     try
                                     {
-                                        RegistryHelper.WriteValueWithBackup(affinity, "Affinity", (object)1, RegistryValueKind.DWord);
+                                        RegistryHelper.WriteValueWithBackup(affinity, "Affinity", 1, RegistryValueKind.DWord);
                                         audioPinned++;
                                     }
                                     catch { }
@@ -126,9 +126,9 @@ namespace Acceleration
                             if (!RegistryHelper.KeyExists(path)) continue;
                             try
                             {
-                                RegistryHelper.WriteValueWithBackup(path, "InterruptMask", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
-                                RegistryHelper.WriteValueWithBackup(path, "TxIntDely", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
-                                RegistryHelper.WriteValueWithBackup(path, "ITR", (object)new byte[] { 0, 0, 0, 0 }, RegistryValueKind.Binary);
+                                RegistryHelper.WriteValueWithBackup(path, "InterruptMask", new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
+                                RegistryHelper.WriteValueWithBackup(path, "TxIntDely", new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
+                                RegistryHelper.WriteValueWithBackup(path, "ITR", new byte[] { 0, 0, 0, 0 }, RegistryValueKind.Binary);
                                 networkTuned++;
                             }
                             catch { }
