@@ -97,11 +97,11 @@ namespace Acceleration
                                     if (subKey == null) continue;
                                     object ndi = subKey.GetValue("NdiVersion");
                                     if (ndi == null || Convert.ToInt32(ndi) != 1) continue;
-                                    string affinity = Resources2.Strings.akT() + clsPath + "\\" + sub + "\\Parameters";
-                                    if (!RegistryHelper.KeyExists(affinity)) continue;
+                                    string parametersKey = Resources2.Strings.akT() + clsPath + "\\" + sub + "\\Parameters";
+                                    if (!RegistryHelper.KeyExists(parametersKey)) continue;
                                     try
                                     {
-                                        RegistryHelper.WriteValueWithBackup(affinity, "Affinity", 1, RegistryValueKind.DWord);
+                                        RegistryHelper.WriteValueWithBackup(parametersKey, "Affinity", 1, RegistryValueKind.DWord);
                                         audioPinned++;
                                     }
                                     catch { }

@@ -80,13 +80,13 @@ namespace Acceleration
             var list = new List<ServiceRecord>();
             foreach (var svc in ServiceDefinitions)
             {
-                string p = Resources2.Strings.aAs() + svc.Item1;
-                if (!RegistryHelper.KeyExists(p)) continue;
-                var sv = RegistryHelper.ReadLongValue(p, Resources2.Strings.vs());
-                bool prs = sv.HasValue && sv.Value == 4;
+                string path = Resources2.Strings.aAs() + svc.Item1;
+                if (!RegistryHelper.KeyExists(path)) continue;
+                var start = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs());
+                bool disabled = start.HasValue && start.Value == 4;
                 bool running = false;
                 try { using (var sc = new ServiceController(svc.Item1)) running = sc.Status == ServiceControllerStatus.Running; } catch { }
-                list.Add(new ServiceRecord { Name = svc.Item1, DisplayName = svc.Item2, Description = svc.Item3, IsRunning = running, IsDisabled = prs });
+                list.Add(new ServiceRecord { Name = svc.Item1, DisplayName = svc.Item2, Description = svc.Item3, IsRunning = running, IsDisabled = disabled });
             }
             return list;
         }
@@ -101,15 +101,15 @@ namespace Acceleration
                 string name = svc.Item1;
                 string path = Resources2.Strings.aAs() + name;
                 if (!RegistryHelper.KeyExists(path)) continue;
-                var sv = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs());
-                if (!sv.HasValue || sv.Value != 4)
+                var start = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs());
+                if (!start.HasValue || start.Value != 4)
                 {
                     bool ok = false;
-                    try { RegistryHelper.WriteValueWithBackup(path, Resources2.Strings.vs(), 4, RegistryValueKind.DWord); var rb = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs()); ok = rb.HasValue && rb.Value == 4; } catch { }
+                    try { RegistryHelper.WriteValueWithBackup(path, Resources2.Strings.vs(), 4, RegistryValueKind.DWord); var written = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs()); ok = written.HasValue && written.Value == 4; } catch { }
                     if (!ok) { try {
-                        KeyValueStore.AddIfMissing(Resources2.Strings.mG() + path + Resources2.Strings.aiE(), Resources2.Strings.aie() + (sv.HasValue ? sv.Value : 3L));
+                        KeyValueStore.AddIfMissing(Resources2.Strings.mG() + path + Resources2.Strings.aiE(), Resources2.Strings.aie() + (start.HasValue ? start.Value : 3L));
                         ProcessRunner.RunProcess(Resources2.Strings.uR(), Resources2.Strings.aAU() + name + Resources2.Strings.aiF(), 4000);
-                        var rb2 = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs()); ok = rb2.HasValue && rb2.Value == 4; } catch { } }
+                        var rewritten = RegistryHelper.ReadLongValue(path, Resources2.Strings.vs()); ok = rewritten.HasValue && rewritten.Value == 4; } catch { } }
                     if (ok) servicesDisabled++;
                 }
                 try { using (var sc = new ServiceController(name)) { if (sc.Status == ServiceControllerStatus.Running && sc.CanStop) { sc.Stop(); sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(3)); } } } catch { }
