@@ -41,8 +41,8 @@ namespace Acceleration
                         if (problem == 22) continue;
                         var name = (device[Strings.kN()] ?? Strings.aKJ()).ToString().Trim();
                         var detail = (device[Strings.aKj()] ?? Strings.aKK()).ToString().Trim();
-                        result.Skipped++;
-                        result.Entries.Add(new ServiceEntry { Name = Strings.aKk(), Path = name, Hint = Strings.aKL() + problem + Strings.cP() + detail + Strings.aKl(), Category = Strings.aKM(), Enabled = false });
+                        result.DeviceIssues++;
+                        result.Entries.Add(new ServiceEntry { Kind = Strings.aKk(), Title = name, Details = Strings.aKL() + problem + Strings.cP() + detail + Strings.aKl(), Status = Strings.aKM(), Enabled = false });
                     }
                 }
                 finally { if (deviceSearcher != null) deviceSearcher.Dispose(); }
@@ -81,14 +81,14 @@ namespace Acceleration
                                     string title = Strings.m(); try { title = (string)GetComProperty(update, Strings.BFt()); } catch { }
                                     double sizeMb = 0; try { sizeMb = Convert.ToDouble(typeof(Convert).InvokeMember(Strings.BFU(), BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Static, null, null, new[] { GetComProperty(update, Strings.BFu()) })) / 1048576.0; } catch { }
                                     bool isNew = kind == 2;
-                                    if (isNew) result.Found++; else result.Checked++;
-                                    result.Entries.Add(new ServiceEntry { Name = isNew ? Strings.ea() : Strings.eB(), Path = string.IsNullOrEmpty(title) ? (isNew ? Strings.BFv() : Strings.BFV()) : title, Hint = (isNew ? Strings.BFw() : Strings.BFW()) + (sizeMb >= 0.1 ? Strings.aF() + sizeMb.ToString(Strings.Z()) + Strings.aai() : Strings.m()), Category = Strings.eI(), Delay = sizeMb, Payload = update, Enabled = true });
+                                    if (isNew) result.DriverUpdates++; else result.WindowsUpdates++;
+                                    result.Entries.Add(new ServiceEntry { Kind = isNew ? Strings.ea() : Strings.eB(), Title = string.IsNullOrEmpty(title) ? (isNew ? Strings.BFv() : Strings.BFV()) : title, Details = (isNew ? Strings.BFw() : Strings.BFW()) + (sizeMb >= 0.1 ? Strings.aF() + sizeMb.ToString(Strings.Z()) + Strings.aai() : Strings.m()), Status = Strings.eI(), SizeMb = sizeMb, Payload = update, Enabled = true });
                                 }
                             }
                             catch (Exception ex) { searchError = ex.Message; }
                         }
-                        int total = result.Found + result.Checked;
-                        result.Message = total == 0 && searchError != null ? Strings.BFZ() + Shorten(searchError) + Strings.BFz() : total == 0 ? Strings.BFY() : Strings.aU() + result.Found + Strings.BFX() + result.Checked + Strings.BFx();
+                        int total = result.DriverUpdates + result.WindowsUpdates;
+                        result.Message = total == 0 && searchError != null ? Strings.BFZ() + Shorten(searchError) + Strings.BFz() : total == 0 ? Strings.BFY() : Strings.aU() + result.DriverUpdates + Strings.BFX() + result.WindowsUpdates + Strings.BFx();
                         Logger.Write(Strings.BFy() + result.Message);
                     }
                 }
@@ -101,9 +101,9 @@ namespace Acceleration
                 string output = RunCommand(Strings.aKP(), 45000);
                 if (!string.IsNullOrEmpty(output) && output.IndexOf(Strings.UC(), StringComparison.OrdinalIgnoreCase) < 0)
                 {
-                    result.IsComplete = true; var parsed = ParseUpdateList(output);
-                    foreach (var entry in parsed) { result.Failed++; result.Entries.Add(entry); }
-                    Logger.Write(Strings.aKp() + result.Failed + Strings.aKQ());
+                    result.HasPackageManager = true; var parsed = ParseUpdateList(output);
+                    foreach (var entry in parsed) { result.AppUpdates++; result.Entries.Add(entry); }
+                    Logger.Write(Strings.aKp() + result.AppUpdates + Strings.aKQ());
                 }
             }
             catch (Exception ex) { Logger.Write(Strings.aKq() + ex.Message); }
@@ -136,9 +136,9 @@ namespace Acceleration
                                 object update = item.Payload;
                                 if (!Convert.ToBoolean(GetComProperty(update, Strings.BfB()))) InvokeCom(update, Strings.Bfb());
                                 InvokeCom(toDownload, Strings.BfC(), update);
-                                item.Category = Strings.Bfc();
+                                item.Status = Strings.Bfc();
                             }
-                            catch { item.Category = Strings.eA(); result.Maximum += 1; }
+                            catch { item.Status = Strings.eA(); result.Failed += 1; }
                         }
                         if (Convert.ToInt32(GetComProperty(toDownload, Strings.BFq())) > 0)
                         {
@@ -157,11 +157,11 @@ namespace Acceleration
                                     {
                                         InvokeCom(toInstall, Strings.BfC(), update);
                                         installing.Add(item);
-                                        item.Category = Strings.aKr();
+                                        item.Status = Strings.aKr();
                                     }
-                                    else { item.Category = Strings.eA(); result.Maximum += 1; }
+                                    else { item.Status = Strings.eA(); result.Failed += 1; }
                                 }
-                                catch { item.Category = Strings.eA(); result.Maximum += 1; }
+                                catch { item.Status = Strings.eA(); result.Failed += 1; }
                             }
                             if (Convert.ToInt32(GetComProperty(toInstall, Strings.BFq())) > 0)
                             {
@@ -169,13 +169,13 @@ namespace Acceleration
                                 object installer = InvokeCom(session, Strings.Bfg());
                                 SetComProperty(installer, Strings.BFR(), toInstall);
                                 object installResult = InvokeCom(installer, Strings.BfH());
-                                try { if (Convert.ToBoolean(GetComProperty(installResult, Strings.Bfh()))) result.IsActive = true; } catch { }
+                                try { if (Convert.ToBoolean(GetComProperty(installResult, Strings.Bfh()))) result.RebootRequired = true; } catch { }
                                 for (int i = 0; i < installing.Count; i++)
                                 {
                                     int code = 0;
                                     try { code = Convert.ToInt32(GetComProperty(InvokeCom(installResult, Strings.Bfi(), i), Strings.BfI())); } catch { }
-                                    if (code == 2 || code == 3) { installing[i].Category = Strings.Ez(); result.Minimum++; Logger.Write(Strings.BfJ() + installing[i].Path); }
-                                    else { installing[i].Category = Strings.eA(); result.Maximum++; Logger.Write(Strings.Bfj() + code + Strings.wH() + installing[i].Path); }
+                                    if (code == 2 || code == 3) { installing[i].Status = Strings.Ez(); result.Installed++; Logger.Write(Strings.BfJ() + installing[i].Title); }
+                                    else { installing[i].Status = Strings.eA(); result.Failed++; Logger.Write(Strings.Bfj() + code + Strings.wH() + installing[i].Title); }
                                     processed++;
                                 }
                             }
@@ -185,8 +185,8 @@ namespace Acceleration
                 catch (Exception ex)
                 {
                     Logger.Write(Strings.BfK() + ex.Message);
-                    foreach (var item in comItems.Where(u => u.Category != Strings.Ez())) item.Category = Strings.eA();
-                    result.Maximum = comItems.Count(u => u.Category != Strings.Ez()); // the failures counted before the error are among them
+                    foreach (var item in comItems.Where(u => u.Status != Strings.Ez())) item.Status = Strings.eA();
+                    result.Failed = comItems.Count(u => u.Status != Strings.Ez()); // the failures counted before the error are among them
                 }
             });
 
@@ -194,8 +194,8 @@ namespace Acceleration
             {
                 processed++;
                 int percent = Math.Min(95, (int)Math.Round(100d * processed / (total + 1)));
-                item.Category = Strings.aKr();
-                Report(progress, Strings.aKS() + processed + Strings.aa() + total + Strings.wH() + item.Path + Strings.BU(), percent);
+                item.Status = Strings.aKr();
+                Report(progress, Strings.aKS() + processed + Strings.aa() + total + Strings.wH() + item.Title + Strings.BU(), percent);
                 string updateId = item.Command.Replace(Strings.LC(), Strings.m());
                 updateId = Regex.Replace(updateId, @"[""'`$;&|<>(){}\r\n]", string.Empty);
                 bool matches = Regex.IsMatch(updateId, Strings.aKs(), RegexOptions.IgnoreCase);
@@ -204,18 +204,18 @@ namespace Acceleration
                 bool succeeded = output.IndexOf(Strings.aKV(), StringComparison.OrdinalIgnoreCase) >= 0 || output.IndexOf(Strings.aKv(), StringComparison.OrdinalIgnoreCase) >= 0 || output.IndexOf(Strings.aKW(), StringComparison.OrdinalIgnoreCase) >= 0;
                 if (succeeded)
                 {
-                    item.Category = Strings.Ez();
-                    result.Minimum++;
-                    Logger.Write(Strings.aKw() + item.Path + Strings.cP() + item.Command + Strings.aY());
+                    item.Status = Strings.Ez();
+                    result.Installed++;
+                    Logger.Write(Strings.aKw() + item.Title + Strings.cP() + item.Command + Strings.aY());
                 }
                 else
                 {
-                    item.Category = Strings.eA();
-                    result.Maximum++;
-                    Logger.Write(Strings.aKX() + item.Path + Strings.aAS() + Shorten(output));
+                    item.Status = Strings.eA();
+                    result.Failed++;
+                    Logger.Write(Strings.aKX() + item.Title + Strings.aAS() + Shorten(output));
                 }
             }
-            if (result.Minimum > 0) { try { ProcessRunner.RunProcess(Strings.aKx(), Strings.aKY(), 10000); } catch { } }
+            if (result.Installed > 0) { try { ProcessRunner.RunProcess(Strings.aKx(), Strings.aKY(), 10000); } catch { } }
             Report(progress, Strings.aKy(), 100);
             return result;
         }
@@ -306,7 +306,7 @@ namespace Acceleration
                 string tail = (fourthEnd > fourthStart ? Slice(line, fourthStart, fourthEnd) : Slice(line, fourthStart, line.Length)).Trim();
                 if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(command) || command.IndexOf(Strings.F(), StringComparison.OrdinalIgnoreCase) >= 0) continue;
                 bool isNew = Regex.IsMatch(name + Strings.go() + command, Strings.akc(), RegexOptions.IgnoreCase);
-                entries.Add(new ServiceEntry { Name = isNew ? Strings.eb() : Strings.zT(), Path = name, Hint = Strings.akD() + middle + Strings.nv() + tail + Strings.akd() + command + Strings.aY(), Category = Strings.eI(), Command = command, Enabled = true });
+                entries.Add(new ServiceEntry { Kind = isNew ? Strings.eb() : Strings.zT(), Title = name, Details = Strings.akD() + middle + Strings.nv() + tail + Strings.akd() + command + Strings.aY(), Status = Strings.eI(), Command = command, Enabled = true });
             }
             return entries.OrderBy(SortOrder).ToList();
         }
@@ -353,17 +353,17 @@ namespace Acceleration
 
         static bool IsComCandidate(ServiceEntry entry)
         {
-            return entry.Enabled && entry.Payload != null && entry.Category != Strings.Ez();
+            return entry.Enabled && entry.Payload != null && entry.Status != Strings.Ez();
         }
 
         static bool IsCommandCandidate(ServiceEntry entry)
         {
-            return entry.Enabled && !string.IsNullOrEmpty(entry.Command) && entry.Category != Strings.Ez();
+            return entry.Enabled && !string.IsNullOrEmpty(entry.Command) && entry.Status != Strings.Ez();
         }
 
         static int SortOrder(ServiceEntry entry)
         {
-            return entry.Name == Strings.eb() ? 0 : 1;
+            return entry.Kind == Strings.eb() ? 0 : 1;
         }
 
         static object GetComProperty(object target, string name)

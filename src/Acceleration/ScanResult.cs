@@ -4,31 +4,31 @@ namespace Acceleration
 {
     public class ServiceEntry
     {
-        public string Name;
-        public string Path;
-        public string Hint;
-        public string Category;
+        public string Kind;
+        public string Title;
+        public string Details;
+        public string Status;
         public string Command;
         public object Payload;
-        public double Delay;
+        public double SizeMb;
         public bool Enabled = true;
     }
 
     public class ScanResult
     {
-        public int Found;
-        public int Checked;
-        public int Failed;
-        public int Skipped;
+        public int DriverUpdates;
+        public int WindowsUpdates;
+        public int AppUpdates;
+        public int DeviceIssues;
         public List<ServiceEntry> Entries = new List<ServiceEntry>();
         public string Message = Resources2.Strings.DefaultText();
-        public bool IsComplete;
+        public bool HasPackageManager;
     }
 
     public class Bounds
     {
-        public int Minimum;
-        public int Maximum;
-        public bool IsActive;
+        public int Installed;
+        public int Failed;
+        public bool RebootRequired;
     }
 }

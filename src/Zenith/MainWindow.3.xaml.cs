@@ -857,22 +857,22 @@ namespace Zenith
 
         private static bool HasServiceAction(ServiceEntry ba)
         {
-            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Category != Resources2.Strings.Ez();
+            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Status != Resources2.Strings.Ez();
         }
 
         private static bool IsExcludedCategory(ServiceEntry ba)
         {
-            return ba.Category == Resources2.Strings.Ez();
+            return ba.Status == Resources2.Strings.Ez();
         }
 
         private static bool IsEnabledServiceAction(ServiceEntry ba)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
         }
 
         private static bool IsEnabledServiceEntry(ServiceEntry ba)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
         }
 
         private void RefreshScanResults(object ba)
@@ -882,7 +882,7 @@ namespace Zenith
             completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
             completion.Gpu = SystemProfile.Collect();
 
-            if (completion.Result.Minimum > 0 && completion.Gpu.MainGpu != null)
+            if (completion.Result.Installed > 0 && completion.Gpu.MainGpu != null)
             {
                 try
                 {

@@ -525,7 +525,7 @@ namespace Zenith
 
             internal static bool IsInstallable(ServiceEntry entry)
             {
-                return entry.Enabled && entry.Category != Strings.HiddenCategory() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
+                return entry.Enabled && entry.Status != Strings.HiddenCategory() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
             }
         }
 
@@ -555,7 +555,7 @@ namespace Zenith
                     install.Parent = this;
                     install.Result = DriverUpdateManager.InstallUpdates(scan.Scan.Entries, ReportInstallProgress);
                     install.Gpu = SystemProfile.Collect();
-                    if (install.Result.Minimum > 0 && install.Gpu.MainGpu != null)
+                    if (install.Result.Installed > 0 && install.Gpu.MainGpu != null)
                     {
                         try
                         {
@@ -676,14 +676,14 @@ namespace Zenith
                     Parent.Owner.BtnScanAndUpdate.IsEnabled = true;
                     Parent.Owner.BtnScanOnly.IsEnabled = true;
                     Parent.Owner.UpdateProgressPanel.Visibility = Visibility.Collapsed;
-                    if (Result.IsActive || Result.Minimum > 0)
+                    if (Result.RebootRequired || Result.Installed > 0)
                     {
                         Parent.Owner.rebootNeeded = true;
                     }
                     Parent.Owner.RefreshDashboard(null);
                     Parent.Owner.ShowToast(string.Concat(new object[] {
-                        Strings.UpdatesInstalledPrefix(), Result.Minimum, Strings.UpdatesInstalledSuffix(),
-                        Result.Maximum > 0 ? string.Concat(Strings.UpdatesFailedPrefix(), Result.Maximum, Strings.UpdatesFailedSuffix()) : Strings.DefaultText(),
+                        Strings.UpdatesInstalledPrefix(), Result.Installed, Strings.UpdatesInstalledSuffix(),
+                        Result.Failed > 0 ? string.Concat(Strings.UpdatesFailedPrefix(), Result.Failed, Strings.UpdatesFailedSuffix()) : Strings.DefaultText(),
                         Parent.Owner.rebootNeeded ? Strings.RebootRequired() : Strings.DefaultText() }), false);
                 }
             }
@@ -716,18 +716,18 @@ namespace Zenith
                 Owner.BtnScanAndUpdate.IsEnabled = true;
                 Owner.BtnScanOnly.IsEnabled = true;
                 Owner.UpdateProgressPanel.Visibility = Visibility.Collapsed;
-                if (Result.IsActive || Result.Minimum > 0)
+                if (Result.RebootRequired || Result.Installed > 0)
                 {
                     Owner.rebootNeeded = true;
                 }
                 Owner.RefreshDashboard(null);
-                if (Result.Minimum > 0)
+                if (Result.Installed > 0)
                 {
                     SoundPlayer.Play(LogLevel.Success);
                 }
                 Owner.ShowToast(string.Concat(new object[] {
-                    Strings.UpdatesInstalledPrefix(), Result.Minimum, Strings.UpdatesInstalledSuffix(),
-                    Result.Maximum > 0 ? string.Concat(Strings.UpdatesFailedPrefix(), Result.Maximum, Strings.UpdatesFailedSuffix()) : Strings.DefaultText(),
+                    Strings.UpdatesInstalledPrefix(), Result.Installed, Strings.UpdatesInstalledSuffix(),
+                    Result.Failed > 0 ? string.Concat(Strings.UpdatesFailedPrefix(), Result.Failed, Strings.UpdatesFailedSuffix()) : Strings.DefaultText(),
                     Owner.rebootNeeded ? Strings.RebootRequired() : Strings.DefaultText() }), false);
             }
         }

@@ -263,7 +263,7 @@ namespace Zenith
             if (available > 0 && !updateBusy)
             {
                 UpdateActionStrip.Visibility = Visibility.Visible;
-                UpdateActionTxt.Text = L.Get("updater_strip_text_format", scan.Found, scan.Checked, scan.Failed, string.IsNullOrEmpty(scan.Message) ? Resources2.Strings.DefaultText() : L.Get("updater_strip_last_run_prefix") + scan.Message);
+                UpdateActionTxt.Text = L.Get("updater_strip_text_format", scan.DriverUpdates, scan.WindowsUpdates, scan.AppUpdates, string.IsNullOrEmpty(scan.Message) ? Resources2.Strings.DefaultText() : L.Get("updater_strip_last_run_prefix") + scan.Message);
                 BtnInstallFound.Content = L.Get("updater_install_found_format", available);
                 BtnInstallFound.IsEnabled = true;
             }
@@ -283,8 +283,8 @@ namespace Zenith
             foreach (ServiceEntry e in scan.Entries)
             {
                 UpdateHolder holder = new UpdateHolder { Update = e };
-                bool isError = e.Category == L.Get("update_tag_error");
-                bool isCurrent = e.Category == L.Get("update_tag_update");
+                bool isError = e.Status == L.Get("update_tag_error");
+                bool isCurrent = e.Status == L.Get("update_tag_update");
                 bool isClickable = e.Payload != null || !string.IsNullOrEmpty(e.Command);
                 Border row = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = isError ? CreateBrush(L.Get("clr_error_border")) : CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(16, 12, 16, 12), Margin = new Thickness(0, 0, 0, 8) };
                 Grid g = new Grid();
@@ -292,15 +292,15 @@ namespace Zenith
                 g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
                 StackPanel ts = new StackPanel { Orientation = Orientation.Horizontal };
-                bool tagNeg = e.Name == L.Get("update_tag_chocolatey") || e.Name == L.Get("update_tag_update") || e.Name == L.Get("update_tag_wsa");
-                ts.Children.Add(CreateBadge(e.Name, tagNeg ? L.Get("clr_text") : L.Get("clr_tag_text"), tagNeg ? L.Get("clr_strong_bg") : L.Get("clr_tag_bg"), 0));
-                ts.Children.Add(new TextBlock { Text = e.Path, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+                bool tagNeg = e.Kind == L.Get("update_tag_chocolatey") || e.Kind == L.Get("update_tag_update") || e.Kind == L.Get("update_tag_wsa");
+                ts.Children.Add(CreateBadge(e.Kind, tagNeg ? L.Get("clr_text") : L.Get("clr_tag_text"), tagNeg ? L.Get("clr_strong_bg") : L.Get("clr_tag_bg"), 0));
+                ts.Children.Add(new TextBlock { Text = e.Title, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
                 left.Children.Add(ts);
-                left.Children.Add(new TextBlock { Text = e.Hint, FontSize = 11.5, Foreground = CreateBrush(L.Get("clr_text_sub")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
+                left.Children.Add(new TextBlock { Text = e.Details, FontSize = 11.5, Foreground = CreateBrush(L.Get("clr_text_sub")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
                 StackPanel right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
                 string fgC = isError ? L.Get("clr_text") : isCurrent ? L.Get("clr_current_text") : L.Get("clr_status_text");
                 string bgC = isError ? L.Get("clr_strong_bg") : isCurrent ? L.Get("clr_current_bg") : L.Get("clr_tag_bg");
-                string showLabel = isError ? L.Get("update_tag_pending") : e.Category;
+                string showLabel = isError ? L.Get("update_tag_pending") : e.Status;
                 right.Children.Add(CreateBadge(showLabel, fgC, bgC, 0));
                 if (isClickable && !isError && !updateBusy)
                 {

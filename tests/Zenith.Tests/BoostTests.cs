@@ -121,12 +121,12 @@ namespace Zenith.Tests
             var entries = (List<ServiceEntry>)parse.Invoke(null, new object[] { output });
 
             Assert.Equal(new[] { "Microsoft.VCRedist.2015+.x64", "Mozilla.Firefox", "7zip.7zip" }, entries.Select(e => e.Command).ToArray());
-            Assert.Equal("Microsoft Visual C++ 2015-2022", entries[0].Path);
-            Assert.Equal(Resources2.Strings.eb(), entries[0].Name);
-            Assert.Equal(Resources2.Strings.zT(), entries[1].Name);
-            Assert.Contains("119.0", entries[1].Hint);
-            Assert.Contains("120.0.1", entries[1].Hint);
-            Assert.True(entries.All(e => e.Enabled && e.Category == Resources2.Strings.eI()));
+            Assert.Equal("Microsoft Visual C++ 2015-2022", entries[0].Title);
+            Assert.Equal(Resources2.Strings.eb(), entries[0].Kind);
+            Assert.Equal(Resources2.Strings.zT(), entries[1].Kind);
+            Assert.Contains("119.0", entries[1].Details);
+            Assert.Contains("120.0.1", entries[1].Details);
+            Assert.True(entries.All(e => e.Enabled && e.Status == Resources2.Strings.eI()));
             Assert.Empty((List<ServiceEntry>)parse.Invoke(null, new object[] { "No installed package found matching input criteria." }));
         }
 
