@@ -331,7 +331,7 @@ namespace Zenith
             if (LessProcsTweaksPanel == null) { return; }
             LessProcsTweaksPanel.Children.Clear();
             var ppTweaks = tweaks
-                .Where(t => !t.IsReady && AppPolicy.IsBoostSystemInitial(t.Name))
+                .Where(t => !t.IsReady && AppPolicy.IsBackgroundServicesTweak(t.Name))
                 .OrderByDescending(t => t.Parent)
                 .ToList();
             if (ppTweaks.Count == 0) { return; }

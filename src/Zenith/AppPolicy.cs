@@ -12,7 +12,7 @@ namespace Zenith
         }
 
         /// <summary>A tweak of the "fewer processes and services" panel (Apps/Debloat tab): it stops background services or apps.</summary>
-        public static bool IsBoostSystemInitial(string name)
+        public static bool IsBackgroundServicesTweak(string name)
         {
             return name == "telemetry_services_off" || name == Resources2.Strings.sz() || name == Resources2.Strings.tF() || name == Resources2.Strings.Td();
         }
