@@ -1,7 +1,7 @@
 namespace Acceleration
 {
-    // What Zenith keeps between runs (settings.ini through SettingsStore). Several fields kept the names they had
-    // before renaming; what each holds is said next to it.
+    // What Zenith keeps between runs (settings.ini through SettingsStore). The field names are the keys written there and in
+    // exported configurations, so several don't say what the field holds; what each holds is said next to it.
     public class AppSettings
     {
         public bool ShowNotifications;      // boost: limit background apps while a game runs

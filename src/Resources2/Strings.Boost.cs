@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Strings of the game boost, GPU tuning, NVIDIA driver settings, driver updates and driver backup (issue 6).
+    // Strings of the game boost, GPU tuning, NVIDIA driver settings, driver updates and driver backup.
     public static partial class Strings
     {
         // DriverUpdateManager: Windows Update policy, device scan (WMI), Windows Update Agent COM, package manager (winget)
