@@ -42,7 +42,7 @@ namespace App.Data
             if (ValueKind == RegistryValueKind.DWord)
             {
                 long? number = RegistryHelper.ReadLongValue(this.KeyPath, this.ValueName);
-                return number.HasValue && number.Value == (long)(uint)(int)ExpectedValue;
+                return number.HasValue && number.Value == (uint)(int)ExpectedValue;
             }
             if (ValueKind == RegistryValueKind.Binary)
             {
