@@ -446,7 +446,7 @@ namespace Zenith
             if (systemInfo == null) return;
             if (planName == null)
             {
-                planName = BenchmarkStore.GetSummary().Item2;
+                planName = BenchmarkStore.GetActivePowerPlan().Item2;
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;

@@ -124,7 +124,7 @@ namespace Benchmarking
             bool planChanged = false;
             if (profile == null || !profile.IsPortable || !gaming)
                 planChanged = ProcessRunner.RunProcess("powercfg", "/setactive " + (gaming ? "SCHEME_MIN" : "SCHEME_BALANCED"), 8000).Trim().Length == 0
-                    && BenchmarkStore.GetSummary().Item1.Length > 0;
+                    && BenchmarkStore.GetActivePowerPlan().Item1.Length > 0;
             SettingsStore.Update(settings =>
             {
                 settings.Language = gaming ? Resources2.Strings.JQ() : Resources2.Strings.iz();

@@ -197,7 +197,7 @@ namespace Zenith
                 state.LatestDriverBackup = BackupService.FindLatestBackup();
                 state.HardwareAudit = ReportBuilder2.A(state.SystemInfo);
                 state.OcGuideReport = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.HardwareAudit);
-                state.LoadStatus = BenchmarkStore.GetSummary();
+                state.LoadStatus = BenchmarkStore.GetActivePowerPlan();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));
             }
             catch (Exception ex)
@@ -827,7 +827,7 @@ namespace Zenith
             {
                 BoostSettingsApplier applier = new BoostSettingsApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.GetSummary();
+                applier.Result = BenchmarkStore.GetActivePowerPlan();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyBoostSettings));
             }
             catch { }
@@ -909,7 +909,7 @@ namespace Zenith
             {
                 UpdateBoostApplier applier = new UpdateBoostApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.GetSummary();
+                applier.Result = BenchmarkStore.GetActivePowerPlan();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyUpdateBoost));
             }
             catch { }

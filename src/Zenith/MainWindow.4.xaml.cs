@@ -408,7 +408,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.updRes = BenchmarkStore.GetActivePowerPlan();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)
@@ -431,7 +431,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.updRes = BenchmarkStore.GetActivePowerPlan();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)

@@ -98,7 +98,7 @@ namespace Zenith
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
                 foreach (ComponentStatus bh in Owner.tweaks)
                     bh.Refresh();
-                bi.Result = BenchmarkStore.GetSummary();
+                bi.Result = BenchmarkStore.GetActivePowerPlan();
                 bi.DetectedCount = ServiceManager.CountProcesses();
                 bi.TweakCount = BenchmarkStore.Score(Owner.tweaks);
                 bi.Score = NativeSystemInfo.GetUserCpuSeconds();
@@ -293,7 +293,7 @@ namespace Zenith
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
                 foreach (ComponentStatus bg in Owner.tweaks)
                     bg.Refresh();
-                bh.Result = BenchmarkStore.GetSummary();
+                bh.Result = BenchmarkStore.GetActivePowerPlan();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bh.ShowSummary));
             }
 
@@ -413,7 +413,7 @@ namespace Zenith
                     bb = new Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure();
                     bb.Summary = bd;
                     bb.Job = this;
-                    bb.Result = BenchmarkStore.GetSummary();
+                    bb.Result = BenchmarkStore.GetActivePowerPlan();
                     SettingsStore.Update((Action<AppSettings>)bb.Apply);
                 }
                 catch
@@ -491,7 +491,7 @@ namespace Zenith
                     bc = new Zenith.MainWindow.ScanAllJob.ScanAllConfigure();
                     bc.Summary = be;
                     bc.Job = this;
-                    bc.Result = BenchmarkStore.GetSummary();
+                    bc.Result = BenchmarkStore.GetActivePowerPlan();
                     SettingsStore.Update((Action<AppSettings>)bc.Apply);
                 }
                 catch

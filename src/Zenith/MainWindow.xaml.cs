@@ -359,7 +359,7 @@ namespace Zenith
 			{
 				ConfigPresetHandler handler = new ConfigPresetHandler();
 				handler.OwnerWindow = this;
-				handler.Preset = BenchmarkStore.GetSummary();
+				handler.Preset = BenchmarkStore.GetActivePowerPlan();
 				SettingsStore.Update(new Action<AppSettings>(handler.ApplyPreset));
 			}
 			catch

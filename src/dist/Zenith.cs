@@ -344,7 +344,7 @@ namespace Zenith
 					{
 						item.Refresh();
 					}
-					Tuple<string, string> browserRes = BenchmarkStore.GetSummary();
+					Tuple<string, string> browserRes = BenchmarkStore.GetActivePowerPlan();
 					window.Dispatcher.BeginInvoke((Action)delegate
 					{
 						window.isBusy = false;

@@ -212,7 +212,7 @@ namespace App.Data
         }
 
         // The active power plan: its GUID and its name.
-        public static Tuple<string, string> GetSummary()
+        public static Tuple<string, string> GetActivePowerPlan()
         {
             Match match = Regex.Match(PowerCfg("/getactivescheme"), "(" + GuidPattern + ")\\s*\\(([^)]*)\\)", RegexOptions.IgnoreCase);
             return match.Success ? Tuple.Create(match.Groups[1].Value.ToLowerInvariant(), match.Groups[2].Value.Trim()) : Tuple.Create("", "Unknown");
@@ -328,12 +328,12 @@ namespace App.Data
             return Tweak(Resources2.Strings.Sa(), Cpu, "High-performance power plan", "Switches to the Ultimate Performance power plan: no clock ramp-up delay, no sleeping devices.", RowKind.Medium, Kind.Recommended, visible, null,
                 () =>
                 {
-                    string active = GetSummary().Item1;
+                    string active = GetActivePowerPlan().Item1;
                     return active.Length > 0 && active == KeyValueStore.Get("powerplan|zenith"); // only the plan Zenith set
                 },
                 () =>
                 {
-                    string previous = GetSummary().Item1;
+                    string previous = GetActivePowerPlan().Item1;
                     if (previous.Length > 0 && previous != KeyValueStore.Get("powerplan|zenith"))
                         KeyValueStore.AddIfMissing("powerplan|previous", previous);
                     string plan = KeyValueStore.Get("powerplan|zenith");

@@ -207,7 +207,7 @@ namespace Zenith
                     SettingsApplier applier = new SettingsApplier();
                     applier.Context = context;
                     applier.Runner = this;
-                    applier.Config = BenchmarkStore.GetSummary();
+                    applier.Config = BenchmarkStore.GetActivePowerPlan();
                     SettingsStore.Update(applier.ApplySettings);
                 }
                 catch { }
@@ -223,7 +223,7 @@ namespace Zenith
                 {
                     Window.lastReport.Orders.RemoveAll(IsGpuItem);
                 }
-                context.Summary = BenchmarkStore.GetSummary();
+                context.Summary = BenchmarkStore.GetActivePowerPlan();
                 Window.Dispatcher.BeginInvoke(new Action(context.ReportTweakResults));
             }
 
@@ -513,7 +513,7 @@ namespace Zenith
                     Window.boost.LockTimer = true;
                     Window.boost.AutoPurgeStandby = true;
                 }
-                result.Summary = BenchmarkStore.GetSummary();
+                result.Summary = BenchmarkStore.GetActivePowerPlan();
                 Window.Dispatcher.BeginInvoke(new Action(result.ShowBatchResult));
             }
 
