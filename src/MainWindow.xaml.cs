@@ -446,7 +446,7 @@ namespace Zenith
             if (systemInfo == null) return;
             if (planName == null)
             {
-                planName = BenchmarkStore.GetSummary().Item2;
+                planName = BenchmarkStore.GetActivePowerPlan().Item2;
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;
@@ -477,7 +477,7 @@ namespace Zenith
 
         private void RefreshTweakSummary()
         {
-            int score = BenchmarkStore.A(tweaks);
+            int score = BenchmarkStore.Score(tweaks);
             List<ComponentStatus> applicable = tweaks.Where(IsApplicableTweak).ToList();
             List<ComponentStatus> pending = applicable.Where(IsTweakUnlocked).ToList();
             int hwaCount = hwaApps == null ? 0 : hwaApps.Count(IsHwaAppEnabled);
@@ -567,7 +567,7 @@ namespace Zenith
 
             if (HomeShaderBanner != null && HomeShaderTxt != null)
             {
-                bool hasBackup = SystemTweaks.TryFindRecentBackup(games, out string backupLabel);
+                bool hasBackup = SystemTweaks.TryFindUpdatedGame(games, out string backupLabel);
                 HomeShaderBanner.Visibility = hasBackup ? Visibility.Visible : Visibility.Collapsed;
                 if (hasBackup)
                 {

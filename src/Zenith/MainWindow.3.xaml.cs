@@ -171,16 +171,16 @@ namespace Zenith
                     }
                 }
                 state.Games = InstallLocator.FindInstallations();
-                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.c();
-                BenchmarkStore.cky = state.Games;
-                BenchmarkStore.Profile = fastRamConfigBeforeSafeMode;
+                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.FindNetworkAdapter();
+                BenchmarkStore.Games = state.Games;
+                BenchmarkStore.Adapter = fastRamConfigBeforeSafeMode;
                 state.RestoreResult = null;
                 if (!isCaptureMode)
                 {
                     state.RestoreResult = SystemTweaks.ApplyOptimizations(state.SystemInfo, state.Games);
                     AccelerationSwitcher.RestoreLockedApps(); PriorityManager.RestorePriorities(); // an app or Windows update may have undone them
                 }
-                state.Tweaks = BenchmarkStore.A(state.SystemInfo);
+                state.Tweaks = BenchmarkStore.BuildCatalog(state.SystemInfo);
                 foreach (ComponentStatus k in state.Tweaks)
                 {
                     k.Refresh();
@@ -197,7 +197,7 @@ namespace Zenith
                 state.LatestDriverBackup = BackupService.FindLatestBackup();
                 state.HardwareAudit = ReportBuilder2.A(state.SystemInfo);
                 state.OcGuideReport = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.HardwareAudit);
-                state.LoadStatus = BenchmarkStore.GetSummary();
+                state.LoadStatus = BenchmarkStore.GetActivePowerPlan();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));
             }
             catch (Exception ex)
@@ -364,7 +364,7 @@ namespace Zenith
 
         private static bool IsMatchingProfileDefault(ProfileSettings ba)
         {
-            return ba.ProfileDefault == Resources2.Strings.BJ() || ba.ProfileDefault == Resources2.Strings.bw();
+            return ba.Severity == Resources2.Strings.BJ() || ba.Severity == Resources2.Strings.bw();
         }
 
         private static bool IsOptionEnabled(UpdateOptions ba)
@@ -457,7 +457,7 @@ namespace Zenith
 
         private static bool IsProfileActive(ProfileSettings ba)
         {
-            return ba.IsActive;
+            return ba.IsFixable;
         }
 
         private static bool IsDefaultUpdate(UpdateInfo2 ba)
@@ -827,7 +827,7 @@ namespace Zenith
             {
                 BoostSettingsApplier applier = new BoostSettingsApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.GetSummary();
+                applier.Result = BenchmarkStore.GetActivePowerPlan();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyBoostSettings));
             }
             catch { }
@@ -857,22 +857,22 @@ namespace Zenith
 
         private static bool HasServiceAction(ServiceEntry ba)
         {
-            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Category != Resources2.Strings.Ez();
+            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Status != Resources2.Strings.Ez();
         }
 
         private static bool IsExcludedCategory(ServiceEntry ba)
         {
-            return ba.Category == Resources2.Strings.Ez();
+            return ba.Status == Resources2.Strings.Ez();
         }
 
         private static bool IsEnabledServiceAction(ServiceEntry ba)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
         }
 
         private static bool IsEnabledServiceEntry(ServiceEntry ba)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
         }
 
         private void RefreshScanResults(object ba)
@@ -882,7 +882,7 @@ namespace Zenith
             completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
             completion.Gpu = SystemProfile.Collect();
 
-            if (completion.Result.Minimum > 0 && completion.Gpu.MainGpu != null)
+            if (completion.Result.Installed > 0 && completion.Gpu.MainGpu != null)
             {
                 try
                 {
@@ -909,7 +909,7 @@ namespace Zenith
             {
                 UpdateBoostApplier applier = new UpdateBoostApplier();
                 applier.Parent = completion;
-                applier.Result = BenchmarkStore.GetSummary();
+                applier.Result = BenchmarkStore.GetActivePowerPlan();
                 SettingsStore.Update(new Action<AppSettings>(applier.ApplyUpdateBoost));
             }
             catch { }
@@ -1068,12 +1068,12 @@ namespace Zenith
 
         private void RunSingleStutterFix(ProfileSettings entry)
         {
-            if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.ProfileId)) return;
+            if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.Title)) return;
             ScanBoostJob job = new ScanBoostJob();
             job.Owner = this;
             job.Profile = entry;
             isBusy = true;
-            ShowToast("Fixing " + entry.ProfileId + "...", false);
+            ShowToast("Fixing " + entry.Title + "...", false);
             ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
         }
 

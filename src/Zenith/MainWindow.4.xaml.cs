@@ -144,7 +144,7 @@ namespace Zenith
         {
             ConfigLoadApplier applier = new ConfigLoadApplier();
             applier.Window = this;
-            applier.ItemCount = BenchmarkStore.A(tweaks, systemInfo);
+            applier.ItemCount = BenchmarkStore.RevertAll(tweaks, systemInfo);
             IEnumerator<ComponentStatus> enumerator = tweaks.GetEnumerator();
             try
             {
@@ -192,7 +192,7 @@ namespace Zenith
         {
             OptionsContext context = new OptionsContext();
             context.Window = this;
-            context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
+            context.Options = Acceleration.BiosAutoFix.Run(systemInfo, games, new Action<string, int>(this.OnProgressReported));
             context.Profile = SystemProfile.Collect();
             context.Items = context.Profile.GetWarnings();
             this.Dispatcher.BeginInvoke(new Action(context.Apply));
@@ -408,7 +408,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.updRes = BenchmarkStore.GetActivePowerPlan();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)
@@ -431,7 +431,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.updRes = BenchmarkStore.GetActivePowerPlan();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)

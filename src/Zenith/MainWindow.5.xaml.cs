@@ -54,7 +54,7 @@ namespace Zenith
                             if (bd.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
+                                SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
                             }
                             Logger.Write(Resources2.Strings.BEH() + bd.Description);
                         }
@@ -98,9 +98,9 @@ namespace Zenith
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
                 foreach (ComponentStatus bh in Owner.tweaks)
                     bh.Refresh();
-                bi.Result = BenchmarkStore.GetSummary();
+                bi.Result = BenchmarkStore.GetActivePowerPlan();
                 bi.DetectedCount = ServiceManager.CountProcesses();
-                bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
+                bi.TweakCount = BenchmarkStore.Score(Owner.tweaks);
                 bi.Score = NativeSystemInfo.GetUserCpuSeconds();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bi.ShowSummary));
             }
@@ -211,7 +211,7 @@ namespace Zenith
                             if (bb.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
+                                SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
                             }
                         }
                     }
@@ -293,7 +293,7 @@ namespace Zenith
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
                 foreach (ComponentStatus bg in Owner.tweaks)
                     bg.Refresh();
-                bh.Result = BenchmarkStore.GetSummary();
+                bh.Result = BenchmarkStore.GetActivePowerPlan();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bh.ShowSummary));
             }
 
@@ -389,10 +389,10 @@ namespace Zenith
                 Owner.stutterScanning = false;
                 Owner.RefreshTweakCounts();
                 Owner.RebuildTweaksList();
-                SoundPlayer.Play((LogLevel)((Result.Fps == 0) ? 4 : 0));
-                Owner.ShowToast((Result.Fps == 0) 
+                SoundPlayer.Play((LogLevel)((Result.IssueCount == 0) ? 4 : 0));
+                Owner.ShowToast((Result.IssueCount == 0) 
                     ? Resources2.Strings.BEL() 
-                    : Resources2.Strings.BF() + Result.Fps + Resources2.Strings.BEK() + Result.Ping + Resources2.Strings.BEk(), false);
+                    : Resources2.Strings.BF() + Result.IssueCount + Resources2.Strings.BEK() + Result.FixableCount + Resources2.Strings.BEk(), false);
             }
         }
 
@@ -413,7 +413,7 @@ namespace Zenith
                     bb = new Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure();
                     bb.Summary = bd;
                     bb.Job = this;
-                    bb.Result = BenchmarkStore.GetSummary();
+                    bb.Result = BenchmarkStore.GetActivePowerPlan();
                     SettingsStore.Update((Action<AppSettings>)bb.Apply);
                 }
                 catch
@@ -445,7 +445,7 @@ namespace Zenith
                     Job.Owner.isBusy = false;
                     Job.Owner.RefreshDashboard((string)null);
                     SoundPlayer.Play((LogLevel)((Enabled ? 4 : 5)));
-                    Job.Owner.ShowToast(Enabled ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, (Enabled ^ true));
+                    Job.Owner.ShowToast(Enabled ? Resources2.Strings.Bfu() + Job.Profile.Title + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.Title, (Enabled ^ true));
                 }
             }
 
@@ -491,7 +491,7 @@ namespace Zenith
                     bc = new Zenith.MainWindow.ScanAllJob.ScanAllConfigure();
                     bc.Summary = be;
                     bc.Job = this;
-                    bc.Result = BenchmarkStore.GetSummary();
+                    bc.Result = BenchmarkStore.GetActivePowerPlan();
                     SettingsStore.Update((Action<AppSettings>)bc.Apply);
                 }
                 catch
@@ -524,7 +524,7 @@ namespace Zenith
                     Job.Owner.FadeOutLoading();
                     Job.Owner.RefreshDashboard((string)null);
                     SoundPlayer.Play(LogLevel.Success);
-                    Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
+                    Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Score + Resources2.Strings.BfW(), false);
                 }
             }
 

@@ -5,7 +5,7 @@ using App.Data;
 
 namespace Zenith
 {
-    /// <summary>Applies and reverts the tweaks of the catalogue (BenchmarkStore.A) by name, keeping what each change replaced
+    /// <summary>Applies and reverts the tweaks of the catalogue (BenchmarkStore.BuildCatalog) by name, keeping what each change replaced
     /// so that a batch can be undone.</summary>
     public static class ZenithTweakCatalog
     {
@@ -21,7 +21,7 @@ namespace Zenith
             lock (Sync)
             {
                 profile = profile ?? SystemProfile.Collect();
-                List<ComponentStatus> tweaks = BenchmarkStore.A(profile);
+                List<ComponentStatus> tweaks = BenchmarkStore.BuildCatalog(profile);
                 foreach (ComponentStatus tweak in tweaks)
                     tweak.Refresh();
                 return catalog = tweaks;
@@ -48,7 +48,7 @@ namespace Zenith
 
             // The row's own runner applies or reverts it (and notes the tweaks that wait for a restart).
             var before = new HashSet<string>(KeyValueStore.FindKeys(""), StringComparer.OrdinalIgnoreCase);
-            S outcome = A.Run(tweak);
+            TweakRunResult outcome = TweakRunner.Run(tweak);
             List<string> added = KeyValueStore.FindKeys("").Where(k => !before.Contains(k)).ToList();
             foreach (string backup in added.Where(k => k.StartsWith(RegistryPrefix, StringComparison.OrdinalIgnoreCase)))
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = backup, OriginalStateDescription = KeyValueStore.Get(backup) });
@@ -57,7 +57,7 @@ namespace Zenith
             if (!apply || result.UndoSnapshot.Count == 0 || added.Count > result.UndoSnapshot.Count)
                 result.UndoSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
             result.RealizedSnapshot.Add(new UnifiedChangeSnapshot { Key = TweakPrefix + tweak.Name, OriginalStateDescription = apply ? NotApplied : Applied });
-            result.Success = outcome.A && tweak.IsReady == apply;
+            result.Success = outcome.Success && tweak.IsReady == apply;
             return result;
         }
 

@@ -121,12 +121,12 @@ namespace Zenith.Tests
             var entries = (List<ServiceEntry>)parse.Invoke(null, new object[] { output });
 
             Assert.Equal(new[] { "Microsoft.VCRedist.2015+.x64", "Mozilla.Firefox", "7zip.7zip" }, entries.Select(e => e.Command).ToArray());
-            Assert.Equal("Microsoft Visual C++ 2015-2022", entries[0].Path);
-            Assert.Equal(Resources2.Strings.eb(), entries[0].Name);
-            Assert.Equal(Resources2.Strings.zT(), entries[1].Name);
-            Assert.Contains("119.0", entries[1].Hint);
-            Assert.Contains("120.0.1", entries[1].Hint);
-            Assert.True(entries.All(e => e.Enabled && e.Category == Resources2.Strings.eI()));
+            Assert.Equal("Microsoft Visual C++ 2015-2022", entries[0].Title);
+            Assert.Equal(Resources2.Strings.eb(), entries[0].Kind);
+            Assert.Equal(Resources2.Strings.zT(), entries[1].Kind);
+            Assert.Contains("119.0", entries[1].Details);
+            Assert.Contains("120.0.1", entries[1].Details);
+            Assert.True(entries.All(e => e.Enabled && e.Status == Resources2.Strings.eI()));
             Assert.Empty((List<ServiceEntry>)parse.Invoke(null, new object[] { "No installed package found matching input criteria." }));
         }
 
@@ -248,7 +248,7 @@ namespace Zenith.Tests
                     new global::App.Data.ScanResult { DisplayName = "Patched Game", FilePath = patched }
                 };
                 string label;
-                Assert.True(SystemTweaks.TryFindRecentBackup(games, out label));
+                Assert.True(SystemTweaks.TryFindUpdatedGame(games, out label));
                 Assert.Equal("Patched Game", label);
 
                 // Mono reads the temp folder once per process: the clean runs in a child process whose TMPDIR (and
@@ -265,7 +265,7 @@ namespace Zenith.Tests
                 StorageLocation.DataFolder = Path.Combine(folder.Path, "home", "Zenith");
 
                 Assert.Empty(Directory.GetFileSystemEntries(temp));
-                Assert.False(SystemTweaks.TryFindRecentBackup(games, out label));
+                Assert.False(SystemTweaks.TryFindUpdatedGame(games, out label));
             }
         }
 

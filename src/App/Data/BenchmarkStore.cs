@@ -15,13 +15,13 @@ namespace App.Data
     {
         // When set, DriverSettings.SyncSettings leaves the NVIDIA driver profile alone if Zenith recorded nothing there:
         // the user has NVIDIA's own tools, and the settings there may be theirs.
-        public static bool cla;
+        public static bool HasNvidiaTools;
 
-        // The network adapter in use (c()), for the network tweaks and the window.
-        public static NetworkAdapter Profile;
+        // The network adapter in use (FindNetworkAdapter()), for the network tweaks and the window.
+        public static NetworkAdapter Adapter;
 
         // The games found, for the tweaks made per game.
-        public static List<ScanResult> cky = new List<ScanResult>();
+        public static List<ScanResult> Games = new List<ScanResult>();
 
         // Categories, as the window's tabs and filters name them.
         private static readonly string Cpu = Resources2.Strings.o(), Gpu = Resources2.Strings.bD(), RamSsd = Resources2.Strings.bd(), InputAudio = Resources2.Strings.bE(), Windows = Resources2.Strings.dB(), Network = Resources2.Strings.ss();
@@ -46,14 +46,14 @@ namespace App.Data
         private enum Kind { None = 0, Reboot = 1, Recommended = 2, Action = 4 }
 
         // Builds the catalogue for this PC. Call Refresh() on each tweak to know where it stands.
-        public static List<ComponentStatus> A(SystemProfile profile)
+        public static List<ComponentStatus> BuildCatalog(SystemProfile profile)
         {
             profile = profile ?? new SystemProfile();
-            cla = profile.HasNvidiaTools;
-            NetworkAdapter adapter = Profile ?? (Profile = c());
+            HasNvidiaTools = profile.HasNvidiaTools;
+            NetworkAdapter adapter = Adapter ?? (Adapter = FindNetworkAdapter());
             GpuInfo mainGpu = profile.MainGpu;
             bool dedicatedGpu = profile.Gpus.Any(g => !g.IsIntegrated && (g.IsNvidia || g.IsAmd));
-            string tcpKey = adapter == null || string.IsNullOrEmpty(adapter.ProfileName) ? null : TcpInterfacesKey + adapter.ProfileName;
+            string tcpKey = adapter == null || string.IsNullOrEmpty(adapter.InterfaceId) ? null : TcpInterfacesKey + adapter.InterfaceId;
             string gamesTask = SystemProfileKey + "\\Tasks\\Games";
 
             return new List<ComponentStatus>
@@ -103,7 +103,7 @@ namespace App.Data
                     () => { foreach (string file in GameFiles()) RegistryHelper.WriteValueWithBackup(GpuPreferenceKey, file, "GpuPreference=2;", RegistryValueKind.String); },
                     () => { foreach (string key in KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Where(k => !k.EndsWith("|DirectXUserGlobalSettings"))) RegistryHelper.RestoreEntry(key); }), // the windowed optimizations' value is its own tweak
                 Tweak(Resources2.Strings.Ji(), Gpu, "Clear shader caches", "Empties the temporary files and the DirectX and driver shader caches, so games rebuild shaders that match their current version.", RowKind.Low, Kind.Action, true, null,
-                    () => { string game; return !SystemTweaks.TryFindRecentBackup(cky, out game); },
+                    () => { string game; return !SystemTweaks.TryFindUpdatedGame(Games, out game); },
                     SystemTweaks.CleanTempFiles, null),
 
                 // RAM/SSD
@@ -138,7 +138,7 @@ namespace App.Data
                     () => !NativeSystemInfo.IsAnimationEnabled(), () => NativeSystemInfo.ApplyAnimationSettings(true), () => NativeSystemInfo.ApplyAnimationSettings(false)),
                 Tweak("telemetry_services_off", Windows, "Telemetry and bloat services off", "Disables and stops the telemetry, diagnostics and rarely used services that run in the background.", RowKind.Medium, Kind.Recommended | Kind.Reboot, true,
                     () => ServiceManager.GetServices().Count > 0, () => ServiceManager.GetServices().All(s => s.IsDisabled),
-                    () => ServiceManager.CleanUpServices(), ServiceManager.DisableServices),
+                    () => ServiceManager.CleanUpServices(), ServiceManager.RestoreServices),
 
                 // Network
                 RegistryTweak(Resources2.Strings.sS(), Network, "Network throttling off", "Stops Windows from limiting network packet processing while media plays, and keeps less CPU for background tasks.", RowKind.Low, Kind.Recommended | Kind.Reboot, true,
@@ -153,7 +153,7 @@ namespace App.Data
         }
 
         // The score, 0 to 100: the share of the tweaks that fit this PC that are applied.
-        public static int A(List<ComponentStatus> tweaks)
+        public static int Score(List<ComponentStatus> tweaks)
         {
             List<ComponentStatus> applicable = tweaks.Where(t => t.IsDetected && t.IsVisible).ToList();
             if (applicable.Count == 0)
@@ -164,7 +164,7 @@ namespace App.Data
         // Reverts everything Zenith applied: every applied tweak, the NVIDIA driver profile entries Zenith recorded, the
         // startup items, tasks and services it switched off, apps' hardware acceleration, CPU priorities and game configs.
         // Returns how many tweaks and game configs were reverted.
-        public static int A(List<ComponentStatus> tweaks, SystemProfile profile)
+        public static int RevertAll(List<ComponentStatus> tweaks, SystemProfile profile)
         {
             int reverted = 0;
             foreach (ComponentStatus tweak in tweaks)
@@ -197,7 +197,7 @@ namespace App.Data
         }
 
         // A game added by hand gets the per-game tweaks already applied to the others.
-        public static void A(string customGamePath)
+        public static void ApplyToCustomGame(string customGamePath)
         {
             if (string.IsNullOrEmpty(customGamePath) || !KeyValueStore.FindKeys("reg|" + GpuPreferenceKey + "|").Any(k => !k.EndsWith("|DirectXUserGlobalSettings")))
                 return;
@@ -212,7 +212,7 @@ namespace App.Data
         }
 
         // The active power plan: its GUID and its name.
-        public static Tuple<string, string> GetSummary()
+        public static Tuple<string, string> GetActivePowerPlan()
         {
             Match match = Regex.Match(PowerCfg("/getactivescheme"), "(" + GuidPattern + ")\\s*\\(([^)]*)\\)", RegexOptions.IgnoreCase);
             return match.Success ? Tuple.Create(match.Groups[1].Value.ToLowerInvariant(), match.Groups[2].Value.Trim()) : Tuple.Create("", "Unknown");
@@ -220,7 +220,7 @@ namespace App.Data
 
         // The network adapter in use: up, not a loopback or tunnel, with a gateway first, then the fastest; with its
         // driver key (the network class key whose NetCfgInstanceId is the interface's id).
-        public static NetworkAdapter c()
+        public static NetworkAdapter FindNetworkAdapter()
         {
             try
             {
@@ -231,12 +231,12 @@ namespace App.Data
                     .FirstOrDefault();
                 if (nic == null)
                     return null;
-                var adapter = new NetworkAdapter { DescriptionPrefix = nic.Name, DescriptionSuffix = nic.Description, ProfileName = nic.Id, ProfileRoot = "" };
+                var adapter = new NetworkAdapter { ConnectionName = nic.Name, Description = nic.Description, InterfaceId = nic.Id, DriverKey = "" };
                 foreach (string sub in RegistryHelper.ListSubKeyNames(NicClassKey))
                 {
                     if (string.Equals(RegistryHelper.ReadString(NicClassKey + "\\" + sub, "NetCfgInstanceId"), nic.Id, StringComparison.OrdinalIgnoreCase))
                     {
-                        adapter.ProfileRoot = NicClassKey + "\\" + sub;
+                        adapter.DriverKey = NicClassKey + "\\" + sub;
                         break;
                     }
                 }
@@ -328,12 +328,12 @@ namespace App.Data
             return Tweak(Resources2.Strings.Sa(), Cpu, "High-performance power plan", "Switches to the Ultimate Performance power plan: no clock ramp-up delay, no sleeping devices.", RowKind.Medium, Kind.Recommended, visible, null,
                 () =>
                 {
-                    string active = GetSummary().Item1;
+                    string active = GetActivePowerPlan().Item1;
                     return active.Length > 0 && active == KeyValueStore.Get("powerplan|zenith"); // only the plan Zenith set
                 },
                 () =>
                 {
-                    string previous = GetSummary().Item1;
+                    string previous = GetActivePowerPlan().Item1;
                     if (previous.Length > 0 && previous != KeyValueStore.Get("powerplan|zenith"))
                         KeyValueStore.AddIfMissing("powerplan|previous", previous);
                     string plan = KeyValueStore.Get("powerplan|zenith");
@@ -394,18 +394,18 @@ namespace App.Data
         // Advanced properties of the network card (its driver key) set to 0, where the driver offers them.
         private static ComponentStatus AdapterTweak(string name, string title, string text, RowKind risk, NetworkAdapter adapter, bool visible, params string[] properties)
         {
-            Func<string[]> offered = () => adapter == null || string.IsNullOrEmpty(adapter.ProfileRoot) ? new string[0] : properties.Where(adapter.IsProfileValid).ToArray();
+            Func<string[]> offered = () => adapter == null || string.IsNullOrEmpty(adapter.DriverKey) ? new string[0] : properties.Where(adapter.CanSetToZero).ToArray();
             return Tweak(name, Network, title, text, risk, Kind.Reboot, visible && offered().Length > 0,
-                () => adapter != null && RegistryHelper.KeyExists(adapter.ProfileRoot),
-                () => offered().Length > 0 && offered().All(p => adapter.GetProfileValue(p) == "0"),
-                () => { foreach (string property in offered()) RegistryHelper.WriteValueWithBackup(adapter.ProfileRoot, property, "0", RegistryValueKind.String); },
-                () => { foreach (string property in properties) RegistryHelper.RestoreValue(adapter.ProfileRoot, property); });
+                () => adapter != null && RegistryHelper.KeyExists(adapter.DriverKey),
+                () => offered().Length > 0 && offered().All(p => adapter.GetPropertyValue(p) == "0"),
+                () => { foreach (string property in offered()) RegistryHelper.WriteValueWithBackup(adapter.DriverKey, property, "0", RegistryValueKind.String); },
+                () => { foreach (string property in properties) RegistryHelper.RestoreValue(adapter.DriverKey, property); });
         }
 
         // The resolver that answers fastest from here becomes the adapter's DNS; the servers it had are put back on revert.
         private static ComponentStatus DnsTweak(NetworkAdapter adapter, string tcpKey)
         {
-            string saved = "dns|" + (adapter == null ? "" : adapter.ProfileName);
+            string saved = "dns|" + (adapter == null ? "" : adapter.InterfaceId);
             Func<string, string> netsh = arguments => ProcessRunner.RunProcess("netsh", "interface ipv4 " + arguments, 15000);
             return Tweak(Resources2.Strings.DnsTweakName(), Network, "Fastest DNS", "Measures Cloudflare, Google and Quad9 from your connection and uses the fastest to look up game servers.", RowKind.Low, Kind.None, tcpKey != null,
                 () => tcpKey != null && RegistryHelper.KeyExists(tcpKey),
@@ -430,18 +430,18 @@ namespace App.Data
                     if (best == null)
                         throw new InvalidOperationException("no DNS resolver answered");
                     KeyValueStore.AddIfMissing(saved, RegistryHelper.ReadString(tcpKey, "NameServer") ?? "");
-                    netsh("set dnsservers name=\"" + adapter.DescriptionPrefix + "\" static " + best[1] + " primary validate=no");
-                    netsh("add dnsservers name=\"" + adapter.DescriptionPrefix + "\" " + best[2] + " index=2 validate=no");
-                    SystemTweaks.BestRouteSummary = best[0] + " (" + best[1] + ", " + bestMs + " ms)";
+                    netsh("set dnsservers name=\"" + adapter.ConnectionName + "\" static " + best[1] + " primary validate=no");
+                    netsh("add dnsservers name=\"" + adapter.ConnectionName + "\" " + best[2] + " index=2 validate=no");
+                    SystemTweaks.FastestDnsSummary = best[0] + " (" + best[1] + ", " + bestMs + " ms)";
                 },
                 () =>
                 {
                     string[] previous = (KeyValueStore.Get(saved) ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     if (previous.Length == 0)
-                        netsh("set dnsservers name=\"" + adapter.DescriptionPrefix + "\" source=dhcp");
+                        netsh("set dnsservers name=\"" + adapter.ConnectionName + "\" source=dhcp");
                     else
                         for (int i = 0; i < previous.Length; i++)
-                            netsh((i == 0 ? "set dnsservers name=\"" + adapter.DescriptionPrefix + "\" static " : "add dnsservers name=\"" + adapter.DescriptionPrefix + "\" ") + previous[i] + (i == 0 ? " primary" : " index=" + (i + 1)) + " validate=no");
+                            netsh((i == 0 ? "set dnsservers name=\"" + adapter.ConnectionName + "\" static " : "add dnsservers name=\"" + adapter.ConnectionName + "\" ") + previous[i] + (i == 0 ? " primary" : " index=" + (i + 1)) + " validate=no");
                     KeyValueStore.Remove(saved);
                 });
         }
@@ -471,7 +471,7 @@ namespace App.Data
 
         private static IEnumerable<string> GameFiles()
         {
-            return (cky ?? new List<ScanResult>()).Where(g => !string.IsNullOrEmpty(g.FilePath)).Select(g => g.FilePath).Distinct(StringComparer.OrdinalIgnoreCase);
+            return (Games ?? new List<ScanResult>()).Where(g => !string.IsNullOrEmpty(g.FilePath)).Select(g => g.FilePath).Distinct(StringComparer.OrdinalIgnoreCase);
         }
 
         private static string PowerCfg(string arguments)

@@ -15,7 +15,7 @@ namespace Acceleration
         private const string MediaClassKey = "SYSTEM\\CurrentControlSet\\Control\\Class\\{4d36e96c-e325-11ce-bfc1-08002be10318}";
 
         /// <summary>Counts adapters with NdiVersion 1 whose Parameters key has no Affinity value or a zero one.</summary>
-        public static int CountEnabledAudioProfiles()
+        public static int CountUnpinnedAudioAdapters()
         {
             int count = 0;
             string[] paths = { MediaClassKey };
@@ -38,8 +38,8 @@ namespace Acceleration
                                     using (var subKey = adapterKey.OpenSubKey("Parameters"))
                                     {
                                         if (subKey == null) continue;
-                                        var o = subKey.GetValue("Affinity");
-                                        if (o == null || Convert.ToInt32(o) == 0) count++;
+                                        var affinity = subKey.GetValue("Affinity");
+                                        if (affinity == null || Convert.ToInt32(affinity) == 0) count++;
                                     }
                                 }
                             }
@@ -54,34 +54,34 @@ namespace Acceleration
 
         public static bool IsAudioConfigured()
         {
-            long? profileOk = RegistryHelper.ReadLongValue(AudioKey, "SystemResponsiveness");
-            long? gamesOk = RegistryHelper.ReadLongValue(AudioTaskKey, "Priority");
-            string gamesSched = RegistryHelper.ReadString(AudioTaskKey, "Scheduling Category") ?? "";
-            if (profileOk != 3L) return false;
-            if (gamesOk == null || gamesOk.Value < 6L) return false;
-            if (!gamesSched.Equals("High", StringComparison.OrdinalIgnoreCase)) return false;
-            bool prefCores = KeyValueStore.Contains(Resources2.Strings.aSk());
-            return prefCores || CountEnabledAudioProfiles() == 0;
+            long? responsiveness = RegistryHelper.ReadLongValue(AudioKey, "SystemResponsiveness");
+            long? priority = RegistryHelper.ReadLongValue(AudioTaskKey, "Priority");
+            string scheduling = RegistryHelper.ReadString(AudioTaskKey, "Scheduling Category") ?? "";
+            if (responsiveness != 3L) return false;
+            if (priority == null || priority.Value < 6L) return false;
+            if (!scheduling.Equals("High", StringComparison.OrdinalIgnoreCase)) return false;
+            bool applied = KeyValueStore.Contains(Resources2.Strings.aSk());
+            return applied || CountUnpinnedAudioAdapters() == 0;
         }
 
         public static Tuple<int, int> ApplyAudioTweaks()
         {
-            RegistryHelper.WriteValueWithBackup(AudioKey, "SystemResponsiveness", (object)3, RegistryValueKind.DWord);
-            int gpuUpdated = 0;
+            RegistryHelper.WriteValueWithBackup(AudioKey, "SystemResponsiveness", 3, RegistryValueKind.DWord);
+            int audioPinned = 0;
             string[] mmTargets = { AudioTaskKey, ProAudioTaskKey };
             foreach (var target in mmTargets)
             {
                 try
                 {
-                    RegistryHelper.WriteValueWithBackup(target, "Priority", (object)6, RegistryValueKind.DWord);
-                    RegistryHelper.WriteValueWithBackup(target, "Scheduling Category", (object)"High", RegistryValueKind.String);
-                    RegistryHelper.WriteValueWithBackup(target, "SFIO Priority", (object)"High", RegistryValueKind.String);
-                    RegistryHelper.WriteValueWithBackup(target, "Background Only", (object)"False", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "Priority", 6, RegistryValueKind.DWord);
+                    RegistryHelper.WriteValueWithBackup(target, "Scheduling Category", "High", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "SFIO Priority", "High", RegistryValueKind.String);
+                    RegistryHelper.WriteValueWithBackup(target, "Background Only", "False", RegistryValueKind.String);
                 }
                 catch { }
             }
-            string[] dispPaths = { MediaClassKey };
-            foreach (var clsPath in dispPaths)
+            string[] classPaths = { MediaClassKey };
+            foreach (var clsPath in classPaths)
             {
                 try
                 {
@@ -97,12 +97,12 @@ namespace Acceleration
                                     if (subKey == null) continue;
                                     object ndi = subKey.GetValue("NdiVersion");
                                     if (ndi == null || Convert.ToInt32(ndi) != 1) continue;
-                                    string affinity = Resources2.Strings.akT() + clsPath + "\\" + sub + "\\Parameters";
-                                    if (!RegistryHelper.KeyExists(affinity)) continue;
+                                    string parametersKey = Resources2.Strings.akT() + clsPath + "\\" + sub + "\\Parameters";
+                                    if (!RegistryHelper.KeyExists(parametersKey)) continue;
                                     try
                                     {
-                                        RegistryHelper.WriteValueWithBackup(affinity, "Affinity", (object)1, RegistryValueKind.DWord);
-                                        gpuUpdated++;
+                                        RegistryHelper.WriteValueWithBackup(parametersKey, "Affinity", 1, RegistryValueKind.DWord);
+                                        audioPinned++;
                                     }
                                     catch { }
                                 }
@@ -113,7 +113,7 @@ namespace Acceleration
                 }
                 catch { }
             }
-            int rndisCount = 0;
+            int networkTuned = 0;
             try
             {
                 using (var classKey = Registry.LocalMachine.OpenSubKey(Resources2.Strings.amm()))
@@ -126,10 +126,10 @@ namespace Acceleration
                             if (!RegistryHelper.KeyExists(path)) continue;
                             try
                             {
-                                RegistryHelper.WriteValueWithBackup(path, "InterruptMask", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
-                                RegistryHelper.WriteValueWithBackup(path, "TxIntDely", (object)new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
-                                RegistryHelper.WriteValueWithBackup(path, "ITR", (object)new byte[] { 0, 0, 0, 0 }, RegistryValueKind.Binary);
-                                rndisCount++;
+                                RegistryHelper.WriteValueWithBackup(path, "InterruptMask", new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
+                                RegistryHelper.WriteValueWithBackup(path, "TxIntDely", new byte[] { 255, 255, 255, 255 }, RegistryValueKind.Binary);
+                                RegistryHelper.WriteValueWithBackup(path, "ITR", new byte[] { 0, 0, 0, 0 }, RegistryValueKind.Binary);
+                                networkTuned++;
                             }
                             catch { }
                         }
@@ -137,8 +137,8 @@ namespace Acceleration
             }
             catch { }
             KeyValueStore.AddIfMissing(Resources2.Strings.aSk(), Resources2.Strings.Q());
-            Logger.Write(Resources2.Strings.aSM() + gpuUpdated + Resources2.Strings.aSm() + rndisCount + Resources2.Strings.aSN());
-            return Tuple.Create(gpuUpdated, rndisCount);
+            Logger.Write(Resources2.Strings.aSM() + audioPinned + Resources2.Strings.aSm() + networkTuned + Resources2.Strings.aSN());
+            return Tuple.Create(audioPinned, networkTuned);
         }
 
         public static void ResetAudioTweaks()
@@ -153,25 +153,25 @@ namespace Acceleration
                 RegistryHelper.RestoreValue(path, "SFIO Priority");
                 RegistryHelper.RestoreValue(path, "Background Only");
             }
-            foreach (var sub in KeyValueStore.FindKeys(Resources2.Strings.aSn()))
-                RegistryHelper.RestoreEntry(sub);
-            foreach (var ethBase in KeyValueStore.FindKeys(Resources2.Strings.amp()))
-                RegistryHelper.RestoreEntry(ethBase);
+            foreach (var key in KeyValueStore.FindKeys(Resources2.Strings.aSn()))
+                RegistryHelper.RestoreEntry(key);
+            foreach (var key in KeyValueStore.FindKeys(Resources2.Strings.amp()))
+                RegistryHelper.RestoreEntry(key);
         }
     }
 
     public class ProfileSettings
     {
-        public string ProfileName = "", ProfileId = "";
-        public string ProfileDefault = "Zenith.exe";
-        public string ProfileNote = "", ProfilePath = "", ProfileAlias = "", ProfileKey = "";
-        public bool IsActive;
+        public string FixKind = "", Title = "";
+        public string Severity = "Zenith.exe";
+        public string Reason = "", FixLabel = "", Category = "", FixTarget = "";
+        public bool IsFixable;
     }
 
     public class MetricsHistory
     {
         public DateTime Timestamp;
-        public int Fps, Ping, Threshold = 100;
+        public int IssueCount, FixableCount, Score = 100;
         public List<ProfileSettings> Items = new List<ProfileSettings>();
     }
 }
