@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of the window files of issue 13 (Zenith/MainWindow*.cs, MainWindow.xaml.cs, MainWindow.2.xaml.cs).
+    // Values of the window files of issue 13 (Zenith/MainWindow*.cs).
     public static partial class Strings
     {
         public static string aO() { return "All "; }

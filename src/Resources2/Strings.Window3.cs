@@ -1,9 +1,9 @@
 namespace Resources2
 {
-    // Values called only from the window files of issue 14 (MainWindow.3.cs, App/MainWindow.Results.cs, VELMEDOR, SDL-Https, csharp, My-Own-Tweaker).
+    // Values called only from the window files of issue 14 (Zenith/MainWindow.ProofCaptureAndProfiles.cs, .ResultGraphs.cs, .TweakRowsAndLiveBench.cs, .CleanupFixAndReportJobs.cs, .NetTestAppAndUpdateJobs.cs, .NavigationAndTopBar.cs).
     public static partial class Strings
     {
-        // MainWindow.3.cs: proof capture, modes, export/import
+        // MainWindow.ProofCaptureAndProfiles.cs: proof capture, modes, export/import
         public static string iV() { return "Capturing "; }
         public static string iv() { return " run …"; }
         public static string iX() { return "Proof cleared. Capture a new before run to start again."; }
@@ -27,7 +27,7 @@ namespace Resources2
         public static string Jg() { return "Could not read the file: "; }
         public static string JH() { return "Importing configuration …"; }
 
-        // App/MainWindow.Results.cs: the session report graphs
+        // MainWindow.ResultGraphs.cs: the session report graphs
         public static string Fm() { return "#1FFFFFFF"; }
         public static string Fn() { return "#6B7385"; }
         public static string FO() { return "Not enough samples for this graph"; }
@@ -61,7 +61,7 @@ namespace Resources2
         public static string fE() { return "CPU avg "; }
         public static string fe() { return "% · system load "; }
 
-        // VELMEDOR: tweak rows, clean cards, startup cards, benchmark views
+        // MainWindow.TweakRowsAndLiveBench.cs: tweak rows, clean cards, startup cards, benchmark views
         public static string eF() { return "#14FFFFFF"; }
         public static string ef() { return "RECOMMENDED"; }
         public static string eG() { return "HIGH RISK"; }
@@ -82,7 +82,7 @@ namespace Resources2
         public static string eu() { return "#7A8499"; }
         public static string eV() { return "#26F59E0B"; }
 
-        // SDL-Https: workers' toasts and logs
+        // MainWindow.CleanupFixAndReportJobs.cs: workers' toasts and logs
         public static string Beb() { return "Clean the selected junk files now?"; }
         public static string BGK() { return " freed)"; }
         public static string BeC() { return "Disabling startup items"; }
@@ -132,7 +132,7 @@ namespace Resources2
         public static string Beo() { return "Restore point created"; }
         public static string BeO() { return "Could not create a restore point: is System Protection on?"; }
 
-        // csharp/MainWindow.xaml.cs: network card, app list, benchmark, updates, tweak rows
+        // MainWindow.NetTestAppAndUpdateJobs.cs: network card, app list, benchmark, updates, tweak rows
         public static string NetworkCategory() { return "Network"; }
         public static string NetLatencyLabel() { return "Network test done (latency "; }
         public static string NetJitterLabel() { return " ms, jitter "; }
@@ -190,7 +190,7 @@ namespace Resources2
         public static string DisabledPrefix() { return "Reverted: "; }
         public static string RestartHint() { return " · restart Windows to finish"; }
 
-        // My-Own-Tweaker: sound, stars, broadcast, HUD, update, command palette, mouse test
+        // MainWindow.NavigationAndTopBar.cs: sound, stars, broadcast, HUD, update, command palette, mouse test
         public static string ho() { return "Sounds on"; }
         public static string hO() { return "Sounds off"; }
         public static string hp() { return "Turn sounds off"; }

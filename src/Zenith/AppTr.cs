@@ -1,7 +1,7 @@
 namespace Zenith
 {
     /// <summary>The texts of the network card, the "fewer processes" panel, the bloatware list and the app uninstaller
-    /// (root MainWindow.cs). Placeholders in braces are replaced by the caller.</summary>
+    /// (MainWindow.NetworkCardAndAppLists.cs). Placeholders in braces are replaced by the caller.</summary>
     public static class AppTr
     {
         // Network test

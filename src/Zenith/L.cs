@@ -4,7 +4,7 @@ using Resources2;
 
 namespace Zenith
 {
-    /// <summary>Texts and colours of the app uninstaller, GPU, 3D benchmark and updates panels (modules/MainWindow.y.cs) by
+    /// <summary>Texts and colours of the app uninstaller, GPU, 3D benchmark and updates panels (MainWindow.UninstallerDriversAndBench.cs) by
     /// key; the markers and tags they compare with are the ones the rest of Zenith writes. Get formats {0}… with the arguments.</summary>
     public static class L
     {

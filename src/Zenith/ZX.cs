@@ -1,6 +1,6 @@
 namespace Zenith
 {
-    /// <summary>Colours of the cards drawn in code (root MainWindow.cs), for CreateBrush: the raised card surface and its border.</summary>
+    /// <summary>Colours of the cards drawn in code (MainWindow.NetworkCardAndAppLists.cs), for CreateBrush: the raised card surface and its border.</summary>
     public static class ZX
     {
         public const string Elev1 = "#0D1511";
