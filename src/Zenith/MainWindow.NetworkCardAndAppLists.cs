@@ -29,8 +29,8 @@ namespace Zenith
         {
             var card = new Border
             {
-                Background = (Brush)CreateBrush(ZX.Elev1),
-                BorderBrush = (Brush)CreateBrush(ZX.Strk),
+                Background = (Brush)CreateBrush(CardColors.Elev1),
+                BorderBrush = (Brush)CreateBrush(CardColors.Strk),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(12),
                 Padding = new Thickness(18, 16, 18, 16),
@@ -469,7 +469,7 @@ namespace Zenith
             {
                 var item = app;
                 var rowBorderBrush    = item.IsHidden ? CreateBrush(CrimsonL) : item.IsLocked ? CreateBrush(Amber) : CreateBrush(Strk2);
-                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1);
+                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(CardColors.Elev1);
                 var rowBorder = new Border
                 {
                     Background = (Brush)rowBackgroundBrush,
