@@ -16,103 +16,103 @@ using Strings = Resources2.Strings;
 
 namespace Zenith {
     public partial class MainWindow : Window {
-        private void ShowSelectedTweaksView(object ba, RoutedEventArgs bb) {
+        private void ShowSelectedTweaksView(object sender, RoutedEventArgs e) {
             if (TweaksStandardView == null) {
                 return;
             }
             TweaksStandardView.Visibility = Visibility.Collapsed;
             TweaksLessProcsView.Visibility = Visibility.Collapsed;
             TweaksDriversView.Visibility = Visibility.Collapsed;
-            UIElement bc = null;
-            if (TabCpu.IsChecked == true) { activeCategory = Strings.o(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
-            else if (TabGpu.IsChecked == true) { activeCategory = Strings.bD(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
-            else if (TabRamSsd.IsChecked == true) { activeCategory = Strings.bd(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
-            else if (TabInputAudio.IsChecked == true) { activeCategory = Strings.bE(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
-            else if (TabWindows.IsChecked == true || TabNetwork.IsChecked == true) { activeCategory = TabNetwork.IsChecked == true ? Strings.NetworkCategory() : Strings.dB(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); bc = TweaksStandardView; }
-            else if (TabAppsDebloat.IsChecked == true) { TweaksLessProcsView.Visibility = Visibility.Visible; bc = TweaksLessProcsView; }
-            else if (TabDrivers.IsChecked == true) { TweaksDriversView.Visibility = Visibility.Visible; bc = TweaksDriversView; }
-            if (bc != null) SlideInElement(bc, 6.0);
+            UIElement shownView = null;
+            if (TabCpu.IsChecked == true) { activeCategory = Strings.o(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); shownView = TweaksStandardView; }
+            else if (TabGpu.IsChecked == true) { activeCategory = Strings.bD(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); shownView = TweaksStandardView; }
+            else if (TabRamSsd.IsChecked == true) { activeCategory = Strings.bd(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); shownView = TweaksStandardView; }
+            else if (TabInputAudio.IsChecked == true) { activeCategory = Strings.bE(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); shownView = TweaksStandardView; }
+            else if (TabWindows.IsChecked == true || TabNetwork.IsChecked == true) { activeCategory = TabNetwork.IsChecked == true ? Strings.NetworkCategory() : Strings.dB(); TweaksStandardView.Visibility = Visibility.Visible; RebuildTweaksList(); shownView = TweaksStandardView; }
+            else if (TabAppsDebloat.IsChecked == true) { TweaksLessProcsView.Visibility = Visibility.Visible; shownView = TweaksLessProcsView; }
+            else if (TabDrivers.IsChecked == true) { TweaksDriversView.Visibility = Visibility.Visible; shownView = TweaksDriversView; }
+            if (shownView != null) SlideInElement(shownView, 6.0);
         }
-        private void SelectNavigationTweaks(RadioButton ba) {
+        private void SelectNavigationTweaks(RadioButton tab) {
             NavTweaks.IsChecked = true;
             if (ModeAdvancedBtn != null) ModeAdvancedBtn.IsChecked = true;
-            ba.IsChecked = true;
+            tab.IsChecked = true;
         }
-        private void CpuTabMouseDown(object ba, MouseButtonEventArgs bb) { SelectNavigationTweaks(TabCpu); }
-        private void CpuTabClick(object ba, RoutedEventArgs bb) { SelectNavigationTweaks(TabCpu); }
-        private void InputAudioTabMouseDown(object ba, MouseButtonEventArgs bb) { SelectNavigationTweaks(TabInputAudio); }
-        private void InputAudioTabClick(object ba, RoutedEventArgs bb) { SelectNavigationTweaks(TabInputAudio); }
-        private void AppsDebloatTabMouseDown(object ba, MouseButtonEventArgs bb) { SelectNavigationTweaks(TabAppsDebloat); }
-        private void AppsDebloatTabClick(object ba, RoutedEventArgs bb) { SelectNavigationTweaks(TabAppsDebloat); }
-        private void DriversTabClick(object ba, RoutedEventArgs bb) { SelectNavigationTweaks(TabDrivers); }
-        private void BenchmarkNavClick(object ba, RoutedEventArgs bb) => NavBenchmark.IsChecked = true;
-        private void BiosNavClick(object ba, RoutedEventArgs bb) => NavBios.IsChecked = true;
-        private void BenchGateDismissClick(object ba, RoutedEventArgs bb) {
+        private void CpuTabMouseDown(object sender, MouseButtonEventArgs e) { SelectNavigationTweaks(TabCpu); }
+        private void CpuTabClick(object sender, RoutedEventArgs e) { SelectNavigationTweaks(TabCpu); }
+        private void InputAudioTabMouseDown(object sender, MouseButtonEventArgs e) { SelectNavigationTweaks(TabInputAudio); }
+        private void InputAudioTabClick(object sender, RoutedEventArgs e) { SelectNavigationTweaks(TabInputAudio); }
+        private void AppsDebloatTabMouseDown(object sender, MouseButtonEventArgs e) { SelectNavigationTweaks(TabAppsDebloat); }
+        private void AppsDebloatTabClick(object sender, RoutedEventArgs e) { SelectNavigationTweaks(TabAppsDebloat); }
+        private void DriversTabClick(object sender, RoutedEventArgs e) { SelectNavigationTweaks(TabDrivers); }
+        private void BenchmarkNavClick(object sender, RoutedEventArgs e) => NavBenchmark.IsChecked = true;
+        private void BiosNavClick(object sender, RoutedEventArgs e) => NavBios.IsChecked = true;
+        private void BenchGateDismissClick(object sender, RoutedEventArgs e) {
             if (BenchGateOverlay != null) BenchGateOverlay.Visibility = Visibility.Collapsed;
             NavBenchmark.IsChecked = true;
         }
-        private void BenchGateStepClick(object ba, RoutedEventArgs bb) {
+        private void BenchGateStepClick(object sender, RoutedEventArgs e) {
             if (BenchGateStep1 != null) BenchGateStep1.Visibility = Visibility.Collapsed;
             if (BenchGateStep2 != null) BenchGateStep2.Visibility = Visibility.Visible;
             if (BenchGateCard != null) BenchGateCard.BorderBrush = CreateBrush(Strings.CA());
         }
-        private void BenchGateOverlayHide(object ba, RoutedEventArgs bb) {
+        private void BenchGateOverlayHide(object sender, RoutedEventArgs e) {
             if (BenchGateOverlay != null) BenchGateOverlay.Visibility = Visibility.Collapsed;
         }
-        private void PrimaryActionClick(object ba, RoutedEventArgs bb) => BeginBackgroundLoad();
-        private void SecondaryActionClick(object ba, RoutedEventArgs bb) => ShowTrayBalloon();
-        private void MinimizeWindowClick(object ba, RoutedEventArgs bb) => WindowState = WindowState.Minimized;
-        private void ToggleMaximizeClick(object ba, RoutedEventArgs bb) => WindowState = (WindowState == WindowState.Maximized) ? WindowState.Normal : WindowState.Maximized;
-        private void RunPrimaryActionClick(object ba, RoutedEventArgs bb) => ShutdownApplication();
-        private void HandleSettingClick(object ba, RoutedEventArgs bb) {
+        private void PrimaryActionClick(object sender, RoutedEventArgs e) => BeginBackgroundLoad();
+        private void SecondaryActionClick(object sender, RoutedEventArgs e) => ShowTrayBalloon();
+        private void MinimizeWindowClick(object sender, RoutedEventArgs e) => WindowState = WindowState.Minimized;
+        private void ToggleMaximizeClick(object sender, RoutedEventArgs e) => WindowState = (WindowState == WindowState.Maximized) ? WindowState.Normal : WindowState.Maximized;
+        private void RunPrimaryActionClick(object sender, RoutedEventArgs e) => ShutdownApplication();
+        private void HandleSettingClick(object sender, RoutedEventArgs e) {
             if (isCaptureMode) return;
             try {
-                var bc = bb.OriginalSource as System.Windows.DependencyObject;
-                while (bc != null && !(bc is System.Windows.Controls.Primitives.ButtonBase)) {
-                    bc = (bc is System.Windows.Media.Visual) ? System.Windows.Media.VisualTreeHelper.GetParent(bc) : System.Windows.LogicalTreeHelper.GetParent(bc);
+                var control = e.OriginalSource as System.Windows.DependencyObject;
+                while (control != null && !(control is System.Windows.Controls.Primitives.ButtonBase)) {
+                    control = (control is System.Windows.Media.Visual) ? System.Windows.Media.VisualTreeHelper.GetParent(control) : System.Windows.LogicalTreeHelper.GetParent(control);
                 }
-                if (bc == null || bc == BtnSoundToggle) return;
-                if (bc is CheckBox cb) {
+                if (control == null || control == BtnSoundToggle) return;
+                if (control is CheckBox cb) {
                     SoundPlayer.Play(cb.IsChecked == true ? LogLevel.ToggleOn : LogLevel.ToggleOff);
-                } else if (bc is RadioButton) {
+                } else if (control is RadioButton) {
                     SoundPlayer.Play(LogLevel.Select);
-                } else if (bc is Button) {
+                } else if (control is Button) {
                     SoundPlayer.Play(LogLevel.Click);
                 }
             } catch { }
         }
-        private void SoundToggleClick(object ba, RoutedEventArgs bb) {
-            bool bc = !SoundPlayer.Enabled;
-            SoundPlayer.PersistEnabled(bc);
+        private void SoundToggleClick(object sender, RoutedEventArgs e) {
+            bool enabled = !SoundPlayer.Enabled;
+            SoundPlayer.PersistEnabled(enabled);
             UpdateSoundIcons();
-            if (bc) SoundPlayer.Play(LogLevel.ToggleOn);
-            ShowToast(bc ? Strings.ho() : Strings.hO(), false);
+            if (enabled) SoundPlayer.Play(LogLevel.ToggleOn);
+            ShowToast(enabled ? Strings.ho() : Strings.hO(), false);
         }
         private void UpdateSoundIcons() {
             if (SoundOnIcon == null || SoundOffIcon == null) return;
-            bool ba = SoundPlayer.Enabled;
-            SoundOnIcon.Visibility = ba ? Visibility.Visible : Visibility.Collapsed;
-            SoundOffIcon.Visibility = ba ? Visibility.Collapsed : Visibility.Visible;
-            if (BtnSoundToggle != null) BtnSoundToggle.ToolTip = ba ? Strings.hp() : Strings.hP();
+            bool enabled = SoundPlayer.Enabled;
+            SoundOnIcon.Visibility = enabled ? Visibility.Visible : Visibility.Collapsed;
+            SoundOffIcon.Visibility = enabled ? Visibility.Collapsed : Visibility.Visible;
+            if (BtnSoundToggle != null) BtnSoundToggle.ToolTip = enabled ? Strings.hp() : Strings.hP();
         }
-        private void StarsToggleClick(object ba, RoutedEventArgs bb) {
+        private void StarsToggleClick(object sender, RoutedEventArgs e) {
             starsEnabled = !starsEnabled;
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hQ()), starsEnabled ? Strings.Q() : Strings.FN()); } catch { }
             HideStarfield();
             ShowToast(starsEnabled ? Strings.hR() : Strings.hq(), false);
         }
-        private void StarColorClick(object ba, RoutedEventArgs bb) {
-            int bc = Array.FindIndex(StarColors, new Predicate<string>(IsStarColorMatch));
-            starsColor = StarColors[(bc + 1) % StarColors.Length];
+        private void StarColorClick(object sender, RoutedEventArgs e) {
+            int index = Array.FindIndex(StarColors, new Predicate<string>(IsStarColorMatch));
+            starsColor = StarColors[(index + 1) % StarColors.Length];
             if (!starsEnabled) { starsEnabled = true; try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hQ()), Strings.Q()); } catch { } }
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hr()), starsColor + Strings.hS() + starsSpeed); } catch { }
             HideStarfield();
             ShowToast(Strings.hs() + starsColor + Strings.cP() + starsSpeed + Strings.aY(), false);
         }
-        private void StarSpeedMouseDown(object ba, MouseButtonEventArgs bb) {
-            bb.Handled = true;
-            int bc = Array.FindIndex(StarSpeeds, new Predicate<string>(IsStarSpeedMatch));
-            starsSpeed = StarSpeeds[(bc + 1) % StarSpeeds.Length];
+        private void StarSpeedMouseDown(object sender, MouseButtonEventArgs e) {
+            e.Handled = true;
+            int index = Array.FindIndex(StarSpeeds, new Predicate<string>(IsStarSpeedMatch));
+            starsSpeed = StarSpeeds[(index + 1) % StarSpeeds.Length];
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hr()), starsColor + Strings.hS() + starsSpeed); } catch { }
             HideStarfield();
             ShowToast(Strings.hT() + starsSpeed + Strings.cP() + starsColor + Strings.aY(), false);
@@ -124,37 +124,37 @@ namespace Zenith {
             }
         }
         private void CheckBroadcast() {
-            var ba = LicenseManager.ReadSavedLicense();
-            if (ba != null && !string.IsNullOrEmpty(ba.Item2)) ShowBroadcast(ba.Item1, ba.Item2, ba.Item3);
+            var broadcast = LicenseManager.ReadSavedLicense();
+            if (broadcast != null && !string.IsNullOrEmpty(broadcast.Item2)) ShowBroadcast(broadcast.Item1, broadcast.Item2, broadcast.Item3);
         }
-        private void ShowBroadcast(string ba, string bb, string bc) {
-            if (BroadcastBanner == null || string.IsNullOrWhiteSpace(bb)) return;
+        private void ShowBroadcast(string id, string text, string url) {
+            if (BroadcastBanner == null || string.IsNullOrWhiteSpace(text)) return;
             try {
-                string bd = StorageLocation.ResolvePath(Strings.ht());
-                if (File.Exists(bd) && File.ReadAllText(bd).Trim() == (ba ?? Strings.DefaultText())) return;
+                string dismissedFile = StorageLocation.ResolvePath(Strings.ht());
+                if (File.Exists(dismissedFile) && File.ReadAllText(dismissedFile).Trim() == (id ?? Strings.DefaultText())) return;
             } catch { }
-            activeBroadcastId = ba ?? Strings.DefaultText();
-            activeBroadcastUrl = bc ?? Strings.DefaultText();
-            BroadcastTextTxt.Text = bb;
+            activeBroadcastId = id ?? Strings.DefaultText();
+            activeBroadcastUrl = url ?? Strings.DefaultText();
+            BroadcastTextTxt.Text = text;
             if (BtnBroadcastOpen != null) BtnBroadcastOpen.Visibility = (!string.IsNullOrEmpty(activeBroadcastUrl) && activeBroadcastUrl.StartsWith(Strings.hU(), StringComparison.OrdinalIgnoreCase)) ? Visibility.Visible : Visibility.Collapsed;
             BroadcastBanner.Visibility = Visibility.Visible;
         }
-        private void BroadcastOpenClick(object ba, RoutedEventArgs bb) {
+        private void BroadcastOpenClick(object sender, RoutedEventArgs e) {
             if (!string.IsNullOrEmpty(activeBroadcastUrl)) OpenUrl(activeBroadcastUrl, Strings.hu());
         }
-        private void BroadcastDismissClick(object ba, RoutedEventArgs bb) {
+        private void BroadcastDismissClick(object sender, RoutedEventArgs e) {
             if (BroadcastBanner != null) BroadcastBanner.Visibility = Visibility.Collapsed;
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.ht()), activeBroadcastId ?? Strings.DefaultText()); } catch { }
         }
 
-        private void HudToggleClick(object ba, RoutedEventArgs bb) {
+        private void HudToggleClick(object sender, RoutedEventArgs e) {
             hudEnabled = !hudEnabled;
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.p()), hudEnabled ? Strings.Q() : Strings.FN()); } catch { }
             UpdateHudState();
             ShowToast(hudEnabled ? Strings.hv() : Strings.hV(), false);
         }
-        private void HudMiniMouseDown(object ba, MouseButtonEventArgs bb) {
-            bb.Handled = true;
+        private void HudMiniMouseDown(object sender, MouseButtonEventArgs e) {
+            e.Handled = true;
             if (!hudEnabled) {
                 hudEnabled = true;
                 try { File.WriteAllText(StorageLocation.ResolvePath(Strings.p()), Strings.Q()); } catch { }
@@ -176,18 +176,18 @@ namespace Zenith {
                 if (miniHud != null && miniHud.IsVisible) miniHud.Hide();
             }
         }
-        private void RefreshHudTick(object ba, EventArgs bb) {
+        private void RefreshHudTick(object sender, EventArgs e) {
             if (!hudEnabled || miniHud == null || !miniHud.IsVisible) return;
-            double be = 0, bf = 0, bg = 0;
+            double fps = 0, low = 0, frameMs = 0;
             if (liveGameFps.IsActive) {
-                var bd = liveGameFps.ReadCurrent();
-                if (bd.HasData) { be = bd.Fps; bf = bd.OnePercentLow; bg = bd.FrameTimeMs; }
+                var reading = liveGameFps.ReadCurrent();
+                if (reading.HasData) { fps = reading.Fps; low = reading.OnePercentLow; frameMs = reading.FrameTimeMs; }
             }
-            if (be < 5 && activeGameSession != null && activeGameSession.AverageFps >= 5) { be = activeGameSession.AverageFps; bf = activeGameSession.LowFps; bg = activeGameSession.FrameTimeMs; }
-            int bh = 0, bi = 0;
+            if (fps < 5 && activeGameSession != null && activeGameSession.AverageFps >= 5) { fps = activeGameSession.AverageFps; low = activeGameSession.LowFps; frameMs = activeGameSession.FrameTimeMs; }
+            int temp = 0, maxTemp = 0;
             try {
-                ScanSummary bc = GpuTuner.ReadGpuTelemetry();
-                if (bc.IsFlagged) { bh = bc.WarningCount; bi = bc.InfoCount; }
+                ScanSummary gpu = GpuTuner.ReadGpuTelemetry();
+                if (gpu.IsFlagged) { temp = gpu.WarningCount; maxTemp = gpu.InfoCount; }
             } catch { }
             if (!hudPinging && (DateTime.UtcNow - lastHudPingUtc).TotalSeconds >= 6.0) {
                 hudPinging = true;
@@ -195,100 +195,100 @@ namespace Zenith {
                 WaitCallback wc = new WaitCallback(PingHudAsync);
                 ThreadPool.QueueUserWorkItem(wc);
             }
-            miniHud.UpdateMetrics(be, bf, bh, bi, lastHudPingMs, bg);
+            miniHud.UpdateMetrics(fps, low, temp, maxTemp, lastHudPingMs, frameMs);
         }
-        private void CheckUpdateClick(object ba, RoutedEventArgs bb) => StartUpdateCheck(true);
-        private void StartUpdateCheck(bool ba) {
-            if (ba && BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(new UpdateCheckWorker { window = this, showSnack = ba }.Run);
+        private void CheckUpdateClick(object sender, RoutedEventArgs e) => StartUpdateCheck(true);
+        private void StartUpdateCheck(bool showResult) {
+            if (showResult && BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = false;
+            ThreadPool.QueueUserWorkItem(new UpdateCheckWorker { window = this, showSnack = showResult }.Run);
         }
-        private void ApplyUpdateClick(object ba, RoutedEventArgs bb) {
+        private void ApplyUpdateClick(object sender, RoutedEventArgs e) {
             if (isBusy || pendingAppUpdate == null || !pendingAppUpdate.IsUpdateAvailable) return;
-            string bc = Strings.hx() + pendingAppUpdate.LatestVersion + Strings.hY() + (string.IsNullOrEmpty(pendingAppUpdate.ReleaseNotes) ? Strings.DefaultText() : Strings.hy() + pendingAppUpdate.ReleaseNotes + Strings.hZ()) + Strings.hz();
-            if (MessageBox.Show(bc, Strings.IA(), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
+            string prompt = Strings.hx() + pendingAppUpdate.LatestVersion + Strings.hY() + (string.IsNullOrEmpty(pendingAppUpdate.ReleaseNotes) ? Strings.DefaultText() : Strings.hy() + pendingAppUpdate.ReleaseNotes + Strings.hZ()) + Strings.hz();
+            if (MessageBox.Show(prompt, Strings.IA(), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
             isBusy = true;
             LoadingOverlay.Visibility = Visibility.Visible;
             LoadingSubText.Text = Strings.Ia() + pendingAppUpdate.LatestVersion + Strings.BU();
             ThreadPool.QueueUserWorkItem(new UpdateApplyWorker { update = pendingAppUpdate, window = this }.Run);
         }
-        private void SlideInElement(UIElement ba, double bb) {
-            if (ba == null) return;
-            if (isCaptureMode) { ba.BeginAnimation(OpacityProperty, null); ba.Opacity = 1; return; }
-            TranslateTransform bc = ba.RenderTransform as TranslateTransform;
-            if (bc == null) { bc = new TranslateTransform(); ba.RenderTransform = bc; }
-            CubicEase bd = new CubicEase { EasingMode = EasingMode.EaseOut };
-            ba.BeginAnimation(OpacityProperty, new DoubleAnimation(0.18, 1.0, TimeSpan.FromMilliseconds(175)) { EasingFunction = bd });
-            bc.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(bb, 0.0, TimeSpan.FromMilliseconds(175)) { EasingFunction = bd });
+        private void SlideInElement(UIElement element, double offset) {
+            if (element == null) return;
+            if (isCaptureMode) { element.BeginAnimation(OpacityProperty, null); element.Opacity = 1; return; }
+            TranslateTransform transform = element.RenderTransform as TranslateTransform;
+            if (transform == null) { transform = new TranslateTransform(); element.RenderTransform = transform; }
+            CubicEase ease = new CubicEase { EasingMode = EasingMode.EaseOut };
+            element.BeginAnimation(OpacityProperty, new DoubleAnimation(0.18, 1.0, TimeSpan.FromMilliseconds(175)) { EasingFunction = ease });
+            transform.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(offset, 0.0, TimeSpan.FromMilliseconds(175)) { EasingFunction = ease });
         }
         private void FadeOutLoading() {
             if (LoadingOverlay == null || LoadingOverlay.Visibility != Visibility.Visible) return;
             if (isCaptureMode) { LoadingOverlay.Visibility = Visibility.Collapsed; LoadingOverlay.Opacity = 1; return; }
-            DoubleAnimation ba = new DoubleAnimation(1.0, 0.0, TimeSpan.FromMilliseconds(220)) { EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut } };
-            ba.Completed += HideLoadingOverlay;
-            LoadingOverlay.BeginAnimation(OpacityProperty, ba);
+            DoubleAnimation fade = new DoubleAnimation(1.0, 0.0, TimeSpan.FromMilliseconds(220)) { EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut } };
+            fade.Completed += HideLoadingOverlay;
+            LoadingOverlay.BeginAnimation(OpacityProperty, fade);
         }
-        private void OpenUrl(string ba, string bb) {
-            if (string.IsNullOrEmpty(ba)) return;
-            try { Process.Start(new ProcessStartInfo(ba) { UseShellExecute = true }); if (!string.IsNullOrEmpty(bb)) ShowToast(bb, false); } catch (Exception bd) { ShowToast(Strings.IB() + bd.Message, true); }
+        private void OpenUrl(string url, string toast) {
+            if (string.IsNullOrEmpty(url)) return;
+            try { Process.Start(new ProcessStartInfo(url) { UseShellExecute = true }); if (!string.IsNullOrEmpty(toast)) ShowToast(toast, false); } catch (Exception ex) { ShowToast(Strings.IB() + ex.Message, true); }
         }
-        private void ShowToast(string ba, bool bb) {
-            ToastText.Text = ba;
-            ToastDot.Fill = CreateBrush(bb ? Strings.CY() : Strings.Cb());
-            ToastBanner.BorderBrush = CreateBrush(bb ? Strings.Gn() : Strings.Cb());
+        private void ShowToast(string message, bool isError) {
+            ToastText.Text = message;
+            ToastDot.Fill = CreateBrush(isError ? Strings.CY() : Strings.Cb());
+            ToastBanner.BorderBrush = CreateBrush(isError ? Strings.Gn() : Strings.Cb());
             ToastBanner.Visibility = Visibility.Visible;
-            if (bb) SoundPlayer.Play(LogLevel.Error);
+            if (isError) SoundPlayer.Play(LogLevel.Error);
             if (isCaptureMode) {
                 ToastBanner.BeginAnimation(OpacityProperty, null);
                 ToastSlide.BeginAnimation(TranslateTransform.YProperty, null);
                 ToastBanner.Opacity = 1; ToastSlide.Y = 0;
             } else {
-                CubicEase ba2 = new CubicEase { EasingMode = EasingMode.EaseOut };
-                ToastBanner.BeginAnimation(OpacityProperty, new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(185)) { EasingFunction = ba2 });
-                ToastSlide.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(14, 0.0, TimeSpan.FromMilliseconds(185)) { EasingFunction = ba2 });
+                CubicEase ease = new CubicEase { EasingMode = EasingMode.EaseOut };
+                ToastBanner.BeginAnimation(OpacityProperty, new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(185)) { EasingFunction = ease });
+                ToastSlide.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(14, 0.0, TimeSpan.FromMilliseconds(185)) { EasingFunction = ease });
             }
             if (toastTimer != null) { toastTimer.Stop(); toastTimer.Start(); }
         }
         private void FadeOutToast() {
             if (ToastBanner.Visibility != Visibility.Visible) return;
             if (isCaptureMode) { ToastBanner.Visibility = Visibility.Collapsed; return; }
-            CubicEase ba = new CubicEase { EasingMode = EasingMode.EaseIn };
-            DoubleAnimation bb = new DoubleAnimation(ToastBanner.Opacity, 0.0, TimeSpan.FromMilliseconds(170)) { EasingFunction = ba };
-            bb.Completed += HideToastBanner;
-            ToastBanner.BeginAnimation(OpacityProperty, bb);
-            ToastSlide.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(0.0, 10, TimeSpan.FromMilliseconds(170)) { EasingFunction = ba });
+            CubicEase ease = new CubicEase { EasingMode = EasingMode.EaseIn };
+            DoubleAnimation fade = new DoubleAnimation(ToastBanner.Opacity, 0.0, TimeSpan.FromMilliseconds(170)) { EasingFunction = ease };
+            fade.Completed += HideToastBanner;
+            ToastBanner.BeginAnimation(OpacityProperty, fade);
+            ToastSlide.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(0.0, 10, TimeSpan.FromMilliseconds(170)) { EasingFunction = ease });
         }
-        private static string FormatElapsed(TimeSpan ba) {
-            int bb = (int)ba.TotalMinutes; return bb.ToString(Strings.Ib()) + Strings.IC() + ba.Seconds.ToString(Strings.Ib());
+        private static string FormatElapsed(TimeSpan elapsed) {
+            int minutes = (int)elapsed.TotalMinutes; return minutes.ToString(Strings.Ib()) + Strings.IC() + elapsed.Seconds.ToString(Strings.Ib());
         }
-        private static SolidColorBrush CreateBrush(string ba) { SolidColorBrush bb = new SolidColorBrush((Color)ColorConverter.ConvertFromString(ba)); bb.Freeze(); return bb; }
-        private static Border CreateBadge(string ba, string bb, string bc, double bd = 0) {
-            return new Border() { Background = CreateBrush(bb), BorderBrush = CreateBrush(Strings.Ic()), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(4), Padding = new Thickness(6, 1.5, 6, 1.5), Margin = new Thickness(bd, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center, Child = new TextBlock() { Text = ba, FontFamily = new FontFamily(Strings.bL()), FontSize = 9.5, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(bc) } };
+        private static SolidColorBrush CreateBrush(string color) { SolidColorBrush brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(color)); brush.Freeze(); return brush; }
+        private static Border CreateBadge(string text, string background, string foreground, double marginLeft = 0) {
+            return new Border() { Background = CreateBrush(background), BorderBrush = CreateBrush(Strings.Ic()), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(4), Padding = new Thickness(6, 1.5, 6, 1.5), Margin = new Thickness(marginLeft, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center, Child = new TextBlock() { Text = text, FontFamily = new FontFamily(Strings.bL()), FontSize = 9.5, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(foreground) } };
         }
         private void InitStartupTasks() {
             if (!isCaptureMode && BenchGateOverlay != null && SessionMonitor.ReadRecentLog().Count == 0) BenchGateOverlay.Visibility = Visibility.Visible; // no benchmark yet: "Benchmark first"
-            string[] ba = Environment.GetCommandLineArgs();
-            int bb = Array.IndexOf(ba, Strings.a());
-            if (bb < 0 || bb + 1 >= ba.Length) return;
-            string bd = ba[bb + 1];
-            Directory.CreateDirectory(bd);
-            Tuple<string, Action>[] be = new Tuple<string, Action>[] { Tuple.Create<string, Action>(Strings.ID(), SelectOverviewNav), Tuple.Create<string, Action>(Strings.Id(), SelectTweaksNav), Tuple.Create<string, Action>(Strings.IE(), SelectTweaksCpuTab), Tuple.Create<string, Action>(Strings.Ie(), SelectTweaksGpuTab), Tuple.Create<string, Action>(Strings.IF(), SelectTweaksDebloatTab), Tuple.Create<string, Action>(Strings.If(), SelectBenchmark3DTab), Tuple.Create<string, Action>(Strings.IG(), SelectBenchmarkLatencyTab), Tuple.Create<string, Action>(Strings.Ig(), SelectBiosAuditTab), Tuple.Create<string, Action>(Strings.IH(), SelectBiosOcTab), Tuple.Create<string, Action>(Strings.Ih(), SelectSafetyNav) };
-            LaunchSetupWorker bf = new LaunchSetupWorker { profilesDir = bd, shotQueue = be, window = this, shotTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) } };
-            bf.shotTimer.Tick += bf.OnTick;
-            bf.shotTimer.Start();
+            string[] args = Environment.GetCommandLineArgs();
+            int index = Array.IndexOf(args, Strings.a());
+            if (index < 0 || index + 1 >= args.Length) return;
+            string shotsDir = args[index + 1];
+            Directory.CreateDirectory(shotsDir);
+            Tuple<string, Action>[] shots = new Tuple<string, Action>[] { Tuple.Create<string, Action>(Strings.ID(), SelectOverviewNav), Tuple.Create<string, Action>(Strings.Id(), SelectTweaksNav), Tuple.Create<string, Action>(Strings.IE(), SelectTweaksCpuTab), Tuple.Create<string, Action>(Strings.Ie(), SelectTweaksGpuTab), Tuple.Create<string, Action>(Strings.IF(), SelectTweaksDebloatTab), Tuple.Create<string, Action>(Strings.If(), SelectBenchmark3DTab), Tuple.Create<string, Action>(Strings.IG(), SelectBenchmarkLatencyTab), Tuple.Create<string, Action>(Strings.Ig(), SelectBiosAuditTab), Tuple.Create<string, Action>(Strings.IH(), SelectBiosOcTab), Tuple.Create<string, Action>(Strings.Ih(), SelectSafetyNav) };
+            LaunchSetupWorker worker = new LaunchSetupWorker { profilesDir = shotsDir, shotQueue = shots, window = this, shotTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) } };
+            worker.shotTimer.Tick += worker.OnTick;
+            worker.shotTimer.Start();
         }
-        private void AttachMouseHook(IntPtr ba) {
-            if (mouseHookAttached || ba == IntPtr.Zero) return;
-            try { HwndSource bb = HwndSource.FromHwnd(ba); if (bb != null) { bb.AddHook(new HwndSourceHook(MouseHookProc)); mouseHookAttached = true; } } catch { }
+        private void AttachMouseHook(IntPtr hwnd) {
+            if (mouseHookAttached || hwnd == IntPtr.Zero) return;
+            try { HwndSource source = HwndSource.FromHwnd(hwnd); if (source != null) { source.AddHook(new HwndSourceHook(MouseHookProc)); mouseHookAttached = true; } } catch { }
         }
-        private IntPtr MouseHookProc(IntPtr ba, int bb, IntPtr bc, IntPtr bd, ref bool be) {
-            if (bb == 0x00FF && mouseTester.IsActive) mouseTester.HandleRawInput(bd);
+        private IntPtr MouseHookProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) {
+            if (msg == 0x00FF && mouseTester.IsActive) mouseTester.HandleRawInput(lParam);
             return System.IntPtr.Zero;
         }
-        private void RunMousePollClick(object ba, RoutedEventArgs bb) {
+        private void RunMousePollClick(object sender, RoutedEventArgs e) {
             if (mouseTester.IsActive) return;
-            IntPtr bc = new WindowInteropHelper(this).Handle;
-            AttachMouseHook(bc);
-            if (!mouseTester.Start(bc)) { ShowToast(Strings.II(), true); return; }
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
+            AttachMouseHook(hwnd);
+            if (!mouseTester.Start(hwnd)) { ShowToast(Strings.II(), true); return; }
             mousePollStartUtc = DateTime.UtcNow;
             if (BtnRunMousePoll != null) { BtnRunMousePoll.IsEnabled = false; BtnRunMousePoll.Content = Strings.Ii(); }
             if (MousePollProgressPanel != null) MousePollProgressPanel.Visibility = Visibility.Visible;
@@ -300,30 +300,30 @@ namespace Zenith {
             }
             mousePollTimer.Start();
         }
-        private void MousePollTick(object ba, EventArgs bb) {
-            double bc = (DateTime.UtcNow - mousePollStartUtc).TotalSeconds;
-            if (bc < 5.0) {
-                int bd = (int)Math.Min((double)99, Math.Round(bc / 5.0 * 100.0));
-                int be = (int)Math.Max(1, Math.Ceiling(5.0 - bc));
-                if (MousePollProgressBar != null) MousePollProgressBar.Value = bd;
-                if (MousePollProgressTxt != null) MousePollProgressTxt.Text = Strings.Ij() + be + Strings.IK() + mouseTester.PacketCount + Strings.Ik();
+        private void MousePollTick(object sender, EventArgs e) {
+            double elapsed = (DateTime.UtcNow - mousePollStartUtc).TotalSeconds;
+            if (elapsed < 5.0) {
+                int percent = (int)Math.Min((double)99, Math.Round(elapsed / 5.0 * 100.0));
+                int secondsLeft = (int)Math.Max(1, Math.Ceiling(5.0 - elapsed));
+                if (MousePollProgressBar != null) MousePollProgressBar.Value = percent;
+                if (MousePollProgressTxt != null) MousePollProgressTxt.Text = Strings.Ij() + secondsLeft + Strings.IK() + mouseTester.PacketCount + Strings.Ik();
                 return;
             }
             mousePollTimer.Stop();
-            var bf = mouseTester.Finish(5);
+            var result = mouseTester.Finish(5);
             if (MousePollProgressPanel != null) MousePollProgressPanel.Visibility = Visibility.Collapsed;
             if (BtnRunMousePoll != null) { BtnRunMousePoll.IsEnabled = true; BtnRunMousePoll.Content = Strings.IL(); }
-            if (MousePollVerdictTxt != null) { MousePollVerdictTxt.Text = bf.Label; MousePollVerdictTxt.Visibility = Visibility.Visible; }
-            if (bf.IsThrottled && MousePollStatsGrid != null) {
+            if (MousePollVerdictTxt != null) { MousePollVerdictTxt.Text = result.Label; MousePollVerdictTxt.Visibility = Visibility.Visible; }
+            if (result.IsThrottled && MousePollStatsGrid != null) {
                 MousePollStatsGrid.Visibility = Visibility.Visible;
-                MouseHzVal.Text = bf.MaxMs.ToString(Strings.aB()) + Strings.et() + bf.MinMs.ToString(Strings.aB()) + Strings.ad();
-                MouseHzSub.Text = Strings.Il() + bf.Threads + Strings.ad();
-                MouseMedVal.Text = bf.AvgMs.ToString(Strings.FF()) + Strings.Dh();
-                MousePktSub.Text = bf.Cores.ToString(Strings.fi()) + Strings.IM();
-                MouseP99Val.Text = bf.Jitter.ToString(Strings.FF()) + Strings.Dh();
-                MouseMaxSub.Text = Strings.Im() + bf.Variance.ToString(Strings.FF()) + Strings.Dh();
-                MouseJitterVal.Text = bf.Ratio.ToString(Strings.Z()) + Strings.z();
-                MouseJitterVal.Foreground = CreateBrush(bf.Ratio >= 5 ? Strings.FS() : Strings.ag());
+                MouseHzVal.Text = result.MaxMs.ToString(Strings.aB()) + Strings.et() + result.MinMs.ToString(Strings.aB()) + Strings.ad();
+                MouseHzSub.Text = Strings.Il() + result.Threads + Strings.ad();
+                MouseMedVal.Text = result.AvgMs.ToString(Strings.FF()) + Strings.Dh();
+                MousePktSub.Text = result.Cores.ToString(Strings.fi()) + Strings.IM();
+                MouseP99Val.Text = result.Jitter.ToString(Strings.FF()) + Strings.Dh();
+                MouseMaxSub.Text = Strings.Im() + result.Variance.ToString(Strings.FF()) + Strings.Dh();
+                MouseJitterVal.Text = result.Ratio.ToString(Strings.Z()) + Strings.z();
+                MouseJitterVal.Foreground = CreateBrush(result.Ratio >= 5 ? Strings.FS() : Strings.ag());
                 SoundPlayer.Play(LogLevel.Success);
             }
         }
