@@ -981,7 +981,7 @@ namespace Zenith
             if (SecHwProfileTxt != null && systemInfo != null) SecHwProfileTxt.Text = systemInfo.HardwareProfileTag;
             if (BtnApplySection != null) BtnApplySection.IsEnabled = !isBusy && pending > 0;
             // The network test's card heads the Network tweaks, the pro game configs card the GPU tweaks.
-            if (activeCategory == Resources2.Strings.NetworkCategory()) TweaksListPanel.Children.Add(BuildResultCard());
+            if (activeCategory == Resources2.Strings.NetworkCategory()) TweaksListPanel.Children.Add(BuildNetTestCard());
             if (activeCategory == Resources2.Strings.bD() && proGameConfigs != null) TweaksListPanel.Children.Add(BuildProConfigCard());
             for (int i = 0; i < shown.Count; i++)
                 TweaksListPanel.Children.Add(BuildSettingRow(shown[i], i == shown.Count - 1 && optional.Count == 0));

@@ -423,16 +423,16 @@ namespace Zenith
             BtnSoundToggle.Click += SoundToggleClick;
             SoundOnIcon = new Path { Data = Geometry.Parse("M0,5 H3 L7,1 V13 L3,9 H0 Z M9,4 Q11,7 9,10 M11,2 Q14,7 11,12"), Stroke = Brushes.WhiteSmoke, StrokeThickness = 1.4 };
             SoundOffIcon = new Path { Data = Geometry.Parse("M0,5 H3 L7,1 V13 L3,9 H0 Z M9,5 L13,9 M13,5 L9,9"), Stroke = Brushes.WhiteSmoke, StrokeThickness = 1.4 };
-            Button primaryActionButton = new Button { Content = "Reload" };
-            primaryActionButton.Click += PrimaryActionClick;
-            Button secondaryActionButton = new Button { Content = "Hide to tray" };
-            secondaryActionButton.Click += SecondaryActionClick;
+            Button reloadButton = new Button { Content = "Reload" };
+            reloadButton.Click += ReloadClick;
+            Button hideToTrayButton = new Button { Content = "Hide to tray" };
+            hideToTrayButton.Click += HideToTrayClick;
             Button minimizeButton = new Button { Content = "Minimise" };
             minimizeButton.Click += MinimizeWindowClick;
             Button maximizeButton = new Button { Content = "Maximise" };
             maximizeButton.Click += ToggleMaximizeClick;
-            Button runPrimaryActionButton = new Button { Content = "Exit" };
-            runPrimaryActionButton.Click += RunPrimaryActionClick;
+            Button exitButton = new Button { Content = "Exit" };
+            exitButton.Click += ExitClick;
             BroadcastBanner = new Border();
             BroadcastTextTxt = new TextBlock();
             BtnBroadcastOpen = new Button { Content = "Open" };
@@ -741,7 +741,7 @@ namespace Zenith
             ProofAfterSub = new TextBlock();
             ProofDeltaSummaryTxt = new TextBlock();
             BtnClearProof = new Button { Content = "Clear proof" };
-            BtnClearProof.Click += OnResetClick;
+            BtnClearProof.Click += OnClearProofClick;
             BtnExportProofPng = new Button { Content = "Copy proof image" };
             BtnExportProofPng.Click += OnCopyImageClick;
             Bench3DContainer = new Grid();
@@ -793,7 +793,7 @@ namespace Zenith
             BtnStopBench = new Button { Content = "Stop" };
             BtnStopBench.Click += OnStopBenchClick;
             Button finishBenchButton = new Button { Content = "Finish now" };
-            finishBenchButton.Click += OnPauseBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report
+            finishBenchButton.Click += OnFinishBenchClick; // SessionMonitor.Interrupt ends the run early and keeps its report
             BenchProgressBar = new ProgressBar();
             LiveFpsVal = new TextBlock();
             LiveFrameMsSub = new TextBlock();
@@ -958,7 +958,7 @@ namespace Zenith
                 Place(NavBios, Across("BIOS & hardware", Place(BadgeBios, BadgeBiosTxt))), NavSafety,
                 Place(SideRestartCard, Across(SideRestartDot, "Restart needed"), "Some changes take effect after a restart.", sideRestoreDefaultsButton));
             WrapPanel top = Across(TopPageTitle, Place(TopSpecPill, TopSpecText), BtnUpdateReady, BtnUndoUnified, VersionTxt, Place(BtnHudToggle, HudToggleTxt), starsButton, starColorButton, Place(BtnSoundToggle, Place(new Grid(), SoundOnIcon, SoundOffIcon)),
-                primaryActionButton, secondaryActionButton, minimizeButton, maximizeButton, runPrimaryActionButton);
+                reloadButton, hideToTrayButton, minimizeButton, maximizeButton, exitButton);
             Place(BroadcastBanner, BroadcastTextTxt, Across(BtnBroadcastOpen, broadcastDismissButton));
             Place(PageOverview, Across(Place(new Grid { Width = 124, Height = 124 }, ScoreRingPath, ScoreNumText), Place(new StackPanel { Width = 560 }, ScoreStatusLabel, HomeHeadlineTxt, HomeSubTxt, TelPlanSub)),
                 Place(RebootBanner, "Restart Windows to finish applying the last changes."), Across(BtnOptimizeAll, BtnHomeOpenTweaks), Place(HomeProgressPanel, HomeProgressTxt, HomeProgressBar),

@@ -65,7 +65,7 @@ namespace Zenith
             this.StateChanged += UpdateRootBorderPadding;
             this.Closing += HandleWindowClosing;
             this.Loaded += HandleWindowLoaded;
-            this.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler(HandleSettingClick), true);
+            this.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler(PlayClickSound), true);
 
             Logger.Added += PostStatusText;
             bench.TargetGameFound += PostLogLine;
@@ -124,7 +124,7 @@ namespace Zenith
             }
             catch { }
 
-            HideStarfield();
+            ApplyStarfieldSetting();
             UpdateHudState();
 
             if (!isCaptureMode) { StartUpdateCheck(false); CheckBroadcast(); }
@@ -313,11 +313,11 @@ namespace Zenith
             }
             if (liveGameFps.IsActive)
             {
-                QueueRefreshWork();
+                QueueStopLiveGameFps();
             }
         }
 
-        private void QueueRefreshWork()
+        private void QueueStopLiveGameFps()
         {
             ThreadPool.QueueUserWorkItem(StopLiveGameFps);
         }

@@ -59,12 +59,12 @@ namespace Zenith {
         private void BenchGateOverlayHide(object sender, RoutedEventArgs e) {
             if (BenchGateOverlay != null) BenchGateOverlay.Visibility = Visibility.Collapsed;
         }
-        private void PrimaryActionClick(object sender, RoutedEventArgs e) => BeginBackgroundLoad();
-        private void SecondaryActionClick(object sender, RoutedEventArgs e) => ShowTrayBalloon();
+        private void ReloadClick(object sender, RoutedEventArgs e) => BeginBackgroundLoad();
+        private void HideToTrayClick(object sender, RoutedEventArgs e) => ShowTrayBalloon();
         private void MinimizeWindowClick(object sender, RoutedEventArgs e) => WindowState = WindowState.Minimized;
         private void ToggleMaximizeClick(object sender, RoutedEventArgs e) => WindowState = (WindowState == WindowState.Maximized) ? WindowState.Normal : WindowState.Maximized;
-        private void RunPrimaryActionClick(object sender, RoutedEventArgs e) => ShutdownApplication();
-        private void HandleSettingClick(object sender, RoutedEventArgs e) {
+        private void ExitClick(object sender, RoutedEventArgs e) => ShutdownApplication();
+        private void PlayClickSound(object sender, RoutedEventArgs e) {
             if (isCaptureMode) return;
             try {
                 var control = e.OriginalSource as System.Windows.DependencyObject;
@@ -98,7 +98,7 @@ namespace Zenith {
         private void StarsToggleClick(object sender, RoutedEventArgs e) {
             starsEnabled = !starsEnabled;
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hQ()), starsEnabled ? Strings.Q() : Strings.FN()); } catch { }
-            HideStarfield();
+            ApplyStarfieldSetting();
             ShowToast(starsEnabled ? Strings.hR() : Strings.hq(), false);
         }
         private void StarColorClick(object sender, RoutedEventArgs e) {
@@ -106,7 +106,7 @@ namespace Zenith {
             starsColor = StarColors[(index + 1) % StarColors.Length];
             if (!starsEnabled) { starsEnabled = true; try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hQ()), Strings.Q()); } catch { } }
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hr()), starsColor + Strings.hS() + starsSpeed); } catch { }
-            HideStarfield();
+            ApplyStarfieldSetting();
             ShowToast(Strings.hs() + starsColor + Strings.cP() + starsSpeed + Strings.aY(), false);
         }
         private void StarSpeedMouseDown(object sender, MouseButtonEventArgs e) {
@@ -114,10 +114,10 @@ namespace Zenith {
             int index = Array.FindIndex(StarSpeeds, new Predicate<string>(IsStarSpeedMatch));
             starsSpeed = StarSpeeds[(index + 1) % StarSpeeds.Length];
             try { File.WriteAllText(StorageLocation.ResolvePath(Strings.hr()), starsColor + Strings.hS() + starsSpeed); } catch { }
-            HideStarfield();
+            ApplyStarfieldSetting();
             ShowToast(Strings.hT() + starsSpeed + Strings.cP() + starsColor + Strings.aY(), false);
         }
-        private void HideStarfield() {
+        private void ApplyStarfieldSetting() {
             if (ZenithStarfield != null) {
                 ZenithStarfield.Visibility = starsEnabled ? Visibility.Visible : Visibility.Collapsed;
                 ZenithStarfield.SetPaused(!starsEnabled);

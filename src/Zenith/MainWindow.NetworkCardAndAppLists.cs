@@ -25,7 +25,7 @@ namespace Zenith
         private const string CrimsonL = "#40FF3B2F", Navy = "#C8D4FF", NavyL = "#8FA8E8", NetPurpleBg = "#241B3D", NetPurpleFg = "#C9B6FF", NetAmberFg = "#FFB347";
 
         // ── Cards / controles comuns ──────────────────────────────────────────
-        private Border BuildResultCard()
+        private Border BuildNetTestCard()
         {
             var card = new Border
             {

@@ -18,7 +18,7 @@ namespace Zenith
             {
                 return;
             }
-            this.QueueRefreshWork();
+            this.QueueStopLiveGameFps();
             if (BtnCapBefore != null)
             {
                 BtnCapBefore.IsEnabled = false;
@@ -65,7 +65,7 @@ namespace Zenith
         }
 
         
-        private void OnResetClick(object sender, System.Windows.RoutedEventArgs e)
+        private void OnClearProofClick(object sender, System.Windows.RoutedEventArgs e)
         {
             global::Benchmarking.BenchmarkRunner.DeleteProof();
             this.RenderProofPanels();

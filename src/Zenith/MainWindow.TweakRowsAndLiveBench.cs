@@ -88,7 +88,7 @@ namespace Zenith
             if (selectedBenchGame == null) { StartBenchRun(s, e); return; }
             RadarTitleTxt.Text = "Monitoring: " + selectedBenchGame.DisplayName + " session";
             RadarSubTxt.Text = "Scanning process list for " + selectedBenchGame.DisplayName + ". Time-box countdown will start at " + Math.Round(d.TotalMinutes, 1) + " minutes once it launches.";
-            ShowBenchView(Strings.eO()); BadgeBench.Visibility = Visibility.Visible; BadgeBenchTxt.Text = "WAITING …"; ShowToast(Strings.eS(), false); QueueRefreshWork();
+            ShowBenchView(Strings.eO()); BadgeBench.Visibility = Visibility.Visible; BadgeBenchTxt.Text = "WAITING …"; ShowToast(Strings.eS(), false); QueueStopLiveGameFps();
             bench.Start(d, games, selectedBenchGame, true);
         }
 
@@ -97,12 +97,12 @@ namespace Zenith
             if (bench.IsRunning) bench.Stop();
             var d = GetBenchDuration();
             BenchGameTitle.Text = "Performance Monitoring: " + (selectedBenchGame != null ? selectedBenchGame.DisplayName : "Unknown Workload");
-            BadgeBench.Visibility = Visibility.Visible; BadgeBenchTxt.Text = "● RUNNING"; ShowBenchView(Strings.eo()); ShowToast(Strings.eS(), false); QueueRefreshWork();
+            BadgeBench.Visibility = Visibility.Visible; BadgeBenchTxt.Text = "● RUNNING"; ShowBenchView(Strings.eo()); ShowToast(Strings.eS(), false); QueueStopLiveGameFps();
             bench.Start(d, games, selectedBenchGame, false);
         }
 
         void OnStopBenchClick(object s, RoutedEventArgs e) { bench.Stop(); BadgeBench.Visibility = Visibility.Collapsed; ShowBenchView(Strings.en()); }
-        void OnPauseBenchClick(object s, RoutedEventArgs e) { if (!bench.IsRunning) return; bench.Interrupt(); }
+        void OnFinishBenchClick(object s, RoutedEventArgs e) { if (!bench.IsRunning) return; bench.Interrupt(); }
         void OnResetBenchClick(object s, RoutedEventArgs e) { ShowBenchView(Strings.en()); RefreshBenchHistory(); }
         void UpdateBenchLiveView(PerformanceMetrics s)
         {

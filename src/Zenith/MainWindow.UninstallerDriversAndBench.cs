@@ -237,7 +237,7 @@ namespace Zenith
             BadgeBenchTxt.Text = mins + " minute";
             BtnStart3DBench.IsEnabled = false;
             ShowToast(L.Get("bench_starting3d", mins), false);
-            QueueRefreshWork();
+            QueueStopLiveGameFps();
             BenchRunContext context = new BenchRunContext { Count = mins, Owner = this };
             Benchmark.StartBenchmarkThread(secs, ultra, systemInfo, boost, context.CompleteBenchmark);
         }
