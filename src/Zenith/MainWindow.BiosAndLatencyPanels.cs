@@ -310,10 +310,10 @@ namespace Zenith
         private void SwitchBenchView(object s, RoutedEventArgs e)
         {
             if (Bench3DContainer == null || BenchLatencyProofView == null) return;
-            bool showModal = BenchTab3D != null && BenchTab3D.IsChecked == true;
-            Bench3DContainer.Visibility = showModal ? Visibility.Visible : Visibility.Collapsed;
-            BenchLatencyProofView.Visibility = showModal ? Visibility.Collapsed : Visibility.Visible;
-            if (!showModal)
+            bool show3D = BenchTab3D != null && BenchTab3D.IsChecked == true;
+            Bench3DContainer.Visibility = show3D ? Visibility.Visible : Visibility.Collapsed;
+            BenchLatencyProofView.Visibility = show3D ? Visibility.Collapsed : Visibility.Visible;
+            if (!show3D)
             {
                 RenderDpcPanel();
                 RenderProofPanels();

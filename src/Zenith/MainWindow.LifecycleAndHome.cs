@@ -75,9 +75,9 @@ namespace Zenith
 
         private void HandleSourceInitialized(object sender, EventArgs e)
         {
-            var h = new System.Windows.Interop.WindowInteropHelper(this).Handle;
-            NativeSystemInfo.ApplyWindowAttributes(h);
-            AttachMouseHook(h);
+            var hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+            NativeSystemInfo.ApplyWindowAttributes(hwnd);
+            AttachMouseHook(hwnd);
         }
 
         private void UpdateRootBorderPadding(object sender, EventArgs e)
@@ -110,13 +110,13 @@ namespace Zenith
                 string hudFlag = StorageLocation.ResolvePath("hud.on");
                 if (File.Exists(hudFlag) && !isCaptureMode) hudEnabled = File.ReadAllText(hudFlag).Trim() == "1";
 
-                AppSettings rtb = SettingsStore.Load();
-                boost.LimitBackgroundHogs = rtb.ShowNotifications;
-                boost.PinGameCores = rtb.AllowPrerelease;
-                boost.GameLaunchCleaner = rtb.Verbose;
-                applyVrrCapInConfigs = rtb.ApplyVrrCapInConfigs;
-                boost.AutoBoostOnGame = boost.LockTimer = boost.AutoPurgeStandby = boost.BoostGamePriority = !string.Equals(rtb.Language, Strings.iz(), StringComparison.OrdinalIgnoreCase); // Quiet stays in force, as Gaming does
-                if (!isCaptureMode && rtb.RunAtStartup)
+                AppSettings settings = SettingsStore.Load();
+                boost.LimitBackgroundHogs = settings.ShowNotifications;
+                boost.PinGameCores = settings.AllowPrerelease;
+                boost.GameLaunchCleaner = settings.Verbose;
+                applyVrrCapInConfigs = settings.ApplyVrrCapInConfigs;
+                boost.AutoBoostOnGame = boost.LockTimer = boost.AutoPurgeStandby = boost.BoostGamePriority = !string.Equals(settings.Language, Strings.iz(), StringComparison.OrdinalIgnoreCase); // Quiet stays in force, as Gaming does
+                if (!isCaptureMode && settings.RunAtStartup)
                 {
                     boost.ManualBoost = true;
                     boost.SetTimerLock(boost.LockTimer);

@@ -238,8 +238,8 @@ namespace Zenith
         private void ConfirmAndRunNetTest()
         {
             if (netTestRunning || isBusy) { return; }
-            var q = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
-            if (q != MessageBoxResult.Yes) { return; }
+            var answer = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
+            if (answer != MessageBoxResult.Yes) { return; }
             netTestRunning = true;
             netTestStatus = AppTr.NetTestProbingTargets;
             RebuildTweaksList();
@@ -254,9 +254,9 @@ namespace Zenith
             var applier = new TweakApplier { Owner = this, TweakNames = names };
             var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && applier.IsNamedTweakEnabled(t)).ToList();
             if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
-            var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
+            var answer = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
                 AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
-            if (q != MessageBoxResult.Yes) { return; }
+            if (answer != MessageBoxResult.Yes) { return; }
             isBusy = true;
             LoadingOverlay.Visibility = System.Windows.Visibility.Visible;
             LoadingSubText.Text = AppTr.NetApplyingBatch.Replace("{n}", validTweaks.Count.ToString());
@@ -376,9 +376,9 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
-                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeFg, bloatBadgeBg, 0));
+                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeBg, bloatBadgeFg, 0));
                 left.Children.Add(new TextBlock
                 {
                     Text = item.LabelPrimary,
@@ -485,9 +485,9 @@ namespace Zenith
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 var left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
                 var top = new WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-                var badgeFg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
-                var badgeBg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
-                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeFg, badgeBg, 0));
+                var badgeBg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
+                var badgeFg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
+                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeBg, badgeFg, 0));
                 top.Children.Add(new TextBlock
                 {
                     Text = item.FirstAltLabel,

@@ -141,15 +141,15 @@ namespace Zenith
                 return;
             }
             global::Acceleration.AppSettings settings = global::Acceleration.SettingsStore.Load();
-            bool flag = string.Equals(settings.Language, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
-            ProfileModeBadgeTxt.Text = (flag ? Resources2.Strings.Ja() : Resources2.Strings.JA());
+            bool quiet = string.Equals(settings.Language, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
+            ProfileModeBadgeTxt.Text = (quiet ? Resources2.Strings.Ja() : Resources2.Strings.JA());
             if (BtnModeGaming != null)
             {
-                BtnModeGaming.Style = (System.Windows.Style)this.FindResource(flag ? Resources2.Strings.az() : Resources2.Strings.aZ());
+                BtnModeGaming.Style = (System.Windows.Style)this.FindResource(quiet ? Resources2.Strings.az() : Resources2.Strings.aZ());
             }
             if (BtnModeQuiet != null)
             {
-                BtnModeQuiet.Style = (System.Windows.Style)this.FindResource(flag ? Resources2.Strings.aZ() : Resources2.Strings.az());
+                BtnModeQuiet.Style = (System.Windows.Style)this.FindResource(quiet ? Resources2.Strings.aZ() : Resources2.Strings.az());
             }
         }
 

@@ -28,8 +28,8 @@ namespace Zenith
             }
             if (v1 == null || v1.Count < 2)
             {
-                TextBlock nn = new TextBlock { Text = Resources2.Strings.FO(), FontSize = 11, Foreground = CreateBrush(Resources2.Strings.eu()) };
-                Canvas.SetLeft(nn, PL + 16); Canvas.SetTop(nn, PT + h * 0.42); c.Children.Add(nn);
+                TextBlock noDataText = new TextBlock { Text = Resources2.Strings.FO(), FontSize = 11, Foreground = CreateBrush(Resources2.Strings.eu()) };
+                Canvas.SetLeft(noDataText, PL + 16); Canvas.SetTop(noDataText, PT + h * 0.42); c.Children.Add(noDataText);
                 return;
             }
             PointCollection pts = new PointCollection();

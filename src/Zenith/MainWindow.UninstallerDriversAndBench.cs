@@ -249,12 +249,12 @@ namespace Zenith
             if (scan == null)
             {
                 UpdateActionStrip.Visibility = Visibility.Collapsed; UpdateSummaryPill.Text = Resources2.Strings.DefaultText();
-                Border ph = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(22, 18, 22, 18) };
-                StackPanel phS = new StackPanel();
-                phS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_title"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
-                phS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_body"), FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), LineHeight = 22, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0) });
-                ph.Child = phS;
-                UpdatesListPanel.Children.Add(ph);
+                Border placeholder = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(22, 18, 22, 18) };
+                StackPanel placeholderStack = new StackPanel();
+                placeholderStack.Children.Add(new TextBlock { Text = L.Get("updater_nothing_title"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
+                placeholderStack.Children.Add(new TextBlock { Text = L.Get("updater_nothing_body"), FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), LineHeight = 22, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0) });
+                placeholder.Child = placeholderStack;
+                UpdatesListPanel.Children.Add(placeholder);
                 return;
             }
 
@@ -272,10 +272,10 @@ namespace Zenith
             if (scan.Entries.Count == 0)
             {
                 Border emptyCard = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = CreateBrush(L.Get("clr_error_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(20, 16, 20, 16) };
-                StackPanel eS = new StackPanel();
-                eS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_short"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
-                eS.Children.Add(new TextBlock { Text = string.IsNullOrEmpty(scan.Message) ? L.Get("updater_nothing_error_fallback") : scan.Message, FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 5, 0, 0) });
-                emptyCard.Child = eS;
+                StackPanel emptyStack = new StackPanel();
+                emptyStack.Children.Add(new TextBlock { Text = L.Get("updater_nothing_short"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
+                emptyStack.Children.Add(new TextBlock { Text = string.IsNullOrEmpty(scan.Message) ? L.Get("updater_nothing_error_fallback") : scan.Message, FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 5, 0, 0) });
+                emptyCard.Child = emptyStack;
                 UpdatesListPanel.Children.Add(emptyCard);
                 return;
             }
@@ -287,15 +287,15 @@ namespace Zenith
                 bool isCurrent = e.Category == L.Get("update_tag_update");
                 bool isClickable = e.Payload != null || !string.IsNullOrEmpty(e.Command);
                 Border row = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = isError ? CreateBrush(L.Get("clr_error_border")) : CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(16, 12, 16, 12), Margin = new Thickness(0, 0, 0, 8) };
-                Grid g = new Grid();
-                g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-                g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                Grid grid = new Grid();
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
-                StackPanel ts = new StackPanel { Orientation = Orientation.Horizontal };
+                StackPanel titleRow = new StackPanel { Orientation = Orientation.Horizontal };
                 bool tagNeg = e.Name == L.Get("update_tag_chocolatey") || e.Name == L.Get("update_tag_update") || e.Name == L.Get("update_tag_wsa");
-                ts.Children.Add(CreateBadge(e.Name, tagNeg ? L.Get("clr_text") : L.Get("clr_tag_text"), tagNeg ? L.Get("clr_strong_bg") : L.Get("clr_tag_bg"), 0));
-                ts.Children.Add(new TextBlock { Text = e.Path, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
-                left.Children.Add(ts);
+                titleRow.Children.Add(CreateBadge(e.Name, tagNeg ? L.Get("clr_text") : L.Get("clr_tag_text"), tagNeg ? L.Get("clr_strong_bg") : L.Get("clr_tag_bg"), 0));
+                titleRow.Children.Add(new TextBlock { Text = e.Path, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+                left.Children.Add(titleRow);
                 left.Children.Add(new TextBlock { Text = e.Hint, FontSize = 11.5, Foreground = CreateBrush(L.Get("clr_text_sub")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
                 StackPanel right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
                 string fgC = isError ? L.Get("clr_text") : isCurrent ? L.Get("clr_current_text") : L.Get("clr_status_text");
@@ -310,8 +310,8 @@ namespace Zenith
                     right.Children.Add(toggle.Toggle);
                 }
                 Grid.SetColumn(right, 1);
-                g.Children.Add(left); g.Children.Add(right);
-                row.Child = g; UpdatesListPanel.Children.Add(row);
+                grid.Children.Add(left); grid.Children.Add(right);
+                row.Child = grid; UpdatesListPanel.Children.Add(row);
             }
         }
 
