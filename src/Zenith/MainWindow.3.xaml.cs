@@ -820,7 +820,7 @@ namespace Zenith
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
             completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(OnStatusUpdated));
-            completion.Gpu = SystemProfile.Collect();
+            completion.SystemInfo = SystemProfile.Collect();
             SystemTweaks.ResetCachedState();
 
             try
@@ -880,9 +880,9 @@ namespace Zenith
             UpdateInstallWithoutScan completion = new UpdateInstallWithoutScan();
             completion.Owner = this;
             completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
-            completion.Gpu = SystemProfile.Collect();
+            completion.SystemInfo = SystemProfile.Collect();
 
-            if (completion.Result.Minimum > 0 && completion.Gpu.MainGpu != null)
+            if (completion.Result.Minimum > 0 && completion.SystemInfo.MainGpu != null)
             {
                 try
                 {
@@ -898,8 +898,8 @@ namespace Zenith
                         activeTweakFilter = new Func<ComponentStatus, bool>(IsActiveAltTweak);
                     }
                     bool hasIntel = list2.Any(activeTweakFilter);
-                    if (hasAmd) SystemTweaks.ApplyGpuDriverTweaks(completion.Gpu);
-                    if (hasIntel && completion.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
+                    if (hasAmd) SystemTweaks.ApplyGpuDriverTweaks(completion.SystemInfo);
+                    if (hasIntel && completion.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
                 }
                 catch { }
             }

@@ -190,7 +190,7 @@ namespace Zenith
 
         private void ScanGamesAsync(object state)
         {
-            OptionsContext context = new OptionsContext();
+            BiosFixCompletion context = new BiosFixCompletion();
             context.Window = this;
             context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
             context.Profile = SystemProfile.Collect();
@@ -408,7 +408,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.summary = BenchmarkStore.GetSummary();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)
@@ -431,7 +431,7 @@ namespace Zenith
                 {
                     tweak.Refresh();
                 }
-                result.updRes = BenchmarkStore.GetSummary();
+                result.summary = BenchmarkStore.GetSummary();
                 this.Dispatcher.BeginInvoke(new Action(result.Apply));
             }
             catch (Exception ex)

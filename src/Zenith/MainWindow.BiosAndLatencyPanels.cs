@@ -44,7 +44,7 @@ namespace Zenith
 
                 foreach (var pendingKey in keySet)
                 {
-                    var tweak = tweaks.FirstOrDefault(new TweakNameFilter { safePath = pendingKey }.Matches);
+                    var tweak = tweaks.FirstOrDefault(new TweakNameFilter { tweakName = pendingKey }.Matches);
                     if (tweak == null || !tweak.IsDetected) continue;
 
                     if (tweak.IsReady) verified.Add(tweak.Description);

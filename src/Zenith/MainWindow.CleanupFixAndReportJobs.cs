@@ -54,7 +54,7 @@ namespace Zenith
 
         private sealed class StartupEntryContext
         {
-            public StartupEntry Option;
+            public StartupEntry Entry;
             public CheckBox Toggle;
             public MainWindow Window;
 
@@ -63,12 +63,12 @@ namespace Zenith
                 bool enable = Toggle.IsChecked == true;
                 if (!enable && !Window.RequireProLicense(Strings.BeC()))
                 {
-                    Toggle.IsChecked = Option.IsEnabled;
+                    Toggle.IsChecked = Entry.IsEnabled;
                     return;
                 }
-                if (!enable && Option.IsHighRisk)
+                if (!enable && Entry.IsHighRisk)
                 {
-                    MessageBoxResult res = MessageBox.Show(Option.Name + Strings.Bec(), Strings.BeD(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+                    MessageBoxResult res = MessageBox.Show(Entry.Name + Strings.Bec(), Strings.BeD(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                     if (res != MessageBoxResult.Yes)
                     {
                         Toggle.IsChecked = true;
@@ -76,15 +76,15 @@ namespace Zenith
                     }
                 }
                 string error;
-                bool ok = StartupScanner.SetEntryEnabled(Option, enable, out error);
+                bool ok = StartupScanner.SetEntryEnabled(Entry, enable, out error);
                 Window.RefreshCleanTargets();
                 Window.RefreshLicenseUi();
                 if (ok)
                 {
-                    Window.ShowToast((enable ? Strings.uf() : Strings.ZK()) + Strings.aAf() + Option.Name, false);
+                    Window.ShowToast((enable ? Strings.uf() : Strings.ZK()) + Strings.aAf() + Entry.Name, false);
                     return;
                 }
-                Window.ShowToast(error ?? Strings.Bed() + Option.Name, true);
+                Window.ShowToast(error ?? Strings.Bed() + Entry.Name, true);
             }
         }
 
@@ -844,7 +844,7 @@ namespace Zenith
             }
         }
 
-        private sealed partial class OptionsContext
+        private sealed partial class BiosFixCompletion
         {
             public BiosFixResult Options;
             public SystemProfile Profile;

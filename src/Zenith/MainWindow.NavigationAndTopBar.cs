@@ -200,7 +200,7 @@ namespace Zenith {
         private void CheckUpdateClick(object sender, RoutedEventArgs e) => StartUpdateCheck(true);
         private void StartUpdateCheck(bool showResult) {
             if (showResult && BtnCheckAppUpdate != null) BtnCheckAppUpdate.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(new UpdateCheckWorker { window = this, showSnack = showResult }.Run);
+            ThreadPool.QueueUserWorkItem(new UpdateCheckWorker { window = this, showResult = showResult }.Run);
         }
         private void ApplyUpdateClick(object sender, RoutedEventArgs e) {
             if (isBusy || pendingAppUpdate == null || !pendingAppUpdate.IsUpdateAvailable) return;
@@ -272,7 +272,7 @@ namespace Zenith {
             string shotsDir = args[index + 1];
             Directory.CreateDirectory(shotsDir);
             Tuple<string, Action>[] shots = new Tuple<string, Action>[] { Tuple.Create<string, Action>(Strings.ID(), SelectOverviewNav), Tuple.Create<string, Action>(Strings.Id(), SelectTweaksNav), Tuple.Create<string, Action>(Strings.IE(), SelectTweaksCpuTab), Tuple.Create<string, Action>(Strings.Ie(), SelectTweaksGpuTab), Tuple.Create<string, Action>(Strings.IF(), SelectTweaksDebloatTab), Tuple.Create<string, Action>(Strings.If(), SelectBenchmark3DTab), Tuple.Create<string, Action>(Strings.IG(), SelectBenchmarkLatencyTab), Tuple.Create<string, Action>(Strings.Ig(), SelectBiosAuditTab), Tuple.Create<string, Action>(Strings.IH(), SelectBiosOcTab), Tuple.Create<string, Action>(Strings.Ih(), SelectSafetyNav) };
-            LaunchSetupWorker worker = new LaunchSetupWorker { profilesDir = shotsDir, shotQueue = shots, window = this, shotTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) } };
+            LaunchSetupWorker worker = new LaunchSetupWorker { shotsDir = shotsDir, shotQueue = shots, window = this, shotTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(320) } };
             worker.shotTimer.Tick += worker.OnTick;
             worker.shotTimer.Start();
         }

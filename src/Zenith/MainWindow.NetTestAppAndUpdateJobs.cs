@@ -155,12 +155,12 @@ namespace Zenith
 
         private sealed class BloatItemRow
         {
-            public ConfigEntry Settings;
+            public ConfigEntry Item;
             public CheckBox Toggle;
 
             public void OnToggleChanged(object sender, RoutedEventArgs e)
             {
-                Settings.IsEnabled = Toggle.IsChecked == true;
+                Item.IsEnabled = Toggle.IsChecked == true;
             }
         }
 
@@ -383,12 +383,12 @@ namespace Zenith
         private sealed class GpuDriverInstallCompletion
         {
             public Tuple<bool, string> Result;
-            public SystemProfile Gpu;
+            public SystemProfile SystemInfo;
             public MainWindow Owner;
 
             public void CompleteGpuDriverInstall()
             {
-                Owner.systemInfo = Gpu;
+                Owner.systemInfo = SystemInfo;
                 Owner.updateBusy = false;
                 Owner.BtnInstallGpuDriver.IsEnabled = true;
                 Owner.UpdateProgressPanel.Visibility = Visibility.Collapsed;
@@ -429,7 +429,7 @@ namespace Zenith
 
         private sealed class BenchRunContext
         {
-            public int Count;
+            public int Minutes;
             public MainWindow Owner;
 
             public void CompleteBenchmark(SessionReport report)
@@ -488,7 +488,7 @@ namespace Zenith
                     Parent.Owner.ShowBenchView(Strings.BenchViewKey());
                     Parent.Owner.NavBenchmark.IsChecked = true;
                     SoundPlayer.Play(LogLevel.Success);
-                    Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Count, Strings.BenchDoneMid(), Report.Tier, Strings.BenchDoneSuffix() }), false);
+                    Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Minutes, Strings.BenchDoneMid(), Report.Tier, Strings.BenchDoneSuffix() }), false);
                     Parent.Owner.PushCloudData(true, (HistoryEntry)null);
                 }
 
@@ -554,8 +554,8 @@ namespace Zenith
                     install.Scan = scan;
                     install.Parent = this;
                     install.Result = DriverUpdateManager.InstallUpdates(scan.Scan.Entries, ReportInstallProgress);
-                    install.Gpu = SystemProfile.Collect();
-                    if (install.Result.Minimum > 0 && install.Gpu.MainGpu != null)
+                    install.SystemInfo = SystemProfile.Collect();
+                    if (install.Result.Minimum > 0 && install.SystemInfo.MainGpu != null)
                     {
                         try
                         {
@@ -571,9 +571,9 @@ namespace Zenith
                             bool fallbackTweak = Owner.tweaks.Any(fallbackTweakFilter);
                             if (driverTweak)
                             {
-                                SystemTweaks.ApplyGpuDriverTweaks(install.Gpu);
+                                SystemTweaks.ApplyGpuDriverTweaks(install.SystemInfo);
                             }
-                            if (fallbackTweak && install.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported())
+                            if (fallbackTweak && install.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported())
                             {
                                 DriverSettings.ApplySettings();
                             }
@@ -609,7 +609,7 @@ namespace Zenith
 
             private void ReportInstallProgress(string text, int percent)
             {
-                var status = new UpdateScanStatus();
+                var status = new UpdateInstallProgress();
                 status.Parent = this;
                 status.Text = text;
                 status.Percent = percent;
@@ -667,11 +667,11 @@ namespace Zenith
                 public UpdateScanCompletion Scan;
                 public UpdateScanContext Parent;
                 public Bounds Result;
-                public SystemProfile Gpu;
+                public SystemProfile SystemInfo;
 
                 public void CompleteUpdateInstall()
                 {
-                    Parent.Owner.systemInfo = Gpu;
+                    Parent.Owner.systemInfo = SystemInfo;
                     Parent.Owner.updateBusy = false;
                     Parent.Owner.BtnScanAndUpdate.IsEnabled = true;
                     Parent.Owner.BtnScanOnly.IsEnabled = true;
@@ -688,7 +688,7 @@ namespace Zenith
                 }
             }
 
-            private sealed class UpdateScanStatus
+            private sealed class UpdateInstallProgress
             {
                 public UpdateScanContext Parent;
                 public string Text;
@@ -706,12 +706,12 @@ namespace Zenith
         private sealed class UpdateInstallWithoutScan
         {
             public Bounds Result;
-            public SystemProfile Gpu;
+            public SystemProfile SystemInfo;
             public MainWindow Owner;
 
             public void CompleteUpdateInstallNoScan()
             {
-                Owner.systemInfo = Gpu;
+                Owner.systemInfo = SystemInfo;
                 Owner.updateBusy = false;
                 Owner.BtnScanAndUpdate.IsEnabled = true;
                 Owner.BtnScanOnly.IsEnabled = true;
@@ -762,13 +762,13 @@ namespace Zenith
             }
         }
 
-        private sealed class AppRowHoverHandler
+        private sealed class TweakRowHoverHandler
         {
             public SolidColorBrush HoverBrush;
             public SolidColorBrush NormalBrush;
             public Border Row;
             public MainWindow Owner;
-            public ComponentStatus App;
+            public ComponentStatus Tweak;
 
             public void OnRowMouseEnter(object sender, MouseEventArgs e)
             {
@@ -783,23 +783,23 @@ namespace Zenith
 
         private sealed class ActionButtonContext
         {
-            public AppRowHoverHandler Hover;
+            public TweakRowHoverHandler Hover;
             public Button Button;
 
             public void OnButtonClick(object sender, RoutedEventArgs e)
             {
-                Hover.Owner.HandleActionClick(Hover.App, Button);
+                Hover.Owner.HandleActionClick(Hover.Tweak, Button);
             }
         }
 
-        private sealed class AppCheckBoxClickHandler
+        private sealed class TweakCheckBoxClickHandler
         {
-            public AppRowHoverHandler Hover;
+            public TweakRowHoverHandler Hover;
             public CheckBox CheckBox;
 
             public void OnCheckBoxClick(object sender, RoutedEventArgs e)
             {
-                Hover.Owner.HandleToggleClick(Hover.App, CheckBox);
+                Hover.Owner.HandleToggleClick(Hover.Tweak, CheckBox);
             }
         }
 
@@ -848,18 +848,18 @@ namespace Zenith
 
         private sealed class ToggleClickContext
         {
-            public bool Rollback;
+            public bool Enable;
             public MainWindow Owner;
             public ComponentStatus Tweak;
 
-            public void RunTweakRollback(object state)
+            public void RunToggle(object state)
             {
-                var completion = new TweakRollbackCompletion();
+                var completion = new TweakToggleCompletion();
                 completion.Parent = this;
                 completion.ErrorMessage = null;
                 try
                 {
-                    if (Rollback)
+                    if (Enable)
                     {
                         Tweak.onInstall();
                         Logger.Write(string.Concat(Strings.TweakEnabledLog(), Tweak.Description));
@@ -871,21 +871,21 @@ namespace Zenith
                         Logger.Write(string.Concat(Strings.TweakDisabledLog(), Tweak.Description));
                     }
                     Tweak.Refresh();
-                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's A.Run notes it
+                    if (Enable && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's A.Run notes it
                 }
                 catch (Exception ex)
                 {
                     completion.ErrorMessage = ex.Message;
                 }
-                Owner.Dispatcher.BeginInvoke(new Action(completion.CompleteTweakRollback));
+                Owner.Dispatcher.BeginInvoke(new Action(completion.CompleteTweakToggle));
             }
 
-            private sealed class TweakRollbackCompletion
+            private sealed class TweakToggleCompletion
             {
                 public ToggleClickContext Parent;
                 public string ErrorMessage;
 
-                public void CompleteTweakRollback()
+                public void CompleteTweakToggle()
                 {
                     Parent.Owner.isBusy = false;
                     Parent.Owner.RefreshTweakSummary();
@@ -898,17 +898,17 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.ErrorPrefix(), ErrorMessage), true);
                         return;
                     }
-                    if (Parent.Rollback && !Parent.Tweak.IsReady)
+                    if (Parent.Enable && !Parent.Tweak.IsReady)
                     {
                         Parent.Owner.ShowToast(string.Concat(Strings.NotApplicablePrefix(), Parent.Tweak.Description, Strings.NotApplicableSuffix()), true);
                         return;
                     }
-                    if (Parent.Rollback && Parent.Tweak.Name == Strings.DnsTweakName() && !string.IsNullOrEmpty(SystemTweaks.BestRouteSummary))
+                    if (Parent.Enable && Parent.Tweak.Name == Strings.DnsTweakName() && !string.IsNullOrEmpty(SystemTweaks.BestRouteSummary))
                     {
                         Parent.Owner.ShowToast(string.Concat(Strings.BestRoutePrefix(), SystemTweaks.BestRouteSummary), false);
                         return;
                     }
-                    Parent.Owner.ShowToast(string.Concat(Parent.Rollback ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Rollback && Parent.Tweak.IsInstalled ? Strings.RestartHint() : Strings.DefaultText()), false);
+                    Parent.Owner.ShowToast(string.Concat(Parent.Enable ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Enable && Parent.Tweak.IsInstalled ? Strings.RestartHint() : Strings.DefaultText()), false);
                 }
             }
         }

@@ -401,7 +401,7 @@ namespace Zenith
                     Style = (Style)FindResource("Check"),
                     IsChecked = item.IsEnabled,
                 };
-                itemCheck.Click += new BloatItemRow { Settings = item, Toggle = itemCheck }.OnToggleChanged;
+                itemCheck.Click += new BloatItemRow { Item = item, Toggle = itemCheck }.OnToggleChanged;
                 Grid.SetColumn(itemCheck, 1);
 
                 grid.Children.Add(left);

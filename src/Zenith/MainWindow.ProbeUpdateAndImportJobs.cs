@@ -26,7 +26,7 @@ namespace Zenith
 {
 	public partial class MainWindow : Window
 	{
-		private sealed partial class OptionsContext
+		private sealed partial class BiosFixCompletion
 		{
 			internal void Apply()
 			{
@@ -68,7 +68,7 @@ namespace Zenith
 		{
 			public MainWindow window;
 
-			public bool showSnack;
+			public bool showResult;
 
 			internal void Run(object state)
 			{
@@ -88,12 +88,12 @@ namespace Zenith
 							window.BtnUpdateReady.Content = "Update Ready: v" + result.LatestVersion;
 							window.BtnUpdateReady.Visibility = Visibility.Visible;
 						}
-						if (showSnack)
+						if (showResult)
 						{
 							window.ShowToast("Launcher update available! You are on v" + LicenseManager.AppVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
 						}
 					}
-					else if (showSnack)
+					else if (showResult)
 					{
 						if (!string.IsNullOrEmpty(result.ErrorMessage))
 						{
@@ -271,14 +271,14 @@ namespace Zenith
 		{
 			public string message;
 
-			public Tuple<string, string> updRes;
+			public Tuple<string, string> summary;
 
 			public MainWindow window;
 
 			internal void Apply()
 			{
 				window.isBusy = false;
-				window.RefreshDashboard(updRes.Item2);
+				window.RefreshDashboard(summary.Item2);
 				SoundPlayer.Play(LogLevel.Success);
 				window.ShowToast(message, false);
 			}
@@ -301,14 +301,14 @@ namespace Zenith
 		{
 			public string message;
 
-			public Tuple<string, string> updRes;
+			public Tuple<string, string> summary;
 
 			public MainWindow window;
 
 			internal void Apply()
 			{
 				window.isBusy = false;
-				window.RefreshDashboard(updRes.Item2);
+				window.RefreshDashboard(summary.Item2);
 				SoundPlayer.Play(LogLevel.Success);
 				window.ShowToast(message, false);
 			}
@@ -344,7 +344,7 @@ namespace Zenith
 					{
 						item.Refresh();
 					}
-					Tuple<string, string> browserRes = BenchmarkStore.GetSummary();
+					Tuple<string, string> summary = BenchmarkStore.GetSummary();
 					window.Dispatcher.BeginInvoke((Action)delegate
 					{
 						window.isBusy = false;
@@ -352,7 +352,7 @@ namespace Zenith
 						{
 							window.rebootNeeded = true;
 						}
-						window.RefreshDashboard(browserRes.Item2);
+						window.RefreshDashboard(summary.Item2);
 						SoundPlayer.Play(LogLevel.Success);
 						window.ShowToast(result.Item3, false);
 					});
@@ -370,17 +370,17 @@ namespace Zenith
 
 		private sealed class TweakNameFilter
 		{
-			public string safePath;
+			public string tweakName;
 
 			internal bool Matches(ComponentStatus x)
 			{
-				return string.Equals(x.Name, safePath, StringComparison.OrdinalIgnoreCase);
+				return string.Equals(x.Name, tweakName, StringComparison.OrdinalIgnoreCase);
 			}
 		}
 
 		private sealed class LaunchSetupWorker
 		{
-			public string profilesDir;
+			public string shotsDir;
 
 			public Tuple<string, Action>[] shotQueue;
 
@@ -421,7 +421,7 @@ namespace Zenith
 						renderTargetBitmap.Render(window.RootBorder);
 						PngBitmapEncoder pngBitmapEncoder = new PngBitmapEncoder();
 						pngBitmapEncoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
-						using (FileStream stream = File.Create(Path.Combine(profilesDir, shotQueue[num].Item1)))
+						using (FileStream stream = File.Create(Path.Combine(shotsDir, shotQueue[num].Item1)))
 						{
 							pngBitmapEncoder.Save(stream);
 						}

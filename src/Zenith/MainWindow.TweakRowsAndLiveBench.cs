@@ -20,7 +20,7 @@ namespace Zenith
         Border BuildSettingRow(ComponentStatus tweak, bool isLast = true)
         {
             var row = new Border { Background = Brushes.Transparent, BorderBrush = CreateBrush(Strings.BN()), BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1), Padding = new Thickness(0) };
-            var hover = new AppRowHoverHandler { NormalBrush = Brushes.Transparent, HoverBrush = CreateBrush(Strings.eF()), Row = row, Owner = this, App = tweak };
+            var hover = new TweakRowHoverHandler { NormalBrush = Brushes.Transparent, HoverBrush = CreateBrush(Strings.eF()), Row = row, Owner = this, Tweak = tweak };
             row.MouseEnter += hover.OnRowMouseEnter; row.MouseLeave += hover.OnRowMouseLeave;
             var grid = new Grid(); grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }); grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             var left = new StackPanel { Margin = new Thickness(16, 12, 16, 12) };
@@ -35,7 +35,7 @@ namespace Zenith
             if (tweak.IsAvailable) { actions.Children.Add(new TextBlock { Text = tweak.IsReady ? Strings.ei() : Strings.eI(), FontFamily = new FontFamily(Strings.bL()), FontSize = 10.5, FontWeight = FontWeights.SemiBold, Foreground = tweak.IsReady ? CreateBrush(Strings.bk()) : CreateBrush(Strings.bl()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 10, 0) });
                 var runButton = new Button { Content = string.IsNullOrEmpty(tweak.Note) ? Strings.eJ() : tweak.Note, Style = (Style)FindResource(Strings.az()), Padding = new Thickness(11, 5, 11, 5), FontSize = 11.5, IsEnabled = !isBusy }; runButton.Click += new ActionButtonContext { Hover = hover, Button = runButton }.OnButtonClick; actions.Children.Add(runButton); }
             else { actions.Children.Add(new TextBlock { Text = tweak.IsReady ? Strings.eK() : Strings.ej(), FontFamily = new FontFamily(Strings.bL()), FontSize = 10.5, FontWeight = FontWeights.SemiBold, Foreground = tweak.IsReady ? CreateBrush(Strings.ag()) : CreateBrush(Strings.DB()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 10, 0) });
-                var toggle = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = tweak.IsReady }; toggle.Click += new AppCheckBoxClickHandler { Hover = hover, CheckBox = toggle }.OnCheckBoxClick; actions.Children.Add(toggle); }
+                var toggle = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = tweak.IsReady }; toggle.Click += new TweakCheckBoxClickHandler { Hover = hover, CheckBox = toggle }.OnCheckBoxClick; actions.Children.Add(toggle); }
             Grid.SetColumn(actions, 1); grid.Children.Add(actions); row.Child = grid; return row;
         }
         void HandleActionClick(ComponentStatus tweak, Button button)
@@ -49,7 +49,7 @@ namespace Zenith
             if (isBusy) { toggle.IsChecked = tweak.IsReady; return; }
             bool on = toggle.IsChecked == true; if (on && !RequireProLicense(tweak.Description)) { toggle.IsChecked = tweak.IsReady; return; }
             isBusy = true; toggle.IsEnabled = false;
-            ThreadPool.QueueUserWorkItem(new ToggleClickContext { Owner = this, Tweak = tweak, Rollback = on }.RunTweakRollback);
+            ThreadPool.QueueUserWorkItem(new ToggleClickContext { Owner = this, Tweak = tweak, Enable = on }.RunToggle);
         }
         void RefreshCleanTargets() { CleanerGrid.Children.Clear(); int i = 0;
             foreach (var target in cleanTargets) { var card = new Border { Style = (Style)FindResource(Strings.eL()), Padding = new Thickness(18, 15, 18, 15), Margin = i == 0 ? new Thickness(0, 0, 6, 0) : new Thickness(6, 0, 0, 0) }; i++;
@@ -70,7 +70,7 @@ namespace Zenith
                 left.Children.Add(header); left.Children.Add(new TextBlock { Text = entry.Recommendation, FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), Margin = new Thickness(0, 4, 16, 0) });
                 var right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
                 right.Children.Add(new TextBlock { Text = entry.IsEnabled ? Strings.eK() : Strings.ej(), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = entry.IsEnabled ? CreateBrush(Strings.Cb()) : CreateBrush(Strings.DB()), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 12, 0) });
-                var toggle = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = entry.IsEnabled }; toggle.Click += new StartupEntryContext { Option = entry, Toggle = toggle, Window = this }.OnToggleClick; right.Children.Add(toggle);
+                var toggle = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = entry.IsEnabled }; toggle.Click += new StartupEntryContext { Entry = entry, Toggle = toggle, Window = this }.OnToggleClick; right.Children.Add(toggle);
                 Grid.SetColumn(right, 1); grid.Children.Add(left); grid.Children.Add(right); card.Child = grid; panel.Children.Add(card); } }
         void ShowBenchView(string view) { BenchSetupView.Visibility = view == Strings.en() ? Visibility.Visible : Visibility.Collapsed; BenchWaitingView.Visibility = view == Strings.eO() ? Visibility.Visible : Visibility.Collapsed; BenchLiveView.Visibility = view == Strings.eo() ? Visibility.Visible : Visibility.Collapsed; BenchResultsView.Visibility = view == Strings.eP() ? Visibility.Visible : Visibility.Collapsed; SlideInElement(view == Strings.eO() ? (UIElement)BenchWaitingView : (view == Strings.eo() ? (UIElement)BenchLiveView : (view == Strings.eP() ? (UIElement)BenchResultsView : BenchSetupView)), 8); }
         void DoNothing() { }

@@ -238,7 +238,7 @@ namespace Zenith
             BtnStart3DBench.IsEnabled = false;
             ShowToast(L.Get("bench_starting3d", mins), false);
             QueueStopLiveGameFps();
-            BenchRunContext context = new BenchRunContext { Count = mins, Owner = this };
+            BenchRunContext context = new BenchRunContext { Minutes = mins, Owner = this };
             Benchmark.StartBenchmarkThread(secs, ultra, systemInfo, boost, context.CompleteBenchmark);
         }
 
