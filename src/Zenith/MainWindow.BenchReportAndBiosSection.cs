@@ -44,10 +44,9 @@ namespace Zenith {
                 metrics.Add(Resources2.Strings.fK() + lastReport.Jitter.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
             }
             metrics.Add(Resources2.Strings.fL() + lastReport.RttMean.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
-            List<string> metricList = metrics;
             string writtenLabel = Resources2.Strings.fl();
             double kilobytes = lastReport.BytesWritten / 1024.0;
-            metricList.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
+            metrics.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
             ResMetricsLine.Text = string.Join(Resources2.Strings.aF(), metrics.ToArray());
             if ((ResDeltaLine) != null) {
                 if (!string.IsNullOrEmpty(lastReport.Summary)) {
@@ -136,8 +135,7 @@ namespace Zenith {
             } else {
                 tradeSummary = Resources2.Strings.GM();
             }
-            string tradeText = tradeSummary;
-            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.Notes) ? lastReport.Notes : tradeText;
+            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.Notes) ? lastReport.Notes : tradeSummary;
             if (lastReport.Slots > 0 || lastReport.Lanes > 0) {
                 ResP4Verdict.Text = Resources2.Strings.GN();
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.CY());

@@ -299,7 +299,7 @@ namespace Zenith
         private void UpdateLiveFps()
         {
             if (isCaptureMode) return;
-            uint gamePid = !bench.IsRunning && !Benchmark.IsRunning ? (uint)boost.RunningGamePid : 0u;
+            uint gamePid = !bench.IsRunning && !Benchmark.IsRunning ? boost.RunningGamePid : 0u;
             uint focusedPid = gamePid > 0 && boost.IsRunningGameFocused ? gamePid : 0u;
             if (gamePid > 0)
             {

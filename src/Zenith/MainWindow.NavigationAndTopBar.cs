@@ -192,8 +192,7 @@ namespace Zenith {
             if (!hudPinging && (DateTime.UtcNow - lastHudPingUtc).TotalSeconds >= 6.0) {
                 hudPinging = true;
                 lastHudPingUtc = DateTime.UtcNow;
-                WaitCallback wc = new WaitCallback(PingHudAsync);
-                ThreadPool.QueueUserWorkItem(wc);
+                ThreadPool.QueueUserWorkItem(PingHudAsync);
             }
             miniHud.UpdateMetrics(fps, low, temp, maxTemp, lastHudPingMs, frameMs);
         }
@@ -303,7 +302,7 @@ namespace Zenith {
         private void MousePollTick(object sender, EventArgs e) {
             double elapsed = (DateTime.UtcNow - mousePollStartUtc).TotalSeconds;
             if (elapsed < 5.0) {
-                int percent = (int)Math.Min((double)99, Math.Round(elapsed / 5.0 * 100.0));
+                int percent = (int)Math.Min(99, Math.Round(elapsed / 5.0 * 100.0));
                 int secondsLeft = (int)Math.Max(1, Math.Ceiling(5.0 - elapsed));
                 if (MousePollProgressBar != null) MousePollProgressBar.Value = percent;
                 if (MousePollProgressTxt != null) MousePollProgressTxt.Text = Strings.Ij() + secondsLeft + Strings.IK() + mouseTester.PacketCount + Strings.Ik();

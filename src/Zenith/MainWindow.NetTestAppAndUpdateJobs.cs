@@ -61,7 +61,7 @@ namespace Zenith
                             Strings.NetJitterLabel(), Result.MaximumValue.ToString(Strings.DecimalFormat()),
                             Strings.NetLossLabel(), Result.AverageValue.ToString(Strings.DecimalFormat()),
                             Strings.NetGradeLabel(), Result.Category, Strings.Suffix() }), false);
-                        Parent.Owner.PushCloudData(true, (HistoryEntry)null);
+                        Parent.Owner.PushCloudData(true, null);
                         return;
                     }
                     Parent.Owner.ShowToast(Result.Footer, true);
@@ -489,7 +489,7 @@ namespace Zenith
                     Parent.Owner.NavBenchmark.IsChecked = true;
                     SoundPlayer.Play(LogLevel.Success);
                     Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Minutes, Strings.BenchDoneMid(), Report.Tier, Strings.BenchDoneSuffix() }), false);
-                    Parent.Owner.PushCloudData(true, (HistoryEntry)null);
+                    Parent.Owner.PushCloudData(true, null);
                 }
 
                 private static void MarkReportLoaded(AppSettings settings)

@@ -29,8 +29,8 @@ namespace Zenith
         {
             var card = new Border
             {
-                Background = (Brush)CreateBrush(CardColors.Elev1),
-                BorderBrush = (Brush)CreateBrush(CardColors.Strk),
+                Background = CreateBrush(CardColors.Elev1),
+                BorderBrush = CreateBrush(CardColors.Strk),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(12),
                 Padding = new Thickness(18, 16, 18, 16),
@@ -53,7 +53,7 @@ namespace Zenith
                 Text = "Network diagnostic and repair",
                 FontSize = 15,
                 FontWeight = FontWeights.Bold,
-                Foreground = (Brush)CreateBrush(Tx1),
+                Foreground = CreateBrush(Tx1),
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             });
             headerTitle.Children.Add(CreateBadge(infoText.ToUpperInvariant(), AccD, Tx0, 10));
@@ -70,7 +70,7 @@ namespace Zenith
                         ? "Last run " + type + ": " + lastNetTest.Timestamp.ToString("dd/MM/yyyy HH:mm")
                         : "No network diagnostic was performed yet.",
                 FontSize = 11.5,
-                Foreground = (Brush)CreateBrush(Tx2),
+                Foreground = CreateBrush(Tx2),
                 TextWrapping = TextWrapping.Wrap,
                 Margin = new Thickness(0, 4, 14, 0),
             });
@@ -139,8 +139,8 @@ namespace Zenith
 
                     var btlStrip = new Border
                     {
-                        Background = (Brush)CreateBrush(PnlDark),
-                        BorderBrush = (Brush)CreateBrush(DxSep),
+                        Background = CreateBrush(PnlDark),
+                        BorderBrush = CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(8),
                         Padding = new Thickness(12, 8, 12, 8),
@@ -152,7 +152,7 @@ namespace Zenith
                         Text = "Bottleneck timeline:",
                         FontSize = 10.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)CreateBrush(NavyL),
+                        Foreground = CreateBrush(NavyL),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -160,7 +160,7 @@ namespace Zenith
                     {
                         Text = label + " " + hop + " · " + drop.ToString("0") + "ms",
                         FontSize = 10.5,
-                        Foreground = (Brush)CreateBrush(Tx2),
+                        Foreground = CreateBrush(Tx2),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -173,8 +173,8 @@ namespace Zenith
 
                     var notesCard = new Border
                     {
-                        Background = (Brush)CreateBrush(PnlDark),
-                        BorderBrush = (Brush)CreateBrush(DxSep),
+                        Background = CreateBrush(PnlDark),
+                        BorderBrush = CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(9),
                         Padding = new Thickness(13, 10, 13, 10),
@@ -186,13 +186,13 @@ namespace Zenith
                         Text = testRun.Notes,
                         FontSize = 12.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                     });
                     notesStack.Children.Add(new TextBlock
                     {
                         Text = testRun.Comment,
                         FontSize = 11.5,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 3, 0, 0),
                     });
@@ -202,7 +202,7 @@ namespace Zenith
                         {
                             Text = "• " + note,
                             FontSize = 11,
-                            Foreground = (Brush)CreateBrush(Tx0),
+                            Foreground = CreateBrush(Tx0),
                             TextWrapping = TextWrapping.Wrap,
                             Margin = new Thickness(4, 3, 0, 0),
                         });
@@ -216,7 +216,7 @@ namespace Zenith
                     {
                         Text = lastNetTest.Footer,
                         FontSize = 11.5,
-                        Foreground = (Brush)CreateBrush(NetAmberFg),
+                        Foreground = CreateBrush(NetAmberFg),
                         Margin = new Thickness(0, 10, 0, 0),
                         TextWrapping = TextWrapping.Wrap,
                     });
@@ -347,7 +347,7 @@ namespace Zenith
                 BloatListPanel.Children.Add(new TextBlock
                 {
                     Text = AppTr.QuickNoAppxChecked,
-                    FontSize = 12, Foreground = (Brush)CreateBrush(Tx2),
+                    FontSize = 12, Foreground = CreateBrush(Tx2),
                     Margin = new Thickness(16, 12, 16, 12),
                 });
                 return;
@@ -362,7 +362,7 @@ namespace Zenith
                 var border = new Border
                 {
                     Background = System.Windows.Media.Brushes.Transparent,
-                    BorderBrush = (Brush)CreateBrush(Strk2),
+                    BorderBrush = CreateBrush(Strk2),
                     BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1),
                     Padding = new Thickness(16, 10, 16, 10),
                 };
@@ -383,7 +383,7 @@ namespace Zenith
                 {
                     Text = item.LabelPrimary,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)CreateBrush(Tx0),
+                    Foreground = CreateBrush(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -391,7 +391,7 @@ namespace Zenith
                 {
                     Text = AppTr.LabelPackage + item.ValuePrimary,
                     FontSize = 11,
-                    Foreground = (Brush)CreateBrush(Strk2),
+                    Foreground = CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     TextTrimming = TextTrimming.CharacterEllipsis,
                 });
@@ -460,7 +460,7 @@ namespace Zenith
                         ? "Nenhum app instalado carregado. Use Recarregar."
                         : "Nenhum resultado para a busca atual.",
                     FontSize = 12,
-                    Foreground = (Brush)CreateBrush(Strk2),
+                    Foreground = CreateBrush(Strk2),
                     Margin = new Thickness(8, 10, 8, 10),
                 });
                 return;
@@ -472,8 +472,8 @@ namespace Zenith
                 var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(CardColors.Elev1);
                 var rowBorder = new Border
                 {
-                    Background = (Brush)rowBackgroundBrush,
-                    BorderBrush = (Brush)rowBorderBrush,
+                    Background = rowBackgroundBrush,
+                    BorderBrush = rowBorderBrush,
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(8),
                     Padding = new Thickness(12, 9, 12, 9),
@@ -493,7 +493,7 @@ namespace Zenith
                     Text = item.FirstAltLabel,
                     FontSize = 13,
                     FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)(item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
+                    Foreground = (item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
                     Margin = new Thickness(8, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -503,7 +503,7 @@ namespace Zenith
                     {
                         Text = AppTr.AppPublisherDot + item.SecondAltLabel,
                         FontSize = 10.5,
-                        Foreground = (Brush)CreateBrush(Strk2),
+                        Foreground = CreateBrush(Strk2),
                         Margin = new Thickness(7, 0, 0, 0),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     });
@@ -518,7 +518,7 @@ namespace Zenith
                 {
                     Text = string.Join(" · ", metaParts),
                     FontSize = 11,
-                    Foreground = (Brush)CreateBrush(Tx2),
+                    Foreground = CreateBrush(Tx2),
                     TextTrimming = TextTrimming.CharacterEllipsis,
                     Margin = new Thickness(0, 3, 0, 0),
                 });
@@ -534,7 +534,7 @@ namespace Zenith
                         Text = StartupScanner.FormatBytes(item.StartedTicks),
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 12, 0),
                     });
@@ -620,7 +620,7 @@ namespace Zenith
 
         private void RenderTweakSection(StackPanel panel, string title, List<ComponentStatus> items)
         {
-            panel.Children.Add(new TextBlock { Text = title, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush(Tx2), Margin = new Thickness(16, 12, 16, 6) });
+            panel.Children.Add(new TextBlock { Text = title, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Tx2), Margin = new Thickness(16, 12, 16, 6) });
             for (int i = 0; i < items.Count; i++) panel.Children.Add(BuildSettingRow(items[i], i == items.Count - 1));
         }
     }

@@ -194,8 +194,7 @@ namespace Zenith
                     Filter = Resources2.Strings.Jc(),
                     FileName = Resources2.Strings.JD() + DateTime.Now.ToString(Resources2.Strings.Jd()) + Resources2.Strings.JE()
                 };
-                bool? flag = saveFileDialog.ShowDialog();
-                if (flag.GetValueOrDefault() && flag != null)
+                if (saveFileDialog.ShowDialog() == true)
                 {
                     string contents = global::Benchmarking.ConfigExporter.A(this.tweaks, global::Acceleration.SettingsStore.Load());
                     File.WriteAllText(saveFileDialog.FileName, contents, new UTF8Encoding(false));
