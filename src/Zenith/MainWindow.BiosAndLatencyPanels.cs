@@ -138,8 +138,8 @@ namespace Zenith
             if (CorePinHintTxt != null)
             {
                 string defaultMask;
-                IntPtr eff = BoostController.ComputeAffinityMask(systemInfo, out defaultMask);
-                if (eff != IntPtr.Zero)
+                IntPtr mask = BoostController.ComputeAffinityMask(systemInfo, out defaultMask);
+                if (mask != IntPtr.Zero)
                     CorePinHintTxt.Text = "Pin mask: " + defaultMask + " (balloon, lowest latency)";
                 else
                     CorePinHintTxt.Text = "Pin mask: detecting P-cores… (8G7K fallback: " + systemInfo.CpuCoreCount + "C/" + systemInfo.CpuThreadCount + "T)";

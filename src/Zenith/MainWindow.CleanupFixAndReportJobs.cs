@@ -13,7 +13,7 @@ namespace Zenith
 {
     public partial class MainWindow : Window
     {
-        private sealed partial class ButtonRowHolder
+        private sealed partial class CleanupCardContext
         {
             public void OnCleanupClick(object sender, RoutedEventArgs e)
             {
@@ -37,7 +37,7 @@ namespace Zenith
 
             private sealed class CleanupFinisher
             {
-                public ButtonRowHolder Owner;
+                public CleanupCardContext Owner;
                 public long FreedBytes;
                 public List<CleanupTarget> Targets;
 

@@ -628,9 +628,9 @@ namespace Zenith
             TxtAppSearch = new TextBox();
             TxtAppSearch.TextChanged += OnAppSearchChanged;
             SortAppsSize = new RadioButton { Content = "By size", IsChecked = true };
-            SortAppsSize.Checked += OnAppsPanelLoaded;
+            SortAppsSize.Checked += OnAppSortChanged;
             SortAppsName = new RadioButton { Content = "By name" };
-            SortAppsName.Checked += OnAppsPanelLoaded;
+            SortAppsName.Checked += OnAppSortChanged;
             Button selectAllAppsButton = new Button { Content = "Select all" };
             selectAllAppsButton.Click += OnSelectAllAppsClicked;
             Button deselectAllAppsButton = new Button { Content = "Select none" };
@@ -829,7 +829,7 @@ namespace Zenith
             ResOcWarningTxt = new TextBlock();
             ChkIncludeBenchOc = new CheckBox { Content = "Include the GPU overclock" };
             BtnResetBenchGpuStock = new Button { Content = "Reset GPU to stock" };
-            BtnResetBenchGpuStock.Click += OnApplyGpuSettingsClicked;
+            BtnResetBenchGpuStock.Click += OnResetGpuToStockClicked;
             ResRecommendationsPanel = new StackPanel();
             BtnToggleBenchDetails = new Button { Content = "Show details" };
             BtnToggleBenchDetails.Click += OnToggleBenchDetailsClick;

@@ -235,7 +235,7 @@ namespace Zenith
         {
             public List<ReportInfo> Apps;
             public MainWindow Owner;
-            private static Func<ReportInfo, bool> notHiddenFilter;
+            private static Func<ReportInfo, bool> removableFilter;
 
             public void RefreshApps()
             {
@@ -245,14 +245,14 @@ namespace Zenith
                     Owner.BtnRescanApps.IsEnabled = true;
                 }
                 Owner.PopulateInstalledApps();
-                if (notHiddenFilter == null)
+                if (removableFilter == null)
                 {
-                    notHiddenFilter = IsVisibleApp;
+                    removableFilter = IsRemovableApp;
                 }
-                Owner.ShowToast(string.Concat(Strings.CountPrefix(), Owner.installedApps.Count(notHiddenFilter), Strings.AppsCountSuffix()), false);
+                Owner.ShowToast(string.Concat(Strings.CountPrefix(), Owner.installedApps.Count(removableFilter), Strings.AppsCountSuffix()), false);
             }
 
-            private static bool IsVisibleApp(ReportInfo app)
+            private static bool IsRemovableApp(ReportInfo app)
             {
                 return !app.IsLocked;
             }
@@ -535,7 +535,7 @@ namespace Zenith
             public bool ApplyRequested;
             private static Func<ServiceEntry, bool> updateFilter;
             private static Func<ComponentStatus, bool> driverTweakFilter;
-            private static Func<ComponentStatus, bool> fallbackTweakFilter;
+            private static Func<ComponentStatus, bool> driverProfileTweakFilter;
 
             public void RunUpdateScan(object state)
             {
@@ -564,16 +564,16 @@ namespace Zenith
                                 driverTweakFilter = IsDriverTweakEnabled;
                             }
                             bool driverTweak = Owner.tweaks.Any(driverTweakFilter);
-                            if (fallbackTweakFilter == null)
+                            if (driverProfileTweakFilter == null)
                             {
-                                fallbackTweakFilter = IsFallbackTweakEnabled;
+                                driverProfileTweakFilter = IsDriverProfileTweakEnabled;
                             }
-                            bool fallbackTweak = Owner.tweaks.Any(fallbackTweakFilter);
+                            bool driverProfileTweak = Owner.tweaks.Any(driverProfileTweakFilter);
                             if (driverTweak)
                             {
                                 SystemTweaks.ApplyGpuDriverTweaks(install.SystemInfo);
                             }
-                            if (fallbackTweak && install.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported())
+                            if (driverProfileTweak && install.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported())
                             {
                                 DriverSettings.ApplySettings();
                             }
@@ -621,7 +621,7 @@ namespace Zenith
                 return tweak.Name == Strings.DriverTweakName() && tweak.IsReady;
             }
 
-            private static bool IsFallbackTweakEnabled(ComponentStatus tweak)
+            private static bool IsDriverProfileTweakEnabled(ComponentStatus tweak)
             {
                 return tweak.Name == Strings.DriverProfileTweakName() && tweak.IsReady;
             }
@@ -913,7 +913,7 @@ namespace Zenith
             }
         }
 
-        private sealed partial class ButtonRowHolder
+        private sealed partial class CleanupCardContext
         {
             public CleanupTarget Item;
             public Button Button;

@@ -57,7 +57,7 @@ namespace Zenith
                 var pill = CreateBadge(StartupScanner.FormatBytes(target.SizeBytes), Strings.di(), Strings.Cb(), 0); pill.HorizontalAlignment = HorizontalAlignment.Right; top.Children.Add(pill); panel.Children.Add(top);
                 panel.Children.Add(new TextBlock { Text = target.Group, FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 7, 0, 13) });
                 var btn = new Button { Content = target.IsTemporary ? Strings.eM() : Strings.el(), Style = (Style)FindResource(target.IsTemporary ? Strings.aZ() : Strings.az()), Padding = new Thickness(14, 7, 14, 7), FontSize = 12, HorizontalAlignment = HorizontalAlignment.Left };
-                var holder = new ButtonRowHolder { Item = target, Button = btn, Owner = this };
+                var holder = new CleanupCardContext { Item = target, Button = btn, Owner = this };
                 btn.Click += (_, e) => { if (RequireProLicense(target.Description)) holder.OnCleanupClick(btn, e); };
                 panel.Children.Add(btn); card.Child = panel; CleanerGrid.Children.Add(card); } int enabledCount = Enumerable.Count(startupItems, s => s.IsEnabled); StartupSummaryTxt.Text = enabledCount + " of " + startupItems.Count + " enabled"; RenderStartupItems(StartupListPanel); }
         void RenderStartupItems(StackPanel panel) { panel.Children.Clear();

@@ -21,7 +21,7 @@ namespace Zenith
             PopulateInstalledApps();
         }
 
-        private void OnAppsPanelLoaded(object sender, RoutedEventArgs e)
+        private void OnAppSortChanged(object sender, RoutedEventArgs e)
         {
             if (InstalledAppsPanel == null) return;
             PopulateInstalledApps();
@@ -167,7 +167,7 @@ namespace Zenith
             }
         }
 
-        private void OnApplyGpuSettingsClicked(object sender, RoutedEventArgs e)
+        private void OnResetGpuToStockClicked(object sender, RoutedEventArgs e)
         {
             boost.AutoGpuOcOnBenchOrGame = false;
             boost.ArmedGpuOcProfile = null;
