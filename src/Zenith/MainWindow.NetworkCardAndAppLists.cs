@@ -283,7 +283,7 @@ namespace Zenith
                     else
                     {
                         failed++;
-                        PreviousSignificantPendingSnapshot = new List<UnifiedChangeSnapshot>(batchSnapshot);
+                        FailedBatchSnapshot = new List<UnifiedChangeSnapshot>(batchSnapshot);
                         Dispatcher.Invoke(delegate
                         {
                             AddLog("!", $"REVERT: {string.Join(", ", batchSnapshot.Select(snapshotItem => snapshotItem.Key + "→" + snapshotItem.OriginalStateDescription))}");
@@ -568,7 +568,7 @@ namespace Zenith
         // ── Undo of the last batch of network recommendations ─────────────
 
         private readonly Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>> unifiedUndoStack = new Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>>();
-        private List<UnifiedChangeSnapshot> PendingUnifiedUndoSnapshot, PreviousSignificantPendingSnapshot;
+        private List<UnifiedChangeSnapshot> PendingUnifiedUndoSnapshot, FailedBatchSnapshot;
 
         private void AddLog(string level, string text)
         {
@@ -585,8 +585,8 @@ namespace Zenith
         // Puts back the changes of a batch that failed half way, or else the last batch kept for undo.
         private void PopLatestUnified()
         {
-            List<UnifiedChangeSnapshot> changes = PreviousSignificantPendingSnapshot;
-            PreviousSignificantPendingSnapshot = null;
+            List<UnifiedChangeSnapshot> changes = FailedBatchSnapshot;
+            FailedBatchSnapshot = null;
             if (changes == null && unifiedUndoStack.Count > 0) changes = unifiedUndoStack.Pop().Item3;
             ZenithTweakCatalog.Undo(changes);
             UpdateUnifiedUndoBar();
