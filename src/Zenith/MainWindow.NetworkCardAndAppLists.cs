@@ -25,12 +25,12 @@ namespace Zenith
         private const string CrimsonL = "#40FF3B2F", Navy = "#C8D4FF", NavyL = "#8FA8E8", NetPurpleBg = "#241B3D", NetPurpleFg = "#C9B6FF", NetAmberFg = "#FFB347";
 
         // ── Cards / controles comuns ──────────────────────────────────────────
-        private Border BuildResultCard()
+        private Border BuildNetTestCard()
         {
             var card = new Border
             {
-                Background = (Brush)CreateBrush(ZX.Elev1),
-                BorderBrush = (Brush)CreateBrush(ZX.Strk),
+                Background = CreateBrush(CardColors.Elev1),
+                BorderBrush = CreateBrush(CardColors.Strk),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(12),
                 Padding = new Thickness(18, 16, 18, 16),
@@ -53,7 +53,7 @@ namespace Zenith
                 Text = "Network diagnostic and repair",
                 FontSize = 15,
                 FontWeight = FontWeights.Bold,
-                Foreground = (Brush)CreateBrush(Tx1),
+                Foreground = CreateBrush(Tx1),
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             });
             headerTitle.Children.Add(CreateBadge(infoText.ToUpperInvariant(), AccD, Tx0, 10));
@@ -70,7 +70,7 @@ namespace Zenith
                         ? "Last run " + type + ": " + lastNetTest.Timestamp.ToString("dd/MM/yyyy HH:mm")
                         : "No network diagnostic was performed yet.",
                 FontSize = 11.5,
-                Foreground = (Brush)CreateBrush(Tx2),
+                Foreground = CreateBrush(Tx2),
                 TextWrapping = TextWrapping.Wrap,
                 Margin = new Thickness(0, 4, 14, 0),
             });
@@ -139,8 +139,8 @@ namespace Zenith
 
                     var btlStrip = new Border
                     {
-                        Background = (Brush)CreateBrush(PnlDark),
-                        BorderBrush = (Brush)CreateBrush(DxSep),
+                        Background = CreateBrush(PnlDark),
+                        BorderBrush = CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(8),
                         Padding = new Thickness(12, 8, 12, 8),
@@ -152,7 +152,7 @@ namespace Zenith
                         Text = "Bottleneck timeline:",
                         FontSize = 10.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)CreateBrush(NavyL),
+                        Foreground = CreateBrush(NavyL),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -160,7 +160,7 @@ namespace Zenith
                     {
                         Text = label + " " + hop + " · " + drop.ToString("0") + "ms",
                         FontSize = 10.5,
-                        Foreground = (Brush)CreateBrush(Tx2),
+                        Foreground = CreateBrush(Tx2),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 10, 0),
                     });
@@ -173,8 +173,8 @@ namespace Zenith
 
                     var notesCard = new Border
                     {
-                        Background = (Brush)CreateBrush(PnlDark),
-                        BorderBrush = (Brush)CreateBrush(DxSep),
+                        Background = CreateBrush(PnlDark),
+                        BorderBrush = CreateBrush(DxSep),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(9),
                         Padding = new Thickness(13, 10, 13, 10),
@@ -186,13 +186,13 @@ namespace Zenith
                         Text = testRun.Notes,
                         FontSize = 12.5,
                         FontWeight = FontWeights.Bold,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                     });
                     notesStack.Children.Add(new TextBlock
                     {
                         Text = testRun.Comment,
                         FontSize = 11.5,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 3, 0, 0),
                     });
@@ -202,7 +202,7 @@ namespace Zenith
                         {
                             Text = "• " + note,
                             FontSize = 11,
-                            Foreground = (Brush)CreateBrush(Tx0),
+                            Foreground = CreateBrush(Tx0),
                             TextWrapping = TextWrapping.Wrap,
                             Margin = new Thickness(4, 3, 0, 0),
                         });
@@ -216,7 +216,7 @@ namespace Zenith
                     {
                         Text = lastNetTest.Footer,
                         FontSize = 11.5,
-                        Foreground = (Brush)CreateBrush(NetAmberFg),
+                        Foreground = CreateBrush(NetAmberFg),
                         Margin = new Thickness(0, 10, 0, 0),
                         TextWrapping = TextWrapping.Wrap,
                     });
@@ -238,8 +238,8 @@ namespace Zenith
         private void ConfirmAndRunNetTest()
         {
             if (netTestRunning || isBusy) { return; }
-            var q = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
-            if (q != MessageBoxResult.Yes) { return; }
+            var answer = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
+            if (answer != MessageBoxResult.Yes) { return; }
             netTestRunning = true;
             netTestStatus = AppTr.NetTestProbingTargets;
             RebuildTweaksList();
@@ -254,9 +254,9 @@ namespace Zenith
             var applier = new TweakApplier { Owner = this, TweakNames = names };
             var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && applier.IsNamedTweakEnabled(t)).ToList();
             if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
-            var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
+            var answer = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
                 AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
-            if (q != MessageBoxResult.Yes) { return; }
+            if (answer != MessageBoxResult.Yes) { return; }
             isBusy = true;
             LoadingOverlay.Visibility = System.Windows.Visibility.Visible;
             LoadingSubText.Text = AppTr.NetApplyingBatch.Replace("{n}", validTweaks.Count.ToString());
@@ -283,7 +283,7 @@ namespace Zenith
                     else
                     {
                         failed++;
-                        PreviousSignificantPendingSnapshot = new List<UnifiedChangeSnapshot>(batchSnapshot);
+                        FailedBatchSnapshot = new List<UnifiedChangeSnapshot>(batchSnapshot);
                         Dispatcher.Invoke(delegate
                         {
                             AddLog("!", $"REVERT: {string.Join(", ", batchSnapshot.Select(snapshotItem => snapshotItem.Key + "→" + snapshotItem.OriginalStateDescription))}");
@@ -347,7 +347,7 @@ namespace Zenith
                 BloatListPanel.Children.Add(new TextBlock
                 {
                     Text = AppTr.QuickNoAppxChecked,
-                    FontSize = 12, Foreground = (Brush)CreateBrush(Tx2),
+                    FontSize = 12, Foreground = CreateBrush(Tx2),
                     Margin = new Thickness(16, 12, 16, 12),
                 });
                 return;
@@ -362,7 +362,7 @@ namespace Zenith
                 var border = new Border
                 {
                     Background = System.Windows.Media.Brushes.Transparent,
-                    BorderBrush = (Brush)CreateBrush(Strk2),
+                    BorderBrush = CreateBrush(Strk2),
                     BorderThickness = new Thickness(0, 0, 0, isLast ? 0 : 1),
                     Padding = new Thickness(16, 10, 16, 10),
                 };
@@ -376,14 +376,14 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
-                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeFg, bloatBadgeBg, 0));
+                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeBg, bloatBadgeFg, 0));
                 left.Children.Add(new TextBlock
                 {
                     Text = item.LabelPrimary,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)CreateBrush(Tx0),
+                    Foreground = CreateBrush(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -391,7 +391,7 @@ namespace Zenith
                 {
                     Text = AppTr.LabelPackage + item.ValuePrimary,
                     FontSize = 11,
-                    Foreground = (Brush)CreateBrush(Strk2),
+                    Foreground = CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     TextTrimming = TextTrimming.CharacterEllipsis,
                 });
@@ -401,7 +401,7 @@ namespace Zenith
                     Style = (Style)FindResource("Check"),
                     IsChecked = item.IsEnabled,
                 };
-                itemCheck.Click += new BloatItemRow { Settings = item, Toggle = itemCheck }.OnToggleChanged;
+                itemCheck.Click += new BloatItemRow { Item = item, Toggle = itemCheck }.OnToggleChanged;
                 Grid.SetColumn(itemCheck, 1);
 
                 grid.Children.Add(left);
@@ -460,7 +460,7 @@ namespace Zenith
                         ? "Nenhum app instalado carregado. Use Recarregar."
                         : "Nenhum resultado para a busca atual.",
                     FontSize = 12,
-                    Foreground = (Brush)CreateBrush(Strk2),
+                    Foreground = CreateBrush(Strk2),
                     Margin = new Thickness(8, 10, 8, 10),
                 });
                 return;
@@ -469,11 +469,11 @@ namespace Zenith
             {
                 var item = app;
                 var rowBorderBrush    = item.IsHidden ? CreateBrush(CrimsonL) : item.IsLocked ? CreateBrush(Amber) : CreateBrush(Strk2);
-                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1);
+                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(CardColors.Elev1);
                 var rowBorder = new Border
                 {
-                    Background = (Brush)rowBackgroundBrush,
-                    BorderBrush = (Brush)rowBorderBrush,
+                    Background = rowBackgroundBrush,
+                    BorderBrush = rowBorderBrush,
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(8),
                     Padding = new Thickness(12, 9, 12, 9),
@@ -485,15 +485,15 @@ namespace Zenith
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 var left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
                 var top = new WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-                var badgeFg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
-                var badgeBg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
-                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeFg, badgeBg, 0));
+                var badgeBg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
+                var badgeFg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
+                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeBg, badgeFg, 0));
                 top.Children.Add(new TextBlock
                 {
                     Text = item.FirstAltLabel,
                     FontSize = 13,
                     FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)(item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
+                    Foreground = (item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
                     Margin = new Thickness(8, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
@@ -503,7 +503,7 @@ namespace Zenith
                     {
                         Text = AppTr.AppPublisherDot + item.SecondAltLabel,
                         FontSize = 10.5,
-                        Foreground = (Brush)CreateBrush(Strk2),
+                        Foreground = CreateBrush(Strk2),
                         Margin = new Thickness(7, 0, 0, 0),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                     });
@@ -518,7 +518,7 @@ namespace Zenith
                 {
                     Text = string.Join(" · ", metaParts),
                     FontSize = 11,
-                    Foreground = (Brush)CreateBrush(Tx2),
+                    Foreground = CreateBrush(Tx2),
                     TextTrimming = TextTrimming.CharacterEllipsis,
                     Margin = new Thickness(0, 3, 0, 0),
                 });
@@ -534,7 +534,7 @@ namespace Zenith
                         Text = StartupScanner.FormatBytes(item.StartedTicks),
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
-                        Foreground = (Brush)CreateBrush(Tx1),
+                        Foreground = CreateBrush(Tx1),
                         VerticalAlignment = System.Windows.VerticalAlignment.Center,
                         Margin = new Thickness(0, 0, 12, 0),
                     });
@@ -568,7 +568,7 @@ namespace Zenith
         // ── Undo of the last batch of network recommendations ─────────────
 
         private readonly Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>> unifiedUndoStack = new Stack<Tuple<string, string, List<UnifiedChangeSnapshot>>>();
-        private List<UnifiedChangeSnapshot> PendingUnifiedUndoSnapshot, PreviousSignificantPendingSnapshot;
+        private List<UnifiedChangeSnapshot> PendingUnifiedUndoSnapshot, FailedBatchSnapshot;
 
         private void AddLog(string level, string text)
         {
@@ -585,8 +585,8 @@ namespace Zenith
         // Puts back the changes of a batch that failed half way, or else the last batch kept for undo.
         private void PopLatestUnified()
         {
-            List<UnifiedChangeSnapshot> changes = PreviousSignificantPendingSnapshot;
-            PreviousSignificantPendingSnapshot = null;
+            List<UnifiedChangeSnapshot> changes = FailedBatchSnapshot;
+            FailedBatchSnapshot = null;
             if (changes == null && unifiedUndoStack.Count > 0) changes = unifiedUndoStack.Pop().Item3;
             ZenithTweakCatalog.Undo(changes);
             UpdateUnifiedUndoBar();
@@ -620,7 +620,7 @@ namespace Zenith
 
         private void RenderTweakSection(StackPanel panel, string title, List<ComponentStatus> items)
         {
-            panel.Children.Add(new TextBlock { Text = title, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = (Brush)CreateBrush(Tx2), Margin = new Thickness(16, 12, 16, 6) });
+            panel.Children.Add(new TextBlock { Text = title, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Tx2), Margin = new Thickness(16, 12, 16, 6) });
             for (int i = 0; i < items.Count; i++) panel.Children.Add(BuildSettingRow(items[i], i == items.Count - 1));
         }
     }

@@ -44,7 +44,7 @@ namespace Zenith
 
                 foreach (var pendingKey in keySet)
                 {
-                    var tweak = tweaks.FirstOrDefault(new TweakNameFilter { safePath = pendingKey }.Matches);
+                    var tweak = tweaks.FirstOrDefault(new TweakNameFilter { tweakName = pendingKey }.Matches);
                     if (tweak == null || !tweak.IsDetected) continue;
 
                     if (tweak.IsReady) verified.Add(tweak.Description);
@@ -138,8 +138,8 @@ namespace Zenith
             if (CorePinHintTxt != null)
             {
                 string defaultMask;
-                IntPtr eff = BoostController.ComputeAffinityMask(systemInfo, out defaultMask);
-                if (eff != IntPtr.Zero)
+                IntPtr mask = BoostController.ComputeAffinityMask(systemInfo, out defaultMask);
+                if (mask != IntPtr.Zero)
                     CorePinHintTxt.Text = "Pin mask: " + defaultMask + " (balloon, lowest latency)";
                 else
                     CorePinHintTxt.Text = "Pin mask: detecting P-cores… (8G7K fallback: " + systemInfo.CpuCoreCount + "C/" + systemInfo.CpuThreadCount + "T)";
@@ -310,10 +310,10 @@ namespace Zenith
         private void SwitchBenchView(object s, RoutedEventArgs e)
         {
             if (Bench3DContainer == null || BenchLatencyProofView == null) return;
-            bool showModal = BenchTab3D != null && BenchTab3D.IsChecked == true;
-            Bench3DContainer.Visibility = showModal ? Visibility.Visible : Visibility.Collapsed;
-            BenchLatencyProofView.Visibility = showModal ? Visibility.Collapsed : Visibility.Visible;
-            if (!showModal)
+            bool show3D = BenchTab3D != null && BenchTab3D.IsChecked == true;
+            Bench3DContainer.Visibility = show3D ? Visibility.Visible : Visibility.Collapsed;
+            BenchLatencyProofView.Visibility = show3D ? Visibility.Collapsed : Visibility.Visible;
+            if (!show3D)
             {
                 RenderDpcPanel();
                 RenderProofPanels();

@@ -26,7 +26,7 @@ namespace Zenith
 {
 	public partial class MainWindow : Window
 	{
-		private sealed partial class OptionsContext
+		private sealed partial class BiosFixCompletion
 		{
 			internal void Apply()
 			{
@@ -68,7 +68,7 @@ namespace Zenith
 		{
 			public MainWindow window;
 
-			public bool showSnack;
+			public bool showResult;
 
 			internal void Run(object state)
 			{
@@ -88,12 +88,12 @@ namespace Zenith
 							window.BtnUpdateReady.Content = "Update Ready: v" + result.LatestVersion;
 							window.BtnUpdateReady.Visibility = Visibility.Visible;
 						}
-						if (showSnack)
+						if (showResult)
 						{
 							window.ShowToast("Launcher update available! You are on v" + LicenseManager.AppVersion + " and the newest is v" + result.LatestVersion + ". Go to [Settings] to update.", false);
 						}
 					}
-					else if (showSnack)
+					else if (showResult)
 					{
 						if (!string.IsNullOrEmpty(result.ErrorMessage))
 						{
@@ -271,14 +271,14 @@ namespace Zenith
 		{
 			public string message;
 
-			public Tuple<string, string> updRes;
+			public Tuple<string, string> summary;
 
 			public MainWindow window;
 
 			internal void Apply()
 			{
 				window.isBusy = false;
-				window.RefreshDashboard(updRes.Item2);
+				window.RefreshDashboard(summary.Item2);
 				SoundPlayer.Play(LogLevel.Success);
 				window.ShowToast(message, false);
 			}
@@ -301,14 +301,14 @@ namespace Zenith
 		{
 			public string message;
 
-			public Tuple<string, string> updRes;
+			public Tuple<string, string> summary;
 
 			public MainWindow window;
 
 			internal void Apply()
 			{
 				window.isBusy = false;
-				window.RefreshDashboard(updRes.Item2);
+				window.RefreshDashboard(summary.Item2);
 				SoundPlayer.Play(LogLevel.Success);
 				window.ShowToast(message, false);
 			}
@@ -344,7 +344,7 @@ namespace Zenith
 					{
 						item.Refresh();
 					}
-					Tuple<string, string> browserRes = BenchmarkStore.GetActivePowerPlan();
+					Tuple<string, string> summary = BenchmarkStore.GetActivePowerPlan();
 					window.Dispatcher.BeginInvoke((Action)delegate
 					{
 						window.isBusy = false;
@@ -352,7 +352,7 @@ namespace Zenith
 						{
 							window.rebootNeeded = true;
 						}
-						window.RefreshDashboard(browserRes.Item2);
+						window.RefreshDashboard(summary.Item2);
 						SoundPlayer.Play(LogLevel.Success);
 						window.ShowToast(result.Item3, false);
 					});
@@ -370,17 +370,17 @@ namespace Zenith
 
 		private sealed class TweakNameFilter
 		{
-			public string safePath;
+			public string tweakName;
 
 			internal bool Matches(ComponentStatus x)
 			{
-				return string.Equals(x.Name, safePath, StringComparison.OrdinalIgnoreCase);
+				return string.Equals(x.Name, tweakName, StringComparison.OrdinalIgnoreCase);
 			}
 		}
 
 		private sealed class LaunchSetupWorker
 		{
-			public string profilesDir;
+			public string shotsDir;
 
 			public Tuple<string, Action>[] shotQueue;
 
@@ -421,7 +421,7 @@ namespace Zenith
 						renderTargetBitmap.Render(window.RootBorder);
 						PngBitmapEncoder pngBitmapEncoder = new PngBitmapEncoder();
 						pngBitmapEncoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
-						using (FileStream stream = File.Create(Path.Combine(profilesDir, shotQueue[num].Item1)))
+						using (FileStream stream = File.Create(Path.Combine(shotsDir, shotQueue[num].Item1)))
 						{
 							pngBitmapEncoder.Save(stream);
 						}
@@ -432,155 +432,6 @@ namespace Zenith
 					}
 				}
 			}
-		}
-	}
-
-	public partial class LicenseWindow : Window, IComponentConnector
-	{
-		private const string DiscordInviteUrl = "https://support-chat.example/invite";
-
-		public bool ActivatedOk
-		{
-			get;
-			private set;
-		}
-
-		public LicenseWindow(string preset = null)
-		{
-			base.SourceInitialized += delegate
-			{
-				NativeSystemInfo.ApplyWindowAttributes(new WindowInteropHelper(this).Handle);
-			};
-			AddHandler(ButtonBase.ClickEvent, (RoutedEventHandler)delegate
-			{
-				SoundPlayer.Play(LogLevel.Click);
-			}, handledEventsToo: true);
-			base.Loaded += delegate
-			{
-				SoundPlayer.Initialize();
-				base.Opacity = 0.0;
-				BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(0.0, 1.0, TimeSpan.FromMilliseconds(200.0))
-				{
-					EasingFunction = new CubicEase
-					{
-						EasingMode = EasingMode.EaseOut
-					}
-				});
-				ThreadPool.QueueUserWorkItem(delegate
-				{
-					string hwid = LicenseManager.ComputeMachineId();
-					Dispatcher.BeginInvoke((Action)delegate
-					{
-						HwidText.Text = hwid;
-					});
-				});
-				if (!string.IsNullOrEmpty(preset) && preset != "exit")
-				{
-					ShowStatus(preset, isError: true);
-				}
-				KeyInputBox.Focus();
-			};
-			InitializeComponent();
-		}
-
-		private void CopyHwid_Click(object sender, RoutedEventArgs e)
-		{
-			try
-			{
-				System.Windows.Clipboard.SetText(HwidText.Text);
-				BtnCopyHwid.Content = "Copied OK";
-				ShowStatus("HWID copied to clipboard: " + HwidText.Text);
-			}
-			catch
-			{
-			}
-		}
-
-		private void PasteFromClipboard_Click(object sender, RoutedEventArgs e)
-		{
-			try
-			{
-				if (System.Windows.Clipboard.ContainsText())
-				{
-					KeyInputBox.Text = System.Windows.Clipboard.GetText().Trim();
-					StatusBanner.Visibility = Visibility.Collapsed;
-				}
-			}
-			catch
-			{
-			}
-		}
-
-		private void KeyInputBox_KeyDown(object sender, KeyEventArgs e)
-		{
-			if (e.Key == Key.Return)
-			{
-				e.Handled = true;
-				Activate_Click(sender, null);
-			}
-		}
-
-		private void Activate_Click(object sender, RoutedEventArgs e)
-		{
-			Badge c = LicenseManager.ParseLicense(KeyInputBox.Text);
-			if (!c.IsPinned)
-			{
-				SoundPlayer.Play(LogLevel.Error);
-				ShowStatus(c.Description, isError: true);
-				return;
-			}
-			LicenseCheckResult a = LicenseManager.RequestLicense(c.Subtitle, null, null, null, null, null, false);
-			if (a.Responded && !a.Valid)
-			{
-				SoundPlayer.Play(LogLevel.Error);
-				ShowStatus(string.IsNullOrEmpty(a.Message) ? "Access denied. Key mismatch or expired lifecycle." : a.Message, isError: true);
-				return;
-			}
-			Badge c2 = LicenseManager.ActivateLicense(KeyInputBox.Text);
-			if (!c2.IsPinned)
-			{
-				SoundPlayer.Play(LogLevel.Error);
-				ShowStatus(c2.Description, isError: true);
-			}
-			else
-			{
-				SoundPlayer.Play(LogLevel.Success);
-				ActivatedOk = true;
-				ShowStatus(c2.BadgeText + " access activated successfully! Welcome.");
-				base.DialogResult = true;
-				Close();
-			}
-		}
-
-		private void ShowStatus(string msg, bool isError = false)
-		{
-			StatusText.Text = msg;
-			StatusBanner.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(isError ? "#E8EBF0" : "#EEF2EF"));
-			StatusBanner.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(isError ? "#A45A5A" : "#4FA06A"));
-			StatusText.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(isError ? "#C44848" : "#59A878"));
-			StatusBanner.Visibility = Visibility.Visible;
-		}
-
-		private void DiscordLink_Click(object sender, RoutedEventArgs e)
-		{
-			try
-			{
-				if (!string.IsNullOrWhiteSpace(HwidText.Text) && HwidText.Text.StartsWith("ZEN-"))
-				{
-					System.Windows.Clipboard.SetText(HwidText.Text);
-				}
-				Process.Start("https://support-chat.example/invite");
-				ShowStatus("Opened Discord invite. Hardware ID copied to clipboard. Open a ticket to get a license key and unlock the launcher.");
-			}
-			catch
-			{
-			}
-		}
-
-		private void CloseWindow_Click(object sender, RoutedEventArgs e)
-		{
-			base.DialogResult = false;
-			Close();
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Zenith
             {
                 return;
             }
-            this.QueueRefreshWork();
+            this.QueueStopLiveGameFps();
             if (BtnCapBefore != null)
             {
                 BtnCapBefore.IsEnabled = false;
@@ -65,7 +65,7 @@ namespace Zenith
         }
 
         
-        private void OnResetClick(object sender, System.Windows.RoutedEventArgs e)
+        private void OnClearProofClick(object sender, System.Windows.RoutedEventArgs e)
         {
             global::Benchmarking.BenchmarkRunner.DeleteProof();
             this.RenderProofPanels();
@@ -141,15 +141,15 @@ namespace Zenith
                 return;
             }
             global::Acceleration.AppSettings settings = global::Acceleration.SettingsStore.Load();
-            bool flag = string.Equals(settings.Language, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
-            ProfileModeBadgeTxt.Text = (flag ? Resources2.Strings.Ja() : Resources2.Strings.JA());
+            bool quiet = string.Equals(settings.Language, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
+            ProfileModeBadgeTxt.Text = (quiet ? Resources2.Strings.Ja() : Resources2.Strings.JA());
             if (BtnModeGaming != null)
             {
-                BtnModeGaming.Style = (System.Windows.Style)this.FindResource(flag ? Resources2.Strings.az() : Resources2.Strings.aZ());
+                BtnModeGaming.Style = (System.Windows.Style)this.FindResource(quiet ? Resources2.Strings.az() : Resources2.Strings.aZ());
             }
             if (BtnModeQuiet != null)
             {
-                BtnModeQuiet.Style = (System.Windows.Style)this.FindResource(flag ? Resources2.Strings.aZ() : Resources2.Strings.az());
+                BtnModeQuiet.Style = (System.Windows.Style)this.FindResource(quiet ? Resources2.Strings.aZ() : Resources2.Strings.az());
             }
         }
 
@@ -194,8 +194,7 @@ namespace Zenith
                     Filter = Resources2.Strings.Jc(),
                     FileName = Resources2.Strings.JD() + DateTime.Now.ToString(Resources2.Strings.Jd()) + Resources2.Strings.JE()
                 };
-                bool? flag = saveFileDialog.ShowDialog();
-                if (flag.GetValueOrDefault() && flag != null)
+                if (saveFileDialog.ShowDialog() == true)
                 {
                     string contents = global::Benchmarking.ConfigExporter.A(this.tweaks, global::Acceleration.SettingsStore.Load());
                     File.WriteAllText(saveFileDialog.FileName, contents, new UTF8Encoding(false));
