@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of the shared core files (issue 2).
+    // Values of the shared core files.
     public static partial class Strings
     {
         public static string DefaultText() { return ""; }

@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of game detection, session history, background services and the startup manager (issue 3).
+    // Values of game detection, session history, background services and the startup manager.
     public static partial class Strings
     {
         // Shared small pieces

@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of the licence, update and broadcast code (issue 11).
+    // Values of the licence, update and broadcast code.
     public static partial class Strings
     {
         // Licence window and licence panel (Zenith/MainWindow.AgentAndTweaksBehaviorUI.cs, MainWindow.xaml.cs)
