@@ -26,7 +26,7 @@ namespace Zenith
         private List<ReportInfo> installedApps = new List<ReportInfo>();
         private List<UpdateOptions> proGameConfigs = new List<UpdateOptions>();
         private List<ReportOptions> gameProfiles = new List<ReportOptions>();
-        private List<UpdateInfo2> hwaApps = new List<UpdateInfo2>();
+        private List<AccelerationTarget> hwaApps = new List<AccelerationTarget>();
         private List<ProcessEntry> cpuPrioItems = new List<ProcessEntry>();
         private string activeProfileGameName = "";
         private string starsColor = "1";

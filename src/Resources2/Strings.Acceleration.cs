@@ -41,7 +41,7 @@ namespace Resources2
         public static string DisableModuleFailedPrefix() { return "Could not disable Discord module file "; }
         public static string RestoreModuleFailedPrefix() { return "Could not restore Discord module file "; }
 
-        // Groups (UpdateInfo2.DownloadUrl)
+        // Groups (AccelerationTarget.Group)
         public static string AppGroup() { return "Apps"; }
         public static string BrowserGroup() { return "Browsers"; }
         public static string MediaGroup() { return "Media"; }

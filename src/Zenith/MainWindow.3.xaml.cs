@@ -256,7 +256,7 @@ namespace Zenith
             return !ba.IsReady;
         }
 
-        private static bool IsHwaAppEnabled(UpdateInfo2 ba)
+        private static bool IsHwaAppEnabled(AccelerationTarget ba)
         {
             return !ba.IsDefault;
         }
@@ -347,7 +347,7 @@ namespace Zenith
             return ba.IsEnabled;
         }
 
-        private static bool IsCustomUpdate(UpdateInfo2 ba)
+        private static bool IsCustomUpdate(AccelerationTarget ba)
         {
             return !ba.IsDefault;
         }
@@ -382,7 +382,7 @@ namespace Zenith
             return ba.IsDetected && ba.IsVisible && !ba.IsReady;
         }
 
-        private static bool IsNotDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsNotDefaultUpdate(AccelerationTarget ba)
         {
             return !ba.IsDefault;
         }
@@ -460,7 +460,7 @@ namespace Zenith
             return ba.IsActive;
         }
 
-        private static bool IsDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsDefaultUpdate(AccelerationTarget ba)
         {
             return ba.IsDefault;
         }
@@ -1009,7 +1009,7 @@ namespace Zenith
         {
             if (HwaAppsPanel == null) return;
             HwaAppsPanel.Children.Clear();
-            List<UpdateInfo2> apps = hwaApps ?? new List<UpdateInfo2>();
+            List<AccelerationTarget> apps = hwaApps ?? new List<AccelerationTarget>();
             int pending = apps.Count(IsHwaAppEnabled);
             if (HwaBadgeTxt != null) HwaBadgeTxt.Text = pending.ToString();
             if (HwaSummaryTxt != null)
@@ -1022,7 +1022,7 @@ namespace Zenith
                 HwaAppContext context = new HwaAppContext();
                 context.Entry = apps[i];
                 context.Owner = this;
-                UpdateInfo2 app = context.Entry;
+                AccelerationTarget app = context.Entry;
                 Border row = new Border { BorderBrush = CreateBrush(Resources2.Strings.BN()), BorderThickness = new Thickness(0, 0, 0, i == apps.Count - 1 ? 0 : 1), Padding = new Thickness(16, 11, 16, 11) };
                 Grid grid = new Grid();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -1030,7 +1030,7 @@ namespace Zenith
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center };
                 WrapPanel nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
                 nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsDefault ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
-                if (!string.IsNullOrEmpty(app.DownloadUrl)) nameRow.Children.Add(CreateBadge(app.DownloadUrl.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
+                if (!string.IsNullOrEmpty(app.Group)) nameRow.Children.Add(CreateBadge(app.Group.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
                 if (app.IsRequired) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
                 left.Children.Add(nameRow);
                 if (!string.IsNullOrEmpty(app.Notes)) left.Children.Add(new TextBlock { Text = app.Notes, FontSize = 11, Foreground = CreateBrush(Resources2.Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });

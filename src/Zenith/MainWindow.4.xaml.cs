@@ -727,7 +727,7 @@ namespace Zenith
             public List<ReportInfo> InstalledApps;
             public List<UpdateOptions> ProGameConfigs;
             public List<ReportOptions> GameProfiles;
-            public List<UpdateInfo2> HwaApps;
+            public List<AccelerationTarget> HwaApps;
             public List<ProcessEntry> CpuPriorityItems;
             public BackupInfo LatestDriverBackup;
             public ReportSummary HardwareAudit;

@@ -563,7 +563,7 @@ namespace Zenith
 
         private sealed class HwaAppContext
         {
-            public UpdateInfo2 Entry;
+            public AccelerationTarget Entry;
             public Zenith.MainWindow Owner;
 
             public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
@@ -600,7 +600,7 @@ namespace Zenith
                     public Zenith.MainWindow.HwaAppContext.ProfileRunWorker Worker;
                     public Zenith.MainWindow.HwaAppContext Handler;
                     public System.Tuple<bool, string> Result;
-                    public System.Collections.Generic.List<UpdateInfo2> Apps;
+                    public System.Collections.Generic.List<AccelerationTarget> Apps;
 
                     public void Apply()
                     {
@@ -617,7 +617,7 @@ namespace Zenith
 
         private sealed class AppsLoadedFinish
         {
-            public System.Collections.Generic.List<UpdateInfo2> Apps;
+            public System.Collections.Generic.List<AccelerationTarget> Apps;
             public Zenith.MainWindow Owner;
 
             public void Apply()
@@ -632,7 +632,7 @@ namespace Zenith
         private sealed class ReportFinish
         {
             public System.Tuple<int, int, System.Collections.Generic.List<string>> Counts;
-            public System.Collections.Generic.List<UpdateInfo2> Apps;
+            public System.Collections.Generic.List<AccelerationTarget> Apps;
             public Zenith.MainWindow Owner;
 
             public void Apply()

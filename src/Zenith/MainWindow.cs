@@ -82,7 +82,7 @@ namespace Zenith
         private static Func<ComponentStatus, bool> tweakRevertibleFilter, tweakAdvancedFilter, tweakSafeFilter, tweakRecommendedFilter, tweakPendingFilter, tweakLockedFilter,
             tweakHiddenFilter, tweakDisabledFilter, tweakStatusFilter, tweakSelectedFilter, tweakCompletedFilter, tweakFailedFilter, tweakAppliedFilter, managedTweakFilter, activeTweakFilter;
         private static Func<ConfigEntry, bool> serviceEntryFilter;
-        private static Func<Acceleration.UpdateInfo2, bool> profileItemFinder, profileItemCheck;
+        private static Func<Acceleration.AccelerationTarget, bool> profileItemFinder, profileItemCheck;
         private static Func<Acceleration.ProfileSettings, bool> startupEntryFilter;
         private static Func<UpdateOptions, bool> processRecordPredicate, processRecordCheck, processRecordSelector;
         private static Func<CleanupTarget, bool> CleanTargetFilter;

@@ -77,7 +77,7 @@ namespace Zenith
 			int num6 = bloatItems?.Count(serviceEntryFilter) ?? 0;
 			if (profileItemFinder == null)
 			{
-				profileItemFinder = new Func<UpdateInfo2, bool>(IsCustomUpdate);
+				profileItemFinder = new Func<AccelerationTarget, bool>(IsCustomUpdate);
 			}
 			int num7 = hwaApps?.Count(profileItemFinder) ?? 0;
 			int num8 = num5 + num6 + num7;
@@ -384,7 +384,7 @@ namespace Zenith
 			sender2.PendingTweaks = tweaks.Where(tweakStatusFilter).ToList();
 			if (profileItemCheck == null)
 			{
-				profileItemCheck = new Func<UpdateInfo2, bool>(IsNotDefaultUpdate);
+				profileItemCheck = new Func<AccelerationTarget, bool>(IsNotDefaultUpdate);
 			}
 			int value = hwaApps?.Count(profileItemCheck) ?? 0;
 			string messageBoxText = ((sender2.PendingTweaks.Count > 0 || value > 0) ? (Resources2.Strings.Br() + sender2.PendingTweaks.Count + Resources2.Strings.BS()) : Resources2.Strings.BR());

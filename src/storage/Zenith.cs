@@ -131,8 +131,8 @@ namespace Acceleration
             int restored = 0;
             try
             {
-                System.Collections.Generic.List<UpdateInfo2> targets = GetAccelerationTargets();
-                foreach (UpdateInfo2 target in targets)
+                System.Collections.Generic.List<AccelerationTarget> targets = GetAccelerationTargets();
+                foreach (AccelerationTarget target in targets)
                 {
                     if (locked.Contains(target.Key) && !target.IsDefault)
                     {
@@ -931,9 +931,9 @@ namespace Acceleration
             catch { return false; }
         }
 
-        public static System.Collections.Generic.List<UpdateInfo2> GetAccelerationTargets()
+        public static System.Collections.Generic.List<AccelerationTarget> GetAccelerationTargets()
         {
-            System.Collections.Generic.List<UpdateInfo2> targets = new System.Collections.Generic.List<UpdateInfo2>();
+            System.Collections.Generic.List<AccelerationTarget> targets = new System.Collections.Generic.List<AccelerationTarget>();
             System.Tuple<string, string, string, string, string>[] discordApps = new System.Tuple<string, string, string, string, string>[]
             {
                 System.Tuple.Create(Strings.DiscordKey(), Strings.DiscordAppName(), Strings.AppGroup(), Strings.DiscordAppName(), System.IO.Path.Combine(AppData, Strings.DiscordSettingsRelativePath())),
@@ -945,7 +945,7 @@ namespace Acceleration
                 string folder = System.IO.Path.GetDirectoryName(item.Item5);
                 if (System.IO.File.Exists(item.Item5) || (!string.IsNullOrEmpty(folder) && System.IO.Directory.Exists(folder)))
                 {
-                    targets.Add(new UpdateInfo2 { Key = item.Item1, DisplayName = item.Item2, DownloadUrl = item.Item3, Checksum = item.Item4, Notes = Strings.DiscordNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(item.Item5, Strings.DiscordGpuSettingName(), false), IsRequired = IsProcessRunning(item.Item4) });
+                    targets.Add(new AccelerationTarget { Key = item.Item1, DisplayName = item.Item2, Group = item.Item3, ProcessName = item.Item4, Notes = Strings.DiscordNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(item.Item5, Strings.DiscordGpuSettingName(), false), IsRequired = IsProcessRunning(item.Item4) });
                 }
             }
             string suiteApp1Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp1RelativePath());
@@ -953,115 +953,115 @@ namespace Acceleration
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey1(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp1Path);
-                targets.Add(new UpdateInfo2 { Key = Strings.SuiteApp1(), DisplayName = Strings.SuiteApp1DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.SuiteApp1(), Notes = Strings.SuiteApp1Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp1()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp1(), DisplayName = Strings.SuiteApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuiteApp1Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp1()) });
             }
             string suiteApp2Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp2RelativePath());
             if (System.IO.File.Exists(suiteApp2Path) || System.IO.File.Exists(Strings.SuiteApp2MachinePath()))
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey2(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp2Path);
-                targets.Add(new UpdateInfo2 { Key = Strings.SuiteApp2Key(), DisplayName = Strings.SuiteApp2DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.SuiteApp2(), Notes = Strings.SuiteApp2Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp2Key(), DisplayName = Strings.SuiteApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp2(), Notes = Strings.SuiteApp2Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp2()) });
             }
             string suiteApp3Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp3RelativePath());
             if (System.IO.File.Exists(suiteApp3Path) || System.IO.File.Exists(Strings.SuiteApp3MachinePath()))
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey3(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp3Path);
-                targets.Add(new UpdateInfo2 { Key = Strings.SuiteApp3(), DisplayName = Strings.SuiteApp3DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.SuiteApp3(), Notes = Strings.SuiteApp3Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp3(), DisplayName = Strings.SuiteApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp3(), Notes = Strings.SuiteApp3Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp3()) });
             }
             string chromiumApp1Path = System.IO.Path.Combine(AppData, Strings.ChromiumApp1RelativePath());
             if (System.IO.File.Exists(chromiumApp1Path))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.ChromiumApp1Key(), DisplayName = Strings.ChromiumApp1DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp1Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp1Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp1Key(), DisplayName = Strings.ChromiumApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp1Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp1Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
             }
             string chromiumApp2Path = System.IO.Path.Combine(AppData, Strings.ChromiumApp2RelativePath());
             if (System.IO.File.Exists(chromiumApp2Path))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.ChromiumApp2(), DisplayName = Strings.ChromiumApp2DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp2Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp2Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp2(), DisplayName = Strings.ChromiumApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp2Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp2Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
             }
             string chromiumApp3Path = System.IO.Path.Combine(LocalAppData, Strings.ChromiumApp3RelativePath());
             if (System.IO.File.Exists(chromiumApp3Path))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.ChromiumApp3(), DisplayName = Strings.ChromiumApp3DisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.ChromiumApp3(), Notes = Strings.ChromiumApp3Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp3Path), IsRequired = IsProcessRunning(Strings.ChromiumApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp3(), DisplayName = Strings.ChromiumApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp3(), Notes = Strings.ChromiumApp3Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp3Path), IsRequired = IsProcessRunning(Strings.ChromiumApp3()) });
             }
             if (GetFirefoxProfiles().Count > 0)
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.Firefox(), DisplayName = Strings.FirefoxDisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.Firefox(), Notes = Strings.FirefoxNotes(), IsEnabled = true, IsDefault = IsFirefoxDisabled(), IsRequired = IsProcessRunning(Strings.Firefox()) });
+                targets.Add(new AccelerationTarget { Key = Strings.Firefox(), DisplayName = Strings.FirefoxDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.Firefox(), Notes = Strings.FirefoxNotes(), IsEnabled = true, IsDefault = IsFirefoxDisabled(), IsRequired = IsProcessRunning(Strings.Firefox()) });
             }
             if (System.IO.File.Exists(SpotifyPrefsPath))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.SpotifyKey(), DisplayName = Strings.SpotifyProcess(), DownloadUrl = Strings.MediaGroup(), Checksum = Strings.SpotifyProcess(), Notes = Strings.SpotifyNotes(), IsEnabled = true, IsDefault = IsSpotifyDisabled(), IsRequired = IsProcessRunning(Strings.SpotifyProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SpotifyKey(), DisplayName = Strings.SpotifyProcess(), Group = Strings.MediaGroup(), ProcessName = Strings.SpotifyProcess(), Notes = Strings.SpotifyNotes(), IsEnabled = true, IsDefault = IsSpotifyDisabled(), IsRequired = IsProcessRunning(Strings.SpotifyProcess()) });
             }
             if (HasRegistryClient())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.RegistryClient(), DisplayName = Strings.RegistryClientDisplayName(), DownloadUrl = Strings.LauncherGroup(), Checksum = Strings.RegistryClient(), Notes = Strings.RegistryClientNotes(), IsEnabled = true, IsDefault = IsRegistryClientDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
+                targets.Add(new AccelerationTarget { Key = Strings.RegistryClient(), DisplayName = Strings.RegistryClientDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientNotes(), IsEnabled = true, IsDefault = IsRegistryClientDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
             }
             if (System.IO.File.Exists(BattleNetConfigPath))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.BattleNetKey(), DisplayName = Strings.BattleNetDisplayName(), DownloadUrl = Strings.LauncherGroup(), Checksum = Strings.BattleNetProcess(), Notes = Strings.BattleNetNotes(), IsEnabled = true, IsDefault = IsBattleNetDisabled(), IsRequired = IsProcessRunning(Strings.BattleNetProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.BattleNetKey(), DisplayName = Strings.BattleNetDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.BattleNetProcess(), Notes = Strings.BattleNetNotes(), IsEnabled = true, IsDefault = IsBattleNetDisabled(), IsRequired = IsProcessRunning(Strings.BattleNetProcess()) });
             }
             string editorPath = System.IO.Path.Combine(UserProfile, Strings.EditorSettingsRelativePath());
             if (System.IO.File.Exists(editorPath))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.EditorKey(), DisplayName = Strings.EditorDisplayName(), DownloadUrl = Strings.EditorGroup(), Checksum = Strings.EditorProcess(), Notes = Strings.EditorNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(editorPath, Strings.EditorSettingName(), true), IsRequired = IsProcessRunning(Strings.EditorProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.EditorKey(), DisplayName = Strings.EditorDisplayName(), Group = Strings.EditorGroup(), ProcessName = Strings.EditorProcess(), Notes = Strings.EditorNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(editorPath, Strings.EditorSettingName(), true), IsRequired = IsProcessRunning(Strings.EditorProcess()) });
             }
             string jsonAppPath = System.IO.Path.Combine(AppData, Strings.JsonSettingsAppRelativePath());
             if (System.IO.File.Exists(jsonAppPath))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.JsonSettingsApp(), DisplayName = Strings.JsonSettingsAppDisplayName(), DownloadUrl = Strings.AppGroup(), Checksum = Strings.JsonSettingsApp(), Notes = Strings.JsonSettingsAppNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(jsonAppPath, Strings.JsonSettingsAppSettingName(), false), IsRequired = IsProcessRunning(Strings.JsonSettingsApp()) });
+                targets.Add(new AccelerationTarget { Key = Strings.JsonSettingsApp(), DisplayName = Strings.JsonSettingsAppDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.JsonSettingsApp(), Notes = Strings.JsonSettingsAppNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(jsonAppPath, Strings.JsonSettingsAppSettingName(), false), IsRequired = IsProcessRunning(Strings.JsonSettingsApp()) });
             }
-            targets.Add(new UpdateInfo2 { Key = Strings.SystemAccelerationKey(), DisplayName = Strings.SystemAccelerationDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.SystemAccelerationProcess(), Notes = Strings.SystemAccelerationNotes(), IsEnabled = true, IsDefault = IsSystemAccelerationDisabled(), IsRequired = IsProcessRunning(Strings.SystemAccelerationProcess()) });
+            targets.Add(new AccelerationTarget { Key = Strings.SystemAccelerationKey(), DisplayName = Strings.SystemAccelerationDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.SystemAccelerationProcess(), Notes = Strings.SystemAccelerationNotes(), IsEnabled = true, IsDefault = IsSystemAccelerationDisabled(), IsRequired = IsProcessRunning(Strings.SystemAccelerationProcess()) });
             if (HasSuiteApps())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.SuitePolicyTargetKey(), DisplayName = Strings.SuitePolicyDisplayName(), DownloadUrl = Strings.BrowserGroup(), Checksum = Strings.SuiteApp1(), Notes = Strings.SuitePolicyNotes(), IsEnabled = true, IsDefault = IsSuitePolicyApplied(), IsRequired = IsProcessRunning(Strings.SuiteApp1()) || IsProcessRunning(Strings.SuiteApp2()) || IsProcessRunning(Strings.SuiteApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuitePolicyTargetKey(), DisplayName = Strings.SuitePolicyDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuitePolicyNotes(), IsEnabled = true, IsDefault = IsSuitePolicyApplied(), IsRequired = IsProcessRunning(Strings.SuiteApp1()) || IsProcessRunning(Strings.SuiteApp2()) || IsProcessRunning(Strings.SuiteApp3()) });
             }
             if (HasRegistryClient())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.RegistryClientOverlayKey(), DisplayName = Strings.RegistryClientOverlayDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.RegistryClient(), Notes = Strings.RegistryClientOverlayNotes(), IsEnabled = true, IsDefault = IsRegistryClientOverlayDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
+                targets.Add(new AccelerationTarget { Key = Strings.RegistryClientOverlayKey(), DisplayName = Strings.RegistryClientOverlayDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientOverlayNotes(), IsEnabled = true, IsDefault = IsRegistryClientOverlayDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
             }
             if (System.IO.File.Exists(DiscordStablePath))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.DiscordSettingsKey(), DisplayName = Strings.DiscordSettingsDisplayName(), DownloadUrl = Strings.AppGroup(), Checksum = Strings.DiscordAppName(), Notes = Strings.DiscordSettingsNotes(), IsEnabled = true, IsDefault = IsDiscordSettingsDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) });
+                targets.Add(new AccelerationTarget { Key = Strings.DiscordSettingsKey(), DisplayName = Strings.DiscordSettingsDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.DiscordSettingsNotes(), IsEnabled = true, IsDefault = IsDiscordSettingsDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) });
             }
             if (HasGpuModuleFiles())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.GpuModulesKey(), DisplayName = Strings.GpuModulesDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.DiscordAppName(), Notes = Strings.GpuModulesNotes(), IsEnabled = true, IsDefault = AreGpuModuleFilesDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) || IsProcessRunning(Strings.DiscordPtbAppName()) || IsProcessRunning(Strings.DiscordCanaryAppName()) });
+                targets.Add(new AccelerationTarget { Key = Strings.GpuModulesKey(), DisplayName = Strings.GpuModulesDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.GpuModulesNotes(), IsEnabled = true, IsDefault = AreGpuModuleFilesDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) || IsProcessRunning(Strings.DiscordPtbAppName()) || IsProcessRunning(Strings.DiscordCanaryAppName()) });
             }
             if (HasPolicyApp())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.PolicyAppTargetKey(), DisplayName = Strings.PolicyAppDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.PolicyAppProcess(), Notes = Strings.PolicyAppNotes(), IsEnabled = true, IsDefault = IsPolicyAppDisabled(), IsRequired = IsProcessRunning(Strings.PolicyAppProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.PolicyAppTargetKey(), DisplayName = Strings.PolicyAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.PolicyAppProcess(), Notes = Strings.PolicyAppNotes(), IsEnabled = true, IsDefault = IsPolicyAppDisabled(), IsRequired = IsProcessRunning(Strings.PolicyAppProcess()) });
             }
             if (HasBinaryFlagApp())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.BinaryFlagAppKey(), DisplayName = Strings.BinaryFlagAppDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.BinaryFlagProcess1(), Notes = Strings.BinaryFlagAppNotes(), IsEnabled = true, IsDefault = IsBinaryFlagAppDisabled(), IsRequired = IsProcessRunning(Strings.BinaryFlagProcess1()) || IsProcessRunning(Strings.BinaryFlagProcess2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.BinaryFlagAppKey(), DisplayName = Strings.BinaryFlagAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.BinaryFlagProcess1(), Notes = Strings.BinaryFlagAppNotes(), IsEnabled = true, IsDefault = IsBinaryFlagAppDisabled(), IsRequired = IsProcessRunning(Strings.BinaryFlagProcess1()) || IsProcessRunning(Strings.BinaryFlagProcess2()) });
             }
             if (HasStartupAppA())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppAKey(), DisplayName = Strings.StartupAppADisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.StartupAppA(), Notes = Strings.StartupAppANotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppA()), IsRequired = IsProcessRunning(Strings.StartupAppA()) || IsProcessRunning(Strings.StartupAppA2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppAKey(), DisplayName = Strings.StartupAppADisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppA(), Notes = Strings.StartupAppANotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppA()), IsRequired = IsProcessRunning(Strings.StartupAppA()) || IsProcessRunning(Strings.StartupAppA2()) });
             }
             if (HasStartupAppB())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppBKey(), DisplayName = Strings.StartupAppBDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.StartupAppB(), Notes = Strings.StartupAppBNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppB()), IsRequired = IsProcessRunning(Strings.StartupAppB()) || IsProcessRunning(Strings.StartupAppB2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppBKey(), DisplayName = Strings.StartupAppBDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppB(), Notes = Strings.StartupAppBNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppB()), IsRequired = IsProcessRunning(Strings.StartupAppB()) || IsProcessRunning(Strings.StartupAppB2()) });
             }
             if (HasStartupAppC())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppCKey(), DisplayName = Strings.StartupAppCDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.StartupAppC(), Notes = Strings.StartupAppCNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppC()), IsRequired = IsProcessRunning(Strings.StartupAppC()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppCKey(), DisplayName = Strings.StartupAppCDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppC(), Notes = Strings.StartupAppCNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppC()), IsRequired = IsProcessRunning(Strings.StartupAppC()) });
             }
             if (HasStartupAppD())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppDKey(), DisplayName = Strings.StartupAppDDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.StartupAppD(), Notes = Strings.StartupAppDNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppD()), IsRequired = IsProcessRunning(Strings.StartupAppD()) || IsProcessRunning(Strings.StartupAppD2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppDKey(), DisplayName = Strings.StartupAppDDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppD(), Notes = Strings.StartupAppDNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppD()), IsRequired = IsProcessRunning(Strings.StartupAppD()) || IsProcessRunning(Strings.StartupAppD2()) });
             }
             if (HasStartupAppE())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppEKey(), DisplayName = Strings.StartupAppEDisplayName(), DownloadUrl = Strings.SystemGroup(), Checksum = Strings.StartupAppE(), Notes = Strings.StartupAppENotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppE()), IsRequired = IsProcessRunning(Strings.StartupAppE()) || IsProcessRunning(Strings.StartupAppE2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppEKey(), DisplayName = Strings.StartupAppEDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppE(), Notes = Strings.StartupAppENotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppE()), IsRequired = IsProcessRunning(Strings.StartupAppE()) || IsProcessRunning(Strings.StartupAppE2()) });
             }
             if (RegistryHelper.KeyExists(Strings.ServiceKey()))
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.ServiceTargetKey(), DisplayName = Strings.ServiceDisplayName(), DownloadUrl = Strings.LauncherGroup(), Checksum = Strings.ServiceProcess(), Notes = Strings.ServiceNotes(), IsEnabled = true, IsDefault = IsServiceDisabled(), IsRequired = IsProcessRunning(Strings.ServiceProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ServiceTargetKey(), DisplayName = Strings.ServiceDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.ServiceProcess(), Notes = Strings.ServiceNotes(), IsEnabled = true, IsDefault = IsServiceDisabled(), IsRequired = IsProcessRunning(Strings.ServiceProcess()) });
             }
             if (HasStartupAppF())
             {
-                targets.Add(new UpdateInfo2 { Key = Strings.StartupAppFKey(), DisplayName = Strings.StartupAppFDisplayName(), DownloadUrl = Strings.LauncherGroup(), Checksum = Strings.StartupAppF(), Notes = Strings.StartupAppFNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppF()), IsRequired = IsProcessRunning(Strings.StartupAppF()) || IsProcessRunning(Strings.StartupAppF2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppFKey(), DisplayName = Strings.StartupAppFDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.StartupAppF(), Notes = Strings.StartupAppFNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppF()), IsRequired = IsProcessRunning(Strings.StartupAppF()) || IsProcessRunning(Strings.StartupAppF2()) });
             }
             return targets;
         }
@@ -1255,7 +1255,7 @@ namespace Acceleration
                 else if (key == Strings.StartupAppEKey()) changed = SetStartupEntries(Strings.StartupAppEKey(), Strings.StartupAppE(), disable);
                 else if (key == Strings.ServiceTargetKey()) changed = SetServiceStart(disable);
                 else if (key == Strings.StartupAppFKey()) changed = SetStartupEntries(Strings.StartupAppFKey(), Strings.StartupAppF(), disable);
-                UpdateInfo2 target = GetAccelerationTargets().FirstOrDefault(item => item.Key == key);
+                AccelerationTarget target = GetAccelerationTargets().FirstOrDefault(item => item.Key == key);
                 bool confirmed = target != null && target.IsDefault == disable;
                 if (relaunch && !string.IsNullOrEmpty(relaunchPath)) RelaunchApp(key, relaunchPath);
                 if (changed)
@@ -1278,12 +1278,12 @@ namespace Acceleration
         }
         public static System.Tuple<int, int, System.Collections.Generic.List<string>> ReapplyAllTargets()
         {
-            System.Collections.Generic.List<UpdateInfo2> targets = GetAccelerationTargets();
+            System.Collections.Generic.List<AccelerationTarget> targets = GetAccelerationTargets();
             int applied = 0;
             int alreadyDisabled = 0;
             System.Collections.Generic.List<string> restartNeeded = new System.Collections.Generic.List<string>();
             System.Collections.Generic.Dictionary<string, string> relaunches = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
-            foreach (UpdateInfo2 target in targets)
+            foreach (AccelerationTarget target in targets)
             {
                 if (target.IsDefault) { SetLocked(target.Key, true); alreadyDisabled = alreadyDisabled + 1; continue; }
                 string processName = GetProcessName(target.Key);
@@ -1313,7 +1313,7 @@ namespace Acceleration
             try
             {
                 WriteLockedApps(new System.Collections.Generic.HashSet<string>());
-                foreach (UpdateInfo2 target in GetAccelerationTargets())
+                foreach (AccelerationTarget target in GetAccelerationTargets())
                 {
                     if (target.IsDefault) ApplyTargetChange(target.Key, false, true);
                 }

@@ -48,7 +48,7 @@ namespace Zenith.Tests
             }
         }
 
-        private static UpdateInfo2 Target(string key)
+        private static AccelerationTarget Target(string key)
         {
             return AccelerationSwitcher.GetAccelerationTargets().FirstOrDefault(t => t.Key == key);
         }
@@ -60,9 +60,9 @@ namespace Zenith.Tests
             {
                 string original = "autologin.username=\"player\"\nui.hardware_acceleration=true\n";
                 string prefs = apps.Write(apps.AppData, "Spotify\\prefs", original);
-                UpdateInfo2 found = Target("spotify");
+                AccelerationTarget found = Target("spotify");
                 Assert.False(found.IsDefault);
-                Assert.Equal("Spotify", found.Checksum);
+                Assert.Equal("Spotify", found.ProcessName);
 
                 Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("spotify", true);
                 Assert.True(off.Item1, off.Item2);

@@ -1,12 +1,12 @@
 namespace Acceleration
 {
     /// <summary>One app whose hardware acceleration AccelerationSwitcher can switch off and back on.</summary>
-    public class UpdateInfo2
+    public class AccelerationTarget
     {
         public string Key;
         public string DisplayName;
-        public string DownloadUrl;  // the group the app is listed under
-        public string Checksum;     // the process name of the app
+        public string Group;        // the group the app is listed under
+        public string ProcessName;  // the process name of the app
         public string Notes;
         public bool IsEnabled;
         public bool IsDefault;      // acceleration is already off
