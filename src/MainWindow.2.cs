@@ -369,7 +369,7 @@ namespace Zenith
             if (systemInfo == null) return;
             try
             {
-                string txt = ReportBuilder2.Build(systemInfo, tweaks, hwAudit, hwaApps, lastDpcResult ?? savedDpcBaseline);
+                string txt = DiagnosticReport.Build(systemInfo, tweaks, hwAudit, hwaApps, lastDpcResult ?? savedDpcBaseline);
                 System.Windows.Clipboard.SetText(txt);
                 SoundPlayer.Play(LogLevel.Success);
                 ShowToast("Diagnóstico completo copiado — cole em https://diagnostics.example/cpu", false);

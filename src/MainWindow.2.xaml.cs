@@ -95,7 +95,7 @@ namespace Zenith {
                     stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.Skips + Resources2.Strings.ac());
                 }
                 if (lastReport.Verified) {
-                    stabilityIssues.Add(ReportBuilder2.A(lastReport, systemInfo));
+                    stabilityIssues.Add(DiagnosticReport.DescribeThrottling(lastReport, systemInfo));
                 }
                 ResP2Verdict.Text = Resources2.Strings.GC() + string.Join(Resources2.Strings.Gc(), stabilityIssues.ToArray());
                 ResP2Verdict.Foreground = CreateBrush(Resources2.Strings.CY());

@@ -195,7 +195,7 @@ namespace Zenith
                 state.HwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 state.CpuPriorityItems = PriorityManager.GetProcessEntries(state.Games);
                 state.LatestDriverBackup = BackupService.FindLatestBackup();
-                state.HardwareAudit = ReportBuilder2.A(state.SystemInfo);
+                state.HardwareAudit = DiagnosticReport.AuditPowerPlan(state.SystemInfo);
                 state.OcGuideReport = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.HardwareAudit);
                 state.LoadStatus = BenchmarkStore.GetSummary();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));

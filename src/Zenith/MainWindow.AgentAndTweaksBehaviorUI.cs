@@ -644,7 +644,7 @@ namespace Zenith
             try
             {
                 string text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), Strings.hi());
-                string text2 = ReportBuilder2.Build(systemInfo, tweaks, hwAudit, hwaApps, lastDpcResult ?? savedDpcBaseline);
+                string text2 = DiagnosticReport.Build(systemInfo, tweaks, hwAudit, hwaApps, lastDpcResult ?? savedDpcBaseline);
                 File.WriteAllText(text, text2, new UTF8Encoding(false));
                 Logger.Write(Strings.hJ() + text);
                 ShowToast(Strings.hj(), false);

@@ -288,16 +288,16 @@ namespace Zenith.Tests
             var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
             dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
 
-            string text = ReportBuilder2.Build(profile, tweaks, audit, apps, dpc);
+            string text = DiagnosticReport.Build(profile, tweaks, audit, apps, dpc);
 
             foreach (string expected in new[] { "CPU: AMD Ryzen 7 7800X3D (8 cores / 16 threads)", "GPU: AMD Radeon RX 7800 XT · driver 31.0.24027", "32 GB", "4800 MT/s (rated 6000)",
                 "B650 AORUS ELITE", "1 of 2 applied", "pending: Multiplane overlay off [GPU]", "1 critical, 0 warnings",
                 "PCI Express › Link State Power Management: AC value 2 — Set it to Off", "Discord: off", "median 38 µs · p99 412 µs · max 1890 µs · 3 spikes in 60 s",
                 "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800", "system drive 200 GB free of 1000 GB" + Environment.NewLine })
                 Assert.Contains(expected, text);
-            Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
+            Assert.Contains("DPC LATENCY == not measured", DiagnosticReport.Build(profile, tweaks, audit, apps, null));
             Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
-                ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+                DiagnosticReport.DescribeThrottling(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
         }
 
         [Fact]
@@ -315,9 +315,9 @@ namespace Zenith.Tests
                 Environment.SetEnvironmentVariable("PATH", folder.Path + Path.PathSeparator + path);
                 try
                 {
-                    Acceleration.ReportSummary audit = ReportBuilder2.A(new SystemProfile());
+                    Acceleration.ReportSummary audit = DiagnosticReport.AuditPowerPlan(new SystemProfile());
                     Assert.Equal(new[] { "warn", "critical", "critical", "warn", "ok", "warn" }, audit.Findings.Select(f => f.Severity).ToArray());
-                    Assert.Contains("== OS POWER AUDIT == 2 critical, 3 warnings", ReportBuilder2.Build(null, null, audit, null, null));
+                    Assert.Contains("== OS POWER AUDIT == 2 critical, 3 warnings", DiagnosticReport.Build(null, null, audit, null, null));
                 }
                 finally { Environment.SetEnvironmentVariable("PATH", path); }
             }

@@ -11,7 +11,7 @@ using Benchmarking;
 namespace Zenith
 {
     /// <summary>The hardware (OS power) audit, the copyable diagnostic report and a benchmark's throttling text.</summary>
-    public static class ReportBuilder2
+    public static class DiagnosticReport
     {
         private const string HighPerformance = "8c5e7fda-e8bf-4a96-9a85-a6e23a8c635c";
         private const string UltimatePerformance = "e9a42b02-d5df-448d-aa00-03f14749eb61";
@@ -33,7 +33,7 @@ namespace Zenith
         };
 
         /// <summary>The OS power audit: the active plan and the settings where it differs from High performance.</summary>
-        public static ReportSummary A(SystemProfile profile)
+        public static ReportSummary AuditPowerPlan(SystemProfile profile)
         {
             var summary = new ReportSummary { GeneratedAt = DateTime.Now };
             string active = ProcessRunner.RunProcess("powercfg", "/getactivescheme", 15000);
@@ -73,7 +73,7 @@ namespace Zenith
         }
 
         /// <summary>The CPU-throttling line of a benchmark report: how far the clock fell and what to look at on this CPU.</summary>
-        public static string A(SessionReport report, SystemProfile profile)
+        public static string DescribeThrottling(SessionReport report, SystemProfile profile)
         {
             string advice = profile == null ? "check the CPU cooler and case airflow"
                 : profile.IsPortable ? "use the performance power mode, keep the vents clear and the laptop on a hard surface"
