@@ -7,13 +7,13 @@ using App.Data;
 namespace Zenith
 {
     /// <summary>
-    /// A game profile, applied while the game runs: Headline = the game's name, ScanMemory = apply automatically,
-    /// ScanStorage = show the HUD, ScanGpu = boost with the timer lock, ScanNetwork = clean RAM, ScanSecurity = limit background apps.
+    /// A game profile, applied while the game runs: the game's name and whether to apply it automatically, show the HUD,
+    /// boost with the timer lock, clean RAM and limit background apps.
     /// </summary>
     public class ReportOptions
     {
-        public string Headline;
-        public bool ScanMemory, ScanStorage, ScanGpu, ScanNetwork, ScanSecurity;
+        public string GameName;
+        public bool AutoApply, ShowHud, Boost, FreeRam, LimitBackgroundApps;
     }
 
     /// <summary>Keeps the game profiles in game_profiles.txt in the data folder, one line per game.</summary>
@@ -34,12 +34,12 @@ namespace Zenith
                         if (parts.Length < 6 || parts[0].Trim().Length == 0) continue;
                         saved.Add(new ReportOptions
                         {
-                            Headline = parts[0],
-                            ScanMemory = parts[1] == "1",
-                            ScanStorage = parts[2] == "1",
-                            ScanGpu = parts[3] == "1",
-                            ScanNetwork = parts[4] == "1",
-                            ScanSecurity = parts[5] == "1"
+                            GameName = parts[0],
+                            AutoApply = parts[1] == "1",
+                            ShowHud = parts[2] == "1",
+                            Boost = parts[3] == "1",
+                            FreeRam = parts[4] == "1",
+                            LimitBackgroundApps = parts[5] == "1"
                         });
                     }
             }
@@ -50,11 +50,11 @@ namespace Zenith
             var entries = new List<ReportOptions>();
             foreach (ScanResult game in games ?? new List<ScanResult>())
             {
-                if (string.IsNullOrEmpty(game.DisplayName) || entries.Any(e => string.Equals(e.Headline, game.DisplayName, StringComparison.OrdinalIgnoreCase))) continue;
-                entries.Add(saved.FirstOrDefault(e => string.Equals(e.Headline, game.DisplayName, StringComparison.OrdinalIgnoreCase))
-                    ?? new ReportOptions { Headline = game.DisplayName, ScanStorage = true, ScanGpu = true, ScanNetwork = true });
+                if (string.IsNullOrEmpty(game.DisplayName) || entries.Any(e => string.Equals(e.GameName, game.DisplayName, StringComparison.OrdinalIgnoreCase))) continue;
+                entries.Add(saved.FirstOrDefault(e => string.Equals(e.GameName, game.DisplayName, StringComparison.OrdinalIgnoreCase))
+                    ?? new ReportOptions { GameName = game.DisplayName, ShowHud = true, Boost = true, FreeRam = true });
             }
-            entries.AddRange(saved.Where(e => !entries.Any(x => string.Equals(x.Headline, e.Headline, StringComparison.OrdinalIgnoreCase))));
+            entries.AddRange(saved.Where(e => !entries.Any(x => string.Equals(x.GameName, e.GameName, StringComparison.OrdinalIgnoreCase))));
             return entries;
         }
 
@@ -63,7 +63,7 @@ namespace Zenith
             try
             {
                 File.WriteAllLines(FilePath, (profiles ?? new List<ReportOptions>()).Select(p => string.Join("|",
-                    (p.Headline ?? "").Replace("|", "/"), Flag(p.ScanMemory), Flag(p.ScanStorage), Flag(p.ScanGpu), Flag(p.ScanNetwork), Flag(p.ScanSecurity))));
+                    (p.GameName ?? "").Replace("|", "/"), Flag(p.AutoApply), Flag(p.ShowHud), Flag(p.Boost), Flag(p.FreeRam), Flag(p.LimitBackgroundApps))));
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace Zenith
         public static ReportOptions FindEntry(List<ReportOptions> profiles, string gameName)
         {
             if (profiles == null || string.IsNullOrEmpty(gameName)) return null;
-            return profiles.FirstOrDefault(p => p.ScanMemory && string.Equals(p.Headline, gameName, StringComparison.OrdinalIgnoreCase));
+            return profiles.FirstOrDefault(p => p.AutoApply && string.Equals(p.GameName, gameName, StringComparison.OrdinalIgnoreCase));
         }
 
         private static string Flag(bool value)

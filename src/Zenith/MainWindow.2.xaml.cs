@@ -151,7 +151,7 @@ namespace Zenith
                 return;
             }
 
-            int autoActive = gameProfiles.Count(p => p.ScanMemory);
+            int autoActive = gameProfiles.Count(p => p.AutoApply);
             if (GameProfilesSummaryTxt != null)
                 GameProfilesSummaryTxt.Text = $"{autoActive}{Strings.aw()}{gameProfiles.Count}{Strings.cI()}";
 
@@ -163,12 +163,12 @@ namespace Zenith
                 var p = ctx.Option;
 
                 bool isActive = !string.IsNullOrEmpty(activeProfileGameName)
-                             && activeProfileGameName.Equals(p.Headline, StringComparison.OrdinalIgnoreCase);
+                             && activeProfileGameName.Equals(p.GameName, StringComparison.OrdinalIgnoreCase);
 
                 var card = new Border
                 {
                     Background      = CreateBrush(Strings.bX()),
-                    BorderBrush     = isActive ? CreateBrush(Strings.cJ()) : p.ScanMemory ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
+                    BorderBrush     = isActive ? CreateBrush(Strings.cJ()) : p.AutoApply ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
                     BorderThickness = new Thickness(1),
                     CornerRadius    = new CornerRadius(9),
                     Padding         = new Thickness(12, 9, 12, 9),
@@ -181,20 +181,20 @@ namespace Zenith
 
                 var left = new StackPanel { Margin = new Thickness(0, 0, 12, 0) };
                 var nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                nameRow.Children.Add(new TextBlock { Text = p.Headline, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = p.ScanMemory ? CreateBrush(Strings.Cb()) : CreateBrush(Strings.bk()), VerticalAlignment = VerticalAlignment.Center });
+                nameRow.Children.Add(new TextBlock { Text = p.GameName, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = p.AutoApply ? CreateBrush(Strings.Cb()) : CreateBrush(Strings.bk()), VerticalAlignment = VerticalAlignment.Center });
                 if (isActive) nameRow.Children.Add(CreateBadge(Strings.cj(), Strings.cJ(), Strings.ce(), 8));
-                else if (p.ScanMemory) nameRow.Children.Add(CreateBadge(Strings.cK(), Strings.Cb(), Strings.ce(), 8));
+                else if (p.AutoApply) nameRow.Children.Add(CreateBadge(Strings.cK(), Strings.Cb(), Strings.ce(), 8));
                 left.Children.Add(nameRow);
 
                 var opts = new WrapPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 5, 0, 0) };
                 Func<string, bool, Action<bool>, CheckBox> optChk = CreateCheckBox;
-                opts.Children.Add(optChk(Strings.ck(), p.ScanStorage, ctx.SetScanStorage));
-                opts.Children.Add(optChk(Strings.cL(), p.ScanGpu, ctx.SetScanGpu));
-                opts.Children.Add(optChk(Strings.cl(), p.ScanNetwork, ctx.SetScanNetwork));
-                opts.Children.Add(optChk(Strings.cM(), p.ScanSecurity, ctx.SetScanSecurity));
+                opts.Children.Add(optChk(Strings.ck(), p.ShowHud, ctx.SetScanStorage));
+                opts.Children.Add(optChk(Strings.cL(), p.Boost, ctx.SetScanGpu));
+                opts.Children.Add(optChk(Strings.cl(), p.FreeRam, ctx.SetScanNetwork));
+                opts.Children.Add(optChk(Strings.cM(), p.LimitBackgroundApps, ctx.SetScanSecurity));
                 left.Children.Add(opts);
 
-                ctx.CheckBox = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = p.ScanMemory, VerticalAlignment = VerticalAlignment.Center };
+                ctx.CheckBox = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = p.AutoApply, VerticalAlignment = VerticalAlignment.Center };
                 ctx.CheckBox.Click += ctx.OnCheckChanged;
 
                 Grid.SetColumn(ctx.CheckBox, 1);
@@ -209,7 +209,7 @@ namespace Zenith
         {
             if (isCaptureMode) return;
             var profile = EntryStore.FindEntry(gameProfiles, g);
-            string resolved = profile != null ? profile.Headline : Strings.DefaultText();
+            string resolved = profile != null ? profile.GameName : Strings.DefaultText();
 
             if (string.Equals(resolved, activeProfileGameName, StringComparison.OrdinalIgnoreCase)) return;
 
@@ -237,12 +237,12 @@ namespace Zenith
                     preProfileBoost = boost.ManualBoost;
                     preProfileBg    = boost.LimitBackgroundHogs;
                 }
-                activeProfileGameName = profile.Headline;
-                if (profile.ScanStorage && !hudEnabled) { hudEnabled = true; UpdateHudState(); }
-                if (profile.ScanGpu) { boost.ManualBoost = true; boost.LockTimer = true; boost.SetTimerLock(true); }
-                if (profile.ScanSecurity) boost.LimitBackgroundHogs = true;
-                if (profile.ScanNetwork) ThreadPool.QueueUserWorkItem(DisableBoostSafely);
-                Logger.Write(Strings.cO() + profile.Headline);
+                activeProfileGameName = profile.GameName;
+                if (profile.ShowHud && !hudEnabled) { hudEnabled = true; UpdateHudState(); }
+                if (profile.Boost) { boost.ManualBoost = true; boost.LockTimer = true; boost.SetTimerLock(true); }
+                if (profile.LimitBackgroundApps) boost.LimitBackgroundHogs = true;
+                if (profile.FreeRam) ThreadPool.QueueUserWorkItem(DisableBoostSafely);
+                Logger.Write(Strings.cO() + profile.GameName);
                 RebuildGameProfileList();
             }
         }

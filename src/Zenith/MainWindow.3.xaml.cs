@@ -531,7 +531,7 @@ namespace Zenith
 
         private static bool IsMemoryScanEnabled(ReportOptions ba)
         {
-            return ba.ScanMemory;
+            return ba.AutoApply;
         }
 
         private CheckBox CreateCheckBox(string ba, bool bb, Action<bool> bc)

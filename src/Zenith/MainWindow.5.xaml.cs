@@ -756,32 +756,32 @@ namespace Zenith
 
             public void SetScanStorage(bool ba)
             {
-                Option.ScanStorage = ba;
+                Option.ShowHud = ba;
             }
 
             public void SetScanGpu(bool ba)
             {
-                Option.ScanGpu = ba;
+                Option.Boost = ba;
             }
 
             public void SetScanNetwork(bool ba)
             {
-                Option.ScanNetwork = ba;
+                Option.FreeRam = ba;
             }
 
             public void SetScanSecurity(bool ba)
             {
-                Option.ScanSecurity = ba;
+                Option.LimitBackgroundApps = ba;
             }
 
             public void OnCheckChanged(object ba, System.Windows.RoutedEventArgs bb)
             {
                 ReportOptions bd = Option;
                 System.Nullable<bool> bc = CheckBox.IsChecked;
-                bd.ScanMemory = bc.GetValueOrDefault() && bc.HasValue;
+                bd.AutoApply = bc.GetValueOrDefault() && bc.HasValue;
                 EntryStore.SaveEntries(Owner.gameProfiles);
                 Owner.RebuildGameProfileList();
-                Owner.ShowToast((Option.ScanMemory ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.Headline, false);
+                Owner.ShowToast((Option.AutoApply ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.GameName, false);
             }
         }
 

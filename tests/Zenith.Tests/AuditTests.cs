@@ -130,19 +130,19 @@ namespace Zenith.Tests
             {
                 var games = new List<ScanResult> { new ScanResult { DisplayName = "VALORANT" }, new ScanResult { DisplayName = "Fortnite" } };
                 List<ReportOptions> profiles = EntryStore.LoadEntries(games);
-                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.Headline).ToArray());
+                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.GameName).ToArray());
                 Assert.Null(EntryStore.FindEntry(profiles, "VALORANT"));
 
                 ReportOptions valorant = profiles[0];
-                valorant.ScanMemory = true;
-                valorant.ScanStorage = false;
-                valorant.ScanSecurity = true;
+                valorant.AutoApply = true;
+                valorant.ShowHud = false;
+                valorant.LimitBackgroundApps = true;
                 EntryStore.SaveEntries(profiles);
 
                 List<ReportOptions> reloaded = EntryStore.LoadEntries(new List<ScanResult> { games[1] });
                 ReportOptions found = EntryStore.FindEntry(reloaded, "valorant");
                 Assert.NotNull(found);
-                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.ScanMemory, found.ScanStorage, found.ScanGpu, found.ScanNetwork, found.ScanSecurity });
+                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.AutoApply, found.ShowHud, found.Boost, found.FreeRam, found.LimitBackgroundApps });
                 Assert.Null(EntryStore.FindEntry(reloaded, "Fortnite"));
             }
         }
