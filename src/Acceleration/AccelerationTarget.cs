@@ -5,11 +5,11 @@ namespace Acceleration
     {
         public string Key;
         public string DisplayName;
-        public string Group;        // the group the app is listed under
-        public string ProcessName;  // the process name of the app
+        public string Group;            // the group the app is listed under
+        public string ProcessName;      // the process name of the app
         public string Notes;
         public bool IsEnabled;
-        public bool IsDefault;      // acceleration is already off
-        public bool IsRequired;     // the app is running now
+        public bool IsAccelerationOff;  // acceleration is already off
+        public bool IsRunning;          // the app is running now
     }
 }

@@ -131,7 +131,7 @@ namespace Zenith
                 text.AppendLine();
                 text.AppendLine("== HARDWARE ACCELERATION ==");
                 foreach (AccelerationTarget app in hwaApps)
-                    text.AppendLine(app.DisplayName + ": " + (app.IsDefault ? "off" : "on") + (app.IsRequired ? " (running)" : ""));
+                    text.AppendLine(app.DisplayName + ": " + (app.IsAccelerationOff ? "off" : "on") + (app.IsRunning ? " (running)" : ""));
             }
             text.AppendLine();
             if (dpc == null)

@@ -258,7 +258,7 @@ namespace Zenith
 
         private static bool IsHwaAppEnabled(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool HasProcessFlag(UpdateOptions ba)
@@ -349,7 +349,7 @@ namespace Zenith
 
         private static bool IsCustomUpdate(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool IsDetectedAndVisible(ComponentStatus ba)
@@ -384,7 +384,7 @@ namespace Zenith
 
         private static bool IsNotDefaultUpdate(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool IsInMainGroup(ComponentStatus ba)
@@ -462,7 +462,7 @@ namespace Zenith
 
         private static bool IsDefaultUpdate(AccelerationTarget ba)
         {
-            return ba.IsDefault;
+            return ba.IsAccelerationOff;
         }
 
         private void OnScanButtonClick(object ba, RoutedEventArgs bb)
@@ -1029,12 +1029,12 @@ namespace Zenith
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center };
                 WrapPanel nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsDefault ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
+                nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsAccelerationOff ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
                 if (!string.IsNullOrEmpty(app.Group)) nameRow.Children.Add(CreateBadge(app.Group.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
-                if (app.IsRequired) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
+                if (app.IsRunning) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
                 left.Children.Add(nameRow);
                 if (!string.IsNullOrEmpty(app.Notes)) left.Children.Add(new TextBlock { Text = app.Notes, FontSize = 11, Foreground = CreateBrush(Resources2.Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
-                Button button = new Button { Content = app.IsDefault ? "Turn back on" : "Turn off", Style = (Style)FindResource(app.IsDefault ? Resources2.Strings.az() : Resources2.Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
+                Button button = new Button { Content = app.IsAccelerationOff ? "Turn back on" : "Turn off", Style = (Style)FindResource(app.IsAccelerationOff ? Resources2.Strings.az() : Resources2.Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
                 button.Click += context.OnClick;
                 Grid.SetColumn(button, 1);
                 grid.Children.Add(left);

@@ -570,7 +570,7 @@ namespace Zenith
             {
                 Zenith.MainWindow.HwaAppContext.ProfileRunWorker bc = new Zenith.MainWindow.HwaAppContext.ProfileRunWorker();
                 bc.Handler = this;
-                bc.Elevated = !Entry.IsDefault;
+                bc.Elevated = !Entry.IsAccelerationOff;
                 if (bc.Elevated && !Owner.RequireProLicense(Resources2.Strings.BEM() + Entry.DisplayName + Resources2.Strings.BEm()))
                     return;
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(bc.Run));

@@ -134,7 +134,7 @@ namespace Acceleration
                 System.Collections.Generic.List<AccelerationTarget> targets = GetAccelerationTargets();
                 foreach (AccelerationTarget target in targets)
                 {
-                    if (locked.Contains(target.Key) && !target.IsDefault)
+                    if (locked.Contains(target.Key) && !target.IsAccelerationOff)
                     {
                         System.Tuple<bool, string> result = ApplyTargetChange(target.Key, true, true);
                         if (result.Item1) restored = restored + 1;
@@ -945,7 +945,7 @@ namespace Acceleration
                 string folder = System.IO.Path.GetDirectoryName(item.Item5);
                 if (System.IO.File.Exists(item.Item5) || (!string.IsNullOrEmpty(folder) && System.IO.Directory.Exists(folder)))
                 {
-                    targets.Add(new AccelerationTarget { Key = item.Item1, DisplayName = item.Item2, Group = item.Item3, ProcessName = item.Item4, Notes = Strings.DiscordNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(item.Item5, Strings.DiscordGpuSettingName(), false), IsRequired = IsProcessRunning(item.Item4) });
+                    targets.Add(new AccelerationTarget { Key = item.Item1, DisplayName = item.Item2, Group = item.Item3, ProcessName = item.Item4, Notes = Strings.DiscordNotes(), IsEnabled = true, IsAccelerationOff = JsonSettingMatches(item.Item5, Strings.DiscordGpuSettingName(), false), IsRunning = IsProcessRunning(item.Item4) });
                 }
             }
             string suiteApp1Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp1RelativePath());
@@ -953,115 +953,115 @@ namespace Acceleration
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey1(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp1Path);
-                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp1(), DisplayName = Strings.SuiteApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuiteApp1Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp1()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp1(), DisplayName = Strings.SuiteApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuiteApp1Notes(), IsEnabled = true, IsAccelerationOff = disabled, IsRunning = IsProcessRunning(Strings.SuiteApp1()) });
             }
             string suiteApp2Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp2RelativePath());
             if (System.IO.File.Exists(suiteApp2Path) || System.IO.File.Exists(Strings.SuiteApp2MachinePath()))
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey2(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp2Path);
-                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp2Key(), DisplayName = Strings.SuiteApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp2(), Notes = Strings.SuiteApp2Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp2Key(), DisplayName = Strings.SuiteApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp2(), Notes = Strings.SuiteApp2Notes(), IsEnabled = true, IsAccelerationOff = disabled, IsRunning = IsProcessRunning(Strings.SuiteApp2()) });
             }
             string suiteApp3Path = System.IO.Path.Combine(LocalAppData, Strings.SuiteApp3RelativePath());
             if (System.IO.File.Exists(suiteApp3Path) || System.IO.File.Exists(Strings.SuiteApp3MachinePath()))
             {
                 System.Nullable<long> value = RegistryHelper.ReadLongValue(Strings.SuitePolicyKey3(), Strings.SuiteGpuValueName());
                 bool disabled = (value.HasValue && value.Value == 0) || HasGpuDisabledFlag(suiteApp3Path);
-                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp3(), DisplayName = Strings.SuiteApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp3(), Notes = Strings.SuiteApp3Notes(), IsEnabled = true, IsDefault = disabled, IsRequired = IsProcessRunning(Strings.SuiteApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuiteApp3(), DisplayName = Strings.SuiteApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp3(), Notes = Strings.SuiteApp3Notes(), IsEnabled = true, IsAccelerationOff = disabled, IsRunning = IsProcessRunning(Strings.SuiteApp3()) });
             }
             string chromiumApp1Path = System.IO.Path.Combine(AppData, Strings.ChromiumApp1RelativePath());
             if (System.IO.File.Exists(chromiumApp1Path))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp1Key(), DisplayName = Strings.ChromiumApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp1Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp1Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp1Key(), DisplayName = Strings.ChromiumApp1DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp1Notes(), IsEnabled = true, IsAccelerationOff = HasGpuDisabledFlag(chromiumApp1Path), IsRunning = IsProcessRunning(Strings.ChromiumApp2()) });
             }
             string chromiumApp2Path = System.IO.Path.Combine(AppData, Strings.ChromiumApp2RelativePath());
             if (System.IO.File.Exists(chromiumApp2Path))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp2(), DisplayName = Strings.ChromiumApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp2Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp2Path), IsRequired = IsProcessRunning(Strings.ChromiumApp2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp2(), DisplayName = Strings.ChromiumApp2DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp2(), Notes = Strings.ChromiumApp2Notes(), IsEnabled = true, IsAccelerationOff = HasGpuDisabledFlag(chromiumApp2Path), IsRunning = IsProcessRunning(Strings.ChromiumApp2()) });
             }
             string chromiumApp3Path = System.IO.Path.Combine(LocalAppData, Strings.ChromiumApp3RelativePath());
             if (System.IO.File.Exists(chromiumApp3Path))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp3(), DisplayName = Strings.ChromiumApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp3(), Notes = Strings.ChromiumApp3Notes(), IsEnabled = true, IsDefault = HasGpuDisabledFlag(chromiumApp3Path), IsRequired = IsProcessRunning(Strings.ChromiumApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ChromiumApp3(), DisplayName = Strings.ChromiumApp3DisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.ChromiumApp3(), Notes = Strings.ChromiumApp3Notes(), IsEnabled = true, IsAccelerationOff = HasGpuDisabledFlag(chromiumApp3Path), IsRunning = IsProcessRunning(Strings.ChromiumApp3()) });
             }
             if (GetFirefoxProfiles().Count > 0)
             {
-                targets.Add(new AccelerationTarget { Key = Strings.Firefox(), DisplayName = Strings.FirefoxDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.Firefox(), Notes = Strings.FirefoxNotes(), IsEnabled = true, IsDefault = IsFirefoxDisabled(), IsRequired = IsProcessRunning(Strings.Firefox()) });
+                targets.Add(new AccelerationTarget { Key = Strings.Firefox(), DisplayName = Strings.FirefoxDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.Firefox(), Notes = Strings.FirefoxNotes(), IsEnabled = true, IsAccelerationOff = IsFirefoxDisabled(), IsRunning = IsProcessRunning(Strings.Firefox()) });
             }
             if (System.IO.File.Exists(SpotifyPrefsPath))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.SpotifyKey(), DisplayName = Strings.SpotifyProcess(), Group = Strings.MediaGroup(), ProcessName = Strings.SpotifyProcess(), Notes = Strings.SpotifyNotes(), IsEnabled = true, IsDefault = IsSpotifyDisabled(), IsRequired = IsProcessRunning(Strings.SpotifyProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SpotifyKey(), DisplayName = Strings.SpotifyProcess(), Group = Strings.MediaGroup(), ProcessName = Strings.SpotifyProcess(), Notes = Strings.SpotifyNotes(), IsEnabled = true, IsAccelerationOff = IsSpotifyDisabled(), IsRunning = IsProcessRunning(Strings.SpotifyProcess()) });
             }
             if (HasRegistryClient())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.RegistryClient(), DisplayName = Strings.RegistryClientDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientNotes(), IsEnabled = true, IsDefault = IsRegistryClientDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
+                targets.Add(new AccelerationTarget { Key = Strings.RegistryClient(), DisplayName = Strings.RegistryClientDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientNotes(), IsEnabled = true, IsAccelerationOff = IsRegistryClientDisabled(), IsRunning = IsProcessRunning(Strings.RegistryClient()) });
             }
             if (System.IO.File.Exists(BattleNetConfigPath))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.BattleNetKey(), DisplayName = Strings.BattleNetDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.BattleNetProcess(), Notes = Strings.BattleNetNotes(), IsEnabled = true, IsDefault = IsBattleNetDisabled(), IsRequired = IsProcessRunning(Strings.BattleNetProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.BattleNetKey(), DisplayName = Strings.BattleNetDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.BattleNetProcess(), Notes = Strings.BattleNetNotes(), IsEnabled = true, IsAccelerationOff = IsBattleNetDisabled(), IsRunning = IsProcessRunning(Strings.BattleNetProcess()) });
             }
             string editorPath = System.IO.Path.Combine(UserProfile, Strings.EditorSettingsRelativePath());
             if (System.IO.File.Exists(editorPath))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.EditorKey(), DisplayName = Strings.EditorDisplayName(), Group = Strings.EditorGroup(), ProcessName = Strings.EditorProcess(), Notes = Strings.EditorNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(editorPath, Strings.EditorSettingName(), true), IsRequired = IsProcessRunning(Strings.EditorProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.EditorKey(), DisplayName = Strings.EditorDisplayName(), Group = Strings.EditorGroup(), ProcessName = Strings.EditorProcess(), Notes = Strings.EditorNotes(), IsEnabled = true, IsAccelerationOff = JsonSettingMatches(editorPath, Strings.EditorSettingName(), true), IsRunning = IsProcessRunning(Strings.EditorProcess()) });
             }
             string jsonAppPath = System.IO.Path.Combine(AppData, Strings.JsonSettingsAppRelativePath());
             if (System.IO.File.Exists(jsonAppPath))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.JsonSettingsApp(), DisplayName = Strings.JsonSettingsAppDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.JsonSettingsApp(), Notes = Strings.JsonSettingsAppNotes(), IsEnabled = true, IsDefault = JsonSettingMatches(jsonAppPath, Strings.JsonSettingsAppSettingName(), false), IsRequired = IsProcessRunning(Strings.JsonSettingsApp()) });
+                targets.Add(new AccelerationTarget { Key = Strings.JsonSettingsApp(), DisplayName = Strings.JsonSettingsAppDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.JsonSettingsApp(), Notes = Strings.JsonSettingsAppNotes(), IsEnabled = true, IsAccelerationOff = JsonSettingMatches(jsonAppPath, Strings.JsonSettingsAppSettingName(), false), IsRunning = IsProcessRunning(Strings.JsonSettingsApp()) });
             }
-            targets.Add(new AccelerationTarget { Key = Strings.SystemAccelerationKey(), DisplayName = Strings.SystemAccelerationDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.SystemAccelerationProcess(), Notes = Strings.SystemAccelerationNotes(), IsEnabled = true, IsDefault = IsSystemAccelerationDisabled(), IsRequired = IsProcessRunning(Strings.SystemAccelerationProcess()) });
+            targets.Add(new AccelerationTarget { Key = Strings.SystemAccelerationKey(), DisplayName = Strings.SystemAccelerationDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.SystemAccelerationProcess(), Notes = Strings.SystemAccelerationNotes(), IsEnabled = true, IsAccelerationOff = IsSystemAccelerationDisabled(), IsRunning = IsProcessRunning(Strings.SystemAccelerationProcess()) });
             if (HasSuiteApps())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.SuitePolicyTargetKey(), DisplayName = Strings.SuitePolicyDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuitePolicyNotes(), IsEnabled = true, IsDefault = IsSuitePolicyApplied(), IsRequired = IsProcessRunning(Strings.SuiteApp1()) || IsProcessRunning(Strings.SuiteApp2()) || IsProcessRunning(Strings.SuiteApp3()) });
+                targets.Add(new AccelerationTarget { Key = Strings.SuitePolicyTargetKey(), DisplayName = Strings.SuitePolicyDisplayName(), Group = Strings.BrowserGroup(), ProcessName = Strings.SuiteApp1(), Notes = Strings.SuitePolicyNotes(), IsEnabled = true, IsAccelerationOff = IsSuitePolicyApplied(), IsRunning = IsProcessRunning(Strings.SuiteApp1()) || IsProcessRunning(Strings.SuiteApp2()) || IsProcessRunning(Strings.SuiteApp3()) });
             }
             if (HasRegistryClient())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.RegistryClientOverlayKey(), DisplayName = Strings.RegistryClientOverlayDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientOverlayNotes(), IsEnabled = true, IsDefault = IsRegistryClientOverlayDisabled(), IsRequired = IsProcessRunning(Strings.RegistryClient()) });
+                targets.Add(new AccelerationTarget { Key = Strings.RegistryClientOverlayKey(), DisplayName = Strings.RegistryClientOverlayDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.RegistryClient(), Notes = Strings.RegistryClientOverlayNotes(), IsEnabled = true, IsAccelerationOff = IsRegistryClientOverlayDisabled(), IsRunning = IsProcessRunning(Strings.RegistryClient()) });
             }
             if (System.IO.File.Exists(DiscordStablePath))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.DiscordSettingsKey(), DisplayName = Strings.DiscordSettingsDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.DiscordSettingsNotes(), IsEnabled = true, IsDefault = IsDiscordSettingsDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) });
+                targets.Add(new AccelerationTarget { Key = Strings.DiscordSettingsKey(), DisplayName = Strings.DiscordSettingsDisplayName(), Group = Strings.AppGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.DiscordSettingsNotes(), IsEnabled = true, IsAccelerationOff = IsDiscordSettingsDisabled(), IsRunning = IsProcessRunning(Strings.DiscordAppName()) });
             }
             if (HasGpuModuleFiles())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.GpuModulesKey(), DisplayName = Strings.GpuModulesDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.GpuModulesNotes(), IsEnabled = true, IsDefault = AreGpuModuleFilesDisabled(), IsRequired = IsProcessRunning(Strings.DiscordAppName()) || IsProcessRunning(Strings.DiscordPtbAppName()) || IsProcessRunning(Strings.DiscordCanaryAppName()) });
+                targets.Add(new AccelerationTarget { Key = Strings.GpuModulesKey(), DisplayName = Strings.GpuModulesDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.DiscordAppName(), Notes = Strings.GpuModulesNotes(), IsEnabled = true, IsAccelerationOff = AreGpuModuleFilesDisabled(), IsRunning = IsProcessRunning(Strings.DiscordAppName()) || IsProcessRunning(Strings.DiscordPtbAppName()) || IsProcessRunning(Strings.DiscordCanaryAppName()) });
             }
             if (HasPolicyApp())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.PolicyAppTargetKey(), DisplayName = Strings.PolicyAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.PolicyAppProcess(), Notes = Strings.PolicyAppNotes(), IsEnabled = true, IsDefault = IsPolicyAppDisabled(), IsRequired = IsProcessRunning(Strings.PolicyAppProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.PolicyAppTargetKey(), DisplayName = Strings.PolicyAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.PolicyAppProcess(), Notes = Strings.PolicyAppNotes(), IsEnabled = true, IsAccelerationOff = IsPolicyAppDisabled(), IsRunning = IsProcessRunning(Strings.PolicyAppProcess()) });
             }
             if (HasBinaryFlagApp())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.BinaryFlagAppKey(), DisplayName = Strings.BinaryFlagAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.BinaryFlagProcess1(), Notes = Strings.BinaryFlagAppNotes(), IsEnabled = true, IsDefault = IsBinaryFlagAppDisabled(), IsRequired = IsProcessRunning(Strings.BinaryFlagProcess1()) || IsProcessRunning(Strings.BinaryFlagProcess2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.BinaryFlagAppKey(), DisplayName = Strings.BinaryFlagAppDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.BinaryFlagProcess1(), Notes = Strings.BinaryFlagAppNotes(), IsEnabled = true, IsAccelerationOff = IsBinaryFlagAppDisabled(), IsRunning = IsProcessRunning(Strings.BinaryFlagProcess1()) || IsProcessRunning(Strings.BinaryFlagProcess2()) });
             }
             if (HasStartupAppA())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppAKey(), DisplayName = Strings.StartupAppADisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppA(), Notes = Strings.StartupAppANotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppA()), IsRequired = IsProcessRunning(Strings.StartupAppA()) || IsProcessRunning(Strings.StartupAppA2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppAKey(), DisplayName = Strings.StartupAppADisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppA(), Notes = Strings.StartupAppANotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppA()), IsRunning = IsProcessRunning(Strings.StartupAppA()) || IsProcessRunning(Strings.StartupAppA2()) });
             }
             if (HasStartupAppB())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppBKey(), DisplayName = Strings.StartupAppBDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppB(), Notes = Strings.StartupAppBNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppB()), IsRequired = IsProcessRunning(Strings.StartupAppB()) || IsProcessRunning(Strings.StartupAppB2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppBKey(), DisplayName = Strings.StartupAppBDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppB(), Notes = Strings.StartupAppBNotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppB()), IsRunning = IsProcessRunning(Strings.StartupAppB()) || IsProcessRunning(Strings.StartupAppB2()) });
             }
             if (HasStartupAppC())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppCKey(), DisplayName = Strings.StartupAppCDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppC(), Notes = Strings.StartupAppCNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppC()), IsRequired = IsProcessRunning(Strings.StartupAppC()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppCKey(), DisplayName = Strings.StartupAppCDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppC(), Notes = Strings.StartupAppCNotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppC()), IsRunning = IsProcessRunning(Strings.StartupAppC()) });
             }
             if (HasStartupAppD())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppDKey(), DisplayName = Strings.StartupAppDDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppD(), Notes = Strings.StartupAppDNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppD()), IsRequired = IsProcessRunning(Strings.StartupAppD()) || IsProcessRunning(Strings.StartupAppD2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppDKey(), DisplayName = Strings.StartupAppDDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppD(), Notes = Strings.StartupAppDNotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppD()), IsRunning = IsProcessRunning(Strings.StartupAppD()) || IsProcessRunning(Strings.StartupAppD2()) });
             }
             if (HasStartupAppE())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppEKey(), DisplayName = Strings.StartupAppEDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppE(), Notes = Strings.StartupAppENotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppE()), IsRequired = IsProcessRunning(Strings.StartupAppE()) || IsProcessRunning(Strings.StartupAppE2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppEKey(), DisplayName = Strings.StartupAppEDisplayName(), Group = Strings.SystemGroup(), ProcessName = Strings.StartupAppE(), Notes = Strings.StartupAppENotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppE()), IsRunning = IsProcessRunning(Strings.StartupAppE()) || IsProcessRunning(Strings.StartupAppE2()) });
             }
             if (RegistryHelper.KeyExists(Strings.ServiceKey()))
             {
-                targets.Add(new AccelerationTarget { Key = Strings.ServiceTargetKey(), DisplayName = Strings.ServiceDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.ServiceProcess(), Notes = Strings.ServiceNotes(), IsEnabled = true, IsDefault = IsServiceDisabled(), IsRequired = IsProcessRunning(Strings.ServiceProcess()) });
+                targets.Add(new AccelerationTarget { Key = Strings.ServiceTargetKey(), DisplayName = Strings.ServiceDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.ServiceProcess(), Notes = Strings.ServiceNotes(), IsEnabled = true, IsAccelerationOff = IsServiceDisabled(), IsRunning = IsProcessRunning(Strings.ServiceProcess()) });
             }
             if (HasStartupAppF())
             {
-                targets.Add(new AccelerationTarget { Key = Strings.StartupAppFKey(), DisplayName = Strings.StartupAppFDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.StartupAppF(), Notes = Strings.StartupAppFNotes(), IsEnabled = true, IsDefault = IsAbsentFromStartup(Strings.StartupAppF()), IsRequired = IsProcessRunning(Strings.StartupAppF()) || IsProcessRunning(Strings.StartupAppF2()) });
+                targets.Add(new AccelerationTarget { Key = Strings.StartupAppFKey(), DisplayName = Strings.StartupAppFDisplayName(), Group = Strings.LauncherGroup(), ProcessName = Strings.StartupAppF(), Notes = Strings.StartupAppFNotes(), IsEnabled = true, IsAccelerationOff = IsAbsentFromStartup(Strings.StartupAppF()), IsRunning = IsProcessRunning(Strings.StartupAppF()) || IsProcessRunning(Strings.StartupAppF2()) });
             }
             return targets;
         }
@@ -1256,14 +1256,14 @@ namespace Acceleration
                 else if (key == Strings.ServiceTargetKey()) changed = SetServiceStart(disable);
                 else if (key == Strings.StartupAppFKey()) changed = SetStartupEntries(Strings.StartupAppFKey(), Strings.StartupAppF(), disable);
                 AccelerationTarget target = GetAccelerationTargets().FirstOrDefault(item => item.Key == key);
-                bool confirmed = target != null && target.IsDefault == disable;
+                bool confirmed = target != null && target.IsAccelerationOff == disable;
                 if (relaunch && !string.IsNullOrEmpty(relaunchPath)) RelaunchApp(key, relaunchPath);
                 if (changed)
                 {
                     if (confirmed)
                     {
                         SetLocked(key, disable);
-                        string hint = !string.IsNullOrEmpty(relaunchPath) ? Strings.RelaunchedText() : (target != null && target.IsRequired ? Strings.RestartHintPrefix() + target.DisplayName + Strings.RestartHintSuffix() : Strings.DefaultText());
+                        string hint = !string.IsNullOrEmpty(relaunchPath) ? Strings.RelaunchedText() : (target != null && target.IsRunning ? Strings.RestartHintPrefix() + target.DisplayName + Strings.RestartHintSuffix() : Strings.DefaultText());
                         Logger.Write((disable ? Strings.DisabledText() : Strings.EnabledText()) + Strings.LogTargetPrefix() + (target != null ? target.DisplayName : key) + Strings.LogTargetSuffix());
                         return System.Tuple.Create(true, (disable ? Strings.DisabledText() : Strings.EnabledText()) + Strings.ResultSeparator() + (target != null ? target.DisplayName : key) + hint);
                     }
@@ -1285,7 +1285,7 @@ namespace Acceleration
             System.Collections.Generic.Dictionary<string, string> relaunches = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
             foreach (AccelerationTarget target in targets)
             {
-                if (target.IsDefault) { SetLocked(target.Key, true); alreadyDisabled = alreadyDisabled + 1; continue; }
+                if (target.IsAccelerationOff) { SetLocked(target.Key, true); alreadyDisabled = alreadyDisabled + 1; continue; }
                 string processName = GetProcessName(target.Key);
                 if (!string.IsNullOrEmpty(processName) && IsProcessRunning(processName) && !relaunches.ContainsKey(processName))
                 {
@@ -1295,7 +1295,7 @@ namespace Acceleration
                 System.Tuple<bool, string> result = ApplyTargetChange(target.Key, true, false);
                 if (!result.Item1) continue;
                 applied = applied + 1;
-                if (target.IsRequired && (target.Key == Strings.SuiteApp1() || target.Key == Strings.SuiteApp2Key() || target.Key == Strings.SuiteApp3() || target.Key == Strings.ChromiumApp1Key() || target.Key == Strings.ChromiumApp2() || target.Key == Strings.ChromiumApp3() || target.Key == Strings.Firefox()))
+                if (target.IsRunning && (target.Key == Strings.SuiteApp1() || target.Key == Strings.SuiteApp2Key() || target.Key == Strings.SuiteApp3() || target.Key == Strings.ChromiumApp1Key() || target.Key == Strings.ChromiumApp2() || target.Key == Strings.ChromiumApp3() || target.Key == Strings.Firefox()))
                 {
                     restartNeeded.Add(target.DisplayName);
                 }
@@ -1315,7 +1315,7 @@ namespace Acceleration
                 WriteLockedApps(new System.Collections.Generic.HashSet<string>());
                 foreach (AccelerationTarget target in GetAccelerationTargets())
                 {
-                    if (target.IsDefault) ApplyTargetChange(target.Key, false, true);
+                    if (target.IsAccelerationOff) ApplyTargetChange(target.Key, false, true);
                 }
             }
             catch { }

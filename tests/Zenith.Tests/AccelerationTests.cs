@@ -61,24 +61,24 @@ namespace Zenith.Tests
                 string original = "autologin.username=\"player\"\nui.hardware_acceleration=true\n";
                 string prefs = apps.Write(apps.AppData, "Spotify\\prefs", original);
                 AccelerationTarget found = Target("spotify");
-                Assert.False(found.IsDefault);
+                Assert.False(found.IsAccelerationOff);
                 Assert.Equal("Spotify", found.ProcessName);
 
                 Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("spotify", true);
                 Assert.True(off.Item1, off.Item2);
                 Assert.Equal(new[] { "autologin.username=\"player\"", "ui.hardware_acceleration=false" }, File.ReadAllLines(prefs));
-                Assert.True(Target("spotify").IsDefault);
+                Assert.True(Target("spotify").IsAccelerationOff);
                 Assert.Equal(new[] { "spotify" }, File.ReadAllLines(StorageLocation.ResolvePath("hwa_locked.txt")));
 
                 // An app update turns it back on: the next start of Zenith turns it off again.
                 File.WriteAllText(prefs, original);
                 Assert.Equal(1, AccelerationSwitcher.RestoreLockedApps());
-                Assert.True(Target("spotify").IsDefault);
+                Assert.True(Target("spotify").IsAccelerationOff);
 
                 Tuple<bool, string> on = AccelerationSwitcher.ApplyTargetChange("spotify", false);
                 Assert.True(on.Item1, on.Item2);
                 Assert.Equal(original, File.ReadAllText(prefs));
-                Assert.False(Target("spotify").IsDefault);
+                Assert.False(Target("spotify").IsAccelerationOff);
                 Assert.False(File.Exists(StorageLocation.ResolvePath("hwa_locked.txt")));
             }
         }
@@ -107,11 +107,11 @@ namespace Zenith.Tests
                     string userJs = Path.Combine(profile, "user.js");
                     File.WriteAllText(userJs, "user_pref(\"general.smoothScroll\", false);\n");
                     string[] keys = { "discord", "discordptb", "discord_background", "opera", "operagx", "battlenet", "firefox" };
-                    Assert.All(keys, key => Assert.False(Target(key).IsDefault, key));
+                    Assert.All(keys, key => Assert.False(Target(key).IsAccelerationOff, key));
 
                     Tuple<int, int, System.Collections.Generic.List<string>> counts = AccelerationSwitcher.ReapplyAllTargets();
 
-                    Assert.All(keys, key => Assert.True(Target(key).IsDefault, key));
+                    Assert.All(keys, key => Assert.True(Target(key).IsAccelerationOff, key));
                     Assert.True(counts.Item1 >= keys.Length);
                     string discordText = File.ReadAllText(discord);
                     Assert.Contains("\"enableHardwareAcceleration\": false", discordText);
@@ -125,7 +125,7 @@ namespace Zenith.Tests
 
                     BenchmarkStore.A(new System.Collections.Generic.List<ComponentStatus>(), null); // Revert all
 
-                    Assert.All(keys, key => Assert.False(Target(key).IsDefault, key));
+                    Assert.All(keys, key => Assert.False(Target(key).IsAccelerationOff, key));
                     Assert.False(File.Exists(StorageLocation.ResolvePath("hwa_locked.txt"))); // not switched off again at the next start
                     Assert.Equal(0, KeyValueStore.Count);
                     discordText = File.ReadAllText(discord);
@@ -150,14 +150,14 @@ namespace Zenith.Tests
                     "// NOTE: Changing this file requires a restart of VS Code.\n{\n\t// Use software rendering instead of hardware accelerated rendering.\n\t// \"disable-hardware-acceleration\": true,\n\n\t\"enable-crash-reporter\": true\n}");
                 try
                 {
-                    Assert.False(Target("vscode").IsDefault);
+                    Assert.False(Target("vscode").IsAccelerationOff);
 
                     Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("vscode", true);
 
                     Assert.True(off.Item1, off.Item2);
                     Assert.Contains("{\n  \"disable-hardware-acceleration\": true,", File.ReadAllText(argv));
                     Assert.Contains("\t// \"disable-hardware-acceleration\": true,", File.ReadAllText(argv));
-                    Assert.True(Target("vscode").IsDefault);
+                    Assert.True(Target("vscode").IsAccelerationOff);
                 }
                 finally
                 {
@@ -178,19 +178,19 @@ namespace Zenith.Tests
                 {
                     RegistryHelper.WriteValue(steam, "SteamExe", "c:/program files (x86)/steam/steam.exe", RegistryValueKind.String);
                     RegistryHelper.ApplyValue(steam, "GPUAccelWebViewsV3", 1, RegistryValueKind.DWord, false, null);
-                    Assert.False(Target("steam").IsDefault);
+                    Assert.False(Target("steam").IsAccelerationOff);
 
                     Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("steam", true);
                     Assert.True(off.Item1, off.Item2);
                     Assert.Equal(0L, RegistryHelper.ReadLongValue(steam, "GPUAccelWebViewsV3"));
                     Assert.Equal(0L, RegistryHelper.ReadLongValue(steam, "H264HWAccel"));
-                    Assert.True(Target("steam").IsDefault);
+                    Assert.True(Target("steam").IsAccelerationOff);
 
                     Tuple<bool, string> on = AccelerationSwitcher.ApplyTargetChange("steam", false);
                     Assert.True(on.Item1, on.Item2);
                     Assert.Equal(1L, RegistryHelper.ReadLongValue(steam, "GPUAccelWebViewsV3"));
                     Assert.Null(RegistryHelper.ReadValue(steam, "H264HWAccel"));
-                    Assert.False(Target("steam").IsDefault);
+                    Assert.False(Target("steam").IsAccelerationOff);
                 }
                 finally { Registry.CurrentUser.DeleteSubKeyTree("Software\\Valve", false); }
             }
@@ -248,7 +248,7 @@ namespace Zenith.Tests
                 {
                     Directory.CreateDirectory(Path.Combine(apps.LocalAppData, "Overwolf"));
                     RegistryHelper.WriteValue(run, name, command, RegistryValueKind.String);
-                    Assert.False(Target("overwolf").IsDefault);
+                    Assert.False(Target("overwolf").IsAccelerationOff);
 
                     Tuple<bool, string> off = AccelerationSwitcher.ApplyTargetChange("overwolf", true);
                     Assert.True(off.Item1, off.Item2);

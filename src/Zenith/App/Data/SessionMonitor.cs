@@ -1113,7 +1113,7 @@ namespace App.Data
             }
 
             var accelerationTargets = AccelerationSwitcher.GetAccelerationTargets();
-            var pendingTargets = accelerationTargets.Count(entry => !entry.IsDefault);
+            var pendingTargets = accelerationTargets.Count(entry => !entry.IsAccelerationOff);
             if (pendingTargets > 0)
             {
                 report.Orders.Add(new Order
