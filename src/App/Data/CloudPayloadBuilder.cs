@@ -29,58 +29,58 @@ namespace App.Data
 
 		public string MissingTweaks = "";
 
-		public static CloudPayloadBuilder Build(SystemProfile sys, List<ComponentStatus> tweaks, string ldcCapStatus = "")
+		public static CloudPayloadBuilder Build(SystemProfile sys, List<ComponentStatus> tweaks, string planName = "")
 		{
 			if (sys == null)
 			{
 				return null;
 			}
-			CloudPayloadBuilder obj = new CloudPayloadBuilder
+			CloudPayloadBuilder payload = new CloudPayloadBuilder
 			{
 				CpuName = (sys.CpuName ?? "").Trim()
 			};
 			GpuInfo mainGpu = sys.MainGpu;
-			obj.GpuName = ((mainGpu != null) ? (mainGpu.Name ?? "").Trim() : "");
-			obj.GpuVendor = ((mainGpu != null) ? (mainGpu.Vendor ?? "").Trim() : "");
-			obj.CapStatus = (ldcCapStatus ?? "").Trim();
-			obj.GpuOcText = ((sys.GpuVendor ?? "") + " OC: " + (sys.GpuModel ?? "")).Trim();
+			payload.GpuName = ((mainGpu != null) ? (mainGpu.Name ?? "").Trim() : "");
+			payload.GpuVendor = ((mainGpu != null) ? (mainGpu.Vendor ?? "").Trim() : "");
+			payload.CapStatus = (planName ?? "").Trim();
+			payload.GpuOcText = ((sys.GpuVendor ?? "") + " OC: " + (sys.GpuModel ?? "")).Trim();
 			if (mainGpu != null && mainGpu.ReBarSupported)
 			{
-				obj.ReBarText = (mainGpu.ReBarEnabled ? ("| ReBAR ON (" + mainGpu.ReBarSizeMb + " MB)") : ("| ReBAR OFF (" + mainGpu.ReBarSizeMb + " MB)"));
+				payload.ReBarText = (mainGpu.ReBarEnabled ? ("| ReBAR ON (" + mainGpu.ReBarSizeMb + " MB)") : ("| ReBAR OFF (" + mainGpu.ReBarSizeMb + " MB)"));
 			}
-			string text = SystemProfile.FormatGb(sys.TotalRamBytes, 0);
-			obj.RamText = ((sys.RamConfiguredMhz > 0) ? (text + " x" + sys.RamConfiguredMhz + " MHz") : text);
-			obj.RamSpeedText = ((sys.RamRatedMhz > 0) ? (sys.RamRatedMhz + " MHz " + ((sys.RamGeneration > 0) ? ("| " + sys.RamGeneration) : "")) : "");
+			string ram = SystemProfile.FormatGb(sys.TotalRamBytes, 0);
+			payload.RamText = ((sys.RamConfiguredMhz > 0) ? (ram + " x" + sys.RamConfiguredMhz + " MHz") : ram);
+			payload.RamSpeedText = ((sys.RamRatedMhz > 0) ? (sys.RamRatedMhz + " MHz " + ((sys.RamGeneration > 0) ? ("| " + sys.RamGeneration) : "")) : "");
 			if (mainGpu != null && mainGpu.BusWidth > 0 && mainGpu.ClockMhz > 0)
 			{
-				obj.GpuPowerText = string.Concat(mainGpu.BusWidth, "W / ", mainGpu.ClockMhz, (mainGpu.VramSizeMb > 0) ? (" Max: " + mainGpu.VramSizeMb + "W") : "");
+				payload.GpuPowerText = string.Concat(mainGpu.BusWidth, "W / ", mainGpu.ClockMhz, (mainGpu.VramSizeMb > 0) ? (" Max: " + mainGpu.VramSizeMb + "W") : "");
 			}
-			obj.BoardText = (sys.BoardModel ?? "").Trim() + ((sys.BoardInstanceId > 0) ? (" [DPC: " + sys.BoardInstanceId + " us]") : "");
+			payload.BoardText = (sys.BoardModel ?? "").Trim() + ((sys.BoardInstanceId > 0) ? (" [DPC: " + sys.BoardInstanceId + " us]") : "");
 			if (tweaks != null && tweaks.Count > 0)
 			{
-				int num = 0;
-				int num2 = 0;
-				List<string> list = new List<string>();
+				int applied = 0;
+				int detected = 0;
+				List<string> missing = new List<string>();
 				foreach (ComponentStatus tweak in tweaks)
 				{
 					if (tweak == null || !tweak.IsDetected)
 					{
 						continue;
 					}
-					num2++;
+					detected++;
 					if (tweak.IsReady)
 					{
-						num++;
+						applied++;
 					}
 					else if (tweak.IsVisible)
 					{
-						list.Add(tweak.Name);
+						missing.Add(tweak.Name);
 					}
 				}
-				obj.TweakRatio = num + "/" + num2;
-				obj.MissingTweaks = ((list.Count > 0) ? string.Join(", ", list.Take(16).ToArray()) : "none");
+				payload.TweakRatio = applied + "/" + detected;
+				payload.MissingTweaks = ((missing.Count > 0) ? string.Join(", ", missing.Take(16).ToArray()) : "none");
 			}
-			return obj;
+			return payload;
 		}
 	}
 }
