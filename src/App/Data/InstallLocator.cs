@@ -76,7 +76,7 @@ namespace App.Data
 
         public static List<ScanResult> FindInstallations()
         {
-            List<ScanResult> list = new List<ScanResult>();
+            List<ScanResult> games = new List<ScanResult>();
             Action<string, string, string> addCandidate = delegate (string name, string path, string source)
             {
                 try
@@ -88,9 +88,9 @@ namespace App.Data
                             return;
                         }
                         path = Path.GetFullPath(path);
-                        if (!list.Any((ScanResult e) => string.Equals(e.FilePath, path, StringComparison.OrdinalIgnoreCase)))
+                        if (!games.Any((ScanResult e) => string.Equals(e.FilePath, path, StringComparison.OrdinalIgnoreCase)))
                         {
-                            list.Add(new ScanResult
+                            games.Add(new ScanResult
                             {
                                 DisplayName = name,
                                 FilePath = path,
@@ -103,23 +103,23 @@ namespace App.Data
                 {
                 }
             };
-            string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            string folderPath2 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
-            string folderPath3 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string folderPath4 = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+            string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string programData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             try
             {
-                string path = Resources2.Strings.on();
-                string path2 = Path.Combine(folderPath4, Resources2.Strings.oO());
-                if (File.Exists(path2))
+                string riotRoot = Resources2.Strings.on();
+                string riotInstalls = Path.Combine(programData, Resources2.Strings.oO());
+                if (File.Exists(riotInstalls))
                 {
-                    Match match = Regex.Match(File.ReadAllText(path2), Resources2.Strings.oo());
+                    Match match = Regex.Match(File.ReadAllText(riotInstalls), Resources2.Strings.oo());
                     if (match.Success)
                     {
-                        path = match.Groups[1].Value.Replace('/', '\\');
+                        riotRoot = match.Groups[1].Value.Replace('/', '\\');
                     }
                 }
-                addCandidate(Resources2.Strings.oP(), Path.Combine(path, Resources2.Strings.op()), Resources2.Strings.oQ());
+                addCandidate(Resources2.Strings.oP(), Path.Combine(riotRoot, Resources2.Strings.op()), Resources2.Strings.oQ());
                 addCandidate(Resources2.Strings.oq(), Resources2.Strings.oR(), Resources2.Strings.oQ());
             }
             catch
@@ -127,32 +127,32 @@ namespace App.Data
             }
             try
             {
-                string text = Path.Combine(folderPath4, Resources2.Strings.@or());
-                if (Directory.Exists(text))
+                string manifestFolder = Path.Combine(programData, Resources2.Strings.@or());
+                if (Directory.Exists(manifestFolder))
                 {
-                    string[] files = Directory.GetFiles(text, Resources2.Strings.oS());
-                    foreach (string path3 in files)
+                    string[] files = Directory.GetFiles(manifestFolder, Resources2.Strings.oS());
+                    foreach (string manifestPath in files)
                     {
-                        string text2 = File.ReadAllText(path3, Encoding.UTF8);
-                        string text3 = ReadJsonValue(text2, Resources2.Strings.os());
-                        string text4 = ReadJsonValue(text2, Resources2.Strings.oT());
-                        string text5 = ReadJsonValue(text2, Resources2.Strings.ot());
-                        if (!string.IsNullOrEmpty(text4) && Regex.IsMatch(text2, Resources2.Strings.oU()))
+                        string manifest = File.ReadAllText(manifestPath, Encoding.UTF8);
+                        string displayName = ReadJsonValue(manifest, Resources2.Strings.os());
+                        string installLocation = ReadJsonValue(manifest, Resources2.Strings.oT());
+                        string launchExecutable = ReadJsonValue(manifest, Resources2.Strings.ot());
+                        if (!string.IsNullOrEmpty(installLocation) && Regex.IsMatch(manifest, Resources2.Strings.oU()))
                         {
-                            text3 = text3.Replace(Resources2.Strings.ou(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.oV(), Resources2.Strings.DefaultText()).Trim();
-                            if (text3.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0)
+                            displayName = displayName.Replace(Resources2.Strings.ou(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.oV(), Resources2.Strings.DefaultText()).Trim();
+                            if (displayName.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0)
                             {
-                                addCandidate(Resources2.Strings.BO(), Path.Combine(text4, Resources2.Strings.ov()), Resources2.Strings.oW());
+                                addCandidate(Resources2.Strings.BO(), Path.Combine(installLocation, Resources2.Strings.ov()), Resources2.Strings.oW());
                                 continue;
                             }
-                            if (text3.IndexOf(Resources2.Strings.ow(), StringComparison.OrdinalIgnoreCase) >= 0)
+                            if (displayName.IndexOf(Resources2.Strings.ow(), StringComparison.OrdinalIgnoreCase) >= 0)
                             {
-                                addCandidate(Resources2.Strings.ow(), Path.Combine(text4, Resources2.Strings.oX()), Resources2.Strings.oW());
+                                addCandidate(Resources2.Strings.ow(), Path.Combine(installLocation, Resources2.Strings.oX()), Resources2.Strings.oW());
                                 continue;
                             }
-                            if (!string.IsNullOrEmpty(text5))
+                            if (!string.IsNullOrEmpty(launchExecutable))
                             {
-                                addCandidate(text3, Path.Combine(text4, text5.Replace('/', '\\')), Resources2.Strings.oW());
+                                addCandidate(displayName, Path.Combine(installLocation, launchExecutable.Replace('/', '\\')), Resources2.Strings.oW());
                             }
                         }
                     }
@@ -163,42 +163,42 @@ namespace App.Data
             }
             try
             {
-                string result = RegistryHelper.ReadString(Resources2.Strings.ox(), Resources2.Strings.oY());
-                result = (string.IsNullOrEmpty(result) ? Path.Combine(folderPath2, Resources2.Strings.oy()) : result.Replace('/', '\\'));
-                List<string> list2 = new List<string> { result };
-                string path4 = Path.Combine(result, Resources2.Strings.oZ());
-                if (File.Exists(path4))
+                string steamPath = RegistryHelper.ReadString(Resources2.Strings.ox(), Resources2.Strings.oY());
+                steamPath = (string.IsNullOrEmpty(steamPath) ? Path.Combine(programFilesX86, Resources2.Strings.oy()) : steamPath.Replace('/', '\\'));
+                List<string> libraries = new List<string> { steamPath };
+                string libraryFile = Path.Combine(steamPath, Resources2.Strings.oZ());
+                if (File.Exists(libraryFile))
                 {
-                    foreach (Match item in Regex.Matches(File.ReadAllText(path4), Resources2.Strings.oz()))
+                    foreach (Match item in Regex.Matches(File.ReadAllText(libraryFile), Resources2.Strings.oz()))
                     {
-                        list2.Add(item.Groups[1].Value.Replace(Resources2.Strings.Lb(), Resources2.Strings.LB()));
+                        libraries.Add(item.Groups[1].Value.Replace(Resources2.Strings.Lb(), Resources2.Strings.LB()));
                     }
                 }
-                foreach (string item2 in list2.Distinct(StringComparer.OrdinalIgnoreCase))
+                foreach (string library in libraries.Distinct(StringComparer.OrdinalIgnoreCase))
                 {
-                    string path5 = Path.Combine(item2, Resources2.Strings.PA());
-                    if (!Directory.Exists(path5))
+                    string steamApps = Path.Combine(library, Resources2.Strings.PA());
+                    if (!Directory.Exists(steamApps))
                     {
                         continue;
                     }
-                    string[] files = Directory.GetFiles(path5, Resources2.Strings.Pa());
-                    foreach (string path6 in files)
+                    string[] files = Directory.GetFiles(steamApps, Resources2.Strings.Pa());
+                    foreach (string appManifest in files)
                     {
-                        string text6 = File.ReadAllText(path6);
-                        Match match2 = Regex.Match(text6, Resources2.Strings.PB());
-                        Match match3 = Regex.Match(text6, Resources2.Strings.Pb());
-                        if (!match3.Success)
+                        string manifest = File.ReadAllText(appManifest);
+                        Match nameMatch = Regex.Match(manifest, Resources2.Strings.PB());
+                        Match installDirMatch = Regex.Match(manifest, Resources2.Strings.Pb());
+                        if (!installDirMatch.Success)
                         {
                             continue;
                         }
-                        string text7 = match3.Groups[1].Value;
-                        if (!excludedPrefixes.Any((string prefix) => text7.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
+                        string installDir = installDirMatch.Groups[1].Value;
+                        if (!excludedPrefixes.Any((string prefix) => installDir.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
                         {
-                            string text8 = Path.Combine(path5, Resources2.Strings.PC(), text7);
-                            string text9 = FindMainExecutable(text8);
-                            if (text9 != null)
+                            string gameFolder = Path.Combine(steamApps, Resources2.Strings.PC(), installDir);
+                            string mainExe = FindMainExecutable(gameFolder);
+                            if (mainExe != null)
                             {
-                                addCandidate(match2.Success ? match2.Groups[1].Value : text7, text9, Resources2.Strings.oy());
+                                addCandidate(nameMatch.Success ? nameMatch.Groups[1].Value : installDir, mainExe, Resources2.Strings.oy());
                             }
                         }
                     }
@@ -209,35 +209,35 @@ namespace App.Data
             }
             try
             {
-                List<string> list3 = new List<string>();
-                string[] obj = new string[3]
+                List<string> robloxExes = new List<string>();
+                string[] robloxFolders = new string[3]
                 {
-                    Path.Combine(folderPath, Resources2.Strings.Pc()),
-                    Path.Combine(folderPath2, Resources2.Strings.Pc()),
-                    Path.Combine(folderPath3, Resources2.Strings.Pc())
+                    Path.Combine(programFiles, Resources2.Strings.Pc()),
+                    Path.Combine(programFilesX86, Resources2.Strings.Pc()),
+                    Path.Combine(localAppData, Resources2.Strings.Pc())
                 };
-                foreach (string path7 in obj)
+                foreach (string versionsFolder in robloxFolders)
                 {
-                    if (Directory.Exists(path7))
+                    if (Directory.Exists(versionsFolder))
                     {
-                        list3.AddRange(from dir in Directory.GetDirectories(path7)
+                        robloxExes.AddRange(from dir in Directory.GetDirectories(versionsFolder)
                                        select GetInnerExecutable(dir) into exe
                                        where File.Exists(exe)
                                        select exe);
                     }
                 }
-                string text10 = (from exe in list3
+                string newest = (from exe in robloxExes
                                  orderby File.GetLastWriteTime(exe) descending
                                  select exe).FirstOrDefault();
-                if (text10 != null)
+                if (newest != null)
                 {
-                    addCandidate(Resources2.Strings.PD(), text10, Resources2.Strings.PD());
+                    addCandidate(Resources2.Strings.PD(), newest, Resources2.Strings.PD());
                 }
             }
             catch
             {
             }
-            string[][] array = new string[6][]
+            string[][] battleNetGames = new string[6][]
             {
                 new string[2]
                 {
@@ -270,48 +270,47 @@ namespace App.Data
                     Resources2.Strings.PJ()
                 }
             };
-            foreach (string[] array2 in array)
+            foreach (string[] game in battleNetGames)
             {
-                addCandidate(array2[0], Path.Combine(folderPath2, array2[1]), Resources2.Strings.Pj());
-                addCandidate(array2[0], Path.Combine(folderPath, array2[1]), Resources2.Strings.Pj());
+                addCandidate(game[0], Path.Combine(programFilesX86, game[1]), Resources2.Strings.Pj());
+                addCandidate(game[0], Path.Combine(programFiles, game[1]), Resources2.Strings.Pj());
             }
             try
             {
-                List<Tuple<string, string>> list4 = new List<Tuple<string, string>>();
-                string[] obj = new string[4]
+                List<Tuple<string, string>> gameFolders = new List<Tuple<string, string>>();
+                string[] driveRoots = new string[4]
                 {
                     Resources2.Strings.PK(),
                     Resources2.Strings.Pk(),
                     Resources2.Strings.PL(),
                     Resources2.Strings.Pl()
                 };
-                foreach (string text11 in obj)
+                foreach (string drive in driveRoots)
                 {
-                    list4.Add(Tuple.Create(Path.Combine(text11, Resources2.Strings.PM()), Resources2.Strings.Pm()));
-                    list4.Add(Tuple.Create(Path.Combine(text11, Resources2.Strings.PN()), Resources2.Strings.Pn()));
-                    list4.Add(Tuple.Create(Path.Combine(text11, Resources2.Strings.PO()), Resources2.Strings.Pn()));
-                    list4.Add(Tuple.Create(Path.Combine(text11, Resources2.Strings.Po()), Resources2.Strings.PP()));
-                    list4.Add(Tuple.Create(Path.Combine(text11, Resources2.Strings.Pp()), Resources2.Strings.PQ()));
+                    gameFolders.Add(Tuple.Create(Path.Combine(drive, Resources2.Strings.PM()), Resources2.Strings.Pm()));
+                    gameFolders.Add(Tuple.Create(Path.Combine(drive, Resources2.Strings.PN()), Resources2.Strings.Pn()));
+                    gameFolders.Add(Tuple.Create(Path.Combine(drive, Resources2.Strings.PO()), Resources2.Strings.Pn()));
+                    gameFolders.Add(Tuple.Create(Path.Combine(drive, Resources2.Strings.Po()), Resources2.Strings.PP()));
+                    gameFolders.Add(Tuple.Create(Path.Combine(drive, Resources2.Strings.Pp()), Resources2.Strings.PQ()));
                 }
-                foreach (Tuple<string, string> targetFolder in list4)
+                foreach (Tuple<string, string> targetFolder in gameFolders)
                 {
                     if (!Directory.Exists(targetFolder.Item1))
                     {
                         continue;
                     }
                     string[] directories = Directory.GetDirectories(targetFolder.Item1);
-                    foreach (string text12 in directories)
+                    foreach (string directoryName in directories)
                     {
-                        string directoryName = text12;
                         string objectName = Path.GetFileName(directoryName);
                         if (string.IsNullOrEmpty(objectName) || excludedPrefixes.Any((string prefix) => objectName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
                         {
                             continue;
                         }
-                        string text13 = FindMainExecutable(directoryName);
-                        if (text13 != null)
+                        string mainExe = FindMainExecutable(directoryName);
+                        if (mainExe != null)
                         {
-                            addCandidate(objectName, text13, targetFolder.Item2);
+                            addCandidate(objectName, mainExe, targetFolder.Item2);
                         }
                     }
                 }
@@ -319,16 +318,16 @@ namespace App.Data
             catch
             {
             }
-            foreach (ScanResult item3 in LoadCustomEntries())
+            foreach (ScanResult custom in LoadCustomEntries())
             {
-                addCandidate(item3.DisplayName, item3.FilePath, Resources2.Strings.Pq());
-                ScanResult last = File.Exists(item3.FilePath) ? list.FirstOrDefault((ScanResult e) => string.Equals(e.FilePath, Path.GetFullPath(item3.FilePath), StringComparison.OrdinalIgnoreCase)) : null;
-                if (last != null)
+                addCandidate(custom.DisplayName, custom.FilePath, Resources2.Strings.Pq());
+                ScanResult existing = File.Exists(custom.FilePath) ? games.FirstOrDefault((ScanResult e) => string.Equals(e.FilePath, Path.GetFullPath(custom.FilePath), StringComparison.OrdinalIgnoreCase)) : null;
+                if (existing != null)
                 {
-                    last.IsCustom = true;
+                    existing.IsCustom = true;
                 }
             }
-            return list;
+            return games;
         }
 
         public static bool IsIgnoredProduct(string productName)
@@ -410,16 +409,16 @@ namespace App.Data
             {
                 return null;
             }
-            List<FileInfo> list = new List<FileInfo>();
-            CollectExecutables(new DirectoryInfo(folder), 0, list);
-            List<FileInfo> source = list.Where((FileInfo e) => !excludedKeywords.Any((string keyword) => e.Name.ToLowerInvariant().Contains(keyword))).ToList();
-            FileInfo fileInfo = source.Where((FileInfo e) => e.Name.EndsWith(Resources2.Strings.qz(), StringComparison.OrdinalIgnoreCase)).OrderByDescending((FileInfo e) => e.Length)
+            List<FileInfo> files = new List<FileInfo>();
+            CollectExecutables(new DirectoryInfo(folder), 0, files);
+            List<FileInfo> candidates = files.Where((FileInfo e) => !excludedKeywords.Any((string keyword) => e.Name.ToLowerInvariant().Contains(keyword))).ToList();
+            FileInfo shippingExe = candidates.Where((FileInfo e) => e.Name.EndsWith(Resources2.Strings.qz(), StringComparison.OrdinalIgnoreCase)).OrderByDescending((FileInfo e) => e.Length)
                 .FirstOrDefault();
-            if (fileInfo != null)
+            if (shippingExe != null)
             {
-                return fileInfo.FullName;
+                return shippingExe.FullName;
             }
-            return source.OrderByDescending((FileInfo e) => e.Length).FirstOrDefault()?.FullName;
+            return candidates.OrderByDescending((FileInfo e) => e.Length).FirstOrDefault()?.FullName;
         }
 
         private static void CollectExecutables(DirectoryInfo directory, int depth, List<FileInfo> list)
@@ -431,12 +430,12 @@ namespace App.Data
             try
             {
                 list.AddRange(directory.GetFiles(Resources2.Strings.qw()));
-                foreach (DirectoryInfo item in directory.GetDirectories())
+                foreach (DirectoryInfo subfolder in directory.GetDirectories())
                 {
-                    string text = item.Name.ToLowerInvariant();
-                    if (text != Resources2.Strings.qX() && text != Resources2.Strings.qx() && text != Resources2.Strings.qY() && (!(text == Resources2.Strings.qy()) || depth <= 0))
+                    string name = subfolder.Name.ToLowerInvariant();
+                    if (name != Resources2.Strings.qX() && name != Resources2.Strings.qx() && name != Resources2.Strings.qY() && (!(name == Resources2.Strings.qy()) || depth <= 0))
                     {
-                        CollectExecutables(item, depth + 1, list);
+                        CollectExecutables(subfolder, depth + 1, list);
                     }
                 }
             }
@@ -447,21 +446,21 @@ namespace App.Data
 
         public static List<ScanResult> LoadCustomEntries()
         {
-            List<ScanResult> list = new List<ScanResult>();
+            List<ScanResult> entries = new List<ScanResult>();
             try
             {
                 if (File.Exists(CustomFile))
                 {
                     string[] lines = File.ReadAllLines(CustomFile);
-                    foreach (string text in lines)
+                    foreach (string line in lines)
                     {
-                        string[] array = text.Split('|');
-                        if (array.Length == 2)
+                        string[] parts = line.Split('|');
+                        if (parts.Length == 2)
                         {
-                            list.Add(new ScanResult
+                            entries.Add(new ScanResult
                             {
-                                DisplayName = array[0],
-                                FilePath = array[1],
+                                DisplayName = parts[0],
+                                FilePath = parts[1],
                                 IsCustom = true,
                                 Source = Resources2.Strings.Pq()
                             });
@@ -472,18 +471,18 @@ namespace App.Data
             catch
             {
             }
-            return list;
+            return entries;
         }
 
         public static void AddCustomEntry(string path)
         {
             string name = Path.GetFileNameWithoutExtension(path);
-            List<string> list = (File.Exists(CustomFile) ? File.ReadAllLines(CustomFile).ToList() : new List<string>());
-            if (!list.Any((string line) => line.EndsWith(Resources2.Strings.hS() + path, StringComparison.OrdinalIgnoreCase)))
+            List<string> lines = (File.Exists(CustomFile) ? File.ReadAllLines(CustomFile).ToList() : new List<string>());
+            if (!lines.Any((string line) => line.EndsWith(Resources2.Strings.hS() + path, StringComparison.OrdinalIgnoreCase)))
             {
-                list.Add(name + Resources2.Strings.hS() + path);
+                lines.Add(name + Resources2.Strings.hS() + path);
             }
-            File.WriteAllLines(CustomFile, list.ToArray());
+            File.WriteAllLines(CustomFile, lines.ToArray());
         }
 
         public static bool IsAnyProcessRunning(IEnumerable<ScanResult> entries)
