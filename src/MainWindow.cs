@@ -332,7 +332,7 @@ namespace Zenith
             LessProcsTweaksPanel.Children.Clear();
             var ppTweaks = tweaks
                 .Where(t => !t.IsReady && AppPolicy.IsBoostSystemInitial(t.Name))
-                .OrderByDescending(t => t.Parent)
+                .OrderByDescending(t => t.Risk)
                 .ToList();
             if (ppTweaks.Count == 0) { return; }
             RenderTweakSection(LessProcsTweaksPanel, AppTr.LowProcessesTweak, ppTweaks);

@@ -23,7 +23,7 @@ namespace Acceleration
             {
                 ComponentStatus target = (tweaks ?? new List<ComponentStatus>()).FirstOrDefault(t => t.Name == name && t.IsDetected && t.IsVisible && !t.IsReady);
                 if (target != null)
-                    findings.Add(Finding(TweakFix, name, target.Description, why, target.Location, severity, true));
+                    findings.Add(Finding(TweakFix, name, target.Description, why, target.Category, severity, true));
             };
 
             tweak(Resources2.Strings.SC(), critical, "Games' 0.5 ms timer requests are ignored in the background: frame pacing drifts");
@@ -84,7 +84,7 @@ namespace Acceleration
                     if (target == null || target.onInstall == null) return false;
                     target.onInstall();
                     target.Refresh();
-                    if (target.IsReady && target.IsInstalled) SettingsStore.ExcludeFiles(new[] { target.Name }); // checked after the restart, as A.Run notes it
+                    if (target.IsReady && target.NeedsRestart) SettingsStore.ExcludeFiles(new[] { target.Name }); // checked after the restart, as A.Run notes it
                     Logger.Write("Stutter fix applied: " + target.Description);
                     return target.IsReady || target.readyCheck == null;
                 }

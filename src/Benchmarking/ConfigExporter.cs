@@ -32,7 +32,7 @@ namespace Benchmarking
                 return "    " + Quote(name) + ": " + text;
             }).ToArray()));
             json.Append("\n  },\n  \"tweaks\": [");
-            string[] applied = tweaks.Where(t => t.IsReady && !t.IsAvailable).Select(t => "\n    " + Quote(t.Name)).ToArray();
+            string[] applied = tweaks.Where(t => t.IsReady && !t.IsAction).Select(t => "\n    " + Quote(t.Name)).ToArray();
             json.Append(string.Join(",", applied)).Append(applied.Length > 0 ? "\n  ]\n}\n" : "]\n}\n");
             return json.ToString();
         }
@@ -49,7 +49,7 @@ namespace Benchmarking
             var names = new HashSet<string>(Regex.Matches(list.Groups[1].Value, "\"((?:[^\"\\\\]|\\\\.)*)\"").Cast<Match>().Select(m => Unquote(m.Groups[1].Value)), StringComparer.OrdinalIgnoreCase);
             int applied = 0, failed = 0;
             var needReboot = new List<string>();
-            foreach (ComponentStatus tweak in tweaks.Where(t => names.Contains(t.Name) && !t.IsAvailable))
+            foreach (ComponentStatus tweak in tweaks.Where(t => names.Contains(t.Name) && !t.IsAction))
             {
                 try
                 {
@@ -64,7 +64,7 @@ namespace Benchmarking
                         continue;
                     }
                     applied++;
-                    if (tweak.IsInstalled)
+                    if (tweak.NeedsRestart)
                         needReboot.Add(tweak.Name);
                 }
                 catch (Exception ex)

@@ -12,19 +12,19 @@ namespace Zenith
             try
             {
                 bool wasReady = tweak.IsReady;
-                if (tweak.IsAvailable || !wasReady)
+                if (tweak.IsAction || !wasReady)
                     tweak.onInstall();
                 else
                     tweak.onRemove();
                 tweak.Refresh();
-                bool done = tweak.IsAvailable || tweak.IsReady != wasReady;
-                if (done && tweak.IsReady && !wasReady && tweak.IsInstalled)
+                bool done = tweak.IsAction || tweak.IsReady != wasReady;
+                if (done && tweak.IsReady && !wasReady && tweak.NeedsRestart)
                     SettingsStore.ExcludeFiles(new[] { tweak.Name });
-                Logger.Write((done ? (tweak.IsAvailable ? "Ran: " : tweak.IsReady ? "Applied: " : "Reverted: ") : "No effect: ") + tweak.Description);
+                Logger.Write((done ? (tweak.IsAction ? "Ran: " : tweak.IsReady ? "Applied: " : "Reverted: ") : "No effect: ") + tweak.Description);
                 return new S
                 {
                     A = done,
-                    D = tweak.Description + (!done ? " did not take effect" : tweak.IsInstalled && !tweak.IsAvailable ? " (restart Windows to finish)" : "")
+                    D = tweak.Description + (!done ? " did not take effect" : tweak.NeedsRestart && !tweak.IsAction ? " (restart Windows to finish)" : "")
                 };
             }
             catch (Exception ex)

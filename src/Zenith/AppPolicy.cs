@@ -8,7 +8,7 @@ namespace Zenith
         /// <summary>A network tweak that fits this PC: what the network test recommends and its batch applies.</summary>
         public static bool IsNetTweak(ComponentStatus tweak)
         {
-            return tweak.Location == Resources2.Strings.NetworkCategory() && tweak.IsDetected && tweak.IsVisible;
+            return tweak.Category == Resources2.Strings.NetworkCategory() && tweak.IsDetected && tweak.IsVisible;
         }
 
         /// <summary>A tweak of the "fewer processes and services" panel (Apps/Debloat tab): it stops background services or apps.</summary>

@@ -117,7 +117,7 @@ namespace Zenith
                 text.AppendLine();
                 text.AppendLine("== TWEAKS == " + available.Count(t => t.IsReady) + " of " + available.Count + " applied");
                 foreach (ComponentStatus tweak in available.Where(t => !t.IsReady))
-                    text.AppendLine("  pending: " + (string.IsNullOrEmpty(tweak.Description) ? tweak.Name : tweak.Description) + (string.IsNullOrEmpty(tweak.Location) ? "" : " [" + tweak.Location + "]"));
+                    text.AppendLine("  pending: " + (string.IsNullOrEmpty(tweak.Description) ? tweak.Name : tweak.Description) + (string.IsNullOrEmpty(tweak.Category) ? "" : " [" + tweak.Category + "]"));
             }
             if (audit != null)
             {

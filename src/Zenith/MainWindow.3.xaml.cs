@@ -314,7 +314,7 @@ namespace Zenith
 
         private static bool IsShownInMainGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd());
+            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd());
         }
 
         private static bool IsReadyTweak(ComponentStatus ba)
@@ -324,7 +324,7 @@ namespace Zenith
 
         private static bool IsShownInSecondGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.bE());
+            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.bE());
         }
 
         private static bool IsReadyStatus(ComponentStatus ba)
@@ -334,7 +334,7 @@ namespace Zenith
 
         private static bool IsShownInThirdGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && ba.Location == Resources2.Strings.dB();
+            return ba.IsDetected && ba.IsVisible && ba.Category == Resources2.Strings.dB();
         }
 
         private static bool IsNotReady(ComponentStatus ba)
@@ -389,17 +389,17 @@ namespace Zenith
 
         private static bool IsInMainGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd();
+            return ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd();
         }
 
         private static bool IsInSecondGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.bE();
+            return ba.Category == Resources2.Strings.bE();
         }
 
         private static bool IsInThirdGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.dB();
+            return ba.Category == Resources2.Strings.dB();
         }
 
         private static bool IsEnabledAndAudible(UpdateOptions ba)
@@ -409,12 +409,12 @@ namespace Zenith
 
         private static int GetRequiredRank(ComponentStatus ba)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!ba.IsRecommended) ? 0 : 1;
         }
 
         private static int GetParentOrder(ComponentStatus ba)
         {
-            return (int)ba.Parent;
+            return (int)ba.Risk;
         }
 
         private static bool IsReadyComponent(ComponentStatus ba)
@@ -697,12 +697,12 @@ namespace Zenith
 
         private static bool IsEnabledTweak(ComponentStatus ba)
         {
-            return ba.IsEnabled;
+            return ba.IsFlagged;
         }
 
         private static bool IsDetectedInThirdGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.Location == Resources2.Strings.dB();
+            return ba.IsDetected && ba.Category == Resources2.Strings.dB();
         }
 
         #endregion
@@ -711,7 +711,7 @@ namespace Zenith
 
         private static int GetRequiredRankForSort(ComponentStatus ba)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!ba.IsRecommended) ? 0 : 1;
         }
 
         private static int GetLockedRank(ReportInfo ba)

@@ -101,7 +101,7 @@ namespace Zenith
 
         private static bool IsTweakFlagged(ComponentStatus tweak)
         {
-            return tweak.IsEnabled;
+            return tweak.IsFlagged;
         }
 
         private void BuildCleanupReport(object state)

@@ -51,7 +51,7 @@ namespace Zenith
                         if (bd.IsReady)
                         {
                             bi.SuccessCount = bi.SuccessCount + 1;
-                            if (bd.IsInstalled)
+                            if (bd.NeedsRestart)
                             {
                                 Owner.rebootNeeded = true;
                                 SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
@@ -208,7 +208,7 @@ namespace Zenith
                         if (bb.IsReady)
                         {
                             bh.SuccessCount = bh.SuccessCount + 1;
-                            if (bb.IsInstalled)
+                            if (bb.NeedsRestart)
                             {
                                 Owner.rebootNeeded = true;
                                 SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
@@ -330,7 +330,7 @@ namespace Zenith
 
             public bool Matches(ComponentStatus ba)
             {
-                return ba.IsDetected && ba.Location == Category;
+                return ba.IsDetected && ba.Category == Category;
             }
         }
         private sealed class CategoryGroupContext

@@ -109,7 +109,7 @@ namespace Zenith
                 try { tweak.Refresh(); } catch { }
                 if (tweak.IsReady || !tweak.IsDetected)
                     continue;
-                if (tweak.IsRequired || result.Ratio < 85 || (slowDns && tweak.Name == Resources2.Strings.DnsTweakName()))
+                if (tweak.IsRecommended || result.Ratio < 85 || (slowDns && tweak.Name == Resources2.Strings.DnsTweakName()))
                     result.Tags.Add(tweak.Name);
             }
             if (result.Tags.Count > 0)

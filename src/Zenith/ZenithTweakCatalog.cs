@@ -38,7 +38,7 @@ namespace Zenith
                 return result;
             tweak.Refresh();
             bool apply = action == TweakAction.Apply;
-            if (!tweak.IsDetected || tweak.IsAvailable || (apply ? tweak.onInstall : tweak.onRemove) == null)
+            if (!tweak.IsDetected || tweak.IsAction || (apply ? tweak.onInstall : tweak.onRemove) == null)
                 return result;
             if (tweak.IsReady == apply)
             {

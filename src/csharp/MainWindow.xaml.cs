@@ -871,7 +871,7 @@ namespace Zenith
                         Logger.Write(string.Concat(Strings.TweakDisabledLog(), Tweak.Description));
                     }
                     Tweak.Refresh();
-                    if (Rollback && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's A.Run notes it
+                    if (Rollback && Tweak.IsReady && Tweak.NeedsRestart) SettingsStore.ExcludeFiles(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's A.Run notes it
                 }
                 catch (Exception ex)
                 {
@@ -908,7 +908,7 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.BestRoutePrefix(), SystemTweaks.BestRouteSummary), false);
                         return;
                     }
-                    Parent.Owner.ShowToast(string.Concat(Parent.Rollback ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Rollback && Parent.Tweak.IsInstalled ? Strings.RestartHint() : Strings.DefaultText()), false);
+                    Parent.Owner.ShowToast(string.Concat(Parent.Rollback ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Rollback && Parent.Tweak.NeedsRestart ? Strings.RestartHint() : Strings.DefaultText()), false);
                 }
             }
         }

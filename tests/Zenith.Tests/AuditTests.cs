@@ -246,7 +246,7 @@ namespace Zenith.Tests
                 bool timerSet = false;
                 var tweaks = new List<ComponentStatus>
                 {
-                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, IsInstalled = true },
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Category = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, NeedsRestart = true },
                     new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
                     new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
                     new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
@@ -279,8 +279,8 @@ namespace Zenith.Tests
             profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = "31.0.24027" });
             var tweaks = new List<ComponentStatus>
             {
-                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Location = "Windows", IsReady = true },
-                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Location = "GPU" }
+                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Category = "Windows", IsReady = true },
+                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Category = "GPU" }
             };
             var audit = new Acceleration.ReportSummary();
             audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });

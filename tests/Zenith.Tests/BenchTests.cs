@@ -210,8 +210,8 @@ namespace Zenith.Tests
                     var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D 8-Core Processor", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 32L << 30, Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" } } };
                     var tweaks = new List<ComponentStatus>
                     {
-                        new ComponentStatus { Name = Resources2.Strings.TU(), Description = "Games scheduled first", Location = "CPU", Target = "MMCSS" },
-                        new ComponentStatus { Name = Resources2.Strings.Tw(), Description = "Kernel kept in RAM", Location = "RAM/SSD", IsVisible = false }
+                        new ComponentStatus { Name = Resources2.Strings.TU(), Description = "Games scheduled first", Category = "CPU", Explanation = "MMCSS" },
+                        new ComponentStatus { Name = Resources2.Strings.Tw(), Description = "Kernel kept in RAM", Category = "RAM/SSD", IsVisible = false }
                     };
                     var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                     SessionMonitor.BuildAdvice(report, profile, tweaks, boost);

@@ -45,7 +45,7 @@ namespace Zenith.Tests
                 WithKeys(() =>
                 {
                     ComponentStatus gameMode = Find(BenchmarkStore.A(new SystemProfile()), Resources2.Strings.Tj());
-                    Assert.Equal(Resources2.Strings.dB(), gameMode.Location);
+                    Assert.Equal(Resources2.Strings.dB(), gameMode.Category);
                     Assert.False(gameMode.IsReady);
 
                     S on = A.Run(gameMode);

@@ -254,14 +254,14 @@ namespace App.Data
             return new ComponentStatus
             {
                 Name = name,
-                Location = category,
+                Category = category,
                 Description = title,
-                Target = text,
-                Parent = risk,
-                IsInstalled = (kind & Kind.Reboot) != 0,
-                IsRequired = (kind & Kind.Recommended) != 0,
-                IsEnabled = risk == RowKind.High, // flagged: a category batch asks before applying it
-                IsAvailable = (kind & Kind.Action) != 0,
+                Explanation = text,
+                Risk = risk,
+                NeedsRestart = (kind & Kind.Reboot) != 0,
+                IsRecommended = (kind & Kind.Recommended) != 0,
+                IsFlagged = risk == RowKind.High, // flagged: a category batch asks before applying it
+                IsAction = (kind & Kind.Action) != 0,
                 IsVisible = visible,
                 availabilityCheck = available,
                 readyCheck = ready,

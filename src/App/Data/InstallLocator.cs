@@ -504,23 +504,23 @@ namespace App.Data
 
         public string Description;
 
-        public string Location;
+        public string Category;
 
-        public string Target;
+        public string Explanation;
 
-        public RowKind Parent;
+        public RowKind Risk;
 
         public bool IsVisible = true;
 
         public bool IsDetected = true;
 
-        public bool IsRequired;
+        public bool IsRecommended;
 
-        public bool IsInstalled;
+        public bool NeedsRestart;
 
-        public bool IsEnabled;
+        public bool IsFlagged;
 
-        public bool IsAvailable;
+        public bool IsAction;
 
         public string Note;
 

@@ -131,7 +131,7 @@ namespace Zenith
                             if (tweak != null && tweak.IsDetected && !tweak.IsReady)
                             {
                                 tweak.onInstall();
-                                if (tweak.IsInstalled)
+                                if (tweak.NeedsRestart)
                                 {
                                     Window.rebootNeeded = true;
                                     SettingsStore.ExcludeFiles(new string[] { tweak.Name });
@@ -470,7 +470,7 @@ namespace Zenith
 
             public bool MatchesCategory(ComponentStatus tweak)
             {
-                return tweak.IsDetected && tweak.Location == Category && tweak.IsVisible && !tweak.IsReady;
+                return tweak.IsDetected && tweak.Category == Category && tweak.IsVisible && !tweak.IsReady;
             }
 
             public void RunBatch(object state)
@@ -488,7 +488,7 @@ namespace Zenith
                         if (tweak.IsReady)
                         {
                             result.SuccessCount++;
-                            if (tweak.IsInstalled)
+                            if (tweak.NeedsRestart)
                             {
                                 Window.rebootNeeded = true;
                                 SettingsStore.ExcludeFiles(new string[] { tweak.Name });

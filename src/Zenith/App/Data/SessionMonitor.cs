@@ -957,9 +957,9 @@ namespace App.Data
                 report.Orders.Add(new Order
                 {
                     Name = target.Description,
-                    Alias = target.Target,
+                    Alias = target.Explanation,
                     Title = text,
-                    Subtitle = target.Location,
+                    Subtitle = target.Category,
                     Category = target.Name,
                     Tag = Resources2.Strings.aSw(),
                     Details = kind
@@ -1274,7 +1274,7 @@ namespace App.Data
                         {
                             Author = component.Name,
                             Source = component.Description,
-                            Note = component.Location,
+                            Note = component.Category,
                             Reference = shouldRevert ? Resources2.Strings.Gu() : Resources2.Strings.JP(),
                             Comment = reason,
                             Verified = true
@@ -1286,7 +1286,7 @@ namespace App.Data
                                 Name = Resources2.Strings.aId() + component.Description,
                                 Alias = reason,
                                 Title = Resources2.Strings.aIE(),
-                                Subtitle = component.Location,
+                                Subtitle = component.Category,
                                 Category = component.Name,
                                 Tag = Resources2.Strings.GQ(),
                                 Details = RowKind.Medium
@@ -1299,7 +1299,7 @@ namespace App.Data
                         {
                             Author = component.Name,
                             Source = component.Description,
-                            Note = component.Location,
+                            Note = component.Category,
                             Reference = Resources2.Strings.JP(),
                             Comment = reason,
                             Verified = false
@@ -1311,12 +1311,12 @@ namespace App.Data
 
                 if (component.IsReady)
                 {
-                    var appliedText = component.IsRequired ? Resources2.Strings.aIF() : Resources2.Strings.aIe();
+                    var appliedText = component.IsRecommended ? Resources2.Strings.aIF() : Resources2.Strings.aIe();
                     report.Annotations.Add(new Annotation
                     {
                         Author = component.Name,
                         Source = component.Description,
-                        Note = component.Location,
+                        Note = component.Category,
                         Reference = Resources2.Strings.GU(),
                         Comment = appliedText,
                         Verified = true
@@ -1325,16 +1325,16 @@ namespace App.Data
                 }
 
                 var adviceText = Resources2.Strings.aIf()
-                         + (profile != null && profile.MainGpu != null ? profile.MainGpu.Name : Resources2.Strings.mS()) + Resources2.Strings.cP() + component.Location
+                         + (profile != null && profile.MainGpu != null ? profile.MainGpu.Name : Resources2.Strings.mS()) + Resources2.Strings.cP() + component.Category
                          + Resources2.Strings.aY();
-                addComponentAdvice(component, adviceText, component.Parent);
+                addComponentAdvice(component, adviceText, component.Risk);
                 report.Annotations.Add(new Annotation
                 {
                     Author = component.Name,
                     Source = component.Description,
-                    Note = component.Location,
+                    Note = component.Category,
                     Reference = Resources2.Strings.Gt(),
-                    Comment = component.Target,
+                    Comment = component.Explanation,
                     Verified = false
                 });
             }
