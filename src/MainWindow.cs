@@ -376,12 +376,12 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
-                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeFg, bloatBadgeBg, 0));
+                var bloatBadgeFg = item.Kind == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeBg = item.Kind == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.Kind, bloatBadgeFg, bloatBadgeBg, 0));
                 left.Children.Add(new TextBlock
                 {
-                    Text = item.LabelPrimary,
+                    Text = item.Name,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
                     Foreground = (Brush)CreateBrush(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
@@ -389,7 +389,7 @@ namespace Zenith
                 });
                 left.Children.Add(new TextBlock
                 {
-                    Text = AppTr.LabelPackage + item.ValuePrimary,
+                    Text = AppTr.LabelPackage + item.PackageName,
                     FontSize = 11,
                     Foreground = (Brush)CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,

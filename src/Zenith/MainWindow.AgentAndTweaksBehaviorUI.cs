@@ -214,7 +214,7 @@ namespace Zenith
             if (!RequireProLicense(Strings.Hj()))
                 return;
             TagGroup bc = BloatRemover.A(systemInfo, (SessionReport)null);
-            if (!bc.IsLocked)
+            if (!bc.HasAppsToRemove)
             {
                 ShowToast(Strings.HK(), false);
                 return;

@@ -136,7 +136,7 @@ namespace Zenith.Tests
                 try
                 {
                     List<ConfigEntry> items = BloatRemover.LoadItems();
-                    Assert.Equal(new[] { "Microsoft.BingNews", "Microsoft.XboxGamingOverlay" }, items.Select(i => i.ValuePrimary).ToArray());
+                    Assert.Equal(new[] { "Microsoft.BingNews", "Microsoft.XboxGamingOverlay" }, items.Select(i => i.PackageName).ToArray());
                     Assert.Equal(new[] { true, false }, items.Select(i => i.IsEnabled).ToArray());
                     Assert.False(BloatRemover.IsApplied());
 
@@ -144,7 +144,7 @@ namespace Zenith.Tests
                     var lowRam = new SystemProfile { CpuName = "Intel Core i5-9400F", CpuCoreCount = 6, TotalRamBytes = 8L << 30 };
                     Assert.Equal(new[] { "Microsoft News" }, BloatRemover.A(x3dLowRam, null).Items.ToArray());
                     TagGroup plan = BloatRemover.A(lowRam, null);
-                    Assert.True(plan.IsLocked);
+                    Assert.True(plan.HasAppsToRemove);
                     Assert.Equal(new[] { "Microsoft News", "Xbox Game Bar" }, plan.Items.ToArray());
                 }
                 finally { Environment.SetEnvironmentVariable("PATH", path); }
@@ -156,9 +156,9 @@ namespace Zenith.Tests
         {
             var items = new List<ConfigEntry>
             {
-                new ConfigEntry { LabelPrimary = "Microsoft News", LabelSecondary = "Bloatware", ValuePrimary = "Microsoft.BingNews", IsEnabled = true },
-                new ConfigEntry { LabelPrimary = "Weather", LabelSecondary = "Bloatware", ValuePrimary = "Microsoft.BingWeather", IsEnabled = false },
-                new ConfigEntry { LabelPrimary = "Candy Crush Saga", LabelSecondary = "Bloatware", ValuePrimary = "king.com.CandyCrushSaga", IsEnabled = true }
+                new ConfigEntry { Name = "Microsoft News", Kind = "Bloatware", PackageName = "Microsoft.BingNews", IsEnabled = true },
+                new ConfigEntry { Name = "Weather", Kind = "Bloatware", PackageName = "Microsoft.BingWeather", IsEnabled = false },
+                new ConfigEntry { Name = "Candy Crush Saga", Kind = "Bloatware", PackageName = "king.com.CandyCrushSaga", IsEnabled = true }
             };
             var logged = new List<string>();
             var percents = new List<int>();

@@ -6,8 +6,8 @@ namespace App.Data
 {
     /// <summary>
     /// Lists the preinstalled Store apps (AppX) this PC still has and removes the chosen ones through PowerShell; judges from the
-    /// hardware profile which removal the PC should get. A row is a ConfigEntry: LabelPrimary = name, LabelSecondary = kind,
-    /// ValuePrimary = AppX package name, IsEnabled = chosen.
+    /// hardware profile which removal the PC should get. A row is a ConfigEntry: Name, Kind,
+    /// PackageName = AppX package name, IsEnabled = chosen.
     /// </summary>
     public static class BloatRemover
     {
@@ -63,19 +63,19 @@ namespace App.Data
         /// <summary>No bloatware is left among the apps last listed.</summary>
         public static bool IsApplied()
         {
-            return !(lastItems ?? LoadItems()).Any(item => item.LabelSecondary == Bloatware);
+            return !(lastItems ?? LoadItems()).Any(item => item.Kind == Bloatware);
         }
 
-        /// <summary>What the recommended removal would take off this PC: Items are the app names, IsLocked = something to remove.</summary>
+        /// <summary>What the recommended removal would take off this PC: Items are the app names, HasAppsToRemove = something to remove.</summary>
         public static TagGroup A(SystemProfile profile, SessionReport report)
         {
             List<ConfigEntry> pending = SelectRecommended(profile, LoadItems());
             string load = report != null && report.EventCount > 0 ? " (CPU averaged " + report.Headroom.ToString("F0") + "% in your last session)" : "";
             return new TagGroup
             {
-                IsLocked = pending.Count > 0,
+                HasAppsToRemove = pending.Count > 0,
                 IsHidden = !IsRecommended(profile),
-                Items = pending.Select(item => item.LabelPrimary).ToList(),
+                Items = pending.Select(item => item.Name).ToList(),
                 Caption = pending.Count == 0 ? "No recommended apps left to remove" : pending.Count + " preinstalled apps recommended for removal" + load
             };
         }
@@ -93,7 +93,7 @@ namespace App.Data
             bool lowEnd = IsRecommended(profile);
             // AMD's V-Cache driver learns from the Game Bar that a game runs, and only then parks the CCD without the cache.
             bool keepGameBar = HasVCache(profile);
-            return items.Where(item => (item.LabelSecondary == Bloatware || lowEnd) && !(keepGameBar && item.ValuePrimary == GameBarPackage)).ToList();
+            return items.Where(item => (item.Kind == Bloatware || lowEnd) && !(keepGameBar && item.PackageName == GameBarPackage)).ToList();
         }
 
         /// <summary>The catalogue's apps that are installed; bloatware comes chosen.</summary>
@@ -102,7 +102,7 @@ namespace App.Data
             string output = ProcessRunner.RunProcess("powershell.exe", "-NoProfile -NonInteractive -Command \"Get-AppxPackage -AllUsers | ForEach-Object { $_.Name }\"", 60000);
             var installed = new HashSet<string>(output.Split('\r', '\n').Select(line => line.Trim()), StringComparer.OrdinalIgnoreCase);
             List<ConfigEntry> items = Catalog.Where(app => installed.Contains(app[0]))
-                .Select(app => new ConfigEntry { ValuePrimary = app[0], LabelPrimary = app[1], LabelSecondary = app[2], IsEnabled = app[2] == Bloatware })
+                .Select(app => new ConfigEntry { PackageName = app[0], Name = app[1], Kind = app[2], IsEnabled = app[2] == Bloatware })
                 .ToList();
             lastItems = items;
             return items;
@@ -111,14 +111,14 @@ namespace App.Data
         /// <summary>Removes the chosen apps for all users and from the image; returns (removed, failed, names of the failed).</summary>
         public static Tuple<int, int, List<string>> RemoveSelected(List<ConfigEntry> items, Action<string, int> progress)
         {
-            List<ConfigEntry> chosen = (items ?? new List<ConfigEntry>()).Where(item => item != null && item.IsEnabled && !string.IsNullOrEmpty(item.ValuePrimary)).ToList();
+            List<ConfigEntry> chosen = (items ?? new List<ConfigEntry>()).Where(item => item != null && item.IsEnabled && !string.IsNullOrEmpty(item.PackageName)).ToList();
             int removed = 0;
             var failed = new List<string>();
             for (int i = 0; i < chosen.Count; i++)
             {
                 ConfigEntry item = chosen[i];
-                if (progress != null) progress("Removing " + item.LabelPrimary + "...", i * 100 / chosen.Count);
-                string package = "'" + item.ValuePrimary.Replace("'", "''") + "'";
+                if (progress != null) progress("Removing " + item.Name + "...", i * 100 / chosen.Count);
+                string package = "'" + item.PackageName.Replace("'", "''") + "'";
                 string arguments = "-NoProfile -NonInteractive -Command \""
                     + "Get-AppxPackage -AllUsers -Name " + package + " | Remove-AppxPackage -AllUsers -ErrorAction SilentlyContinue; "
                     + "Get-AppxProvisionedPackage -Online | Where-Object DisplayName -eq " + package + " | Remove-AppxProvisionedPackage -Online -ErrorAction SilentlyContinue | Out-Null; "
@@ -131,8 +131,8 @@ namespace App.Data
                 }
                 else
                 {
-                    failed.Add(item.LabelPrimary);
-                    Logger.Write("Could not remove " + item.ValuePrimary);
+                    failed.Add(item.Name);
+                    Logger.Write("Could not remove " + item.PackageName);
                 }
             }
             if (progress != null) progress("Removed " + removed + " of " + chosen.Count + " apps", 100);

@@ -4,16 +4,16 @@ namespace App.Data
 {
     public class ConfigEntry
     {
-        public string LabelPrimary;
-        public string LabelSecondary;
-        public string ValuePrimary;
+        public string Name;
+        public string Kind;
+        public string PackageName;
         public string ValueSecondary;
         public bool IsEnabled = true;
     }
 
     public class TagGroup
     {
-        public bool IsLocked;
+        public bool HasAppsToRemove;
         public string Caption;
         public bool IsHidden;
         public List<string> Items = new List<string>();
