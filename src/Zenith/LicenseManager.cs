@@ -150,7 +150,7 @@ namespace Zenith
         }
 
         /// <summary>The last broadcast the licence server sent (id, text, link), or null.</summary>
-        public static Tuple<string, string, string> ReadSavedLicense()
+        public static Tuple<string, string, string> ReadBroadcast()
         {
             try
             {
@@ -216,7 +216,7 @@ namespace Zenith
             return answer != null && answer.TryGetValue(name, out value) && value != null ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : "";
         }
 
-        /// <summary>Keeps the broadcast of a server answer for ReadSavedLicense; an answer without one clears it.</summary>
+        /// <summary>Keeps the broadcast of a server answer for ReadBroadcast; an answer without one clears it.</summary>
         private static void SaveBroadcast(string id, string text, string url)
         {
             try

@@ -24,7 +24,7 @@ namespace Zenith.Tests
                     Assert.True(result.Responded);
                     Assert.False(result.Valid);
                     Assert.Equal("This licence key is not recognised by the licence server.", result.Message);
-                    Assert.Equal(Tuple.Create("news-1", "Zenith 2.3 is out", "https://zenith.example/news"), LicenseManager.ReadSavedLicense());
+                    Assert.Equal(Tuple.Create("news-1", "Zenith 2.3 is out", "https://zenith.example/news"), LicenseManager.ReadBroadcast());
                     string received = File.ReadAllText(server.Reports);
                     Assert.Contains("\"key\": \"KEY-1\"", received);
                     Assert.Contains(LicenseManager.ComputeMachineId(), received);

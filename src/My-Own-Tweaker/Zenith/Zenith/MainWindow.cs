@@ -124,7 +124,7 @@ namespace Zenith {
             }
         }
         private void CheckBroadcast() {
-            var ba = LicenseManager.ReadSavedLicense();
+            var ba = LicenseManager.ReadBroadcast();
             if (ba != null && !string.IsNullOrEmpty(ba.Item2)) ShowBroadcast(ba.Item1, ba.Item2, ba.Item3);
         }
         private void ShowBroadcast(string ba, string bb, string bc) {
