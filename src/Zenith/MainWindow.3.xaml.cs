@@ -195,7 +195,7 @@ namespace Zenith
                 state.HwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 state.CpuPriorityItems = PriorityManager.GetProcessEntries(state.Games);
                 state.LatestDriverBackup = BackupService.FindLatestBackup();
-                state.HardwareAudit = ReportBuilder2.A(state.SystemInfo);
+                state.HardwareAudit = DiagnosticReport.AuditPowerPlan(state.SystemInfo);
                 state.OcGuideReport = global::Benchmarking.ReportBuilder.BuildReport(state.SystemInfo, state.HardwareAudit);
                 state.LoadStatus = BenchmarkStore.GetActivePowerPlan();
                 Dispatcher.BeginInvoke(new Action(state.ApplyState));
@@ -256,9 +256,9 @@ namespace Zenith
             return !ba.IsReady;
         }
 
-        private static bool IsHwaAppEnabled(UpdateInfo2 ba)
+        private static bool IsHwaAppEnabled(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool HasProcessFlag(UpdateOptions ba)
@@ -314,7 +314,7 @@ namespace Zenith
 
         private static bool IsShownInMainGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd());
+            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd());
         }
 
         private static bool IsReadyTweak(ComponentStatus ba)
@@ -324,7 +324,7 @@ namespace Zenith
 
         private static bool IsShownInSecondGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.bE());
+            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.bE());
         }
 
         private static bool IsReadyStatus(ComponentStatus ba)
@@ -334,7 +334,7 @@ namespace Zenith
 
         private static bool IsShownInThirdGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.IsVisible && ba.Location == Resources2.Strings.dB();
+            return ba.IsDetected && ba.IsVisible && ba.Category == Resources2.Strings.dB();
         }
 
         private static bool IsNotReady(ComponentStatus ba)
@@ -347,9 +347,9 @@ namespace Zenith
             return ba.IsEnabled;
         }
 
-        private static bool IsCustomUpdate(UpdateInfo2 ba)
+        private static bool IsCustomUpdate(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool IsDetectedAndVisible(ComponentStatus ba)
@@ -382,24 +382,24 @@ namespace Zenith
             return ba.IsDetected && ba.IsVisible && !ba.IsReady;
         }
 
-        private static bool IsNotDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsNotDefaultUpdate(AccelerationTarget ba)
         {
-            return !ba.IsDefault;
+            return !ba.IsAccelerationOff;
         }
 
         private static bool IsInMainGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd();
+            return ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd();
         }
 
         private static bool IsInSecondGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.bE();
+            return ba.Category == Resources2.Strings.bE();
         }
 
         private static bool IsInThirdGroup(ComponentStatus ba)
         {
-            return ba.Location == Resources2.Strings.dB();
+            return ba.Category == Resources2.Strings.dB();
         }
 
         private static bool IsEnabledAndAudible(UpdateOptions ba)
@@ -409,12 +409,12 @@ namespace Zenith
 
         private static int GetRequiredRank(ComponentStatus ba)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!ba.IsRecommended) ? 0 : 1;
         }
 
         private static int GetParentOrder(ComponentStatus ba)
         {
-            return (int)ba.Parent;
+            return (int)ba.Risk;
         }
 
         private static bool IsReadyComponent(ComponentStatus ba)
@@ -460,9 +460,9 @@ namespace Zenith
             return ba.IsFixable;
         }
 
-        private static bool IsDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsDefaultUpdate(AccelerationTarget ba)
         {
-            return ba.IsDefault;
+            return ba.IsAccelerationOff;
         }
 
         private void OnScanButtonClick(object ba, RoutedEventArgs bb)
@@ -531,7 +531,7 @@ namespace Zenith
 
         private static bool IsMemoryScanEnabled(ReportOptions ba)
         {
-            return ba.ScanMemory;
+            return ba.AutoApply;
         }
 
         private CheckBox CreateCheckBox(string ba, bool bb, Action<bool> bc)
@@ -697,12 +697,12 @@ namespace Zenith
 
         private static bool IsEnabledTweak(ComponentStatus ba)
         {
-            return ba.IsEnabled;
+            return ba.IsFlagged;
         }
 
         private static bool IsDetectedInThirdGroup(ComponentStatus ba)
         {
-            return ba.IsDetected && ba.Location == Resources2.Strings.dB();
+            return ba.IsDetected && ba.Category == Resources2.Strings.dB();
         }
 
         #endregion
@@ -711,7 +711,7 @@ namespace Zenith
 
         private static int GetRequiredRankForSort(ComponentStatus ba)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!ba.IsRecommended) ? 0 : 1;
         }
 
         private static int GetLockedRank(ReportInfo ba)
@@ -1009,7 +1009,7 @@ namespace Zenith
         {
             if (HwaAppsPanel == null) return;
             HwaAppsPanel.Children.Clear();
-            List<UpdateInfo2> apps = hwaApps ?? new List<UpdateInfo2>();
+            List<AccelerationTarget> apps = hwaApps ?? new List<AccelerationTarget>();
             int pending = apps.Count(IsHwaAppEnabled);
             if (HwaBadgeTxt != null) HwaBadgeTxt.Text = pending.ToString();
             if (HwaSummaryTxt != null)
@@ -1022,19 +1022,19 @@ namespace Zenith
                 HwaAppContext context = new HwaAppContext();
                 context.Entry = apps[i];
                 context.Owner = this;
-                UpdateInfo2 app = context.Entry;
+                AccelerationTarget app = context.Entry;
                 Border row = new Border { BorderBrush = CreateBrush(Resources2.Strings.BN()), BorderThickness = new Thickness(0, 0, 0, i == apps.Count - 1 ? 0 : 1), Padding = new Thickness(16, 11, 16, 11) };
                 Grid grid = new Grid();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 12, 0), VerticalAlignment = VerticalAlignment.Center };
                 WrapPanel nameRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsDefault ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
-                if (!string.IsNullOrEmpty(app.DownloadUrl)) nameRow.Children.Add(CreateBadge(app.DownloadUrl.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
-                if (app.IsRequired) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
+                nameRow.Children.Add(new TextBlock { Text = app.DisplayName, FontSize = 13, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(app.IsAccelerationOff ? Resources2.Strings.bk() : Resources2.Strings.ag()), VerticalAlignment = VerticalAlignment.Center });
+                if (!string.IsNullOrEmpty(app.Group)) nameRow.Children.Add(CreateBadge(app.Group.ToUpperInvariant(), Resources2.Strings.bZ(), Resources2.Strings.bk(), 8));
+                if (app.IsRunning) nameRow.Children.Add(CreateBadge(Resources2.Strings.ca(), Resources2.Strings.cB(), Resources2.Strings.cb(), 5));
                 left.Children.Add(nameRow);
                 if (!string.IsNullOrEmpty(app.Notes)) left.Children.Add(new TextBlock { Text = app.Notes, FontSize = 11, Foreground = CreateBrush(Resources2.Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
-                Button button = new Button { Content = app.IsDefault ? "Turn back on" : "Turn off", Style = (Style)FindResource(app.IsDefault ? Resources2.Strings.az() : Resources2.Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
+                Button button = new Button { Content = app.IsAccelerationOff ? "Turn back on" : "Turn off", Style = (Style)FindResource(app.IsAccelerationOff ? Resources2.Strings.az() : Resources2.Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
                 button.Click += context.OnClick;
                 Grid.SetColumn(button, 1);
                 grid.Children.Add(left);

@@ -51,7 +51,7 @@ namespace Zenith
                         if (bd.IsReady)
                         {
                             bi.SuccessCount = bi.SuccessCount + 1;
-                            if (bd.IsInstalled)
+                            if (bd.NeedsRestart)
                             {
                                 Owner.rebootNeeded = true;
                                 SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
@@ -208,7 +208,7 @@ namespace Zenith
                         if (bb.IsReady)
                         {
                             bh.SuccessCount = bh.SuccessCount + 1;
-                            if (bb.IsInstalled)
+                            if (bb.NeedsRestart)
                             {
                                 Owner.rebootNeeded = true;
                                 SettingsStore.MarkPendingReboot((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
@@ -330,7 +330,7 @@ namespace Zenith
 
             public bool Matches(ComponentStatus ba)
             {
-                return ba.IsDetected && ba.Location == Category;
+                return ba.IsDetected && ba.Category == Category;
             }
         }
         private sealed class CategoryGroupContext
@@ -563,14 +563,14 @@ namespace Zenith
 
         private sealed class HwaAppContext
         {
-            public UpdateInfo2 Entry;
+            public AccelerationTarget Entry;
             public Zenith.MainWindow Owner;
 
             public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
             {
                 Zenith.MainWindow.HwaAppContext.ProfileRunWorker bc = new Zenith.MainWindow.HwaAppContext.ProfileRunWorker();
                 bc.Handler = this;
-                bc.Elevated = !Entry.IsDefault;
+                bc.Elevated = !Entry.IsAccelerationOff;
                 if (bc.Elevated && !Owner.RequireProLicense(Resources2.Strings.BEM() + Entry.DisplayName + Resources2.Strings.BEm()))
                     return;
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(bc.Run));
@@ -600,7 +600,7 @@ namespace Zenith
                     public Zenith.MainWindow.HwaAppContext.ProfileRunWorker Worker;
                     public Zenith.MainWindow.HwaAppContext Handler;
                     public System.Tuple<bool, string> Result;
-                    public System.Collections.Generic.List<UpdateInfo2> Apps;
+                    public System.Collections.Generic.List<AccelerationTarget> Apps;
 
                     public void Apply()
                     {
@@ -617,7 +617,7 @@ namespace Zenith
 
         private sealed class AppsLoadedFinish
         {
-            public System.Collections.Generic.List<UpdateInfo2> Apps;
+            public System.Collections.Generic.List<AccelerationTarget> Apps;
             public Zenith.MainWindow Owner;
 
             public void Apply()
@@ -632,7 +632,7 @@ namespace Zenith
         private sealed class ReportFinish
         {
             public System.Tuple<int, int, System.Collections.Generic.List<string>> Counts;
-            public System.Collections.Generic.List<UpdateInfo2> Apps;
+            public System.Collections.Generic.List<AccelerationTarget> Apps;
             public Zenith.MainWindow Owner;
 
             public void Apply()
@@ -756,32 +756,32 @@ namespace Zenith
 
             public void SetScanStorage(bool ba)
             {
-                Option.ScanStorage = ba;
+                Option.ShowHud = ba;
             }
 
             public void SetScanGpu(bool ba)
             {
-                Option.ScanGpu = ba;
+                Option.Boost = ba;
             }
 
             public void SetScanNetwork(bool ba)
             {
-                Option.ScanNetwork = ba;
+                Option.FreeRam = ba;
             }
 
             public void SetScanSecurity(bool ba)
             {
-                Option.ScanSecurity = ba;
+                Option.LimitBackgroundApps = ba;
             }
 
             public void OnCheckChanged(object ba, System.Windows.RoutedEventArgs bb)
             {
                 ReportOptions bd = Option;
                 System.Nullable<bool> bc = CheckBox.IsChecked;
-                bd.ScanMemory = bc.GetValueOrDefault() && bc.HasValue;
+                bd.AutoApply = bc.GetValueOrDefault() && bc.HasValue;
                 EntryStore.SaveEntries(Owner.gameProfiles);
                 Owner.RebuildGameProfileList();
-                Owner.ShowToast((Option.ScanMemory ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.Headline, false);
+                Owner.ShowToast((Option.AutoApply ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.GameName, false);
             }
         }
 

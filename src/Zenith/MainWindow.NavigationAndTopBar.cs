@@ -124,7 +124,7 @@ namespace Zenith {
             }
         }
         private void CheckBroadcast() {
-            var broadcast = LicenseManager.ReadSavedLicense();
+            var broadcast = LicenseManager.ReadBroadcast();
             if (broadcast != null && !string.IsNullOrEmpty(broadcast.Item2)) ShowBroadcast(broadcast.Item1, broadcast.Item2, broadcast.Item3);
         }
         private void ShowBroadcast(string id, string text, string url) {

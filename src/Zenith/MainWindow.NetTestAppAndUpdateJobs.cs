@@ -871,7 +871,7 @@ namespace Zenith
                         Logger.Write(string.Concat(Strings.TweakDisabledLog(), Tweak.Description));
                     }
                     Tweak.Refresh();
-                    if (Enable && Tweak.IsReady && Tweak.IsInstalled) SettingsStore.MarkPendingReboot(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's TweakRunner.Run notes it
+                    if (Enable && Tweak.IsReady && Tweak.NeedsRestart) SettingsStore.MarkPendingReboot(new[] { Tweak.Name }); // checked after the restart (RefreshRebootVerification), as the catalogue's TweakRunner.Run notes it
                 }
                 catch (Exception ex)
                 {
@@ -908,7 +908,7 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.BestRoutePrefix(), SystemTweaks.FastestDnsSummary), false);
                         return;
                     }
-                    Parent.Owner.ShowToast(string.Concat(Parent.Enable ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Enable && Parent.Tweak.IsInstalled ? Strings.RestartHint() : Strings.DefaultText()), false);
+                    Parent.Owner.ShowToast(string.Concat(Parent.Enable ? Strings.EnabledPrefix() : Strings.DisabledPrefix(), Parent.Tweak.Description, Parent.Enable && Parent.Tweak.NeedsRestart ? Strings.RestartHint() : Strings.DefaultText()), false);
                 }
             }
         }

@@ -332,7 +332,7 @@ namespace Zenith
             LessProcsTweaksPanel.Children.Clear();
             var ppTweaks = tweaks
                 .Where(t => !t.IsReady && AppPolicy.IsBackgroundServicesTweak(t.Name))
-                .OrderByDescending(t => t.Parent)
+                .OrderByDescending(t => t.Risk)
                 .ToList();
             if (ppTweaks.Count == 0) { return; }
             RenderTweakSection(LessProcsTweaksPanel, AppTr.LowProcessesTweak, ppTweaks);
@@ -376,12 +376,12 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
-                left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeBg, bloatBadgeFg, 0));
+                var bloatBadgeBg = item.Kind == AppTr.Bloatware ? AmberD : AccD;
+                var bloatBadgeFg = item.Kind == AppTr.Bloatware ? Amber : AccL;
+                left.Children.Add(CreateBadge(item.Kind, bloatBadgeBg, bloatBadgeFg, 0));
                 left.Children.Add(new TextBlock
                 {
-                    Text = item.LabelPrimary,
+                    Text = item.Name,
                     FontSize = 12.5, FontWeight = FontWeights.SemiBold,
                     Foreground = CreateBrush(Tx0),
                     Margin = new Thickness(9, 0, 0, 0),
@@ -389,7 +389,7 @@ namespace Zenith
                 });
                 left.Children.Add(new TextBlock
                 {
-                    Text = AppTr.LabelPackage + item.ValuePrimary,
+                    Text = AppTr.LabelPackage + item.PackageName,
                     FontSize = 11,
                     Foreground = CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,

@@ -130,19 +130,19 @@ namespace Zenith.Tests
             {
                 var games = new List<ScanResult> { new ScanResult { DisplayName = "VALORANT" }, new ScanResult { DisplayName = "Fortnite" } };
                 List<ReportOptions> profiles = EntryStore.LoadEntries(games);
-                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.Headline).ToArray());
+                Assert.Equal(new[] { "VALORANT", "Fortnite" }, profiles.Select(p => p.GameName).ToArray());
                 Assert.Null(EntryStore.FindEntry(profiles, "VALORANT"));
 
                 ReportOptions valorant = profiles[0];
-                valorant.ScanMemory = true;
-                valorant.ScanStorage = false;
-                valorant.ScanSecurity = true;
+                valorant.AutoApply = true;
+                valorant.ShowHud = false;
+                valorant.LimitBackgroundApps = true;
                 EntryStore.SaveEntries(profiles);
 
                 List<ReportOptions> reloaded = EntryStore.LoadEntries(new List<ScanResult> { games[1] });
                 ReportOptions found = EntryStore.FindEntry(reloaded, "valorant");
                 Assert.NotNull(found);
-                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.ScanMemory, found.ScanStorage, found.ScanGpu, found.ScanNetwork, found.ScanSecurity });
+                Assert.Equal(new[] { true, false, true, true, true }, new[] { found.AutoApply, found.ShowHud, found.Boost, found.FreeRam, found.LimitBackgroundApps });
                 Assert.Null(EntryStore.FindEntry(reloaded, "Fortnite"));
             }
         }
@@ -246,7 +246,7 @@ namespace Zenith.Tests
                 bool timerSet = false;
                 var tweaks = new List<ComponentStatus>
                 {
-                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Location = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, IsInstalled = true },
+                    new ComponentStatus { Name = Resources2.Strings.SC(), Description = "Precise timer for games", Category = "CPU", readyCheck = () => timerSet, onInstall = () => timerSet = true, NeedsRestart = true },
                     new ComponentStatus { Name = Resources2.Strings.Td(), Description = "Background recording off", readyCheck = () => true },
                     new ComponentStatus { Name = Resources2.Strings.RT(), Description = "Multiplane overlay off", availabilityCheck = () => false, readyCheck = () => false },
                     new ComponentStatus { Name = "unrelated", Description = "Not about stutter", readyCheck = () => false }
@@ -279,25 +279,25 @@ namespace Zenith.Tests
             profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon RX 7800 XT", Driver = "31.0.24027" });
             var tweaks = new List<ComponentStatus>
             {
-                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Location = "Windows", IsReady = true },
-                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Location = "GPU" }
+                new ComponentStatus { Name = "game_mode_on", Description = "Game Mode on", Category = "Windows", IsReady = true },
+                new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Category = "GPU" }
             };
             var audit = new Acceleration.ReportSummary();
             audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
-            var apps = new List<Acceleration.UpdateInfo2> { new Acceleration.UpdateInfo2 { DisplayName = "Discord", IsDefault = true } };
+            var apps = new List<Acceleration.AccelerationTarget> { new Acceleration.AccelerationTarget { DisplayName = "Discord", IsAccelerationOff = true } };
             var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
             dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
 
-            string text = ReportBuilder2.Build(profile, tweaks, audit, apps, dpc);
+            string text = DiagnosticReport.Build(profile, tweaks, audit, apps, dpc);
 
             foreach (string expected in new[] { "CPU: AMD Ryzen 7 7800X3D (8 cores / 16 threads)", "GPU: AMD Radeon RX 7800 XT · driver 31.0.24027", "32 GB", "4800 MT/s (rated 6000)",
                 "B650 AORUS ELITE", "1 of 2 applied", "pending: Multiplane overlay off [GPU]", "1 critical, 0 warnings",
                 "PCI Express › Link State Power Management: AC value 2 — Set it to Off", "Discord: off", "median 38 µs · p99 412 µs · max 1890 µs · 3 spikes in 60 s",
                 "ndis.sys (Network driver): peak 1890 µs · 5120 ints", "RAM speed 4800", "system drive 200 GB free of 1000 GB" + Environment.NewLine })
                 Assert.Contains(expected, text);
-            Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
+            Assert.Contains("DPC LATENCY == not measured", DiagnosticReport.Build(profile, tweaks, audit, apps, null));
             Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
-                ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+                DiagnosticReport.DescribeThrottling(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
         }
 
         [Fact]
@@ -315,9 +315,9 @@ namespace Zenith.Tests
                 Environment.SetEnvironmentVariable("PATH", folder.Path + Path.PathSeparator + path);
                 try
                 {
-                    Acceleration.ReportSummary audit = ReportBuilder2.A(new SystemProfile());
+                    Acceleration.ReportSummary audit = DiagnosticReport.AuditPowerPlan(new SystemProfile());
                     Assert.Equal(new[] { "warn", "critical", "critical", "warn", "ok", "warn" }, audit.Findings.Select(f => f.Severity).ToArray());
-                    Assert.Contains("== OS POWER AUDIT == 2 critical, 3 warnings", ReportBuilder2.Build(null, null, audit, null, null));
+                    Assert.Contains("== OS POWER AUDIT == 2 critical, 3 warnings", DiagnosticReport.Build(null, null, audit, null, null));
                 }
                 finally { Environment.SetEnvironmentVariable("PATH", path); }
             }
