@@ -3,7 +3,7 @@ namespace Resources2
     // Values of the licence, update and broadcast code (issue 11).
     public static partial class Strings
     {
-        // Licence window and licence panel (Zenith/MainWindow.AgentAndTweaksBehaviorUI.cs, MainWindow.xaml.cs)
+        // Licence window and licence panel (Zenith/MainWindow.LicenceCloudAndPageActions.cs, MainWindow.xaml.cs)
         public static string gv() { return "This needs Zenith Pro: "; } // + the reason + Gj(), shown in the licence window
         public static string gX() { return "activate your licence key to unlock every Pro feature"; }
         public static string gW() { return "Licence activated: Zenith "; } // + edition + Gj()

@@ -78,7 +78,7 @@ namespace Zenith
         private bool mouseHookAttached = false;
         private bool applyVrrCapInConfigs = false;
 
-        // Cached delegates of the list filters (the predicates themselves are the Is* methods in Zenith/MainWindow.3.xaml.cs).
+        // Cached delegates of the list filters (the predicates themselves are the Is* methods in Zenith/MainWindow.WorkersAndListFilters.cs).
         private static Func<ComponentStatus, bool> tweakRevertibleFilter, tweakAdvancedFilter, tweakSafeFilter, tweakRecommendedFilter, tweakPendingFilter, tweakLockedFilter,
             tweakHiddenFilter, tweakDisabledFilter, tweakStatusFilter, tweakSelectedFilter, tweakCompletedFilter, tweakFailedFilter, tweakAppliedFilter, managedTweakFilter, activeTweakFilter;
         private static Func<ConfigEntry, bool> serviceEntryFilter;

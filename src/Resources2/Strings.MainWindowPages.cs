@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of the window files of issue 13 (Zenith/MainWindow*.cs, MainWindow.xaml.cs, MainWindow.2.xaml.cs).
+    // Values of the main window's pages: tweak counts and optimisation runs, CPU priorities, game profiles, the safety page, the hardware specs.
     public static partial class Strings
     {
         public static string aO() { return "All "; }

@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values called only from the window files of issue 14 (MainWindow.3.cs, App/MainWindow.Results.cs, VELMEDOR, SDL-Https, csharp, My-Own-Tweaker).
+    // Values called only from the window's panels listed below.
     public static partial class Strings
     {
         // MainWindow.3.cs: proof capture, modes, export/import

@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // The window, part 1 (issue 12): style keys in App.xaml, the tray icon and menu, the star field's settings.
+    // The window: style keys in App.xaml, the tray icon and menu, the star field's settings.
     public static partial class Strings
     {
         public static string az() { return "BtnReset"; } // secondary button style (App.xaml)
