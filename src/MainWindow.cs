@@ -89,7 +89,7 @@ namespace Zenith
                 {
                     var btnApplyCat = new Button
                     {
-                        Content = $"{AppTr.NetRecommendationsBatch}{applicableCount}{AppTr.Tweaks}",
+                        Content = $"{CardTexts.NetRecommendationsBatch}{applicableCount}{CardTexts.Tweaks}",
                         Style = (Style)FindResource("BtnReset"),
                         Padding = new Thickness(12, 7, 12, 7),
                         FontSize = 11.5,
@@ -103,7 +103,7 @@ namespace Zenith
 
             var primary = new Button
             {
-                Content = netTestRunning ? AppTr.NetTestBusy : lastNetTest != null ? AppTr.NetTestLatest : AppTr.NetTestInitial,
+                Content = netTestRunning ? CardTexts.NetTestBusy : lastNetTest != null ? CardTexts.NetTestLatest : CardTexts.NetTestInitial,
                 Style = (Style)FindResource("BtnPrimary"),
                 Padding = new Thickness(14, 8, 14, 8),
                 FontSize = 12,
@@ -238,10 +238,10 @@ namespace Zenith
         private void ConfirmAndRunNetTest()
         {
             if (netTestRunning || isBusy) { return; }
-            var q = MessageBox.Show(AppTr.TextoNetTesteConfirmacao, AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
+            var q = MessageBox.Show(CardTexts.TextoNetTesteConfirmacao, CardTexts.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
             if (q != MessageBoxResult.Yes) { return; }
             netTestRunning = true;
-            netTestStatus = AppTr.NetTestProbingTargets;
+            netTestStatus = CardTexts.NetTestProbingTargets;
             RebuildTweaksList();
             ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest);
         }
@@ -253,13 +253,13 @@ namespace Zenith
             if (names == null || names.Count == 0) { return; }
             var applier = new TweakApplier { Owner = this, TweakNames = names };
             var validTweaks = tweaks.Where(t => AppPolicy.IsNetTweak(t) && applier.IsNamedTweakEnabled(t)).ToList();
-            if (validTweaks.Count == 0) { ShowToast(AppTr.NetNoValidTweaksForConfiguration, false); return; }
-            var q = MessageBox.Show(AppTr.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
-                AppTr.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (validTweaks.Count == 0) { ShowToast(CardTexts.NetNoValidTweaksForConfiguration, false); return; }
+            var q = MessageBox.Show(CardTexts.NetTweaksConfirmation.Replace("{n}", validTweaks.Count.ToString()),
+                CardTexts.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (q != MessageBoxResult.Yes) { return; }
             isBusy = true;
             LoadingOverlay.Visibility = System.Windows.Visibility.Visible;
-            LoadingSubText.Text = AppTr.NetApplyingBatch.Replace("{n}", validTweaks.Count.ToString());
+            LoadingSubText.Text = CardTexts.NetApplyingBatch.Replace("{n}", validTweaks.Count.ToString());
             var snapshot = validTweaks.ToList();
             ThreadPool.QueueUserWorkItem(_ =>
             {
@@ -290,14 +290,14 @@ namespace Zenith
                             PopLatestUnified();
                             batchSnapshot.Clear();
                             realizedSnapshot.Clear();
-                            AddLog("!", AppTr.NetTweakBatchFailed + t.Name + ".");
+                            AddLog("!", CardTexts.NetTweakBatchFailed + t.Name + ".");
                         });
                         break;
                     }
                     int idx = i + 1;
                     Dispatcher.Invoke(delegate
                     {
-                        LoadingSubText.Text = AppTr.NetApplyingTweak.Replace("{i}", idx.ToString()).Replace("{n}", snapshot.Count.ToString()).Replace("{nm}", t.Name);
+                        LoadingSubText.Text = CardTexts.NetApplyingTweak.Replace("{i}", idx.ToString()).Replace("{n}", snapshot.Count.ToString()).Replace("{nm}", t.Name);
                     });
                 }
                 Dispatcher.Invoke(delegate
@@ -305,16 +305,16 @@ namespace Zenith
                     if (batchSnapshot.Count > 0)
                     {
                         PendingUnifiedUndoSnapshot = null;
-                        ActivityHistory.Add(new ActivityEntry(AppTr.Networking, ActivityStatus.Success, AppTr.NetRecommendationsApplied));
+                        ActivityHistory.Add(new ActivityEntry(CardTexts.Networking, ActivityStatus.Success, CardTexts.NetRecommendationsApplied));
                         ActivityHistory.Save();
                         PushUndoEntry(unifiedUndoStack,
-                            AppTr.NetApplied.Replace("{n}", done.ToString()),
+                            CardTexts.NetApplied.Replace("{n}", done.ToString()),
                             "net-apply_recommended",
                             batchSnapshot, null, realizedSnapshot);
                     }
                     AddLog("i", failed == 0
-                        ? AppTr.NetApplied.Replace("{n}", done.ToString())
-                        : AppTr.NetAppliedPartial.Replace("{done}", done.ToString()).Replace("{fail}", failed.ToString()));
+                        ? CardTexts.NetApplied.Replace("{n}", done.ToString())
+                        : CardTexts.NetAppliedPartial.Replace("{done}", done.ToString()).Replace("{fail}", failed.ToString()));
                     isBusy = false;
                     if (lastNetTest != null) { tweaks = ZenithTweakCatalog.BuildDefaultCatalog(); RebuildTweaksList(); }
                     LoadingOverlay.Visibility = System.Windows.Visibility.Collapsed;
@@ -335,24 +335,24 @@ namespace Zenith
                 .OrderByDescending(t => t.Parent)
                 .ToList();
             if (ppTweaks.Count == 0) { return; }
-            RenderTweakSection(LessProcsTweaksPanel, AppTr.LowProcessesTweak, ppTweaks);
+            RenderTweakSection(LessProcsTweaksPanel, CardTexts.LowProcessesTweak, ppTweaks);
         }
         private void PopulateBloatList()
         {
             BloatListPanel.Children.Clear();
             if (bloatItems.Count == 0)
             {
-                BloatSummaryTxt.Text = AppTr.NoPendingApps;
+                BloatSummaryTxt.Text = CardTexts.NoPendingApps;
                 BtnRemoveBloat.IsEnabled = false;
                 BloatListPanel.Children.Add(new TextBlock
                 {
-                    Text = AppTr.QuickNoAppxChecked,
+                    Text = CardTexts.QuickNoAppxChecked,
                     FontSize = 12, Foreground = (Brush)CreateBrush(Tx2),
                     Margin = new Thickness(16, 12, 16, 12),
                 });
                 return;
             }
-            BloatSummaryTxt.Text = AppTr.AppsAvailableForRemoval.Replace("{0}", bloatItems.Count.ToString());
+            BloatSummaryTxt.Text = CardTexts.AppsAvailableForRemoval.Replace("{0}", bloatItems.Count.ToString());
             BtnRemoveBloat.IsEnabled = true;
 
             for (int i = 0; i < bloatItems.Count; i++)
@@ -376,8 +376,8 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                var bloatBadgeFg = item.LabelSecondary == AppTr.Bloatware ? AmberD : AccD;
-                var bloatBadgeBg = item.LabelSecondary == AppTr.Bloatware ? Amber : AccL;
+                var bloatBadgeFg = item.LabelSecondary == CardTexts.Bloatware ? AmberD : AccD;
+                var bloatBadgeBg = item.LabelSecondary == CardTexts.Bloatware ? Amber : AccL;
                 left.Children.Add(CreateBadge(item.LabelSecondary, bloatBadgeFg, bloatBadgeBg, 0));
                 left.Children.Add(new TextBlock
                 {
@@ -389,7 +389,7 @@ namespace Zenith
                 });
                 left.Children.Add(new TextBlock
                 {
-                    Text = AppTr.LabelPackage + item.ValuePrimary,
+                    Text = CardTexts.LabelPackage + item.ValuePrimary,
                     FontSize = 11,
                     Foreground = (Brush)CreateBrush(Strk2),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
@@ -434,7 +434,7 @@ namespace Zenith
             string identifiedSizeText = identifiedSize > 0
                 ? " · ~" + StartupScanner.FormatBytes(identifiedSize)
                 : "";
-            BtnDeepUninstall.Content = AppTr.AppPipelineCount.Replace("{0}", identified.Count.ToString()) + identifiedSizeText;
+            BtnDeepUninstall.Content = CardTexts.AppPipelineCount.Replace("{0}", identified.Count.ToString()) + identifiedSizeText;
             BtnDeepUninstall.IsEnabled = !appUninstallBusy && !isBusy && identified.Count > 0;
         }
 
@@ -448,8 +448,8 @@ namespace Zenith
             if (AppUninstallerSummaryTxt != null)
             {
                 AppUninstallerSummaryTxt.Text = installedApps.Count == 0
-                    ? AppTr.AppNoListLoaded
-                    : AppTr.AppPipelineIdentified.Replace("{0}", identified.ToString()).Replace("{1}", review.ToString());
+                    ? CardTexts.AppNoListLoaded
+                    : CardTexts.AppPipelineIdentified.Replace("{0}", identified.ToString()).Replace("{1}", review.ToString());
             }
             UpdateDeepUninstallButton();
             if (filtered.Count == 0)
@@ -501,7 +501,7 @@ namespace Zenith
                 {
                     top.Children.Add(new TextBlock
                     {
-                        Text = AppTr.AppPublisherDot + item.SecondAltLabel,
+                        Text = CardTexts.AppPublisherDot + item.SecondAltLabel,
                         FontSize = 10.5,
                         Foreground = (Brush)CreateBrush(Strk2),
                         Margin = new Thickness(7, 0, 0, 0),
@@ -512,8 +512,8 @@ namespace Zenith
                 var metaParts = new List<string>();
                 if (!string.IsNullOrEmpty(item.SecondLabel)) { metaParts.Add(item.SecondLabel); }
                 if (!string.IsNullOrEmpty(item.ThirdLabel)) { metaParts.Add(item.ThirdLabel); }
-                else if (item.IsVerified) { metaParts.Add(AppTr.AppVendorUninstallerAvailable); }
-                if (item.IsLocked) { metaParts.Add(AppTr.AppManualReviewNoAction); }
+                else if (item.IsVerified) { metaParts.Add(CardTexts.AppVendorUninstallerAvailable); }
+                if (item.IsLocked) { metaParts.Add(CardTexts.AppManualReviewNoAction); }
                 left.Children.Add(new TextBlock
                 {
                     Text = string.Join(" · ", metaParts),
@@ -541,7 +541,7 @@ namespace Zenith
                 }
                 if (item.IsLocked)
                 {
-                    rightStack.Children.Add(CreateBadge(AppTr.ReviewBadge, AmberL, Strk2, 0));
+                    rightStack.Children.Add(CreateBadge(CardTexts.ReviewBadge, AmberL, Strk2, 0));
                 }
                 else
                 {
@@ -605,7 +605,7 @@ namespace Zenith
             string label = unifiedUndoStack.Peek().Item1;
             PopLatestUnified();
             tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
-            if (lastNetTest != null && !netTestRunning) { netTestRunning = true; netTestStatus = AppTr.NetTestProbingTargets; ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest); }
+            if (lastNetTest != null && !netTestRunning) { netTestRunning = true; netTestStatus = CardTexts.NetTestProbingTargets; ThreadPool.QueueUserWorkItem(new NetTestRunner { Config = BenchmarkStore.Profile, NetTestTweaks = new List<ComponentStatus>(tweaks), Owner = this }.RunNetTest); }
             RebuildTweaksList();
             AddLog("i", "Undone: " + label);
             ShowToast("Undone: " + label, false);

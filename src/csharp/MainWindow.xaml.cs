@@ -46,8 +46,8 @@ namespace Zenith
                     Parent.Owner.lastNetTest = Result;
                     Parent.Owner.netTestRunning = false;
                     Parent.Owner.netTestStatus = Strings.DefaultText();
-                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, string.IsNullOrEmpty(Result.Footer) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Footer) ? AppTr.NetRecommendationsApplied : Result.Footer)); ActivityHistory.Save();
-                    Parent.Owner.AddLog("i", AppTr.NetTestCompletedLog);
+                    ActivityHistory.Add(new ActivityEntry(CardTexts.Networking + " - " + CardTexts.NetTestTitle, string.IsNullOrEmpty(Result.Footer) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Footer) ? CardTexts.NetRecommendationsApplied : Result.Footer)); ActivityHistory.Save();
+                    Parent.Owner.AddLog("i", CardTexts.NetTestCompletedLog);
                     Parent.Owner.SaveNetSnapshot(Result);
                     if (Parent.Owner.activeCategory == Strings.NetworkCategory())
                     {

@@ -54,29 +54,29 @@ namespace Zenith
         {
             if (appUninstallBusy) return;
             if (BtnRescanApps != null) BtnRescanApps.IsEnabled = false;
-            ShowToast(L.Get("applist_scanning"), false);
+            ShowToast(PanelTexts.Get("applist_scanning"), false);
             ThreadPool.QueueUserWorkItem(LoadSystemInfo);
         }
 
         private void OnDeepUninstallClicked(object sender, RoutedEventArgs e)
         {
             if (appUninstallBusy || isBusy) return;
-            if (!RequireProLicense(L.Get("activation_gate_app"))) return;
+            if (!RequireProLicense(PanelTexts.Get("activation_gate_app"))) return;
             List<ReportInfo> selected = installedApps.Where(a => a.IsHidden).ToList();
             if (selected.Count == 0)
             {
-                ShowToast(L.Get("applist_none_checked"), false);
+                ShowToast(PanelTexts.Get("applist_none_checked"), false);
                 return;
             }
             long totalStorage = selected.Sum(a => a.StartedTicks);
             List<string> namePool = selected.Take(10).Select(a => a.FirstAltLabel).ToList();
-            if (selected.Count > 10) namePool.Add(L.Get("applist_confirm_more", selected.Count - 10));
+            if (selected.Count > 10) namePool.Add(PanelTexts.Get("applist_confirm_more", selected.Count - 10));
             MessageBoxResult appConfirm = MessageBox.Show(
-                L.Get("applist_bench_confirm_body",
-                    selected.Count, totalStorage > 0 ? L.Get("applist_confirm_reclaim") + StartupScanner.FormatBytes(totalStorage) : Resources2.Strings.DefaultText(),
-                    string.Join(L.Get("applist_confirm_names_delim"), namePool),
+                PanelTexts.Get("applist_bench_confirm_body",
+                    selected.Count, totalStorage > 0 ? PanelTexts.Get("applist_confirm_reclaim") + StartupScanner.FormatBytes(totalStorage) : Resources2.Strings.DefaultText(),
+                    string.Join(PanelTexts.Get("applist_confirm_names_delim"), namePool),
                     selected.Count),
-                L.Get("bench_start_title"),
+                PanelTexts.Get("bench_start_title"),
                 MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (appConfirm != MessageBoxResult.Yes) return;
             appUninstallBusy = true;
@@ -84,7 +84,7 @@ namespace Zenith
             if (BtnRescanApps != null) BtnRescanApps.IsEnabled = false;
             if (AppUninstallProgressPanel != null) AppUninstallProgressPanel.Visibility = Visibility.Visible;
             if (AppUninstallProgressBar != null) AppUninstallProgressBar.Value = 3;
-            if (AppUninstallProgressTxt != null) AppUninstallProgressTxt.Text = L.Get("applist_preparing_header", selected.Count);
+            if (AppUninstallProgressTxt != null) AppUninstallProgressTxt.Text = PanelTexts.Get("applist_preparing_header", selected.Count);
             PopulateInstalledApps();
 
             AppUninstallContext context = new AppUninstallContext { Apps = selected, Owner = this };
@@ -99,40 +99,40 @@ namespace Zenith
             TaskRecord plat = GpuTuner.GetVendorTool(gpu);
             GpuOcModelTxt.Text = gpu.Name;
             string drv = gpu.CollectedAt.HasValue
-                ? L.Get("gpu_driver_dated", gpu.CollectedAt.Value.ToString("MMM yyyy"))
+                ? PanelTexts.Get("gpu_driver_dated", gpu.CollectedAt.Value.ToString("MMM yyyy"))
                 : Resources2.Strings.DefaultText();
-            GpuOcDriverTxt.Text = L.Get("gpu_driver_line",
+            GpuOcDriverTxt.Text = PanelTexts.Get("gpu_driver_line",
                 (string.IsNullOrEmpty(gpu.Vendor) ? "—" : gpu.Vendor) + drv,
-                (plat.IsDisabled ? plat.Path + L.Get("gpu_installed_suffix") : plat.Path + L.Get("gpu_not_installed")));
+                (plat.IsDisabled ? plat.Path + PanelTexts.Get("gpu_installed_suffix") : plat.Path + PanelTexts.Get("gpu_not_installed")));
             BtnOpenGpuApp.Visibility = plat.IsDisabled ? Visibility.Visible : Visibility.Collapsed;
-            BtnOpenGpuApp.Content = L.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsDisabled ? plat.Path : "Intel Graphics");
-            BtnInstallGpuDriver.Content = plat.IsDisabled ? L.Get("gpu_btn_update", plat.Name) : L.Get("gpu_btn_install", plat.Name);
+            BtnOpenGpuApp.Content = PanelTexts.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsDisabled ? plat.Path : "Intel Graphics");
+            BtnInstallGpuDriver.Content = plat.IsDisabled ? PanelTexts.Get("gpu_btn_update", plat.Name) : PanelTexts.Get("gpu_btn_install", plat.Name);
             if (BtnSyncGpuTuning != null)
             {
                 bool direct = gpu.IsAmd && GpuTuner.CanDirectTuneAmd;
                 BtnSyncGpuTuning.Visibility = direct ? Visibility.Visible : Visibility.Collapsed;
-                BtnSyncGpuTuning.Content = GpuTuner.HasSavedOcProfile() ? L.Get("gpu_sync_reset") : L.Get("gpu_sync_apply");
+                BtnSyncGpuTuning.Content = GpuTuner.HasSavedOcProfile() ? PanelTexts.Get("gpu_sync_reset") : PanelTexts.Get("gpu_sync_apply");
             }
-            if (KeyValueStore.Contains(L.Get("gpu_oc_bench_flag")) || KeyValueStore.Contains(L.Get("gpu_oc_game_flag")) || GpuTuner.HasSavedOcProfile())
+            if (KeyValueStore.Contains(PanelTexts.Get("gpu_oc_bench_flag")) || KeyValueStore.Contains(PanelTexts.Get("gpu_oc_game_flag")) || GpuTuner.HasSavedOcProfile())
             {
-                GpuOcStatusPill.Text = L.Get("gpu_oc_status_armed");
-                GpuOcStatusBadge.BorderBrush = CreateBrush(L.Get("clr_accent"));
+                GpuOcStatusPill.Text = PanelTexts.Get("gpu_oc_status_armed");
+                GpuOcStatusBadge.BorderBrush = CreateBrush(PanelTexts.Get("clr_accent"));
                 return;
             }
-            GpuOcStatusPill.Text = L.Get("gpu_oc_status_idle");
-            GpuOcStatusBadge.BorderBrush = CreateBrush(L.Get("clr_idle"));
+            GpuOcStatusPill.Text = PanelTexts.Get("gpu_oc_status_idle");
+            GpuOcStatusBadge.BorderBrush = CreateBrush(PanelTexts.Get("clr_idle"));
         }
 
         private void OnSyncGpuTuningClicked(object sender, RoutedEventArgs e)
         {
             if (isBusy || updateBusy || systemInfo?.MainGpu == null || !systemInfo.MainGpu.IsAmd) return;
             MessageBoxResult res = MessageBox.Show(
-                L.Get("gpu_sync_apply_body"),
-                L.Get("gpu_sync_confirm_title"), MessageBoxButton.YesNo, MessageBoxImage.Question);
+                PanelTexts.Get("gpu_sync_apply_body"),
+                PanelTexts.Get("gpu_sync_confirm_title"), MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (res != MessageBoxResult.Yes) return;
             isBusy = true;
             if (BtnSyncGpuTuning != null) BtnSyncGpuTuning.IsEnabled = false;
-            ShowToast(L.Get("gpu_sync_cs_apply"), false);
+            ShowToast(PanelTexts.Get("gpu_sync_cs_apply"), false);
             ThreadPool.QueueUserWorkItem(ApplyGpuSettings);
         }
 
@@ -140,15 +140,15 @@ namespace Zenith
         {
             if (updateBusy || isBusy || systemInfo?.MainGpu == null) return;
             MessageBoxResult res = MessageBox.Show(
-                L.Get("gpu_download_confirm_body", systemInfo.MainGpu.Name),
-                L.Get("gpu_download_confirm_title"), MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+                PanelTexts.Get("gpu_download_confirm_body", systemInfo.MainGpu.Name),
+                PanelTexts.Get("gpu_download_confirm_title"), MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (res != MessageBoxResult.Yes) return;
 
             updateBusy = true;
             BtnInstallGpuDriver.IsEnabled = false;
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Value = 15;
-            UpdateProgressText.Text = L.Get("gpu_download_progress");
+            UpdateProgressText.Text = PanelTexts.Get("gpu_download_progress");
             ThreadPool.QueueUserWorkItem(LoadHwaAndCpuPriority);
         }
 
@@ -161,9 +161,9 @@ namespace Zenith
                 try
                 {
                     Process.Start(new ProcessStartInfo(plat.Command) { UseShellExecute = true });
-                    ShowToast(L.Get("gpu_app_opened", plat.Path), false);
+                    ShowToast(PanelTexts.Get("gpu_app_opened", plat.Path), false);
                 }
-                catch (Exception ex) { ShowToast(L.Get("gpu_app_open_fail", ex.Message), true); }
+                catch (Exception ex) { ShowToast(PanelTexts.Get("gpu_app_open_fail", ex.Message), true); }
             }
         }
 
@@ -201,10 +201,10 @@ namespace Zenith
         {
             if (BtnStart3DBench == null) return;
             int mins = GetBenchDurationMinutes();
-            if (BenchHeroTitleTxt != null) BenchHeroTitleTxt.Text = L.Get("bench_hero_card_title");
-            if (BenchHeroBadgeTxt != null) BenchHeroBadgeTxt.Text = mins + L.Get("bench_min_short");
-            BtnStart3DBench.Content = L.Get("bench_start_btn_prefix") + mins + L.Get("bench_start_btn_suffix");
-            if (BenchHeroWarnTxt != null) BenchHeroWarnTxt.Text = L.Get("bench_warn", mins);
+            if (BenchHeroTitleTxt != null) BenchHeroTitleTxt.Text = PanelTexts.Get("bench_hero_card_title");
+            if (BenchHeroBadgeTxt != null) BenchHeroBadgeTxt.Text = mins + PanelTexts.Get("bench_min_short");
+            BtnStart3DBench.Content = PanelTexts.Get("bench_start_btn_prefix") + mins + PanelTexts.Get("bench_start_btn_suffix");
+            if (BenchHeroWarnTxt != null) BenchHeroWarnTxt.Text = PanelTexts.Get("bench_warn", mins);
         }
 
         private void OnDurationSelectionChanged(object sender, RoutedEventArgs e) => RefreshBenchPanel();
@@ -227,8 +227,8 @@ namespace Zenith
             int secs = mins * 60;
             bool ultra = Qual3DUltra?.IsChecked == true;
             MessageBoxResult res = MessageBox.Show(
-                L.Get("bench_start_body", mins, mins == 1 ? Resources2.Strings.DefaultText() : "s", mins),
-                L.Get("bench_start_btn_prefix") + mins + L.Get("common_3d"),
+                PanelTexts.Get("bench_start_body", mins, mins == 1 ? Resources2.Strings.DefaultText() : "s", mins),
+                PanelTexts.Get("bench_start_btn_prefix") + mins + PanelTexts.Get("common_3d"),
                 MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (res != MessageBoxResult.Yes) return;
             isBusy = true;
@@ -236,7 +236,7 @@ namespace Zenith
             BadgeBench.Visibility = Visibility.Visible;
             BadgeBenchTxt.Text = mins + " minute";
             BtnStart3DBench.IsEnabled = false;
-            ShowToast(L.Get("bench_starting3d", mins), false);
+            ShowToast(PanelTexts.Get("bench_starting3d", mins), false);
             QueueRefreshWork();
             BenchRunContext context = new BenchRunContext { Count = mins, Owner = this };
             Benchmark.StartBenchmarkThread(secs, ultra, systemInfo, boost, context.CompleteBenchmark);
@@ -249,32 +249,32 @@ namespace Zenith
             if (scan == null)
             {
                 UpdateActionStrip.Visibility = Visibility.Collapsed; UpdateSummaryPill.Text = Resources2.Strings.DefaultText();
-                Border ph = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(22, 18, 22, 18) };
+                Border ph = new Border { Background = CreateBrush(PanelTexts.Get("clr_card_bg")), BorderBrush = CreateBrush(PanelTexts.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(22, 18, 22, 18) };
                 StackPanel phS = new StackPanel();
-                phS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_title"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
-                phS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_body"), FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), LineHeight = 22, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0) });
+                phS.Children.Add(new TextBlock { Text = PanelTexts.Get("updater_nothing_title"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(PanelTexts.Get("clr_text")) });
+                phS.Children.Add(new TextBlock { Text = PanelTexts.Get("updater_nothing_body"), FontSize = 12.5, Foreground = CreateBrush(PanelTexts.Get("clr_text_dim")), LineHeight = 22, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 0) });
                 ph.Child = phS;
                 UpdatesListPanel.Children.Add(ph);
                 return;
             }
 
             int available = scan.Entries.Count(FoundUpdatesToggle.IsInstallable);
-            UpdateSummaryPill.Text = available > 0 ? available + L.Get("updater_pill_available_suffix") : L.Get("updater_pill_all_current");
+            UpdateSummaryPill.Text = available > 0 ? available + PanelTexts.Get("updater_pill_available_suffix") : PanelTexts.Get("updater_pill_all_current");
             if (available > 0 && !updateBusy)
             {
                 UpdateActionStrip.Visibility = Visibility.Visible;
-                UpdateActionTxt.Text = L.Get("updater_strip_text_format", scan.Found, scan.Checked, scan.Failed, string.IsNullOrEmpty(scan.Message) ? Resources2.Strings.DefaultText() : L.Get("updater_strip_last_run_prefix") + scan.Message);
-                BtnInstallFound.Content = L.Get("updater_install_found_format", available);
+                UpdateActionTxt.Text = PanelTexts.Get("updater_strip_text_format", scan.Found, scan.Checked, scan.Failed, string.IsNullOrEmpty(scan.Message) ? Resources2.Strings.DefaultText() : PanelTexts.Get("updater_strip_last_run_prefix") + scan.Message);
+                BtnInstallFound.Content = PanelTexts.Get("updater_install_found_format", available);
                 BtnInstallFound.IsEnabled = true;
             }
             else UpdateActionStrip.Visibility = Visibility.Collapsed;
 
             if (scan.Entries.Count == 0)
             {
-                Border emptyCard = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = CreateBrush(L.Get("clr_error_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(20, 16, 20, 16) };
+                Border emptyCard = new Border { Background = CreateBrush(PanelTexts.Get("clr_card_bg")), BorderBrush = CreateBrush(PanelTexts.Get("clr_error_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(12), Padding = new Thickness(20, 16, 20, 16) };
                 StackPanel eS = new StackPanel();
-                eS.Children.Add(new TextBlock { Text = L.Get("updater_nothing_short"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")) });
-                eS.Children.Add(new TextBlock { Text = string.IsNullOrEmpty(scan.Message) ? L.Get("updater_nothing_error_fallback") : scan.Message, FontSize = 12.5, Foreground = CreateBrush(L.Get("clr_text_dim")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 5, 0, 0) });
+                eS.Children.Add(new TextBlock { Text = PanelTexts.Get("updater_nothing_short"), FontSize = 15, FontWeight = FontWeights.Bold, Foreground = CreateBrush(PanelTexts.Get("clr_text")) });
+                eS.Children.Add(new TextBlock { Text = string.IsNullOrEmpty(scan.Message) ? PanelTexts.Get("updater_nothing_error_fallback") : scan.Message, FontSize = 12.5, Foreground = CreateBrush(PanelTexts.Get("clr_text_dim")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 5, 0, 0) });
                 emptyCard.Child = eS;
                 UpdatesListPanel.Children.Add(emptyCard);
                 return;
@@ -283,24 +283,24 @@ namespace Zenith
             foreach (ServiceEntry e in scan.Entries)
             {
                 UpdateHolder holder = new UpdateHolder { Update = e };
-                bool isError = e.Category == L.Get("update_tag_error");
-                bool isCurrent = e.Category == L.Get("update_tag_update");
+                bool isError = e.Category == PanelTexts.Get("update_tag_error");
+                bool isCurrent = e.Category == PanelTexts.Get("update_tag_update");
                 bool isClickable = e.Payload != null || !string.IsNullOrEmpty(e.Command);
-                Border row = new Border { Background = CreateBrush(L.Get("clr_card_bg")), BorderBrush = isError ? CreateBrush(L.Get("clr_error_border")) : CreateBrush(L.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(16, 12, 16, 12), Margin = new Thickness(0, 0, 0, 8) };
+                Border row = new Border { Background = CreateBrush(PanelTexts.Get("clr_card_bg")), BorderBrush = isError ? CreateBrush(PanelTexts.Get("clr_error_border")) : CreateBrush(PanelTexts.Get("clr_card_border")), BorderThickness = new Thickness(1), CornerRadius = new CornerRadius(10), Padding = new Thickness(16, 12, 16, 12), Margin = new Thickness(0, 0, 0, 8) };
                 Grid g = new Grid();
                 g.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 StackPanel left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
                 StackPanel ts = new StackPanel { Orientation = Orientation.Horizontal };
-                bool tagNeg = e.Name == L.Get("update_tag_chocolatey") || e.Name == L.Get("update_tag_update") || e.Name == L.Get("update_tag_wsa");
-                ts.Children.Add(CreateBadge(e.Name, tagNeg ? L.Get("clr_text") : L.Get("clr_tag_text"), tagNeg ? L.Get("clr_strong_bg") : L.Get("clr_tag_bg"), 0));
-                ts.Children.Add(new TextBlock { Text = e.Path, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(L.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+                bool tagNeg = e.Name == PanelTexts.Get("update_tag_chocolatey") || e.Name == PanelTexts.Get("update_tag_update") || e.Name == PanelTexts.Get("update_tag_wsa");
+                ts.Children.Add(CreateBadge(e.Name, tagNeg ? PanelTexts.Get("clr_text") : PanelTexts.Get("clr_tag_text"), tagNeg ? PanelTexts.Get("clr_strong_bg") : PanelTexts.Get("clr_tag_bg"), 0));
+                ts.Children.Add(new TextBlock { Text = e.Path, FontSize = 13.5, FontWeight = FontWeights.Bold, Foreground = CreateBrush(PanelTexts.Get("clr_text")), Margin = new Thickness(9, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
                 left.Children.Add(ts);
-                left.Children.Add(new TextBlock { Text = e.Hint, FontSize = 11.5, Foreground = CreateBrush(L.Get("clr_text_sub")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
+                left.Children.Add(new TextBlock { Text = e.Hint, FontSize = 11.5, Foreground = CreateBrush(PanelTexts.Get("clr_text_sub")), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 0, 0) });
                 StackPanel right = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
-                string fgC = isError ? L.Get("clr_text") : isCurrent ? L.Get("clr_current_text") : L.Get("clr_status_text");
-                string bgC = isError ? L.Get("clr_strong_bg") : isCurrent ? L.Get("clr_current_bg") : L.Get("clr_tag_bg");
-                string showLabel = isError ? L.Get("update_tag_pending") : e.Category;
+                string fgC = isError ? PanelTexts.Get("clr_text") : isCurrent ? PanelTexts.Get("clr_current_text") : PanelTexts.Get("clr_status_text");
+                string bgC = isError ? PanelTexts.Get("clr_strong_bg") : isCurrent ? PanelTexts.Get("clr_current_bg") : PanelTexts.Get("clr_tag_bg");
+                string showLabel = isError ? PanelTexts.Get("update_tag_pending") : e.Category;
                 right.Children.Add(CreateBadge(showLabel, fgC, bgC, 0));
                 if (isClickable && !isError && !updateBusy)
                 {
@@ -328,7 +328,7 @@ namespace Zenith
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Maximum = 100;
             UpdateProgressBar.Value = 5;
-            UpdateProgressText.Text = L.Get("updater_progress_running");
+            UpdateProgressText.Text = PanelTexts.Get("updater_progress_running");
             UpdateScanContext context = new UpdateScanContext { ApplyRequested = installUpdates, Owner = this };
             ThreadPool.QueueUserWorkItem(context.RunUpdateScan);
         }
@@ -339,7 +339,7 @@ namespace Zenith
             int n = lastUpdateScan.Entries.Count(u => u.Enabled);
             if (n == 0)
             {
-                ShowToast(L.Get("updater_no_selection_install"), false);
+                ShowToast(PanelTexts.Get("updater_no_selection_install"), false);
                 return;
             }
             updateBusy = true;
@@ -349,7 +349,7 @@ namespace Zenith
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Maximum = 100;
             UpdateProgressBar.Value = 5;
-            UpdateProgressText.Text = L.Get("updater_install_header", n);
+            UpdateProgressText.Text = PanelTexts.Get("updater_install_header", n);
             ThreadPool.QueueUserWorkItem(RefreshScanResults);
         }
     }

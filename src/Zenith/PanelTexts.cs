@@ -6,7 +6,7 @@ namespace Zenith
 {
     /// <summary>Texts and colours of the app uninstaller, GPU, 3D benchmark and updates panels (modules/MainWindow.y.cs) by
     /// key; the markers and tags they compare with are the ones the rest of Zenith writes. Get formats {0}… with the arguments.</summary>
-    public static class L
+    public static class PanelTexts
     {
         private static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
         {

@@ -2,7 +2,7 @@ namespace Zenith
 {
     /// <summary>The texts of the network card, the "fewer processes" panel, the bloatware list and the app uninstaller
     /// (root MainWindow.cs). Placeholders in braces are replaced by the caller.</summary>
-    public static class AppTr
+    public static class CardTexts
     {
         // Network test
         public static readonly string NetTestTitle = Resources2.Strings.aNY();
