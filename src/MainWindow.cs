@@ -89,7 +89,7 @@ namespace Zenith
                 {
                     var btnApplyCat = new Button
                     {
-                        Content = $"{CardTexts.NetRecommendationsBatch}{applicableCount}{CardTexts.Tweaks}",
+                        Content = $"{CardTexts.NetRecommendationsBatch}{applicableCount}{CardTexts.NetRecommendationsBatchSuffix}",
                         Style = (Style)FindResource("BtnReset"),
                         Padding = new Thickness(12, 7, 12, 7),
                         FontSize = 11.5,
@@ -238,7 +238,7 @@ namespace Zenith
         private void ConfirmAndRunNetTest()
         {
             if (netTestRunning || isBusy) { return; }
-            var q = MessageBox.Show(CardTexts.TextoNetTesteConfirmacao, CardTexts.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
+            var q = MessageBox.Show(CardTexts.NetTestConfirmation, CardTexts.NetTestTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
             if (q != MessageBoxResult.Yes) { return; }
             netTestRunning = true;
             netTestStatus = CardTexts.NetTestProbingTargets;

@@ -10,12 +10,12 @@ namespace Zenith
         public static readonly string NetTestInitial = "Run network test";
         public static readonly string NetTestBusy = "Testing …";
         public static readonly string NetTestLatest = "Test again";
-        public static readonly string TextoNetTesteConfirmacao = "Zenith will ping the target host, the first hops of the route and your DNS server for about 10 seconds, then grade the connection and recommend network tweaks. Nothing is changed. Start the test?";
+        public static readonly string NetTestConfirmation = "Zenith will ping the target host, the first hops of the route and your DNS server for about 10 seconds, then grade the connection and recommend network tweaks. Nothing is changed. Start the test?";
         public static readonly string NetTestProbingTargets = "Probing the target host …";
         public static readonly string NetTestCompletedLog = "Network test completed";
         public static readonly string NetRecommendationsApplied = "Network recommendations updated";
         public static readonly string NetRecommendationsBatch = "Apply ";
-        public static readonly string Tweaks = " recommended tweaks";
+        public static readonly string NetRecommendationsBatchSuffix = " recommended tweaks";
         public static readonly string NetNoValidTweaksForConfiguration = "None of the recommended tweaks is pending on this PC.";
         public static readonly string NetTweaksConfirmation = "Apply {n} recommended network tweaks? If one fails, the batch is undone; you can also undo it afterwards.";
         public static readonly string NetApplyingBatch = "Applying {n} network tweaks …";
