@@ -94,8 +94,8 @@ namespace Zenith
         private void SubscribeInGameProof()
         {
             savedDpcBaseline = BenchmarkHistory.LoadHistory();
-            inGameProof.Progress += AppendLogEntry;
-            inGameProof.Completed += ShowDetailedResult;
+            inGameProof.Progress += OnProofCaptureProgress;
+            inGameProof.Completed += OnProofCaptureCompleted;
         }
 
         private void RefreshAllPanels()
@@ -478,7 +478,7 @@ namespace Zenith
             BtnRunDpcProbe.Content = "Stop";
             if (DpcProgressPanel != null) DpcProgressPanel.Visibility = Visibility.Visible;
             if (DpcProgressBar != null) DpcProgressBar.Value = 2;
-            ThreadPool.QueueUserWorkItem(RunProbeAsync);
+            ThreadPool.QueueUserWorkItem(RunDpcProbe);
         }
 
         private void OnSaveDpcBaselineClick(object s, RoutedEventArgs e)

@@ -11,7 +11,7 @@ namespace Zenith {
             ResRecommendationsPanel.Children.Clear();
             if (lastReport == null) { return; }
             RefreshReport();
-            bool hasOcItem = lastReport.Orders.Any(ocWarningPredicate ?? (ocWarningPredicate = IsJoMatch));
+            bool hasOcItem = lastReport.Orders.Any(gpuOcOrderPredicate ?? (gpuOcOrderPredicate = IsGpuOcOrder));
             bool highGaps = (lastReport.Gaps >= 82);
             ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
@@ -132,7 +132,7 @@ namespace Zenith {
                 string tradePrefix = Resources2.Strings.Gm();
                 string tradeSeparator = Resources2.Strings.aQ();
                 IEnumerable<Trade> topTrades = lastReport.Trades.Take(3);
-                tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(entryLabelSelector ?? (entryLabelSelector = GetMainGpuName)).ToArray());
+                tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(tradeSymbolSelector ?? (tradeSymbolSelector = GetTradeSymbol)).ToArray());
             } else {
                 tradeSummary = Resources2.Strings.GM();
             }
@@ -148,7 +148,7 @@ namespace Zenith {
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
             List<Order> orders = lastReport.Orders;
-            int fixableCount = orders.Count(fixableCountPredicate ?? (fixableCountPredicate = IsNotCdMatch));
+            int fixableCount = orders.Count(notManualOrderPredicate ?? (notManualOrderPredicate = IsNotManualOrder));
             bool hasFixable = (fixableCount > 0);
             BtnApplyBenchFixes.IsEnabled = hasFixable;
             BtnApplyBenchFixes.Content = hasFixable ? (Resources2.Strings.GP() + fixableCount + Resources2.Strings.aY()) : Resources2.Strings.Go();
@@ -209,10 +209,10 @@ namespace Zenith {
                 List<Annotation> annotations = lastReport.Annotations;
                 if ((annotations != null) && (annotations.Count > 0)) {
                     ResTweakAuditSection.Visibility = Visibility.Visible;
-                    int criticalCount = annotations.Count(auditCriticalPredicate ?? (auditCriticalPredicate = IsBjMatch));
-                    int warningCount = annotations.Count(auditWarningPredicate ?? (auditWarningPredicate = IsGUMatch));
-                    int infoCount = annotations.Count(auditInfoPredicate ?? (auditInfoPredicate = IsJPMatch));
-                    int otherCount = annotations.Count(auditOtherPredicate ?? (auditOtherPredicate = IsGuMatch));
+                    int criticalCount = annotations.Count(auditApplyPredicate ?? (auditApplyPredicate = IsApplyAnnotation));
+                    int warningCount = annotations.Count(auditKeepPredicate ?? (auditKeepPredicate = IsKeepAnnotation));
+                    int infoCount = annotations.Count(auditWatchPredicate ?? (auditWatchPredicate = IsWatchAnnotation));
+                    int otherCount = annotations.Count(auditRevertPredicate ?? (auditRevertPredicate = IsRevertAnnotation));
                     ResTweakAuditSummaryTxt.Text = criticalCount + Resources2.Strings.Gr() + warningCount + Resources2.Strings.GS() + infoCount + Resources2.Strings.Gs() + (otherCount > 0 ? (Resources2.Strings.aF() + otherCount + Resources2.Strings.GT()) : Resources2.Strings.DefaultText());
                     string badgeText;
                     string badgeBackground;
@@ -273,7 +273,7 @@ namespace Zenith {
         private void OnApplyFixesClick(object sender, RoutedEventArgs e) {
             if (isBusy || lastReport == null) { return; }
             if (!RequireProLicense(Resources2.Strings.GZ())) { return; }
-            bool hasOcItem = lastReport.Orders.Any(benchOcPredicate ?? (benchOcPredicate = IsJoMatchAlt));
+            bool hasOcItem = lastReport.Orders.Any(benchGpuOcOrderPredicate ?? (benchGpuOcOrderPredicate = IsGpuOcOrderForBench));
             FixesRequest request = new FixesRequest();
             request.Window = this;
             request.IncludeGpu = hasOcItem && ChkIncludeBenchOc != null && ChkIncludeBenchOc.IsChecked == true;

@@ -165,7 +165,7 @@ namespace Zenith
                 return;
             }
             this.isBusy = true;
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.RunCleanupAsync));
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.ApplyGamingMode));
         }
 
         
@@ -180,7 +180,7 @@ namespace Zenith
                 return;
             }
             this.isBusy = true;
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.RunRevertAsync));
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.ApplyQuietMode));
         }
 
         

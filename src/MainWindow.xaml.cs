@@ -67,10 +67,10 @@ namespace Zenith
             this.Loaded += HandleWindowLoaded;
             this.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler(HandleSettingClick), true);
 
-            Logger.Added += PostStatusText;
-            bench.TargetGameFound += PostLogLine;
-            bench.SampleAdded += PostScanResult;
-            bench.Completed += PostProgressUpdate;
+            Logger.Added += PostLogText;
+            bench.TargetGameFound += PostBenchGameFound;
+            bench.SampleAdded += PostBenchSample;
+            bench.Completed += PostBenchCompleted;
         }
 
         private void HandleSourceInitialized(object sender, EventArgs e)
@@ -161,7 +161,7 @@ namespace Zenith
             Logger.Write(Strings.q());
             BeginBackgroundLoad();
 
-            if (cmdArgs.Any(MatchesExpectedName)) { Hide(); }
+            if (cmdArgs.Any(IsMinimizedSwitch)) { Hide(); }
         }
 
         private void InitializeTrayIcon()
@@ -177,23 +177,23 @@ namespace Zenith
                 }
                 trayIcon.Text = Strings.r();
                 trayIcon.Visible = true;
-                trayIcon.DoubleClick += OnRefreshRequested;
+                trayIcon.DoubleClick += OnTrayDoubleClick;
 
                 var menu = new System.Windows.Forms.ContextMenuStrip();
-                menu.Items.Add(Strings.S(), null, OnRefreshTick);
+                menu.Items.Add(Strings.S(), null, OnTrayOpenClicked);
                 trayBoostItem = new System.Windows.Forms.ToolStripMenuItem("Boost now");
-                trayBoostItem.Click += OnBoostToggleRequested;
+                trayBoostItem.Click += OnTrayBoostClicked;
                 menu.Items.Add(trayBoostItem);
-                menu.Items.Add(Strings.T(), null, OnApplyAllRequested);
-                menu.Items.Add(Strings.t(), null, OnMiniHudRefreshRequested);
-                menu.Items.Add(Strings.U(), null, OnTrayRestoreClicked);
+                menu.Items.Add(Strings.T(), null, OnTrayOptimizeAllClicked);
+                menu.Items.Add(Strings.t(), null, OnTrayMoveHudClicked);
+                menu.Items.Add(Strings.U(), null, OnTrayFreeRamClicked);
                 trayAutoStartItem = new System.Windows.Forms.ToolStripMenuItem(Strings.u());
                 trayAutoStartItem.CheckOnClick = true;
                 menu.Opening += (s, e) => trayAutoStartItem.Checked = BoostController.IsAutostartEnabled(); // the Run value, also when set since
                 trayAutoStartItem.Click += OnTrayAutoStartToggled;
                 menu.Items.Add(trayAutoStartItem);
                 menu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
-                menu.Items.Add(Strings.V(), null, OnUpdateTimerTick);
+                menu.Items.Add(Strings.V(), null, OnTrayExitClicked);
                 trayIcon.ContextMenuStrip = menu;
             }
             catch { }
@@ -589,7 +589,7 @@ namespace Zenith
                 BtnHomeClearShaders.IsEnabled = false;
             }
             ShowToast(Strings.aW(), false);
-            ThreadPool.QueueUserWorkItem(LoadTweakStates);
+            ThreadPool.QueueUserWorkItem(ClearShaderCaches);
         }
 
         private void SetRestartCardVisible(bool visible)

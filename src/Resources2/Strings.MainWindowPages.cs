@@ -270,7 +270,7 @@ namespace Resources2
         public static string HI() { return "Restarting in 5 seconds..."; }
         public static string Hi() { return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "README.txt"); } // the project's README, copied next to Zenith.exe
         public static string HJ() { return "Opening the Zenith readme"; }
-        public static string Hj() { return "Removal of the recommended apps"; } // the "Remove the recommended apps" button (OnVerifySystemClick)
+        public static string Hj() { return "Removal of the recommended apps"; } // the "Remove the recommended apps" button (OnRemoveRecommendedAppsClick)
         public static string HK() { return "No recommended apps left to remove"; }
         public static string HL() { return "Recommended apps removed"; }
         public static string Hk() { return "Some recommended apps could not be removed"; }

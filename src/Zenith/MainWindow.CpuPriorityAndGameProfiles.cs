@@ -121,14 +121,14 @@ namespace Zenith
             }
         }
 
-        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(LoadPriorityData); }
-        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(LoadPriorityCounts); }
+        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(ApplyDefaultCpuPriorities); }
+        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(ClearCpuPriorityRules); }
         private void OnAddCpuPriorityAppClick(object s, RoutedEventArgs e)
         {
             if (!RequireProLicense(Strings.cf())) return;
             try
             {
-                var handler = new CpuPriorityRestoreHandler();
+                var handler = new CpuPriorityAddAppHandler();
                 handler.Owner = this;
                 var dlg = new OpenFileDialog { Title = Strings.cG(), Filter = Strings.cg() };
                 if (dlg.ShowDialog() != true) return;
@@ -241,7 +241,7 @@ namespace Zenith
                 if (profile.ScanStorage && !hudEnabled) { hudEnabled = true; UpdateHudState(); }
                 if (profile.ScanGpu) { boost.ManualBoost = true; boost.LockTimer = true; boost.SetTimerLock(true); }
                 if (profile.ScanSecurity) boost.LimitBackgroundHogs = true;
-                if (profile.ScanNetwork) ThreadPool.QueueUserWorkItem(DisableBoostSafely);
+                if (profile.ScanNetwork) ThreadPool.QueueUserWorkItem(PurgeStandbyQuietly);
                 Logger.Write(Strings.cO() + profile.Headline);
                 RebuildGameProfileList();
             }
@@ -271,7 +271,7 @@ namespace Zenith
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Value = 15;
             UpdateProgressText.Text = Strings.cR();
-            ThreadPool.QueueUserWorkItem(LoadQuickSettings);
+            ThreadPool.QueueUserWorkItem(CreateDriverBackup);
         }
 
         private void OnRestoreDriversClick(object s, RoutedEventArgs e)

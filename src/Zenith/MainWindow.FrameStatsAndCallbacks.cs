@@ -15,22 +15,22 @@ namespace Zenith
 {
     public partial class MainWindow
     {
-        private static bool IsCvlEnabled(PerformanceMetrics metrics)
+        private static bool IsMetricsActive(PerformanceMetrics metrics)
         {
             return metrics.IsActive;
         }
 
-        private static double ReadCValue(PerformanceMetrics metrics)
+        private static double ReadP90Latency(PerformanceMetrics metrics)
         {
             return metrics.P90Latency;
         }
 
-        private static double ReadCvdValue(PerformanceMetrics metrics)
+        private static double ReadAverageLatency(PerformanceMetrics metrics)
         {
             return metrics.AverageLatency;
         }
 
-        private static double ReadCvsOrBase(PerformanceMetrics metrics)
+        private static double ReadMaxLatencyOrThrottleCount(PerformanceMetrics metrics)
         {
             if (!metrics.IsComplete)
             {
@@ -44,42 +44,42 @@ namespace Zenith
             return value;
         }
 
-        private static bool IsJoMatch(Order order)
+        private static bool IsGpuOcOrder(Order order)
         {
             return order.Tag == Resources2.Strings.Jo();
         }
 
-        private static string GetMainGpuName(Trade trade)
+        private static string GetTradeSymbol(Trade trade)
         {
             return trade.Symbol;
         }
 
-        private static bool IsNotCdMatch(Order order)
+        private static bool IsNotManualOrder(Order order)
         {
             return order.Tag != Resources2.Strings.CD();
         }
 
-        private static bool IsBjMatch(Annotation annotation)
+        private static bool IsApplyAnnotation(Annotation annotation)
         {
             return annotation.Reference == Resources2.Strings.Gt();
         }
 
-        private static bool IsGUMatch(Annotation annotation)
+        private static bool IsKeepAnnotation(Annotation annotation)
         {
             return annotation.Reference == Resources2.Strings.GU();
         }
 
-        private static bool IsJPMatch(Annotation annotation)
+        private static bool IsWatchAnnotation(Annotation annotation)
         {
             return annotation.Reference == Resources2.Strings.JP();
         }
 
-        private static bool IsGuMatch(Annotation annotation)
+        private static bool IsRevertAnnotation(Annotation annotation)
         {
             return annotation.Reference == Resources2.Strings.Gu();
         }
 
-        private static bool IsJoMatchAlt(Order order)
+        private static bool IsGpuOcOrderForBench(Order order)
         {
             return order.Tag == Resources2.Strings.Jo();
         }
@@ -89,12 +89,12 @@ namespace Zenith
             Installer.ReportInstallation((string)null);
         }
 
-        private static bool IsCtpEnabled(ConfigEntry entry)
+        private static bool IsBloatEntrySelected(ConfigEntry entry)
         {
             return entry != null && entry.IsEnabled;
         }
 
-        private static bool IsCleanTargetFlagged(CleanupTarget target)
+        private static bool IsTemporaryTarget(CleanupTarget target)
         {
             return target.IsTemporary;
         }
@@ -104,17 +104,17 @@ namespace Zenith
             return tweak.IsEnabled;
         }
 
-        private void BuildCleanupReport(object state)
+        private void CleanJunkAndFreeRam(object state)
         {
             MemoryPurgeResult result = new MemoryPurgeResult();
             result.Window = this;
             result.FreedBytes = 0L;
             IEnumerable<CleanupTarget> targets = cleanTargets;
-            if (CleanTargetFilter == null)
+            if (temporaryTargetFilter == null)
             {
-                CleanTargetFilter = new System.Func<CleanupTarget, bool>(MainWindow.IsCleanTargetFlagged);
+                temporaryTargetFilter = new System.Func<CleanupTarget, bool>(MainWindow.IsTemporaryTarget);
             }
-            IEnumerable<CleanupTarget> flagged = System.Linq.Enumerable.Where<CleanupTarget>(targets, CleanTargetFilter);
+            IEnumerable<CleanupTarget> flagged = System.Linq.Enumerable.Where<CleanupTarget>(targets, temporaryTargetFilter);
             IEnumerator<CleanupTarget> enumerator = System.Linq.Enumerable.ToList<CleanupTarget>(flagged).GetEnumerator();
             try
             {
@@ -140,7 +140,7 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(result.ShowResult));
         }
 
-        private void RunTweaksAsync(object state)
+        private void RevertAllChanges(object state)
         {
             ConfigLoadApplier applier = new ConfigLoadApplier();
             applier.Window = this;
@@ -172,7 +172,7 @@ namespace Zenith
             settings.Verbose = boost.GameLaunchCleaner;
         }
 
-        private void RefreshBoostState(object state)
+        private void FreeRamAsync(object state)
         {
             MemoryPurgeNotice notice = new MemoryPurgeNotice();
             notice.Window = this;
@@ -180,7 +180,7 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(notice.ShowNotice));
         }
 
-        private void LoadSettingsAsync(object state)
+        private void CreateRestorePoint(object state)
         {
             ScanLogger logger = new ScanLogger();
             logger.Window = this;
@@ -188,16 +188,16 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(logger.LogResult));
         }
 
-        private void ScanGamesAsync(object state)
+        private void RunBiosAutoFix(object state)
         {
             OptionsContext context = new OptionsContext();
             context.Window = this;
-            context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.OnProgressReported));
+            context.Options = Acceleration.h.A(systemInfo, games, new Action<string, int>(this.ReportBiosFixProgress));
             context.Profile = SystemProfile.Collect();
             context.Items = context.Profile.GetWarnings();
             this.Dispatcher.BeginInvoke(new Action(context.Apply));
         }
-        private void OnProgressReported(string message, int percent)
+        private void ReportBiosFixProgress(string message, int percent)
         {
             BiosProgressUpdate update = new BiosProgressUpdate();
             update.msg = message;
@@ -338,7 +338,7 @@ namespace Zenith
             return text.Trim();
         }
 
-        private void AppendLogEntry(string message, int level, FpsReading reading)
+        private void OnProofCaptureProgress(string message, int level, FpsReading reading)
         {
             ProofCaptureProgress entry = new ProofCaptureProgress();
             entry.msg = message;
@@ -347,7 +347,7 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(entry.Apply));
         }
 
-        private void ShowDetailedResult(ScoreCard card)
+        private void OnProofCaptureCompleted(ScoreCard card)
         {
             ProofCaptureCompletion view = new ProofCaptureCompletion();
             view.snapshot = card;
@@ -355,7 +355,7 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(view.Apply));
         }
 
-        private static bool IsBjMatch(Finding finding)
+        private static bool IsCriticalFinding(Finding finding)
         {
             return finding.Severity == Resources2.Strings.BJ();
         }
@@ -365,7 +365,7 @@ namespace Zenith
             settings.ApplyVrrCapInConfigs = applyVrrCapInConfigs;
         }
 
-        private void RunProbeAsync(object state)
+        private void RunDpcProbe(object state)
         {
             try
             {
@@ -397,7 +397,7 @@ namespace Zenith
             this.Dispatcher.BeginInvoke(new Action(status.Apply));
         }
 
-        private void RunCleanupAsync(object state)
+        private void ApplyGamingMode(object state)
         {
             try
             {
@@ -420,7 +420,7 @@ namespace Zenith
             }
         }
 
-        private void RunRevertAsync(object state)
+        private void ApplyQuietMode(object state)
         {
             try
             {
@@ -457,10 +457,10 @@ namespace Zenith
             public string GameSlug;
             public System.DateTime StartedUtc;
             private static System.Func<char, bool> IsLetterOrDigitFilter;
-            public readonly List<int> FrameTimesMs = new List<int>();
-            public readonly List<int> FrameTimesLowMs = new List<int>();
-            public readonly List<int> FrameTimesSmoothedMs = new List<int>();
-            public readonly List<int> FrameTimesSmoothedLowMs = new List<int>();
+            public readonly List<int> FpsSeries = new List<int>();
+            public readonly List<int> LowFpsSeries = new List<int>();
+            public readonly List<int> KeptFpsSeries = new List<int>();
+            public readonly List<int> KeptLowFpsSeries = new List<int>();
             public readonly List<int> CpuLoadSeries = new List<int>();
             public readonly List<int> RamLoadSeries = new List<int>();
             public int SampleCount;
@@ -558,8 +558,8 @@ namespace Zenith
                         AllLowSum = AllLowSum + reading.OnePercentLow;
                     }
                     AllExtraSum = AllExtraSum + reading.FrameTimeMs;
-                    AddDownsampled(FrameTimesMs, (int)System.Math.Round(reading.Fps));
-                    AddDownsampled(FrameTimesLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
+                    AddDownsampled(FpsSeries, (int)System.Math.Round(reading.Fps));
+                    AddDownsampled(LowFpsSeries, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                     if (!skipKept)
                     {
                         KeptFrameCount++;
@@ -573,8 +573,8 @@ namespace Zenith
                             KeptLowSum = KeptLowSum + reading.OnePercentLow;
                         }
                         KeptExtraSum = KeptExtraSum + reading.FrameTimeMs;
-                        AddDownsampled(FrameTimesSmoothedMs, (int)System.Math.Round(reading.Fps));
-                        AddDownsampled(FrameTimesSmoothedLowMs, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
+                        AddDownsampled(KeptFpsSeries, (int)System.Math.Round(reading.Fps));
+                        AddDownsampled(KeptLowFpsSeries, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                         LastFrame = reading.Fps;
                         LastLow = reading.OnePercentLow;
                         LastExtra = reading.FrameTimeMs;
@@ -611,8 +611,8 @@ namespace Zenith
                 double frameMax = useKept ? KeptFrameMax : AllFrameMax;
                 double lowSum = useKept ? KeptLowSum : AllLowSum;
                 double extraSum = useKept ? KeptExtraSum : AllExtraSum;
-                System.Collections.Generic.List<int> frames = useKept ? FrameTimesSmoothedMs : FrameTimesMs;
-                System.Collections.Generic.List<int> lowFrames = useKept ? FrameTimesSmoothedLowMs : FrameTimesLowMs;
+                System.Collections.Generic.List<int> frames = useKept ? KeptFpsSeries : FpsSeries;
+                System.Collections.Generic.List<int> lowFrames = useKept ? KeptLowFpsSeries : LowFpsSeries;
                 HistoryEntry entry = new HistoryEntry();
                 entry.Id = ReportName;
                 entry.Path = this.SourceName;
@@ -701,15 +701,15 @@ namespace Zenith
                 OwnerWindow.PushCloudData(true, null);
             }
         }
-        private sealed class VrrToggleHandler
+        private sealed class AutoStartToggleHandler
         {
             public bool Enabled;
             public MainWindow OwnerWindow;
-            public void SetVrrCap(AppSettings settings)
+            public void SetAutoStart(AppSettings settings)
             {
                 settings.Enabled = this.Enabled;
             }
-            public void ShowVrrStatus()
+            public void ShowAutoStartStatus()
             {
                 OwnerWindow.ShowToast(Enabled ? Resources2.Strings.BEc() : Resources2.Strings.BEC(), false);
             }
@@ -824,11 +824,11 @@ namespace Zenith
                 this.OwnerWindow.DrawScoreRing(current);
             }
         }
-        private sealed class ReportClickHandler
+        private sealed class StutterFixClickHandler
         {
             public ProfileSettings Entry;
             public MainWindow OwnerWindow;
-            public void OnReportClicked(object sender, System.Windows.RoutedEventArgs e)
+            public void OnFixClicked(object sender, System.Windows.RoutedEventArgs e)
             {
                 this.OwnerWindow.RunSingleStutterFix(this.Entry);
             }
@@ -841,7 +841,7 @@ namespace Zenith
         {
             public UpdateOptions ProfileConfig;
             public MainWindow OwnerWindow;
-            public void OnApplyProfileClicked(object sender, System.Windows.RoutedEventArgs e)
+            public void OnRestoreConfigClicked(object sender, System.Windows.RoutedEventArgs e)
             {
                 System.Tuple<bool, string> result = ProfileConfigurator.RestoreProfile(this.ProfileConfig);
                 this.OwnerWindow.proGameConfigs = ProfileConfigurator.GetAllProfiles(this.OwnerWindow.systemInfo);
@@ -851,7 +851,7 @@ namespace Zenith
                 SoundPlayer.Play(result.Item1 ? LogLevel.ToggleOff : LogLevel.Error);
                 this.OwnerWindow.ShowToast(result.Item2, !result.Item1);
             }
-            public void OnRevertProfileClicked(object sender, System.Windows.RoutedEventArgs e)
+            public void OnOptimizeConfigClicked(object sender, System.Windows.RoutedEventArgs e)
             {
                 if (!this.OwnerWindow.RequireProLicense(this.ProfileConfig.Message + Resources2.Strings.BEg()))
                 {

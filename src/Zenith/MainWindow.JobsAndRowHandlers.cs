@@ -396,21 +396,21 @@ namespace Zenith
             }
         }
 
-        private sealed class ScanBoostJob
+        private sealed class StutterFixJob
         {
             public Zenith.MainWindow Owner;
             public ProfileSettings Profile;
 
             public void Run(object ba)
             {
-                Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure bb;
-                Zenith.MainWindow.ScanBoostJob.ScanBoostSummary bd = new Zenith.MainWindow.ScanBoostJob.ScanBoostSummary();
+                Zenith.MainWindow.StutterFixJob.StutterFixSettings bb;
+                Zenith.MainWindow.StutterFixJob.StutterFixSummary bd = new Zenith.MainWindow.StutterFixJob.StutterFixSummary();
                 bd.Job = this;
                 bd.Enabled = ReportBuilder.TryApplyFix(Profile, Owner.systemInfo, Owner.tweaks, Owner.boost);
                 SystemTweaks.ResetCachedState();
                 try
                 {
-                    bb = new Zenith.MainWindow.ScanBoostJob.ScanBoostConfigure();
+                    bb = new Zenith.MainWindow.StutterFixJob.StutterFixSettings();
                     bb.Summary = bd;
                     bb.Job = this;
                     bb.Result = BenchmarkStore.GetSummary();
@@ -427,13 +427,13 @@ namespace Zenith
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bd.ShowSummary));
             }
 
-            private sealed class ScanBoostSummary
+            private sealed class StutterFixSummary
             {
-                public Zenith.MainWindow.ScanBoostJob Job;
+                public Zenith.MainWindow.StutterFixJob Job;
                 public bool Enabled;
                 public MetricsHistory Result;
 
-                public ScanBoostSummary()
+                public StutterFixSummary()
                 {
                 }
 
@@ -449,13 +449,13 @@ namespace Zenith
                 }
             }
 
-            private sealed class ScanBoostConfigure
+            private sealed class StutterFixSettings
             {
-                public Zenith.MainWindow.ScanBoostJob.ScanBoostSummary Summary;
-                public Zenith.MainWindow.ScanBoostJob Job;
+                public Zenith.MainWindow.StutterFixJob.StutterFixSummary Summary;
+                public Zenith.MainWindow.StutterFixJob Job;
                 public System.Tuple<string, string> Result;
 
-                public ScanBoostConfigure()
+                public StutterFixSettings()
                 {
                 }
 
@@ -469,15 +469,15 @@ namespace Zenith
             }
         }
 
-        private sealed class ScanAllJob
+        private sealed class StutterFixAllJob
         {
             public System.Collections.Generic.List<ProfileSettings> Items;
             public Zenith.MainWindow Owner;
 
             public void Run(object ba)
             {
-                Zenith.MainWindow.ScanAllJob.ScanAllConfigure bc;
-                Zenith.MainWindow.ScanAllJob.ScanAllSummary be = new Zenith.MainWindow.ScanAllJob.ScanAllSummary();
+                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings bc;
+                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary be = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary();
                 be.Job = this;
                 be.MatchCount = 0;
                 foreach (ProfileSettings bb in Items)
@@ -488,7 +488,7 @@ namespace Zenith
                 SystemTweaks.ResetCachedState();
                 try
                 {
-                    bc = new Zenith.MainWindow.ScanAllJob.ScanAllConfigure();
+                    bc = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings();
                     bc.Summary = be;
                     bc.Job = this;
                     bc.Result = BenchmarkStore.GetSummary();
@@ -505,13 +505,13 @@ namespace Zenith
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(be.ShowSummary));
             }
 
-            private sealed class ScanAllSummary
+            private sealed class StutterFixAllSummary
             {
-                public Zenith.MainWindow.ScanAllJob Job;
+                public Zenith.MainWindow.StutterFixAllJob Job;
                 public int MatchCount;
                 public MetricsHistory Result;
 
-                public ScanAllSummary()
+                public StutterFixAllSummary()
                 {
                 }
 
@@ -528,13 +528,13 @@ namespace Zenith
                 }
             }
 
-            private sealed class ScanAllConfigure
+            private sealed class StutterFixAllSettings
             {
-                public Zenith.MainWindow.ScanAllJob.ScanAllSummary Summary;
-                public Zenith.MainWindow.ScanAllJob Job;
+                public Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary Summary;
+                public Zenith.MainWindow.StutterFixAllJob Job;
                 public System.Tuple<string, string> Result;
 
-                public ScanAllConfigure()
+                public StutterFixAllSettings()
                 {
                 }
 
@@ -548,7 +548,7 @@ namespace Zenith
             }
         }
 
-        private sealed class CountResultFinish
+        private sealed class HwaAppsClosedFinish
         {
             public int Count;
             public Zenith.MainWindow Owner;
@@ -568,7 +568,7 @@ namespace Zenith
 
             public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
             {
-                Zenith.MainWindow.HwaAppContext.ProfileRunWorker bc = new Zenith.MainWindow.HwaAppContext.ProfileRunWorker();
+                Zenith.MainWindow.HwaAppContext.HwaChangeWorker bc = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker();
                 bc.Handler = this;
                 bc.Elevated = !Entry.IsDefault;
                 if (bc.Elevated && !Owner.RequireProLicense(Resources2.Strings.BEM() + Entry.DisplayName + Resources2.Strings.BEm()))
@@ -576,18 +576,18 @@ namespace Zenith
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(bc.Run));
             }
 
-            private sealed class ProfileRunWorker
+            private sealed class HwaChangeWorker
             {
                 public Zenith.MainWindow.HwaAppContext Handler;
                 public bool Elevated;
 
-                public ProfileRunWorker()
+                public HwaChangeWorker()
                 {
                 }
 
                 public void Run(object ba)
                 {
-                    Zenith.MainWindow.HwaAppContext.ProfileRunWorker.ProfileRunFinish bb = new Zenith.MainWindow.HwaAppContext.ProfileRunWorker.ProfileRunFinish();
+                    Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish bb = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish();
                     bb.Worker = this;
                     bb.Handler = Handler;
                     bb.Result = AccelerationSwitcher.ApplyTargetChange(Handler.Entry.Key, Elevated, 1 != 0);
@@ -595,9 +595,9 @@ namespace Zenith
                     Handler.Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
                 }
 
-                private sealed class ProfileRunFinish
+                private sealed class HwaChangeFinish
                 {
-                    public Zenith.MainWindow.HwaAppContext.ProfileRunWorker Worker;
+                    public Zenith.MainWindow.HwaAppContext.HwaChangeWorker Worker;
                     public Zenith.MainWindow.HwaAppContext Handler;
                     public System.Tuple<bool, string> Result;
                     public System.Collections.Generic.List<UpdateInfo2> Apps;
@@ -615,7 +615,7 @@ namespace Zenith
             }
         }
 
-        private sealed class AppsLoadedFinish
+        private sealed class HwaAppsLoadedFinish
         {
             public System.Collections.Generic.List<UpdateInfo2> Apps;
             public Zenith.MainWindow Owner;
@@ -629,7 +629,7 @@ namespace Zenith
             }
         }
 
-        private sealed class ReportFinish
+        private sealed class HwaDisableAllFinish
         {
             public System.Tuple<int, int, System.Collections.Generic.List<string>> Counts;
             public System.Collections.Generic.List<UpdateInfo2> Apps;
@@ -688,7 +688,7 @@ namespace Zenith
             }
         }
 
-        private sealed class CpuPriorityFinish
+        private sealed class CpuDefaultPrioritiesFinish
         {
             public int Count;
             public System.Collections.Generic.List<ProcessEntry> Items;
@@ -704,7 +704,7 @@ namespace Zenith
             }
         }
 
-        private sealed class CpuPriorityCountFinish
+        private sealed class CpuPriorityRulesClearedFinish
         {
             public int Count;
             public System.Collections.Generic.List<ProcessEntry> Items;
@@ -719,23 +719,23 @@ namespace Zenith
             }
         }
 
-        private sealed class CpuPriorityRestoreHandler
+        private sealed class CpuPriorityAddAppHandler
         {
             public string Path;
             public Zenith.MainWindow Owner;
 
             public void Restore(object ba)
             {
-                Zenith.MainWindow.CpuPriorityRestoreHandler.CpuPriorityRestoreFinish bb = new Zenith.MainWindow.CpuPriorityRestoreHandler.CpuPriorityRestoreFinish();
+                Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish bb = new Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish();
                 bb.Worker = this;
                 PriorityManager.ApplyPriority(Path, CpuPriorityLevel.High, 1 != 0);
                 bb.Items = PriorityManager.GetProcessEntries(Owner.games);
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
             }
 
-            private sealed class CpuPriorityRestoreFinish
+            private sealed class CpuPriorityAddAppFinish
             {
-                public Zenith.MainWindow.CpuPriorityRestoreHandler Worker;
+                public Zenith.MainWindow.CpuPriorityAddAppHandler Worker;
                 public System.Collections.Generic.List<ProcessEntry> Items;
 
                 public void Apply()

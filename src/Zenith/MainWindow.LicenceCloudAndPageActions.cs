@@ -118,7 +118,7 @@ namespace Zenith
             BtnSafetyRevert.IsEnabled = (count > 0 || File.Exists(StorageLocation.ResolvePath(Strings.av())));
         }
 
-        private void OnCopyReportClick(object ba, RoutedEventArgs bb)
+        private void OnCopyHardwareIdClick(object ba, RoutedEventArgs bb)
         {
             try
             {
@@ -131,7 +131,7 @@ namespace Zenith
             }
         }
 
-        private void OnRevertBackupClick(object ba, RoutedEventArgs bb)
+        private void OnDeactivateLicenseClick(object ba, RoutedEventArgs bb)
         {
             MessageBoxResult bc = MessageBox.Show(Strings.HB(), Strings.Hb(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
@@ -153,7 +153,7 @@ namespace Zenith
                 return;
             if (!RequireProLicense(Strings.Hc()))
                 return;
-            worker.Items = bloatItems.Where(new Func<ConfigEntry, bool>(IsCtpEnabled)).ToList<ConfigEntry>();
+            worker.Items = bloatItems.Where(new Func<ConfigEntry, bool>(IsBloatEntrySelected)).ToList<ConfigEntry>();
             if (worker.Items.Count == 0)
             {
                 ShowToast(Strings.HD(), false);
@@ -185,16 +185,16 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(worker.RunQuickOptimize));
         }
 
-        private void OnStartScanClick(object ba, RoutedEventArgs bb)
+        private void OnCleanJunkClick(object ba, RoutedEventArgs bb)
         {
             if (isBusy)
                 return;
             isBusy = true;
             ShowToast(Strings.HF(), false);
-            ThreadPool.QueueUserWorkItem(new WaitCallback(BuildCleanupReport));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(CleanJunkAndFreeRam));
         }
 
-        private void OnRestoreDefaultsClick(object ba, RoutedEventArgs bb)
+        private void OnRestartNowClick(object ba, RoutedEventArgs bb)
         {
             MessageBoxResult bc = MessageBox.Show(Strings.Hf(), Strings.HG(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
@@ -205,9 +205,9 @@ namespace Zenith
             }
         }
 
-        private void OnShowInfoClick(object ba, RoutedEventArgs bb) => OpenUrl(Strings.Hi(), Strings.HJ());
+        private void OnOpenReadmeClick(object ba, RoutedEventArgs bb) => OpenUrl(Strings.Hi(), Strings.HJ());
 
-        private void OnVerifySystemClick(object ba, RoutedEventArgs bb)
+        private void OnRemoveRecommendedAppsClick(object ba, RoutedEventArgs bb)
         {
             if (isBusy || systemInfo == null)
                 return;
@@ -254,7 +254,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(runner.RunBatch));
         }
 
-        private void OnConfirmLoadingClick(object ba, RoutedEventArgs bb)
+        private void OnRevertAllClick(object ba, RoutedEventArgs bb)
         {
             if (isBusy)
                 return;
@@ -264,7 +264,7 @@ namespace Zenith
             isBusy = true;
             this.LoadingOverlay.Visibility = Visibility.Visible;
             LoadingSubText.Text = Strings.HQ();
-            ThreadPool.QueueUserWorkItem(new WaitCallback(RunTweaksAsync));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RevertAllChanges));
         }
 
         private void OnPollTick(object ba, EventArgs bb) => PushCloudData(false, null);
@@ -487,7 +487,7 @@ namespace Zenith
             RefreshTelemetryTick(null, null);
         }
 
-        private void OnBackgroundRefreshClick(object ba, RoutedEventArgs bb) => ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshBoostState));
+        private void OnFreeRamClick(object ba, RoutedEventArgs bb) => ThreadPool.QueueUserWorkItem(new WaitCallback(FreeRamAsync));
 
         private void OnBrowseBenchGameClick(object ba, RoutedEventArgs bb)
         {
@@ -529,10 +529,10 @@ namespace Zenith
             ShowToast((num > 0) ? (Strings.HY() + num + Strings.Hy()) : Strings.Hx(), false);
         }
 
-        private void OnSafetyRefreshClick(object ba, RoutedEventArgs bb)
+        private void OnCreateRestorePointClick(object ba, RoutedEventArgs bb)
         {
             ShowToast(Strings.HZ(), false);
-            ThreadPool.QueueUserWorkItem(new WaitCallback(LoadSettingsAsync));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(CreateRestorePoint));
         }
 
         private void OnBiosAutoFixClick(object ba, RoutedEventArgs bb)
@@ -546,7 +546,7 @@ namespace Zenith
             BiosProgressPanel.Visibility = Visibility.Visible;
             BiosProgressBar.Value = 10.0;
             BiosProgressTxt.Text = Strings.hA();
-            ThreadPool.QueueUserWorkItem(new WaitCallback(ScanGamesAsync));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RunBiosAutoFix));
         }
 
         private void ShowBiosFixResult(BiosFixResult a2)
@@ -628,7 +628,7 @@ namespace Zenith
             }
         }
 
-        private void OnBiosRevertClick(object ba, RoutedEventArgs bb)
+        private void OnRestartIntoBiosClick(object ba, RoutedEventArgs bb)
         {
             MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)

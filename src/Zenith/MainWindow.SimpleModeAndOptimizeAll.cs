@@ -22,16 +22,16 @@ namespace Zenith
 			{
 				return;
 			}
-			if (tweakRevertibleFilter == null)
+			if (shownFpsTweakFilter == null)
 			{
-				tweakRevertibleFilter = new Func<ComponentStatus, bool>(IsShownInMainGroup);
+				shownFpsTweakFilter = new Func<ComponentStatus, bool>(IsShownFpsTweak);
 			}
-			List<ComponentStatus> list = tweaks.Where(tweakRevertibleFilter).ToList();
-			if (tweakAdvancedFilter == null)
+			List<ComponentStatus> list = tweaks.Where(shownFpsTweakFilter).ToList();
+			if (readyTweakFilter == null)
 			{
-				tweakAdvancedFilter = new Func<ComponentStatus, bool>(IsReadyTweak);
+				readyTweakFilter = new Func<ComponentStatus, bool>(IsReadyTweak);
 			}
-			int num = list.Count(tweakAdvancedFilter);
+			int num = list.Count(readyTweakFilter);
 			int num2 = list.Count - num;
 			SimpleFpsCountTxt.Text = ((num2 == 0) ? (Resources2.Strings.aO() + list.Count + Resources2.Strings.aX()) : (num + Resources2.Strings.aw() + list.Count + Resources2.Strings.aX()));
 			SimpleFpsCountTxt.Foreground = CreateBrush((num2 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
@@ -41,16 +41,16 @@ namespace Zenith
 				BtnSimpleFps.Style = (Style)FindResource((num2 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleFps.IsEnabled = !isBusy;
 			}
-			if (tweakSafeFilter == null)
+			if (shownInputLagTweakFilter == null)
 			{
-				tweakSafeFilter = new Func<ComponentStatus, bool>(IsShownInSecondGroup);
+				shownInputLagTweakFilter = new Func<ComponentStatus, bool>(IsShownInputLagTweak);
 			}
-			List<ComponentStatus> list2 = tweaks.Where(tweakSafeFilter).ToList();
-			if (tweakRecommendedFilter == null)
+			List<ComponentStatus> list2 = tweaks.Where(shownInputLagTweakFilter).ToList();
+			if (readyStatusFilter == null)
 			{
-				tweakRecommendedFilter = new Func<ComponentStatus, bool>(IsReadyStatus);
+				readyStatusFilter = new Func<ComponentStatus, bool>(IsReadyStatus);
 			}
-			int num3 = list2.Count(tweakRecommendedFilter);
+			int num3 = list2.Count(readyStatusFilter);
 			int num4 = list2.Count - num3;
 			SimpleLagCountTxt.Text = ((num4 == 0) ? (Resources2.Strings.aO() + list2.Count + Resources2.Strings.aX()) : (num3 + Resources2.Strings.aw() + list2.Count + Resources2.Strings.aX()));
 			SimpleLagCountTxt.Foreground = CreateBrush((num4 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
@@ -60,26 +60,26 @@ namespace Zenith
 				BtnSimpleLag.Style = (Style)FindResource((num4 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleLag.IsEnabled = !isBusy;
 			}
-			if (tweakPendingFilter == null)
+			if (shownWindowsTweakFilter == null)
 			{
-				tweakPendingFilter = new Func<ComponentStatus, bool>(IsShownInThirdGroup);
+				shownWindowsTweakFilter = new Func<ComponentStatus, bool>(IsShownWindowsTweak);
 			}
-			List<ComponentStatus> list3 = tweaks.Where(tweakPendingFilter).ToList();
-			if (tweakLockedFilter == null)
+			List<ComponentStatus> list3 = tweaks.Where(shownWindowsTweakFilter).ToList();
+			if (notReadyFilter == null)
 			{
-				tweakLockedFilter = new Func<ComponentStatus, bool>(IsNotReady);
+				notReadyFilter = new Func<ComponentStatus, bool>(IsNotReady);
 			}
-			int num5 = list3.Count(tweakLockedFilter);
-			if (serviceEntryFilter == null)
+			int num5 = list3.Count(notReadyFilter);
+			if (checkedBloatFilter == null)
 			{
-				serviceEntryFilter = new Func<ConfigEntry, bool>(IsConfigEntryEnabled);
+				checkedBloatFilter = new Func<ConfigEntry, bool>(IsBloatEntryChecked);
 			}
-			int num6 = bloatItems?.Count(serviceEntryFilter) ?? 0;
-			if (profileItemFinder == null)
+			int num6 = bloatItems?.Count(checkedBloatFilter) ?? 0;
+			if (hwaAppPendingFilter == null)
 			{
-				profileItemFinder = new Func<UpdateInfo2, bool>(IsCustomUpdate);
+				hwaAppPendingFilter = new Func<UpdateInfo2, bool>(IsHwaAppPending);
 			}
-			int num7 = hwaApps?.Count(profileItemFinder) ?? 0;
+			int num7 = hwaApps?.Count(hwaAppPendingFilter) ?? 0;
 			int num8 = num5 + num6 + num7;
 			SimpleCleanCountTxt.Text = ((num8 == 0) ? Resources2.Strings.Ba() : (num8 + Resources2.Strings.BA()));
 			SimpleCleanCountTxt.Foreground = CreateBrush((num8 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
@@ -89,16 +89,16 @@ namespace Zenith
 				BtnSimpleClean.Style = (Style)FindResource((num8 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleClean.IsEnabled = !isBusy;
 			}
-			if (tweakHiddenFilter == null)
+			if (detectedVisibleFilter == null)
 			{
-				tweakHiddenFilter = new Func<ComponentStatus, bool>(IsDetectedAndVisible);
+				detectedVisibleFilter = new Func<ComponentStatus, bool>(IsDetectedAndVisible);
 			}
-			int num9 = tweaks.Count(tweakHiddenFilter);
-			if (tweakDisabledFilter == null)
+			int num9 = tweaks.Count(detectedVisibleFilter);
+			if (visibleReadyFilter == null)
 			{
-				tweakDisabledFilter = new Func<ComponentStatus, bool>(IsVisibleAndReady);
+				visibleReadyFilter = new Func<ComponentStatus, bool>(IsVisibleAndReady);
 			}
-			int num10 = tweaks.Count(tweakDisabledFilter);
+			int num10 = tweaks.Count(visibleReadyFilter);
 			if (SimpleOverallSubTxt != null)
 			{
 				SimpleOverallSubTxt.Text = num10 + Resources2.Strings.aw() + num9 + Resources2.Strings.BC() + systemInfo.HardwareProfileTag + Resources2.Strings.Bc();
@@ -165,13 +165,13 @@ namespace Zenith
 						grid.Children.Add(button);
 					}
 					SimpleStutterPanel.Children.Add(grid);
-					if (startupEntryFilter == null)
+					if (shownStutterFindingFilter == null)
 					{
-						startupEntryFilter = new Func<ProfileSettings, bool>(IsMatchingProfileDefault);
+						shownStutterFindingFilter = new Func<ProfileSettings, bool>(IsShownStutterFinding);
 					}
-					foreach (ProfileSettings item2 in lastStutterScan.Items.Where(startupEntryFilter))
+					foreach (ProfileSettings item2 in lastStutterScan.Items.Where(shownStutterFindingFilter))
 					{
-						ReportClickHandler handler = new ReportClickHandler();
+						StutterFixClickHandler handler = new StutterFixClickHandler();
 						handler.OwnerWindow = this;
 						handler.Entry = item2;
 						Border border2 = new Border
@@ -224,7 +224,7 @@ namespace Zenith
 								FontSize = 11.0,
 								VerticalAlignment = VerticalAlignment.Center
 							};
-							button2.Click += handler.OnReportClicked;
+							button2.Click += handler.OnFixClicked;
 							Grid.SetColumn(button2, 1);
 							grid2.Children.Add(button2);
 						}
@@ -236,16 +236,16 @@ namespace Zenith
 			if (SimpleGamesPanel != null)
 			{
 				SimpleGamesPanel.Children.Clear();
-				if (processRecordPredicate == null)
+				if (enabledGameConfigFilter == null)
 				{
-					processRecordPredicate = new Func<UpdateOptions, bool>(IsOptionEnabled);
+					enabledGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigEnabled);
 				}
-				List<UpdateOptions> list5 = ((proGameConfigs != null) ? proGameConfigs.Where(processRecordPredicate).ToList() : new List<UpdateOptions>());
-				if (processRecordCheck == null)
+				List<UpdateOptions> list5 = ((proGameConfigs != null) ? proGameConfigs.Where(enabledGameConfigFilter).ToList() : new List<UpdateOptions>());
+				if (notAppliedGameConfigFilter == null)
 				{
-					processRecordCheck = new Func<UpdateOptions, bool>(IsNotSilent);
+					notAppliedGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigNotApplied);
 				}
-				int num12 = list5.Count(processRecordCheck);
+				int num12 = list5.Count(notAppliedGameConfigFilter);
 				if (BtnSimpleOptimizeGames != null)
 				{
 					BtnSimpleOptimizeGames.Visibility = ((num12 > 0) ? Visibility.Visible : Visibility.Collapsed);
@@ -332,7 +332,7 @@ namespace Zenith
 							FontSize = 11.0,
 							Margin = new Thickness(0.0, 0.0, 6.0, 0.0)
 						};
-						button3.Click += context.OnApplyProfileClicked;
+						button3.Click += context.OnRestoreConfigClicked;
 						stackPanel4.Children.Add(button3);
 					}
 					Button element3 = new Button
@@ -342,7 +342,7 @@ namespace Zenith
 						Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 						FontSize = 11.5
 					};
-					element3.Click += context.OnRevertProfileClicked;
+					element3.Click += context.OnOptimizeConfigClicked;
 					stackPanel4.Children.Add(element3);
 					Grid.SetColumn(stackPanel4, 1);
 					grid3.Children.Add(stackPanel2);
@@ -377,16 +377,16 @@ namespace Zenith
 			{
 				return;
 			}
-			if (tweakStatusFilter == null)
+			if (visiblePendingFilter == null)
 			{
-				tweakStatusFilter = new Func<ComponentStatus, bool>(IsVisibleAndPending);
+				visiblePendingFilter = new Func<ComponentStatus, bool>(IsVisibleAndPending);
 			}
-			sender2.PendingTweaks = tweaks.Where(tweakStatusFilter).ToList();
-			if (profileItemCheck == null)
+			sender2.PendingTweaks = tweaks.Where(visiblePendingFilter).ToList();
+			if (hwaAppNotDefaultFilter == null)
 			{
-				profileItemCheck = new Func<UpdateInfo2, bool>(IsNotDefaultUpdate);
+				hwaAppNotDefaultFilter = new Func<UpdateInfo2, bool>(IsHwaAppNotDefault);
 			}
-			int value = hwaApps?.Count(profileItemCheck) ?? 0;
+			int value = hwaApps?.Count(hwaAppNotDefaultFilter) ?? 0;
 			string messageBoxText = ((sender2.PendingTweaks.Count > 0 || value > 0) ? (Resources2.Strings.Br() + sender2.PendingTweaks.Count + Resources2.Strings.BS()) : Resources2.Strings.BR());
 			MessageBoxResult result = MessageBox.Show(messageBoxText, Resources2.Strings.aN(), MessageBoxButton.YesNo, MessageBoxImage.Question);
 			if (result == MessageBoxResult.Yes)
@@ -440,50 +440,50 @@ namespace Zenith
 			ThreadPool.QueueUserWorkItem(new WaitCallback(sender.Run));
 		}
 
-		private void OnSafeTweaksClick(object sender, RoutedEventArgs e)
+		private void OnApplyFpsTweaksClick(object sender, RoutedEventArgs e)
 		{
-			if (tweakSelectedFilter == null)
+			if (fpsTweakFilter == null)
 			{
-				tweakSelectedFilter = new Func<ComponentStatus, bool>(IsInMainGroup);
+				fpsTweakFilter = new Func<ComponentStatus, bool>(IsFpsTweak);
 			}
-			RunTweakBatch(Resources2.Strings.Bu(), tweakSelectedFilter, enableHotPlug: true, skipReboot: false, isGameOptMode: false);
+			RunTweakBatch(Resources2.Strings.Bu(), fpsTweakFilter, enableHotPlug: true, skipReboot: false, isGameOptMode: false);
 		}
 
-		private void OnRevertClick(object sender, RoutedEventArgs e)
+		private void OnApplyInputLagTweaksClick(object sender, RoutedEventArgs e)
 		{
-			if (tweakCompletedFilter == null)
+			if (inputLagTweakFilter == null)
 			{
-				tweakCompletedFilter = new Func<ComponentStatus, bool>(IsInSecondGroup);
+				inputLagTweakFilter = new Func<ComponentStatus, bool>(IsInputLagTweak);
 			}
-			RunTweakBatch(Resources2.Strings.BV(), tweakCompletedFilter, enableHotPlug: false, skipReboot: true, isGameOptMode: false);
+			RunTweakBatch(Resources2.Strings.BV(), inputLagTweakFilter, enableHotPlug: false, skipReboot: true, isGameOptMode: false);
 		}
 
-		private void OnRefreshClick(object sender, RoutedEventArgs e)
+		private void OnStutterScanClick(object sender, RoutedEventArgs e)
 		{
 			StartStutterScan();
 		}
 
 		private void OnRestoreClick(object sender, RoutedEventArgs e)
 		{
-			if (tweakFailedFilter == null)
+			if (windowsTweakFilter == null)
 			{
-				tweakFailedFilter = new Func<ComponentStatus, bool>(IsInThirdGroup);
+				windowsTweakFilter = new Func<ComponentStatus, bool>(IsWindowsTweak);
 			}
-			RunTweakBatch(Resources2.Strings.Bv(), tweakFailedFilter, enableHotPlug: false, skipReboot: false, isGameOptMode: true);
+			RunTweakBatch(Resources2.Strings.Bv(), windowsTweakFilter, enableHotPlug: false, skipReboot: false, isGameOptMode: true);
 		}
 
-		private void OnResetGameConfigsClick(object sender, RoutedEventArgs e)
+		private void OnOptimizeGameConfigsClick(object sender, RoutedEventArgs e)
 		{
 			if (isBusy || proGameConfigs == null || !RequireProLicense(Resources2.Strings.BW()))
 			{
 				return;
 			}
 			int num = 0;
-			if (processRecordSelector == null)
+			if (pendingGameConfigFilter == null)
 			{
-				processRecordSelector = new Func<UpdateOptions, bool>(IsEnabledAndAudible);
+				pendingGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigPending);
 			}
-			foreach (UpdateOptions item in proGameConfigs.Where(processRecordSelector).ToList())
+			foreach (UpdateOptions item in proGameConfigs.Where(pendingGameConfigFilter).ToList())
 			{
 				if (ProfileConfigurator.ApplyProfileSettings(item, systemInfo, applyVrrCapInConfigs).Item1)
 				{

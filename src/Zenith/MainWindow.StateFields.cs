@@ -78,17 +78,17 @@ namespace Zenith
         private bool mouseHookAttached = false;
         private bool applyVrrCapInConfigs = false;
 
-        // Cached delegates of the list filters (the predicates themselves are the Is* methods in Zenith/MainWindow.WorkersAndListFilters.cs).
-        private static Func<ComponentStatus, bool> tweakRevertibleFilter, tweakAdvancedFilter, tweakSafeFilter, tweakRecommendedFilter, tweakPendingFilter, tweakLockedFilter,
-            tweakHiddenFilter, tweakDisabledFilter, tweakStatusFilter, tweakSelectedFilter, tweakCompletedFilter, tweakFailedFilter, tweakAppliedFilter, managedTweakFilter, activeTweakFilter;
-        private static Func<ConfigEntry, bool> serviceEntryFilter;
-        private static Func<Acceleration.UpdateInfo2, bool> profileItemFinder, profileItemCheck;
-        private static Func<Acceleration.ProfileSettings, bool> startupEntryFilter;
-        private static Func<UpdateOptions, bool> processRecordPredicate, processRecordCheck, processRecordSelector;
-        private static Func<CleanupTarget, bool> CleanTargetFilter;
-        private static Func<Annotation, bool> auditCriticalPredicate, auditWarningPredicate, auditInfoPredicate, auditOtherPredicate;
-        private static Func<Order, bool> ocWarningPredicate, benchOcPredicate, fixableCountPredicate;
-        private static Func<Trade, string> entryLabelSelector;
-        private static System.Threading.WaitCallback cachedWorkCallback;
+        // Cached delegates of the list filters (the predicates themselves are the Is* methods in Zenith/MainWindow.WorkersAndListFilters.cs and MainWindow.FrameStatsAndCallbacks.cs).
+        private static Func<ComponentStatus, bool> shownFpsTweakFilter, readyTweakFilter, shownInputLagTweakFilter, readyStatusFilter, shownWindowsTweakFilter, notReadyFilter,
+            detectedVisibleFilter, visibleReadyFilter, visiblePendingFilter, fpsTweakFilter, inputLagTweakFilter, windowsTweakFilter, shaderCacheTweakFilter, appliedDriverTweakFilter, appliedDriverProfileFilter;
+        private static Func<ConfigEntry, bool> checkedBloatFilter;
+        private static Func<Acceleration.UpdateInfo2, bool> hwaAppPendingFilter, hwaAppNotDefaultFilter;
+        private static Func<Acceleration.ProfileSettings, bool> shownStutterFindingFilter;
+        private static Func<UpdateOptions, bool> enabledGameConfigFilter, notAppliedGameConfigFilter, pendingGameConfigFilter;
+        private static Func<CleanupTarget, bool> temporaryTargetFilter;
+        private static Func<Annotation, bool> auditApplyPredicate, auditKeepPredicate, auditWatchPredicate, auditRevertPredicate;
+        private static Func<Order, bool> gpuOcOrderPredicate, benchGpuOcOrderPredicate, notManualOrderPredicate;
+        private static Func<Trade, string> tradeSymbolSelector;
+        private static System.Threading.WaitCallback registerInstallationCallback;
     }
 }

@@ -15,7 +15,7 @@ namespace Zenith
     {
         #region Threading Helper Methods
 
-        private void PostStatusText(string ba)
+        private void PostLogText(string ba)
         {
             LogAppender appender = new LogAppender();
             appender.LogText = ba;
@@ -23,7 +23,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(appender.AppendLog));
         }
 
-        private void PostLogLine(string ba)
+        private void PostBenchGameFound(string ba)
         {
             BenchBadgeUpdater updater = new BenchBadgeUpdater();
             updater.GameName = ba;
@@ -31,7 +31,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(updater.ShowBenchBadge));
         }
 
-        private void PostScanResult(PerformanceMetrics ba)
+        private void PostBenchSample(PerformanceMetrics ba)
         {
             ApplyReportHandler handler = new ApplyReportHandler();
             handler.Report = ba;
@@ -39,7 +39,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(handler.ApplyReport));
         }
 
-        private void PostProgressUpdate(SessionReport ba)
+        private void PostBenchCompleted(SessionReport ba)
         {
             BenchFinisher finisher = new BenchFinisher();
             finisher.Result = ba;
@@ -63,56 +63,56 @@ namespace Zenith
             if (telTimer != null) telTimer.Interval = TimeSpan.FromSeconds(8);
         }
 
-        private static bool MatchesExpectedName(string ba)
+        private static bool IsMinimizedSwitch(string ba)
         {
             return ba.Equals(Resources2.Strings.h(), StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
 
-        private void OnRefreshRequested(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayDoubleClick(object ba, EventArgs bb) => QueueDispatcherRefresh();
 
-        private void OnRefreshTick(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayOpenClicked(object ba, EventArgs bb) => QueueDispatcherRefresh();
 
-        private void OnBoostToggleRequested(object ba, EventArgs bb)
+        private void OnTrayBoostClicked(object ba, EventArgs bb)
         {
             Dispatcher.BeginInvoke(new Action(ToggleManualBoost));
         }
 
-        private void OnApplyAllRequested(object ba, EventArgs bb)
+        private void OnTrayOptimizeAllClicked(object ba, EventArgs bb)
         {
-            Dispatcher.BeginInvoke(new Action(ApplyAllTweaks));
+            Dispatcher.BeginInvoke(new Action(OptimizeAllFromTray));
         }
 
-        private void OnMiniHudRefreshRequested(object ba, EventArgs bb)
+        private void OnTrayMoveHudClicked(object ba, EventArgs bb)
         {
-            Dispatcher.BeginInvoke(new Action(RefreshMiniHud));
+            Dispatcher.BeginInvoke(new Action(MoveHudToNextCorner));
         }
 
-        private void OnTrayRestoreClicked(object ba, EventArgs bb)
+        private void OnTrayFreeRamClicked(object ba, EventArgs bb)
         {
-            Dispatcher.BeginInvoke(new Action(ShowMainWindowFromTray));
+            Dispatcher.BeginInvoke(new Action(FreeRamFromTray));
         }
 
         private void OnTrayAutoStartToggled(object ba, EventArgs bb)
         {
-            VrrToggleHandler handler = new VrrToggleHandler();
+            AutoStartToggleHandler handler = new AutoStartToggleHandler();
             handler.OwnerWindow = this;
             handler.Enabled = trayAutoStartItem.Checked;
-            SettingsStore.Update(new Action<AppSettings>(handler.SetVrrCap));
+            SettingsStore.Update(new Action<AppSettings>(handler.SetAutoStart));
             if (handler.Enabled)
             {
-                if (cachedWorkCallback == null)
+                if (registerInstallationCallback == null)
                 {
-                    cachedWorkCallback = new WaitCallback(RunBackgroundWork);
+                    registerInstallationCallback = new WaitCallback(RegisterInstallation);
                 }
-                ThreadPool.QueueUserWorkItem(cachedWorkCallback);
+                ThreadPool.QueueUserWorkItem(registerInstallationCallback);
             }
             else BoostController.SetAutostart(false);
-            Dispatcher.BeginInvoke(new Action(handler.ShowVrrStatus));
+            Dispatcher.BeginInvoke(new Action(handler.ShowAutoStartStatus));
         }
 
-        private void OnUpdateTimerTick(object ba, EventArgs bb)
+        private void OnTrayExitClicked(object ba, EventArgs bb)
         {
             Dispatcher.BeginInvoke(new Action(ShutdownApplication));
         }
@@ -122,22 +122,22 @@ namespace Zenith
             SetBoostMode(!boost.ManualBoost);
         }
 
-        private void ApplyAllTweaks()
+        private void OptimizeAllFromTray()
         {
             OnOptimizeAllClick(null, null);
         }
 
-        private void RefreshMiniHud()
+        private void MoveHudToNextCorner()
         {
             if (miniHud != null) miniHud.CycleCorner();
         }
 
-        private void ShowMainWindowFromTray()
+        private void FreeRamFromTray()
         {
-            OnBackgroundRefreshClick(null, null);
+            OnFreeRamClick(null, null);
         }
 
-        private static void RunBackgroundWork(object ba)
+        private static void RegisterInstallation(object ba)
         {
             Installer.ReportInstallation(null);
         }
@@ -271,16 +271,16 @@ namespace Zenith
             return ba.Message;
         }
 
-        private void LoadTweakStates(object ba)
+        private void ClearShaderCaches(object ba)
         {
             try { SystemTweaks.CleanTempFiles(); } catch { }
             SystemTweaks.ResetCachedState();
             List<ComponentStatus> list = tweaks;
-            if (tweakAppliedFilter == null)
+            if (shaderCacheTweakFilter == null)
             {
-                tweakAppliedFilter = new Func<ComponentStatus, bool>(IsCurrentTypeTweak);
+                shaderCacheTweakFilter = new Func<ComponentStatus, bool>(IsShaderCacheTweak);
             }
-            ComponentStatus k = list.FirstOrDefault(tweakAppliedFilter);
+            ComponentStatus k = list.FirstOrDefault(shaderCacheTweakFilter);
             if (k != null)
             {
                 try
@@ -291,15 +291,15 @@ namespace Zenith
                 {
                 }
             }
-            Dispatcher.BeginInvoke(new Action(OnTweaksApplied));
+            Dispatcher.BeginInvoke(new Action(OnShaderCachesCleared));
         }
 
-        private static bool IsCurrentTypeTweak(ComponentStatus ba)
+        private static bool IsShaderCacheTweak(ComponentStatus ba)
         {
             return ba.Name == Resources2.Strings.Ji();
         }
 
-        private void OnTweaksApplied()
+        private void OnShaderCachesCleared()
         {
             isBusy = false;
             if (BtnHomeClearShaders != null)
@@ -312,7 +312,7 @@ namespace Zenith
             ShowToast(Resources2.Strings.JJ(), false);
         }
 
-        private static bool IsShownInMainGroup(ComponentStatus ba)
+        private static bool IsShownFpsTweak(ComponentStatus ba)
         {
             return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd());
         }
@@ -322,7 +322,7 @@ namespace Zenith
             return ba.IsReady;
         }
 
-        private static bool IsShownInSecondGroup(ComponentStatus ba)
+        private static bool IsShownInputLagTweak(ComponentStatus ba)
         {
             return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.bE());
         }
@@ -332,7 +332,7 @@ namespace Zenith
             return ba.IsReady;
         }
 
-        private static bool IsShownInThirdGroup(ComponentStatus ba)
+        private static bool IsShownWindowsTweak(ComponentStatus ba)
         {
             return ba.IsDetected && ba.IsVisible && ba.Location == Resources2.Strings.dB();
         }
@@ -342,12 +342,12 @@ namespace Zenith
             return !ba.IsReady;
         }
 
-        private static bool IsConfigEntryEnabled(ConfigEntry ba)
+        private static bool IsBloatEntryChecked(ConfigEntry ba)
         {
             return ba.IsEnabled;
         }
 
-        private static bool IsCustomUpdate(UpdateInfo2 ba)
+        private static bool IsHwaAppPending(UpdateInfo2 ba)
         {
             return !ba.IsDefault;
         }
@@ -362,17 +362,17 @@ namespace Zenith
             return ba.IsDetected && ba.IsVisible && ba.IsReady;
         }
 
-        private static bool IsMatchingProfileDefault(ProfileSettings ba)
+        private static bool IsShownStutterFinding(ProfileSettings ba)
         {
             return ba.ProfileDefault == Resources2.Strings.BJ() || ba.ProfileDefault == Resources2.Strings.bw();
         }
 
-        private static bool IsOptionEnabled(UpdateOptions ba)
+        private static bool IsGameConfigEnabled(UpdateOptions ba)
         {
             return ba.IsEnabled;
         }
 
-        private static bool IsNotSilent(UpdateOptions ba)
+        private static bool IsGameConfigNotApplied(UpdateOptions ba)
         {
             return !ba.IsSilent;
         }
@@ -382,27 +382,27 @@ namespace Zenith
             return ba.IsDetected && ba.IsVisible && !ba.IsReady;
         }
 
-        private static bool IsNotDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsHwaAppNotDefault(UpdateInfo2 ba)
         {
             return !ba.IsDefault;
         }
 
-        private static bool IsInMainGroup(ComponentStatus ba)
+        private static bool IsFpsTweak(ComponentStatus ba)
         {
             return ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd();
         }
 
-        private static bool IsInSecondGroup(ComponentStatus ba)
+        private static bool IsInputLagTweak(ComponentStatus ba)
         {
             return ba.Location == Resources2.Strings.bE();
         }
 
-        private static bool IsInThirdGroup(ComponentStatus ba)
+        private static bool IsWindowsTweak(ComponentStatus ba)
         {
             return ba.Location == Resources2.Strings.dB();
         }
 
-        private static bool IsEnabledAndAudible(UpdateOptions ba)
+        private static bool IsGameConfigPending(UpdateOptions ba)
         {
             return ba.IsEnabled && !ba.IsSilent;
         }
@@ -447,7 +447,7 @@ namespace Zenith
             ApplyAllStutterFixes();
         }
 
-        private void RefreshWindowState(object ba)
+        private void RunStutterScan(object ba)
         {
             StutterScanFinish finish = new StutterScanFinish();
             finish.Owner = this;
@@ -465,41 +465,41 @@ namespace Zenith
             return ba.IsDefault;
         }
 
-        private void OnScanButtonClick(object ba, RoutedEventArgs bb)
+        private void OnRescanHwaAppsClick(object ba, RoutedEventArgs bb)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadCpuData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadHwaApps));
         }
 
         private void OnDisableAllHwaClick(object ba, RoutedEventArgs bb)
         {
             if (!RequireProLicense("Turn off hardware acceleration in every app")) return;
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProcessData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.DisableHwaInAllApps));
         }
 
-        private void OnRefreshGpuDataClicked(object ba, RoutedEventArgs bb)
+        private void OnCloseHwaAppsClicked(object ba, RoutedEventArgs bb)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadGpuData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.CloseHwaApps));
         }
 
-        private void LoadGpuData(object ba)
+        private void CloseHwaApps(object ba)
         {
-            CountResultFinish finish = new CountResultFinish();
+            HwaAppsClosedFinish finish = new HwaAppsClosedFinish();
             finish.Owner = this;
             finish.Count = AccelerationSwitcher.CloseTargetProcesses();
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadCpuData(object ba)
+        private void LoadHwaApps(object ba)
         {
-            AppsLoadedFinish finish = new AppsLoadedFinish();
+            HwaAppsLoadedFinish finish = new HwaAppsLoadedFinish();
             finish.Owner = this;
             finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadProcessData(object ba)
+        private void DisableHwaInAllApps(object ba)
         {
-            ReportFinish finish = new ReportFinish();
+            HwaDisableAllFinish finish = new HwaDisableAllFinish();
             finish.Owner = this;
             finish.Counts = AccelerationSwitcher.ReapplyAllTargets();
             finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
@@ -511,18 +511,18 @@ namespace Zenith
             return !(ba.Priority == CpuPriorityLevel.Normal);
         }
 
-        private void LoadPriorityData(object ba)
+        private void ApplyDefaultCpuPriorities(object ba)
         {
-            CpuPriorityFinish finish = new CpuPriorityFinish();
+            CpuDefaultPrioritiesFinish finish = new CpuDefaultPrioritiesFinish();
             finish.Owner = this;
             finish.Count = PriorityManager.ApplyDefaultPriorities(systemInfo, games);
             finish.Items = PriorityManager.GetProcessEntries(games);
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadPriorityCounts(object ba)
+        private void ClearCpuPriorityRules(object ba)
         {
-            CpuPriorityCountFinish finish = new CpuPriorityCountFinish();
+            CpuPriorityRulesClearedFinish finish = new CpuPriorityRulesClearedFinish();
             finish.Owner = this;
             finish.Count = PriorityManager.ClearAllRules();
             finish.Items = PriorityManager.GetProcessEntries(games);
@@ -553,12 +553,12 @@ namespace Zenith
             return handler.CheckBox;
         }
 
-        private void DisableBoostSafely(object ba)
+        private void PurgeStandbyQuietly(object ba)
         {
             try { boost.PurgeStandby(false); } catch { }
         }
 
-        private void LoadQuickSettings(object ba)
+        private void CreateDriverBackup(object ba)
         {
             DriverBackupFinish finish = new DriverBackupFinish();
             finish.Owner = this;
@@ -700,7 +700,7 @@ namespace Zenith
             return ba.IsEnabled;
         }
 
-        private static bool IsDetectedInThirdGroup(ComponentStatus ba)
+        private static bool IsDetectedWindowsTweak(ComponentStatus ba)
         {
             return ba.IsDetected && ba.Location == Resources2.Strings.dB();
         }
@@ -759,7 +759,7 @@ namespace Zenith
             return ba.IsLocked;
         }
 
-        private void LoadSystemInfo(object ba)
+        private void LoadInstalledApps(object ba)
         {
             AppListRefresher refresher = new AppListRefresher();
             refresher.Owner = this;
@@ -786,7 +786,7 @@ namespace Zenith
 
         #region Driver Control
 
-        private void ApplyGpuSettings(object ba)
+        private void ApplyGpuTuning(object ba)
         {
             GpuTuningCompletion completion = new GpuTuningCompletion();
             completion.Owner = this;
@@ -815,11 +815,11 @@ namespace Zenith
 
         #region Memory & Status Loading
 
-        private void LoadHwaAndCpuPriority(object ba)
+        private void InstallGpuDriver(object ba)
         {
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
-            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(OnStatusUpdated));
+            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(ReportGpuDriverProgress));
             completion.Gpu = SystemProfile.Collect();
             SystemTweaks.ResetCachedState();
 
@@ -842,7 +842,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(completion.CompleteGpuDriverInstall));
         }
 
-        private void OnStatusUpdated(string ba, int bb)
+        private void ReportGpuDriverProgress(string ba, int bb)
         {
             UpdateProgressReporter reporter = new UpdateProgressReporter();
             reporter.Text = ba;
@@ -875,11 +875,11 @@ namespace Zenith
             return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
         }
 
-        private void RefreshScanResults(object ba)
+        private void InstallSelectedUpdates(object ba)
         {
             UpdateInstallWithoutScan completion = new UpdateInstallWithoutScan();
             completion.Owner = this;
-            completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
+            completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(ReportUpdateInstallProgress));
             completion.Gpu = SystemProfile.Collect();
 
             if (completion.Result.Minimum > 0 && completion.Gpu.MainGpu != null)
@@ -887,17 +887,17 @@ namespace Zenith
                 try
                 {
                     List<ComponentStatus> list = tweaks;
-                    if (managedTweakFilter == null)
+                    if (appliedDriverTweakFilter == null)
                     {
-                        managedTweakFilter = new Func<ComponentStatus, bool>(IsActiveTypeTweak);
+                        appliedDriverTweakFilter = new Func<ComponentStatus, bool>(IsAppliedDriverTweak);
                     }
-                    bool hasAmd = list.Any(managedTweakFilter);
+                    bool hasAmd = list.Any(appliedDriverTweakFilter);
                     List<ComponentStatus> list2 = tweaks;
-                    if (activeTweakFilter == null)
+                    if (appliedDriverProfileFilter == null)
                     {
-                        activeTweakFilter = new Func<ComponentStatus, bool>(IsActiveAltTweak);
+                        appliedDriverProfileFilter = new Func<ComponentStatus, bool>(IsAppliedDriverProfile);
                     }
-                    bool hasIntel = list2.Any(activeTweakFilter);
+                    bool hasIntel = list2.Any(appliedDriverProfileFilter);
                     if (hasAmd) SystemTweaks.ApplyGpuDriverTweaks(completion.Gpu);
                     if (hasIntel && completion.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
                 }
@@ -923,7 +923,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(completion.CompleteUpdateInstallNoScan));
         }
 
-        private void OnScanProgress(string ba, int bb)
+        private void ReportUpdateInstallProgress(string ba, int bb)
         {
             UpdateStatusReporter reporter = new UpdateStatusReporter();
             reporter.Text = ba;
@@ -936,12 +936,12 @@ namespace Zenith
 
         #region List Filtering
 
-        private static bool IsActiveTypeTweak(ComponentStatus ba)
+        private static bool IsAppliedDriverTweak(ComponentStatus ba)
         {
             return ba.Name == Resources2.Strings.JM() && ba.IsReady;
         }
 
-        private static bool IsActiveAltTweak(ComponentStatus ba)
+        private static bool IsAppliedDriverProfile(ComponentStatus ba)
         {
             return ba.Name == Resources2.Strings.Jm() && ba.IsReady;
         }
@@ -1050,13 +1050,13 @@ namespace Zenith
             stutterScanning = true;
             RefreshTweakCounts();
             ShowToast("Scanning for stutter causes...", false);
-            ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshWindowState));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RunStutterScan));
         }
 
         private void ApplyAllStutterFixes()
         {
             if (isBusy || systemInfo == null || lastStutterScan == null || !RequireProLicense("Fix all stutter causes")) return;
-            ScanAllJob job = new ScanAllJob();
+            StutterFixAllJob job = new StutterFixAllJob();
             job.Owner = this;
             job.Items = lastStutterScan.Items.Where(IsProfileActive).ToList();
             if (job.Items.Count == 0) return;
@@ -1069,7 +1069,7 @@ namespace Zenith
         private void RunSingleStutterFix(ProfileSettings entry)
         {
             if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.ProfileId)) return;
-            ScanBoostJob job = new ScanBoostJob();
+            StutterFixJob job = new StutterFixJob();
             job.Owner = this;
             job.Profile = entry;
             isBusy = true;

@@ -55,7 +55,7 @@ namespace Zenith
             if (appUninstallBusy) return;
             if (BtnRescanApps != null) BtnRescanApps.IsEnabled = false;
             ShowToast(PanelTexts.Get("applist_scanning"), false);
-            ThreadPool.QueueUserWorkItem(LoadSystemInfo);
+            ThreadPool.QueueUserWorkItem(LoadInstalledApps);
         }
 
         private void OnDeepUninstallClicked(object sender, RoutedEventArgs e)
@@ -133,7 +133,7 @@ namespace Zenith
             isBusy = true;
             if (BtnSyncGpuTuning != null) BtnSyncGpuTuning.IsEnabled = false;
             ShowToast(PanelTexts.Get("gpu_sync_cs_apply"), false);
-            ThreadPool.QueueUserWorkItem(ApplyGpuSettings);
+            ThreadPool.QueueUserWorkItem(ApplyGpuTuning);
         }
 
         private void OnInstallGpuDriverClicked(object sender, RoutedEventArgs e)
@@ -149,7 +149,7 @@ namespace Zenith
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Value = 15;
             UpdateProgressText.Text = PanelTexts.Get("gpu_download_progress");
-            ThreadPool.QueueUserWorkItem(LoadHwaAndCpuPriority);
+            ThreadPool.QueueUserWorkItem(InstallGpuDriver);
         }
 
         private void OnOpenGpuAppClicked(object sender, RoutedEventArgs e)
@@ -350,7 +350,7 @@ namespace Zenith
             UpdateProgressBar.Maximum = 100;
             UpdateProgressBar.Value = 5;
             UpdateProgressText.Text = PanelTexts.Get("updater_install_header", n);
-            ThreadPool.QueueUserWorkItem(RefreshScanResults);
+            ThreadPool.QueueUserWorkItem(InstallSelectedUpdates);
         }
     }
 }
