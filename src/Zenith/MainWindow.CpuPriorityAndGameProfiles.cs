@@ -86,8 +86,8 @@ namespace Zenith
                     var buttonContext = new CpuLevelButtonContext();
                     buttonContext.Holder = itemContext;
                     buttonContext.Owner = this;
-                    buttonContext.Profile = option.Item1;
-                    var pri = buttonContext.Profile;
+                    buttonContext.Level = option.Item1;
+                    var pri = buttonContext.Level;
                     bool selected = item.Priority == pri || (pri == CpuPriorityLevel.NoInfluence && item.Priority == CpuPriorityLevel.Normal);
                     var btn = new Button
                     {
@@ -134,7 +134,7 @@ namespace Zenith
                 if (dlg.ShowDialog() != true) return;
                 handler.Path = Path.GetFileName(dlg.FileName);
                 if (PriorityManager.IsExcluded(handler.Path)) { ShowToast(handler.Path + Strings.cH(), true); return; }
-                ThreadPool.QueueUserWorkItem(handler.Restore);
+                ThreadPool.QueueUserWorkItem(handler.AddApp);
             }
             catch { }
         }

@@ -887,8 +887,8 @@ namespace Zenith
         private sealed partial class OptimizeAllJob
         {
             public List<ComponentStatus> PendingTweaks;
-            public int DoneCount;
-            public int TotalCount;
+            public int ProcessesBefore;
+            public int ScoreBefore;
             public MainWindow Owner;
         }
     }

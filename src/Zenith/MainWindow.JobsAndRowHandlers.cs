@@ -23,45 +23,45 @@ namespace Zenith
 
         private sealed partial class OptimizeAllJob
         {
-            public void Run(object ba)
+            public void Run(object state)
             {
-                int bb;
-                int bc;
-                Zenith.MainWindow.OptimizeAllJob.OptimizeAllProgress bf;
-                long bg;
-                Zenith.MainWindow.OptimizeAllJob.OptimizeAllSummary bi = new Zenith.MainWindow.OptimizeAllJob.OptimizeAllSummary();
-                bi.Job = this;
-                bi.SuccessCount = 0;
-                bi.SavedBytes = 0L;
-                bb = System.Math.Max(1, PendingTweaks.Count + 3);
-                bc = 0;
-                foreach (ComponentStatus bd in PendingTweaks)
+                int stepCount;
+                int step;
+                Zenith.MainWindow.OptimizeAllJob.OptimizeAllProgress progress;
+                long freedMb;
+                Zenith.MainWindow.OptimizeAllJob.OptimizeAllSummary summary = new Zenith.MainWindow.OptimizeAllJob.OptimizeAllSummary();
+                summary.Job = this;
+                summary.SuccessCount = 0;
+                summary.FreedMb = 0L;
+                stepCount = System.Math.Max(1, PendingTweaks.Count + 3);
+                step = 0;
+                foreach (ComponentStatus tweak in PendingTweaks)
                 {
-                    bf = new Zenith.MainWindow.OptimizeAllJob.OptimizeAllProgress();
-                    bf.Summary = bi;
-                    bf.Job = this;
-                    bc = bc + 1;
-                    bf.StepName = bd.Description;
-                    bf.Percent = System.Math.Min(85, (int)(bc * 80.0 / bb) + 5);
-                    Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bf.UpdateProgress));
+                    progress = new Zenith.MainWindow.OptimizeAllJob.OptimizeAllProgress();
+                    progress.Summary = summary;
+                    progress.Job = this;
+                    step = step + 1;
+                    progress.StepName = tweak.Description;
+                    progress.Percent = System.Math.Min(85, (int)(step * 80.0 / stepCount) + 5);
+                    Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(progress.UpdateProgress));
                     try
                     {
-                        bd.onInstall();
-                        bd.Refresh();
-                        if (bd.IsReady)
+                        tweak.onInstall();
+                        tweak.Refresh();
+                        if (tweak.IsReady)
                         {
-                            bi.SuccessCount = bi.SuccessCount + 1;
-                            if (bd.IsInstalled)
+                            summary.SuccessCount = summary.SuccessCount + 1;
+                            if (tweak.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bd.Name });
+                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { tweak.Name });
                             }
-                            Logger.Write(Resources2.Strings.BEH() + bd.Description);
+                            Logger.Write(Resources2.Strings.BEH() + tweak.Description);
                         }
                     }
-                    catch (System.Exception be)
+                    catch (System.Exception ex)
                     {
-                        Logger.Write(Resources2.Strings.BEh() + bd.Description + Resources2.Strings.aAS() + be.Message);
+                        Logger.Write(Resources2.Strings.BEh() + tweak.Description + Resources2.Strings.aAS() + ex.Message);
                     }
                 }
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(ShowFinalStatus));
@@ -85,9 +85,9 @@ namespace Zenith
                 Owner.boost.AutoPurgeStandby = true;
                 try
                 {
-                    bg = Owner.boost.PurgeStandby(false);
-                    if (bg > 0L)
-                        bi.SavedBytes = bg;
+                    freedMb = Owner.boost.PurgeStandby(false);
+                    if (freedMb > 0L)
+                        summary.FreedMb = freedMb;
                 }
                 catch
                 {
@@ -96,13 +96,13 @@ namespace Zenith
                 Owner.LoadHardwareProfile();
                 Owner.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
-                foreach (ComponentStatus bh in Owner.tweaks)
-                    bh.Refresh();
-                bi.Result = BenchmarkStore.GetSummary();
-                bi.DetectedCount = ServiceManager.CountProcesses();
-                bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
-                bi.Score = NativeSystemInfo.GetUserCpuSeconds();
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bi.ShowSummary));
+                foreach (ComponentStatus tweak in Owner.tweaks)
+                    tweak.Refresh();
+                summary.Result = BenchmarkStore.GetSummary();
+                summary.ProcessesAfter = ServiceManager.CountProcesses();
+                summary.ScoreAfter = BenchmarkStore.A(Owner.tweaks);
+                summary.TimerResolutionMs = NativeSystemInfo.GetUserCpuSeconds();
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
             }
 
             private void ShowFinalStatus()
@@ -117,11 +117,11 @@ namespace Zenith
             {
                 public Zenith.MainWindow.OptimizeAllJob Job;
                 public int SuccessCount;
-                public long SavedBytes;
+                public long FreedMb;
                 public System.Tuple<string, string> Result;
-                public int DetectedCount;
-                public int TweakCount;
-                public double Score;
+                public int ProcessesAfter;
+                public int ScoreAfter;
+                public double TimerResolutionMs;
 
                 public OptimizeAllSummary()
                 {
@@ -138,15 +138,15 @@ namespace Zenith
                         Job.Owner.HomeProgressPanel.Visibility = System.Windows.Visibility.Collapsed;
                     if (Job.Owner.HomeProofBanner != null && Job.Owner.HomeProofTxt != null)
                     {
-                        System.Collections.Generic.List<string> ba = new System.Collections.Generic.List<string>();
-                        ba.Add(Resources2.Strings.Bfo() + Job.TotalCount + Resources2.Strings.il() + this.TweakCount + Resources2.Strings.bq());
+                        System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
+                        parts.Add(Resources2.Strings.Bfo() + Job.ScoreBefore + Resources2.Strings.il() + this.ScoreAfter + Resources2.Strings.bq());
                         if (SuccessCount > 0)
-                            ba.Add(Resources2.Strings.arS() + SuccessCount + Resources2.Strings.BfP() + (SuccessCount == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()));
-                        ba.Add(Resources2.Strings.Bfp() + Score.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
-                        ba.Add(Resources2.Strings.BfQ() + Job.DoneCount + Resources2.Strings.il() + this.DetectedCount);
-                        if (SavedBytes > 0L)
-                            ba.Add(Resources2.Strings.Bfq() + SavedBytes + Resources2.Strings.Beh());
-                        Job.Owner.HomeProofTxt.Text = Resources2.Strings.BfR() + string.Join(Resources2.Strings.Nb(), ba.ToArray());
+                            parts.Add(Resources2.Strings.arS() + SuccessCount + Resources2.Strings.BfP() + (SuccessCount == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()));
+                        parts.Add(Resources2.Strings.Bfp() + TimerResolutionMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
+                        parts.Add(Resources2.Strings.BfQ() + Job.ProcessesBefore + Resources2.Strings.il() + this.ProcessesAfter);
+                        if (FreedMb > 0L)
+                            parts.Add(Resources2.Strings.Bfq() + FreedMb + Resources2.Strings.Beh());
+                        Job.Owner.HomeProofTxt.Text = Resources2.Strings.BfR() + string.Join(Resources2.Strings.Nb(), parts.ToArray());
                         Job.Owner.HomeProofBanner.Visibility = System.Windows.Visibility.Visible;
                     }
                     Job.Owner.RefreshDashboard(Result.Item2);
@@ -188,36 +188,36 @@ namespace Zenith
             public bool TuneBoost;
             public bool CleanBloat;
 
-            public bool IsRunnable(ComponentStatus ba)
+            public bool IsRunnable(ComponentStatus tweak)
             {
-                return ba.IsDetected && ba.IsVisible && !ba.IsReady && TweakFilter(ba);
+                return tweak.IsDetected && tweak.IsVisible && !tweak.IsReady && TweakFilter(tweak);
             }
 
-            public void Run(object ba)
+            public void Run(object state)
             {
-                string be;
-                Zenith.MainWindow.QuickOptimizeJob.QuickOptimizeSummary bh = new Zenith.MainWindow.QuickOptimizeJob.QuickOptimizeSummary();
-                bh.Job = this;
-                bh.SuccessCount = 0;
-                foreach (ComponentStatus bb in Tweaks)
+                string error;
+                Zenith.MainWindow.QuickOptimizeJob.QuickOptimizeSummary summary = new Zenith.MainWindow.QuickOptimizeJob.QuickOptimizeSummary();
+                summary.Job = this;
+                summary.SuccessCount = 0;
+                foreach (ComponentStatus tweak in Tweaks)
                 {
                     try
                     {
-                        bb.onInstall();
-                        bb.Refresh();
-                        if (bb.IsReady)
+                        tweak.onInstall();
+                        tweak.Refresh();
+                        if (tweak.IsReady)
                         {
-                            bh.SuccessCount = bh.SuccessCount + 1;
-                            if (bb.IsInstalled)
+                            summary.SuccessCount = summary.SuccessCount + 1;
+                            if (tweak.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { bb.Name });
+                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { tweak.Name });
                             }
                         }
                     }
-                    catch (System.Exception bc)
+                    catch (System.Exception ex)
                     {
-                        Logger.Write(Resources2.Strings.BEi() + Label + Resources2.Strings.BEJ() + bb.Description + Resources2.Strings.aAS() + bc.Message);
+                        Logger.Write(Resources2.Strings.BEi() + Label + Resources2.Strings.BEJ() + tweak.Description + Resources2.Strings.aAS() + ex.Message);
                     }
                 }
                 if (TuneSystem)
@@ -255,12 +255,12 @@ namespace Zenith
                     }
                     try
                     {
-                        foreach (StartupEntry bd in Owner.startupItems)
+                        foreach (StartupEntry entry in Owner.startupItems)
                         {
-                            if (bd.IsEnabled && !bd.IsHighRisk)
+                            if (entry.IsEnabled && !entry.IsHighRisk)
                             {
-                                if (bd.Category == Resources2.Strings.Hv() || bd.Category == Resources2.Strings.HW() || bd.Category == Resources2.Strings.Hw() || bd.Category == Resources2.Strings.HX())
-                                    StartupScanner.SetEntryEnabled(bd, false, out be);
+                                if (entry.Category == Resources2.Strings.Hv() || entry.Category == Resources2.Strings.HW() || entry.Category == Resources2.Strings.Hw() || entry.Category == Resources2.Strings.HX())
+                                    StartupScanner.SetEntryEnabled(entry, false, out error);
                             }
                         }
                     }
@@ -269,8 +269,8 @@ namespace Zenith
                     }
                     try
                     {
-                        foreach (CleanupTarget bf in System.Linq.Enumerable.ToList<CleanupTarget>(System.Linq.Enumerable.Where<CleanupTarget>((System.Collections.Generic.IEnumerable<CleanupTarget>)Owner.cleanTargets, (System.Func<CleanupTarget, bool>)(item => item.IsTemporary))))
-                            StartupScanner.CleanTarget(bf);
+                        foreach (CleanupTarget target in System.Linq.Enumerable.ToList<CleanupTarget>(System.Linq.Enumerable.Where<CleanupTarget>((System.Collections.Generic.IEnumerable<CleanupTarget>)Owner.cleanTargets, (System.Func<CleanupTarget, bool>)(item => item.IsTemporary))))
+                            StartupScanner.CleanTarget(target);
                     }
                     catch
                     {
@@ -291,10 +291,10 @@ namespace Zenith
                 Owner.bloatItems = BloatRemover.LoadItems();
                 Owner.startupItems = StartupScanner.CollectEntries();
                 Owner.cleanTargets = StartupScanner.GetCleanupTargets();
-                foreach (ComponentStatus bg in Owner.tweaks)
-                    bg.Refresh();
-                bh.Result = BenchmarkStore.GetSummary();
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bh.ShowSummary));
+                foreach (ComponentStatus tweak in Owner.tweaks)
+                    tweak.Refresh();
+                summary.Result = BenchmarkStore.GetSummary();
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
             }
 
             private sealed class QuickOptimizeSummary
@@ -328,9 +328,9 @@ namespace Zenith
             {
             }
 
-            public bool Matches(ComponentStatus ba)
+            public bool Matches(ComponentStatus tweak)
             {
-                return ba.IsDetected && ba.Location == Category;
+                return tweak.IsDetected && tweak.Location == Category;
             }
         }
         private sealed class CategoryGroupContext
@@ -350,17 +350,17 @@ namespace Zenith
             public System.Windows.Controls.TextBlock Label;
             public System.Windows.Controls.StackPanel Panel;
 
-            public void OnMouseEnter(object ba, System.Windows.Input.MouseEventArgs bb)
+            public void OnMouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
             {
                 Border.Background = (System.Windows.Media.Brush)Zenith.MainWindow.CreateBrush(Resources2.Strings.BEj());
             }
 
-            public void OnMouseLeave(object ba, System.Windows.Input.MouseEventArgs bb)
+            public void OnMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
             {
                 Border.Background = (System.Windows.Media.Brush)System.Windows.Media.Brushes.Transparent;
             }
 
-            public void OnMouseDown(object ba, System.Windows.Input.MouseButtonEventArgs bb)
+            public void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
             {
                 SoundPlayer.Play(LogLevel.Click);
                 if (State.Window.expandedOptionalCats.Contains(State.CategoryName))
@@ -401,36 +401,36 @@ namespace Zenith
             public Zenith.MainWindow Owner;
             public ProfileSettings Profile;
 
-            public void Run(object ba)
+            public void Run(object state)
             {
-                Zenith.MainWindow.StutterFixJob.StutterFixSettings bb;
-                Zenith.MainWindow.StutterFixJob.StutterFixSummary bd = new Zenith.MainWindow.StutterFixJob.StutterFixSummary();
-                bd.Job = this;
-                bd.Enabled = ReportBuilder.TryApplyFix(Profile, Owner.systemInfo, Owner.tweaks, Owner.boost);
+                Zenith.MainWindow.StutterFixJob.StutterFixSettings settings;
+                Zenith.MainWindow.StutterFixJob.StutterFixSummary summary = new Zenith.MainWindow.StutterFixJob.StutterFixSummary();
+                summary.Job = this;
+                summary.Fixed = ReportBuilder.TryApplyFix(Profile, Owner.systemInfo, Owner.tweaks, Owner.boost);
                 SystemTweaks.ResetCachedState();
                 try
                 {
-                    bb = new Zenith.MainWindow.StutterFixJob.StutterFixSettings();
-                    bb.Summary = bd;
-                    bb.Job = this;
-                    bb.Result = BenchmarkStore.GetSummary();
-                    SettingsStore.Update((Action<AppSettings>)bb.Apply);
+                    settings = new Zenith.MainWindow.StutterFixJob.StutterFixSettings();
+                    settings.Summary = summary;
+                    settings.Job = this;
+                    settings.Result = BenchmarkStore.GetSummary();
+                    SettingsStore.Update((Action<AppSettings>)settings.Apply);
                 }
                 catch
                 {
                 }
                 Owner.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
-                foreach (ComponentStatus bc in Owner.tweaks)
-                    bc.Refresh();
-                bd.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bd.ShowSummary));
+                foreach (ComponentStatus tweak in Owner.tweaks)
+                    tweak.Refresh();
+                summary.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
             }
 
             private sealed class StutterFixSummary
             {
                 public Zenith.MainWindow.StutterFixJob Job;
-                public bool Enabled;
+                public bool Fixed;
                 public MetricsHistory Result;
 
                 public StutterFixSummary()
@@ -439,13 +439,13 @@ namespace Zenith
 
                 public void ShowSummary()
                 {
-                    if (Enabled)
+                    if (Fixed)
                         Job.Owner.rebootNeeded = true;
                     Job.Owner.lastStutterScan = Result;
                     Job.Owner.isBusy = false;
                     Job.Owner.RefreshDashboard((string)null);
-                    SoundPlayer.Play((LogLevel)((Enabled ? 4 : 5)));
-                    Job.Owner.ShowToast(Enabled ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, (Enabled ^ true));
+                    SoundPlayer.Play((LogLevel)((Fixed ? 4 : 5)));
+                    Job.Owner.ShowToast(Fixed ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, (Fixed ^ true));
                 }
             }
 
@@ -459,12 +459,12 @@ namespace Zenith
                 {
                 }
 
-                public void Apply(AppSettings ba)
+                public void Apply(AppSettings settings)
                 {
-                    ba.ShowNotifications = Job.Owner.boost.LimitBackgroundHogs;
-                    ba.Enabled = true;
+                    settings.ShowNotifications = Job.Owner.boost.LimitBackgroundHogs;
+                    settings.Enabled = true;
                     if (Result != null && !string.IsNullOrEmpty(Result.Item1))
-                        ba.TargetFolder = Result.Item1;
+                        settings.TargetFolder = Result.Item1;
                 }
             }
         }
@@ -474,41 +474,41 @@ namespace Zenith
             public System.Collections.Generic.List<ProfileSettings> Items;
             public Zenith.MainWindow Owner;
 
-            public void Run(object ba)
+            public void Run(object state)
             {
-                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings bc;
-                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary be = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary();
-                be.Job = this;
-                be.MatchCount = 0;
-                foreach (ProfileSettings bb in Items)
+                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings settings;
+                Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary summary = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSummary();
+                summary.Job = this;
+                summary.FixedCount = 0;
+                foreach (ProfileSettings finding in Items)
                 {
-                    if (ReportBuilder.TryApplyFix(bb, Owner.systemInfo, Owner.tweaks, Owner.boost))
-                        be.MatchCount = be.MatchCount + 1;
+                    if (ReportBuilder.TryApplyFix(finding, Owner.systemInfo, Owner.tweaks, Owner.boost))
+                        summary.FixedCount = summary.FixedCount + 1;
                 }
                 SystemTweaks.ResetCachedState();
                 try
                 {
-                    bc = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings();
-                    bc.Summary = be;
-                    bc.Job = this;
-                    bc.Result = BenchmarkStore.GetSummary();
-                    SettingsStore.Update((Action<AppSettings>)bc.Apply);
+                    settings = new Zenith.MainWindow.StutterFixAllJob.StutterFixAllSettings();
+                    settings.Summary = summary;
+                    settings.Job = this;
+                    settings.Result = BenchmarkStore.GetSummary();
+                    SettingsStore.Update((Action<AppSettings>)settings.Apply);
                 }
                 catch
                 {
                 }
                 Owner.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
                 Owner.cpuPrioItems = PriorityManager.GetProcessEntries(Owner.games);
-                foreach (ComponentStatus bd in Owner.tweaks)
-                    bd.Refresh();
-                be.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(be.ShowSummary));
+                foreach (ComponentStatus tweak in Owner.tweaks)
+                    tweak.Refresh();
+                summary.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
             }
 
             private sealed class StutterFixAllSummary
             {
                 public Zenith.MainWindow.StutterFixAllJob Job;
-                public int MatchCount;
+                public int FixedCount;
                 public MetricsHistory Result;
 
                 public StutterFixAllSummary()
@@ -517,14 +517,14 @@ namespace Zenith
 
                 public void ShowSummary()
                 {
-                    if (MatchCount > 0)
+                    if (FixedCount > 0)
                         Job.Owner.rebootNeeded = true;
                     Job.Owner.lastStutterScan = Result;
                     Job.Owner.isBusy = false;
                     Job.Owner.FadeOutLoading();
                     Job.Owner.RefreshDashboard((string)null);
                     SoundPlayer.Play(LogLevel.Success);
-                    Job.Owner.ShowToast(Resources2.Strings.BfV() + MatchCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
+                    Job.Owner.ShowToast(Resources2.Strings.BfV() + FixedCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
                 }
             }
 
@@ -538,12 +538,12 @@ namespace Zenith
                 {
                 }
 
-                public void Apply(AppSettings ba)
+                public void Apply(AppSettings settings)
                 {
-                    ba.ShowNotifications = Job.Owner.boost.LimitBackgroundHogs;
-                    ba.Enabled = true;
+                    settings.ShowNotifications = Job.Owner.boost.LimitBackgroundHogs;
+                    settings.Enabled = true;
                     if (Result != null && !string.IsNullOrEmpty(Result.Item1))
-                        ba.TargetFolder = Result.Item1;
+                        settings.TargetFolder = Result.Item1;
                 }
             }
         }
@@ -566,33 +566,33 @@ namespace Zenith
             public UpdateInfo2 Entry;
             public Zenith.MainWindow Owner;
 
-            public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnClick(object sender, System.Windows.RoutedEventArgs e)
             {
-                Zenith.MainWindow.HwaAppContext.HwaChangeWorker bc = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker();
-                bc.Handler = this;
-                bc.Elevated = !Entry.IsDefault;
-                if (bc.Elevated && !Owner.RequireProLicense(Resources2.Strings.BEM() + Entry.DisplayName + Resources2.Strings.BEm()))
+                Zenith.MainWindow.HwaAppContext.HwaChangeWorker worker = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker();
+                worker.Handler = this;
+                worker.Disable = !Entry.IsDefault;
+                if (worker.Disable && !Owner.RequireProLicense(Resources2.Strings.BEM() + Entry.DisplayName + Resources2.Strings.BEm()))
                     return;
-                System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(bc.Run));
+                System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(worker.Run));
             }
 
             private sealed class HwaChangeWorker
             {
                 public Zenith.MainWindow.HwaAppContext Handler;
-                public bool Elevated;
+                public bool Disable;
 
                 public HwaChangeWorker()
                 {
                 }
 
-                public void Run(object ba)
+                public void Run(object state)
                 {
-                    Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish bb = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish();
-                    bb.Worker = this;
-                    bb.Handler = Handler;
-                    bb.Result = AccelerationSwitcher.ApplyTargetChange(Handler.Entry.Key, Elevated, 1 != 0);
-                    bb.Apps = AccelerationSwitcher.GetAccelerationTargets();
-                    Handler.Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
+                    Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish finish = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish();
+                    finish.Worker = this;
+                    finish.Handler = Handler;
+                    finish.Result = AccelerationSwitcher.ApplyTargetChange(Handler.Entry.Key, Disable, 1 != 0);
+                    finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
+                    Handler.Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
                 }
 
                 private sealed class HwaChangeFinish
@@ -640,8 +640,8 @@ namespace Zenith
                 Owner.hwaApps = Apps;
                 Owner.RenderHwaApps();
                 SoundPlayer.Play(LogLevel.Success);
-                string ba = Counts.Item3.Count > 0 ? Resources2.Strings.BEO() + string.Join(Resources2.Strings.aQ(), Counts.Item3.ToArray()) + Resources2.Strings.BEo() : Resources2.Strings.DefaultText();
-                Owner.ShowToast(Resources2.Strings.BEP() + Counts.Item1 + Resources2.Strings.BEp() + Counts.Item2 + Resources2.Strings.BEQ() + ba, false);
+                string restartNote = Counts.Item3.Count > 0 ? Resources2.Strings.BEO() + string.Join(Resources2.Strings.aQ(), Counts.Item3.ToArray()) + Resources2.Strings.BEo() : Resources2.Strings.DefaultText();
+                Owner.ShowToast(Resources2.Strings.BEP() + Counts.Item1 + Resources2.Strings.BEp() + Counts.Item2 + Resources2.Strings.BEQ() + restartNote, false);
             }
         }
 
@@ -653,22 +653,22 @@ namespace Zenith
         private sealed class CpuLevelButtonContext
         {
             public Zenith.MainWindow.CpuItemContext Holder;
-            public CpuPriorityLevel Profile;
+            public CpuPriorityLevel Level;
             public Zenith.MainWindow Owner;
 
-            public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnClick(object sender, System.Windows.RoutedEventArgs e)
             {
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.ApplyLevel));
             }
 
-            public void ApplyLevel(object ba)
+            public void ApplyLevel(object state)
             {
-                Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish bb = new Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish();
-                bb.Worker = this;
-                bb.Holder = Holder;
-                bb.Success = PriorityManager.ApplyPriority(Holder.Entry.FileName, Profile, 1 != 0);
-                bb.Items = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
+                Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish finish = new Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish();
+                finish.Worker = this;
+                finish.Holder = Holder;
+                finish.Success = PriorityManager.ApplyPriority(Holder.Entry.FileName, Level, 1 != 0);
+                finish.Items = PriorityManager.GetProcessEntries(Owner.games);
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
             }
 
             private sealed class CpuPriorityApplyFinish
@@ -683,7 +683,7 @@ namespace Zenith
                     Worker.Owner.cpuPrioItems = Items;
                     Worker.Owner.RebuildCpuPriorityList();
                     SoundPlayer.Play((LogLevel)((Success ? 0 : 5)));
-                    Worker.Owner.ShowToast(Success ? Holder.Entry.DisplayName + Resources2.Strings.BfX() + PriorityManager.GetPriorityLabel(Worker.Profile) + Resources2.Strings.Gj() : Resources2.Strings.Bfw(), (Success ^ true));
+                    Worker.Owner.ShowToast(Success ? Holder.Entry.DisplayName + Resources2.Strings.BfX() + PriorityManager.GetPriorityLabel(Worker.Level) + Resources2.Strings.Gj() : Resources2.Strings.Bfw(), (Success ^ true));
                 }
             }
         }
@@ -699,8 +699,8 @@ namespace Zenith
                 Owner.cpuPrioItems = Items;
                 Owner.RebuildCpuPriorityList();
                 SoundPlayer.Play(LogLevel.Success);
-                string ba = Owner.systemInfo != null && Owner.systemInfo.IsLowCoreCpu ? Resources2.Strings.aMr() : Resources2.Strings.CX();
-                Owner.ShowToast(Resources2.Strings.BEq() + Count + Resources2.Strings.BER() + ba + Resources2.Strings.BEr(), false);
+                string gamePriority = Owner.systemInfo != null && Owner.systemInfo.IsLowCoreCpu ? Resources2.Strings.aMr() : Resources2.Strings.CX();
+                Owner.ShowToast(Resources2.Strings.BEq() + Count + Resources2.Strings.BER() + gamePriority + Resources2.Strings.BEr(), false);
             }
         }
 
@@ -724,13 +724,13 @@ namespace Zenith
             public string Path;
             public Zenith.MainWindow Owner;
 
-            public void Restore(object ba)
+            public void AddApp(object state)
             {
-                Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish bb = new Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish();
-                bb.Worker = this;
+                Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish finish = new Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish();
+                finish.Worker = this;
                 PriorityManager.ApplyPriority(Path, CpuPriorityLevel.High, 1 != 0);
-                bb.Items = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bb.Apply));
+                finish.Items = PriorityManager.GetProcessEntries(Owner.games);
+                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
             }
 
             private sealed class CpuPriorityAddAppFinish
@@ -754,31 +754,31 @@ namespace Zenith
             public System.Windows.Controls.CheckBox CheckBox;
             public Zenith.MainWindow Owner;
 
-            public void SetScanStorage(bool ba)
+            public void SetScanStorage(bool value)
             {
-                Option.ScanStorage = ba;
+                Option.ScanStorage = value;
             }
 
-            public void SetScanGpu(bool ba)
+            public void SetScanGpu(bool value)
             {
-                Option.ScanGpu = ba;
+                Option.ScanGpu = value;
             }
 
-            public void SetScanNetwork(bool ba)
+            public void SetScanNetwork(bool value)
             {
-                Option.ScanNetwork = ba;
+                Option.ScanNetwork = value;
             }
 
-            public void SetScanSecurity(bool ba)
+            public void SetScanSecurity(bool value)
             {
-                Option.ScanSecurity = ba;
+                Option.ScanSecurity = value;
             }
 
-            public void OnCheckChanged(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnCheckChanged(object sender, System.Windows.RoutedEventArgs e)
             {
-                ReportOptions bd = Option;
-                System.Nullable<bool> bc = CheckBox.IsChecked;
-                bd.ScanMemory = bc.GetValueOrDefault() && bc.HasValue;
+                ReportOptions option = Option;
+                System.Nullable<bool> isChecked = CheckBox.IsChecked;
+                option.ScanMemory = isChecked.GetValueOrDefault() && isChecked.HasValue;
                 EntryStore.SaveEntries(Owner.gameProfiles);
                 Owner.RebuildGameProfileList();
                 Owner.ShowToast((Option.ScanMemory ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.Headline, false);
@@ -791,11 +791,11 @@ namespace Zenith
             public System.Action<bool> Callback;
             public Zenith.MainWindow Owner;
 
-            public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnClick(object sender, System.Windows.RoutedEventArgs e)
             {
-                System.Action<bool> bd = Callback;
-                System.Nullable<bool> bc = CheckBox.IsChecked;
-                bd.Invoke(bc.GetValueOrDefault() && bc.HasValue);
+                System.Action<bool> callback = Callback;
+                System.Nullable<bool> isChecked = CheckBox.IsChecked;
+                callback.Invoke(isChecked.GetValueOrDefault() && isChecked.HasValue);
                 EntryStore.SaveEntries(Owner.gameProfiles);
             }
         }
@@ -869,22 +869,22 @@ namespace Zenith
             public System.Collections.Generic.List<UpdateOptions> Configs;
             public Zenith.MainWindow Owner;
 
-            public void OnApplyAllClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnApplyAllClick(object sender, System.Windows.RoutedEventArgs e)
             {
                 if (!Owner.RequireProLicense(Resources2.Strings.BW()))
                     return;
-                int bc = 0;
-                foreach (UpdateOptions bd in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>((System.Collections.Generic.IEnumerable<UpdateOptions>)Configs, (System.Func<UpdateOptions, bool>)(item => !item.IsSilent))))
+                int applied = 0;
+                foreach (UpdateOptions config in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>((System.Collections.Generic.IEnumerable<UpdateOptions>)Configs, (System.Func<UpdateOptions, bool>)(item => !item.IsSilent))))
                 {
-                    if (ProfileConfigurator.ApplyProfileSettings(bd, Owner.systemInfo, false).Item1)
-                        bc = bc + 1;
+                    if (ProfileConfigurator.ApplyProfileSettings(config, Owner.systemInfo, false).Item1)
+                        applied = applied + 1;
                 }
                 Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Owner.systemInfo);
                 Owner.RebuildTweaksList();
                 Owner.RefreshLicenseUi();
-                if (bc > 0)
+                if (applied > 0)
                     SoundPlayer.Play(LogLevel.Success);
-                Owner.ShowToast(Resources2.Strings.BEt() + bc + Resources2.Strings.BEU(), bc == 0);
+                Owner.ShowToast(Resources2.Strings.BEt() + applied + Resources2.Strings.BEU(), applied == 0);
             }
         }
 
@@ -893,26 +893,26 @@ namespace Zenith
             public Zenith.MainWindow.ProGameConfigHandler Parent;
             public UpdateOptions Config;
 
-            public void OnRestoreClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnRestoreClick(object sender, System.Windows.RoutedEventArgs e)
             {
-                System.Tuple<bool, string> bc = ProfileConfigurator.RestoreProfile(Config);
+                System.Tuple<bool, string> result = ProfileConfigurator.RestoreProfile(Config);
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);
                 Parent.Owner.RebuildTweaksList();
                 Parent.Owner.RefreshLicenseUi();
-                SoundPlayer.Play((LogLevel)((bc.Item1 ? 3 : 5)));
-                Parent.Owner.ShowToast(bc.Item2, (bc.Item1 ^ true));
+                SoundPlayer.Play((LogLevel)((result.Item1 ? 3 : 5)));
+                Parent.Owner.ShowToast(result.Item2, (result.Item1 ^ true));
             }
 
-            public void OnApplyClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnApplyClick(object sender, System.Windows.RoutedEventArgs e)
             {
                 if (!Parent.Owner.RequireProLicense(Config.Message + Resources2.Strings.BEg()))
                     return;
-                System.Tuple<bool, string> bc = ProfileConfigurator.ApplyProfileSettings(Config, Parent.Owner.systemInfo, false);
+                System.Tuple<bool, string> result = ProfileConfigurator.ApplyProfileSettings(Config, Parent.Owner.systemInfo, false);
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);
                 Parent.Owner.RebuildTweaksList();
                 Parent.Owner.RefreshLicenseUi();
-                SoundPlayer.Play((LogLevel)((bc.Item1 ? 4 : 5)));
-                Parent.Owner.ShowToast(bc.Item2, (bc.Item1 ^ true));
+                SoundPlayer.Play((LogLevel)((result.Item1 ? 4 : 5)));
+                Parent.Owner.ShowToast(result.Item2, (result.Item1 ^ true));
             }
         }
 
@@ -920,9 +920,9 @@ namespace Zenith
         {
             public string Name;
 
-            public bool Matches(ComponentStatus ba)
+            public bool Matches(ComponentStatus tweak)
             {
-                return ba.Name == Name && ba.IsDetected && !ba.IsReady;
+                return tweak.Name == Name && tweak.IsDetected && !tweak.IsReady;
             }
         }
         private sealed class ListClickHandler
@@ -930,7 +930,7 @@ namespace Zenith
             public System.Collections.Generic.List<string> Items;
             public Zenith.MainWindow Owner;
 
-            public void OnClick(object ba, System.Windows.RoutedEventArgs bb)
+            public void OnClick(object sender, System.Windows.RoutedEventArgs e)
             {
                 Owner.ConfirmAndApplyTweaks(Items);
             }
@@ -941,11 +941,11 @@ namespace Zenith
             public TuningSnapshot Group;
             public System.Windows.Controls.WrapPanel Panel;
 
-            public void AddResultBadge(string ba, string bb, double bc)
+            public void AddResultBadge(string label, string address, double ms)
             {
-                bool bd = System.String.Equals(Group.Source, bb, System.StringComparison.OrdinalIgnoreCase);
-                string be = bc >= 900.0 ? Resources2.Strings.RQ() : bc.ToString(Resources2.Strings.aB()) + Resources2.Strings.Dh();
-                Panel.Children.Add(Zenith.MainWindow.CreateBadge(ba + Resources2.Strings.cP() + bb + Resources2.Strings.wH() + be + (bd ? Resources2.Strings.BEu() : Resources2.Strings.DefaultText()), bd ? Resources2.Strings.Cb() : Resources2.Strings.cW(), bd ? Resources2.Strings.ce() : Resources2.Strings.bk(), 6.0));
+                bool isCurrent = System.String.Equals(Group.Source, address, System.StringComparison.OrdinalIgnoreCase);
+                string msText = ms >= 900.0 ? Resources2.Strings.RQ() : ms.ToString(Resources2.Strings.aB()) + Resources2.Strings.Dh();
+                Panel.Children.Add(Zenith.MainWindow.CreateBadge(label + Resources2.Strings.cP() + address + Resources2.Strings.wH() + msText + (isCurrent ? Resources2.Strings.BEu() : Resources2.Strings.DefaultText()), isCurrent ? Resources2.Strings.Cb() : Resources2.Strings.cW(), isCurrent ? Resources2.Strings.ce() : Resources2.Strings.bk(), 6.0));
             }
         }
 

@@ -392,8 +392,8 @@ namespace Zenith
 			if (result == MessageBoxResult.Yes)
 			{
 				isBusy = true;
-				sender2.DoneCount = ServiceManager.CountProcesses();
-				sender2.TotalCount = BenchmarkStore.A(tweaks);
+				sender2.ProcessesBefore = ServiceManager.CountProcesses();
+				sender2.ScoreBefore = BenchmarkStore.A(tweaks);
 				if (BtnOptimizeAll != null)
 				{
 					BtnOptimizeAll.IsEnabled = false;
