@@ -26,87 +26,87 @@ namespace Zenith
 			{
 				shownFpsTweakFilter = new Func<ComponentStatus, bool>(IsShownFpsTweak);
 			}
-			List<ComponentStatus> list = tweaks.Where(shownFpsTweakFilter).ToList();
+			List<ComponentStatus> fpsTweaks = tweaks.Where(shownFpsTweakFilter).ToList();
 			if (readyTweakFilter == null)
 			{
 				readyTweakFilter = new Func<ComponentStatus, bool>(IsReadyTweak);
 			}
-			int num = list.Count(readyTweakFilter);
-			int num2 = list.Count - num;
-			SimpleFpsCountTxt.Text = ((num2 == 0) ? (Resources2.Strings.aO() + list.Count + Resources2.Strings.aX()) : (num + Resources2.Strings.aw() + list.Count + Resources2.Strings.aX()));
-			SimpleFpsCountTxt.Foreground = CreateBrush((num2 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
+			int fpsApplied = fpsTweaks.Count(readyTweakFilter);
+			int fpsPending = fpsTweaks.Count - fpsApplied;
+			SimpleFpsCountTxt.Text = ((fpsPending == 0) ? (Resources2.Strings.aO() + fpsTweaks.Count + Resources2.Strings.aX()) : (fpsApplied + Resources2.Strings.aw() + fpsTweaks.Count + Resources2.Strings.aX()));
+			SimpleFpsCountTxt.Foreground = CreateBrush((fpsPending == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
 			if (BtnSimpleFps != null)
 			{
-				BtnSimpleFps.Content = ((num2 == 0) ? Resources2.Strings.ay() : (Resources2.Strings.ax() + num2 + Resources2.Strings.aY()));
-				BtnSimpleFps.Style = (Style)FindResource((num2 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
+				BtnSimpleFps.Content = ((fpsPending == 0) ? Resources2.Strings.ay() : (Resources2.Strings.ax() + fpsPending + Resources2.Strings.aY()));
+				BtnSimpleFps.Style = (Style)FindResource((fpsPending == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleFps.IsEnabled = !isBusy;
 			}
 			if (shownInputLagTweakFilter == null)
 			{
 				shownInputLagTweakFilter = new Func<ComponentStatus, bool>(IsShownInputLagTweak);
 			}
-			List<ComponentStatus> list2 = tweaks.Where(shownInputLagTweakFilter).ToList();
+			List<ComponentStatus> lagTweaks = tweaks.Where(shownInputLagTweakFilter).ToList();
 			if (readyStatusFilter == null)
 			{
 				readyStatusFilter = new Func<ComponentStatus, bool>(IsReadyStatus);
 			}
-			int num3 = list2.Count(readyStatusFilter);
-			int num4 = list2.Count - num3;
-			SimpleLagCountTxt.Text = ((num4 == 0) ? (Resources2.Strings.aO() + list2.Count + Resources2.Strings.aX()) : (num3 + Resources2.Strings.aw() + list2.Count + Resources2.Strings.aX()));
-			SimpleLagCountTxt.Foreground = CreateBrush((num4 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
+			int lagApplied = lagTweaks.Count(readyStatusFilter);
+			int lagPending = lagTweaks.Count - lagApplied;
+			SimpleLagCountTxt.Text = ((lagPending == 0) ? (Resources2.Strings.aO() + lagTweaks.Count + Resources2.Strings.aX()) : (lagApplied + Resources2.Strings.aw() + lagTweaks.Count + Resources2.Strings.aX()));
+			SimpleLagCountTxt.Foreground = CreateBrush((lagPending == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
 			if (BtnSimpleLag != null)
 			{
-				BtnSimpleLag.Content = ((num4 == 0) ? Resources2.Strings.ay() : (Resources2.Strings.ax() + num4 + Resources2.Strings.aY()));
-				BtnSimpleLag.Style = (Style)FindResource((num4 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
+				BtnSimpleLag.Content = ((lagPending == 0) ? Resources2.Strings.ay() : (Resources2.Strings.ax() + lagPending + Resources2.Strings.aY()));
+				BtnSimpleLag.Style = (Style)FindResource((lagPending == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleLag.IsEnabled = !isBusy;
 			}
 			if (shownWindowsTweakFilter == null)
 			{
 				shownWindowsTweakFilter = new Func<ComponentStatus, bool>(IsShownWindowsTweak);
 			}
-			List<ComponentStatus> list3 = tweaks.Where(shownWindowsTweakFilter).ToList();
+			List<ComponentStatus> windowsTweaks = tweaks.Where(shownWindowsTweakFilter).ToList();
 			if (notReadyFilter == null)
 			{
 				notReadyFilter = new Func<ComponentStatus, bool>(IsNotReady);
 			}
-			int num5 = list3.Count(notReadyFilter);
+			int windowsPending = windowsTweaks.Count(notReadyFilter);
 			if (checkedBloatFilter == null)
 			{
 				checkedBloatFilter = new Func<ConfigEntry, bool>(IsBloatEntryChecked);
 			}
-			int num6 = bloatItems?.Count(checkedBloatFilter) ?? 0;
+			int bloatChecked = bloatItems?.Count(checkedBloatFilter) ?? 0;
 			if (hwaAppPendingFilter == null)
 			{
 				hwaAppPendingFilter = new Func<UpdateInfo2, bool>(IsHwaAppPending);
 			}
-			int num7 = hwaApps?.Count(hwaAppPendingFilter) ?? 0;
-			int num8 = num5 + num6 + num7;
-			SimpleCleanCountTxt.Text = ((num8 == 0) ? Resources2.Strings.Ba() : (num8 + Resources2.Strings.BA()));
-			SimpleCleanCountTxt.Foreground = CreateBrush((num8 == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
+			int hwaPending = hwaApps?.Count(hwaAppPendingFilter) ?? 0;
+			int cleanCount = windowsPending + bloatChecked + hwaPending;
+			SimpleCleanCountTxt.Text = ((cleanCount == 0) ? Resources2.Strings.Ba() : (cleanCount + Resources2.Strings.BA()));
+			SimpleCleanCountTxt.Foreground = CreateBrush((cleanCount == 0) ? Resources2.Strings.ag() : Resources2.Strings.ai());
 			if (BtnSimpleClean != null)
 			{
-				BtnSimpleClean.Content = ((num8 == 0) ? Resources2.Strings.Bb() : Resources2.Strings.BB());
-				BtnSimpleClean.Style = (Style)FindResource((num8 == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
+				BtnSimpleClean.Content = ((cleanCount == 0) ? Resources2.Strings.Bb() : Resources2.Strings.BB());
+				BtnSimpleClean.Style = (Style)FindResource((cleanCount == 0) ? Resources2.Strings.az() : Resources2.Strings.aZ());
 				BtnSimpleClean.IsEnabled = !isBusy;
 			}
 			if (detectedVisibleFilter == null)
 			{
 				detectedVisibleFilter = new Func<ComponentStatus, bool>(IsDetectedAndVisible);
 			}
-			int num9 = tweaks.Count(detectedVisibleFilter);
+			int shownCount = tweaks.Count(detectedVisibleFilter);
 			if (visibleReadyFilter == null)
 			{
 				visibleReadyFilter = new Func<ComponentStatus, bool>(IsVisibleAndReady);
 			}
-			int num10 = tweaks.Count(visibleReadyFilter);
+			int appliedCount = tweaks.Count(visibleReadyFilter);
 			if (SimpleOverallSubTxt != null)
 			{
-				SimpleOverallSubTxt.Text = num10 + Resources2.Strings.aw() + num9 + Resources2.Strings.BC() + systemInfo.HardwareProfileTag + Resources2.Strings.Bc();
+				SimpleOverallSubTxt.Text = appliedCount + Resources2.Strings.aw() + shownCount + Resources2.Strings.BC() + systemInfo.HardwareProfileTag + Resources2.Strings.Bc();
 			}
 			if (BtnSimpleApplyAll != null)
 			{
-				int num11 = num9 - num10 + num7;
-				BtnSimpleApplyAll.Visibility = ((num11 > 0) ? Visibility.Visible : Visibility.Collapsed);
+				int pendingCount = shownCount - appliedCount + hwaPending;
+				BtnSimpleApplyAll.Visibility = ((pendingCount > 0) ? Visibility.Visible : Visibility.Collapsed);
 				BtnSimpleApplyAll.IsEnabled = !isBusy;
 			}
 			if (BtnSimpleStutterScan != null)
@@ -124,13 +124,13 @@ namespace Zenith
 				else
 				{
 					SimpleStutterPanel.Visibility = Visibility.Visible;
-					Border border = new Border
+					Border divider = new Border
 					{
 						Height = 1.0,
 						Background = CreateBrush(Resources2.Strings.Be()),
 						Margin = new Thickness(0.0, 0.0, 0.0, 10.0)
 					};
-					SimpleStutterPanel.Children.Add(border);
+					SimpleStutterPanel.Children.Add(divider);
 					Grid grid = new Grid
 					{
 						Margin = new Thickness(0.0, 0.0, 0.0, 8.0)
@@ -169,12 +169,12 @@ namespace Zenith
 					{
 						shownStutterFindingFilter = new Func<ProfileSettings, bool>(IsShownStutterFinding);
 					}
-					foreach (ProfileSettings item2 in lastStutterScan.Items.Where(shownStutterFindingFilter))
+					foreach (ProfileSettings finding in lastStutterScan.Items.Where(shownStutterFindingFilter))
 					{
 						StutterFixClickHandler handler = new StutterFixClickHandler();
 						handler.OwnerWindow = this;
-						handler.Entry = item2;
-						Border border2 = new Border
+						handler.Entry = finding;
+						Border card = new Border
 						{
 							Background = CreateBrush(Resources2.Strings.Bi()),
 							BorderBrush = ((handler.Entry.ProfileDefault == Resources2.Strings.BJ()) ? CreateBrush(Resources2.Strings.BK()) : CreateBrush(Resources2.Strings.Bj())),
@@ -183,12 +183,12 @@ namespace Zenith
 							Padding = new Thickness(12.0, 8.0, 12.0, 8.0),
 							Margin = new Thickness(0.0, 0.0, 0.0, 6.0)
 						};
-						Grid grid2 = new Grid();
-						grid2.ColumnDefinitions.Add(new ColumnDefinition
+						Grid cardGrid = new Grid();
+						cardGrid.ColumnDefinitions.Add(new ColumnDefinition
 						{
 							Width = new GridLength(1.0, GridUnitType.Star)
 						});
-						grid2.ColumnDefinitions.Add(new ColumnDefinition
+						cardGrid.ColumnDefinitions.Add(new ColumnDefinition
 						{
 							Width = GridLength.Auto
 						});
@@ -196,15 +196,15 @@ namespace Zenith
 						{
 							Margin = new Thickness(0.0, 0.0, 12.0, 0.0)
 						};
-						TextBlock element = new TextBlock
+						TextBlock titleText = new TextBlock
 						{
 							Text = handler.Entry.ProfileId,
 							FontSize = 12.0,
 							FontWeight = FontWeights.SemiBold,
 							Foreground = CreateBrush(Resources2.Strings.BH())
 						};
-						stackPanel.Children.Add(element);
-						TextBlock element2 = new TextBlock
+						stackPanel.Children.Add(titleText);
+						TextBlock noteText = new TextBlock
 						{
 							Text = handler.Entry.ProfileNote,
 							FontSize = 11.0,
@@ -212,11 +212,11 @@ namespace Zenith
 							TextWrapping = TextWrapping.Wrap,
 							Margin = new Thickness(0.0, 2.0, 0.0, 0.0)
 						};
-						stackPanel.Children.Add(element2);
-						grid2.Children.Add(stackPanel);
+						stackPanel.Children.Add(noteText);
+						cardGrid.Children.Add(stackPanel);
 						if (handler.Entry.IsActive)
 						{
-							Button button2 = new Button
+							Button fixButton = new Button
 							{
 								Content = ((!string.IsNullOrEmpty(handler.Entry.ProfilePath)) ? handler.Entry.ProfilePath : Resources2.Strings.BL()),
 								Style = (Style)FindResource(Resources2.Strings.az()),
@@ -224,12 +224,12 @@ namespace Zenith
 								FontSize = 11.0,
 								VerticalAlignment = VerticalAlignment.Center
 							};
-							button2.Click += handler.OnFixClicked;
-							Grid.SetColumn(button2, 1);
-							grid2.Children.Add(button2);
+							fixButton.Click += handler.OnFixClicked;
+							Grid.SetColumn(fixButton, 1);
+							cardGrid.Children.Add(fixButton);
 						}
-						border2.Child = grid2;
-						SimpleStutterPanel.Children.Add(border2);
+						card.Child = cardGrid;
+						SimpleStutterPanel.Children.Add(card);
 					}
 				}
 			}
@@ -240,18 +240,18 @@ namespace Zenith
 				{
 					enabledGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigEnabled);
 				}
-				List<UpdateOptions> list5 = ((proGameConfigs != null) ? proGameConfigs.Where(enabledGameConfigFilter).ToList() : new List<UpdateOptions>());
+				List<UpdateOptions> gameConfigs = ((proGameConfigs != null) ? proGameConfigs.Where(enabledGameConfigFilter).ToList() : new List<UpdateOptions>());
 				if (notAppliedGameConfigFilter == null)
 				{
 					notAppliedGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigNotApplied);
 				}
-				int num12 = list5.Count(notAppliedGameConfigFilter);
+				int notApplied = gameConfigs.Count(notAppliedGameConfigFilter);
 				if (BtnSimpleOptimizeGames != null)
 				{
-					BtnSimpleOptimizeGames.Visibility = ((num12 > 0) ? Visibility.Visible : Visibility.Collapsed);
-					BtnSimpleOptimizeGames.Content = Resources2.Strings.Bl() + num12 + Resources2.Strings.aY();
+					BtnSimpleOptimizeGames.Visibility = ((notApplied > 0) ? Visibility.Visible : Visibility.Collapsed);
+					BtnSimpleOptimizeGames.Content = Resources2.Strings.Bl() + notApplied + Resources2.Strings.aY();
 				}
-				if (list5.Count == 0)
+				if (gameConfigs.Count == 0)
 				{
 					SimpleGamesPanel.Children.Add(new TextBlock
 					{
@@ -263,39 +263,39 @@ namespace Zenith
 					});
 					return;
 				}
-				for (int i = 0; i < list5.Count; i++)
+				for (int i = 0; i < gameConfigs.Count; i++)
 				{
 					GameRowContext context = new GameRowContext();
 					context.OwnerWindow = this;
-					context.ProfileConfig = list5[i];
+					context.ProfileConfig = gameConfigs[i];
 					UpdateOptions config = context.ProfileConfig;
-					bool flag = i == list5.Count - 1;
-					Border border3 = new Border
+					bool isLast = i == gameConfigs.Count - 1;
+					Border row = new Border
 					{
 						Background = Brushes.Transparent,
 						BorderBrush = CreateBrush(Resources2.Strings.BN()),
-						BorderThickness = new Thickness(0.0, 0.0, 0.0, flag ? 0 : 1),
+						BorderThickness = new Thickness(0.0, 0.0, 0.0, isLast ? 0 : 1),
 						Padding = new Thickness(18.0, 12.0, 18.0, 12.0)
 					};
-					Grid grid3 = new Grid();
-					grid3.ColumnDefinitions.Add(new ColumnDefinition
+					Grid rowGrid = new Grid();
+					rowGrid.ColumnDefinitions.Add(new ColumnDefinition
 					{
 						Width = new GridLength(1.0, GridUnitType.Star)
 					});
-					grid3.ColumnDefinitions.Add(new ColumnDefinition
+					rowGrid.ColumnDefinitions.Add(new ColumnDefinition
 					{
 						Width = GridLength.Auto
 					});
-					StackPanel stackPanel2 = new StackPanel
+					StackPanel textPanel = new StackPanel
 					{
 						Margin = new Thickness(0.0, 0.0, 12.0, 0.0),
 						VerticalAlignment = VerticalAlignment.Center
 					};
-					StackPanel stackPanel3 = new StackPanel
+					StackPanel titleRow = new StackPanel
 					{
 						Orientation = Orientation.Horizontal
 					};
-					stackPanel3.Children.Add(new TextBlock
+					titleRow.Children.Add(new TextBlock
 					{
 						Text = config.Message,
 						FontSize = 13.0,
@@ -305,26 +305,26 @@ namespace Zenith
 					});
 					if (config.IsSilent)
 					{
-						stackPanel3.Children.Add(CreateBadge(Resources2.Strings.Bn(), Resources2.Strings.BN(), Resources2.Strings.ag(), 10.0));
+						titleRow.Children.Add(CreateBadge(Resources2.Strings.Bn(), Resources2.Strings.BN(), Resources2.Strings.ag(), 10.0));
 					}
-					stackPanel2.Children.Add(stackPanel3);
-					string text = ((config.Message.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Footer);
-					stackPanel2.Children.Add(new TextBlock
+					textPanel.Children.Add(titleRow);
+					string description = ((config.Message.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Footer);
+					textPanel.Children.Add(new TextBlock
 					{
-						Text = text,
+						Text = description,
 						FontSize = 11.5,
 						Foreground = CreateBrush(Resources2.Strings.ai()),
 						TextWrapping = TextWrapping.Wrap,
 						Margin = new Thickness(0.0, 3.0, 0.0, 0.0)
 					});
-					StackPanel stackPanel4 = new StackPanel
+					StackPanel buttonPanel = new StackPanel
 					{
 						Orientation = Orientation.Horizontal,
 						VerticalAlignment = VerticalAlignment.Center
 					};
 					if (config.IsForced)
 					{
-						Button button3 = new Button
+						Button restoreButton = new Button
 						{
 							Content = Resources2.Strings.BP(),
 							Style = (Style)FindResource(Resources2.Strings.az()),
@@ -332,23 +332,23 @@ namespace Zenith
 							FontSize = 11.0,
 							Margin = new Thickness(0.0, 0.0, 6.0, 0.0)
 						};
-						button3.Click += context.OnRestoreConfigClicked;
-						stackPanel4.Children.Add(button3);
+						restoreButton.Click += context.OnRestoreConfigClicked;
+						buttonPanel.Children.Add(restoreButton);
 					}
-					Button element3 = new Button
+					Button optimizeButton = new Button
 					{
 						Content = (config.IsSilent ? Resources2.Strings.BQ() : Resources2.Strings.Bp()),
 						Style = (Style)FindResource(config.IsSilent ? Resources2.Strings.az() : Resources2.Strings.aZ()),
 						Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 						FontSize = 11.5
 					};
-					element3.Click += context.OnOptimizeConfigClicked;
-					stackPanel4.Children.Add(element3);
-					Grid.SetColumn(stackPanel4, 1);
-					grid3.Children.Add(stackPanel2);
-					grid3.Children.Add(stackPanel4);
-					border3.Child = grid3;
-					SimpleGamesPanel.Children.Add(border3);
+					optimizeButton.Click += context.OnOptimizeConfigClicked;
+					buttonPanel.Children.Add(optimizeButton);
+					Grid.SetColumn(buttonPanel, 1);
+					rowGrid.Children.Add(textPanel);
+					rowGrid.Children.Add(buttonPanel);
+					row.Child = rowGrid;
+					SimpleGamesPanel.Children.Add(row);
 				}
 			}
 		}
@@ -369,7 +369,7 @@ namespace Zenith
 
 		private void OnOptimizeAllClick(object sender, RoutedEventArgs e)
 		{
-			OptimizeAllJob sender2 = new OptimizeAllJob
+			OptimizeAllJob job = new OptimizeAllJob
 			{
 				Owner = this
 			};
@@ -381,19 +381,19 @@ namespace Zenith
 			{
 				visiblePendingFilter = new Func<ComponentStatus, bool>(IsVisibleAndPending);
 			}
-			sender2.PendingTweaks = tweaks.Where(visiblePendingFilter).ToList();
+			job.PendingTweaks = tweaks.Where(visiblePendingFilter).ToList();
 			if (hwaAppNotDefaultFilter == null)
 			{
 				hwaAppNotDefaultFilter = new Func<UpdateInfo2, bool>(IsHwaAppNotDefault);
 			}
-			int value = hwaApps?.Count(hwaAppNotDefaultFilter) ?? 0;
-			string messageBoxText = ((sender2.PendingTweaks.Count > 0 || value > 0) ? (Resources2.Strings.Br() + sender2.PendingTweaks.Count + Resources2.Strings.BS()) : Resources2.Strings.BR());
+			int hwaPending = hwaApps?.Count(hwaAppNotDefaultFilter) ?? 0;
+			string messageBoxText = ((job.PendingTweaks.Count > 0 || hwaPending > 0) ? (Resources2.Strings.Br() + job.PendingTweaks.Count + Resources2.Strings.BS()) : Resources2.Strings.BR());
 			MessageBoxResult result = MessageBox.Show(messageBoxText, Resources2.Strings.aN(), MessageBoxButton.YesNo, MessageBoxImage.Question);
 			if (result == MessageBoxResult.Yes)
 			{
 				isBusy = true;
-				sender2.ProcessesBefore = ServiceManager.CountProcesses();
-				sender2.ScoreBefore = BenchmarkStore.A(tweaks);
+				job.ProcessesBefore = ServiceManager.CountProcesses();
+				job.ScoreBefore = BenchmarkStore.A(tweaks);
 				if (BtnOptimizeAll != null)
 				{
 					BtnOptimizeAll.IsEnabled = false;
@@ -415,29 +415,29 @@ namespace Zenith
 					HomeProgressTxt.Text = Resources2.Strings.Bs();
 				}
 				ShowToast(Resources2.Strings.BT(), false);
-				ThreadPool.QueueUserWorkItem(new WaitCallback(sender2.Run));
+				ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
 			}
 		}
 
-		private void RunTweakBatch(string actionDesc, Func<ComponentStatus, bool> filter, bool enableHotPlug, bool skipReboot, bool isGameOptMode)
+		private void RunTweakBatch(string label, Func<ComponentStatus, bool> filter, bool tuneSystem, bool tuneBoost, bool cleanBloat)
 		{
-			QuickOptimizeJob sender = new QuickOptimizeJob
+			QuickOptimizeJob job = new QuickOptimizeJob
 			{
-				Label = actionDesc,
+				Label = label,
 				TweakFilter = filter,
-				TuneSystem = enableHotPlug,
-				TuneBoost = skipReboot,
-				CleanBloat = isGameOptMode,
+				TuneSystem = tuneSystem,
+				TuneBoost = tuneBoost,
+				CleanBloat = cleanBloat,
 				Owner = this
 			};
-			if (isBusy || systemInfo == null || !RequireProLicense(sender.Label))
+			if (isBusy || systemInfo == null || !RequireProLicense(job.Label))
 			{
 				return;
 			}
-			sender.Tweaks = tweaks.Where(sender.IsRunnable).ToList();
+			job.Tweaks = tweaks.Where(job.IsRunnable).ToList();
 			isBusy = true;
-			ShowToast(Resources2.Strings.Bt() + sender.Label + Resources2.Strings.BU(), false);
-			ThreadPool.QueueUserWorkItem(new WaitCallback(sender.Run));
+			ShowToast(Resources2.Strings.Bt() + job.Label + Resources2.Strings.BU(), false);
+			ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
 		}
 
 		private void OnApplyFpsTweaksClick(object sender, RoutedEventArgs e)
@@ -446,7 +446,7 @@ namespace Zenith
 			{
 				fpsTweakFilter = new Func<ComponentStatus, bool>(IsFpsTweak);
 			}
-			RunTweakBatch(Resources2.Strings.Bu(), fpsTweakFilter, enableHotPlug: true, skipReboot: false, isGameOptMode: false);
+			RunTweakBatch(Resources2.Strings.Bu(), fpsTweakFilter, tuneSystem: true, tuneBoost: false, cleanBloat: false);
 		}
 
 		private void OnApplyInputLagTweaksClick(object sender, RoutedEventArgs e)
@@ -455,7 +455,7 @@ namespace Zenith
 			{
 				inputLagTweakFilter = new Func<ComponentStatus, bool>(IsInputLagTweak);
 			}
-			RunTweakBatch(Resources2.Strings.BV(), inputLagTweakFilter, enableHotPlug: false, skipReboot: true, isGameOptMode: false);
+			RunTweakBatch(Resources2.Strings.BV(), inputLagTweakFilter, tuneSystem: false, tuneBoost: true, cleanBloat: false);
 		}
 
 		private void OnStutterScanClick(object sender, RoutedEventArgs e)
@@ -469,7 +469,7 @@ namespace Zenith
 			{
 				windowsTweakFilter = new Func<ComponentStatus, bool>(IsWindowsTweak);
 			}
-			RunTweakBatch(Resources2.Strings.Bv(), windowsTweakFilter, enableHotPlug: false, skipReboot: false, isGameOptMode: true);
+			RunTweakBatch(Resources2.Strings.Bv(), windowsTweakFilter, tuneSystem: false, tuneBoost: false, cleanBloat: true);
 		}
 
 		private void OnOptimizeGameConfigsClick(object sender, RoutedEventArgs e)
@@ -478,7 +478,7 @@ namespace Zenith
 			{
 				return;
 			}
-			int num = 0;
+			int optimized = 0;
 			if (pendingGameConfigFilter == null)
 			{
 				pendingGameConfigFilter = new Func<UpdateOptions, bool>(IsGameConfigPending);
@@ -487,18 +487,18 @@ namespace Zenith
 			{
 				if (ProfileConfigurator.ApplyProfileSettings(item, systemInfo, applyVrrCapInConfigs).Item1)
 				{
-					num++;
+					optimized++;
 				}
 			}
 			proGameConfigs = ProfileConfigurator.GetAllProfiles(systemInfo);
 			RefreshTweakCounts();
 			RefreshTweakSummary();
 			RefreshLicenseUi();
-			if (num > 0)
+			if (optimized > 0)
 			{
 				SoundPlayer.Play(LogLevel.Success);
 			}
-			ShowToast((num > 0) ? (Resources2.Strings.BX() + num + Resources2.Strings.Bx()) : Resources2.Strings.Bw(), false);
+			ShowToast((optimized > 0) ? (Resources2.Strings.BX() + optimized + Resources2.Strings.Bx()) : Resources2.Strings.Bw(), false);
 		}
 
 		private void OnSimpleModeChecked(object sender, RoutedEventArgs e)
@@ -524,14 +524,14 @@ namespace Zenith
 			{
 				return;
 			}
-			bool flag = ModeSimpleBtn?.IsChecked == true;
-			TweaksSimpleView.Visibility = ((!flag) ? Visibility.Collapsed : Visibility.Visible);
-			TweaksAdvancedView.Visibility = ((!flag) ? Visibility.Visible : Visibility.Collapsed);
+			bool isSimple = ModeSimpleBtn?.IsChecked == true;
+			TweaksSimpleView.Visibility = ((!isSimple) ? Visibility.Collapsed : Visibility.Visible);
+			TweaksAdvancedView.Visibility = ((!isSimple) ? Visibility.Visible : Visibility.Collapsed);
 			if (TweaksModeHintTxt != null)
 			{
-				TweaksModeHintTxt.Text = (flag ? Resources2.Strings.By() : Resources2.Strings.BY());
+				TweaksModeHintTxt.Text = (isSimple ? Resources2.Strings.By() : Resources2.Strings.BY());
 			}
-			if (flag)
+			if (isSimple)
 			{
 				RefreshTweakCounts();
 				SlideInElement(TweaksSimpleView, 6.0);
@@ -546,9 +546,9 @@ namespace Zenith
 		{
 			if (CpuPrioExpandBody != null && BtnToggleCpuPrio != null)
 			{
-				bool flag = CpuPrioExpandBody.Visibility != Visibility.Visible;
-				CpuPrioExpandBody.Visibility = (flag ? Visibility.Visible : Visibility.Collapsed);
-				BtnToggleCpuPrio.Content = (flag ? Resources2.Strings.Bz() : Resources2.Strings.BZ());
+				bool expand = CpuPrioExpandBody.Visibility != Visibility.Visible;
+				CpuPrioExpandBody.Visibility = (expand ? Visibility.Visible : Visibility.Collapsed);
+				BtnToggleCpuPrio.Content = (expand ? Resources2.Strings.Bz() : Resources2.Strings.BZ());
 			}
 		}
 
@@ -568,9 +568,9 @@ namespace Zenith
 		{
 			if (BenchExtraOptsPanel != null && BtnBenchMoreOpts != null)
 			{
-				bool flag = BenchExtraOptsPanel.Visibility != Visibility.Visible;
-				BenchExtraOptsPanel.Visibility = (flag ? Visibility.Visible : Visibility.Collapsed);
-				BtnBenchMoreOpts.Content = (flag ? Resources2.Strings.ba() : Resources2.Strings.bA());
+				bool expand = BenchExtraOptsPanel.Visibility != Visibility.Visible;
+				BenchExtraOptsPanel.Visibility = (expand ? Visibility.Visible : Visibility.Collapsed);
+				BtnBenchMoreOpts.Content = (expand ? Resources2.Strings.ba() : Resources2.Strings.bA());
 			}
 		}
 
@@ -578,9 +578,9 @@ namespace Zenith
 		{
 			if (BenchDetailsPanel != null && BtnToggleBenchDetails != null)
 			{
-				bool flag = BenchDetailsPanel.Visibility != Visibility.Visible;
-				BenchDetailsPanel.Visibility = (flag ? Visibility.Visible : Visibility.Collapsed);
-				BtnToggleBenchDetails.Content = (flag ? Resources2.Strings.bb() : Resources2.Strings.bB());
+				bool expand = BenchDetailsPanel.Visibility != Visibility.Visible;
+				BenchDetailsPanel.Visibility = (expand ? Visibility.Visible : Visibility.Collapsed);
+				BtnToggleBenchDetails.Content = (expand ? Resources2.Strings.bb() : Resources2.Strings.bB());
 			}
 		}
 	}
