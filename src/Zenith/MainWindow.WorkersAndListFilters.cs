@@ -15,86 +15,86 @@ namespace Zenith
     {
         #region Threading Helper Methods
 
-        private void PostLogText(string ba)
+        private void PostLogText(string line)
         {
             LogAppender appender = new LogAppender();
-            appender.LogText = ba;
+            appender.LogText = line;
             appender.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(appender.AppendLog));
         }
 
-        private void PostBenchGameFound(string ba)
+        private void PostBenchGameFound(string gameName)
         {
             BenchBadgeUpdater updater = new BenchBadgeUpdater();
-            updater.GameName = ba;
+            updater.GameName = gameName;
             updater.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(updater.ShowBenchBadge));
         }
 
-        private void PostBenchSample(PerformanceMetrics ba)
+        private void PostBenchSample(PerformanceMetrics sample)
         {
             ApplyReportHandler handler = new ApplyReportHandler();
-            handler.Report = ba;
+            handler.Report = sample;
             handler.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(handler.ApplyReport));
         }
 
-        private void PostBenchCompleted(SessionReport ba)
+        private void PostBenchCompleted(SessionReport report)
         {
             BenchFinisher finisher = new BenchFinisher();
-            finisher.Result = ba;
+            finisher.Result = report;
             finisher.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(finisher.FinishBench));
         }
 
-        private void OnToastTimerTick(object ba, EventArgs bb)
+        private void OnToastTimerTick(object sender, EventArgs e)
         {
             toastTimer.Stop();
             FadeOutToast();
         }
 
-        private void UseFastTelemetry(object ba, EventArgs bb)
+        private void UseFastTelemetry(object sender, EventArgs e)
         {
             if (telTimer != null) telTimer.Interval = TimeSpan.FromSeconds(3);
         }
 
-        private void UseSlowTelemetry(object ba, EventArgs bb)
+        private void UseSlowTelemetry(object sender, EventArgs e)
         {
             if (telTimer != null) telTimer.Interval = TimeSpan.FromSeconds(8);
         }
 
-        private static bool IsMinimizedSwitch(string ba)
+        private static bool IsMinimizedSwitch(string arg)
         {
-            return ba.Equals(Resources2.Strings.h(), StringComparison.OrdinalIgnoreCase);
+            return arg.Equals(Resources2.Strings.h(), StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
 
-        private void OnTrayDoubleClick(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayDoubleClick(object sender, EventArgs e) => QueueDispatcherRefresh();
 
-        private void OnTrayOpenClicked(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayOpenClicked(object sender, EventArgs e) => QueueDispatcherRefresh();
 
-        private void OnTrayBoostClicked(object ba, EventArgs bb)
+        private void OnTrayBoostClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(ToggleManualBoost));
         }
 
-        private void OnTrayOptimizeAllClicked(object ba, EventArgs bb)
+        private void OnTrayOptimizeAllClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(OptimizeAllFromTray));
         }
 
-        private void OnTrayMoveHudClicked(object ba, EventArgs bb)
+        private void OnTrayMoveHudClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(MoveHudToNextCorner));
         }
 
-        private void OnTrayFreeRamClicked(object ba, EventArgs bb)
+        private void OnTrayFreeRamClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(FreeRamFromTray));
         }
 
-        private void OnTrayAutoStartToggled(object ba, EventArgs bb)
+        private void OnTrayAutoStartToggled(object sender, EventArgs e)
         {
             AutoStartToggleHandler handler = new AutoStartToggleHandler();
             handler.OwnerWindow = this;
@@ -112,7 +112,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(handler.ShowAutoStartStatus));
         }
 
-        private void OnTrayExitClicked(object ba, EventArgs bb)
+        private void OnTrayExitClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(ShutdownApplication));
         }
@@ -137,7 +137,7 @@ namespace Zenith
             OnFreeRamClick(null, null);
         }
 
-        private static void RegisterInstallation(object ba)
+        private static void RegisterInstallation(object state)
         {
             Installer.ReportInstallation(null);
         }
@@ -153,7 +153,7 @@ namespace Zenith
 
         #region Data Loading
 
-        private void InitializeAppData(object ba)
+        private void InitializeAppData(object callbackState)
         {
             try
             {
@@ -171,9 +171,9 @@ namespace Zenith
                     }
                 }
                 state.Games = InstallLocator.FindInstallations();
-                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.c();
+                NetworkAdapter networkAdapter = BenchmarkStore.c();
                 BenchmarkStore.cky = state.Games;
-                BenchmarkStore.Profile = fastRamConfigBeforeSafeMode;
+                BenchmarkStore.Profile = networkAdapter;
                 state.RestoreResult = null;
                 if (!isCaptureMode)
                 {
@@ -181,9 +181,9 @@ namespace Zenith
                     AccelerationSwitcher.RestoreLockedApps(); PriorityManager.RestorePriorities(); // an app or Windows update may have undone them
                 }
                 state.Tweaks = BenchmarkStore.A(state.SystemInfo);
-                foreach (ComponentStatus k in state.Tweaks)
+                foreach (ComponentStatus tweak in state.Tweaks)
                 {
-                    k.Refresh();
+                    tweak.Refresh();
                 }
                 state.StartupItems = StartupScanner.CollectEntries();
                 state.CleanTargets = StartupScanner.GetCleanupTargets();
@@ -209,7 +209,7 @@ namespace Zenith
             }
         }
 
-        private void PollLiveGameFps(object ba)
+        private void PollLiveGameFps(object state)
         {
             bool lockTaken = false;
             try
@@ -230,7 +230,7 @@ namespace Zenith
             }
         }
 
-        private void StopLiveGameFps(object ba)
+        private void StopLiveGameFps(object state)
         {
             bool lockTaken = false;
             try
@@ -246,32 +246,32 @@ namespace Zenith
             }
         }
 
-        private static bool IsApplicableTweak(ComponentStatus ba)
+        private static bool IsApplicableTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible;
+            return tweak.IsDetected && tweak.IsVisible;
         }
 
-        private static bool IsTweakUnlocked(ComponentStatus ba)
+        private static bool IsTweakUnlocked(ComponentStatus tweak)
         {
-            return !ba.IsReady;
+            return !tweak.IsReady;
         }
 
-        private static bool IsHwaAppEnabled(UpdateInfo2 ba)
+        private static bool IsHwaAppEnabled(UpdateInfo2 app)
         {
-            return !ba.IsDefault;
+            return !app.IsDefault;
         }
 
-        private static bool HasProcessFlag(UpdateOptions ba)
+        private static bool HasProcessFlag(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static string GetProcessName(UpdateOptions ba)
+        private static string GetProcessName(UpdateOptions config)
         {
-            return ba.Message;
+            return config.Message;
         }
 
-        private void ClearShaderCaches(object ba)
+        private void ClearShaderCaches(object state)
         {
             try { SystemTweaks.CleanTempFiles(); } catch { }
             SystemTweaks.ResetCachedState();
@@ -280,12 +280,12 @@ namespace Zenith
             {
                 shaderCacheTweakFilter = new Func<ComponentStatus, bool>(IsShaderCacheTweak);
             }
-            ComponentStatus k = list.FirstOrDefault(shaderCacheTweakFilter);
-            if (k != null)
+            ComponentStatus shaderCacheTweak = list.FirstOrDefault(shaderCacheTweakFilter);
+            if (shaderCacheTweak != null)
             {
                 try
                 {
-                    k.Refresh();
+                    shaderCacheTweak.Refresh();
                 }
                 catch
                 {
@@ -294,9 +294,9 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(OnShaderCachesCleared));
         }
 
-        private static bool IsShaderCacheTweak(ComponentStatus ba)
+        private static bool IsShaderCacheTweak(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.Ji();
+            return tweak.Name == Resources2.Strings.Ji();
         }
 
         private void OnShaderCachesCleared()
@@ -312,142 +312,142 @@ namespace Zenith
             ShowToast(Resources2.Strings.JJ(), false);
         }
 
-        private static bool IsShownFpsTweak(ComponentStatus ba)
+        private static bool IsShownFpsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd());
+            return tweak.IsDetected && tweak.IsVisible && (tweak.Location == Resources2.Strings.o() || tweak.Location == Resources2.Strings.bD() || tweak.Location == Resources2.Strings.bd());
         }
 
-        private static bool IsReadyTweak(ComponentStatus ba)
+        private static bool IsReadyTweak(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsShownInputLagTweak(ComponentStatus ba)
+        private static bool IsShownInputLagTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Location == Resources2.Strings.bE());
+            return tweak.IsDetected && tweak.IsVisible && (tweak.Location == Resources2.Strings.bE());
         }
 
-        private static bool IsReadyStatus(ComponentStatus ba)
+        private static bool IsReadyStatus(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsShownWindowsTweak(ComponentStatus ba)
+        private static bool IsShownWindowsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && ba.Location == Resources2.Strings.dB();
+            return tweak.IsDetected && tweak.IsVisible && tweak.Location == Resources2.Strings.dB();
         }
 
-        private static bool IsNotReady(ComponentStatus ba)
+        private static bool IsNotReady(ComponentStatus tweak)
         {
-            return !ba.IsReady;
+            return !tweak.IsReady;
         }
 
-        private static bool IsBloatEntryChecked(ConfigEntry ba)
+        private static bool IsBloatEntryChecked(ConfigEntry entry)
         {
-            return ba.IsEnabled;
+            return entry.IsEnabled;
         }
 
-        private static bool IsHwaAppPending(UpdateInfo2 ba)
+        private static bool IsHwaAppPending(UpdateInfo2 app)
         {
-            return !ba.IsDefault;
+            return !app.IsDefault;
         }
 
-        private static bool IsDetectedAndVisible(ComponentStatus ba)
+        private static bool IsDetectedAndVisible(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible;
+            return tweak.IsDetected && tweak.IsVisible;
         }
 
-        private static bool IsVisibleAndReady(ComponentStatus ba)
+        private static bool IsVisibleAndReady(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && ba.IsReady;
+            return tweak.IsDetected && tweak.IsVisible && tweak.IsReady;
         }
 
-        private static bool IsShownStutterFinding(ProfileSettings ba)
+        private static bool IsShownStutterFinding(ProfileSettings finding)
         {
-            return ba.ProfileDefault == Resources2.Strings.BJ() || ba.ProfileDefault == Resources2.Strings.bw();
+            return finding.ProfileDefault == Resources2.Strings.BJ() || finding.ProfileDefault == Resources2.Strings.bw();
         }
 
-        private static bool IsGameConfigEnabled(UpdateOptions ba)
+        private static bool IsGameConfigEnabled(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static bool IsGameConfigNotApplied(UpdateOptions ba)
+        private static bool IsGameConfigNotApplied(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static bool IsVisibleAndPending(ComponentStatus ba)
+        private static bool IsVisibleAndPending(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && !ba.IsReady;
+            return tweak.IsDetected && tweak.IsVisible && !tweak.IsReady;
         }
 
-        private static bool IsHwaAppNotDefault(UpdateInfo2 ba)
+        private static bool IsHwaAppNotDefault(UpdateInfo2 app)
         {
-            return !ba.IsDefault;
+            return !app.IsDefault;
         }
 
-        private static bool IsFpsTweak(ComponentStatus ba)
+        private static bool IsFpsTweak(ComponentStatus tweak)
         {
-            return ba.Location == Resources2.Strings.o() || ba.Location == Resources2.Strings.bD() || ba.Location == Resources2.Strings.bd();
+            return tweak.Location == Resources2.Strings.o() || tweak.Location == Resources2.Strings.bD() || tweak.Location == Resources2.Strings.bd();
         }
 
-        private static bool IsInputLagTweak(ComponentStatus ba)
+        private static bool IsInputLagTweak(ComponentStatus tweak)
         {
-            return ba.Location == Resources2.Strings.bE();
+            return tweak.Location == Resources2.Strings.bE();
         }
 
-        private static bool IsWindowsTweak(ComponentStatus ba)
+        private static bool IsWindowsTweak(ComponentStatus tweak)
         {
-            return ba.Location == Resources2.Strings.dB();
+            return tweak.Location == Resources2.Strings.dB();
         }
 
-        private static bool IsGameConfigPending(UpdateOptions ba)
+        private static bool IsGameConfigPending(UpdateOptions config)
         {
-            return ba.IsEnabled && !ba.IsSilent;
+            return config.IsEnabled && !config.IsSilent;
         }
 
-        private static int GetRequiredRank(ComponentStatus ba)
+        private static int GetRequiredRank(ComponentStatus tweak)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!tweak.IsRequired) ? 0 : 1;
         }
 
-        private static int GetParentOrder(ComponentStatus ba)
+        private static int GetParentOrder(ComponentStatus tweak)
         {
-            return (int)ba.Parent;
+            return (int)tweak.Parent;
         }
 
-        private static bool IsReadyComponent(ComponentStatus ba)
+        private static bool IsReadyComponent(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsVisiblePending(ComponentStatus ba)
+        private static bool IsVisiblePending(ComponentStatus tweak)
         {
-            return ba.IsVisible && !ba.IsReady;
+            return tweak.IsVisible && !tweak.IsReady;
         }
 
-        private static bool IsVisibleTweak(ComponentStatus ba)
+        private static bool IsVisibleTweak(ComponentStatus tweak)
         {
-            return ba.IsVisible;
+            return tweak.IsVisible;
         }
 
-        private static bool IsHiddenTweak(ComponentStatus ba)
+        private static bool IsHiddenTweak(ComponentStatus tweak)
         {
-            return !ba.IsVisible;
+            return !tweak.IsVisible;
         }
 
-        private static bool IsReadyEntry(ComponentStatus ba)
+        private static bool IsReadyEntry(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private void OnRunTweaksClicked(object ba, RoutedEventArgs bb)
+        private void OnRunTweaksClicked(object sender, RoutedEventArgs e)
         {
             ApplyAllStutterFixes();
         }
 
-        private void RunStutterScan(object ba)
+        private void RunStutterScan(object state)
         {
             StutterScanFinish finish = new StutterScanFinish();
             finish.Owner = this;
@@ -455,33 +455,33 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool IsProfileActive(ProfileSettings ba)
+        private static bool IsProfileActive(ProfileSettings finding)
         {
-            return ba.IsActive;
+            return finding.IsActive;
         }
 
-        private static bool IsDefaultUpdate(UpdateInfo2 ba)
+        private static bool IsDefaultUpdate(UpdateInfo2 app)
         {
-            return ba.IsDefault;
+            return app.IsDefault;
         }
 
-        private void OnRescanHwaAppsClick(object ba, RoutedEventArgs bb)
+        private void OnRescanHwaAppsClick(object sender, RoutedEventArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadHwaApps));
         }
 
-        private void OnDisableAllHwaClick(object ba, RoutedEventArgs bb)
+        private void OnDisableAllHwaClick(object sender, RoutedEventArgs e)
         {
             if (!RequireProLicense("Turn off hardware acceleration in every app")) return;
             ThreadPool.QueueUserWorkItem(new WaitCallback(this.DisableHwaInAllApps));
         }
 
-        private void OnCloseHwaAppsClicked(object ba, RoutedEventArgs bb)
+        private void OnCloseHwaAppsClicked(object sender, RoutedEventArgs e)
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(this.CloseHwaApps));
         }
 
-        private void CloseHwaApps(object ba)
+        private void CloseHwaApps(object state)
         {
             HwaAppsClosedFinish finish = new HwaAppsClosedFinish();
             finish.Owner = this;
@@ -489,7 +489,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadHwaApps(object ba)
+        private void LoadHwaApps(object state)
         {
             HwaAppsLoadedFinish finish = new HwaAppsLoadedFinish();
             finish.Owner = this;
@@ -497,7 +497,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void DisableHwaInAllApps(object ba)
+        private void DisableHwaInAllApps(object state)
         {
             HwaDisableAllFinish finish = new HwaDisableAllFinish();
             finish.Owner = this;
@@ -506,12 +506,12 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool HasCustomPriority(ProcessEntry ba)
+        private static bool HasCustomPriority(ProcessEntry entry)
         {
-            return !(ba.Priority == CpuPriorityLevel.Normal);
+            return !(entry.Priority == CpuPriorityLevel.Normal);
         }
 
-        private void ApplyDefaultCpuPriorities(object ba)
+        private void ApplyDefaultCpuPriorities(object state)
         {
             CpuDefaultPrioritiesFinish finish = new CpuDefaultPrioritiesFinish();
             finish.Owner = this;
@@ -520,7 +520,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void ClearCpuPriorityRules(object ba)
+        private void ClearCpuPriorityRules(object state)
         {
             CpuPriorityRulesClearedFinish finish = new CpuPriorityRulesClearedFinish();
             finish.Owner = this;
@@ -529,20 +529,20 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool IsMemoryScanEnabled(ReportOptions ba)
+        private static bool IsMemoryScanEnabled(ReportOptions profile)
         {
-            return ba.ScanMemory;
+            return profile.ScanMemory;
         }
 
-        private CheckBox CreateCheckBox(string ba, bool bb, Action<bool> bc)
+        private CheckBox CreateCheckBox(string text, bool isChecked, Action<bool> onChanged)
         {
             CheckBoxHandler handler = new CheckBoxHandler();
-            handler.Callback = bc;
+            handler.Callback = onChanged;
             handler.Owner = this;
             handler.CheckBox = new CheckBox
             {
-                Content = ba,
-                IsChecked = bb,
+                Content = text,
+                IsChecked = isChecked,
                 Foreground = CreateBrush(Resources2.Strings.bk()),
                 FontSize = 11,
                 Margin = new Thickness(0, 0, 12, 0),
@@ -553,12 +553,12 @@ namespace Zenith
             return handler.CheckBox;
         }
 
-        private void PurgeStandbyQuietly(object ba)
+        private void PurgeStandbyQuietly(object state)
         {
             try { boost.PurgeStandby(false); } catch { }
         }
 
-        private void CreateDriverBackup(object ba)
+        private void CreateDriverBackup(object state)
         {
             DriverBackupFinish finish = new DriverBackupFinish();
             finish.Owner = this;
@@ -566,16 +566,16 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void ReportBackupProgress(string ba, int bb)
+        private void ReportBackupProgress(string text, int percent)
         {
             DriverProgressUpdate update = new DriverProgressUpdate();
-            update.Text = ba;
-            update.Percent = bb;
+            update.Text = text;
+            update.Percent = percent;
             update.Owner = this;
             Dispatcher.BeginInvoke(new Action(update.Apply));
         }
 
-        private void RestoreDriverBackup(object ba)
+        private void RestoreDriverBackup(object state)
         {
             DriverRestoreFinish finish = new DriverRestoreFinish();
             finish.Owner = this;
@@ -583,48 +583,48 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void ReportRestoreProgress(string ba, int bb)
+        private void ReportRestoreProgress(string text, int percent)
         {
             DriverRestoreProgress update = new DriverRestoreProgress();
-            update.Text = ba;
-            update.Percent = bb;
+            update.Text = text;
+            update.Percent = percent;
             update.Owner = this;
             Dispatcher.BeginInvoke(new Action(update.Apply));
         }
 
-        private static bool IsOptionActive(UpdateOptions ba)
+        private static bool IsOptionActive(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static bool IsOptionDisabled(UpdateOptions ba)
+        private static bool IsOptionDisabled(UpdateOptions config)
         {
-            return !ba.IsEnabled;
+            return !config.IsEnabled;
         }
 
-        private static bool IsNotSilentOption(UpdateOptions ba)
+        private static bool IsNotSilentOption(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static bool IsNotSilentEntry(UpdateOptions ba)
+        private static bool IsNotSilentEntry(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static string GetOptionMessage(UpdateOptions ba)
+        private static string GetOptionMessage(UpdateOptions config)
         {
-            return ba.Message;
+            return config.Message;
         }
 
-        private bool HasMatchingTweak(string ba)
+        private bool HasMatchingTweak(string name)
         {
             NameMatchFilter filter = new NameMatchFilter();
-            filter.Name = ba;
+            filter.Name = name;
             return tweaks.Any(new Func<ComponentStatus, bool>(filter.Matches));
         }
 
-        private void OnNetTestClicked(object ba, RoutedEventArgs bb)
+        private void OnNetTestClicked(object sender, RoutedEventArgs e)
         {
             ConfirmAndRunNetTest();
         }
@@ -633,7 +633,7 @@ namespace Zenith
 
         #region UI Element Generators
 
-        private static Border CreateStatCard(string ba, string bb, string bc, string bd, int be)
+        private static Border CreateStatCard(string title, string value, string detail, string note, int column)
         {
             Border border = new Border
             {
@@ -642,42 +642,42 @@ namespace Zenith
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(9),
                 Padding = new Thickness(12, 10, 12, 10),
-                Margin = new Thickness(be == 0 ? 0 : 6, 0, be == 3 ? 0 : 6, 0)
+                Margin = new Thickness(column == 0 ? 0 : 6, 0, column == 3 ? 0 : 6, 0)
             };
 
-            StackPanel v95 = new StackPanel();
+            StackPanel stack = new StackPanel();
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = ba,
+                Text = title,
                 FontSize = 10,
                 FontWeight = FontWeights.SemiBold,
                 Foreground = CreateBrush(Resources2.Strings.cC())
             });
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = bb,
+                Text = value,
                 FontSize = 20,
                 FontWeight = FontWeights.Bold,
                 Foreground = CreateBrush(Resources2.Strings.Cb()),
                 Margin = new Thickness(0, 3, 0, 0)
             });
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = bc,
+                Text = detail,
                 FontSize = 11,
                 Foreground = CreateBrush(Resources2.Strings.bk()),
                 Margin = new Thickness(0, 2, 0, 0),
                 TextWrapping = TextWrapping.Wrap
             });
 
-            if (!string.IsNullOrEmpty(bd))
+            if (!string.IsNullOrEmpty(note))
             {
-                v95.Children.Add(new TextBlock
+                stack.Children.Add(new TextBlock
                 {
-                    Text = bd,
+                    Text = note,
                     FontSize = 10.5,
                     FontWeight = FontWeights.SemiBold,
                     Foreground = CreateBrush(Resources2.Strings.ew()),
@@ -685,8 +685,8 @@ namespace Zenith
                 });
             }
 
-            border.Child = v95;
-            Grid.SetColumn(border, be);
+            border.Child = stack;
+            Grid.SetColumn(border, column);
 
             return border;
         }
@@ -695,71 +695,71 @@ namespace Zenith
 
         #region Dashboard & Diagnostics
 
-        private static bool IsEnabledTweak(ComponentStatus ba)
+        private static bool IsEnabledTweak(ComponentStatus tweak)
         {
-            return ba.IsEnabled;
+            return tweak.IsEnabled;
         }
 
-        private static bool IsDetectedWindowsTweak(ComponentStatus ba)
+        private static bool IsDetectedWindowsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.Location == Resources2.Strings.dB();
+            return tweak.IsDetected && tweak.Location == Resources2.Strings.dB();
         }
 
         #endregion
 
         #region Report Entries
 
-        private static int GetRequiredRankForSort(ComponentStatus ba)
+        private static int GetRequiredRankForSort(ComponentStatus tweak)
         {
-            return (!ba.IsRequired) ? 0 : 1;
+            return (!tweak.IsRequired) ? 0 : 1;
         }
 
-        private static int GetLockedRank(ReportInfo ba)
+        private static int GetLockedRank(ReportInfo app)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!app.IsLocked) ? 0 : 1;
         }
 
-        private static string GetAltLabel(ReportInfo ba)
+        private static string GetAltLabel(ReportInfo app)
         {
-            return ba.FirstAltLabel;
+            return app.FirstAltLabel;
         }
 
-        private static int GetLockedOrder(ReportInfo ba)
+        private static int GetLockedOrder(ReportInfo app)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!app.IsLocked) ? 0 : 1;
         }
 
-        private static long GetStartedTicks(ReportInfo ba)
+        private static long GetStartedTicks(ReportInfo app)
         {
-            return ba.StartedTicks;
+            return app.StartedTicks;
         }
 
-        private static string GetAltLabelText(ReportInfo ba)
+        private static string GetAltLabelText(ReportInfo app)
         {
-            return ba.FirstAltLabel;
+            return app.FirstAltLabel;
         }
 
-        private static bool IsHiddenUnlocked(ReportInfo ba)
+        private static bool IsHiddenUnlocked(ReportInfo app)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return app.IsHidden && !app.IsLocked;
         }
 
-        private static long GetClampedTicks(ReportInfo ba)
+        private static long GetClampedTicks(ReportInfo app)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, app.StartedTicks);
         }
 
-        private static bool IsUnlocked(ReportInfo ba)
+        private static bool IsUnlocked(ReportInfo app)
         {
-            return !ba.IsLocked;
+            return !app.IsLocked;
         }
 
-        private static bool IsLockedInfo(ReportInfo ba)
+        private static bool IsLockedInfo(ReportInfo app)
         {
-            return ba.IsLocked;
+            return app.IsLocked;
         }
 
-        private void LoadInstalledApps(object ba)
+        private void LoadInstalledApps(object state)
         {
             AppListRefresher refresher = new AppListRefresher();
             refresher.Owner = this;
@@ -767,42 +767,42 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(refresher.RefreshApps));
         }
 
-        private static bool IsHiddenAndUnlocked(ReportInfo ba)
+        private static bool IsHiddenAndUnlocked(ReportInfo app)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return app.IsHidden && !app.IsLocked;
         }
 
-        private static long GetClampedStartTicks(ReportInfo ba)
+        private static long GetClampedStartTicks(ReportInfo app)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, app.StartedTicks);
         }
 
-        private static string FormatAltLabel(ReportInfo ba)
+        private static string FormatAltLabel(ReportInfo app)
         {
-            return Resources2.Strings.JK() + ba.FirstAltLabel;
+            return Resources2.Strings.JK() + app.FirstAltLabel;
         }
 
         #endregion
 
         #region Driver Control
 
-        private void ApplyGpuTuning(object ba)
+        private void ApplyGpuTuning(object state)
         {
             GpuTuningCompletion completion = new GpuTuningCompletion();
             completion.Owner = this;
             try
             {
-                UsageThresholds driverInstallationInfo = GpuTuner.LoadSavedOcProfile();
-                if (driverInstallationInfo == null || driverInstallationInfo.PeakValue <= 0)
+                UsageThresholds ocProfile = GpuTuner.LoadSavedOcProfile();
+                if (ocProfile == null || ocProfile.PeakValue <= 0)
                 {
-                    ThermalStatus recommendedDriver = GpuTuner.LoadCalibration();
-                    string text = (recommendedDriver != null && recommendedDriver.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                    int num = (recommendedDriver != null) ? recommendedDriver.Temperature : 0;
-                    int num2 = (recommendedDriver != null) ? recommendedDriver.HotThreshold : 0;
-                    driverInstallationInfo = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, text, num, num2);
+                    ThermalStatus calibration = GpuTuner.LoadCalibration();
+                    string preset = (calibration != null && calibration.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                    int boostClock = (calibration != null) ? calibration.Temperature : 0;
+                    int temperature = (calibration != null) ? calibration.HotThreshold : 0;
+                    ocProfile = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, preset, boostClock, temperature);
                 }
-                completion.Result = GpuTuner.ApplyAmdDirectTune(driverInstallationInfo, true);
-                if (completion.Result.Item1) GpuTuner.SaveOcProfile(driverInstallationInfo);
+                completion.Result = GpuTuner.ApplyAmdDirectTune(ocProfile, true);
+                if (completion.Result.Item1) GpuTuner.SaveOcProfile(ocProfile);
             }
             catch (Exception ex)
             {
@@ -815,7 +815,7 @@ namespace Zenith
 
         #region Memory & Status Loading
 
-        private void InstallGpuDriver(object ba)
+        private void InstallGpuDriver(object state)
         {
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
@@ -834,19 +834,19 @@ namespace Zenith
 
             hwaApps = AccelerationSwitcher.GetAccelerationTargets();
             cpuPrioItems = PriorityManager.GetProcessEntries(games);
-            foreach (ComponentStatus ok in tweaks)
+            foreach (ComponentStatus tweak in tweaks)
             {
-                ok.Refresh();
+                tweak.Refresh();
             }
 
             Dispatcher.BeginInvoke(new Action(completion.CompleteGpuDriverInstall));
         }
 
-        private void ReportGpuDriverProgress(string ba, int bb)
+        private void ReportGpuDriverProgress(string text, int percent)
         {
             UpdateProgressReporter reporter = new UpdateProgressReporter();
-            reporter.Text = ba;
-            reporter.Percent = bb;
+            reporter.Text = text;
+            reporter.Percent = percent;
             reporter.Owner = this;
             Dispatcher.BeginInvoke(new Action(reporter.ReportUpdateProgress));
         }
@@ -855,27 +855,27 @@ namespace Zenith
 
         #region Scan Logic
 
-        private static bool HasServiceAction(ServiceEntry ba)
+        private static bool HasServiceAction(ServiceEntry entry)
         {
-            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Category != Resources2.Strings.Ez();
+            return (entry.Payload != null || !string.IsNullOrEmpty(entry.Command)) && entry.Category != Resources2.Strings.Ez();
         }
 
-        private static bool IsExcludedCategory(ServiceEntry ba)
+        private static bool IsExcludedCategory(ServiceEntry entry)
         {
-            return ba.Category == Resources2.Strings.Ez();
+            return entry.Category == Resources2.Strings.Ez();
         }
 
-        private static bool IsEnabledServiceAction(ServiceEntry ba)
+        private static bool IsEnabledServiceAction(ServiceEntry entry)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return entry.Enabled && entry.Category != Resources2.Strings.Ez() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
         }
 
-        private static bool IsEnabledServiceEntry(ServiceEntry ba)
+        private static bool IsEnabledServiceEntry(ServiceEntry entry)
         {
-            return ba.Enabled && ba.Category != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return entry.Enabled && entry.Category != Resources2.Strings.Ez() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
         }
 
-        private void InstallSelectedUpdates(object ba)
+        private void InstallSelectedUpdates(object state)
         {
             UpdateInstallWithoutScan completion = new UpdateInstallWithoutScan();
             completion.Owner = this;
@@ -891,15 +891,15 @@ namespace Zenith
                     {
                         appliedDriverTweakFilter = new Func<ComponentStatus, bool>(IsAppliedDriverTweak);
                     }
-                    bool hasAmd = list.Any(appliedDriverTweakFilter);
+                    bool hasDriverTweak = list.Any(appliedDriverTweakFilter);
                     List<ComponentStatus> list2 = tweaks;
                     if (appliedDriverProfileFilter == null)
                     {
                         appliedDriverProfileFilter = new Func<ComponentStatus, bool>(IsAppliedDriverProfile);
                     }
-                    bool hasIntel = list2.Any(appliedDriverProfileFilter);
-                    if (hasAmd) SystemTweaks.ApplyGpuDriverTweaks(completion.Gpu);
-                    if (hasIntel && completion.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
+                    bool hasDriverProfile = list2.Any(appliedDriverProfileFilter);
+                    if (hasDriverTweak) SystemTweaks.ApplyGpuDriverTweaks(completion.Gpu);
+                    if (hasDriverProfile && completion.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
                 }
                 catch { }
             }
@@ -915,19 +915,19 @@ namespace Zenith
             catch { }
             hwaApps = AccelerationSwitcher.GetAccelerationTargets();
             cpuPrioItems = PriorityManager.GetProcessEntries(games);
-            foreach (ComponentStatus ok in tweaks)
+            foreach (ComponentStatus tweak in tweaks)
             {
-                ok.Refresh();
+                tweak.Refresh();
             }
 
             Dispatcher.BeginInvoke(new Action(completion.CompleteUpdateInstallNoScan));
         }
 
-        private void ReportUpdateInstallProgress(string ba, int bb)
+        private void ReportUpdateInstallProgress(string text, int percent)
         {
             UpdateStatusReporter reporter = new UpdateStatusReporter();
-            reporter.Text = ba;
-            reporter.Percent = bb;
+            reporter.Text = text;
+            reporter.Percent = percent;
             reporter.Owner = this;
             Dispatcher.BeginInvoke(new Action(reporter.ShowUpdateStatus));
         }
@@ -936,29 +936,29 @@ namespace Zenith
 
         #region List Filtering
 
-        private static bool IsAppliedDriverTweak(ComponentStatus ba)
+        private static bool IsAppliedDriverTweak(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.JM() && ba.IsReady;
+            return tweak.Name == Resources2.Strings.JM() && tweak.IsReady;
         }
 
-        private static bool IsAppliedDriverProfile(ComponentStatus ba)
+        private static bool IsAppliedDriverProfile(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.Jm() && ba.IsReady;
+            return tweak.Name == Resources2.Strings.Jm() && tweak.IsReady;
         }
 
-        private static bool IsStartupEntryEnabled(StartupEntry ba)
+        private static bool IsStartupEntryEnabled(StartupEntry entry)
         {
-            return ba.IsEnabled;
+            return entry.IsEnabled;
         }
 
-        private static string TrimText(string ba)
+        private static string TrimText(string text)
         {
-            return ba.Trim();
+            return text.Trim();
         }
 
-        private static bool IsUserProcessName(string ba)
+        private static bool IsUserProcessName(string name)
         {
-            return !string.IsNullOrEmpty(ba) && !ba.StartsWith(Resources2.Strings.JN(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.Jn(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.JO(), StringComparison.OrdinalIgnoreCase);
+            return !string.IsNullOrEmpty(name) && !name.StartsWith(Resources2.Strings.JN(), StringComparison.OrdinalIgnoreCase) && !name.StartsWith(Resources2.Strings.Jn(), StringComparison.OrdinalIgnoreCase) && !name.StartsWith(Resources2.Strings.JO(), StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
@@ -1077,7 +1077,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
         }
 
-        private void ToggleSafetyLog(object ba, RoutedEventArgs bb)
+        private void ToggleSafetyLog(object sender, RoutedEventArgs e)
         {
             if (SafetyAdvancedPanel == null) return;
             bool show = SafetyAdvancedPanel.Visibility != Visibility.Visible;
