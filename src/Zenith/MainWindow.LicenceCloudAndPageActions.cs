@@ -16,44 +16,44 @@ namespace Zenith
 {
     public partial class MainWindow
     {
-        private void AddSpecRow(string ba, string bb, bool bc = false)
+        private void AddSpecRow(string label, string value, bool isLast = false)
         {
-            Border bd = new Border
+            Border row = new Border
             {
                 BorderBrush = (Brush)CreateBrush(Strings.BN()),
-                BorderThickness = new Thickness(0.0, 0.0, 0.0, (double)(bc ? 0 : 1)),
+                BorderThickness = new Thickness(0.0, 0.0, 0.0, (double)(isLast ? 0 : 1)),
                 Padding = new Thickness(16.0, 10.0, 16.0, 10.0)
             };
-            Grid be = new Grid();
-            be.ColumnDefinitions.Add(new ColumnDefinition
+            Grid grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition
             {
                 Width = new GridLength(180.0, GridUnitType.Pixel)
             });
-            be.ColumnDefinitions.Add(new ColumnDefinition
+            grid.ColumnDefinitions.Add(new ColumnDefinition
             {
                 Width = new GridLength(1.0, GridUnitType.Star)
             });
-            be.Children.Add(new TextBlock
+            grid.Children.Add(new TextBlock
             {
-                Text = ba,
+                Text = label,
                 FontSize = 12.0,
                 FontWeight = FontWeights.Medium,
                 Foreground = (Brush)CreateBrush(Strings.bN()),
                 VerticalAlignment = VerticalAlignment.Center
             });
-            TextBlock bf = new TextBlock
+            TextBlock valueText = new TextBlock
             {
-                Text = bb,
+                Text = value,
                 FontFamily = new FontFamily(Strings.bL()),
                 FontSize = 12.0,
                 Foreground = (Brush)CreateBrush(Strings.ag()),
                 TextWrapping = TextWrapping.Wrap,
                 VerticalAlignment = VerticalAlignment.Center
             };
-            Grid.SetColumn((UIElement)bf, 1);
-            be.Children.Add((UIElement)bf);
-            bd.Child = (UIElement)be;
-            FullSpecList.Children.Add((UIElement)bd);
+            Grid.SetColumn((UIElement)valueText, 1);
+            grid.Children.Add((UIElement)valueText);
+            row.Child = (UIElement)grid;
+            FullSpecList.Children.Add((UIElement)row);
         }
 
         private bool IsProLicensed
@@ -87,7 +87,7 @@ namespace Zenith
             return false;
         }
 
-        private void OnLicenseActivateClick(object ba, RoutedEventArgs bb) => RequireProLicense(Strings.gX());
+        private void OnLicenseActivateClick(object sender, RoutedEventArgs e) => RequireProLicense(Strings.gX());
 
         private void RefreshLicenseUi()
         {
@@ -118,7 +118,7 @@ namespace Zenith
             BtnSafetyRevert.IsEnabled = (count > 0 || File.Exists(StorageLocation.ResolvePath(Strings.av())));
         }
 
-        private void OnCopyHardwareIdClick(object ba, RoutedEventArgs bb)
+        private void OnCopyHardwareIdClick(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -131,7 +131,7 @@ namespace Zenith
             }
         }
 
-        private void OnDeactivateLicenseClick(object ba, RoutedEventArgs bb)
+        private void OnDeactivateLicenseClick(object sender, RoutedEventArgs e)
         {
             MessageBoxResult bc = MessageBox.Show(Strings.HB(), Strings.Hb(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
@@ -145,7 +145,7 @@ namespace Zenith
             }
         }
 
-        private void OnRemoveBloatClick(object ba, RoutedEventArgs bb)
+        private void OnRemoveBloatClick(object sender, RoutedEventArgs e)
         {
             BloatRemovalWorker worker = new BloatRemovalWorker();
             worker.Window = this;
@@ -170,7 +170,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(worker.RunBloatRemoval));
         }
 
-        private void OnQuickLowerProcsClick(object ba, RoutedEventArgs bb)
+        private void OnQuickLowerProcsClick(object sender, RoutedEventArgs e)
         {
             QuickOptimizeWorker worker = new QuickOptimizeWorker();
             worker.Window = this;
@@ -185,7 +185,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(worker.RunQuickOptimize));
         }
 
-        private void OnCleanJunkClick(object ba, RoutedEventArgs bb)
+        private void OnCleanJunkClick(object sender, RoutedEventArgs e)
         {
             if (isBusy)
                 return;
@@ -194,10 +194,10 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(CleanJunkAndFreeRam));
         }
 
-        private void OnRestartNowClick(object ba, RoutedEventArgs bb)
+        private void OnRestartNowClick(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult bc = MessageBox.Show(Strings.Hf(), Strings.HG(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-            if (bc == MessageBoxResult.Yes)
+            MessageBoxResult answer = MessageBox.Show(Strings.Hf(), Strings.HG(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            if (answer == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.Hg());
                 ProcessRunner.RunProcess(Strings.HH(), Strings.Hh(), 60000);
@@ -205,30 +205,30 @@ namespace Zenith
             }
         }
 
-        private void OnOpenReadmeClick(object ba, RoutedEventArgs bb) => OpenUrl(Strings.Hi(), Strings.HJ());
+        private void OnOpenReadmeClick(object sender, RoutedEventArgs e) => OpenUrl(Strings.Hi(), Strings.HJ());
 
-        private void OnRemoveRecommendedAppsClick(object ba, RoutedEventArgs bb)
+        private void OnRemoveRecommendedAppsClick(object sender, RoutedEventArgs e)
         {
             if (isBusy || systemInfo == null)
                 return;
             if (!RequireProLicense(Strings.Hj()))
                 return;
-            TagGroup bc = BloatRemover.A(systemInfo, (SessionReport)null);
-            if (!bc.IsLocked)
+            TagGroup recommended = BloatRemover.A(systemInfo, (SessionReport)null);
+            if (!recommended.IsLocked)
             {
                 ShowToast(Strings.HK(), false);
                 return;
             }
-            bool bd = BloatRemover.ApplyRecommended(systemInfo);
+            bool removed = BloatRemover.ApplyRecommended(systemInfo);
             bloatItems = BloatRemover.LoadItems(); PopulateBloatList(); // the list next to the button still showed the removed apps
             RebuildTweaksList();
             RefreshLicenseUi();
-            if (bd)
+            if (removed)
                 SoundPlayer.Play(LogLevel.Success);
-            ShowToast(bd ? Strings.HL() : Strings.Hk(), !bd);
+            ShowToast(removed ? Strings.HL() : Strings.Hk(), !removed);
         }
 
-        private void OnApplyCategoryClick(object ba, RoutedEventArgs bb)
+        private void OnApplyCategoryClick(object sender, RoutedEventArgs e)
         {
             TweakBatchRunner runner = new TweakBatchRunner();
             runner.Window = this;
@@ -245,8 +245,8 @@ namespace Zenith
             }
             if (runner.Tweaks.Any(new Func<ComponentStatus, bool>(IsTweakFlagged)))
             {
-                MessageBoxResult bc = MessageBox.Show(Strings.Hn() + runner.Tweaks.Count + Strings.go() + runner.Category + Strings.HO(), Strings.Hl() + runner.Category, MessageBoxButton.YesNo, MessageBoxImage.Question);
-                if (bc != MessageBoxResult.Yes)
+                MessageBoxResult answer = MessageBox.Show(Strings.Hn() + runner.Tweaks.Count + Strings.go() + runner.Category + Strings.HO(), Strings.Hl() + runner.Category, MessageBoxButton.YesNo, MessageBoxImage.Question);
+                if (answer != MessageBoxResult.Yes)
                     return;
             }
             isBusy = true;
@@ -254,12 +254,12 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(runner.RunBatch));
         }
 
-        private void OnRevertAllClick(object ba, RoutedEventArgs bb)
+        private void OnRevertAllClick(object sender, RoutedEventArgs e)
         {
             if (isBusy)
                 return;
-            MessageBoxResult bc = MessageBox.Show(Strings.HP(), Strings.Hp(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-            if (bc != MessageBoxResult.Yes)
+            MessageBoxResult answer = MessageBox.Show(Strings.HP(), Strings.Hp(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            if (answer != MessageBoxResult.Yes)
                 return;
             isBusy = true;
             this.LoadingOverlay.Visibility = Visibility.Visible;
@@ -267,26 +267,26 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(RevertAllChanges));
         }
 
-        private void OnPollTick(object ba, EventArgs bb) => PushCloudData(false, null);
+        private void OnPollTick(object sender, EventArgs e) => PushCloudData(false, null);
 
-        private ActivationFilter BuildSnapshot(Reading ba, string bb, bool bc, double bd, double be, double bf, TuningSnapshot bg)
+        private ActivationFilter BuildSnapshot(Reading reading, string gameName, bool gameFocused, double fps, double lowFps, double frameTimeMs, TuningSnapshot netTest)
         {
             var cloudMetrics = new ActivationFilter
             {
-                Text1 = (bb ?? Strings.DefaultText()),
-                Text2 = (string.IsNullOrEmpty(bb) ? Strings.DefaultText() : InstallLocator.GetProductCategory(bb)),
+                Text1 = (gameName ?? Strings.DefaultText()),
+                Text2 = (string.IsNullOrEmpty(gameName) ? Strings.DefaultText() : InstallLocator.GetProductCategory(gameName)),
                 Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.A(tweaks) : 0),
                 Flag = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
                 Count5 = ServiceManager.CountProcesses(),
                 Metric11 = NativeSystemInfo.GetUserCpuSeconds()
             };
-            MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
-            cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
-            cloudMetrics.Metric2 = bi.LoadPercent;
-            cloudMetrics.Metric3 = Math.Round((double)bi.UsedMb / 1024.0, 1);
-            cloudMetrics.Metric4 = Math.Round((double)bi.TotalMb / 1024.0, 0);
-            cloudMetrics.Metric5 = Math.Round((double)bi.StandbyMB / 1024.0, 2);
-            cloudMetrics.Metric6 = Math.Round((double)bi.AvailableMb / 1024.0, 2);
+            MemoryInfo memory = (reading != null) ? reading.Source : NativeSystemInfo.GetMemoryInfo();
+            cloudMetrics.Metric1 = Math.Round((reading != null) ? reading.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
+            cloudMetrics.Metric2 = memory.LoadPercent;
+            cloudMetrics.Metric3 = Math.Round((double)memory.UsedMb / 1024.0, 1);
+            cloudMetrics.Metric4 = Math.Round((double)memory.TotalMb / 1024.0, 0);
+            cloudMetrics.Metric5 = Math.Round((double)memory.StandbyMB / 1024.0, 2);
+            cloudMetrics.Metric6 = Math.Round((double)memory.AvailableMb / 1024.0, 2);
             try
             {
                 HealthReading probeStats = liveHealthProbe.Read();
@@ -309,19 +309,19 @@ namespace Zenith
                 }
             }
             cloudMetrics.Count6 = cachedWhea24h;
-            ScanSummary cpuTemp = GpuTuner.ReadGpuTelemetry();
-            if (cpuTemp.IsFlagged)
+            ScanSummary gpuTelemetry = GpuTuner.ReadGpuTelemetry();
+            if (gpuTelemetry.IsFlagged)
             {
-                cloudMetrics.Metric10 = cpuTemp.Weight;
-                cloudMetrics.Count1 = cpuTemp.TotalCount;
-                cloudMetrics.Count2 = cpuTemp.WarningCount;
-                cloudMetrics.Count3 = cpuTemp.InfoCount;
-                cloudMetrics.Count4 = cpuTemp.ListStore;
+                cloudMetrics.Metric10 = gpuTelemetry.Weight;
+                cloudMetrics.Count1 = gpuTelemetry.TotalCount;
+                cloudMetrics.Count2 = gpuTelemetry.WarningCount;
+                cloudMetrics.Count3 = gpuTelemetry.InfoCount;
+                cloudMetrics.Count4 = gpuTelemetry.ListStore;
             }
-            if (!string.IsNullOrEmpty(bb))
+            if (!string.IsNullOrEmpty(gameName))
             {
-                bool flag = false;
-                if (bc && liveGameFps.IsActive)
+                bool hasLiveFps = false;
+                if (gameFocused && liveGameFps.IsActive)
                 {
                     FpsReading liveFps = liveGameFps.ReadCurrent();
                     if (liveFps.HasData)
@@ -329,33 +329,33 @@ namespace Zenith
                         cloudMetrics.Metric7 = Math.Round(liveFps.Fps, 1);
                         cloudMetrics.Metric8 = Math.Round(liveFps.OnePercentLow, 1);
                         cloudMetrics.Metric9 = Math.Round(liveFps.FrameTimeMs, 1);
-                        flag = true;
+                        hasLiveFps = true;
                     }
                 }
-                if (!flag && bd > 0.0)
+                if (!hasLiveFps && fps > 0.0)
                 {
-                    cloudMetrics.Metric7 = Math.Round(bd, 1);
-                    cloudMetrics.Metric8 = Math.Round(be, 1);
-                    cloudMetrics.Metric9 = Math.Round(bf, 1);
+                    cloudMetrics.Metric7 = Math.Round(fps, 1);
+                    cloudMetrics.Metric8 = Math.Round(lowFps, 1);
+                    cloudMetrics.Metric9 = Math.Round(frameTimeMs, 1);
                 }
             }
-            if (bg != null)
+            if (netTest != null)
             {
-                if (string.IsNullOrEmpty(bg.Footer))
+                if (string.IsNullOrEmpty(netTest.Footer))
                 {
-                    cloudMetrics.Metric15 = Math.Round(bg.MinimumValue, 1);
-                    cloudMetrics.Metric16 = Math.Round(bg.MaximumValue, 1);
-                    cloudMetrics.Metric17 = Math.Round(bg.AverageValue, 1);
-                    cloudMetrics.Metric18 = Math.Round(bg.LowerBound, 1);
-                    cloudMetrics.Text3 = bg.Category ?? Strings.DefaultText();
-                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.Source + Strings.aY()));
+                    cloudMetrics.Metric15 = Math.Round(netTest.MinimumValue, 1);
+                    cloudMetrics.Metric16 = Math.Round(netTest.MaximumValue, 1);
+                    cloudMetrics.Metric17 = Math.Round(netTest.AverageValue, 1);
+                    cloudMetrics.Metric18 = Math.Round(netTest.LowerBound, 1);
+                    cloudMetrics.Text3 = netTest.Category ?? Strings.DefaultText();
+                    cloudMetrics.Text4 = (string.IsNullOrEmpty(netTest.Author) ? Strings.DefaultText() : (netTest.Author + Strings.cP() + netTest.Source + Strings.aY()));
                 }
             }
             try
             {
-                uint num;
-                string activeThrottlePlan = NativeSystemInfo.GetForegroundProcessName(out num);
-                cloudMetrics.Processes = ProcessSampler.GetTopProcesses((int)Math.Round(cloudMetrics.Metric10), bb, activeThrottlePlan);
+                uint foregroundPid;
+                string foregroundProcess = NativeSystemInfo.GetForegroundProcessName(out foregroundPid);
+                cloudMetrics.Processes = ProcessSampler.GetTopProcesses((int)Math.Round(cloudMetrics.Metric10), gameName, foregroundProcess);
             }
             catch
             {
@@ -363,35 +363,35 @@ namespace Zenith
             return cloudMetrics;
         }
 
-        private void SubmitReport(Reading ba, string bb)
+        private void SubmitReport(Reading reading, string gameName)
         {
             ReportWriter writer = new ReportWriter();
-            writer.Settings = ba;
-            writer.Label = bb;
+            writer.Settings = reading;
+            writer.Label = gameName;
             writer.Window = this;
             Badge licenseForVariantCheck = LicenseManager.ActiveLicense;
             writer.FilePath = (licenseForVariantCheck != null && !string.IsNullOrEmpty(licenseForVariantCheck.Subtitle)) ? licenseForVariantCheck.Subtitle : LicenseManager.ComputeMachineId();
             writer.Info = systemInfo;
             writer.Tweaks = tweaks;
             writer.Notes = cachedActivePlanName;
-            FrameStats gameClientState = activeGameSession;
+            FrameStats session = activeGameSession;
             writer.IncludeDetails = boost.IsRunningGameFocused;
-            writer.MinValue = (gameClientState != null) ? gameClientState.AverageFps : 0.0;
-            writer.MaxValue = (gameClientState != null) ? gameClientState.LowFps : 0.0;
-            writer.Scale = (gameClientState != null) ? gameClientState.FrameTimeMs : 0.0;
+            writer.MinValue = (session != null) ? session.AverageFps : 0.0;
+            writer.MaxValue = (session != null) ? session.LowFps : 0.0;
+            writer.Scale = (session != null) ? session.FrameTimeMs : 0.0;
             writer.Theme = lastNetTest;
             ThreadPool.QueueUserWorkItem(new WaitCallback(writer.WriteReport));
         }
 
-        private void PushCloudData(bool ba, HistoryEntry bb = null)
+        private void PushCloudData(bool urgent, HistoryEntry finishedSession = null)
         {
             ReportPublisher publisher = new ReportPublisher();
             publisher.Window = this;
             if (revocationInProgress || isCaptureMode)
                 return;
-            if (bb == null)
+            if (finishedSession == null)
             {
-                if (!ba)
+                if (!urgent)
                 {
                     if ((DateTime.UtcNow - lastCloudPushUtc).TotalSeconds < 12.0)
                         return;
@@ -411,14 +411,14 @@ namespace Zenith
             publisher.Settings = lastTelSnap;
             publisher.Label = boost.RunningGameName ?? Strings.DefaultText();
             publisher.Filter = lastReport;
-            FrameStats bg = activeGameSession;
+            FrameStats session = activeGameSession;
             publisher.IncludeDetails = boost.IsRunningGameFocused;
-            publisher.MinValue = (bg != null) ? bg.AverageFps : 0.0;
-            publisher.MaxValue = (bg != null) ? bg.LowFps : 0.0;
-            publisher.Scale = (bg != null) ? bg.FrameTimeMs : 0.0;
+            publisher.MinValue = (session != null) ? session.AverageFps : 0.0;
+            publisher.MaxValue = (session != null) ? session.LowFps : 0.0;
+            publisher.Scale = (session != null) ? session.FrameTimeMs : 0.0;
             publisher.Theme = lastNetTest;
-            publisher.Exclusions = bb ?? ((bg != null) ? bg.BuildSummary(true) : null);
-            publisher.IncludeExclusions = !syncedInitialGameHistory || bb != null;
+            publisher.Exclusions = finishedSession ?? ((session != null) ? session.BuildSummary(true) : null);
+            publisher.IncludeExclusions = !syncedInitialGameHistory || finishedSession != null;
             syncedInitialGameHistory = true;
             ThreadPool.QueueUserWorkItem(new WaitCallback(publisher.PublishReport));
         }
@@ -436,10 +436,10 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(handler.CheckLicense));
         }
 
-        private void SetBoostMode(bool ba)
+        private void SetBoostMode(bool enable)
         {
             EnabledSetter setter = new EnabledSetter();
-            setter.Enabled = ba;
+            setter.Enabled = enable;
             if (setter.Enabled && !RequireProLicense(Strings.Hq()))
                 return;
             boost.ManualBoost = setter.Enabled;
@@ -455,7 +455,7 @@ namespace Zenith
             ShowToast(setter.Enabled ? Strings.Hr() : Strings.HR(), false);
         }
 
-        private void OnBoostToggleChanged(object ba, RoutedEventArgs bb)
+        private void OnBoostToggleChanged(object sender, RoutedEventArgs e)
         {
             if (suppressToggle)
                 return;
@@ -487,9 +487,9 @@ namespace Zenith
             RefreshTelemetryTick(null, null);
         }
 
-        private void OnFreeRamClick(object ba, RoutedEventArgs bb) => ThreadPool.QueueUserWorkItem(new WaitCallback(FreeRamAsync));
+        private void OnFreeRamClick(object sender, RoutedEventArgs e) => ThreadPool.QueueUserWorkItem(new WaitCallback(FreeRamAsync));
 
-        private void OnBrowseBenchGameClick(object ba, RoutedEventArgs bb)
+        private void OnBrowseBenchGameClick(object sender, RoutedEventArgs e)
         {
             FileMatcher matcher = new FileMatcher();
             matcher.Dialog = new Microsoft.Win32.OpenFileDialog
@@ -497,8 +497,8 @@ namespace Zenith
                 Title = Strings.Hs(),
                 Filter = Strings.HT()
             };
-            bool? val = matcher.Dialog.ShowDialog();
-            if (!val.GetValueOrDefault(false) || val != true)
+            bool? picked = matcher.Dialog.ShowDialog();
+            if (!picked.GetValueOrDefault(false) || picked != true)
                 return;
             InstallLocator.AddCustomEntry(matcher.Dialog.FileName);
             games = InstallLocator.FindInstallations();
@@ -511,31 +511,31 @@ namespace Zenith
             ShowToast(Strings.HU() + Path.GetFileNameWithoutExtension(matcher.Dialog.FileName) + Strings.Hu(), false);
         }
 
-        private void OnCleanStartupClick(object ba, RoutedEventArgs bb)
+        private void OnCleanStartupClick(object sender, RoutedEventArgs e)
         {
             if (!RequireProLicense(Strings.HV()))
                 return;
-            int num = 0;
+            int disabled = 0;
             foreach (StartupEntry item in startupItems)
             {
                 string text;
                 if (item.IsEnabled && !item.IsHighRisk && (item.Category == Strings.Hv() || item.Category == Strings.HW() || item.Category == Strings.Hw() || item.Category == Strings.HX()) && StartupScanner.SetEntryEnabled(item, false, out text))
                 {
-                    num++;
+                    disabled++;
                 }
             }
             RefreshCleanTargets();
             RefreshLicenseUi();
-            ShowToast((num > 0) ? (Strings.HY() + num + Strings.Hy()) : Strings.Hx(), false);
+            ShowToast((disabled > 0) ? (Strings.HY() + disabled + Strings.Hy()) : Strings.Hx(), false);
         }
 
-        private void OnCreateRestorePointClick(object ba, RoutedEventArgs bb)
+        private void OnCreateRestorePointClick(object sender, RoutedEventArgs e)
         {
             ShowToast(Strings.HZ(), false);
             ThreadPool.QueueUserWorkItem(new WaitCallback(CreateRestorePoint));
         }
 
-        private void OnBiosAutoFixClick(object ba, RoutedEventArgs bb)
+        private void OnBiosAutoFixClick(object sender, RoutedEventArgs e)
         {
             if (isBusy || systemInfo == null)
                 return;
@@ -549,15 +549,15 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(RunBiosAutoFix));
         }
 
-        private void ShowBiosFixResult(BiosFixResult a2)
+        private void ShowBiosFixResult(BiosFixResult result)
         {
-            if (a2 == null)
+            if (result == null)
             {
                 BiosAutoResultCard.Visibility = Visibility.Collapsed;
                 return;
             }
             BiosAutoFixedPanel.Children.Clear();
-            foreach (string text in a2.A)
+            foreach (string text in result.A)
             {
                 BiosAutoFixedPanel.Children.Add(new TextBlock
                 {
@@ -569,7 +569,7 @@ namespace Zenith
                     Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
                 });
             }
-            foreach (string text2 in a2.a)
+            foreach (string text2 in result.a)
             {
                 BiosAutoFixedPanel.Children.Add(new TextBlock
                 {
@@ -581,19 +581,19 @@ namespace Zenith
                 });
             }
             BiosUefiStepsPanel.Children.Clear();
-            if (a2.dpl && a2.B.Count > 0)
+            if (result.dpl && result.B.Count > 0)
             {
                 BiosUefiStepsSection.Visibility = Visibility.Visible;
-                BiosUefiStepsTitle.Text = Strings.hb() + a2.dpj.ToUpperInvariant() + Strings.hC();
-                for (int num = 0; num < a2.B.Count; num++)
+                BiosUefiStepsTitle.Text = Strings.hb() + result.dpj.ToUpperInvariant() + Strings.hC();
+                for (int step = 0; step < result.B.Count; step++)
                 {
                     BiosUefiStepsPanel.Children.Add(new TextBlock
                     {
                         Text = string.Concat(new object[]
                         {
-                            num + 1,
+                            step + 1,
                             Strings.hc(),
-                            a2.B[num]
+                            result.B[step]
                         }),
                         FontSize = 12.5,
                         FontWeight = FontWeights.SemiBold,
@@ -602,7 +602,7 @@ namespace Zenith
                         Margin = new Thickness(0.0, 3.0, 0.0, 3.0)
                     });
                 }
-                BtnBiosRebootNow.Content = Strings.hD() + a2.dpj + Strings.hd();
+                BtnBiosRebootNow.Content = Strings.hD() + result.dpj + Strings.hd();
             }
             else
             {
@@ -613,7 +613,7 @@ namespace Zenith
             SlideInElement(BiosAutoResultCard, 8.0);
         }
 
-        private void OnCopyBiosCommandClick(object ba, RoutedEventArgs bb)
+        private void OnCopyBiosCommandClick(object sender, RoutedEventArgs e)
         {
             if (lastBiosFix == null || string.IsNullOrEmpty(lastBiosFix.dpk))
                 return;
@@ -628,10 +628,10 @@ namespace Zenith
             }
         }
 
-        private void OnRestartIntoBiosClick(object ba, RoutedEventArgs bb)
+        private void OnRestartIntoBiosClick(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-            if (bc == MessageBoxResult.Yes)
+            MessageBoxResult answer = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            if (answer == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.hH());
                 ProcessRunner.RunProcess(Strings.HH(), Strings.hh(), 60000);
@@ -639,7 +639,7 @@ namespace Zenith
             }
         }
 
-        private void OnExportReportClick(object ba, RoutedEventArgs bb)
+        private void OnExportReportClick(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -655,13 +655,13 @@ namespace Zenith
             }
         }
 
-        private void OnOpenFolderClick(object ba, RoutedEventArgs bb)
+        private void OnOpenFolderClick(object sender, RoutedEventArgs e)
         {
             Directory.CreateDirectory(StorageLocation.DataFolder);
             Process.Start(Strings.hk(), StorageLocation.DataFolder);
         }
 
-        private void OnCopyLogClick(object ba, RoutedEventArgs bb)
+        private void OnCopyLogClick(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -674,7 +674,7 @@ namespace Zenith
             }
         }
 
-        private void OnNavigationChanged(object ba, RoutedEventArgs bb)
+        private void OnNavigationChanged(object sender, RoutedEventArgs e)
         {
             if (PageOverview == null)
                 return;
