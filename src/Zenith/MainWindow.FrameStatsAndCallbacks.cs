@@ -338,11 +338,11 @@ namespace Zenith
             return text.Trim();
         }
 
-        private void OnProofCaptureProgress(string message, int level, FpsReading reading)
+        private void OnProofCaptureProgress(string message, int percent, FpsReading reading)
         {
             ProofCaptureProgress entry = new ProofCaptureProgress();
             entry.msg = message;
-            entry.pct = level;
+            entry.pct = percent;
             entry.window = this;
             this.Dispatcher.BeginInvoke(new Action(entry.Apply));
         }
@@ -467,19 +467,19 @@ namespace Zenith
             public int AllFrameCount;
             public int KeptFrameCount;
             public int SummaryCount;
-            public double AllFrameSum;
-            public double AllFrameMax;
-            public double AllLowSum;
-            public double AllExtraSum;
+            public double AllFpsSum;
+            public double AllFpsMax;
+            public double AllLowFpsSum;
+            public double AllFrameTimeSum;
             public double InputSum;
             public double WeightSum;
-            public double KeptFrameSum;
-            public double KeptFrameMax;
-            public double KeptLowSum;
-            public double KeptExtraSum;
-            public double LastFrame;
-            public double LastLow;
-            public double LastExtra;
+            public double KeptFpsSum;
+            public double KeptFpsMax;
+            public double KeptLowFpsSum;
+            public double KeptFrameTimeSum;
+            public double LastFps;
+            public double LastLowFps;
+            public double LastFrameTimeMs;
             public int MaxInfoCount;
             public long TotalCountSum;
             public int MaxListStore;
@@ -488,9 +488,9 @@ namespace Zenith
                 int count = KeptFrameCount > 0 ? KeptFrameCount : AllFrameCount;
                 return count > 0 ? (KeptFrameCount > 0 ? keptSum : allSum) / count : 0.0;
             }
-            public double AverageFps { get { return Mean(KeptFrameSum, AllFrameSum); } }
-            public double LowFps { get { return Mean(KeptLowSum, AllLowSum); } }
-            public double FrameTimeMs { get { return Mean(KeptExtraSum, AllExtraSum); } }
+            public double AverageFps { get { return Mean(KeptFpsSum, AllFpsSum); } }
+            public double LowFps { get { return Mean(KeptLowFpsSum, AllLowFpsSum); } }
+            public double FrameTimeMs { get { return Mean(KeptFrameTimeSum, AllFrameTimeSum); } }
             public static FrameStats CreateFromName(string name)
             {
                 FrameStats stats = new FrameStats();
@@ -548,42 +548,42 @@ namespace Zenith
                 {
                     bool skipKept = lowWeight && reading.Fps <= 31.5;
                     AllFrameCount++;
-                    AllFrameSum = AllFrameSum + reading.Fps;
-                    if (reading.Fps > AllFrameMax)
+                    AllFpsSum = AllFpsSum + reading.Fps;
+                    if (reading.Fps > AllFpsMax)
                     {
-                        AllFrameMax = reading.Fps;
+                        AllFpsMax = reading.Fps;
                     }
                     if (reading.OnePercentLow > 0.0)
                     {
-                        AllLowSum = AllLowSum + reading.OnePercentLow;
+                        AllLowFpsSum = AllLowFpsSum + reading.OnePercentLow;
                     }
-                    AllExtraSum = AllExtraSum + reading.FrameTimeMs;
+                    AllFrameTimeSum = AllFrameTimeSum + reading.FrameTimeMs;
                     AddDownsampled(FpsSeries, (int)System.Math.Round(reading.Fps));
                     AddDownsampled(LowFpsSeries, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
                     if (!skipKept)
                     {
                         KeptFrameCount++;
-                        KeptFrameSum = KeptFrameSum + reading.Fps;
-                        if (reading.Fps > KeptFrameMax)
+                        KeptFpsSum = KeptFpsSum + reading.Fps;
+                        if (reading.Fps > KeptFpsMax)
                         {
-                            KeptFrameMax = reading.Fps;
+                            KeptFpsMax = reading.Fps;
                         }
                         if (reading.OnePercentLow > 0.0)
                         {
-                            KeptLowSum = KeptLowSum + reading.OnePercentLow;
+                            KeptLowFpsSum = KeptLowFpsSum + reading.OnePercentLow;
                         }
-                        KeptExtraSum = KeptExtraSum + reading.FrameTimeMs;
+                        KeptFrameTimeSum = KeptFrameTimeSum + reading.FrameTimeMs;
                         AddDownsampled(KeptFpsSeries, (int)System.Math.Round(reading.Fps));
                         AddDownsampled(KeptLowFpsSeries, (int)System.Math.Round((reading.OnePercentLow > 0.0) ? reading.OnePercentLow : reading.Fps));
-                        LastFrame = reading.Fps;
-                        LastLow = reading.OnePercentLow;
-                        LastExtra = reading.FrameTimeMs;
+                        LastFps = reading.Fps;
+                        LastLowFps = reading.OnePercentLow;
+                        LastFrameTimeMs = reading.FrameTimeMs;
                     }
                     else if (KeptFrameCount == 0)
                     {
-                        LastFrame = reading.Fps;
-                        LastLow = reading.OnePercentLow;
-                        LastExtra = reading.FrameTimeMs;
+                        LastFps = reading.Fps;
+                        LastLowFps = reading.OnePercentLow;
+                        LastFrameTimeMs = reading.FrameTimeMs;
                     }
                 }
             }
@@ -607,10 +607,10 @@ namespace Zenith
                 int seconds = System.Math.Max(1, (int)System.Math.Round((now - StartedUtc).TotalSeconds));
                 bool useKept = KeptFrameCount > 0;
                 int count = useKept ? KeptFrameCount : AllFrameCount;
-                double frameSum = useKept ? KeptFrameSum : AllFrameSum;
-                double frameMax = useKept ? KeptFrameMax : AllFrameMax;
-                double lowSum = useKept ? KeptLowSum : AllLowSum;
-                double extraSum = useKept ? KeptExtraSum : AllExtraSum;
+                double frameSum = useKept ? KeptFpsSum : AllFpsSum;
+                double frameMax = useKept ? KeptFpsMax : AllFpsMax;
+                double lowSum = useKept ? KeptLowFpsSum : AllLowFpsSum;
+                double extraSum = useKept ? KeptFrameTimeSum : AllFrameTimeSum;
                 System.Collections.Generic.List<int> frames = useKept ? KeptFpsSeries : FpsSeries;
                 System.Collections.Generic.List<int> lowFrames = useKept ? KeptLowFpsSeries : LowFpsSeries;
                 HistoryEntry entry = new HistoryEntry();
