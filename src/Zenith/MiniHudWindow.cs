@@ -191,7 +191,7 @@ namespace Zenith
             }
         }
 
-        public void UpdateMetrics(double fps, double low1, int cpuTemp, int maxCpuTemp, int hpingMs, double framTimeMs = 0)
+        public void UpdateMetrics(double fps, double low1, int gpuTemp, int hotSpotTemp, int pingMs, double frameTimeMs = 0)
         {
             // FPS
             if (fps >= 5)
@@ -199,9 +199,9 @@ namespace Zenith
                 txtFps.Text       = ((int)Math.Round(fps)) + " FPS";
                 txtFps.Foreground = ParseBrush("#00E87A");
                 txtLow1.Text      = low1 >= 5 ? "Low1 " + ((int)Math.Round(low1)) : "Low1 --";
-                double fMs        = framTimeMs > 0 ? framTimeMs : (1000.0 / fps);
-                txtFrameMs.Text      = fMs.ToString("F1") + " ms";
-                txtFrameMs.Foreground= fMs >= 16.7 ? ParseBrush("#FFB347") : ParseBrush("#9AB09A");
+                double frameMs    = frameTimeMs > 0 ? frameTimeMs : (1000.0 / fps);
+                txtFrameMs.Text      = frameMs.ToString("F1") + " ms";
+                txtFrameMs.Foreground= frameMs >= 16.7 ? ParseBrush("#FFB347") : ParseBrush("#9AB09A");
             }
             else
             {
@@ -210,24 +210,24 @@ namespace Zenith
                 txtFrameMs.Foreground = ParseBrush("#5A6A5A");
             }
 
-            // CPU Temp
-            if (cpuTemp > 0)
+            // GPU temperature (edge and hot spot)
+            if (gpuTemp > 0)
             {
-                int tDisp = maxCpuTemp > 0 ? maxCpuTemp : cpuTemp;
-                txtTemp.Text       = maxCpuTemp > cpuTemp
-                    ? cpuTemp + "°C/" + maxCpuTemp + "°C"
-                    : cpuTemp + "°C";
-                txtTemp.Foreground = tDisp >= 90 ? ParseBrush("#FF3B2F")
-                                   : tDisp >= 80 ? ParseBrush("#FFB347")
+                int shownTemp = hotSpotTemp > 0 ? hotSpotTemp : gpuTemp;
+                txtTemp.Text       = hotSpotTemp > gpuTemp
+                    ? gpuTemp + "°C/" + hotSpotTemp + "°C"
+                    : gpuTemp + "°C";
+                txtTemp.Foreground = shownTemp >= 90 ? ParseBrush("#FF3B2F")
+                                   : shownTemp >= 80 ? ParseBrush("#FFB347")
                                    : ParseBrush("#F5C518");
             }
             else { txtTemp.Text = "--°C"; txtTemp.Foreground = ParseBrush("#5A6040"); }
 
             // Ping
-            if (hpingMs >= 0)
+            if (pingMs >= 0)
             {
-                txtPing.Text       = hpingMs + " ms";
-                txtPing.Foreground = hpingMs >= 80 ? ParseBrush("#FF3B2F") : ParseBrush("#F5C518");
+                txtPing.Text       = pingMs + " ms";
+                txtPing.Foreground = pingMs >= 80 ? ParseBrush("#FF3B2F") : ParseBrush("#F5C518");
             }
             else { txtPing.Text = "-- ms"; txtPing.Foreground = ParseBrush("#5A6040"); }
         }
