@@ -28,9 +28,9 @@ namespace Zenith
                 return;
             }
 
-            int high = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.Low);
+            int lowered = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.Low);
             if (CpuPrioBadgeTxt != null)
-                CpuPrioBadgeTxt.Text = high > 0 ? $"{high}{Strings.CQ()}" : Strings.Cp();
+                CpuPrioBadgeTxt.Text = lowered > 0 ? $"{lowered}{Strings.CQ()}" : Strings.Cp();
             if (CpuPrioSummaryTxt != null)
             {
                 string rec = systemInfo != null && systemInfo.IsLowCoreCpu ? Strings.Cq() : Strings.DefaultText();
@@ -70,9 +70,9 @@ namespace Zenith
                 var left = new StackPanel { Margin = new Thickness(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center };
                 var nameRow = new StackPanel { Orientation = Orientation.Horizontal };
                 nameRow.Children.Add(new TextBlock { Text = item.DisplayName, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
-                string pColor = item.Source == Strings.cA() ? Strings.CS() : Strings.CV();
-                string pText = item.Source == Strings.cA() ? Strings.Cw() : Strings.bk();
-                nameRow.Children.Add(CreateBadge(item.Source, pColor, pText, 7));
+                string sourceBackground = item.Source == Strings.cA() ? Strings.CS() : Strings.CV();
+                string sourceForeground = item.Source == Strings.cA() ? Strings.Cw() : Strings.bk();
+                nameRow.Children.Add(CreateBadge(item.Source, sourceBackground, sourceForeground, 7));
                 if (item.IsRunning)
                     nameRow.Children.Add(CreateBadge(Strings.ca(), Strings.cB(), Strings.cb(), 5));
                 left.Children.Add(nameRow);
@@ -205,10 +205,10 @@ namespace Zenith
             }
         }
 
-        private void ApplyGameProfile(string g)
+        private void ApplyGameProfile(string gameName)
         {
             if (isCaptureMode) return;
-            var profile = EntryStore.FindEntry(gameProfiles, g);
+            var profile = EntryStore.FindEntry(gameProfiles, gameName);
             string resolved = profile != null ? profile.Headline : Strings.DefaultText();
 
             if (string.Equals(resolved, activeProfileGameName, StringComparison.OrdinalIgnoreCase)) return;
