@@ -86,7 +86,7 @@ namespace Zenith
 
         private static void ResetLibraryState(object state)
         {
-            Installer.ReportInstallation((string)null);
+            Installer.ReportInstallation(null);
         }
 
         private static bool IsBloatEntrySelected(ConfigEntry entry)
@@ -133,7 +133,7 @@ namespace Zenith
             finally
             {
                 if (enumerator != null)
-                    ((IDisposable)enumerator).Dispose();
+                    enumerator.Dispose();
             }
             result.ReclaimedBytes = boost.PurgeStandby(false);
             result.Targets = StartupScanner.GetCleanupTargets();
@@ -157,7 +157,7 @@ namespace Zenith
             finally
             {
                 if (enumerator != null)
-                    ((IDisposable)enumerator).Dispose();
+                    enumerator.Dispose();
             }
             applier.StartupItems = StartupScanner.CollectEntries();
             applier.BloatItems = BloatRemover.LoadItems();
@@ -690,7 +690,7 @@ namespace Zenith
                 OwnerWindow.lastReport = Result;
                 GpuTuner.SaveCalibration(Result);
                 ActivitySummary.Save(Result);
-                SessionMonitor.BuildAdvice(OwnerWindow.lastReport, OwnerWindow.systemInfo, OwnerWindow.tweaks, OwnerWindow.boost, (TuningSnapshot)null);
+                SessionMonitor.BuildAdvice(OwnerWindow.lastReport, OwnerWindow.systemInfo, OwnerWindow.tweaks, OwnerWindow.boost, null);
                 OwnerWindow.RefreshReportView();
                 OwnerWindow.RefreshBenchHistory();
                 OwnerWindow.RefreshGpuStatus();
@@ -755,13 +755,11 @@ namespace Zenith
                 OwnerWindow.latestDriverBackup = LatestDriverBackup;
                 if (OwnerWindow.selectedBenchGame == null && OwnerWindow.games.Count > 0)
                 {
-                    MainWindow window = OwnerWindow;
-                    System.Collections.Generic.List<global::App.Data.ScanResult> gameList = OwnerWindow.games;
                     if (PreferredGameFilter == null)
                     {
                         PreferredGameFilter = new System.Func<global::App.Data.ScanResult, bool>(MainWindow.ApplyLoadedState.IsGameMatch);
                     }
-                    window.selectedBenchGame = (System.Linq.Enumerable.FirstOrDefault<global::App.Data.ScanResult>(gameList, PreferredGameFilter) ?? OwnerWindow.games[0]);
+                    OwnerWindow.selectedBenchGame = (System.Linq.Enumerable.FirstOrDefault<global::App.Data.ScanResult>(OwnerWindow.games, PreferredGameFilter) ?? OwnerWindow.games[0]);
                 }
                 if (RestoreResult != null && RestoreResult.Messages.Count > 0)
                 {
@@ -819,7 +817,7 @@ namespace Zenith
                     return;
                 }
                 double eased = 1.0 - Math.Pow(1.0 - progress, 3.0);
-                double current = (double)this.StartScore + (double)(this.TargetScore - this.StartScore) * eased;
+                double current = this.StartScore + (this.TargetScore - this.StartScore) * eased;
                 this.OwnerWindow.ScoreNumText.Text = ((int)Math.Round(current)).ToString();
                 this.OwnerWindow.DrawScoreRing(current);
             }

@@ -43,7 +43,7 @@ namespace Zenith
                     step = step + 1;
                     progress.StepName = tweak.Description;
                     progress.Percent = System.Math.Min(85, (int)(step * 80.0 / stepCount) + 5);
-                    Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(progress.UpdateProgress));
+                    Owner.Dispatcher.BeginInvoke(new System.Action(progress.UpdateProgress));
                     try
                     {
                         tweak.onInstall();
@@ -54,7 +54,7 @@ namespace Zenith
                             if (tweak.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { tweak.Name });
+                                SettingsStore.ExcludeFiles(new[] { tweak.Name });
                             }
                             Logger.Write(Resources2.Strings.BEH() + tweak.Description);
                         }
@@ -64,7 +64,7 @@ namespace Zenith
                         Logger.Write(Resources2.Strings.BEh() + tweak.Description + Resources2.Strings.aAS() + ex.Message);
                     }
                 }
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(ShowFinalStatus));
+                Owner.Dispatcher.BeginInvoke(new System.Action(ShowFinalStatus));
                 try
                 {
                     PriorityManager.ApplyDefaultPriorities(Owner.systemInfo, Owner.games);
@@ -102,7 +102,7 @@ namespace Zenith
                 summary.ProcessesAfter = ServiceManager.CountProcesses();
                 summary.ScoreAfter = BenchmarkStore.A(Owner.tweaks);
                 summary.TimerResolutionMs = NativeSystemInfo.GetUserCpuSeconds();
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
+                Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 
             private void ShowFinalStatus()
@@ -110,7 +110,7 @@ namespace Zenith
                 if (Owner.HomeProgressTxt != null)
                     Owner.HomeProgressTxt.Text = Resources2.Strings.BEI();
                 if (Owner.HomeProgressBar != null)
-                    Owner.HomeProgressBar.Value = (double)88;
+                    Owner.HomeProgressBar.Value = 88;
             }
 
             private sealed class OptimizeAllSummary
@@ -150,8 +150,8 @@ namespace Zenith
                         Job.Owner.HomeProofBanner.Visibility = System.Windows.Visibility.Visible;
                     }
                     Job.Owner.RefreshDashboard(Result.Item2);
-                    Job.Owner.RefreshTelemetryTick((System.Object)null, (System.EventArgs)null);
-                    Job.Owner.PushCloudData(true, (HistoryEntry)null);
+                    Job.Owner.RefreshTelemetryTick(null, null);
+                    Job.Owner.PushCloudData(true, null);
                     SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(SuccessCount > 0 ? Resources2.Strings.BfS() + SuccessCount + Resources2.Strings.Bfs() : Resources2.Strings.Bfr(), false);
                 }
@@ -211,7 +211,7 @@ namespace Zenith
                             if (tweak.IsInstalled)
                             {
                                 Owner.rebootNeeded = true;
-                                SettingsStore.ExcludeFiles((System.Collections.Generic.IEnumerable<string>)new[] { tweak.Name });
+                                SettingsStore.ExcludeFiles(new[] { tweak.Name });
                             }
                         }
                     }
@@ -247,7 +247,7 @@ namespace Zenith
                     }
                     try
                     {
-                        if (Owner.bloatItems != null && System.Linq.Enumerable.Any<ConfigEntry>((System.Collections.Generic.IEnumerable<ConfigEntry>)Owner.bloatItems, (System.Func<ConfigEntry, bool>)(item => item.IsEnabled)))
+                        if (Owner.bloatItems != null && System.Linq.Enumerable.Any<ConfigEntry>(Owner.bloatItems, item => item.IsEnabled))
                             BloatRemover.RemoveSelected(Owner.bloatItems, null);
                     }
                     catch
@@ -269,7 +269,7 @@ namespace Zenith
                     }
                     try
                     {
-                        foreach (CleanupTarget target in System.Linq.Enumerable.ToList<CleanupTarget>(System.Linq.Enumerable.Where<CleanupTarget>((System.Collections.Generic.IEnumerable<CleanupTarget>)Owner.cleanTargets, (System.Func<CleanupTarget, bool>)(item => item.IsTemporary))))
+                        foreach (CleanupTarget target in System.Linq.Enumerable.ToList<CleanupTarget>(System.Linq.Enumerable.Where<CleanupTarget>(Owner.cleanTargets, item => item.IsTemporary)))
                             StartupScanner.CleanTarget(target);
                     }
                     catch
@@ -294,7 +294,7 @@ namespace Zenith
                 foreach (ComponentStatus tweak in Owner.tweaks)
                     tweak.Refresh();
                 summary.Result = BenchmarkStore.GetSummary();
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
+                Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 
             private sealed class QuickOptimizeSummary
@@ -313,7 +313,7 @@ namespace Zenith
                         Job.Owner.rebootNeeded = true;
                     Job.Owner.isBusy = false;
                     Job.Owner.RefreshDashboard(Result.Item2);
-                    Job.Owner.RefreshTelemetryTick((System.Object)null, (System.EventArgs)null);
+                    Job.Owner.RefreshTelemetryTick(null, null);
                     SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(Job.Label + Resources2.Strings.BfT() + (SuccessCount > 0 ? Resources2.Strings.cP() + SuccessCount + Resources2.Strings.Bft() : Resources2.Strings.Gj()), false);
                 }
@@ -352,12 +352,12 @@ namespace Zenith
 
             public void OnMouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
             {
-                Border.Background = (System.Windows.Media.Brush)Zenith.MainWindow.CreateBrush(Resources2.Strings.BEj());
+                Border.Background = Zenith.MainWindow.CreateBrush(Resources2.Strings.BEj());
             }
 
             public void OnMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
             {
-                Border.Background = (System.Windows.Media.Brush)System.Windows.Media.Brushes.Transparent;
+                Border.Background = System.Windows.Media.Brushes.Transparent;
             }
 
             public void OnMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -389,7 +389,7 @@ namespace Zenith
                 Owner.stutterScanning = false;
                 Owner.RefreshTweakCounts();
                 Owner.RebuildTweaksList();
-                SoundPlayer.Play((LogLevel)((Result.Fps == 0) ? 4 : 0));
+                SoundPlayer.Play((Result.Fps == 0) ? LogLevel.Success : LogLevel.Click);
                 Owner.ShowToast((Result.Fps == 0) 
                     ? Resources2.Strings.BEL() 
                     : Resources2.Strings.BF() + Result.Fps + Resources2.Strings.BEK() + Result.Ping + Resources2.Strings.BEk(), false);
@@ -414,7 +414,7 @@ namespace Zenith
                     settings.Summary = summary;
                     settings.Job = this;
                     settings.Result = BenchmarkStore.GetSummary();
-                    SettingsStore.Update((Action<AppSettings>)settings.Apply);
+                    SettingsStore.Update(settings.Apply);
                 }
                 catch
                 {
@@ -424,7 +424,7 @@ namespace Zenith
                 foreach (ComponentStatus tweak in Owner.tweaks)
                     tweak.Refresh();
                 summary.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
+                Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 
             private sealed class StutterFixSummary
@@ -443,9 +443,9 @@ namespace Zenith
                         Job.Owner.rebootNeeded = true;
                     Job.Owner.lastStutterScan = Result;
                     Job.Owner.isBusy = false;
-                    Job.Owner.RefreshDashboard((string)null);
-                    SoundPlayer.Play((LogLevel)((Fixed ? 4 : 5)));
-                    Job.Owner.ShowToast(Fixed ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, (Fixed ^ true));
+                    Job.Owner.RefreshDashboard(null);
+                    SoundPlayer.Play(Fixed ? LogLevel.Success : LogLevel.Error);
+                    Job.Owner.ShowToast(Fixed ? Resources2.Strings.Bfu() + Job.Profile.ProfileId + Resources2.Strings.Hu() : Resources2.Strings.BfU() + Job.Profile.ProfileId, !Fixed);
                 }
             }
 
@@ -492,7 +492,7 @@ namespace Zenith
                     settings.Summary = summary;
                     settings.Job = this;
                     settings.Result = BenchmarkStore.GetSummary();
-                    SettingsStore.Update((Action<AppSettings>)settings.Apply);
+                    SettingsStore.Update(settings.Apply);
                 }
                 catch
                 {
@@ -502,7 +502,7 @@ namespace Zenith
                 foreach (ComponentStatus tweak in Owner.tweaks)
                     tweak.Refresh();
                 summary.Result = ReportBuilder.BuildReport(Owner.systemInfo, Owner.tweaks, Owner.boost);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(summary.ShowSummary));
+                Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 
             private sealed class StutterFixAllSummary
@@ -522,7 +522,7 @@ namespace Zenith
                     Job.Owner.lastStutterScan = Result;
                     Job.Owner.isBusy = false;
                     Job.Owner.FadeOutLoading();
-                    Job.Owner.RefreshDashboard((string)null);
+                    Job.Owner.RefreshDashboard(null);
                     SoundPlayer.Play(LogLevel.Success);
                     Job.Owner.ShowToast(Resources2.Strings.BfV() + FixedCount + Resources2.Strings.Bfv() + Result.Threshold + Resources2.Strings.BfW(), false);
                 }
@@ -590,9 +590,9 @@ namespace Zenith
                     Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish finish = new Zenith.MainWindow.HwaAppContext.HwaChangeWorker.HwaChangeFinish();
                     finish.Worker = this;
                     finish.Handler = Handler;
-                    finish.Result = AccelerationSwitcher.ApplyTargetChange(Handler.Entry.Key, Disable, 1 != 0);
+                    finish.Result = AccelerationSwitcher.ApplyTargetChange(Handler.Entry.Key, Disable, true);
                     finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
-                    Handler.Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
+                    Handler.Owner.Dispatcher.BeginInvoke(new System.Action(finish.Apply));
                 }
 
                 private sealed class HwaChangeFinish
@@ -608,8 +608,8 @@ namespace Zenith
                         Handler.Owner.RenderHwaApps();
                         Handler.Owner.RefreshTweakCounts();
                         Handler.Owner.RefreshTweakSummary();
-                        SoundPlayer.Play((LogLevel)((Result.Item1 ? 4 : 5)));
-                        Handler.Owner.ShowToast(Result.Item2, (Result.Item1 ^ true));
+                        SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Error);
+                        Handler.Owner.ShowToast(Result.Item2, !Result.Item1);
                     }
                 }
             }
@@ -666,9 +666,9 @@ namespace Zenith
                 Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish finish = new Zenith.MainWindow.CpuLevelButtonContext.CpuPriorityApplyFinish();
                 finish.Worker = this;
                 finish.Holder = Holder;
-                finish.Success = PriorityManager.ApplyPriority(Holder.Entry.FileName, Level, 1 != 0);
+                finish.Success = PriorityManager.ApplyPriority(Holder.Entry.FileName, Level, true);
                 finish.Items = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
+                Owner.Dispatcher.BeginInvoke(new System.Action(finish.Apply));
             }
 
             private sealed class CpuPriorityApplyFinish
@@ -682,8 +682,8 @@ namespace Zenith
                 {
                     Worker.Owner.cpuPrioItems = Items;
                     Worker.Owner.RebuildCpuPriorityList();
-                    SoundPlayer.Play((LogLevel)((Success ? 0 : 5)));
-                    Worker.Owner.ShowToast(Success ? Holder.Entry.DisplayName + Resources2.Strings.BfX() + PriorityManager.GetPriorityLabel(Worker.Level) + Resources2.Strings.Gj() : Resources2.Strings.Bfw(), (Success ^ true));
+                    SoundPlayer.Play(Success ? LogLevel.Click : LogLevel.Error);
+                    Worker.Owner.ShowToast(Success ? Holder.Entry.DisplayName + Resources2.Strings.BfX() + PriorityManager.GetPriorityLabel(Worker.Level) + Resources2.Strings.Gj() : Resources2.Strings.Bfw(), !Success);
                 }
             }
         }
@@ -728,9 +728,9 @@ namespace Zenith
             {
                 Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish finish = new Zenith.MainWindow.CpuPriorityAddAppHandler.CpuPriorityAddAppFinish();
                 finish.Worker = this;
-                PriorityManager.ApplyPriority(Path, CpuPriorityLevel.High, 1 != 0);
+                PriorityManager.ApplyPriority(Path, CpuPriorityLevel.High, true);
                 finish.Items = PriorityManager.GetProcessEntries(Owner.games);
-                Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(finish.Apply));
+                Owner.Dispatcher.BeginInvoke(new System.Action(finish.Apply));
             }
 
             private sealed class CpuPriorityAddAppFinish
@@ -776,9 +776,7 @@ namespace Zenith
 
             public void OnCheckChanged(object sender, System.Windows.RoutedEventArgs e)
             {
-                ReportOptions option = Option;
-                System.Nullable<bool> isChecked = CheckBox.IsChecked;
-                option.ScanMemory = isChecked.GetValueOrDefault() && isChecked.HasValue;
+                Option.ScanMemory = CheckBox.IsChecked == true;
                 EntryStore.SaveEntries(Owner.gameProfiles);
                 Owner.RebuildGameProfileList();
                 Owner.ShowToast((Option.ScanMemory ? Resources2.Strings.BET() : Resources2.Strings.BEs()) + Option.Headline, false);
@@ -793,9 +791,7 @@ namespace Zenith
 
             public void OnClick(object sender, System.Windows.RoutedEventArgs e)
             {
-                System.Action<bool> callback = Callback;
-                System.Nullable<bool> isChecked = CheckBox.IsChecked;
-                callback.Invoke(isChecked.GetValueOrDefault() && isChecked.HasValue);
+                Callback(CheckBox.IsChecked == true);
                 EntryStore.SaveEntries(Owner.gameProfiles);
             }
         }
@@ -814,8 +810,8 @@ namespace Zenith
                 if (Result.Item3 != null)
                     Owner.latestDriverBackup = Result.Item3;
                 Owner.RefreshDriverBackupStatus();
-                SoundPlayer.Play((LogLevel)((Result.Item1 ? 4 : 5)));
-                Owner.ShowToast(Result.Item2, (Result.Item1 ^ true));
+                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Error);
+                Owner.ShowToast(Result.Item2, !Result.Item1);
             }
         }
 
@@ -846,8 +842,8 @@ namespace Zenith
                 if (Result.Item1)
                     Owner.rebootNeeded = true;
                 Owner.RefreshTweakSummary();
-                SoundPlayer.Play((LogLevel)((Result.Item1 ? 4 : 5)));
-                Owner.ShowToast(Result.Item2, (Result.Item1 ^ true));
+                SoundPlayer.Play(Result.Item1 ? LogLevel.Success : LogLevel.Error);
+                Owner.ShowToast(Result.Item2, !Result.Item1);
             }
         }
 
@@ -874,7 +870,7 @@ namespace Zenith
                 if (!Owner.RequireProLicense(Resources2.Strings.BW()))
                     return;
                 int applied = 0;
-                foreach (UpdateOptions config in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>((System.Collections.Generic.IEnumerable<UpdateOptions>)Configs, (System.Func<UpdateOptions, bool>)(item => !item.IsSilent))))
+                foreach (UpdateOptions config in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>(Configs, item => !item.IsSilent)))
                 {
                     if (ProfileConfigurator.ApplyProfileSettings(config, Owner.systemInfo, false).Item1)
                         applied = applied + 1;
@@ -899,8 +895,8 @@ namespace Zenith
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);
                 Parent.Owner.RebuildTweaksList();
                 Parent.Owner.RefreshLicenseUi();
-                SoundPlayer.Play((LogLevel)((result.Item1 ? 3 : 5)));
-                Parent.Owner.ShowToast(result.Item2, (result.Item1 ^ true));
+                SoundPlayer.Play(result.Item1 ? LogLevel.ToggleOff : LogLevel.Error);
+                Parent.Owner.ShowToast(result.Item2, !result.Item1);
             }
 
             public void OnApplyClick(object sender, System.Windows.RoutedEventArgs e)
@@ -911,8 +907,8 @@ namespace Zenith
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);
                 Parent.Owner.RebuildTweaksList();
                 Parent.Owner.RefreshLicenseUi();
-                SoundPlayer.Play((LogLevel)((result.Item1 ? 4 : 5)));
-                Parent.Owner.ShowToast(result.Item2, (result.Item1 ^ true));
+                SoundPlayer.Play(result.Item1 ? LogLevel.Success : LogLevel.Error);
+                Parent.Owner.ShowToast(result.Item2, !result.Item1);
             }
         }
 

@@ -20,8 +20,8 @@ namespace Zenith
         {
             Border row = new Border
             {
-                BorderBrush = (Brush)CreateBrush(Strings.BN()),
-                BorderThickness = new Thickness(0.0, 0.0, 0.0, (double)(isLast ? 0 : 1)),
+                BorderBrush = CreateBrush(Strings.BN()),
+                BorderThickness = new Thickness(0.0, 0.0, 0.0, isLast ? 0 : 1),
                 Padding = new Thickness(16.0, 10.0, 16.0, 10.0)
             };
             Grid grid = new Grid();
@@ -38,7 +38,7 @@ namespace Zenith
                 Text = label,
                 FontSize = 12.0,
                 FontWeight = FontWeights.Medium,
-                Foreground = (Brush)CreateBrush(Strings.bN()),
+                Foreground = CreateBrush(Strings.bN()),
                 VerticalAlignment = VerticalAlignment.Center
             });
             TextBlock valueText = new TextBlock
@@ -46,14 +46,14 @@ namespace Zenith
                 Text = value,
                 FontFamily = new FontFamily(Strings.bL()),
                 FontSize = 12.0,
-                Foreground = (Brush)CreateBrush(Strings.ag()),
+                Foreground = CreateBrush(Strings.ag()),
                 TextWrapping = TextWrapping.Wrap,
                 VerticalAlignment = VerticalAlignment.Center
             };
-            Grid.SetColumn((UIElement)valueText, 1);
-            grid.Children.Add((UIElement)valueText);
-            row.Child = (UIElement)grid;
-            FullSpecList.Children.Add((UIElement)row);
+            Grid.SetColumn(valueText, 1);
+            grid.Children.Add(valueText);
+            row.Child = grid;
+            FullSpecList.Children.Add(row);
         }
 
         private bool IsProLicensed
@@ -213,7 +213,7 @@ namespace Zenith
                 return;
             if (!RequireProLicense(Strings.Hj()))
                 return;
-            TagGroup recommended = BloatRemover.A(systemInfo, (SessionReport)null);
+            TagGroup recommended = BloatRemover.A(systemInfo, null);
             if (!recommended.IsLocked)
             {
                 ShowToast(Strings.HK(), false);
@@ -283,10 +283,10 @@ namespace Zenith
             MemoryInfo memory = (reading != null) ? reading.Source : NativeSystemInfo.GetMemoryInfo();
             cloudMetrics.Metric1 = Math.Round((reading != null) ? reading.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
             cloudMetrics.Metric2 = memory.LoadPercent;
-            cloudMetrics.Metric3 = Math.Round((double)memory.UsedMb / 1024.0, 1);
-            cloudMetrics.Metric4 = Math.Round((double)memory.TotalMb / 1024.0, 0);
-            cloudMetrics.Metric5 = Math.Round((double)memory.StandbyMB / 1024.0, 2);
-            cloudMetrics.Metric6 = Math.Round((double)memory.AvailableMb / 1024.0, 2);
+            cloudMetrics.Metric3 = Math.Round(memory.UsedMb / 1024.0, 1);
+            cloudMetrics.Metric4 = Math.Round(memory.TotalMb / 1024.0, 0);
+            cloudMetrics.Metric5 = Math.Round(memory.StandbyMB / 1024.0, 2);
+            cloudMetrics.Metric6 = Math.Round(memory.AvailableMb / 1024.0, 2);
             try
             {
                 HealthReading probeStats = liveHealthProbe.Read();
@@ -498,7 +498,7 @@ namespace Zenith
                 Filter = Strings.HT()
             };
             bool? picked = matcher.Dialog.ShowDialog();
-            if (!picked.GetValueOrDefault(false) || picked != true)
+            if (picked != true)
                 return;
             InstallLocator.AddCustomEntry(matcher.Dialog.FileName);
             games = InstallLocator.FindInstallations();
@@ -564,7 +564,7 @@ namespace Zenith
                     Text = Strings.ha() + text,
                     FontSize = 12.5,
                     FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)CreateBrush(Strings.ew()),
+                    Foreground = CreateBrush(Strings.ew()),
                     TextWrapping = TextWrapping.Wrap,
                     Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
                 });
@@ -575,7 +575,7 @@ namespace Zenith
                 {
                     Text = Strings.hB() + text2,
                     FontSize = 12.0,
-                    Foreground = (Brush)CreateBrush(Strings.bk()),
+                    Foreground = CreateBrush(Strings.bk()),
                     TextWrapping = TextWrapping.Wrap,
                     Margin = new Thickness(0.0, 2.0, 0.0, 2.0)
                 });
@@ -597,7 +597,7 @@ namespace Zenith
                         }),
                         FontSize = 12.5,
                         FontWeight = FontWeights.SemiBold,
-                        Foreground = (Brush)CreateBrush(Strings.Cb()),
+                        Foreground = CreateBrush(Strings.Cb()),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0.0, 3.0, 0.0, 3.0)
                     });

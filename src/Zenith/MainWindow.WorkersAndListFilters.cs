@@ -275,12 +275,11 @@ namespace Zenith
         {
             try { SystemTweaks.CleanTempFiles(); } catch { }
             SystemTweaks.ResetCachedState();
-            List<ComponentStatus> list = tweaks;
             if (shaderCacheTweakFilter == null)
             {
                 shaderCacheTweakFilter = new Func<ComponentStatus, bool>(IsShaderCacheTweak);
             }
-            ComponentStatus shaderCacheTweak = list.FirstOrDefault(shaderCacheTweakFilter);
+            ComponentStatus shaderCacheTweak = tweaks.FirstOrDefault(shaderCacheTweakFilter);
             if (shaderCacheTweak != null)
             {
                 try
@@ -886,18 +885,16 @@ namespace Zenith
             {
                 try
                 {
-                    List<ComponentStatus> list = tweaks;
                     if (appliedDriverTweakFilter == null)
                     {
                         appliedDriverTweakFilter = new Func<ComponentStatus, bool>(IsAppliedDriverTweak);
                     }
-                    bool hasDriverTweak = list.Any(appliedDriverTweakFilter);
-                    List<ComponentStatus> list2 = tweaks;
+                    bool hasDriverTweak = tweaks.Any(appliedDriverTweakFilter);
                     if (appliedDriverProfileFilter == null)
                     {
                         appliedDriverProfileFilter = new Func<ComponentStatus, bool>(IsAppliedDriverProfile);
                     }
-                    bool hasDriverProfile = list2.Any(appliedDriverProfileFilter);
+                    bool hasDriverProfile = tweaks.Any(appliedDriverProfileFilter);
                     if (hasDriverTweak) SystemTweaks.ApplyGpuDriverTweaks(completion.Gpu);
                     if (hasDriverProfile && completion.Gpu.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
                 }
