@@ -16,7 +16,7 @@ namespace Zenith
 {
     public partial class MainWindow : Window
     {
-        // ── Thread Priority ─────────────────────────────────────────────────
+        // ── CPU Priority ────────────────────────────────────────────────────
         private void RebuildCpuPriorityList()
         {
             if (CpuPrioListPanel == null) return;

@@ -706,7 +706,7 @@ namespace Zenith
 
         #endregion
 
-        #region Report Entries
+        #region Installed Apps
 
         private static int GetRequiredRankForSort(ComponentStatus tweak)
         {
@@ -783,7 +783,7 @@ namespace Zenith
 
         #endregion
 
-        #region Driver Control
+        #region GPU Tuning
 
         private void ApplyGpuTuning(object state)
         {
@@ -812,7 +812,7 @@ namespace Zenith
 
         #endregion
 
-        #region Memory & Status Loading
+        #region GPU Driver Install
 
         private void InstallGpuDriver(object state)
         {
@@ -852,7 +852,7 @@ namespace Zenith
 
         #endregion
 
-        #region Scan Logic
+        #region Update Install
 
         private static bool HasServiceAction(ServiceEntry entry)
         {
