@@ -664,13 +664,13 @@ namespace Zenith
                 OwnerWindow.ShowToast(Resources2.Strings.aU() + " " + this.GameName + Resources2.Strings.BEa(), false);
             }
         }
-        private sealed class ApplyReportHandler
+        private sealed class BenchSampleHandler
         {
-            public PerformanceMetrics Report;
+            public PerformanceMetrics Sample;
             public MainWindow OwnerWindow;
-            public void ApplyReport()
+            public void ShowBenchSample()
             {
-                OwnerWindow.UpdateBenchLiveView(Report);
+                OwnerWindow.UpdateBenchLiveView(Sample);
             }
         }
         private sealed class BenchFinisher

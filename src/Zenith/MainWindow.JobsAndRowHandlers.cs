@@ -64,7 +64,7 @@ namespace Zenith
                         Logger.Write(Resources2.Strings.BEh() + tweak.Description + Resources2.Strings.aAS() + ex.Message);
                     }
                 }
-                Owner.Dispatcher.BeginInvoke(new System.Action(ShowFinalStatus));
+                Owner.Dispatcher.BeginInvoke(new System.Action(ShowFinishingStep));
                 try
                 {
                     PriorityManager.ApplyDefaultPriorities(Owner.systemInfo, Owner.games);
@@ -105,7 +105,7 @@ namespace Zenith
                 Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 
-            private void ShowFinalStatus()
+            private void ShowFinishingStep()
             {
                 if (Owner.HomeProgressTxt != null)
                     Owner.HomeProgressTxt.Text = Resources2.Strings.BEI();

@@ -33,10 +33,10 @@ namespace Zenith
 
         private void PostBenchSample(PerformanceMetrics sample)
         {
-            ApplyReportHandler handler = new ApplyReportHandler();
-            handler.Report = sample;
+            BenchSampleHandler handler = new BenchSampleHandler();
+            handler.Sample = sample;
             handler.OwnerWindow = this;
-            Dispatcher.BeginInvoke(new Action(handler.ApplyReport));
+            Dispatcher.BeginInvoke(new Action(handler.ShowBenchSample));
         }
 
         private void PostBenchCompleted(SessionReport report)
