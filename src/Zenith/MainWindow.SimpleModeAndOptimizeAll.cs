@@ -160,7 +160,7 @@ namespace Zenith
 							Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 							FontSize = 11.5
 						};
-						button.Click += OnRunTweaksClicked;
+						button.Click += OnFixAllStutterClicked;
 						Grid.SetColumn(button, 1);
 						grid.Children.Add(button);
 					}
@@ -501,7 +501,7 @@ namespace Zenith
 			ShowToast((optimized > 0) ? (Resources2.Strings.BX() + optimized + Resources2.Strings.Bx()) : Resources2.Strings.Bw(), false);
 		}
 
-		private void OnSimpleModeChecked(object sender, RoutedEventArgs e)
+		private void OnOpenSimpleTweaksClick(object sender, RoutedEventArgs e)
 		{
 			NavTweaks.IsChecked = true;
 			if (ModeSimpleBtn != null)
@@ -510,7 +510,7 @@ namespace Zenith
 			}
 		}
 
-		private void OnAdvancedModeChecked(object sender, RoutedEventArgs e)
+		private void OnAdvancedModeClick(object sender, RoutedEventArgs e)
 		{
 			if (ModeAdvancedBtn != null)
 			{

@@ -441,7 +441,7 @@ namespace Zenith
             return tweak.IsReady;
         }
 
-        private void OnRunTweaksClicked(object sender, RoutedEventArgs e)
+        private void OnFixAllStutterClicked(object sender, RoutedEventArgs e)
         {
             ApplyAllStutterFixes();
         }

@@ -450,7 +450,7 @@ namespace Zenith
             BtnOptimizeAll = new Button { Content = "Optimize all" };
             BtnOptimizeAll.Click += OnOptimizeAllClick;
             BtnHomeOpenTweaks = new Button { Content = "Open tweaks" };
-            BtnHomeOpenTweaks.Click += OnSimpleModeChecked;
+            BtnHomeOpenTweaks.Click += OnOpenSimpleTweaksClick;
             HomeProgressPanel = new StackPanel();
             HomeProgressTxt = new TextBlock();
             HomeProgressBar = new ProgressBar();
@@ -499,7 +499,7 @@ namespace Zenith
             homeStartScanButton.Click += OnCleanJunkClick;
             HomeGamesHintTxt = new TextBlock();
             Button homeGamesOpenTweaksButton = new Button { Content = "Optimize games" };
-            homeGamesOpenTweaksButton.Click += OnSimpleModeChecked;
+            homeGamesOpenTweaksButton.Click += OnOpenSimpleTweaksClick;
             Button homeBenchmarkButton = new Button { Content = "Run benchmark" };
             homeBenchmarkButton.Click += BenchmarkNavClick;
             HomeUserLabel = new TextBlock();
@@ -545,7 +545,7 @@ namespace Zenith
             ChkApplyVrrCap.Click += OnApplyVrrCapToggled;
             SimpleGamesPanel = new StackPanel();
             Button simpleAdvancedButton = new Button { Content = "All tweaks (advanced)" };
-            simpleAdvancedButton.Click += OnAdvancedModeChecked;
+            simpleAdvancedButton.Click += OnAdvancedModeClick;
             TweaksAdvancedView = new Grid();
             TabWindows = new RadioButton { Content = "Windows", IsChecked = true };
             TabWindows.Checked += ShowSelectedTweaksView;
