@@ -15,104 +15,104 @@ namespace Zenith
     {
         #region Threading Helper Methods
 
-        private void PostStatusText(string ba)
+        private void PostLogText(string line)
         {
             LogAppender appender = new LogAppender();
-            appender.LogText = ba;
+            appender.LogText = line;
             appender.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(appender.AppendLog));
         }
 
-        private void PostLogLine(string ba)
+        private void PostBenchGameFound(string gameName)
         {
             BenchBadgeUpdater updater = new BenchBadgeUpdater();
-            updater.GameName = ba;
+            updater.GameName = gameName;
             updater.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(updater.ShowBenchBadge));
         }
 
-        private void PostScanResult(PerformanceMetrics ba)
+        private void PostBenchSample(PerformanceMetrics sample)
         {
-            ApplyReportHandler handler = new ApplyReportHandler();
-            handler.Report = ba;
+            BenchSampleHandler handler = new BenchSampleHandler();
+            handler.Sample = sample;
             handler.OwnerWindow = this;
-            Dispatcher.BeginInvoke(new Action(handler.ApplyReport));
+            Dispatcher.BeginInvoke(new Action(handler.ShowBenchSample));
         }
 
-        private void PostProgressUpdate(SessionReport ba)
+        private void PostBenchCompleted(SessionReport report)
         {
             BenchFinisher finisher = new BenchFinisher();
-            finisher.Result = ba;
+            finisher.Result = report;
             finisher.OwnerWindow = this;
             Dispatcher.BeginInvoke(new Action(finisher.FinishBench));
         }
 
-        private void OnToastTimerTick(object ba, EventArgs bb)
+        private void OnToastTimerTick(object sender, EventArgs e)
         {
             toastTimer.Stop();
             FadeOutToast();
         }
 
-        private void UseFastTelemetry(object ba, EventArgs bb)
+        private void UseFastTelemetry(object sender, EventArgs e)
         {
             if (telTimer != null) telTimer.Interval = TimeSpan.FromSeconds(3);
         }
 
-        private void UseSlowTelemetry(object ba, EventArgs bb)
+        private void UseSlowTelemetry(object sender, EventArgs e)
         {
             if (telTimer != null) telTimer.Interval = TimeSpan.FromSeconds(8);
         }
 
-        private static bool MatchesExpectedName(string ba)
+        private static bool IsMinimizedSwitch(string arg)
         {
-            return ba.Equals(Resources2.Strings.h(), StringComparison.OrdinalIgnoreCase);
+            return arg.Equals(Resources2.Strings.h(), StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
 
-        private void OnRefreshRequested(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayDoubleClick(object sender, EventArgs e) => QueueDispatcherRefresh();
 
-        private void OnRefreshTick(object ba, EventArgs bb) => QueueDispatcherRefresh();
+        private void OnTrayOpenClicked(object sender, EventArgs e) => QueueDispatcherRefresh();
 
-        private void OnBoostToggleRequested(object ba, EventArgs bb)
+        private void OnTrayBoostClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(ToggleManualBoost));
         }
 
-        private void OnApplyAllRequested(object ba, EventArgs bb)
+        private void OnTrayOptimizeAllClicked(object sender, EventArgs e)
         {
-            Dispatcher.BeginInvoke(new Action(ApplyAllTweaks));
+            Dispatcher.BeginInvoke(new Action(OptimizeAllFromTray));
         }
 
-        private void OnMiniHudRefreshRequested(object ba, EventArgs bb)
+        private void OnTrayMoveHudClicked(object sender, EventArgs e)
         {
-            Dispatcher.BeginInvoke(new Action(RefreshMiniHud));
+            Dispatcher.BeginInvoke(new Action(MoveHudToNextCorner));
         }
 
-        private void OnTrayRestoreClicked(object ba, EventArgs bb)
+        private void OnTrayFreeRamClicked(object sender, EventArgs e)
         {
-            Dispatcher.BeginInvoke(new Action(ShowMainWindowFromTray));
+            Dispatcher.BeginInvoke(new Action(FreeRamFromTray));
         }
 
-        private void OnTrayAutoStartToggled(object ba, EventArgs bb)
+        private void OnTrayAutoStartToggled(object sender, EventArgs e)
         {
-            VrrToggleHandler handler = new VrrToggleHandler();
+            AutoStartToggleHandler handler = new AutoStartToggleHandler();
             handler.OwnerWindow = this;
             handler.Enabled = trayAutoStartItem.Checked;
-            SettingsStore.Update(new Action<AppSettings>(handler.SetVrrCap));
+            SettingsStore.Update(new Action<AppSettings>(handler.SetAutoStart));
             if (handler.Enabled)
             {
-                if (cachedWorkCallback == null)
+                if (registerInstallationCallback == null)
                 {
-                    cachedWorkCallback = new WaitCallback(RunBackgroundWork);
+                    registerInstallationCallback = new WaitCallback(RegisterInstallation);
                 }
-                ThreadPool.QueueUserWorkItem(cachedWorkCallback);
+                ThreadPool.QueueUserWorkItem(registerInstallationCallback);
             }
             else BoostController.SetAutostart(false);
-            Dispatcher.BeginInvoke(new Action(handler.ShowVrrStatus));
+            Dispatcher.BeginInvoke(new Action(handler.ShowAutoStartStatus));
         }
 
-        private void OnUpdateTimerTick(object ba, EventArgs bb)
+        private void OnTrayExitClicked(object sender, EventArgs e)
         {
             Dispatcher.BeginInvoke(new Action(ShutdownApplication));
         }
@@ -122,22 +122,22 @@ namespace Zenith
             SetBoostMode(!boost.ManualBoost);
         }
 
-        private void ApplyAllTweaks()
+        private void OptimizeAllFromTray()
         {
             OnOptimizeAllClick(null, null);
         }
 
-        private void RefreshMiniHud()
+        private void MoveHudToNextCorner()
         {
             if (miniHud != null) miniHud.CycleCorner();
         }
 
-        private void ShowMainWindowFromTray()
+        private void FreeRamFromTray()
         {
-            OnBackgroundRefreshClick(null, null);
+            OnFreeRamClick(null, null);
         }
 
-        private static void RunBackgroundWork(object ba)
+        private static void RegisterInstallation(object state)
         {
             Installer.ReportInstallation(null);
         }
@@ -153,7 +153,7 @@ namespace Zenith
 
         #region Data Loading
 
-        private void InitializeAppData(object ba)
+        private void InitializeAppData(object callbackState)
         {
             try
             {
@@ -171,9 +171,9 @@ namespace Zenith
                     }
                 }
                 state.Games = InstallLocator.FindInstallations();
-                NetworkAdapter fastRamConfigBeforeSafeMode = BenchmarkStore.FindNetworkAdapter();
+                NetworkAdapter networkAdapter = BenchmarkStore.FindNetworkAdapter();
                 BenchmarkStore.Games = state.Games;
-                BenchmarkStore.Adapter = fastRamConfigBeforeSafeMode;
+                BenchmarkStore.Adapter = networkAdapter;
                 state.RestoreResult = null;
                 if (!isCaptureMode)
                 {
@@ -181,9 +181,9 @@ namespace Zenith
                     AccelerationSwitcher.RestoreLockedApps(); PriorityManager.RestorePriorities(); // an app or Windows update may have undone them
                 }
                 state.Tweaks = BenchmarkStore.BuildCatalog(state.SystemInfo);
-                foreach (ComponentStatus k in state.Tweaks)
+                foreach (ComponentStatus tweak in state.Tweaks)
                 {
-                    k.Refresh();
+                    tweak.Refresh();
                 }
                 state.StartupItems = StartupScanner.CollectEntries();
                 state.CleanTargets = StartupScanner.GetCleanupTargets();
@@ -209,7 +209,7 @@ namespace Zenith
             }
         }
 
-        private void PollLiveGameFps(object ba)
+        private void PollLiveGameFps(object state)
         {
             bool lockTaken = false;
             try
@@ -230,7 +230,7 @@ namespace Zenith
             }
         }
 
-        private void StopLiveGameFps(object ba)
+        private void StopLiveGameFps(object state)
         {
             bool lockTaken = false;
             try
@@ -246,60 +246,59 @@ namespace Zenith
             }
         }
 
-        private static bool IsApplicableTweak(ComponentStatus ba)
+        private static bool IsApplicableTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible;
+            return tweak.IsDetected && tweak.IsVisible;
         }
 
-        private static bool IsTweakUnlocked(ComponentStatus ba)
+        private static bool IsTweakUnlocked(ComponentStatus tweak)
         {
-            return !ba.IsReady;
+            return !tweak.IsReady;
         }
 
-        private static bool IsHwaAppEnabled(AccelerationTarget ba)
+        private static bool IsHwaAppEnabled(AccelerationTarget app)
         {
-            return !ba.IsAccelerationOff;
+            return !app.IsAccelerationOff;
         }
 
-        private static bool HasProcessFlag(UpdateOptions ba)
+        private static bool HasProcessFlag(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static string GetProcessName(UpdateOptions ba)
+        private static string GetProcessName(UpdateOptions config)
         {
-            return ba.Message;
+            return config.Message;
         }
 
-        private void LoadTweakStates(object ba)
+        private void ClearShaderCaches(object state)
         {
             try { SystemTweaks.CleanTempFiles(); } catch { }
             SystemTweaks.ResetCachedState();
-            List<ComponentStatus> list = tweaks;
-            if (tweakAppliedFilter == null)
+            if (shaderCacheTweakFilter == null)
             {
-                tweakAppliedFilter = new Func<ComponentStatus, bool>(IsCurrentTypeTweak);
+                shaderCacheTweakFilter = new Func<ComponentStatus, bool>(IsShaderCacheTweak);
             }
-            ComponentStatus k = list.FirstOrDefault(tweakAppliedFilter);
-            if (k != null)
+            ComponentStatus shaderCacheTweak = tweaks.FirstOrDefault(shaderCacheTweakFilter);
+            if (shaderCacheTweak != null)
             {
                 try
                 {
-                    k.Refresh();
+                    shaderCacheTweak.Refresh();
                 }
                 catch
                 {
                 }
             }
-            Dispatcher.BeginInvoke(new Action(OnTweaksApplied));
+            Dispatcher.BeginInvoke(new Action(OnShaderCachesCleared));
         }
 
-        private static bool IsCurrentTypeTweak(ComponentStatus ba)
+        private static bool IsShaderCacheTweak(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.Ji();
+            return tweak.Name == Resources2.Strings.Ji();
         }
 
-        private void OnTweaksApplied()
+        private void OnShaderCachesCleared()
         {
             isBusy = false;
             if (BtnHomeClearShaders != null)
@@ -312,142 +311,142 @@ namespace Zenith
             ShowToast(Resources2.Strings.JJ(), false);
         }
 
-        private static bool IsShownInMainGroup(ComponentStatus ba)
+        private static bool IsShownFpsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd());
+            return tweak.IsDetected && tweak.IsVisible && (tweak.Category == Resources2.Strings.o() || tweak.Category == Resources2.Strings.bD() || tweak.Category == Resources2.Strings.bd());
         }
 
-        private static bool IsReadyTweak(ComponentStatus ba)
+        private static bool IsReadyTweak(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsShownInSecondGroup(ComponentStatus ba)
+        private static bool IsShownInputLagTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && (ba.Category == Resources2.Strings.bE());
+            return tweak.IsDetected && tweak.IsVisible && (tweak.Category == Resources2.Strings.bE());
         }
 
-        private static bool IsReadyStatus(ComponentStatus ba)
+        private static bool IsReadyStatus(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsShownInThirdGroup(ComponentStatus ba)
+        private static bool IsShownWindowsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && ba.Category == Resources2.Strings.dB();
+            return tweak.IsDetected && tweak.IsVisible && tweak.Category == Resources2.Strings.dB();
         }
 
-        private static bool IsNotReady(ComponentStatus ba)
+        private static bool IsNotReady(ComponentStatus tweak)
         {
-            return !ba.IsReady;
+            return !tweak.IsReady;
         }
 
-        private static bool IsConfigEntryEnabled(ConfigEntry ba)
+        private static bool IsBloatEntryChecked(ConfigEntry entry)
         {
-            return ba.IsEnabled;
+            return entry.IsEnabled;
         }
 
-        private static bool IsCustomUpdate(AccelerationTarget ba)
+        private static bool IsHwaAppPending(AccelerationTarget app)
         {
-            return !ba.IsAccelerationOff;
+            return !app.IsAccelerationOff;
         }
 
-        private static bool IsDetectedAndVisible(ComponentStatus ba)
+        private static bool IsDetectedAndVisible(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible;
+            return tweak.IsDetected && tweak.IsVisible;
         }
 
-        private static bool IsVisibleAndReady(ComponentStatus ba)
+        private static bool IsVisibleAndReady(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && ba.IsReady;
+            return tweak.IsDetected && tweak.IsVisible && tweak.IsReady;
         }
 
-        private static bool IsMatchingProfileDefault(ProfileSettings ba)
+        private static bool IsShownStutterFinding(ProfileSettings finding)
         {
-            return ba.Severity == Resources2.Strings.BJ() || ba.Severity == Resources2.Strings.bw();
+            return finding.Severity == Resources2.Strings.BJ() || finding.Severity == Resources2.Strings.bw();
         }
 
-        private static bool IsOptionEnabled(UpdateOptions ba)
+        private static bool IsGameConfigEnabled(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static bool IsNotSilent(UpdateOptions ba)
+        private static bool IsGameConfigNotApplied(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static bool IsVisibleAndPending(ComponentStatus ba)
+        private static bool IsVisibleAndPending(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.IsVisible && !ba.IsReady;
+            return tweak.IsDetected && tweak.IsVisible && !tweak.IsReady;
         }
 
-        private static bool IsNotDefaultUpdate(AccelerationTarget ba)
+        private static bool IsHwaAppNotDefault(AccelerationTarget app)
         {
-            return !ba.IsAccelerationOff;
+            return !app.IsAccelerationOff;
         }
 
-        private static bool IsInMainGroup(ComponentStatus ba)
+        private static bool IsFpsTweak(ComponentStatus tweak)
         {
-            return ba.Category == Resources2.Strings.o() || ba.Category == Resources2.Strings.bD() || ba.Category == Resources2.Strings.bd();
+            return tweak.Category == Resources2.Strings.o() || tweak.Category == Resources2.Strings.bD() || tweak.Category == Resources2.Strings.bd();
         }
 
-        private static bool IsInSecondGroup(ComponentStatus ba)
+        private static bool IsInputLagTweak(ComponentStatus tweak)
         {
-            return ba.Category == Resources2.Strings.bE();
+            return tweak.Category == Resources2.Strings.bE();
         }
 
-        private static bool IsInThirdGroup(ComponentStatus ba)
+        private static bool IsWindowsTweak(ComponentStatus tweak)
         {
-            return ba.Category == Resources2.Strings.dB();
+            return tweak.Category == Resources2.Strings.dB();
         }
 
-        private static bool IsEnabledAndAudible(UpdateOptions ba)
+        private static bool IsGameConfigPending(UpdateOptions config)
         {
-            return ba.IsEnabled && !ba.IsSilent;
+            return config.IsEnabled && !config.IsSilent;
         }
 
-        private static int GetRequiredRank(ComponentStatus ba)
+        private static int GetRequiredRank(ComponentStatus tweak)
         {
-            return (!ba.IsRecommended) ? 0 : 1;
+            return (!tweak.IsRecommended) ? 0 : 1;
         }
 
-        private static int GetParentOrder(ComponentStatus ba)
+        private static int GetParentOrder(ComponentStatus tweak)
         {
-            return (int)ba.Risk;
+            return (int)tweak.Risk;
         }
 
-        private static bool IsReadyComponent(ComponentStatus ba)
+        private static bool IsReadyComponent(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private static bool IsVisiblePending(ComponentStatus ba)
+        private static bool IsVisiblePending(ComponentStatus tweak)
         {
-            return ba.IsVisible && !ba.IsReady;
+            return tweak.IsVisible && !tweak.IsReady;
         }
 
-        private static bool IsVisibleTweak(ComponentStatus ba)
+        private static bool IsVisibleTweak(ComponentStatus tweak)
         {
-            return ba.IsVisible;
+            return tweak.IsVisible;
         }
 
-        private static bool IsHiddenTweak(ComponentStatus ba)
+        private static bool IsHiddenTweak(ComponentStatus tweak)
         {
-            return !ba.IsVisible;
+            return !tweak.IsVisible;
         }
 
-        private static bool IsReadyEntry(ComponentStatus ba)
+        private static bool IsReadyEntry(ComponentStatus tweak)
         {
-            return ba.IsReady;
+            return tweak.IsReady;
         }
 
-        private void OnRunTweaksClicked(object ba, RoutedEventArgs bb)
+        private void OnFixAllStutterClicked(object sender, RoutedEventArgs e)
         {
             ApplyAllStutterFixes();
         }
 
-        private void RefreshWindowState(object ba)
+        private void RunStutterScan(object state)
         {
             StutterScanFinish finish = new StutterScanFinish();
             finish.Owner = this;
@@ -455,94 +454,94 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool IsProfileActive(ProfileSettings ba)
+        private static bool IsProfileActive(ProfileSettings finding)
         {
-            return ba.IsFixable;
+            return finding.IsFixable;
         }
 
-        private static bool IsDefaultUpdate(AccelerationTarget ba)
+        private static bool IsDefaultUpdate(AccelerationTarget app)
         {
-            return ba.IsAccelerationOff;
+            return app.IsAccelerationOff;
         }
 
-        private void OnScanButtonClick(object ba, RoutedEventArgs bb)
+        private void OnRescanHwaAppsClick(object sender, RoutedEventArgs e)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadCpuData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadHwaApps));
         }
 
-        private void OnDisableAllHwaClick(object ba, RoutedEventArgs bb)
+        private void OnDisableAllHwaClick(object sender, RoutedEventArgs e)
         {
             if (!RequireProLicense("Turn off hardware acceleration in every app")) return;
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProcessData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.DisableHwaInAllApps));
         }
 
-        private void OnRefreshGpuDataClicked(object ba, RoutedEventArgs bb)
+        private void OnCloseHwaAppsClicked(object sender, RoutedEventArgs e)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadGpuData));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(this.CloseHwaApps));
         }
 
-        private void LoadGpuData(object ba)
+        private void CloseHwaApps(object state)
         {
-            CountResultFinish finish = new CountResultFinish();
+            HwaAppsClosedFinish finish = new HwaAppsClosedFinish();
             finish.Owner = this;
             finish.Count = AccelerationSwitcher.CloseTargetProcesses();
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadCpuData(object ba)
+        private void LoadHwaApps(object state)
         {
-            AppsLoadedFinish finish = new AppsLoadedFinish();
+            HwaAppsLoadedFinish finish = new HwaAppsLoadedFinish();
             finish.Owner = this;
             finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadProcessData(object ba)
+        private void DisableHwaInAllApps(object state)
         {
-            ReportFinish finish = new ReportFinish();
+            HwaDisableAllFinish finish = new HwaDisableAllFinish();
             finish.Owner = this;
             finish.Counts = AccelerationSwitcher.ReapplyAllTargets();
             finish.Apps = AccelerationSwitcher.GetAccelerationTargets();
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool HasCustomPriority(ProcessEntry ba)
+        private static bool HasCustomPriority(ProcessEntry entry)
         {
-            return !(ba.Priority == CpuPriorityLevel.Normal);
+            return !(entry.Priority == CpuPriorityLevel.Normal);
         }
 
-        private void LoadPriorityData(object ba)
+        private void ApplyDefaultCpuPriorities(object state)
         {
-            CpuPriorityFinish finish = new CpuPriorityFinish();
+            CpuDefaultPrioritiesFinish finish = new CpuDefaultPrioritiesFinish();
             finish.Owner = this;
             finish.Count = PriorityManager.ApplyDefaultPriorities(systemInfo, games);
             finish.Items = PriorityManager.GetProcessEntries(games);
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void LoadPriorityCounts(object ba)
+        private void ClearCpuPriorityRules(object state)
         {
-            CpuPriorityCountFinish finish = new CpuPriorityCountFinish();
+            CpuPriorityRulesClearedFinish finish = new CpuPriorityRulesClearedFinish();
             finish.Owner = this;
             finish.Count = PriorityManager.ClearAllRules();
             finish.Items = PriorityManager.GetProcessEntries(games);
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private static bool IsMemoryScanEnabled(ReportOptions ba)
+        private static bool IsMemoryScanEnabled(ReportOptions profile)
         {
-            return ba.AutoApply;
+            return profile.AutoApply;
         }
 
-        private CheckBox CreateCheckBox(string ba, bool bb, Action<bool> bc)
+        private CheckBox CreateCheckBox(string text, bool isChecked, Action<bool> onChanged)
         {
             CheckBoxHandler handler = new CheckBoxHandler();
-            handler.Callback = bc;
+            handler.Callback = onChanged;
             handler.Owner = this;
             handler.CheckBox = new CheckBox
             {
-                Content = ba,
-                IsChecked = bb,
+                Content = text,
+                IsChecked = isChecked,
                 Foreground = CreateBrush(Resources2.Strings.bk()),
                 FontSize = 11,
                 Margin = new Thickness(0, 0, 12, 0),
@@ -553,12 +552,12 @@ namespace Zenith
             return handler.CheckBox;
         }
 
-        private void DisableBoostSafely(object ba)
+        private void PurgeStandbyQuietly(object state)
         {
             try { boost.PurgeStandby(false); } catch { }
         }
 
-        private void LoadQuickSettings(object ba)
+        private void CreateDriverBackup(object state)
         {
             DriverBackupFinish finish = new DriverBackupFinish();
             finish.Owner = this;
@@ -566,16 +565,16 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void ReportBackupProgress(string ba, int bb)
+        private void ReportBackupProgress(string text, int percent)
         {
             DriverProgressUpdate update = new DriverProgressUpdate();
-            update.Text = ba;
-            update.Percent = bb;
+            update.Text = text;
+            update.Percent = percent;
             update.Owner = this;
             Dispatcher.BeginInvoke(new Action(update.Apply));
         }
 
-        private void RestoreDriverBackup(object ba)
+        private void RestoreDriverBackup(object state)
         {
             DriverRestoreFinish finish = new DriverRestoreFinish();
             finish.Owner = this;
@@ -583,48 +582,48 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(finish.Apply));
         }
 
-        private void ReportRestoreProgress(string ba, int bb)
+        private void ReportRestoreProgress(string text, int percent)
         {
             DriverRestoreProgress update = new DriverRestoreProgress();
-            update.Text = ba;
-            update.Percent = bb;
+            update.Text = text;
+            update.Percent = percent;
             update.Owner = this;
             Dispatcher.BeginInvoke(new Action(update.Apply));
         }
 
-        private static bool IsOptionActive(UpdateOptions ba)
+        private static bool IsOptionActive(UpdateOptions config)
         {
-            return ba.IsEnabled;
+            return config.IsEnabled;
         }
 
-        private static bool IsOptionDisabled(UpdateOptions ba)
+        private static bool IsOptionDisabled(UpdateOptions config)
         {
-            return !ba.IsEnabled;
+            return !config.IsEnabled;
         }
 
-        private static bool IsNotSilentOption(UpdateOptions ba)
+        private static bool IsNotSilentOption(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static bool IsNotSilentEntry(UpdateOptions ba)
+        private static bool IsNotSilentEntry(UpdateOptions config)
         {
-            return !ba.IsSilent;
+            return !config.IsSilent;
         }
 
-        private static string GetOptionMessage(UpdateOptions ba)
+        private static string GetOptionMessage(UpdateOptions config)
         {
-            return ba.Message;
+            return config.Message;
         }
 
-        private bool HasMatchingTweak(string ba)
+        private bool HasMatchingTweak(string name)
         {
             NameMatchFilter filter = new NameMatchFilter();
-            filter.Name = ba;
+            filter.Name = name;
             return tweaks.Any(new Func<ComponentStatus, bool>(filter.Matches));
         }
 
-        private void OnNetTestClicked(object ba, RoutedEventArgs bb)
+        private void OnNetTestClicked(object sender, RoutedEventArgs e)
         {
             ConfirmAndRunNetTest();
         }
@@ -633,7 +632,7 @@ namespace Zenith
 
         #region UI Element Generators
 
-        private static Border CreateStatCard(string ba, string bb, string bc, string bd, int be)
+        private static Border CreateStatCard(string title, string value, string detail, string note, int column)
         {
             Border border = new Border
             {
@@ -642,42 +641,42 @@ namespace Zenith
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(9),
                 Padding = new Thickness(12, 10, 12, 10),
-                Margin = new Thickness(be == 0 ? 0 : 6, 0, be == 3 ? 0 : 6, 0)
+                Margin = new Thickness(column == 0 ? 0 : 6, 0, column == 3 ? 0 : 6, 0)
             };
 
-            StackPanel v95 = new StackPanel();
+            StackPanel stack = new StackPanel();
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = ba,
+                Text = title,
                 FontSize = 10,
                 FontWeight = FontWeights.SemiBold,
                 Foreground = CreateBrush(Resources2.Strings.cC())
             });
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = bb,
+                Text = value,
                 FontSize = 20,
                 FontWeight = FontWeights.Bold,
                 Foreground = CreateBrush(Resources2.Strings.Cb()),
                 Margin = new Thickness(0, 3, 0, 0)
             });
 
-            v95.Children.Add(new TextBlock
+            stack.Children.Add(new TextBlock
             {
-                Text = bc,
+                Text = detail,
                 FontSize = 11,
                 Foreground = CreateBrush(Resources2.Strings.bk()),
                 Margin = new Thickness(0, 2, 0, 0),
                 TextWrapping = TextWrapping.Wrap
             });
 
-            if (!string.IsNullOrEmpty(bd))
+            if (!string.IsNullOrEmpty(note))
             {
-                v95.Children.Add(new TextBlock
+                stack.Children.Add(new TextBlock
                 {
-                    Text = bd,
+                    Text = note,
                     FontSize = 10.5,
                     FontWeight = FontWeights.SemiBold,
                     Foreground = CreateBrush(Resources2.Strings.ew()),
@@ -685,8 +684,8 @@ namespace Zenith
                 });
             }
 
-            border.Child = v95;
-            Grid.SetColumn(border, be);
+            border.Child = stack;
+            Grid.SetColumn(border, column);
 
             return border;
         }
@@ -695,71 +694,71 @@ namespace Zenith
 
         #region Dashboard & Diagnostics
 
-        private static bool IsEnabledTweak(ComponentStatus ba)
+        private static bool IsEnabledTweak(ComponentStatus tweak)
         {
-            return ba.IsFlagged;
+            return tweak.IsFlagged;
         }
 
-        private static bool IsDetectedInThirdGroup(ComponentStatus ba)
+        private static bool IsDetectedWindowsTweak(ComponentStatus tweak)
         {
-            return ba.IsDetected && ba.Category == Resources2.Strings.dB();
+            return tweak.IsDetected && tweak.Category == Resources2.Strings.dB();
         }
 
         #endregion
 
-        #region Report Entries
+        #region Installed Apps
 
-        private static int GetRequiredRankForSort(ComponentStatus ba)
+        private static int GetRequiredRankForSort(ComponentStatus tweak)
         {
-            return (!ba.IsRecommended) ? 0 : 1;
+            return (!tweak.IsRecommended) ? 0 : 1;
         }
 
-        private static int GetLockedRank(ReportInfo ba)
+        private static int GetLockedRank(ReportInfo app)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!app.IsLocked) ? 0 : 1;
         }
 
-        private static string GetAltLabel(ReportInfo ba)
+        private static string GetAltLabel(ReportInfo app)
         {
-            return ba.FirstAltLabel;
+            return app.FirstAltLabel;
         }
 
-        private static int GetLockedOrder(ReportInfo ba)
+        private static int GetLockedOrder(ReportInfo app)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!app.IsLocked) ? 0 : 1;
         }
 
-        private static long GetStartedTicks(ReportInfo ba)
+        private static long GetStartedTicks(ReportInfo app)
         {
-            return ba.StartedTicks;
+            return app.StartedTicks;
         }
 
-        private static string GetAltLabelText(ReportInfo ba)
+        private static string GetAltLabelText(ReportInfo app)
         {
-            return ba.FirstAltLabel;
+            return app.FirstAltLabel;
         }
 
-        private static bool IsHiddenUnlocked(ReportInfo ba)
+        private static bool IsHiddenUnlocked(ReportInfo app)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return app.IsHidden && !app.IsLocked;
         }
 
-        private static long GetClampedTicks(ReportInfo ba)
+        private static long GetClampedTicks(ReportInfo app)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, app.StartedTicks);
         }
 
-        private static bool IsUnlocked(ReportInfo ba)
+        private static bool IsUnlocked(ReportInfo app)
         {
-            return !ba.IsLocked;
+            return !app.IsLocked;
         }
 
-        private static bool IsLockedInfo(ReportInfo ba)
+        private static bool IsLockedInfo(ReportInfo app)
         {
-            return ba.IsLocked;
+            return app.IsLocked;
         }
 
-        private void LoadSystemInfo(object ba)
+        private void LoadInstalledApps(object state)
         {
             AppListRefresher refresher = new AppListRefresher();
             refresher.Owner = this;
@@ -767,42 +766,42 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(refresher.RefreshApps));
         }
 
-        private static bool IsHiddenAndUnlocked(ReportInfo ba)
+        private static bool IsHiddenAndUnlocked(ReportInfo app)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return app.IsHidden && !app.IsLocked;
         }
 
-        private static long GetClampedStartTicks(ReportInfo ba)
+        private static long GetClampedStartTicks(ReportInfo app)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, app.StartedTicks);
         }
 
-        private static string FormatAltLabel(ReportInfo ba)
+        private static string FormatAltLabel(ReportInfo app)
         {
-            return Resources2.Strings.JK() + ba.FirstAltLabel;
+            return Resources2.Strings.JK() + app.FirstAltLabel;
         }
 
         #endregion
 
-        #region Driver Control
+        #region GPU Tuning
 
-        private void ApplyGpuSettings(object ba)
+        private void ApplyGpuTuning(object state)
         {
             GpuTuningCompletion completion = new GpuTuningCompletion();
             completion.Owner = this;
             try
             {
-                UsageThresholds driverInstallationInfo = GpuTuner.LoadSavedOcProfile();
-                if (driverInstallationInfo == null || driverInstallationInfo.PeakValue <= 0)
+                UsageThresholds ocProfile = GpuTuner.LoadSavedOcProfile();
+                if (ocProfile == null || ocProfile.PeakValue <= 0)
                 {
-                    ThermalStatus recommendedDriver = GpuTuner.LoadCalibration();
-                    string text = (recommendedDriver != null && recommendedDriver.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                    int num = (recommendedDriver != null) ? recommendedDriver.Temperature : 0;
-                    int num2 = (recommendedDriver != null) ? recommendedDriver.HotThreshold : 0;
-                    driverInstallationInfo = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, text, num, num2);
+                    ThermalStatus calibration = GpuTuner.LoadCalibration();
+                    string preset = (calibration != null && calibration.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                    int boostClock = (calibration != null) ? calibration.Temperature : 0;
+                    int temperature = (calibration != null) ? calibration.HotThreshold : 0;
+                    ocProfile = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, preset, boostClock, temperature);
                 }
-                completion.Result = GpuTuner.ApplyAmdDirectTune(driverInstallationInfo, true);
-                if (completion.Result.Item1) GpuTuner.SaveOcProfile(driverInstallationInfo);
+                completion.Result = GpuTuner.ApplyAmdDirectTune(ocProfile, true);
+                if (completion.Result.Item1) GpuTuner.SaveOcProfile(ocProfile);
             }
             catch (Exception ex)
             {
@@ -813,13 +812,13 @@ namespace Zenith
 
         #endregion
 
-        #region Memory & Status Loading
+        #region GPU Driver Install
 
-        private void LoadHwaAndCpuPriority(object ba)
+        private void InstallGpuDriver(object state)
         {
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
-            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(OnStatusUpdated));
+            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(ReportGpuDriverProgress));
             completion.SystemInfo = SystemProfile.Collect();
             SystemTweaks.ResetCachedState();
 
@@ -834,72 +833,70 @@ namespace Zenith
 
             hwaApps = AccelerationSwitcher.GetAccelerationTargets();
             cpuPrioItems = PriorityManager.GetProcessEntries(games);
-            foreach (ComponentStatus ok in tweaks)
+            foreach (ComponentStatus tweak in tweaks)
             {
-                ok.Refresh();
+                tweak.Refresh();
             }
 
             Dispatcher.BeginInvoke(new Action(completion.CompleteGpuDriverInstall));
         }
 
-        private void OnStatusUpdated(string ba, int bb)
+        private void ReportGpuDriverProgress(string text, int percent)
         {
             UpdateProgressReporter reporter = new UpdateProgressReporter();
-            reporter.Text = ba;
-            reporter.Percent = bb;
+            reporter.Text = text;
+            reporter.Percent = percent;
             reporter.Owner = this;
             Dispatcher.BeginInvoke(new Action(reporter.ReportUpdateProgress));
         }
 
         #endregion
 
-        #region Scan Logic
+        #region Update Install
 
-        private static bool HasServiceAction(ServiceEntry ba)
+        private static bool HasServiceAction(ServiceEntry entry)
         {
-            return (ba.Payload != null || !string.IsNullOrEmpty(ba.Command)) && ba.Status != Resources2.Strings.Ez();
+            return (entry.Payload != null || !string.IsNullOrEmpty(entry.Command)) && entry.Status != Resources2.Strings.Ez();
         }
 
-        private static bool IsExcludedCategory(ServiceEntry ba)
+        private static bool IsExcludedCategory(ServiceEntry entry)
         {
-            return ba.Status == Resources2.Strings.Ez();
+            return entry.Status == Resources2.Strings.Ez();
         }
 
-        private static bool IsEnabledServiceAction(ServiceEntry ba)
+        private static bool IsEnabledServiceAction(ServiceEntry entry)
         {
-            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return entry.Enabled && entry.Status != Resources2.Strings.Ez() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
         }
 
-        private static bool IsEnabledServiceEntry(ServiceEntry ba)
+        private static bool IsEnabledServiceEntry(ServiceEntry entry)
         {
-            return ba.Enabled && ba.Status != Resources2.Strings.Ez() && (ba.Payload != null || !string.IsNullOrEmpty(ba.Command));
+            return entry.Enabled && entry.Status != Resources2.Strings.Ez() && (entry.Payload != null || !string.IsNullOrEmpty(entry.Command));
         }
 
-        private void RefreshScanResults(object ba)
+        private void InstallSelectedUpdates(object state)
         {
             UpdateInstallWithoutScan completion = new UpdateInstallWithoutScan();
             completion.Owner = this;
-            completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(OnScanProgress));
+            completion.Result = DriverUpdateManager.InstallUpdates(lastUpdateScan.Entries, new Action<string, int>(ReportUpdateInstallProgress));
             completion.SystemInfo = SystemProfile.Collect();
 
             if (completion.Result.Installed > 0 && completion.SystemInfo.MainGpu != null)
             {
                 try
                 {
-                    List<ComponentStatus> list = tweaks;
-                    if (managedTweakFilter == null)
+                    if (appliedDriverTweakFilter == null)
                     {
-                        managedTweakFilter = new Func<ComponentStatus, bool>(IsActiveTypeTweak);
+                        appliedDriverTweakFilter = new Func<ComponentStatus, bool>(IsAppliedDriverTweak);
                     }
-                    bool hasAmd = list.Any(managedTweakFilter);
-                    List<ComponentStatus> list2 = tweaks;
-                    if (activeTweakFilter == null)
+                    bool hasDriverTweak = tweaks.Any(appliedDriverTweakFilter);
+                    if (appliedDriverProfileFilter == null)
                     {
-                        activeTweakFilter = new Func<ComponentStatus, bool>(IsActiveAltTweak);
+                        appliedDriverProfileFilter = new Func<ComponentStatus, bool>(IsAppliedDriverProfile);
                     }
-                    bool hasIntel = list2.Any(activeTweakFilter);
-                    if (hasAmd) SystemTweaks.ApplyGpuDriverTweaks(completion.SystemInfo);
-                    if (hasIntel && completion.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
+                    bool hasDriverProfile = tweaks.Any(appliedDriverProfileFilter);
+                    if (hasDriverTweak) SystemTweaks.ApplyGpuDriverTweaks(completion.SystemInfo);
+                    if (hasDriverProfile && completion.SystemInfo.MainGpu.IsNvidia && DriverSettings.IsSupported()) DriverSettings.ApplySettings();
                 }
                 catch { }
             }
@@ -915,19 +912,19 @@ namespace Zenith
             catch { }
             hwaApps = AccelerationSwitcher.GetAccelerationTargets();
             cpuPrioItems = PriorityManager.GetProcessEntries(games);
-            foreach (ComponentStatus ok in tweaks)
+            foreach (ComponentStatus tweak in tweaks)
             {
-                ok.Refresh();
+                tweak.Refresh();
             }
 
             Dispatcher.BeginInvoke(new Action(completion.CompleteUpdateInstallNoScan));
         }
 
-        private void OnScanProgress(string ba, int bb)
+        private void ReportUpdateInstallProgress(string text, int percent)
         {
             UpdateStatusReporter reporter = new UpdateStatusReporter();
-            reporter.Text = ba;
-            reporter.Percent = bb;
+            reporter.Text = text;
+            reporter.Percent = percent;
             reporter.Owner = this;
             Dispatcher.BeginInvoke(new Action(reporter.ShowUpdateStatus));
         }
@@ -936,29 +933,29 @@ namespace Zenith
 
         #region List Filtering
 
-        private static bool IsActiveTypeTweak(ComponentStatus ba)
+        private static bool IsAppliedDriverTweak(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.JM() && ba.IsReady;
+            return tweak.Name == Resources2.Strings.JM() && tweak.IsReady;
         }
 
-        private static bool IsActiveAltTweak(ComponentStatus ba)
+        private static bool IsAppliedDriverProfile(ComponentStatus tweak)
         {
-            return ba.Name == Resources2.Strings.Jm() && ba.IsReady;
+            return tweak.Name == Resources2.Strings.Jm() && tweak.IsReady;
         }
 
-        private static bool IsStartupEntryEnabled(StartupEntry ba)
+        private static bool IsStartupEntryEnabled(StartupEntry entry)
         {
-            return ba.IsEnabled;
+            return entry.IsEnabled;
         }
 
-        private static string TrimText(string ba)
+        private static string TrimText(string text)
         {
-            return ba.Trim();
+            return text.Trim();
         }
 
-        private static bool IsUserProcessName(string ba)
+        private static bool IsUserProcessName(string name)
         {
-            return !string.IsNullOrEmpty(ba) && !ba.StartsWith(Resources2.Strings.JN(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.Jn(), StringComparison.OrdinalIgnoreCase) && !ba.StartsWith(Resources2.Strings.JO(), StringComparison.OrdinalIgnoreCase);
+            return !string.IsNullOrEmpty(name) && !name.StartsWith(Resources2.Strings.JN(), StringComparison.OrdinalIgnoreCase) && !name.StartsWith(Resources2.Strings.Jn(), StringComparison.OrdinalIgnoreCase) && !name.StartsWith(Resources2.Strings.JO(), StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
@@ -1050,13 +1047,13 @@ namespace Zenith
             stutterScanning = true;
             RefreshTweakCounts();
             ShowToast("Scanning for stutter causes...", false);
-            ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshWindowState));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(RunStutterScan));
         }
 
         private void ApplyAllStutterFixes()
         {
             if (isBusy || systemInfo == null || lastStutterScan == null || !RequireProLicense("Fix all stutter causes")) return;
-            ScanAllJob job = new ScanAllJob();
+            StutterFixAllJob job = new StutterFixAllJob();
             job.Owner = this;
             job.Items = lastStutterScan.Items.Where(IsProfileActive).ToList();
             if (job.Items.Count == 0) return;
@@ -1069,7 +1066,7 @@ namespace Zenith
         private void RunSingleStutterFix(ProfileSettings entry)
         {
             if (isBusy || systemInfo == null || entry == null || !RequireProLicense(entry.Title)) return;
-            ScanBoostJob job = new ScanBoostJob();
+            StutterFixJob job = new StutterFixJob();
             job.Owner = this;
             job.Profile = entry;
             isBusy = true;
@@ -1077,7 +1074,7 @@ namespace Zenith
             ThreadPool.QueueUserWorkItem(new WaitCallback(job.Run));
         }
 
-        private void ToggleSafetyLog(object ba, RoutedEventArgs bb)
+        private void ToggleSafetyLog(object sender, RoutedEventArgs e)
         {
             if (SafetyAdvancedPanel == null) return;
             bool show = SafetyAdvancedPanel.Visibility != Visibility.Visible;

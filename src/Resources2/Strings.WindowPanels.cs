@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values called only from the window files of issue 14 (Zenith/MainWindow.ProofCaptureAndProfiles.cs, .ResultGraphs.cs, .TweakRowsAndLiveBench.cs, .CleanupFixAndReportJobs.cs, .NetTestAppAndUpdateJobs.cs, .NavigationAndTopBar.cs).
+    // Values called only from the window's panels listed below.
     public static partial class Strings
     {
         // MainWindow.ProofCaptureAndProfiles.cs: proof capture, modes, export/import

@@ -16,7 +16,7 @@ namespace Zenith
 {
     public partial class MainWindow : Window
     {
-        // ── Thread Priority ─────────────────────────────────────────────────
+        // ── CPU Priority ────────────────────────────────────────────────────
         private void RebuildCpuPriorityList()
         {
             if (CpuPrioListPanel == null) return;
@@ -28,9 +28,9 @@ namespace Zenith
                 return;
             }
 
-            int high = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.Low);
+            int lowered = cpuPrioItems.Count(i => i.Priority == CpuPriorityLevel.Low);
             if (CpuPrioBadgeTxt != null)
-                CpuPrioBadgeTxt.Text = high > 0 ? $"{high}{Strings.CQ()}" : Strings.Cp();
+                CpuPrioBadgeTxt.Text = lowered > 0 ? $"{lowered}{Strings.CQ()}" : Strings.Cp();
             if (CpuPrioSummaryTxt != null)
             {
                 string rec = systemInfo != null && systemInfo.IsLowCoreCpu ? Strings.Cq() : Strings.DefaultText();
@@ -70,9 +70,9 @@ namespace Zenith
                 var left = new StackPanel { Margin = new Thickness(0, 0, 10, 0), VerticalAlignment = VerticalAlignment.Center };
                 var nameRow = new StackPanel { Orientation = Orientation.Horizontal };
                 nameRow.Children.Add(new TextBlock { Text = item.DisplayName, FontSize = 12, FontWeight = FontWeights.SemiBold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
-                string pColor = item.Source == Strings.cA() ? Strings.CS() : Strings.CV();
-                string pText = item.Source == Strings.cA() ? Strings.Cw() : Strings.bk();
-                nameRow.Children.Add(CreateBadge(item.Source, pColor, pText, 7));
+                string sourceBackground = item.Source == Strings.cA() ? Strings.CS() : Strings.CV();
+                string sourceForeground = item.Source == Strings.cA() ? Strings.Cw() : Strings.bk();
+                nameRow.Children.Add(CreateBadge(item.Source, sourceBackground, sourceForeground, 7));
                 if (item.IsRunning)
                     nameRow.Children.Add(CreateBadge(Strings.ca(), Strings.cB(), Strings.cb(), 5));
                 left.Children.Add(nameRow);
@@ -86,8 +86,8 @@ namespace Zenith
                     var buttonContext = new CpuLevelButtonContext();
                     buttonContext.Holder = itemContext;
                     buttonContext.Owner = this;
-                    buttonContext.Profile = option.Item1;
-                    var pri = buttonContext.Profile;
+                    buttonContext.Level = option.Item1;
+                    var pri = buttonContext.Level;
                     bool selected = item.Priority == pri || (pri == CpuPriorityLevel.NoInfluence && item.Priority == CpuPriorityLevel.Normal);
                     var btn = new Button
                     {
@@ -121,20 +121,20 @@ namespace Zenith
             }
         }
 
-        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(LoadPriorityData); }
-        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(LoadPriorityCounts); }
+        private void OnApplyCpuPrioritiesClick(object s, RoutedEventArgs e)  { if (!RequireProLicense(Strings.cf())) return; ThreadPool.QueueUserWorkItem(ApplyDefaultCpuPriorities); }
+        private void OnResetCpuPrioritiesClick(object s, RoutedEventArgs e)  { ThreadPool.QueueUserWorkItem(ClearCpuPriorityRules); }
         private void OnAddCpuPriorityAppClick(object s, RoutedEventArgs e)
         {
             if (!RequireProLicense(Strings.cf())) return;
             try
             {
-                var handler = new CpuPriorityRestoreHandler();
+                var handler = new CpuPriorityAddAppHandler();
                 handler.Owner = this;
                 var dlg = new OpenFileDialog { Title = Strings.cG(), Filter = Strings.cg() };
                 if (dlg.ShowDialog() != true) return;
                 handler.Path = Path.GetFileName(dlg.FileName);
                 if (PriorityManager.IsExcluded(handler.Path)) { ShowToast(handler.Path + Strings.cH(), true); return; }
-                ThreadPool.QueueUserWorkItem(handler.Restore);
+                ThreadPool.QueueUserWorkItem(handler.AddApp);
             }
             catch { }
         }
@@ -205,10 +205,10 @@ namespace Zenith
             }
         }
 
-        private void ApplyGameProfile(string g)
+        private void ApplyGameProfile(string gameName)
         {
             if (isCaptureMode) return;
-            var profile = EntryStore.FindEntry(gameProfiles, g);
+            var profile = EntryStore.FindEntry(gameProfiles, gameName);
             string resolved = profile != null ? profile.GameName : Strings.DefaultText();
 
             if (string.Equals(resolved, activeProfileGameName, StringComparison.OrdinalIgnoreCase)) return;
@@ -241,7 +241,7 @@ namespace Zenith
                 if (profile.ShowHud && !hudEnabled) { hudEnabled = true; UpdateHudState(); }
                 if (profile.Boost) { boost.ManualBoost = true; boost.LockTimer = true; boost.SetTimerLock(true); }
                 if (profile.LimitBackgroundApps) boost.LimitBackgroundHogs = true;
-                if (profile.FreeRam) ThreadPool.QueueUserWorkItem(DisableBoostSafely);
+                if (profile.FreeRam) ThreadPool.QueueUserWorkItem(PurgeStandbyQuietly);
                 Logger.Write(Strings.cO() + profile.GameName);
                 RebuildGameProfileList();
             }
@@ -271,7 +271,7 @@ namespace Zenith
             UpdateProgressPanel.Visibility = Visibility.Visible;
             UpdateProgressBar.Value = 15;
             UpdateProgressText.Text = Strings.cR();
-            ThreadPool.QueueUserWorkItem(LoadQuickSettings);
+            ThreadPool.QueueUserWorkItem(CreateDriverBackup);
         }
 
         private void OnRestoreDriversClick(object s, RoutedEventArgs e)
