@@ -111,8 +111,8 @@ namespace Benchmarking
             BenchmarkResult result = created;
             LiveHealthProbe probe = new LiveHealthProbe();
             probe.Start();
-            d tracer = new d();
-            tracer.A();
+            DriverLatencyTracer tracer = new DriverLatencyTracer();
+            tracer.Start();
             List<double> latencies = new List<double>();
             List<double> cpuLoads = new List<double>();
             List<double> memoryLoads = new List<double>();
@@ -157,9 +157,9 @@ namespace Benchmarking
             }
             finally
             {
-                tracer.B();
+                tracer.Stop();
                 result.TotalEvents = tracer.TotalEvents;
-                result.Hotspots = tracer.A(8);
+                result.Hotspots = tracer.TopDrivers(8);
             }
             if (latencies.Count > 0)
             {

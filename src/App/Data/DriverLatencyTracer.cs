@@ -8,10 +8,10 @@ using Benchmarking;
 
 namespace App.Data
 {
-    /// <summary>The latency probe's driver tracer: a kernel event trace of DPCs and interrupt routines (A() starts, B()
-    /// stops), each event's routine address mapped to the loaded driver that holds it. A(n) gives the n drivers with the
+    /// <summary>The latency probe's driver tracer: a kernel event trace of DPCs and interrupt routines (Start, Stop),
+    /// each event's routine address mapped to the loaded driver that holds it. TopDrivers(n) gives the n drivers with the
     /// longest single DPC/ISR: name, path, longest run in µs (ElapsedMs), share of all DPC/ISR time in %, count.</summary>
-    public class d
+    public class DriverLatencyTracer
     {
         private static readonly Guid PerfInfoClass = new Guid("ce1dbfb4-137e-4da6-87b0-3f59aa102cbc");
         private const uint TraceDpc = 0x20;
@@ -40,7 +40,7 @@ namespace App.Data
 
         public int TotalEvents;
 
-        public void A()
+        public void Start()
         {
             lock (syncRoot)
             {
@@ -50,14 +50,14 @@ namespace App.Data
             session = EtwSession.Start(EtwSession.KernelLoggerName, null, TraceDpc | TraceInterrupt, OnEvent);
         }
 
-        public void B()
+        public void Stop()
         {
             EtwSession running = session;
             session = null;
             if (running != null) running.Stop();
         }
 
-        public List<Hotspot> A(int count)
+        public List<Hotspot> TopDrivers(int count)
         {
             Dictionary<ulong, RoutineStats> snapshot;
             lock (syncRoot) snapshot = new Dictionary<ulong, RoutineStats>(routines);
