@@ -386,20 +386,20 @@ namespace Zenith
             var active = lastDpcResult ?? savedDpcBaseline;
             if (active == null || !active.Completed)
             {
-                double cur = NativeSystemInfo.GetUserCpuSeconds();
-                double avg = NativeSystemInfo.GetKernelCpuSeconds();
+                double cur = NativeSystemInfo.GetTimerResolutionMs();
+                double avg = NativeSystemInfo.GetMinimumTimerResolutionMs();
                 DpcTimerVal.Text = cur.ToString("F2") + " ms";
                 DpcTimerSub.Text = "avg5: " + avg.ToString("F2") + " ms";
                 return;
             }
-            DpcTimerVal.Text = active.CpuUsage.ToString("F2") + " ms";
-            DpcTimerSub.Text = "avg5: " + active.MemoryUsage.ToString("F2") + " ms";
+            DpcTimerVal.Text = active.TimerMs.ToString("F2") + " ms";
+            DpcTimerSub.Text = "avg5: " + active.TimerMinMs.ToString("F2") + " ms";
             DpcJitterVal.Text = active.MedianLatency.ToString("F0") + " µs peak" + active.P99Latency.ToString("F0") + " avg";
             DpcJitterSub.Text = "P95 " + active.MaxLatency.ToString("F0") + " µs  •  verdict " + active.SpikeCount;
-            DpcLoadVal.Text = active.AverageCpu.ToString("F2") + "%";
-            DpcLoadSub.Text = "CPU 0%: " + active.PeakCpu.ToString("F2") + "%  /  " + active.AverageMemory.ToString("F2") + "% max";
-            DpcCpu0Val.Text = active.AverageGpuLoad.ToString("F0") + " ints/s";
-            DpcCpu0Sub.Text = active.AverageGpuTemp.ToString("F1") + "% DPC  •  target <50% = clean";
+            DpcLoadVal.Text = active.DpcPercent.ToString("F2") + "%";
+            DpcLoadSub.Text = "CPU 0%: " + active.PeakDpcPercent.ToString("F2") + "%  /  " + active.InterruptPercent.ToString("F2") + "% max";
+            DpcCpu0Val.Text = active.BackgroundCpuPercent.ToString("F0") + " ints/s";
+            DpcCpu0Sub.Text = active.ThrottlePercent.ToString("F1") + "% DPC  •  target <50% = clean";
             DpcVerdictTxt.Text = active.Summary;
 
             if (BtnSaveDpcBase != null)
@@ -409,7 +409,7 @@ namespace Zenith
                 if (lastDpcResult != null && savedDpcBaseline != null && lastDpcResult.Timestamp != savedDpcBaseline.Timestamp)
                 {
                     double dj = lastDpcResult.P99Latency - savedDpcBaseline.P99Latency;
-                    double dc0 = lastDpcResult.AverageCpu - savedDpcBaseline.AverageCpu;
+                    double dc0 = lastDpcResult.DpcPercent - savedDpcBaseline.DpcPercent;
                     DpcDeltaTxt.Text = "vs saved   jitter " +
                         (dj >= 0 ? "+" : "") + dj.ToString("F0") + " µs  (" + savedDpcBaseline.P99Latency.ToString("F0") + "→" + lastDpcResult.P99Latency.ToString("F0") + " µs)   CPU0 " +
                         (dc0 >= 0 ? "+" : "") + dc0.ToString("F2") + "%";
@@ -444,11 +444,11 @@ namespace Zenith
                         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(110) });
                         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(90) });
 
-                        grid.Children.Add(new TextBlock { Text = drv.ProcessName, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.ElapsedMs >= 1000 ? "AccentBrush" : "TxSecBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center });
-                        var mid = new TextBlock { Text = drv.ProcessPath, FontSize = 11, Foreground = (Brush)FindResource("TxMutedBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                        grid.Children.Add(new TextBlock { Text = drv.DriverName, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.LongestUs >= 1000 ? "AccentBrush" : "TxSecBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center });
+                        var mid = new TextBlock { Text = drv.DriverPath, FontSize = 11, Foreground = (Brush)FindResource("TxMutedBrush"), VerticalAlignment = System.Windows.VerticalAlignment.Center };
                         Grid.SetColumn(mid, 1);
                         grid.Children.Add(mid);
-                        var peak = new TextBlock { Text = "peak " + drv.ElapsedMs.ToString("F0") + " µs", FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.ElapsedMs >= 1000 ? "AccentBrush" : drv.ElapsedMs >= 400 ? "WarnBrush" : "GreenBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
+                        var peak = new TextBlock { Text = "peak " + drv.LongestUs.ToString("F0") + " µs", FontFamily = new FontFamily(FontUI.Mono), FontSize = 11, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource(drv.LongestUs >= 1000 ? "AccentBrush" : drv.LongestUs >= 400 ? "WarnBrush" : "GreenBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };
                         Grid.SetColumn(peak, 2);
                         grid.Children.Add(peak);
                         var cnt = new TextBlock { Text = drv.Count.ToString("D0") + " ints", FontFamily = new FontFamily(FontUI.Mono), FontSize = 10.5, Foreground = (Brush)FindResource("TxMutedBrush"), HorizontalAlignment = System.Windows.HorizontalAlignment.Right, VerticalAlignment = System.Windows.VerticalAlignment.Center };

@@ -43,17 +43,17 @@ namespace Benchmarking
                     Completed = true
                 };
                 result.DurationSeconds = (int)ReadDouble(values, Resources2.Strings.Bbz(), 15.0);
-                result.CpuUsage = ReadDouble(values, Resources2.Strings.BCA(), 0.0);
-                result.MemoryUsage = ReadDouble(values, Resources2.Strings.BCa(), 0.0);
+                result.TimerMs = ReadDouble(values, Resources2.Strings.BCA(), 0.0);
+                result.TimerMinMs = ReadDouble(values, Resources2.Strings.BCa(), 0.0);
                 result.MedianLatency = ReadDouble(values, Resources2.Strings.BCB(), 0.0);
                 result.P99Latency = ReadDouble(values, Resources2.Strings.BbZ(), 0.0);
                 result.MaxLatency = ReadDouble(values, Resources2.Strings.BCb(), 0.0);
                 result.SpikeCount = (int)ReadDouble(values, Resources2.Strings.BCC(), 0.0);
-                result.AverageCpu = ReadDouble(values, Resources2.Strings.BCc(), 0.0);
-                result.PeakCpu = ReadDouble(values, Resources2.Strings.BCD(), 0.0);
-                result.AverageMemory = ReadDouble(values, Resources2.Strings.BCd(), 0.0);
-                result.AverageGpuLoad = ReadDouble(values, Resources2.Strings.BCE(), 0.0);
-                result.AverageGpuTemp = ReadDouble(values, Resources2.Strings.BCe(), 0.0);
+                result.DpcPercent = ReadDouble(values, Resources2.Strings.BCc(), 0.0);
+                result.PeakDpcPercent = ReadDouble(values, Resources2.Strings.BCD(), 0.0);
+                result.InterruptPercent = ReadDouble(values, Resources2.Strings.BCd(), 0.0);
+                result.BackgroundCpuPercent = ReadDouble(values, Resources2.Strings.BCE(), 0.0);
+                result.ThrottlePercent = ReadDouble(values, Resources2.Strings.BCe(), 0.0);
                 DateTime timestamp;
                 if (values.ContainsKey(Resources2.Strings.BCF()) && DateTime.TryParse(values[Resources2.Strings.BCF()], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out timestamp))
                 {
@@ -80,17 +80,17 @@ namespace Benchmarking
                 {
                     Resources2.Strings.BCf() + result.Timestamp.ToString(Resources2.Strings.abL(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCG() + result.DurationSeconds,
-                    Resources2.Strings.BCg() + result.CpuUsage.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCh() + result.MemoryUsage.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCg() + result.TimerMs.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCh() + result.TimerMinMs.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCI() + result.MedianLatency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCi() + result.P99Latency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCJ() + result.MaxLatency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCj() + result.SpikeCount,
-                    Resources2.Strings.BCK() + result.AverageCpu.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCk() + result.PeakCpu.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCL() + result.AverageMemory.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCl() + result.AverageGpuLoad.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCM() + result.AverageGpuTemp.ToString(Resources2.Strings.Z(), CultureInfo.InvariantCulture)
+                    Resources2.Strings.BCK() + result.DpcPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCk() + result.PeakDpcPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCL() + result.InterruptPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCl() + result.BackgroundCpuPercent.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCM() + result.ThrottlePercent.ToString(Resources2.Strings.Z(), CultureInfo.InvariantCulture)
                 };
                 File.WriteAllLines(HistoryFile, lines, new UTF8Encoding(false));
             }
@@ -106,8 +106,8 @@ namespace Benchmarking
             BenchmarkResult created = new BenchmarkResult();
             created.Timestamp = DateTime.Now;
             created.DurationSeconds = seconds;
-            created.CpuUsage = NativeSystemInfo.GetUserCpuSeconds();
-            created.MemoryUsage = NativeSystemInfo.GetKernelCpuSeconds();
+            created.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
+            created.TimerMinMs = NativeSystemInfo.GetMinimumTimerResolutionMs();
             BenchmarkResult result = created;
             LiveHealthProbe probe = new LiveHealthProbe();
             probe.Start();
@@ -171,43 +171,43 @@ namespace Benchmarking
             }
             if (cpuLoads.Count > 0)
             {
-                result.AverageCpu = cpuLoads.Average();
-                result.PeakCpu = cpuLoads.Max();
-                result.AverageMemory = memoryLoads.Average();
-                result.AverageGpuLoad = gpuLoads.Average();
-                result.AverageGpuTemp = gpuTemps.Average();
+                result.DpcPercent = cpuLoads.Average();
+                result.PeakDpcPercent = cpuLoads.Max();
+                result.InterruptPercent = memoryLoads.Average();
+                result.BackgroundCpuPercent = gpuLoads.Average();
+                result.ThrottlePercent = gpuTemps.Average();
             }
-            result.CpuUsage = NativeSystemInfo.GetUserCpuSeconds();
+            result.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
             result.Completed = true;
             result.Summary = BuildSummary(result);
             if (progress != null)
             {
                 progress(100, Resources2.Strings.BCP());
             }
-            Logger.Write(Resources2.Strings.BCp() + seconds + Resources2.Strings.BCQ() + result.CpuUsage.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCq() + result.MedianLatency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCR() + result.P99Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCr() + result.AverageCpu.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCS() + result.PeakCpu.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCs());
+            Logger.Write(Resources2.Strings.BCp() + seconds + Resources2.Strings.BCQ() + result.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCq() + result.MedianLatency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCR() + result.P99Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCr() + result.DpcPercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCS() + result.PeakDpcPercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCs());
             return result;
         }
 
         private static string BuildSummary(BenchmarkResult result)
         {
             Hotspot top = ((result.Hotspots != null && result.Hotspots.Count > 0) ? result.Hotspots[0] : null);
-            if (top != null && top.ElapsedMs >= 1000.0)
+            if (top != null && top.LongestUs >= 1000.0)
             {
-                return Resources2.Strings.BCT() + top.ProcessName + Resources2.Strings.cP() + top.ProcessPath + Resources2.Strings.BCt() + top.ElapsedMs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCU();
+                return Resources2.Strings.BCT() + top.DriverName + Resources2.Strings.cP() + top.DriverPath + Resources2.Strings.BCt() + top.LongestUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCU();
             }
-            if (result.PeakCpu >= 5.0 || result.P99Latency >= 3000.0)
+            if (result.PeakDpcPercent >= 5.0 || result.P99Latency >= 3000.0)
             {
                 return Resources2.Strings.BCu();
             }
-            if (result.CpuUsage > 1.2)
+            if (result.TimerMs > 1.2)
             {
-                return Resources2.Strings.BCV() + result.CpuUsage.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCv();
+                return Resources2.Strings.BCV() + result.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCv();
             }
-            if (result.AverageCpu <= 1.0 && result.P99Latency < 1200.0)
+            if (result.DpcPercent <= 1.0 && result.P99Latency < 1200.0)
             {
-                return Resources2.Strings.BCW() + ((top != null) ? (Resources2.Strings.BCX() + top.ProcessName + Resources2.Strings.BCx() + top.ElapsedMs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCY()) : Resources2.Strings.BCw());
+                return Resources2.Strings.BCW() + ((top != null) ? (Resources2.Strings.BCX() + top.DriverName + Resources2.Strings.BCx() + top.LongestUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCY()) : Resources2.Strings.BCw());
             }
-            return Resources2.Strings.BCy() + result.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCZ();
+            return Resources2.Strings.BCy() + result.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCZ();
         }
 
         private static double Percentile(List<double> sorted, double fraction)

@@ -11,9 +11,9 @@ namespace Benchmarking
 
         public bool Completed;
 
-        public double CpuUsage;
+        public double TimerMs;
 
-        public double MemoryUsage;
+        public double TimerMinMs;
 
         public double MedianLatency;
 
@@ -23,15 +23,15 @@ namespace Benchmarking
 
         public int SpikeCount;
 
-        public double AverageCpu;
+        public double DpcPercent;
 
-        public double PeakCpu;
+        public double PeakDpcPercent;
 
-        public double AverageMemory;
+        public double InterruptPercent;
 
-        public double AverageGpuLoad;
+        public double BackgroundCpuPercent;
 
-        public double AverageGpuTemp;
+        public double ThrottlePercent;
 
         public int TotalEvents;
 

@@ -2,11 +2,11 @@ namespace Benchmarking
 {
     public class Hotspot
     {
-        public string ProcessName = Resources2.Strings.DefaultText();
+        public string DriverName = Resources2.Strings.DefaultText();
 
-        public string ProcessPath = Resources2.Strings.DefaultText();
+        public string DriverPath = Resources2.Strings.DefaultText();
 
-        public double ElapsedMs;
+        public double LongestUs;
 
         public double Share;
 

@@ -101,7 +101,7 @@ namespace Zenith
                 bi.Result = BenchmarkStore.GetSummary();
                 bi.DetectedCount = ServiceManager.CountProcesses();
                 bi.TweakCount = BenchmarkStore.A(Owner.tweaks);
-                bi.Score = NativeSystemInfo.GetUserCpuSeconds();
+                bi.Score = NativeSystemInfo.GetTimerResolutionMs();
                 Owner.Dispatcher.BeginInvoke((System.Delegate)new System.Action(bi.ShowSummary));
             }
 

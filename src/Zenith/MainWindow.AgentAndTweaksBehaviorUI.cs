@@ -278,7 +278,7 @@ namespace Zenith
                 Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.A(tweaks) : 0),
                 Flag = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
                 Count5 = ServiceManager.CountProcesses(),
-                Metric11 = NativeSystemInfo.GetUserCpuSeconds()
+                Metric11 = NativeSystemInfo.GetTimerResolutionMs()
             };
             MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
             cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);

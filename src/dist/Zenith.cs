@@ -223,7 +223,7 @@ namespace Zenith
 					}
 					window.RenderDpcPanel();
 					SoundPlayer.Play(LogLevel.Success);
-					window.ShowToast("Probe Saved! DPC baseline successfully recorded at " + probeResult.P99Latency.ToString("0") + " us DPC. | +" + probeResult.AverageCpu.ToString("N0") + " nanoseconds per frame saved. Fully safe.", false);
+					window.ShowToast("Probe Saved! DPC baseline successfully recorded at " + probeResult.P99Latency.ToString("0") + " us DPC. | +" + probeResult.DpcPercent.ToString("N0") + " nanoseconds per frame saved. Fully safe.", false);
 				}
 			}
 		}

@@ -141,16 +141,16 @@ namespace Zenith.Tests
                 Assert.Null(BenchmarkHistory.LoadHistory());
                 var probe = new BenchmarkResult
                 {
-                    Completed = true, Timestamp = new DateTime(2025, 3, 1, 21, 0, 0, DateTimeKind.Local), DurationSeconds = 20, CpuUsage = 0.5, MemoryUsage = 15.625,
-                    MedianLatency = 80.5, P99Latency = 1150.25, MaxLatency = 3100, SpikeCount = 4, AverageCpu = 0.85, PeakCpu = 2.75, AverageMemory = 0.42,
-                    AverageGpuLoad = 3.5, AverageGpuTemp = 12
+                    Completed = true, Timestamp = new DateTime(2025, 3, 1, 21, 0, 0, DateTimeKind.Local), DurationSeconds = 20, TimerMs = 0.5, TimerMinMs = 15.625,
+                    MedianLatency = 80.5, P99Latency = 1150.25, MaxLatency = 3100, SpikeCount = 4, DpcPercent = 0.85, PeakDpcPercent = 2.75, InterruptPercent = 0.42,
+                    BackgroundCpuPercent = 3.5, ThrottlePercent = 12
                 };
                 BenchmarkHistory.SaveHistory(probe);
 
                 BenchmarkResult loaded = BenchmarkHistory.LoadHistory();
                 Assert.Equal(new object[] { probe.Timestamp, 20, 0.5, 15.625, 80.5, 1150.25, 3100.0, 4, 0.85, 2.75, 0.42, 3.5, 12.0 },
-                    new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.CpuUsage, loaded.MemoryUsage, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
-                        loaded.SpikeCount, loaded.AverageCpu, loaded.PeakCpu, loaded.AverageMemory, loaded.AverageGpuLoad, loaded.AverageGpuTemp });
+                    new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.TimerMs, loaded.TimerMinMs, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
+                        loaded.SpikeCount, loaded.DpcPercent, loaded.PeakDpcPercent, loaded.InterruptPercent, loaded.BackgroundCpuPercent, loaded.ThrottlePercent });
                 Assert.StartsWith("Clean", loaded.Summary); // DPC under 1 % and p99 under 1.2 ms
             }
         }

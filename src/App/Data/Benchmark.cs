@@ -497,7 +497,7 @@ namespace App.Data
                     sample.TotalBytesIn = memory.UsedMb;
                     sample.TotalBytesOut = memory.AvailableMb;
                     sample.RequestCount = memory.LoadPercent;
-                    double resolution = NativeSystemInfo.GetUserCpuSeconds();
+                    double resolution = NativeSystemInfo.GetTimerResolutionMs();
                     sample.MinLatency = resolution > 0 ? resolution : 1.0;
                     double expectedMs = 2.0 + Math.Max(0.5, sample.MinLatency);
                     long sleepStart = Stopwatch.GetTimestamp();

@@ -332,8 +332,8 @@ namespace App.Data
 
             foreach (Process process in processes) { try { process.Dispose(); } catch { } }
 
-            reading.Maximum = NativeSystemInfo.GetUserCpuSeconds();
-            reading.Average = NativeSystemInfo.GetKernelCpuSeconds();
+            reading.Maximum = NativeSystemInfo.GetTimerResolutionMs();
+            reading.Average = NativeSystemInfo.GetMinimumTimerResolutionMs();
             reading.Label = RunningGameName;
             reading.IsValid = boostActive;
             reading.Count = throttledPriorities.Count;

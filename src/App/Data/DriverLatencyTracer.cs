@@ -10,7 +10,7 @@ namespace App.Data
 {
     /// <summary>The latency probe's driver tracer: a kernel event trace of DPCs and interrupt routines (Start, Stop),
     /// each event's routine address mapped to the loaded driver that holds it. TopDrivers(n) gives the n drivers with the
-    /// longest single DPC/ISR: name, path, longest run in µs (ElapsedMs), share of all DPC/ISR time in %, count.</summary>
+    /// longest single DPC/ISR: name, path, longest run in µs (LongestUs), share of all DPC/ISR time in %, count.</summary>
     public class DriverLatencyTracer
     {
         private static readonly Guid PerfInfoClass = new Guid("ce1dbfb4-137e-4da6-87b0-3f59aa102cbc");
@@ -70,14 +70,14 @@ namespace App.Data
                 Hotspot hotspot;
                 if (!byDriver.TryGetValue(driver[0], out hotspot))
                 {
-                    hotspot = new Hotspot { ProcessName = driver[0], ProcessPath = driver[1] };
+                    hotspot = new Hotspot { DriverName = driver[0], DriverPath = driver[1] };
                     byDriver[driver[0]] = hotspot;
                 }
-                hotspot.ElapsedMs = Math.Max(hotspot.ElapsedMs, entry.Value.LongestUs);
+                hotspot.LongestUs = Math.Max(hotspot.LongestUs, entry.Value.LongestUs);
                 hotspot.Share += allUs > 0 ? 100.0 * entry.Value.TotalUs / allUs : 0;
                 hotspot.Count += entry.Value.Count;
             }
-            return byDriver.Values.OrderByDescending(hotspot => hotspot.ElapsedMs).Take(count).ToList();
+            return byDriver.Values.OrderByDescending(hotspot => hotspot.LongestUs).Take(count).ToList();
         }
 
         private void OnEvent(ref EtwSession.EventRecord record)

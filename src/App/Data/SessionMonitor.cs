@@ -386,7 +386,7 @@ namespace App.Data
                             HostName = targetGame != null ? targetGame.DisplayName : Resources2.Strings.DefaultText(),
                             IsSecure = false,
                             MaxLatency = NativeSystemInfo.GetCpuUsage(),
-                            MinLatency = NativeSystemInfo.GetUserCpuSeconds(),
+                            MinLatency = NativeSystemInfo.GetTimerResolutionMs(),
                             TotalBytesIn = idleMemory.UsedMb,
                             TotalBytesOut = idleMemory.AvailableMb,
                             RequestCount = idleMemory.LoadPercent,
@@ -429,7 +429,7 @@ namespace App.Data
                     fpsMonitor.SetTargetProcess(foregroundPid);
                     activeSeconds += delta;
                     activeTicks++;
-                    var timerMs = NativeSystemInfo.GetUserCpuSeconds();
+                    var timerMs = NativeSystemInfo.GetTimerResolutionMs();
                     var expectedSleepMs = 1 + Math.Max(0.5, timerMs > 0 ? timerMs : 1);
                     var worstLatency = 0.0;
                     for (var probe = 0; probe < 4 && running; probe++)
@@ -451,7 +451,7 @@ namespace App.Data
 
                     var cpuUsage = NativeSystemInfo.GetCpuUsage();
                     var memoryInfo = NativeSystemInfo.GetMemoryInfo();
-                    var userCpu = NativeSystemInfo.GetUserCpuSeconds();
+                    var userCpu = NativeSystemInfo.GetTimerResolutionMs();
                     var gpuTelemetry = GpuTuner.ReadGpuTelemetry();
                     var healthReading = healthProbe.Read();
                     var fpsReading = fpsMonitor.ReadCurrent();
