@@ -114,10 +114,10 @@ namespace Benchmarking
             DriverLatencyTracer tracer = new DriverLatencyTracer();
             tracer.Start();
             List<double> latencies = new List<double>();
-            List<double> cpuLoads = new List<double>();
-            List<double> memoryLoads = new List<double>();
-            List<double> gpuLoads = new List<double>();
-            List<double> gpuTemps = new List<double>();
+            List<double> dpcLoads = new List<double>();
+            List<double> interruptLoads = new List<double>();
+            List<double> backgroundCpuLoads = new List<double>();
+            List<double> throttleLoads = new List<double>();
             double ticksToMicroseconds = 1000000.0 / (double)Stopwatch.Frequency;
             Stopwatch total = Stopwatch.StartNew();
             Stopwatch sampleTimer = Stopwatch.StartNew();
@@ -141,10 +141,10 @@ namespace Benchmarking
                     {
                         sampleTimer.Restart();
                         HealthReading reading = probe.Read();
-                        cpuLoads.Add(reading.DpcPercent);
-                        memoryLoads.Add(reading.InterruptPercent);
-                        gpuLoads.Add(reading.BackgroundCpuPercent);
-                        gpuTemps.Add(reading.ThrottlePercent);
+                        dpcLoads.Add(reading.DpcPercent);
+                        interruptLoads.Add(reading.InterruptPercent);
+                        backgroundCpuLoads.Add(reading.BackgroundCpuPercent);
+                        throttleLoads.Add(reading.ThrottlePercent);
                         int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / (double)seconds));
                         if (percent != lastPercent && progress != null)
                         {
@@ -169,13 +169,13 @@ namespace Benchmarking
                 result.MaxLatency = latencies[latencies.Count - 1];
                 result.SpikeCount = latencies.Count(IsSpike);
             }
-            if (cpuLoads.Count > 0)
+            if (dpcLoads.Count > 0)
             {
-                result.DpcPercent = cpuLoads.Average();
-                result.PeakDpcPercent = cpuLoads.Max();
-                result.InterruptPercent = memoryLoads.Average();
-                result.BackgroundCpuPercent = gpuLoads.Average();
-                result.ThrottlePercent = gpuTemps.Average();
+                result.DpcPercent = dpcLoads.Average();
+                result.PeakDpcPercent = dpcLoads.Max();
+                result.InterruptPercent = interruptLoads.Average();
+                result.BackgroundCpuPercent = backgroundCpuLoads.Average();
+                result.ThrottlePercent = throttleLoads.Average();
             }
             result.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
             result.Completed = true;
