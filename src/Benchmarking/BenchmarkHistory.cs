@@ -103,12 +103,11 @@ namespace Benchmarking
         public static BenchmarkResult RunBenchmark(int seconds, Func<bool> shouldCancel, Action<int, string> progress)
         {
             seconds = Math.Max(3, Math.Min(60, seconds));
-            BenchmarkResult created = new BenchmarkResult();
-            created.Timestamp = DateTime.Now;
-            created.DurationSeconds = seconds;
-            created.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
-            created.TimerMinMs = NativeSystemInfo.GetMinimumTimerResolutionMs();
-            BenchmarkResult result = created;
+            BenchmarkResult result = new BenchmarkResult();
+            result.Timestamp = DateTime.Now;
+            result.DurationSeconds = seconds;
+            result.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
+            result.TimerMinMs = NativeSystemInfo.GetMinimumTimerResolutionMs();
             LiveHealthProbe probe = new LiveHealthProbe();
             probe.Start();
             DriverLatencyTracer tracer = new DriverLatencyTracer();
@@ -118,14 +117,14 @@ namespace Benchmarking
             List<double> interruptLoads = new List<double>();
             List<double> backgroundCpuLoads = new List<double>();
             List<double> throttleLoads = new List<double>();
-            double ticksToMicroseconds = 1000000.0 / (double)Stopwatch.Frequency;
+            double ticksToMicroseconds = 1000000.0 / Stopwatch.Frequency;
             Stopwatch total = Stopwatch.StartNew();
             Stopwatch sampleTimer = Stopwatch.StartNew();
             int lastPercent = -1;
             try
             {
                 double excess;
-                while ((double)total.Elapsed.TotalSeconds < seconds)
+                while (total.Elapsed.TotalSeconds < seconds)
                 {
                     if (shouldCancel != null && shouldCancel())
                     {
@@ -134,7 +133,7 @@ namespace Benchmarking
                     long before = Stopwatch.GetTimestamp();
                     Thread.Sleep(1);
                     long after = Stopwatch.GetTimestamp();
-                    double elapsed = (double)(after - before) * ticksToMicroseconds;
+                    double elapsed = (after - before) * ticksToMicroseconds;
                     excess = Math.Max(0.0, elapsed - 1000.0);
                     latencies.Add(excess);
                     if (sampleTimer.ElapsedMilliseconds >= 500)
@@ -145,7 +144,7 @@ namespace Benchmarking
                         interruptLoads.Add(reading.InterruptPercent);
                         backgroundCpuLoads.Add(reading.BackgroundCpuPercent);
                         throttleLoads.Add(reading.ThrottlePercent);
-                        int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / (double)seconds));
+                        int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / seconds));
                         if (percent != lastPercent && progress != null)
                         {
                             lastPercent = percent;
@@ -216,7 +215,7 @@ namespace Benchmarking
             {
                 return 0.0;
             }
-            int index = (int)Math.Ceiling(fraction * (double)sorted.Count) - 1;
+            int index = (int)Math.Ceiling(fraction * sorted.Count) - 1;
             index = Math.Max(0, Math.Min(sorted.Count - 1, index));
             return sorted[index];
         }
