@@ -499,8 +499,8 @@ namespace Zenith
 
             if (before != null && before.IsValid)
             {
-                ProofBeforeMain.Text = before.Throughput.ToString("F1") + " FPS  •  " + before.Stability.ToString("F3");
-                ProofBeforeSub.Text = before.Details + "  •  FT " + before.Responsiveness.ToString("F2") + " ms  •  1% low " + before.SampleCount + "  •  p99 " + before.Attempts + " ms  •  jitter " + before.Rank + " ms";
+                ProofBeforeMain.Text = before.AverageFps.ToString("F1") + " FPS  •  " + before.OnePercentLowFps.ToString("F3");
+                ProofBeforeSub.Text = before.GameName + "  •  FT " + before.PointOnePercentLowFps.ToString("F2") + " ms  •  1% low " + before.FrameCount + "  •  p99 " + before.Seconds + " ms  •  jitter " + before.StutterCount + " ms";
             }
             else
             {
@@ -510,8 +510,8 @@ namespace Zenith
 
             if (after != null && after.IsValid)
             {
-                ProofAfterMain.Text = after.Throughput.ToString("F1") + " FPS  •  " + after.Stability.ToString("F3");
-                ProofAfterSub.Text = after.Details + "  •  FT " + after.Responsiveness.ToString("F2") + " ms  •  1% low " + after.SampleCount + "  •  p99 " + after.Attempts + " ms  •  jitter " + after.Rank + " ms";
+                ProofAfterMain.Text = after.AverageFps.ToString("F1") + " FPS  •  " + after.OnePercentLowFps.ToString("F3");
+                ProofAfterSub.Text = after.GameName + "  •  FT " + after.PointOnePercentLowFps.ToString("F2") + " ms  •  1% low " + after.FrameCount + "  •  p99 " + after.Seconds + " ms  •  jitter " + after.StutterCount + " ms";
             }
             else
             {
@@ -523,9 +523,9 @@ namespace Zenith
             {
                 if (before != null && before.IsValid && after != null && after.IsValid)
                 {
-                    double fpsPct = (after.Throughput - before.Throughput) / Math.Max(1, before.Throughput) * 100.0;
-                    double ftPct = (after.Stability - before.Stability) / Math.Max(1, before.Stability) * 100.0;
-                    double p99Pct = (after.Responsiveness - before.Responsiveness) / Math.Max(1, before.Responsiveness) * 100.0;
+                    double fpsPct = (after.AverageFps - before.AverageFps) / Math.Max(1, before.AverageFps) * 100.0;
+                    double ftPct = (after.OnePercentLowFps - before.OnePercentLowFps) / Math.Max(1, before.OnePercentLowFps) * 100.0;
+                    double p99Pct = (after.PointOnePercentLowFps - before.PointOnePercentLowFps) / Math.Max(1, before.PointOnePercentLowFps) * 100.0;
                     ProofDeltaSummaryTxt.Text = "AVG Δ " + (fpsPct >= 0 ? "+" : "") + fpsPct.ToString("F0") + "%  •  frame time Δ " + (ftPct >= 0 ? "+" : "") + ftPct.ToString("F0") + "%  •  p99 Δ " + (p99Pct >= 0 ? "+" : "") + p99Pct.ToString("F0") + "% (lower frame time / p99 = better)";
                     ProofDeltaSummaryTxt.Foreground = (Brush)FindResource("GreenBrush");
                 }

@@ -88,17 +88,17 @@ namespace Zenith
                         {
                             after = new global::Benchmarking.ScoreCard
                             {
-                                Headline = Resources2.Strings.iw(),
-                                Details = (string.IsNullOrEmpty(this.lastReport.Label) ? Resources2.Strings.ix() : this.lastReport.Label),
+                                Mode = Resources2.Strings.iw(),
+                                GameName = (string.IsNullOrEmpty(this.lastReport.Label) ? Resources2.Strings.ix() : this.lastReport.Label),
                                 Recorded = this.lastReport.Ended,
-                                Attempts = Math.Max(1, (int)this.lastReport.Duration.TotalSeconds),
-                                SampleCount = this.lastReport.Frames,
-                                Throughput = this.lastReport.MeanFps,
-                                Stability = this.lastReport.MinFps,
-                                Responsiveness = this.lastReport.MaxFps,
-                                Efficiency = this.lastReport.MedianFps,
-                                Reliability = this.lastReport.CooldownTime,
-                                Rank = this.lastReport.Resyncs
+                                Seconds = Math.Max(1, (int)this.lastReport.Duration.TotalSeconds),
+                                FrameCount = this.lastReport.Frames,
+                                AverageFps = this.lastReport.MeanFps,
+                                OnePercentLowFps = this.lastReport.MinFps,
+                                PointOnePercentLowFps = this.lastReport.MaxFps,
+                                AverageFrameMs = this.lastReport.MedianFps,
+                                MaxFrameMs = this.lastReport.CooldownTime,
+                                StutterCount = this.lastReport.Resyncs
                             };
                         }
                         else

@@ -33,7 +33,7 @@ namespace Benchmarking {
         }
         public void RequestStop() { stopRequested = true; }
         private void Run() {
-            ScoreCard card = new ScoreCard { Headline = mode, Recorded = DateTime.Now };
+            ScoreCard card = new ScoreCard { Mode = mode, Recorded = DateTime.Now };
             String gameName = Strings.DefaultText();
             Double measured = 0;
             try {
@@ -65,20 +65,20 @@ namespace Benchmarking {
                         Action<String, Int32, FpsReading> waitProgress = Progress;
                         if (waitProgress != null) waitProgress(waitStatus, waitPercent, default(FpsReading)); } }
                 ScoreCard summary = monitor.Summarize();
-                card.Details = String.IsNullOrEmpty(gameName) ? Strings.BDn() : gameName;
-                card.Attempts = Math.Max(1, (Int32)Math.Round(measured));
-                card.SampleCount = summary.SampleCount;
-                card.Throughput = summary.Throughput;
-                card.Stability = summary.Stability;
-                card.Responsiveness = summary.Responsiveness;
-                card.Efficiency = summary.Efficiency;
-                card.Reliability = summary.Reliability;
-                card.Rank = summary.Rank;
+                card.GameName = String.IsNullOrEmpty(gameName) ? Strings.BDn() : gameName;
+                card.Seconds = Math.Max(1, (Int32)Math.Round(measured));
+                card.FrameCount = summary.FrameCount;
+                card.AverageFps = summary.AverageFps;
+                card.OnePercentLowFps = summary.OnePercentLowFps;
+                card.PointOnePercentLowFps = summary.PointOnePercentLowFps;
+                card.AverageFrameMs = summary.AverageFrameMs;
+                card.MaxFrameMs = summary.MaxFrameMs;
+                card.StutterCount = summary.StutterCount;
                 if (card.IsValid) {
                     SaveProof(card);
-                    Logger.Write(Strings.BDO() + card.Headline.ToUpperInvariant() + Strings.akN() + card.Details + Strings.BDo()
-                        + card.Throughput.ToString(Strings.Z()) + Strings.BDl() + card.Stability.ToString(Strings.Z()) + Strings.BDP() + card.Responsiveness.ToString(Strings.Z())
-                        + Strings.BDp() + card.SampleCount + Strings.BDQ()); } }
+                    Logger.Write(Strings.BDO() + card.Mode.ToUpperInvariant() + Strings.akN() + card.GameName + Strings.BDo()
+                        + card.AverageFps.ToString(Strings.Z()) + Strings.BDl() + card.OnePercentLowFps.ToString(Strings.Z()) + Strings.BDP() + card.PointOnePercentLowFps.ToString(Strings.Z())
+                        + Strings.BDp() + card.FrameCount + Strings.BDQ()); } }
             catch (Exception ex) { Logger.Write(Strings.BDq() + ex.Message); }
             finally { try { monitor.Stop(); } catch { }
                 running = false;
@@ -136,22 +136,22 @@ namespace Benchmarking {
                     String[] parts = line.Split('\t');
                     if (parts.Length >= 10) {
                         ScoreCard card = new ScoreCard {
-                            Headline = parts[0],
-                            Details = parts[1],
-                            Attempts = Int32.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture),
-                            SampleCount = Int32.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture),
-                            Throughput = Double.Parse(parts[4], System.Globalization.CultureInfo.InvariantCulture),
-                            Stability = Double.Parse(parts[5], System.Globalization.CultureInfo.InvariantCulture),
-                            Responsiveness = Double.Parse(parts[6], System.Globalization.CultureInfo.InvariantCulture),
-                            Efficiency = Double.Parse(parts[7], System.Globalization.CultureInfo.InvariantCulture),
-                            Reliability = Double.Parse(parts[8], System.Globalization.CultureInfo.InvariantCulture),
-                            Rank = Int32.Parse(parts[9], System.Globalization.CultureInfo.InvariantCulture)
+                            Mode = parts[0],
+                            GameName = parts[1],
+                            Seconds = Int32.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture),
+                            FrameCount = Int32.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture),
+                            AverageFps = Double.Parse(parts[4], System.Globalization.CultureInfo.InvariantCulture),
+                            OnePercentLowFps = Double.Parse(parts[5], System.Globalization.CultureInfo.InvariantCulture),
+                            PointOnePercentLowFps = Double.Parse(parts[6], System.Globalization.CultureInfo.InvariantCulture),
+                            AverageFrameMs = Double.Parse(parts[7], System.Globalization.CultureInfo.InvariantCulture),
+                            MaxFrameMs = Double.Parse(parts[8], System.Globalization.CultureInfo.InvariantCulture),
+                            StutterCount = Int32.Parse(parts[9], System.Globalization.CultureInfo.InvariantCulture)
                         };
                         DateTime recorded;
                         if (parts.Length >= 11 && DateTime.TryParse(parts[10], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out recorded))
                             card.Recorded = recorded;
-                        if (card.Headline == Strings.iW()) first = card;
-                        else if (card.Headline == Strings.iw()) second = card; } }
+                        if (card.Mode == Strings.iW()) first = card;
+                        else if (card.Mode == Strings.iw()) second = card; } }
             }
             catch { }
             return Tuple.Create(first, second); }
@@ -159,8 +159,8 @@ namespace Benchmarking {
             if (card == null || !card.IsValid) return;
             try {
                 Tuple<ScoreCard, ScoreCard> saved = LoadProofs();
-                ScoreCard first = card.Headline == Strings.iW() ? card : saved.Item1;
-                ScoreCard second = card.Headline == Strings.iw() ? card : saved.Item2;
+                ScoreCard first = card.Mode == Strings.iW() ? card : saved.Item1;
+                ScoreCard second = card.Mode == Strings.iw() ? card : saved.Item2;
                 List<String> lines = new List<String>();
                 if (first != null) lines.Add(Serialize(first));
                 if (second != null) lines.Add(Serialize(second));
@@ -171,4 +171,4 @@ namespace Benchmarking {
                 if (File.Exists(ProofFile)) File.Delete(ProofFile); }
             catch { } }
         private static String Serialize(ScoreCard card) {
-            return String.Join(Strings.mB(), card.Headline, (card.Details ?? Strings.eT()).Replace('\t', ' '), card.Attempts.ToString(System.Globalization.CultureInfo.InvariantCulture), card.SampleCount.ToString(System.Globalization.CultureInfo.InvariantCulture), card.Throughput.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.Stability.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.Responsiveness.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.Efficiency.ToString(Strings.iI(), System.Globalization.CultureInfo.InvariantCulture), card.Reliability.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.Rank.ToString(System.Globalization.CultureInfo.InvariantCulture), card.Recorded.ToString(Strings.abL(), System.Globalization.CultureInfo.InvariantCulture)); } } }
+            return String.Join(Strings.mB(), card.Mode, (card.GameName ?? Strings.eT()).Replace('\t', ' '), card.Seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), card.FrameCount.ToString(System.Globalization.CultureInfo.InvariantCulture), card.AverageFps.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.OnePercentLowFps.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.PointOnePercentLowFps.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.AverageFrameMs.ToString(Strings.iI(), System.Globalization.CultureInfo.InvariantCulture), card.MaxFrameMs.ToString(Strings.FF(), System.Globalization.CultureInfo.InvariantCulture), card.StutterCount.ToString(System.Globalization.CultureInfo.InvariantCulture), card.Recorded.ToString(Strings.abL(), System.Globalization.CultureInfo.InvariantCulture)); } } }

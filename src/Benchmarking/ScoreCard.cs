@@ -6,26 +6,26 @@ namespace Benchmarking
     {
         public DateTime Recorded;
 
-        public int Attempts;
+        public int Seconds;
 
-        public int SampleCount;
+        public int FrameCount;
 
-        public double Throughput;
+        public double AverageFps;
 
-        public double Stability;
+        public double OnePercentLowFps;
 
-        public double Responsiveness;
+        public double PointOnePercentLowFps;
 
-        public double Efficiency;
+        public double AverageFrameMs;
 
-        public double Reliability;
+        public double MaxFrameMs;
 
-        public int Rank;
+        public int StutterCount;
 
-        public bool IsValid { get { return SampleCount >= 20 && Throughput > 0; } }
+        public bool IsValid { get { return FrameCount >= 20 && AverageFps > 0; } }
 
-        public string Headline = Resources2.Strings.iW();
+        public string Mode = Resources2.Strings.iW();
 
-        public string Details = Resources2.Strings.DefaultText();
+        public string GameName = Resources2.Strings.DefaultText();
     }
 }

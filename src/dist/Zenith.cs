@@ -192,7 +192,7 @@ namespace Zenith
 				if (snapshot != null && snapshot.IsValid)
 				{
 					SoundPlayer.Play(LogLevel.Success);
-					window.ShowToast("SUCCESS! " + snapshot.Headline.ToUpperInvariant() + " snapshot captured. Power limit: " + snapshot.Details + "W, GPU Nudge: +" + snapshot.Throughput.ToString("0") + " MHz clock / +" + snapshot.Stability.ToString("0") + " MHz mem.", false);
+					window.ShowToast("SUCCESS! " + snapshot.Mode.ToUpperInvariant() + " snapshot captured. Power limit: " + snapshot.GameName + "W, GPU Nudge: +" + snapshot.AverageFps.ToString("0") + " MHz clock / +" + snapshot.OnePercentLowFps.ToString("0") + " MHz mem.", false);
 					return;
 				}
 				window.ShowToast("CAPTURE FAILED. Please ensure your GPU driver has a valid power limit window.", true);

@@ -53,12 +53,12 @@ namespace Zenith.Tests
             Assert.Equal(Math.Sqrt(0.01 * 29.7 * 29.7 + 0.99 * 0.3 * 0.3), summary.FrameTimeVariance, 3);
 
             ScoreCard card = monitor.Summarize();
-            Assert.Equal(1000, card.SampleCount);
-            Assert.Equal(summary.AverageFps, card.Throughput, 6);
-            Assert.Equal(25, card.Stability, 3);
-            Assert.Equal(10.3, card.Efficiency, 3);
-            Assert.Equal(40, card.Reliability, 3);
-            Assert.Equal(10, card.Rank);
+            Assert.Equal(1000, card.FrameCount);
+            Assert.Equal(summary.AverageFps, card.AverageFps, 6);
+            Assert.Equal(25, card.OnePercentLowFps, 3);
+            Assert.Equal(10.3, card.AverageFrameMs, 3);
+            Assert.Equal(40, card.MaxFrameMs, 3);
+            Assert.Equal(10, card.StutterCount);
             Assert.True(card.IsValid);
 
             FpsReading now = monitor.ReadCurrent();
@@ -90,18 +90,18 @@ namespace Zenith.Tests
         {
             using (new TestFolder())
             {
-                var before = new ScoreCard { Headline = "before", Details = "Cyber\tpunk", Recorded = new DateTime(2025, 3, 1, 20, 15, 0, DateTimeKind.Local), Attempts = 60, SampleCount = 8400, Throughput = 140.04, Stability = 95.5, Responsiveness = 80.25, Efficiency = 7.141, Reliability = 41.5, Rank = 3 };
+                var before = new ScoreCard { Mode = "before", GameName = "Cyber\tpunk", Recorded = new DateTime(2025, 3, 1, 20, 15, 0, DateTimeKind.Local), Seconds = 60, FrameCount = 8400, AverageFps = 140.04, OnePercentLowFps = 95.5, PointOnePercentLowFps = 80.25, AverageFrameMs = 7.141, MaxFrameMs = 41.5, StutterCount = 3 };
                 BenchmarkRunner.SaveProof(before);
-                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 5, Throughput = 150 }); // too few frames: not kept
-                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 9000, Throughput = 150, Stability = 110 });
+                BenchmarkRunner.SaveProof(new ScoreCard { Mode = "after", FrameCount = 5, AverageFps = 150 }); // too few frames: not kept
+                BenchmarkRunner.SaveProof(new ScoreCard { Mode = "after", FrameCount = 9000, AverageFps = 150, OnePercentLowFps = 110 });
 
                 Tuple<ScoreCard, ScoreCard> proofs = BenchmarkRunner.LoadProofs();
-                Assert.Equal("Cyber punk", proofs.Item1.Details);
+                Assert.Equal("Cyber punk", proofs.Item1.GameName);
                 Assert.Equal(before.Recorded, proofs.Item1.Recorded);
                 Assert.Equal(new object[] { 60, 8400, 140.04, 95.5, 80.25, 7.14, 41.5, 3 },
-                    new object[] { proofs.Item1.Attempts, proofs.Item1.SampleCount, proofs.Item1.Throughput, proofs.Item1.Stability, proofs.Item1.Responsiveness, proofs.Item1.Efficiency, proofs.Item1.Reliability, proofs.Item1.Rank });
-                Assert.Equal(9000, proofs.Item2.SampleCount);
-                Assert.Equal(110, proofs.Item2.Stability);
+                    new object[] { proofs.Item1.Seconds, proofs.Item1.FrameCount, proofs.Item1.AverageFps, proofs.Item1.OnePercentLowFps, proofs.Item1.PointOnePercentLowFps, proofs.Item1.AverageFrameMs, proofs.Item1.MaxFrameMs, proofs.Item1.StutterCount });
+                Assert.Equal(9000, proofs.Item2.FrameCount);
+                Assert.Equal(110, proofs.Item2.OnePercentLowFps);
 
                 BenchmarkRunner.DeleteProof();
                 proofs = BenchmarkRunner.LoadProofs();
@@ -115,8 +115,8 @@ namespace Zenith.Tests
         {
             using (var folder = new TestFolder())
             {
-                var before = new ScoreCard { Headline = "before", Details = "Fortnite", SampleCount = 6000, Attempts = 60, Throughput = 100, Stability = 60, Responsiveness = 45, Efficiency = 10, Rank = 4 };
-                var after = new ScoreCard { Headline = "after", Details = "Fortnite", SampleCount = 7200, Attempts = 60, Throughput = 120, Stability = 80, Responsiveness = 66, Efficiency = 8.3, Rank = 1 };
+                var before = new ScoreCard { Mode = "before", GameName = "Fortnite", FrameCount = 6000, Seconds = 60, AverageFps = 100, OnePercentLowFps = 60, PointOnePercentLowFps = 45, AverageFrameMs = 10, StutterCount = 4 };
+                var after = new ScoreCard { Mode = "after", GameName = "Fortnite", FrameCount = 7200, Seconds = 60, AverageFps = 120, OnePercentLowFps = 80, PointOnePercentLowFps = 66, AverageFrameMs = 8.3, StutterCount = 1 };
                 var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", TotalRamBytes = 32L << 30, RamConfiguredMhz = 6000 };
                 string path = Path.Combine(folder.Path, "proof.png");
 

@@ -136,13 +136,13 @@ namespace App.Data
             lock (syncRoot) summary = Compute(frameTimes, out averageMs, out maxMs);
             return new ScoreCard
             {
-                SampleCount = summary.FrameCount,
-                Throughput = summary.AverageFps,
-                Stability = summary.OnePercentLowFps,
-                Responsiveness = summary.PointOnePercentLowFps,
-                Efficiency = averageMs,
-                Reliability = maxMs,
-                Rank = summary.StutterCount
+                FrameCount = summary.FrameCount,
+                AverageFps = summary.AverageFps,
+                OnePercentLowFps = summary.OnePercentLowFps,
+                PointOnePercentLowFps = summary.PointOnePercentLowFps,
+                AverageFrameMs = averageMs,
+                MaxFrameMs = maxMs,
+                StutterCount = summary.StutterCount
             };
         }
 
