@@ -2,25 +2,25 @@ namespace Benchmarking
 {
     public class MetricSample
     {
-        public bool IsThrottled;
+        public bool HasEnoughReports;
 
-        public int Samples;
+        public int GapCount;
 
-        public int Cores;
+        public int ReportCount;
 
-        public int Threads;
+        public int StandardRateHz;
 
-        public double MinMs;
+        public double ReportsPerSecond;
 
-        public double MaxMs;
+        public double RateHz;
 
-        public double AvgMs;
+        public double MedianGapMs;
 
-        public double Jitter;
+        public double P99GapMs;
 
-        public double Variance;
+        public double MaxGapMs;
 
-        public double Ratio;
+        public double SpreadPercent;
 
         public string Label = Resources2.Strings.DefaultText();
     }

@@ -76,10 +76,10 @@ namespace Zenith
             PacketCount++;
         }
 
-        /// <summary>Ends the test of the given length (s): MaxMs = rate while moving (Hz, from the median gap), MinMs =
-        /// reports per second over the whole test, Threads = the standard rate it matches, AvgMs / Jitter / Variance = the
-        /// median, 99th percentile and longest gap (ms), Ratio = the gaps' spread in % of their mean, Cores = reports.
-        /// IsThrottled tells that there were enough reports for these figures.</summary>
+        /// <summary>Ends the test of the given length (s): RateHz = rate while moving (from the median gap), ReportsPerSecond =
+        /// reports per second over the whole test, StandardRateHz = the standard rate it matches, MedianGapMs / P99GapMs /
+        /// MaxGapMs = the median, 99th percentile and longest gap, SpreadPercent = the gaps' spread in % of their mean,
+        /// ReportCount = reports. HasEnoughReports tells that there were enough reports for these figures.</summary>
         public MetricSample Finish(int seconds)
         {
             if (IsActive)
@@ -98,7 +98,7 @@ namespace Zenith
                 double ms = (stamps[index] - stamps[index - 1]) * 1000.0 / Stopwatch.Frequency;
                 if (ms > 0 && ms < PauseMs) gaps.Add(ms);
             }
-            MetricSample result = new MetricSample { Cores = PacketCount, Samples = gaps.Count };
+            MetricSample result = new MetricSample { ReportCount = PacketCount, GapCount = gaps.Count };
             if (gaps.Count < 100)
             {
                 result.Label = "Too few mouse reports (" + PacketCount + "): keep moving the mouse in circles for the whole test.";
@@ -106,17 +106,17 @@ namespace Zenith
             }
             gaps.Sort();
             double mean = gaps.Average();
-            result.IsThrottled = true;
-            result.AvgMs = gaps[gaps.Count / 2];
-            result.Jitter = gaps[Math.Min(gaps.Count - 1, (int)Math.Ceiling(gaps.Count * 0.99) - 1)];
-            result.Variance = gaps[gaps.Count - 1];
-            result.MaxMs = 1000.0 / result.AvgMs;
-            result.MinMs = PacketCount / (double)Math.Max(1, seconds);
-            result.Threads = StandardRates.OrderBy(rate => Math.Abs(rate - result.MaxMs)).First();
-            result.Ratio = 100.0 * Math.Sqrt(gaps.Sum(ms => (ms - mean) * (ms - mean)) / gaps.Count) / mean;
-            result.Label = result.Ratio < 5
-                ? "Mouse polls steadily at about " + result.Threads + " Hz."
-                : "Mouse polls at about " + result.Threads + " Hz but unevenly (spread " + result.Ratio.ToString("0") + " %): try another USB port (on the board, not a hub) and close the mouse software's extras.";
+            result.HasEnoughReports = true;
+            result.MedianGapMs = gaps[gaps.Count / 2];
+            result.P99GapMs = gaps[Math.Min(gaps.Count - 1, (int)Math.Ceiling(gaps.Count * 0.99) - 1)];
+            result.MaxGapMs = gaps[gaps.Count - 1];
+            result.RateHz = 1000.0 / result.MedianGapMs;
+            result.ReportsPerSecond = PacketCount / (double)Math.Max(1, seconds);
+            result.StandardRateHz = StandardRates.OrderBy(rate => Math.Abs(rate - result.RateHz)).First();
+            result.SpreadPercent = 100.0 * Math.Sqrt(gaps.Sum(ms => (ms - mean) * (ms - mean)) / gaps.Count) / mean;
+            result.Label = result.SpreadPercent < 5
+                ? "Mouse polls steadily at about " + result.StandardRateHz + " Hz."
+                : "Mouse polls at about " + result.StandardRateHz + " Hz but unevenly (spread " + result.SpreadPercent.ToString("0") + " %): try another USB port (on the board, not a hub) and close the mouse software's extras.";
             return result;
         }
     }

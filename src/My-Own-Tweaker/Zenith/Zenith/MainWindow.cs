@@ -314,16 +314,16 @@ namespace Zenith {
             if (MousePollProgressPanel != null) MousePollProgressPanel.Visibility = Visibility.Collapsed;
             if (BtnRunMousePoll != null) { BtnRunMousePoll.IsEnabled = true; BtnRunMousePoll.Content = Strings.IL(); }
             if (MousePollVerdictTxt != null) { MousePollVerdictTxt.Text = bf.Label; MousePollVerdictTxt.Visibility = Visibility.Visible; }
-            if (bf.IsThrottled && MousePollStatsGrid != null) {
+            if (bf.HasEnoughReports && MousePollStatsGrid != null) {
                 MousePollStatsGrid.Visibility = Visibility.Visible;
-                MouseHzVal.Text = bf.MaxMs.ToString(Strings.aB()) + Strings.et() + bf.MinMs.ToString(Strings.aB()) + Strings.ad();
-                MouseHzSub.Text = Strings.Il() + bf.Threads + Strings.ad();
-                MouseMedVal.Text = bf.AvgMs.ToString(Strings.FF()) + Strings.Dh();
-                MousePktSub.Text = bf.Cores.ToString(Strings.fi()) + Strings.IM();
-                MouseP99Val.Text = bf.Jitter.ToString(Strings.FF()) + Strings.Dh();
-                MouseMaxSub.Text = Strings.Im() + bf.Variance.ToString(Strings.FF()) + Strings.Dh();
-                MouseJitterVal.Text = bf.Ratio.ToString(Strings.Z()) + Strings.z();
-                MouseJitterVal.Foreground = CreateBrush(bf.Ratio >= 5 ? Strings.FS() : Strings.ag());
+                MouseHzVal.Text = bf.RateHz.ToString(Strings.aB()) + Strings.et() + bf.ReportsPerSecond.ToString(Strings.aB()) + Strings.ad();
+                MouseHzSub.Text = Strings.Il() + bf.StandardRateHz + Strings.ad();
+                MouseMedVal.Text = bf.MedianGapMs.ToString(Strings.FF()) + Strings.Dh();
+                MousePktSub.Text = bf.ReportCount.ToString(Strings.fi()) + Strings.IM();
+                MouseP99Val.Text = bf.P99GapMs.ToString(Strings.FF()) + Strings.Dh();
+                MouseMaxSub.Text = Strings.Im() + bf.MaxGapMs.ToString(Strings.FF()) + Strings.Dh();
+                MouseJitterVal.Text = bf.SpreadPercent.ToString(Strings.Z()) + Strings.z();
+                MouseJitterVal.Foreground = CreateBrush(bf.SpreadPercent >= 5 ? Strings.FS() : Strings.ag());
                 SoundPlayer.Play(LogLevel.Success);
             }
         }
