@@ -128,10 +128,10 @@ namespace Zenith {
             }
             ResP4Main.Text = lastReport.Slots + Resources2.Strings.Gk() + (lastReport.Slots == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.Lanes + Resources2.Strings.Gl();
             string tradeSummary;
-            if (lastReport.Trades.Count > 0) {
+            if (lastReport.BackgroundProcesses.Count > 0) {
                 string tradePrefix = Resources2.Strings.Gm();
                 string tradeSeparator = Resources2.Strings.aQ();
-                IEnumerable<Trade> topTrades = lastReport.Trades.Take(3);
+                IEnumerable<BackgroundProcess> topTrades = lastReport.BackgroundProcesses.Take(3);
                 tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(entryLabelSelector ?? (entryLabelSelector = GetMainGpuName)).ToArray());
             } else {
                 tradeSummary = Resources2.Strings.GM();

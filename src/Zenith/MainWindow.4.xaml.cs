@@ -49,9 +49,9 @@ namespace Zenith
             return order.Tag == Resources2.Strings.Jo();
         }
 
-        private static string GetMainGpuName(Trade trade)
+        private static string GetMainGpuName(BackgroundProcess trade)
         {
-            return trade.Symbol;
+            return trade.Name;
         }
 
         private static bool IsNotCdMatch(Order order)

@@ -88,7 +88,7 @@ namespace Zenith
         private static Func<CleanupTarget, bool> CleanTargetFilter;
         private static Func<Annotation, bool> auditCriticalPredicate, auditWarningPredicate, auditInfoPredicate, auditOtherPredicate;
         private static Func<Order, bool> ocWarningPredicate, benchOcPredicate, fixableCountPredicate;
-        private static Func<Trade, string> entryLabelSelector;
+        private static Func<BackgroundProcess, string> entryLabelSelector;
         private static System.Threading.WaitCallback cachedWorkCallback;
     }
 }

@@ -187,7 +187,7 @@ namespace Zenith.Tests
                         });
                     }
                     Field<Dictionary<string, int>>(monitor, "titleSampleCounts")["Fortnite"] = 20;
-                    Field<Dictionary<string, Trade>>(monitor, "backgroundProcesses")["chrome"] = new Trade { Symbol = "chrome", Price = 6, Volume = 900, Quantity = 5 };
+                    Field<Dictionary<string, BackgroundProcess>>(monitor, "backgroundProcesses")["chrome"] = new BackgroundProcess { Name = "chrome", CpuSeconds = 6, MemoryMb = 900, SampleCount = 5 };
                     LiveFpsMonitor fps = Field<LiveFpsMonitor>(monitor, "fpsMonitor");
                     long tick = Stopwatch.Frequency / 100, t = 0;
                     fps.SetTargetProcess(42);

@@ -429,7 +429,7 @@ namespace App.Data
                 Strings.IgnoredProcess26(), Strings.IgnoredProcess27()
             };
             Dictionary<string, double> cpuTotals = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-            Dictionary<string, Trade> processRecords = new Dictionary<string, Trade>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, BackgroundProcess> processRecords = new Dictionary<string, BackgroundProcess>(StringComparer.OrdinalIgnoreCase);
             try
             {
                 foreach (Process pp in Process.GetProcesses())
@@ -553,15 +553,15 @@ namespace App.Data
                                     double baseline; cpuTotals.TryGetValue(kv.Key, out baseline);
                                     double delta = Math.Max(0.0, kv.Value - baseline);
                                     long mb; memoryNow.TryGetValue(kv.Key, out mb);
-                                    Trade record;
+                                    BackgroundProcess record;
                                     if (!processRecords.TryGetValue(kv.Key, out record))
                                     {
-                                        record = new Trade { Symbol = kv.Key };
+                                        record = new BackgroundProcess { Name = kv.Key };
                                         processRecords[kv.Key] = record;
                                     }
-                                    if (delta > record.Price) record.Price = delta;
-                                    if (mb > record.Volume) record.Volume = mb;
-                                    record.Quantity++;
+                                    if (delta > record.CpuSeconds) record.CpuSeconds = delta;
+                                    if (mb > record.MemoryMb) record.MemoryMb = mb;
+                                    record.SampleCount++;
                                 }
                             }
                         }
@@ -802,12 +802,12 @@ namespace App.Data
             if (abortRequested && frameTimes.Count < 60) return null;
 
             double memoryBandwidth = RunCpuBench();
-            List<Trade> topProcesses;
+            List<BackgroundProcess> topProcesses;
             lock (processRecords)
             {
                 topProcesses = processRecords.Values
-                    .Where(r => r.Price >= 0.4 || r.Volume >= 220L)
-                    .OrderByDescending(r => r.Price * 40.0 + r.Volume * 0.25)
+                    .Where(r => r.CpuSeconds >= 0.4 || r.MemoryMb >= 220L)
+                    .OrderByDescending(r => r.CpuSeconds * 40.0 + r.MemoryMb * 0.25)
                     .Take(5)
                     .ToList();
             }
@@ -897,14 +897,14 @@ namespace App.Data
             return 0;
         }
 
-        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<PerformanceMetrics> samples, List<Trade> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
+        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<PerformanceMetrics> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
         {
             var r = new SessionReport();
             r.Started = startLocal;
             r.Ended = DateTime.Now;
             r.Label = ultraMode ? Strings.BenchUltraLabel() : Strings.BenchStandardLabel();
             r.EventCount = Math.Max(1, samples.Count);
-            r.Trades = topProcesses ?? new List<Trade>();
+            r.BackgroundProcesses = topProcesses ?? new List<BackgroundProcess>();
             r.Dropped = cpuScore;
             r.Jitter = memoryBandwidth;
             r.Duration = r.Ended - r.Started;
@@ -1056,7 +1056,7 @@ namespace App.Data
             if (r.MemoryPeak >= 45.0) score -= 6.0;
             if (r.DiskWait >= 25.0) score -= 8.0;
             if (r.BytesSent > 0UL && r.BytesSent < 768UL && r.BytesWritten >= 4096UL) score -= 7.0;
-            if (r.Trades.Sum(t => t.Price) > Math.Max(4.0, r.Duration.TotalSeconds * 0.15)) score -= 7.0;
+            if (r.BackgroundProcesses.Sum(t => t.CpuSeconds) > Math.Max(4.0, r.Duration.TotalSeconds * 0.15)) score -= 7.0;
             if (r.Slots > 0) score -= 25.0;
             else if (r.Lanes > 0) score -= 10.0;
             r.Tier = Math.Max(10, Math.Min(100, (int)Math.Round(score)));

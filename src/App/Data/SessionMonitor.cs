@@ -15,7 +15,7 @@ namespace App.Data
         private readonly object syncRoot = new object();
         private readonly List<PerformanceMetrics> samples = new List<PerformanceMetrics>();
         private readonly Dictionary<string, double> baselineCpuSeconds = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, Trade> backgroundProcesses = new Dictionary<string, Trade>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, BackgroundProcess> backgroundProcesses = new Dictionary<string, BackgroundProcess>(StringComparer.OrdinalIgnoreCase);
         private readonly List<double> pingSamples = new List<double>();
         private readonly Dictionary<string, int> titleSampleCounts = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         private readonly LiveFpsMonitor fpsMonitor = new LiveFpsMonitor();
@@ -655,24 +655,24 @@ namespace App.Data
                     var cpuUsed = Math.Max(0, entry.Value - baseline);
                     long memoryMb;
                     memoryByName.TryGetValue(entry.Key, out memoryMb);
-                    Trade stats;
+                    BackgroundProcess stats;
                     if (!backgroundProcesses.TryGetValue(entry.Key, out stats))
                     {
-                        stats = new Trade { Symbol = entry.Key };
+                        stats = new BackgroundProcess { Name = entry.Key };
                         backgroundProcesses[entry.Key] = stats;
                     }
 
-                    if (cpuUsed > stats.Price)
+                    if (cpuUsed > stats.CpuSeconds)
                     {
-                        stats.Price = cpuUsed;
+                        stats.CpuSeconds = cpuUsed;
                     }
 
-                    if (memoryMb > stats.Volume)
+                    if (memoryMb > stats.MemoryMb)
                     {
-                        stats.Volume = memoryMb;
+                        stats.MemoryMb = memoryMb;
                     }
 
-                    stats.Quantity++;
+                    stats.SampleCount++;
                 }
             }
         }
@@ -692,8 +692,8 @@ namespace App.Data
             {
                 snapshot = new List<PerformanceMetrics>(samples);
                 pings = new List<double>(pingSamples);
-                report.Trades = backgroundProcesses.Values.Where(process => process.Price >= 0.4 || process.Volume >= 220)
-                    .OrderByDescending(process => process.Price * 40 + process.Volume * 0.25).Take(5).ToList();
+                report.BackgroundProcesses = backgroundProcesses.Values.Where(process => process.CpuSeconds >= 0.4 || process.MemoryMb >= 220)
+                    .OrderByDescending(process => process.CpuSeconds * 40 + process.MemoryMb * 0.25).Take(5).ToList();
                 var topTitle = titleSampleCounts.OrderByDescending(pair => pair.Value).FirstOrDefault();
                 report.Label = !string.IsNullOrEmpty(topTitle.Key) ? topTitle.Key : targetGame != null ? targetGame.DisplayName : Resources2.Strings.agf();
             }
@@ -878,7 +878,7 @@ namespace App.Data
                 score -= 7;
             }
 
-            if (report.Trades.Sum(process => process.Price) > Math.Max(4, report.Duration.TotalSeconds * 0.15))
+            if (report.BackgroundProcesses.Sum(process => process.CpuSeconds) > Math.Max(4, report.Duration.TotalSeconds * 0.15))
             {
                 score -= 7;
             }
@@ -1067,11 +1067,11 @@ namespace App.Data
                 });
             }
 
-            if (report.Trades.Count > 0)
+            if (report.BackgroundProcesses.Count > 0)
             {
                 var topProcesses = string.Join(
                     Resources2.Strings.aQ(),
-                    report.Trades.Take(3).Select(process => process.Symbol + Resources2.Strings.cP() + process.Volume + Resources2.Strings.gN()).ToArray());
+                    report.BackgroundProcesses.Take(3).Select(process => process.Name + Resources2.Strings.cP() + process.MemoryMb + Resources2.Strings.gN()).ToArray());
                 report.Orders.Add(new Order
                 {
                     Name = Resources2.Strings.aHh(),

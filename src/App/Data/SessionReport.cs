@@ -163,7 +163,7 @@ namespace App.Data
 
 		public List<double> Ratios = new List<double>();
 
-		public List<Trade> Trades = new List<Trade>();
+		public List<BackgroundProcess> BackgroundProcesses = new List<BackgroundProcess>();
 
 		public List<Order> Orders = new List<Order>();
 
