@@ -11,7 +11,7 @@ namespace Zenith {
             ResRecommendationsPanel.Children.Clear();
             if (lastReport == null) { return; }
             RefreshReport();
-            bool hasOcItem = lastReport.Orders.Any(ocWarningPredicate ?? (ocWarningPredicate = IsJoMatch));
+            bool hasOcItem = lastReport.Recommendations.Any(ocWarningPredicate ?? (ocWarningPredicate = IsJoMatch));
             bool highGaps = (lastReport.Gaps >= 82);
             ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
@@ -147,7 +147,7 @@ namespace Zenith {
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            List<Order> orders = lastReport.Orders;
+            List<Recommendation> orders = lastReport.Recommendations;
             int fixableCount = orders.Count(fixableCountPredicate ?? (fixableCountPredicate = IsNotCdMatch));
             bool hasFixable = (fixableCount > 0);
             BtnApplyBenchFixes.IsEnabled = hasFixable;
@@ -160,9 +160,9 @@ namespace Zenith {
                     Foreground = CreateBrush(Resources2.Strings.Cb())
                 });
             } else {
-                foreach (Order order in orders) {
-                    bool isOc = (order.Tag == Resources2.Strings.CD());
-                    bool isHighlighted = (order.Tag == Resources2.Strings.GQ());
+                foreach (Recommendation order in orders) {
+                    bool isOc = (order.Fix == Resources2.Strings.CD());
+                    bool isHighlighted = (order.Fix == Resources2.Strings.GQ());
                     Border card = new Border {
                         Background = CreateBrush(Resources2.Strings.Db()),
                         BorderBrush = isHighlighted ? CreateBrush(Resources2.Strings.by()) : (isOc) ? CreateBrush(Resources2.Strings.EY()) : CreateBrush(Resources2.Strings.ET()),
@@ -175,9 +175,9 @@ namespace Zenith {
                     StackPanel header = new StackPanel {
                         Orientation = Orientation.Horizontal
                     };
-                    header.Children.Add(CreateBadge(order.Subtitle.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
+                    header.Children.Add(CreateBadge(order.Area.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
                     header.Children.Add(new TextBlock {
-                        Text = order.Name,
+                        Text = order.Title,
                         FontSize = 13.5,
                         FontWeight = FontWeights.Bold,
                         Foreground = CreateBrush(Resources2.Strings.Cb()),
@@ -186,7 +186,7 @@ namespace Zenith {
                     });
                     body.Children.Add(header);
                     body.Children.Add(new TextBlock {
-                        Text = Resources2.Strings.GR() + order.Title,
+                        Text = Resources2.Strings.GR() + order.Reason,
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = CreateBrush(Resources2.Strings.ah()),
@@ -194,7 +194,7 @@ namespace Zenith {
                         Margin = new Thickness(0, 6, 0, 0)
                     });
                     body.Children.Add(new TextBlock {
-                        Text = order.Alias,
+                        Text = order.Advice,
                         FontSize = 11.5,
                         Foreground = CreateBrush(Resources2.Strings.cy()),
                         TextWrapping = TextWrapping.Wrap,
@@ -273,7 +273,7 @@ namespace Zenith {
         private void OnApplyFixesClick(object sender, RoutedEventArgs e) {
             if (isBusy || lastReport == null) { return; }
             if (!RequireProLicense(Resources2.Strings.GZ())) { return; }
-            bool hasOcItem = lastReport.Orders.Any(benchOcPredicate ?? (benchOcPredicate = IsJoMatchAlt));
+            bool hasOcItem = lastReport.Recommendations.Any(benchOcPredicate ?? (benchOcPredicate = IsJoMatchAlt));
             FixesRequest request = new FixesRequest();
             request.Window = this;
             request.IncludeGpu = hasOcItem && ChkIncludeBenchOc != null && ChkIncludeBenchOc.IsChecked == true;

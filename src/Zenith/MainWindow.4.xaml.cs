@@ -44,9 +44,9 @@ namespace Zenith
             return value;
         }
 
-        private static bool IsJoMatch(Order order)
+        private static bool IsJoMatch(Recommendation order)
         {
-            return order.Tag == Resources2.Strings.Jo();
+            return order.Fix == Resources2.Strings.Jo();
         }
 
         private static string GetMainGpuName(BackgroundProcess trade)
@@ -54,9 +54,9 @@ namespace Zenith
             return trade.Name;
         }
 
-        private static bool IsNotCdMatch(Order order)
+        private static bool IsNotCdMatch(Recommendation order)
         {
-            return order.Tag != Resources2.Strings.CD();
+            return order.Fix != Resources2.Strings.CD();
         }
 
         private static bool IsBjMatch(Annotation annotation)
@@ -79,9 +79,9 @@ namespace Zenith
             return annotation.Reference == Resources2.Strings.Gu();
         }
 
-        private static bool IsJoMatchAlt(Order order)
+        private static bool IsJoMatchAlt(Recommendation order)
         {
-            return order.Tag == Resources2.Strings.Jo();
+            return order.Fix == Resources2.Strings.Jo();
         }
 
         private static void ResetLibraryState(object state)

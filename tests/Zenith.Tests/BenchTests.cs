@@ -216,13 +216,13 @@ namespace Zenith.Tests
                     var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                     SessionMonitor.BuildAdvice(report, profile, tweaks, boost);
 
-                    Assert.Equal("standby", report.Orders[0].Tag); // little free RAM, 14 GB used: the high-priority row comes first
-                    Assert.Equal(RowKind.High, report.Orders[0].Details);
-                    Assert.Contains(report.Orders, order => order.Tag == "timer");
-                    Assert.Contains(report.Orders, order => order.Tag == "background" && order.Title.Contains("chrome (900 MB)"));
-                    Order scheduling = report.Orders.Single(order => order.Category == Resources2.Strings.TU());
-                    Assert.Equal("tweak", scheduling.Tag);
-                    Assert.Contains("40 %", scheduling.Title);
+                    Assert.Equal("standby", report.Recommendations[0].Fix); // little free RAM, 14 GB used: the high-priority row comes first
+                    Assert.Equal(RowKind.High, report.Recommendations[0].Priority);
+                    Assert.Contains(report.Recommendations, order => order.Fix == "timer");
+                    Assert.Contains(report.Recommendations, order => order.Fix == "background" && order.Reason.Contains("chrome (900 MB)"));
+                    Recommendation scheduling = report.Recommendations.Single(order => order.TweakName == Resources2.Strings.TU());
+                    Assert.Equal("tweak", scheduling.Fix);
+                    Assert.Contains("40 %", scheduling.Reason);
                     Assert.Equal("watch", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Reference);
                     Assert.Equal("Needs 16 GB of RAM or more.", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Comment);
 
@@ -244,7 +244,7 @@ namespace Zenith.Tests
                 var report = new SessionReport { Verified = true };
                 var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                 SessionMonitor.BuildAdvice(report, null, new List<ComponentStatus>(), boost);
-                Assert.Contains(report.Orders, order => order.Name == "CPU is throttling: check cooling");
+                Assert.Contains(report.Recommendations, order => order.Title == "CPU is throttling: check cooling");
             }
         }
 

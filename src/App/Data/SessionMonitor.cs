@@ -943,38 +943,38 @@ namespace App.Data
         public static void BuildAdvice(SessionReport report, SystemProfile profile, List<ComponentStatus> components, BoostController boost, TuningSnapshot tuningSnapshot = null)
         {
             profile = profile ?? new SystemProfile();
-            report.Orders.Clear();
+            report.Recommendations.Clear();
             report.Annotations.Clear();
             Func<string, ComponentStatus> findComponent = name =>
                 components.FirstOrDefault(candidate => candidate.Name == name && candidate.IsDetected && !candidate.IsReady);
             Action<ComponentStatus, string, RowKind> addComponentAdvice = (target, text, kind) =>
             {
-                if (target == null || report.Orders.Any(existing => existing.Category == target.Name))
+                if (target == null || report.Recommendations.Any(existing => existing.TweakName == target.Name))
                 {
                     return;
                 }
 
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = target.Description,
-                    Alias = target.Target,
-                    Title = text,
-                    Subtitle = target.Location,
-                    Category = target.Name,
-                    Tag = Resources2.Strings.aSw(),
-                    Details = kind
+                    Title = target.Description,
+                    Advice = target.Target,
+                    Reason = text,
+                    Area = target.Location,
+                    TweakName = target.Name,
+                    Fix = Resources2.Strings.aSw(),
+                    Priority = kind
                 });
             };
             if (report.Slots > 0 || report.Lanes > 0)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.agK() + (report.Slots > 0 ? report.Slots + Resources2.Strings.agL() : report.Lanes + Resources2.Strings.agk()),
-                    Alias = Resources2.Strings.agl(),
-                    Title = string.IsNullOrEmpty(report.Notes) ? Resources2.Strings.agM() : report.Notes,
-                    Subtitle = Resources2.Strings.agm(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.agK() + (report.Slots > 0 ? report.Slots + Resources2.Strings.agL() : report.Lanes + Resources2.Strings.agk()),
+                    Advice = Resources2.Strings.agl(),
+                    Reason = string.IsNullOrEmpty(report.Notes) ? Resources2.Strings.agM() : report.Notes,
+                    Area = Resources2.Strings.agm(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1000,17 +1000,17 @@ namespace App.Data
 
             if (!BloatRemover.IsApplied())
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.agQ(),
-                    Alias = BloatRemover.IsRecommended(profile) ? Resources2.Strings.agR() : Resources2.Strings.agq(),
-                    Title = report.EventCount > 0
+                    Title = Resources2.Strings.agQ(),
+                    Advice = BloatRemover.IsRecommended(profile) ? Resources2.Strings.agR() : Resources2.Strings.agq(),
+                    Reason = report.EventCount > 0
                         ? Resources2.Strings.agS() + report.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.ags() + report.Margin.ToString(Resources2.Strings.aB())
                           + Resources2.Strings.agh()
                         : Resources2.Strings.agr(),
-                    Subtitle = Resources2.Strings.agT(),
-                    Tag = Resources2.Strings.agt(),
-                    Details = RowKind.Medium
+                    Area = Resources2.Strings.agT(),
+                    Fix = Resources2.Strings.agt(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1018,17 +1018,17 @@ namespace App.Data
             {
                 if (!boost.AutoBoostOnGame || !boost.LockTimer || !boost.IsTimerLocked)
                 {
-                    report.Orders.Add(new Order
+                    report.Recommendations.Add(new Recommendation
                     {
-                        Name = Resources2.Strings.agU(),
-                        Alias = Resources2.Strings.agu(),
-                        Title = report.EventCount > 0
+                        Title = Resources2.Strings.agU(),
+                        Advice = Resources2.Strings.agu(),
+                        Reason = report.EventCount > 0
                               ? Resources2.Strings.agv() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.agW() + report.RttMax.ToString(Resources2.Strings.aB())
                                 + Resources2.Strings.fB() + report.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()
                               : Resources2.Strings.agV() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.Dh(),
-                        Subtitle = Resources2.Strings.agw(),
-                        Tag = Resources2.Strings.agX(),
-                        Details = RowKind.Medium
+                        Area = Resources2.Strings.agw(),
+                        Fix = Resources2.Strings.agX(),
+                        Priority = RowKind.Medium
                     });
                 }
 
@@ -1055,15 +1055,15 @@ namespace App.Data
 
             if (report.BytesSent > 0 && report.BytesSent < 1024 && report.BytesWritten >= 2500 || report.Sessions >= 82)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHE(),
-                    Alias = Resources2.Strings.aHe(),
-                    Title = Resources2.Strings.aHF() + report.BytesSent + Resources2.Strings.aHf() + (report.BytesWritten / 1024.0).ToString(Resources2.Strings.Z())
+                    Title = Resources2.Strings.aHE(),
+                    Advice = Resources2.Strings.aHe(),
+                    Reason = Resources2.Strings.aHF() + report.BytesSent + Resources2.Strings.aHf() + (report.BytesWritten / 1024.0).ToString(Resources2.Strings.Z())
                         + Resources2.Strings.aHG() + report.Sessions + Resources2.Strings.agh(),
-                    Subtitle = Resources2.Strings.aHg(),
-                    Tag = Resources2.Strings.aHH(),
-                    Details = report.BytesWritten >= 6000 ? RowKind.High : RowKind.Medium
+                    Area = Resources2.Strings.aHg(),
+                    Fix = Resources2.Strings.aHH(),
+                    Priority = report.BytesWritten >= 6000 ? RowKind.High : RowKind.Medium
                 });
             }
 
@@ -1072,14 +1072,14 @@ namespace App.Data
                 var topProcesses = string.Join(
                     Resources2.Strings.aQ(),
                     report.BackgroundProcesses.Take(3).Select(process => process.Name + Resources2.Strings.cP() + process.MemoryMb + Resources2.Strings.gN()).ToArray());
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHh(),
-                    Alias = Resources2.Strings.aHI(),
-                    Title = Resources2.Strings.aHi() + topProcesses,
-                    Subtitle = Resources2.Strings.aHJ(),
-                    Tag = Resources2.Strings.aHj(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHh(),
+                    Advice = Resources2.Strings.aHI(),
+                    Reason = Resources2.Strings.aHi() + topProcesses,
+                    Area = Resources2.Strings.aHJ(),
+                    Fix = Resources2.Strings.aHj(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1101,14 +1101,14 @@ namespace App.Data
             addComponentAdvice(findComponent(Resources2.Strings.tj()), Resources2.Strings.aHq(), RowKind.Medium);
             if (profile.IsAmdCpu && !profile.HasAmdTools)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHR(),
-                    Alias = Resources2.Strings.aHr(),
-                    Title = Resources2.Strings.aHS() + profile.CpuName,
-                    Subtitle = Resources2.Strings.aHs(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHR(),
+                    Advice = Resources2.Strings.aHr(),
+                    Reason = Resources2.Strings.aHS() + profile.CpuName,
+                    Area = Resources2.Strings.aHs(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1116,66 +1116,66 @@ namespace App.Data
             var pendingTargets = accelerationTargets.Count(entry => !entry.IsDefault);
             if (pendingTargets > 0)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHT() + pendingTargets + Resources2.Strings.aHt(),
-                    Alias = Resources2.Strings.aHU(),
-                    Title = pendingTargets + Resources2.Strings.aHu(),
-                    Subtitle = Resources2.Strings.aHV(),
-                    Tag = Resources2.Strings.aHv(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHT() + pendingTargets + Resources2.Strings.aHt(),
+                    Advice = Resources2.Strings.aHU(),
+                    Reason = pendingTargets + Resources2.Strings.aHu(),
+                    Area = Resources2.Strings.aHV(),
+                    Fix = Resources2.Strings.aHv(),
+                    Priority = RowKind.Medium
                 });
             }
 
             if (profile.RamBelowRated)
             {
                 var ramAdvice = profile.IsAmdCpu ? Resources2.Strings.aHw() : Resources2.Strings.aHW();
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHX() + (profile.IsAmdCpu ? Resources2.Strings.aHY() : Resources2.Strings.aHx()) + Resources2.Strings.aHy() + profile.RamConfiguredMhz
+                    Title = Resources2.Strings.aHX() + (profile.IsAmdCpu ? Resources2.Strings.aHY() : Resources2.Strings.aHx()) + Resources2.Strings.aHy() + profile.RamConfiguredMhz
                         + Resources2.Strings.nv() + profile.RamRatedMhz + Resources2.Strings.nW(),
-                    Alias = ramAdvice,
-                    Title = Resources2.Strings.IT() + profile.RamDescription + Resources2.Strings.aHZ() + profile.RamConfiguredMhz + Resources2.Strings.aHz() + profile.RamRatedMhz + Resources2.Strings.ahA(),
-                    Subtitle = Resources2.Strings.aha(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Advice = ramAdvice,
+                    Reason = Resources2.Strings.IT() + profile.RamDescription + Resources2.Strings.aHZ() + profile.RamConfiguredMhz + Resources2.Strings.aHz() + profile.RamRatedMhz + Resources2.Strings.ahA(),
+                    Area = Resources2.Strings.aha(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
             if (profile.ReBarMissing)
             {
                 var reBarName = profile.MainGpu.IsAmd && profile.IsAmdCpu ? Resources2.Strings.nz() : Resources2.Strings.nZ();
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = profile.MainGpu.IsIntelArc ? Resources2.Strings.ahB() : Resources2.Strings.aHX() + reBarName,
-                    Alias = profile.MainGpu.IsIntelArc
+                    Title = profile.MainGpu.IsIntelArc ? Resources2.Strings.ahB() : Resources2.Strings.aHX() + reBarName,
+                    Advice = profile.MainGpu.IsIntelArc
                         ? Resources2.Strings.ahc()
                         : Resources2.Strings.ahb() + SystemProfile.FormatGb(profile.MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.ahC(),
-                    Title = Resources2.Strings.ahD(),
-                    Subtitle = Resources2.Strings.aha(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Reason = Resources2.Strings.ahD(),
+                    Area = Resources2.Strings.aha(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
             if (report.Verified)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = profile.IsAmdCpu
+                    Title = profile.IsAmdCpu
                         ? Resources2.Strings.ahe()
                         : profile.IsIntelHybridCpu
                             ? Resources2.Strings.ahE()
                             : Resources2.Strings.ahd(),
-                    Alias = profile.IsAmdCpu
+                    Advice = profile.IsAmdCpu
                         ? Resources2.Strings.ahG()
                         : profile.IsIntelHybridCpu
                             ? Resources2.Strings.ahf()
                             : Resources2.Strings.ahF(),
-                    Title = Resources2.Strings.ahg() + report.Retries + Resources2.Strings.ahH() + report.Rollbacks + Resources2.Strings.ahh(),
-                    Subtitle = Resources2.Strings.ahI(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Reason = Resources2.Strings.ahg() + report.Retries + Resources2.Strings.ahH() + report.Rollbacks + Resources2.Strings.ahh(),
+                    Area = Resources2.Strings.ahI(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1191,15 +1191,15 @@ namespace App.Data
                             ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MinimumValue + Resources2.Strings.ahL()
                               + thresholds.AverageValue + Resources2.Strings.ahl() + thresholds.Percent + Resources2.Strings.ahM()
                             : Resources2.Strings.Dm() + thresholds.CurrentValue + Resources2.Strings.ahi() + thresholds.PeakValue + Resources2.Strings.ahJ();
-                        report.Orders.Add(new Order
+                        report.Recommendations.Add(new Recommendation
                         {
-                            Name = Resources2.Strings.ahm() + (profile.MainGpu.IsAmd ? Resources2.Strings.ahN() : Resources2.Strings.wG()) + Resources2.Strings.ahn() + tuningLevel
+                            Title = Resources2.Strings.ahm() + (profile.MainGpu.IsAmd ? Resources2.Strings.ahN() : Resources2.Strings.wG()) + Resources2.Strings.ahn() + tuningLevel
                                 + Resources2.Strings.aY(),
-                            Alias = tuningText + Resources2.Strings.ahO() + report.Stalls + Resources2.Strings.aho() + report.Gaps + Resources2.Strings.ahP(),
-                            Title = Resources2.Strings.ahp(),
-                            Subtitle = Resources2.Strings.ahQ(),
-                            Tag = Resources2.Strings.Jo(),
-                            Details = RowKind.Medium
+                            Advice = tuningText + Resources2.Strings.ahO() + report.Stalls + Resources2.Strings.aho() + report.Gaps + Resources2.Strings.ahP(),
+                            Reason = Resources2.Strings.ahp(),
+                            Area = Resources2.Strings.ahQ(),
+                            Fix = Resources2.Strings.Jo(),
+                            Priority = RowKind.Medium
                         });
                     }
                 }
@@ -1279,17 +1279,17 @@ namespace App.Data
                             Comment = reason,
                             Verified = true
                         });
-                        if (shouldRevert && !report.Orders.Any(existing => existing.Category == component.Name))
+                        if (shouldRevert && !report.Recommendations.Any(existing => existing.TweakName == component.Name))
                         {
-                            report.Orders.Add(new Order
+                            report.Recommendations.Add(new Recommendation
                             {
-                                Name = Resources2.Strings.aId() + component.Description,
-                                Alias = reason,
-                                Title = Resources2.Strings.aIE(),
-                                Subtitle = component.Location,
-                                Category = component.Name,
-                                Tag = Resources2.Strings.GQ(),
-                                Details = RowKind.Medium
+                                Title = Resources2.Strings.aId() + component.Description,
+                                Advice = reason,
+                                Reason = Resources2.Strings.aIE(),
+                                Area = component.Location,
+                                TweakName = component.Name,
+                                Fix = Resources2.Strings.GQ(),
+                                Priority = RowKind.Medium
                             });
                         }
                     }
@@ -1341,7 +1341,7 @@ namespace App.Data
 
             report.Annotations = report.Annotations.OrderBy(note => note.Reference == Resources2.Strings.Gu() ? 0 : note.Reference == Resources2.Strings.Gt() ? 1 : note.Reference == Resources2.Strings.JP() ? 2 : 3)
                            .ThenBy(note => note.Note).ToList();
-            report.Orders = report.Orders.OrderByDescending(order => (int)order.Details).ToList();
+            report.Recommendations = report.Recommendations.OrderByDescending(recommendation => (int)recommendation.Priority).ToList();
         }
 
         public static void AppendToLog(SessionReport report)

@@ -165,7 +165,7 @@ namespace App.Data
 
 		public List<BackgroundProcess> BackgroundProcesses = new List<BackgroundProcess>();
 
-		public List<Order> Orders = new List<Order>();
+		public List<Recommendation> Recommendations = new List<Recommendation>();
 
 		public List<Annotation> Annotations = new List<Annotation>();
 	}

@@ -112,7 +112,7 @@ namespace Zenith
                 context.AppliedCount = 0;
                 context.StatusText = Strings.DefaultText();
 
-                foreach (Order order in Window.lastReport.Orders)
+                foreach (Recommendation order in Window.lastReport.Recommendations)
                 {
                     ReportItemMatcher matcher = new ReportItemMatcher();
                     matcher.Context = context;
@@ -120,12 +120,12 @@ namespace Zenith
                     matcher.Entry = order;
                     try
                     {
-                        if (order.Tag == Strings.agt())
+                        if (order.Fix == Strings.agt())
                         {
                             BloatRemover.ApplyRecommended(Window.systemInfo);
                             context.AppliedCount++;
                         }
-                        else if (order.Tag == Strings.aSw() && !string.IsNullOrEmpty(order.Category))
+                        else if (order.Fix == Strings.aSw() && !string.IsNullOrEmpty(order.TweakName))
                         {
                             ComponentStatus tweak = Window.tweaks.FirstOrDefault(matcher.MatchesByName);
                             if (tweak != null && tweak.IsDetected && !tweak.IsReady)
@@ -139,7 +139,7 @@ namespace Zenith
                                 context.AppliedCount++;
                             }
                         }
-                        else if (order.Tag == Strings.GQ() && !string.IsNullOrEmpty(order.Category))
+                        else if (order.Fix == Strings.GQ() && !string.IsNullOrEmpty(order.TweakName))
                         {
                             ComponentStatus tweak = Window.tweaks.FirstOrDefault(matcher.MatchesByNameForTweak);
                             if (tweak != null && tweak.IsDetected && tweak.IsReady)
@@ -148,30 +148,30 @@ namespace Zenith
                                 context.AppliedCount++;
                             }
                         }
-                        else if (order.Tag == Strings.agX())
+                        else if (order.Fix == Strings.agX())
                         {
                             Window.boost.AutoBoostOnGame = true;
                             Window.boost.LockTimer = true;
                             context.AppliedCount++;
                         }
-                        else if (order.Tag == Strings.aHH())
+                        else if (order.Fix == Strings.aHH())
                         {
                             Window.boost.AutoPurgeStandby = true;
                             Window.boost.PurgeStandby(false);
                             context.AppliedCount++;
                         }
-                        else if (order.Tag == Strings.aHj())
+                        else if (order.Fix == Strings.aHj())
                         {
                             Window.boost.LimitBackgroundHogs = true;
                             context.AppliedCount++;
                         }
-                        else if (order.Tag == Strings.aHv())
+                        else if (order.Fix == Strings.aHv())
                         {
                             AccelerationSwitcher.ReapplyAllTargets();
                             PriorityManager.ApplyDefaultPriorities(Window.systemInfo, Window.games);
                             context.AppliedCount++;
                         }
-                        else if (order.Tag == Strings.Jo() && IncludeGpu && Window.systemInfo != null && Window.systemInfo.MainGpu != null)
+                        else if (order.Fix == Strings.Jo() && IncludeGpu && Window.systemInfo != null && Window.systemInfo.MainGpu != null)
                         {
                             string preset = Window.lastReport.Gaps >= 82 ? Strings.JL() : Strings.Jk();
                             UsageThresholds profile = GpuTuner.BuildTuningProfile(Window.systemInfo.MainGpu, preset, Window.lastReport.Stalls, Window.lastReport.Gaps);
@@ -197,7 +197,7 @@ namespace Zenith
                     }
                     catch (Exception ex)
                     {
-                        Logger.Write(Strings.Bef() + order.Name + Strings.wH() + ex.Message);
+                        Logger.Write(Strings.Bef() + order.Title + Strings.wH() + ex.Message);
                     }
                 }
 
@@ -221,15 +221,15 @@ namespace Zenith
                 SessionMonitor.BuildAdvice(Window.lastReport, Window.systemInfo, Window.tweaks, Window.boost, Window.lastNetTest);
                 if (!string.IsNullOrEmpty(context.StatusText))
                 {
-                    Window.lastReport.Orders.RemoveAll(IsGpuItem);
+                    Window.lastReport.Recommendations.RemoveAll(IsGpuItem);
                 }
                 context.Summary = BenchmarkStore.GetSummary();
                 Window.Dispatcher.BeginInvoke(new Action(context.ReportTweakResults));
             }
 
-            private static bool IsGpuItem(Order item)
+            private static bool IsGpuItem(Recommendation item)
             {
-                return item.Tag == Strings.Jo();
+                return item.Fix == Strings.Jo();
             }
 
             private sealed class TweakRunContext
@@ -259,16 +259,16 @@ namespace Zenith
             {
                 public TweakRunContext Context;
                 public FixesRequest Runner;
-                public Order Entry;
+                public Recommendation Entry;
 
                 public bool MatchesByName(ComponentStatus tweak)
                 {
-                    return tweak.Name == Entry.Category;
+                    return tweak.Name == Entry.TweakName;
                 }
 
                 public bool MatchesByNameForTweak(ComponentStatus tweak)
                 {
-                    return tweak.Name == Entry.Category;
+                    return tweak.Name == Entry.TweakName;
                 }
             }
 
