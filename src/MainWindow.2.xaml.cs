@@ -206,7 +206,7 @@ namespace Zenith {
             }
             if (ResTweakAuditPanel != null && ResTweakAuditSection != null) {
                 ResTweakAuditPanel.Children.Clear();
-                List<Annotation> annotations = lastReport.Annotations;
+                List<TweakAuditEntry> annotations = lastReport.TweakAudit;
                 if ((annotations != null) && (annotations.Count > 0)) {
                     ResTweakAuditSection.Visibility = Visibility.Visible;
                     int criticalCount = annotations.Count(auditCriticalPredicate ?? (auditCriticalPredicate = IsBjMatch));
@@ -217,13 +217,13 @@ namespace Zenith {
                     string badgeText;
                     string badgeBackground;
                     string badgeForeground;
-                    foreach (Annotation annotation in annotations) {
-                        badgeText = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
-                        badgeBackground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
-                        badgeForeground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
+                    foreach (TweakAuditEntry annotation in annotations) {
+                        badgeText = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
+                        badgeBackground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
+                        badgeForeground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
                         Border row = new Border {
                             Background = CreateBrush(Resources2.Strings.Gx()),
-                            BorderBrush = annotation.Reference == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Reference == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
+                            BorderBrush = annotation.Verdict == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Verdict == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
                             BorderThickness = new Thickness(1),
                             CornerRadius = new CornerRadius(8),
                             Padding = new Thickness(13, 9, 13, 9),
@@ -243,16 +243,16 @@ namespace Zenith {
                             Orientation = Orientation.Horizontal
                         };
                         titlePanel.Children.Add(new TextBlock {
-                            Text = annotation.Source,
+                            Text = annotation.Description,
                             FontSize = 12.5,
                             FontWeight = FontWeights.SemiBold,
                             Foreground = CreateBrush(Resources2.Strings.GY()),
                             VerticalAlignment = VerticalAlignment.Center
                         });
-                        titlePanel.Children.Add(CreateBadge(annotation.Note.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
+                        titlePanel.Children.Add(CreateBadge(annotation.Area.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
                         textPanel.Children.Add(titlePanel);
                         textPanel.Children.Add(new TextBlock {
-                            Text = annotation.Comment,
+                            Text = annotation.Reason,
                             FontSize = 11,
                             Foreground = CreateBrush(Resources2.Strings.cy()),
                             TextWrapping = TextWrapping.Wrap,

@@ -59,24 +59,24 @@ namespace Zenith
             return order.Fix != Resources2.Strings.CD();
         }
 
-        private static bool IsBjMatch(Annotation annotation)
+        private static bool IsBjMatch(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.Gt();
+            return annotation.Verdict == Resources2.Strings.Gt();
         }
 
-        private static bool IsGUMatch(Annotation annotation)
+        private static bool IsGUMatch(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.GU();
+            return annotation.Verdict == Resources2.Strings.GU();
         }
 
-        private static bool IsJPMatch(Annotation annotation)
+        private static bool IsJPMatch(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.JP();
+            return annotation.Verdict == Resources2.Strings.JP();
         }
 
-        private static bool IsGuMatch(Annotation annotation)
+        private static bool IsGuMatch(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.Gu();
+            return annotation.Verdict == Resources2.Strings.Gu();
         }
 
         private static bool IsJoMatchAlt(Recommendation order)

@@ -86,7 +86,7 @@ namespace Zenith
         private static Func<Acceleration.ProfileSettings, bool> startupEntryFilter;
         private static Func<UpdateOptions, bool> processRecordPredicate, processRecordCheck, processRecordSelector;
         private static Func<CleanupTarget, bool> CleanTargetFilter;
-        private static Func<Annotation, bool> auditCriticalPredicate, auditWarningPredicate, auditInfoPredicate, auditOtherPredicate;
+        private static Func<TweakAuditEntry, bool> auditCriticalPredicate, auditWarningPredicate, auditInfoPredicate, auditOtherPredicate;
         private static Func<Recommendation, bool> ocWarningPredicate, benchOcPredicate, fixableCountPredicate;
         private static Func<BackgroundProcess, string> entryLabelSelector;
         private static System.Threading.WaitCallback cachedWorkCallback;

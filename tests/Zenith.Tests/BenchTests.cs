@@ -223,8 +223,8 @@ namespace Zenith.Tests
                     Recommendation scheduling = report.Recommendations.Single(order => order.TweakName == Resources2.Strings.TU());
                     Assert.Equal("tweak", scheduling.Fix);
                     Assert.Contains("40 %", scheduling.Reason);
-                    Assert.Equal("watch", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Reference);
-                    Assert.Equal("Needs 16 GB of RAM or more.", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Comment);
+                    Assert.Equal("watch", report.TweakAudit.Single(note => note.TweakName == Resources2.Strings.Tw()).Verdict);
+                    Assert.Equal("Needs 16 GB of RAM or more.", report.TweakAudit.Single(note => note.TweakName == Resources2.Strings.Tw()).Reason);
 
                     SessionMonitor.AppendToLog(report);
                     Assert.Contains("| Fortnite | 60 s | score 51 |", SessionMonitor.ReadRecentLog().Single());

@@ -944,7 +944,7 @@ namespace App.Data
         {
             profile = profile ?? new SystemProfile();
             report.Recommendations.Clear();
-            report.Annotations.Clear();
+            report.TweakAudit.Clear();
             Func<string, ComponentStatus> findComponent = name =>
                 components.FirstOrDefault(candidate => candidate.Name == name && candidate.IsDetected && !candidate.IsReady);
             Action<ComponentStatus, string, RowKind> addComponentAdvice = (target, text, kind) =>
@@ -1270,14 +1270,14 @@ namespace App.Data
                     {
                         var shouldRevert = (component.Name == Resources2.Strings.aIb() && bloatRecommended) || (component.Name == Resources2.Strings.Sa() && portable)
                                  || (hasHealthEvents && component.Name == Resources2.Strings.sQ());
-                        report.Annotations.Add(new Annotation
+                        report.TweakAudit.Add(new TweakAuditEntry
                         {
-                            Author = component.Name,
-                            Source = component.Description,
-                            Note = component.Location,
-                            Reference = shouldRevert ? Resources2.Strings.Gu() : Resources2.Strings.JP(),
-                            Comment = reason,
-                            Verified = true
+                            TweakName = component.Name,
+                            Description = component.Description,
+                            Area = component.Location,
+                            Verdict = shouldRevert ? Resources2.Strings.Gu() : Resources2.Strings.JP(),
+                            Reason = reason,
+                            IsApplied = true
                         });
                         if (shouldRevert && !report.Recommendations.Any(existing => existing.TweakName == component.Name))
                         {
@@ -1295,14 +1295,14 @@ namespace App.Data
                     }
                     else
                     {
-                        report.Annotations.Add(new Annotation
+                        report.TweakAudit.Add(new TweakAuditEntry
                         {
-                            Author = component.Name,
-                            Source = component.Description,
-                            Note = component.Location,
-                            Reference = Resources2.Strings.JP(),
-                            Comment = reason,
-                            Verified = false
+                            TweakName = component.Name,
+                            Description = component.Description,
+                            Area = component.Location,
+                            Verdict = Resources2.Strings.JP(),
+                            Reason = reason,
+                            IsApplied = false
                         });
                     }
 
@@ -1312,14 +1312,14 @@ namespace App.Data
                 if (component.IsReady)
                 {
                     var appliedText = component.IsRequired ? Resources2.Strings.aIF() : Resources2.Strings.aIe();
-                    report.Annotations.Add(new Annotation
+                    report.TweakAudit.Add(new TweakAuditEntry
                     {
-                        Author = component.Name,
-                        Source = component.Description,
-                        Note = component.Location,
-                        Reference = Resources2.Strings.GU(),
-                        Comment = appliedText,
-                        Verified = true
+                        TweakName = component.Name,
+                        Description = component.Description,
+                        Area = component.Location,
+                        Verdict = Resources2.Strings.GU(),
+                        Reason = appliedText,
+                        IsApplied = true
                     });
                     continue;
                 }
@@ -1328,19 +1328,19 @@ namespace App.Data
                          + (profile != null && profile.MainGpu != null ? profile.MainGpu.Name : Resources2.Strings.mS()) + Resources2.Strings.cP() + component.Location
                          + Resources2.Strings.aY();
                 addComponentAdvice(component, adviceText, component.Parent);
-                report.Annotations.Add(new Annotation
+                report.TweakAudit.Add(new TweakAuditEntry
                 {
-                    Author = component.Name,
-                    Source = component.Description,
-                    Note = component.Location,
-                    Reference = Resources2.Strings.Gt(),
-                    Comment = component.Target,
-                    Verified = false
+                    TweakName = component.Name,
+                    Description = component.Description,
+                    Area = component.Location,
+                    Verdict = Resources2.Strings.Gt(),
+                    Reason = component.Target,
+                    IsApplied = false
                 });
             }
 
-            report.Annotations = report.Annotations.OrderBy(note => note.Reference == Resources2.Strings.Gu() ? 0 : note.Reference == Resources2.Strings.Gt() ? 1 : note.Reference == Resources2.Strings.JP() ? 2 : 3)
-                           .ThenBy(note => note.Note).ToList();
+            report.TweakAudit = report.TweakAudit.OrderBy(entry => entry.Verdict == Resources2.Strings.Gu() ? 0 : entry.Verdict == Resources2.Strings.Gt() ? 1 : entry.Verdict == Resources2.Strings.JP() ? 2 : 3)
+                           .ThenBy(entry => entry.Area).ToList();
             report.Recommendations = report.Recommendations.OrderByDescending(recommendation => (int)recommendation.Priority).ToList();
         }
 

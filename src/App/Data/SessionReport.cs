@@ -167,6 +167,6 @@ namespace App.Data
 
 		public List<Recommendation> Recommendations = new List<Recommendation>();
 
-		public List<Annotation> Annotations = new List<Annotation>();
+		public List<TweakAuditEntry> TweakAudit = new List<TweakAuditEntry>();
 	}
 }
