@@ -12,41 +12,41 @@ namespace Zenith {
             if (lastReport == null) { return; }
             RefreshReport();
             bool hasOcItem = lastReport.Recommendations.Any(ocWarningPredicate ?? (ocWarningPredicate = IsJoMatch));
-            bool highGaps = (lastReport.Gaps >= 82);
+            bool highGaps = (lastReport.MaxGpuHotspot >= 82);
             ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             if (hasOcItem) {
                 ChkIncludeBenchOc.IsEnabled = true;
                 ChkIncludeBenchOc.IsChecked = !highGaps;
                 if (highGaps) {
-                    ResOcWarningTxt.Text = Resources2.Strings.fF() + lastReport.Gaps + Resources2.Strings.ff();
+                    ResOcWarningTxt.Text = Resources2.Strings.fF() + lastReport.MaxGpuHotspot + Resources2.Strings.ff();
                 } else {
-                    ResOcWarningTxt.Text = Resources2.Strings.fG() + lastReport.Gaps + Resources2.Strings.fg();
+                    ResOcWarningTxt.Text = Resources2.Strings.fG() + lastReport.MaxGpuHotspot + Resources2.Strings.fg();
                 }
             } else {
                 ChkIncludeBenchOc.IsChecked = false;
                 ChkIncludeBenchOc.IsEnabled = false;
             }
-            ResScoreNum.Text = lastReport.Tier.ToString();
-            string heightText = lastReport.Height > 0 ? (Resources2.Strings.aF() + lastReport.Height + Resources2.Strings.fH()) : Resources2.Strings.DefaultText();
+            ResScoreNum.Text = lastReport.Score.ToString();
+            string heightText = lastReport.TabbedOutSeconds > 0 ? (Resources2.Strings.aF() + lastReport.TabbedOutSeconds + Resources2.Strings.fH()) : Resources2.Strings.DefaultText();
             ResHeadline.Text = lastReport.Label + Resources2.Strings.fh() + FormatElapsed(lastReport.Duration) + heightText + Resources2.Strings.aY();
             List<string> metrics = new List<string>();
-            if (lastReport.IsReplay) {
-                metrics.Add(Resources2.Strings.fI() + lastReport.Frames.ToString(Resources2.Strings.fi()));
+            if (lastReport.HasFps) {
+                metrics.Add(Resources2.Strings.fI() + lastReport.FrameCount.ToString(Resources2.Strings.fi()));
             }
             if (!string.IsNullOrEmpty(lastReport.Caption)) {
                 metrics.Add(Resources2.Strings.fJ() + lastReport.Caption);
             }
-            if (lastReport.Dropped > 0) {
-                metrics.Add(Resources2.Strings.fj() + lastReport.Dropped.ToString(Resources2.Strings.fi()));
+            if (lastReport.CpuScore > 0) {
+                metrics.Add(Resources2.Strings.fj() + lastReport.CpuScore.ToString(Resources2.Strings.fi()));
             }
-            if (lastReport.Jitter > 0.1) {
-                metrics.Add(Resources2.Strings.fK() + lastReport.Jitter.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
+            if (lastReport.MemoryBandwidth > 0.1) {
+                metrics.Add(Resources2.Strings.fK() + lastReport.MemoryBandwidth.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
             }
-            metrics.Add(Resources2.Strings.fL() + lastReport.RttMean.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
+            metrics.Add(Resources2.Strings.fL() + lastReport.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
             List<string> metricList = metrics;
             string writtenLabel = Resources2.Strings.fl();
-            double kilobytes = lastReport.BytesWritten / 1024.0;
+            double kilobytes = lastReport.PeakRamUsedMb / 1024.0;
             metricList.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
             ResMetricsLine.Text = string.Join(Resources2.Strings.aF(), metrics.ToArray());
             if ((ResDeltaLine) != null) {
@@ -58,15 +58,15 @@ namespace Zenith {
                     ResDeltaLine.Visibility = Visibility.Collapsed;
                 }
             }
-            if (lastReport.IsReplay) {
-                ResP1Main.Text = Resources2.Strings.FT() + lastReport.MeanFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fM() + lastReport.MinFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fm() + lastReport.MaxFps.ToString(Resources2.Strings.aB());
-                ResP1Sub.Text = Resources2.Strings.fN() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fn() + lastReport.CooldownTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fO() + lastReport.IdleTime.ToString(Resources2.Strings.FF()) + Resources2.Strings.fo() + lastReport.Resyncs + Resources2.Strings.fP() + lastReport.FpsDeviation.ToString(Resources2.Strings.aB()) + Resources2.Strings.FH();
-                if (lastReport.FpsDeviation >= 70 && lastReport.Resyncs <= 5) {
+            if (lastReport.HasFps) {
+                ResP1Main.Text = Resources2.Strings.FT() + lastReport.AverageFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fM() + lastReport.OnePercentLowFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fm() + lastReport.MaxFps.ToString(Resources2.Strings.aB());
+                ResP1Sub.Text = Resources2.Strings.fN() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fn() + lastReport.FrameTimeVariance.ToString(Resources2.Strings.Z()) + Resources2.Strings.fO() + lastReport.SlowFramePercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.fo() + lastReport.StutterCount + Resources2.Strings.fP() + lastReport.StabilityPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.FH();
+                if (lastReport.StabilityPercent >= 70 && lastReport.StutterCount <= 5) {
                     ResP1Verdict.Text = Resources2.Strings.fp();
                     ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                     CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.fQ());
                 } else {
-                    ResP1Verdict.Text = (lastReport.FpsDeviation < 60) ? Resources2.Strings.fS() : (Resources2.Strings.fq() + lastReport.Resyncs + Resources2.Strings.fR() + lastReport.WarmupTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fr());
+                    ResP1Verdict.Text = (lastReport.StabilityPercent < 60) ? Resources2.Strings.fS() : (Resources2.Strings.fq() + lastReport.StutterCount + Resources2.Strings.fR() + lastReport.PointOnePercentLowFps.ToString(Resources2.Strings.Z()) + Resources2.Strings.fr());
                     ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
                     CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.BK());
                 }
@@ -77,24 +77,24 @@ namespace Zenith {
                 ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.bk());
                 CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.ET());
             }
-            if (lastReport.Stable) {
-                string skipsText = lastReport.Skips > 0 ? (Resources2.Strings.fU() + lastReport.Skips) : Resources2.Strings.DefaultText();
-                string busyText = (lastReport.BusyTime > 0) ? (Resources2.Strings.fu() + lastReport.BusyTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()) : Resources2.Strings.DefaultText();
-                ResP2Main.Text = Resources2.Strings.fV() + lastReport.Stalls + skipsText + Resources2.Strings.fv() + lastReport.Gaps + Resources2.Strings.Fd();
-                ResP2Sub.Text = Resources2.Strings.fW() + lastReport.Reconnects + Resources2.Strings.fw() + lastReport.Bursts + Resources2.Strings.fX() + lastReport.Overflows + Resources2.Strings.Fu() + busyText + Resources2.Strings.fx() + lastReport.Checkpoints + Resources2.Strings.et() + lastReport.Retries + Resources2.Strings.ac();
+            if (lastReport.HasGpuData) {
+                string skipsText = lastReport.MinGpuClockMhz > 0 ? (Resources2.Strings.fU() + lastReport.MinGpuClockMhz) : Resources2.Strings.DefaultText();
+                string busyText = (lastReport.ConsistencyPercent > 0) ? (Resources2.Strings.fu() + lastReport.ConsistencyPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()) : Resources2.Strings.DefaultText();
+                ResP2Main.Text = Resources2.Strings.fV() + lastReport.MaxGpuClockMhz + skipsText + Resources2.Strings.fv() + lastReport.MaxGpuHotspot + Resources2.Strings.Fd();
+                ResP2Sub.Text = Resources2.Strings.fW() + lastReport.MaxGpuTemperature + Resources2.Strings.fw() + lastReport.MaxGpuFanRpm + Resources2.Strings.fX() + lastReport.MaxGpuPowerWatts + Resources2.Strings.Fu() + busyText + Resources2.Strings.fx() + lastReport.ThrottlePercent + Resources2.Strings.et() + lastReport.ThrottledMinClockMhz + Resources2.Strings.ac();
             } else {
-                ResP2Main.Text = Resources2.Strings.fY() + lastReport.Checkpoints + Resources2.Strings.fy() + lastReport.Retries + Resources2.Strings.fZ();
-                ResP2Sub.Text = Resources2.Strings.Fg() + lastReport.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.fz() + lastReport.Margin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GA();
+                ResP2Main.Text = Resources2.Strings.fY() + lastReport.ThrottlePercent + Resources2.Strings.fy() + lastReport.ThrottledMinClockMhz + Resources2.Strings.fZ();
+                ResP2Sub.Text = Resources2.Strings.Fg() + lastReport.AverageCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.fz() + lastReport.PeakCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.GA();
             }
-            if (lastReport.Compressed || lastReport.Verified || lastReport.Encrypted) {
+            if (lastReport.GpuTooHot || lastReport.CpuThrottled || lastReport.GpuClockDropped) {
                 List<string> stabilityIssues = new List<string>();
-                if (lastReport.Compressed) {
-                    stabilityIssues.Add(Resources2.Strings.Ga() + lastReport.Gaps + Resources2.Strings.GB());
+                if (lastReport.GpuTooHot) {
+                    stabilityIssues.Add(Resources2.Strings.Ga() + lastReport.MaxGpuHotspot + Resources2.Strings.GB());
                 }
-                if (lastReport.Encrypted) {
-                    stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.Skips + Resources2.Strings.ac());
+                if (lastReport.GpuClockDropped) {
+                    stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.MinGpuClockMhz + Resources2.Strings.ac());
                 }
-                if (lastReport.Verified) {
+                if (lastReport.CpuThrottled) {
                     stabilityIssues.Add(ReportBuilder2.A(lastReport, systemInfo));
                 }
                 ResP2Verdict.Text = Resources2.Strings.GC() + string.Join(Resources2.Strings.Gc(), stabilityIssues.ToArray());
@@ -105,17 +105,17 @@ namespace Zenith {
                 ResP2Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar2.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            ResP3Main.Text = Resources2.Strings.Gd() + lastReport.RttMin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GE() + lastReport.RttMax.ToString(Resources2.Strings.aB()) + Resources2.Strings.Ge() + lastReport.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
-            ResP3Sub.Text = Resources2.Strings.GF() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.Gf() + lastReport.DiskWait.ToString(Resources2.Strings.Z()) + Resources2.Strings.GG() + lastReport.Payload.ToString(Resources2.Strings.fi()) + Resources2.Strings.Gg() + lastReport.Hops;
-            if (lastReport.RttMax > 1000 || lastReport.MemoryPeak >= 35 || lastReport.DiskWait >= 15) {
+            ResP3Main.Text = Resources2.Strings.Gd() + lastReport.AverageOvershootUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.GE() + lastReport.P99OvershootUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.Ge() + lastReport.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
+            ResP3Sub.Text = Resources2.Strings.GF() + lastReport.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.Gf() + lastReport.HardFaultRate.ToString(Resources2.Strings.Z()) + Resources2.Strings.GG() + lastReport.HardFaultCount.ToString(Resources2.Strings.fi()) + Resources2.Strings.Gg() + lastReport.OvershootSpikeCount;
+            if (lastReport.P99OvershootUs > 1000 || lastReport.BackgroundCpuPercent >= 35 || lastReport.HardFaultRate >= 15) {
                 List<string> latencyIssues = new List<string>();
-                if (lastReport.RttMax > 1000) {
+                if (lastReport.P99OvershootUs > 1000) {
                     latencyIssues.Add(Resources2.Strings.GH());
                 }
-                if (lastReport.MemoryPeak >= 35) {
-                    latencyIssues.Add(Resources2.Strings.Gh() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.GI());
+                if (lastReport.BackgroundCpuPercent >= 35) {
+                    latencyIssues.Add(Resources2.Strings.Gh() + lastReport.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.GI());
                 }
-                if (lastReport.DiskWait >= 15) {
+                if (lastReport.HardFaultRate >= 15) {
                     latencyIssues.Add(Resources2.Strings.Gi());
                 }
                 ResP3Verdict.Text = Resources2.Strings.GJ() + string.Join(Resources2.Strings.aF(), latencyIssues.ToArray()) + Resources2.Strings.Gj();
@@ -126,7 +126,7 @@ namespace Zenith {
                 ResP3Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar3.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            ResP4Main.Text = lastReport.Slots + Resources2.Strings.Gk() + (lastReport.Slots == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.Lanes + Resources2.Strings.Gl();
+            ResP4Main.Text = lastReport.HardwareErrorCount + Resources2.Strings.Gk() + (lastReport.HardwareErrorCount == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.RecentHardwareErrorCount + Resources2.Strings.Gl();
             string tradeSummary;
             if (lastReport.BackgroundProcesses.Count > 0) {
                 string tradePrefix = Resources2.Strings.Gm();
@@ -137,8 +137,8 @@ namespace Zenith {
                 tradeSummary = Resources2.Strings.GM();
             }
             string tradeText = tradeSummary;
-            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.Notes) ? lastReport.Notes : tradeText;
-            if (lastReport.Slots > 0 || lastReport.Lanes > 0) {
+            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.HardwareErrorDetail) ? lastReport.HardwareErrorDetail : tradeText;
+            if (lastReport.HardwareErrorCount > 0 || lastReport.RecentHardwareErrorCount > 0) {
                 ResP4Verdict.Text = Resources2.Strings.GN();
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.Gn());

@@ -84,7 +84,7 @@ namespace Zenith
                 {
                     if (after == null || !after.IsValid)
                     {
-                        if (this.lastReport != null && this.lastReport.IsReplay)
+                        if (this.lastReport != null && this.lastReport.HasFps)
                         {
                             after = new global::Benchmarking.ScoreCard
                             {
@@ -92,13 +92,13 @@ namespace Zenith
                                 GameName = (string.IsNullOrEmpty(this.lastReport.Label) ? Resources2.Strings.ix() : this.lastReport.Label),
                                 Recorded = this.lastReport.Ended,
                                 Seconds = Math.Max(1, (int)this.lastReport.Duration.TotalSeconds),
-                                FrameCount = this.lastReport.Frames,
-                                AverageFps = this.lastReport.MeanFps,
-                                OnePercentLowFps = this.lastReport.MinFps,
+                                FrameCount = this.lastReport.FrameCount,
+                                AverageFps = this.lastReport.AverageFps,
+                                OnePercentLowFps = this.lastReport.OnePercentLowFps,
                                 PointOnePercentLowFps = this.lastReport.MaxFps,
                                 AverageFrameMs = this.lastReport.MedianFps,
-                                MaxFrameMs = this.lastReport.CooldownTime,
-                                StutterCount = this.lastReport.Resyncs
+                                MaxFrameMs = this.lastReport.FrameTimeVariance,
+                                StutterCount = this.lastReport.StutterCount
                             };
                         }
                         else

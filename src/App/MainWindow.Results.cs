@@ -87,36 +87,36 @@ namespace Zenith
         private void RefreshReport()
         {
             if (lastReport == null) return;
-            if (lastReport.Samples != null && lastReport.Samples.Count >= 2)
+            if (lastReport.FpsSeries != null && lastReport.FpsSeries.Count >= 2)
             {
-                double hi = Math.Max(60, Math.Ceiling(Math.Max(lastReport.Buffer, lastReport.MeanFps) * 1.12 / 10) * 10);
-                double good = lastReport.MeanFps > 0 ? Math.Max(0, Math.Min(100, lastReport.MinFps / lastReport.MeanFps * 100)) : 0;
+                double hi = Math.Max(60, Math.Ceiling(Math.Max(lastReport.MaxSliceFps, lastReport.AverageFps) * 1.12 / 10) * 10);
+                double good = lastReport.AverageFps > 0 ? Math.Max(0, Math.Min(100, lastReport.OnePercentLowFps / lastReport.AverageFps * 100)) : 0;
                 if (ResStabilityBadgeTxt != null && ResStabilityBadge != null)
                 {
-                    bool fine = good >= 75 && (lastReport.BusyTime <= 0 || lastReport.BusyTime >= 95);
-                    string bits = lastReport.BusyTime > 0 ? Resources2.Strings.FP() + lastReport.BusyTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH() : Resources2.Strings.DefaultText();
+                    bool fine = good >= 75 && (lastReport.ConsistencyPercent <= 0 || lastReport.ConsistencyPercent >= 95);
+                    string bits = lastReport.ConsistencyPercent > 0 ? Resources2.Strings.FP() + lastReport.ConsistencyPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH() : Resources2.Strings.DefaultText();
                     ResStabilityBadgeTxt.Text = Resources2.Strings.Fp() + good.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH() + bits;
                     ResStabilityBadge.Background = CreateBrush(fine ? Resources2.Strings.Fq() : Resources2.Strings.FQ());
                     ResStabilityBadge.BorderBrush = CreateBrush(fine ? Resources2.Strings.Fr() : Resources2.Strings.FR());
                     ResStabilityBadgeTxt.Foreground = CreateBrush(fine ? Resources2.Strings.ag() : Resources2.Strings.FS());
                 }
                 ResGraphFpsLegend.Text = string.Format(Resources2.Strings.Fs(),
-                    lastReport.Buffer, lastReport.MeanFps, lastReport.MinFps, lastReport.MaxFps, lastReport.WarmupTime);
-                DrawGraph(ResGraphFps, lastReport.Samples, lastReport.Timings, 0, hi, Resources2.Strings.ag(), Resources2.Strings.cC(), Resources2.Strings.DefaultText(), true);
+                    lastReport.MaxSliceFps, lastReport.AverageFps, lastReport.OnePercentLowFps, lastReport.MaxFps, lastReport.PointOnePercentLowFps);
+                DrawGraph(ResGraphFps, lastReport.FpsSeries, lastReport.OnePercentLowSeries, 0, hi, Resources2.Strings.ag(), Resources2.Strings.cC(), Resources2.Strings.DefaultText(), true);
             }
             else
             {
-                ResGraphFpsLegend.Text = Resources2.Strings.FT() + lastReport.MeanFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.FB();
+                ResGraphFpsLegend.Text = Resources2.Strings.FT() + lastReport.AverageFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.FB();
                 DrawGraph(ResGraphFps, null, null, 0, 240, Resources2.Strings.ag(), null, Resources2.Strings.DefaultText(), false);
             }
-            if (lastReport.Indices != null && lastReport.Indices.Count >= 2)
+            if (lastReport.GpuClockSeries != null && lastReport.GpuClockSeries.Count >= 2)
             {
-                var gpuValues = lastReport.Indices.Select(v => (double)v).ToList();
+                var gpuValues = lastReport.GpuClockSeries.Select(v => (double)v).ToList();
                 double gpuHi = Math.Max(1500, Math.Ceiling(gpuValues.Max() * 1.08 / 100) * 100);
                 double gpuBaseline = Math.Max(0, (Math.Floor(gpuValues.Min() * 0.75 / 100) * 100));
-                var normGpu = lastReport.Offsets.Select(v => Math.Max(gpuBaseline, Math.Min(gpuHi, (double)v))).ToList();
-                ResGraphGpuLegend.Text = Resources2.Strings.Ft() + lastReport.Stalls + Resources2.Strings.FU() + lastReport.Gaps + Resources2.Strings.aC() + lastReport.Overflows + Resources2.Strings.Fu();
-                ResGraphGpuSub.Text = Resources2.Strings.FV() + lastReport.Skips + Resources2.Strings.Fv() + lastReport.Stalls + Resources2.Strings.FW() + lastReport.Gaps + Resources2.Strings.Fw() + lastReport.Bursts + Resources2.Strings.FX();
+                var normGpu = lastReport.GpuHotspotSeries.Select(v => Math.Max(gpuBaseline, Math.Min(gpuHi, (double)v))).ToList();
+                ResGraphGpuLegend.Text = Resources2.Strings.Ft() + lastReport.MaxGpuClockMhz + Resources2.Strings.FU() + lastReport.MaxGpuHotspot + Resources2.Strings.aC() + lastReport.MaxGpuPowerWatts + Resources2.Strings.Fu();
+                ResGraphGpuSub.Text = Resources2.Strings.FV() + lastReport.MinGpuClockMhz + Resources2.Strings.Fv() + lastReport.MaxGpuClockMhz + Resources2.Strings.FW() + lastReport.MaxGpuHotspot + Resources2.Strings.Fw() + lastReport.MaxGpuFanRpm + Resources2.Strings.FX();
                 DrawGraph(ResGraphGpu, gpuValues, normGpu, gpuBaseline, gpuHi, Resources2.Strings.ag(), Resources2.Strings.bl(), Resources2.Strings.DefaultText(), false);
             }
             else
@@ -125,33 +125,33 @@ namespace Zenith
                 DrawGraph(ResGraphGpu, null, null, 0, 2400, Resources2.Strings.ag(), null, Resources2.Strings.DefaultText(), false);
             }
             ResDistBarsPanel.Children.Clear();
-            AddBarRow(ResDistBarsPanel, Resources2.Strings.FY(), lastReport.Backlog, Resources2.Strings.ag());
-            AddBarRow(ResDistBarsPanel, Resources2.Strings.Fy(), lastReport.Drift, Resources2.Strings.bk());
-            AddBarRow(ResDistBarsPanel, Resources2.Strings.FZ(), lastReport.Skew, Resources2.Strings.Bm());
-            AddBarRow(ResDistBarsPanel, Resources2.Strings.Fz(), lastReport.Lag, Resources2.Strings.fA());
-            ResGraphLatLegend.Text = Resources2.Strings.fa() + lastReport.RttMax.ToString(Resources2.Strings.aB()) + Resources2.Strings.fB() + lastReport.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
-            if (lastReport.Deltas != null && lastReport.Deltas.Count >= 2)
+            AddBarRow(ResDistBarsPanel, Resources2.Strings.FY(), lastReport.FramesUnder4MsPercent, Resources2.Strings.ag());
+            AddBarRow(ResDistBarsPanel, Resources2.Strings.Fy(), lastReport.Frames4To8MsPercent, Resources2.Strings.bk());
+            AddBarRow(ResDistBarsPanel, Resources2.Strings.FZ(), lastReport.Frames8To16MsPercent, Resources2.Strings.Bm());
+            AddBarRow(ResDistBarsPanel, Resources2.Strings.Fz(), lastReport.FramesOver16MsPercent, Resources2.Strings.fA());
+            ResGraphLatLegend.Text = Resources2.Strings.fa() + lastReport.P99OvershootUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.fB() + lastReport.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
+            if (lastReport.OvershootSeries != null && lastReport.OvershootSeries.Count >= 2)
             {
-                double max = Math.Max(500, Math.Ceiling(lastReport.Deltas.Max() * 1.15 / 100) * 100);
-                DrawGraph(ResGraphLat, lastReport.Deltas, null, 0, max, Resources2.Strings.ew(), null, Resources2.Strings.fb(), false);
+                double max = Math.Max(500, Math.Ceiling(lastReport.OvershootSeries.Max() * 1.15 / 100) * 100);
+                DrawGraph(ResGraphLat, lastReport.OvershootSeries, null, 0, max, Resources2.Strings.ew(), null, Resources2.Strings.fb(), false);
             }
             else DrawGraph(ResGraphLat, null, null, 0, 1000, Resources2.Strings.ew(), null, Resources2.Strings.fb(), false);
             if (ResGraphFrameMs != null && ResGraphFrameMsLegend != null)
             {
-                ResGraphFrameMsLegend.Text = Resources2.Strings.FT() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fC() + lastReport.CooldownTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fc() + lastReport.Resyncs + Resources2.Strings.fD();
-                if (lastReport.Factors != null && lastReport.Factors.Count >= 2)
+                ResGraphFrameMsLegend.Text = Resources2.Strings.FT() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fC() + lastReport.FrameTimeVariance.ToString(Resources2.Strings.Z()) + Resources2.Strings.fc() + lastReport.StutterCount + Resources2.Strings.fD();
+                if (lastReport.FrameTimeSeries != null && lastReport.FrameTimeSeries.Count >= 2)
                 {
-                    double hiMs = Math.Max(16, Math.Ceiling(lastReport.Factors.Max() * 1.15));
-                    DrawGraph(ResGraphFrameMs, lastReport.Factors, null, 0, hiMs, Resources2.Strings.ag(), null, Resources2.Strings.fd(), false);
+                    double hiMs = Math.Max(16, Math.Ceiling(lastReport.FrameTimeSeries.Max() * 1.15));
+                    DrawGraph(ResGraphFrameMs, lastReport.FrameTimeSeries, null, 0, hiMs, Resources2.Strings.ag(), null, Resources2.Strings.fd(), false);
                 }
                 else DrawGraph(ResGraphFrameMs, null, null, 0, 20, Resources2.Strings.ag(), null, Resources2.Strings.fd(), false);
             }
             if (ResGraphCpu != null && ResGraphCpuLegend != null)
             {
-                double cpuAvg = lastReport.Ratios != null && lastReport.Ratios.Count > 0 ? lastReport.Ratios.Average() : 0;
-                ResGraphCpuLegend.Text = Resources2.Strings.fE() + cpuAvg.ToString(Resources2.Strings.aB()) + Resources2.Strings.fe() + lastReport.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
-                if (lastReport.Ratios != null && lastReport.Ratios.Count >= 2)
-                    DrawGraph(ResGraphCpu, lastReport.Ratios, lastReport.Rates, 0, 100, Resources2.Strings.ag(), Resources2.Strings.cC(), Resources2.Strings.FH(), false);
+                double cpuAvg = lastReport.CpuSeries != null && lastReport.CpuSeries.Count > 0 ? lastReport.CpuSeries.Average() : 0;
+                ResGraphCpuLegend.Text = Resources2.Strings.fE() + cpuAvg.ToString(Resources2.Strings.aB()) + Resources2.Strings.fe() + lastReport.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
+                if (lastReport.CpuSeries != null && lastReport.CpuSeries.Count >= 2)
+                    DrawGraph(ResGraphCpu, lastReport.CpuSeries, lastReport.DpcInterruptSeries, 0, 100, Resources2.Strings.ag(), Resources2.Strings.cC(), Resources2.Strings.FH(), false);
                 else DrawGraph(ResGraphCpu, null, null, 0, 100, Resources2.Strings.ag(), null, Resources2.Strings.FH(), false);
             }
         }

@@ -1238,7 +1238,7 @@ namespace App.Data
 
         public static void SaveCalibration(SessionReport report)
         {
-            if (report == null || report.EventCount <= 0)
+            if (report == null || report.SampleCount <= 0)
             {
                 return;
             }
@@ -1247,7 +1247,7 @@ namespace App.Data
             {
                 string content = string.Join(Resources2.Strings.hS(), new string[]
                 {
-                    (report.Label ?? Resources2.Strings.eT()).Replace(Resources2.Strings.hS(), Resources2.Strings.go()), report.Stalls.ToString(), report.Skips.ToString(), report.Gaps.ToString(), (report.Slots + report.Lanes).ToString(), DateTime.UtcNow.ToString(Resources2.Strings.abL())
+                    (report.Label ?? Resources2.Strings.eT()).Replace(Resources2.Strings.hS(), Resources2.Strings.go()), report.MaxGpuClockMhz.ToString(), report.MinGpuClockMhz.ToString(), report.MaxGpuHotspot.ToString(), (report.HardwareErrorCount + report.RecentHardwareErrorCount).ToString(), DateTime.UtcNow.ToString(Resources2.Strings.abL())
                 });
                 File.WriteAllText(CalFile, content);
             }

@@ -372,11 +372,11 @@ namespace Resources2
         public static string fI() { return "Frames "; }
         public static string fi() { return "N0"; }
         public static string fJ() { return "Preset "; }
-        public static string fj() { return "CPU score "; } // Dropped carries the 3D benchmark's CPU score
-        public static string fK() { return "Memory "; } // Jitter carries the measured memory bandwidth
+        public static string fj() { return "CPU score "; } // CpuScore carries the 3D benchmark's CPU score
+        public static string fK() { return "Memory "; } // MemoryBandwidth carries the measured memory bandwidth
         public static string fk() { return " GB/s"; }
-        public static string fL() { return "Timer "; } // RttMean is the Windows timer resolution
-        public static string fl() { return "RAM peak "; } // BytesWritten is the peak MB of RAM in use
+        public static string fL() { return "Timer "; } // TimerMs is the Windows timer resolution
+        public static string fl() { return "RAM peak "; } // PeakRamUsedMb is the peak MB of RAM in use
         public static string FT() { return "Avg "; }
         public static string fM() { return " FPS · 1% low "; }
         public static string fm() { return " · max "; }
@@ -408,7 +408,7 @@ namespace Resources2
         public static string fY() { return "No GPU sensor data · CPU throttle "; }
         public static string fy() { return "%, min clock "; }
         public static string fZ() { return " MHz"; }
-        public static string Fg() { return "CPU load avg "; } // Headroom/Margin are the average and peak CPU load
+        public static string Fg() { return "CPU load avg "; } // AverageCpuPercent/PeakCpuPercent are the average and peak CPU load
         public static string fz() { return "% · peak "; }
         public static string GA() { return "%"; }
         public static string Ga() { return "GPU reached "; }

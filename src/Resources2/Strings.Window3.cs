@@ -40,7 +40,7 @@ namespace Resources2
         public static string FS() { return "#F59E0B"; }
         public static string Fs() { return "Cap {0:0} · avg {1:0.0} · 1% low {2:0.0} · max {3:0} · 0.1% low {4:0.0} FPS"; }
         public static string Ft() { return "Peak GPU clock "; }
-        public static string FU() { return " MHz · hot spot "; } // Gaps is the hottest GPU temperature; aC adds °C
+        public static string FU() { return " MHz · hot spot "; } // MaxGpuHotspot is the hottest GPU temperature; aC adds °C
         public static string FV() { return "Clock under load "; }
         public static string FW() { return " MHz · hot spot "; }
         public static string Fw() { return " °C · fan "; }
@@ -52,7 +52,7 @@ namespace Resources2
         public static string FZ() { return "Noticeable stutter"; }
         public static string Fz() { return "Severe stutter"; }
         public static string fA() { return "#EF4444"; }
-        public static string fa() { return "Sleep overshoot p99 "; } // RttMax is the p99 timer overshoot in µs
+        public static string fa() { return "Sleep overshoot p99 "; } // P99OvershootUs is the p99 timer overshoot in µs
         public static string fb() { return " ms"; }
         public static string fC() { return " FPS median · frame-time variance "; }
         public static string fc() { return " ms² · "; }

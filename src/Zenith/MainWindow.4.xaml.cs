@@ -680,7 +680,7 @@ namespace Zenith
             public void FinishBench()
             {
                 OwnerWindow.BadgeBench.Visibility = Visibility.Collapsed;
-                if (Result.EventCount == 0)
+                if (Result.SampleCount == 0)
                 {
                     OwnerWindow.ShowBenchView(Resources2.Strings.en());
                     OwnerWindow.RefreshBenchHistory();

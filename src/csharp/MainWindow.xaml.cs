@@ -488,7 +488,7 @@ namespace Zenith
                     Parent.Owner.ShowBenchView(Strings.BenchViewKey());
                     Parent.Owner.NavBenchmark.IsChecked = true;
                     SoundPlayer.Play(LogLevel.Success);
-                    Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Count, Strings.BenchDoneMid(), Report.Tier, Strings.BenchDoneSuffix() }), false);
+                    Parent.Owner.ShowToast(string.Concat(new object[] { Parent.Count, Strings.BenchDoneMid(), Report.Score, Strings.BenchDoneSuffix() }), false);
                     Parent.Owner.PushCloudData(true, (HistoryEntry)null);
                 }
 

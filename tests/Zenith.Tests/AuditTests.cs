@@ -297,7 +297,7 @@ namespace Zenith.Tests
                 Assert.Contains(expected, text);
             Assert.Contains("DPC LATENCY == not measured", ReportBuilder2.Build(profile, tweaks, audit, apps, null));
             Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
-                ReportBuilder2.A(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+                ReportBuilder2.A(new SessionReport { ThrottlePercent = 12, ThrottledMinClockMhz = 3200, ThrottledMaxClockMhz = 4700 }, profile));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace Zenith.Tests
                 foreach (string name in names) Environment.SetEnvironmentVariable(name, Path.Combine(folder.Path, "apps"));
                 try
                 {
-                    ActivitySummary.Save(new SessionReport { IsReplay = true, Label = "Fortnite", MeanFps = 80, MinFps = 20, Gaps = 90 });
+                    ActivitySummary.Save(new SessionReport { HasFps = true, Label = "Fortnite", AverageFps = 80, OnePercentLowFps = 20, MaxGpuHotspot = 90 });
                     var monitor = new SessionMonitor();
                     SetField(monitor, "activeSeconds", 60.0);
                     List<PerformanceMetrics> samples = Field<List<PerformanceMetrics>>(monitor, "samples");
@@ -197,14 +197,14 @@ namespace Zenith.Tests
                     var report = (SessionReport)typeof(SessionMonitor).GetMethod("BuildReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(monitor, null);
 
                     Assert.Equal("Fortnite", report.Label);
-                    Assert.Equal(510, report.Frames);
-                    Assert.Equal(1000 / (5400 / 510.0), report.MeanFps, 3);
-                    Assert.Equal(25, report.MinFps, 3);
-                    Assert.Equal(3000, report.RttMax);
-                    Assert.Equal(40, report.MemoryPeak);
-                    Assert.True(report.Compressed); // GPU hotspot at 96 °C
+                    Assert.Equal(510, report.FrameCount);
+                    Assert.Equal(1000 / (5400 / 510.0), report.AverageFps, 3);
+                    Assert.Equal(25, report.OnePercentLowFps, 3);
+                    Assert.Equal(3000, report.P99OvershootUs);
+                    Assert.Equal(40, report.BackgroundCpuPercent);
+                    Assert.True(report.GpuTooHot); // GPU hotspot at 96 °C
                     Assert.StartsWith("GPU-bound", report.Caption);
-                    Assert.Equal(100 - 18 - 5 - 12 - 14, report.Tier); // frame pacing, stutters, hot GPU, latency spikes
+                    Assert.Equal(100 - 18 - 5 - 12 - 14, report.Score); // frame pacing, stutters, hot GPU, latency spikes
                     Assert.Equal("vs last run: +18.1 % avg FPS · +25.0 % 1% low · +6 °C GPU hotspot", report.Summary);
 
                     var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D 8-Core Processor", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 32L << 30, Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" } } };
@@ -241,7 +241,7 @@ namespace Zenith.Tests
         {
             using (new TestFolder())
             {
-                var report = new SessionReport { Verified = true };
+                var report = new SessionReport { CpuThrottled = true };
                 var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                 SessionMonitor.BuildAdvice(report, null, new List<ComponentStatus>(), boost);
                 Assert.Contains(report.Recommendations, order => order.Title == "CPU is throttling: check cooling");

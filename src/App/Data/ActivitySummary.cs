@@ -46,13 +46,13 @@ namespace App.Data
 
         public static ActivitySummary FromActivity(SessionReport report)
         {
-            return new ActivitySummary { Name = report.Label ?? "", Distance = report.MeanFps, ElevationGain = report.MinFps, Effort = report.Gaps };
+            return new ActivitySummary { Name = report.Label ?? "", Distance = report.AverageFps, ElevationGain = report.OnePercentLowFps, Effort = report.MaxGpuHotspot };
         }
 
         /// <summary>Makes a run with frame data the new baseline.</summary>
         public static void Save(SessionReport report)
         {
-            if (report == null || !report.IsReplay) return;
+            if (report == null || !report.HasFps) return;
             ActivitySummary summary = FromActivity(report);
             try
             {

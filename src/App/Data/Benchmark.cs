@@ -903,43 +903,43 @@ namespace App.Data
             r.Started = startLocal;
             r.Ended = DateTime.Now;
             r.Label = ultraMode ? Strings.BenchUltraLabel() : Strings.BenchStandardLabel();
-            r.EventCount = Math.Max(1, samples.Count);
+            r.SampleCount = Math.Max(1, samples.Count);
             r.BackgroundProcesses = topProcesses ?? new List<BackgroundProcess>();
-            r.Dropped = cpuScore;
-            r.Jitter = memoryBandwidth;
+            r.CpuScore = cpuScore;
+            r.MemoryBandwidth = memoryBandwidth;
             r.Duration = r.Ended - r.Started;
-            r.ChunkCount = Math.Max(1, (int)Math.Round(r.Duration.TotalSeconds));
+            r.LoadedSeconds = Math.Max(1, (int)Math.Round(r.Duration.TotalSeconds));
             if (frameMs.Count >= 10)
             {
-                r.IsReplay = true;
-                r.Frames = frameMs.Count;
+                r.HasFps = true;
+                r.FrameCount = frameMs.Count;
                 double avg = frameMs.Average();
                 r.MedianFps = avg;
-                r.MeanFps = avg > 0 ? 1000.0 / avg : 0;
+                r.AverageFps = avg > 0 ? 1000.0 / avg : 0;
                 var sorted = frameMs.OrderBy(x => x).ToList();
-                r.CooldownTime = sorted[sorted.Count - 1];
+                r.FrameTimeVariance = sorted[sorted.Count - 1];
                 double cut = Math.Max(25.0, avg * 2.5);
                 double slowCut = Math.Max(16.7, avg * 2.0);
-                r.Resyncs = frameMs.Count(x => x > cut);
-                r.IdleTime = Math.Round(100.0 * frameMs.Count(x => x > slowCut) / frameMs.Count, 2);
+                r.StutterCount = frameMs.Count(x => x > cut);
+                r.SlowFramePercent = Math.Round(100.0 * frameMs.Count(x => x > slowCut) / frameMs.Count, 2);
                 int headN = Math.Max(5, frameMs.Count / 3);
                 double head = frameMs.Take(headN).Average();
                 double tail = frameMs.Skip(frameMs.Count - headN).Average();
-                if (head > 0.05 && tail > 0.05) r.BusyTime = Math.Round(Math.Min(100.0, head / tail * 100.0), 1);
+                if (head > 0.05 && tail > 0.05) r.ConsistencyPercent = Math.Round(Math.Min(100.0, head / tail * 100.0), 1);
                 int tail1 = Math.Max(1, (int)Math.Ceiling(sorted.Count * 0.01));
                 double tail1Avg = sorted.Skip(sorted.Count - tail1).Average();
-                r.MinFps = tail1Avg > 0 ? 1000.0 / tail1Avg : 0;
+                r.OnePercentLowFps = tail1Avg > 0 ? 1000.0 / tail1Avg : 0;
                 int tail01N = Math.Max(1, (int)Math.Ceiling(sorted.Count * 0.001));
                 double tail01Avg = sorted.Skip(sorted.Count - tail01N).Average();
                 r.MaxFps = tail01Avg > 0 ? 1000.0 / tail01Avg : 0;
-                r.FpsDeviation = r.MeanFps > 0 ? 100.0 * r.MinFps / r.MeanFps : 0;
+                r.StabilityPercent = r.AverageFps > 0 ? 100.0 * r.OnePercentLowFps / r.AverageFps : 0;
                 double sqsum = frameMs.Sum(ms => (ms - avg) * (ms - avg));
-                r.WarmupTime = Math.Sqrt(sqsum / frameMs.Count);
+                r.PointOnePercentLowFps = Math.Sqrt(sqsum / frameMs.Count);
                 int winFrames = frameMs.Count;
-                r.Backlog = 100.0 * frameMs.Count(ms => ms < 4.0) / winFrames;
-                r.Drift = 100.0 * frameMs.Count(ms => ms >= 4.0 && ms < 8.0) / winFrames;
-                r.Skew = 100.0 * frameMs.Count(ms => ms >= 8.0 && ms <= 16.0) / winFrames;
-                r.Lag = 100.0 * frameMs.Count(ms => ms > 16.0) / winFrames;
+                r.FramesUnder4MsPercent = 100.0 * frameMs.Count(ms => ms < 4.0) / winFrames;
+                r.Frames4To8MsPercent = 100.0 * frameMs.Count(ms => ms >= 4.0 && ms < 8.0) / winFrames;
+                r.Frames8To16MsPercent = 100.0 * frameMs.Count(ms => ms >= 8.0 && ms <= 16.0) / winFrames;
+                r.FramesOver16MsPercent = 100.0 * frameMs.Count(ms => ms > 16.0) / winFrames;
                 int slices = Math.Min(60, Math.Max(10, winFrames / 8));
                 int per = Math.Max(1, winFrames / slices);
                 for (int i = 0; i < winFrames; i += per)
@@ -953,116 +953,116 @@ namespace App.Data
                     g.Sort();
                     double gOne = g[Math.Min(g.Count - 1, (int)(g.Count * 0.99))];
                     double gOnePF = gOne > 0 ? 1000.0 / gOne : 0;
-                    r.Samples.Add(gFps);
-                    r.Timings.Add(gOnePF);
-                    r.Factors.Add(gAvg);
-                    if (gFps > r.Buffer) r.Buffer = gFps;
+                    r.FpsSeries.Add(gFps);
+                    r.OnePercentLowSeries.Add(gOnePF);
+                    r.FrameTimeSeries.Add(gAvg);
+                    if (gFps > r.MaxSliceFps) r.MaxSliceFps = gFps;
                 }
             }
             if (samples.Count > 0)
             {
                 foreach (PerformanceMetrics s in samples)
                 {
-                    r.Deltas.Add(s.AverageLatency);
-                    r.Rates.Add(s.ThroughputMean);
-                    r.Ratios.Add(s.MaxLatency);
+                    r.OvershootSeries.Add(s.AverageLatency);
+                    r.DpcInterruptSeries.Add(s.ThroughputMean);
+                    r.CpuSeries.Add(s.MaxLatency);
                     if (s.IsComplete)
                     {
-                        r.Indices.Add(s.ErrorCount);
-                        r.Offsets.Add(s.SuccessCount);
-                        r.Markers.Add(s.TimeoutCount);
+                        r.GpuClockSeries.Add(s.ErrorCount);
+                        r.GpuHotspotSeries.Add(s.SuccessCount);
+                        r.GpuTemperatureSeries.Add(s.TimeoutCount);
                     }
                 }
                 var latencies = samples.Select(s => s.AverageLatency).OrderBy(x => x).ToList();
-                r.RttMean = samples.Average(s => s.MinLatency);
-                r.RttMin = latencies.Average();
-                r.RttMax = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
-                r.RttDeviation = latencies[latencies.Count - 1];
-                r.Hops = samples.Count(s => s.AverageLatency > 1000.0);
-                r.LoadAverage = samples.Average(s => s.ThroughputMean);
-                r.CpuPeak = samples.Max(s => s.ThroughputMean);
-                r.MemoryPeak = samples.Average(s => s.ThroughputMax);
-                r.DiskWait = samples.Average(s => s.ThroughputMin);
-                r.Payload = payloadTotal;
-                r.Headroom = samples.Average(s => s.MaxLatency);
-                r.Margin = samples.Max(s => s.MaxLatency);
-                r.Spread = 100.0 * samples.Count(s => s.MaxLatency >= 82.0) / samples.Count;
+                r.TimerMs = samples.Average(s => s.MinLatency);
+                r.AverageOvershootUs = latencies.Average();
+                r.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
+                r.MaxOvershootUs = latencies[latencies.Count - 1];
+                r.OvershootSpikeCount = samples.Count(s => s.AverageLatency > 1000.0);
+                r.AverageDpcInterruptPercent = samples.Average(s => s.ThroughputMean);
+                r.PeakDpcInterruptPercent = samples.Max(s => s.ThroughputMean);
+                r.BackgroundCpuPercent = samples.Average(s => s.ThroughputMax);
+                r.HardFaultRate = samples.Average(s => s.ThroughputMin);
+                r.HardFaultCount = payloadTotal;
+                r.AverageCpuPercent = samples.Average(s => s.MaxLatency);
+                r.PeakCpuPercent = samples.Max(s => s.MaxLatency);
+                r.CpuSaturatedPercent = 100.0 * samples.Count(s => s.MaxLatency >= 82.0) / samples.Count;
                 var skipped = samples.Where(s => s.SkippedCount > 0).ToList();
                 if (skipped.Count > 0)
                 {
-                    r.Checkpoints = (int)Math.Round(skipped.Average(s => (double)s.SkippedCount));
-                    r.Rollbacks = skipped.Max(s => s.PendingCount);
-                    r.Retries = skipped.Min(s => s.QueuedCount);
-                    r.Verified = skipped.Any(s => s.HasErrors);
+                    r.ThrottlePercent = (int)Math.Round(skipped.Average(s => (double)s.SkippedCount));
+                    r.ThrottledMaxClockMhz = skipped.Max(s => s.PendingCount);
+                    r.ThrottledMinClockMhz = skipped.Min(s => s.QueuedCount);
+                    r.CpuThrottled = skipped.Any(s => s.HasErrors);
                 }
                 var complete = samples.Where(s => s.IsComplete).ToList();
                 if (complete.Count > 0)
                 {
-                    r.Stable = true;
-                    r.Stalls = complete.Max(s => s.ErrorCount);
-                    r.Reconnects = complete.Max(s => s.TimeoutCount);
-                    r.Gaps = complete.Max(s => s.SuccessCount);
-                    r.Bursts = complete.Max(s => s.RedirectCount);
-                    r.Overflows = complete.Max(s => s.WarningCount);
-                    r.Bandwidth = complete.Average(s => (double)s.ThrottleCount);
-                    r.Compressed = r.Gaps >= 95;
+                    r.HasGpuData = true;
+                    r.MaxGpuClockMhz = complete.Max(s => s.ErrorCount);
+                    r.MaxGpuTemperature = complete.Max(s => s.TimeoutCount);
+                    r.MaxGpuHotspot = complete.Max(s => s.SuccessCount);
+                    r.MaxGpuFanRpm = complete.Max(s => s.RedirectCount);
+                    r.MaxGpuPowerWatts = complete.Max(s => s.WarningCount);
+                    r.AverageGpuLoad = complete.Average(s => (double)s.ThrottleCount);
+                    r.GpuTooHot = r.MaxGpuHotspot >= 95;
                     var active = complete.Skip(2).Where(s => s.ErrorCount > 0).ToList();
                     if (active.Count > 2)
                     {
-                        r.Skips = active.Min(s => s.ErrorCount);
-                        r.Encrypted = r.Stalls - r.Skips >= 450;
+                        r.MinGpuClockMhz = active.Min(s => s.ErrorCount);
+                        r.GpuClockDropped = r.MaxGpuClockMhz - r.MinGpuClockMhz >= 450;
                     }
                     else
                     {
-                        r.Skips = complete.Min(s => s.ErrorCount);
+                        r.MinGpuClockMhz = complete.Min(s => s.ErrorCount);
                     }
                 }
-                r.BytesRead = (ulong)samples.Average(s => (double)s.TotalBytesIn);
-                r.BytesWritten = samples.Max(s => s.TotalBytesIn);
-                r.BytesSent = samples.Min(s => s.TotalBytesOut);
-                r.Sessions = samples.Max(s => s.RequestCount);
+                r.AverageRamUsedMb = (ulong)samples.Average(s => (double)s.TotalBytesIn);
+                r.PeakRamUsedMb = samples.Max(s => s.TotalBytesIn);
+                r.MinRamAvailableMb = samples.Min(s => s.TotalBytesOut);
+                r.PeakRamLoadPercent = samples.Max(s => s.RequestCount);
             }
             Tuple<int, string> sinceStart = LiveHealthProbe.CountEventsSince(startUtc);
-            r.Slots = sinceStart.Item1;
+            r.HardwareErrorCount = sinceStart.Item1;
             Tuple<int, string> lastDay = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24.0));
-            r.Lanes = lastDay.Item1;
-            r.Notes = !string.IsNullOrEmpty(sinceStart.Item2) ? sinceStart.Item2 : lastDay.Item2;
-            if (r.Stable)
+            r.RecentHardwareErrorCount = lastDay.Item1;
+            r.HardwareErrorDetail = !string.IsNullOrEmpty(sinceStart.Item2) ? sinceStart.Item2 : lastDay.Item2;
+            if (r.HasGpuData)
             {
-                if (r.Bandwidth >= 90.0)
-                    r.Caption = Strings.CaptionHighPrefix() + r.Bandwidth.ToString(Strings.NumberFormat()) + Strings.CaptionHighSuffix();
-                else if (r.Bandwidth > 0.0 && r.Bandwidth <= 75.0 && r.Headroom >= 45.0)
-                    r.Caption = Strings.CaptionLowPrefix() + r.Bandwidth.ToString(Strings.NumberFormat()) + Strings.CaptionLowSuffix();
+                if (r.AverageGpuLoad >= 90.0)
+                    r.Caption = Strings.CaptionHighPrefix() + r.AverageGpuLoad.ToString(Strings.NumberFormat()) + Strings.CaptionHighSuffix();
+                else if (r.AverageGpuLoad > 0.0 && r.AverageGpuLoad <= 75.0 && r.AverageCpuPercent >= 45.0)
+                    r.Caption = Strings.CaptionLowPrefix() + r.AverageGpuLoad.ToString(Strings.NumberFormat()) + Strings.CaptionLowSuffix();
                 else
                     r.Caption = Strings.CaptionNormal();
             }
             double score = 100.0;
-            if (r.IsReplay)
+            if (r.HasFps)
             {
-                if (r.FpsDeviation < 55.0) score -= 18.0;
-                else if (r.FpsDeviation < 68.0) score -= 10.0;
-                if (r.IdleTime >= 3.0) score -= 10.0;
-                else if (r.IdleTime >= 1.2) score -= 5.0;
-                if (r.BusyTime > 0.0 && r.BusyTime < 93.0) score -= 8.0;
+                if (r.StabilityPercent < 55.0) score -= 18.0;
+                else if (r.StabilityPercent < 68.0) score -= 10.0;
+                if (r.SlowFramePercent >= 3.0) score -= 10.0;
+                else if (r.SlowFramePercent >= 1.2) score -= 5.0;
+                if (r.ConsistencyPercent > 0.0 && r.ConsistencyPercent < 93.0) score -= 8.0;
             }
-            if (r.Compressed) score -= 12.0;
-            else if (r.Gaps >= 90) score -= 6.0;
-            if (r.Verified) score -= 10.0;
-            if (r.Encrypted) score -= 8.0;
-            if (r.RttMean > 1.25) score -= 6.0;
-            if (r.RttMax > 2500.0) score -= 14.0;
-            else if (r.RttMax > 1200.0) score -= 7.0;
-            if (r.LoadAverage >= 6.0) score -= 8.0;
-            if (r.MemoryPeak >= 45.0) score -= 6.0;
-            if (r.DiskWait >= 25.0) score -= 8.0;
-            if (r.BytesSent > 0UL && r.BytesSent < 768UL && r.BytesWritten >= 4096UL) score -= 7.0;
+            if (r.GpuTooHot) score -= 12.0;
+            else if (r.MaxGpuHotspot >= 90) score -= 6.0;
+            if (r.CpuThrottled) score -= 10.0;
+            if (r.GpuClockDropped) score -= 8.0;
+            if (r.TimerMs > 1.25) score -= 6.0;
+            if (r.P99OvershootUs > 2500.0) score -= 14.0;
+            else if (r.P99OvershootUs > 1200.0) score -= 7.0;
+            if (r.AverageDpcInterruptPercent >= 6.0) score -= 8.0;
+            if (r.BackgroundCpuPercent >= 45.0) score -= 6.0;
+            if (r.HardFaultRate >= 25.0) score -= 8.0;
+            if (r.MinRamAvailableMb > 0UL && r.MinRamAvailableMb < 768UL && r.PeakRamUsedMb >= 4096UL) score -= 7.0;
             if (r.BackgroundProcesses.Sum(t => t.CpuSeconds) > Math.Max(4.0, r.Duration.TotalSeconds * 0.15)) score -= 7.0;
-            if (r.Slots > 0) score -= 25.0;
-            else if (r.Lanes > 0) score -= 10.0;
-            r.Tier = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
+            if (r.HardwareErrorCount > 0) score -= 25.0;
+            else if (r.RecentHardwareErrorCount > 0) score -= 10.0;
+            r.Score = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
             r.Summary = SessionMonitor.CompareToBaseline(r);
             SessionMonitor.AppendToLog(r);
-            Logger.Write(string.Format(Strings.BenchLogFmt(), new object[] { rendererName, r.Tier, r.MeanFps, r.MinFps, r.BusyTime, r.Jitter, r.Stalls, r.Gaps, r.Slots }));
+            Logger.Write(string.Format(Strings.BenchLogFmt(), new object[] { rendererName, r.Score, r.AverageFps, r.OnePercentLowFps, r.ConsistencyPercent, r.MemoryBandwidth, r.MaxGpuClockMhz, r.MaxGpuHotspot, r.HardwareErrorCount }));
             return r;
         }
     }

@@ -70,7 +70,7 @@ namespace App.Data
         public static TagGroup A(SystemProfile profile, SessionReport report)
         {
             List<ConfigEntry> pending = SelectRecommended(profile, LoadItems());
-            string load = report != null && report.EventCount > 0 ? " (CPU averaged " + report.Headroom.ToString("F0") + "% in your last session)" : "";
+            string load = report != null && report.SampleCount > 0 ? " (CPU averaged " + report.AverageCpuPercent.ToString("F0") + "% in your last session)" : "";
             return new TagGroup
             {
                 IsLocked = pending.Count > 0,

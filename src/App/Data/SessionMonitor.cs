@@ -544,7 +544,7 @@ namespace App.Data
             running = false;
             tabbedOut = false;
             var report = BuildReport();
-            if (report.EventCount > 0)
+            if (report.SampleCount > 0)
             {
                 AppendToLog(report);
             }
@@ -684,7 +684,7 @@ namespace App.Data
                 Started = startedLocal,
                 Ended = DateTime.Now,
                 Duration = TimeSpan.FromSeconds(Math.Round(activeSeconds)),
-                Height = (int)Math.Round(tabbedOutTotal)
+                TabbedOutSeconds = (int)Math.Round(tabbedOutTotal)
             };
             List<PerformanceMetrics> snapshot;
             List<double> pings;
@@ -698,83 +698,83 @@ namespace App.Data
                 report.Label = !string.IsNullOrEmpty(topTitle.Key) ? topTitle.Key : targetGame != null ? targetGame.DisplayName : Resources2.Strings.agf();
             }
 
-            report.EventCount = snapshot.Count;
+            report.SampleCount = snapshot.Count;
             if (snapshot.Count == 0)
             {
                 return report;
             }
 
-            report.ChunkCount = (int)Math.Round(snapshot.Count(sample => sample.IsSecure) * 0.5);
-            report.Width = Math.Max(0, (int)report.Duration.TotalSeconds - report.ChunkCount);
+            report.LoadedSeconds = (int)Math.Round(snapshot.Count(sample => sample.IsSecure) * 0.5);
+            report.IdleSeconds = Math.Max(0, (int)report.Duration.TotalSeconds - report.LoadedSeconds);
             var fps = fpsMonitor.GetSummary();
-            report.IsReplay = fps.HasData;
-            report.Frames = fps.FrameCount;
-            report.MeanFps = fps.AverageFps;
+            report.HasFps = fps.HasData;
+            report.FrameCount = fps.FrameCount;
+            report.AverageFps = fps.AverageFps;
             report.MedianFps = fps.MedianFps;
-            report.MinFps = fps.OnePercentLowFps;
+            report.OnePercentLowFps = fps.OnePercentLowFps;
             report.MaxFps = fps.MaxFps;
-            report.FpsDeviation = fps.StabilityPercent;
-            report.WarmupTime = fps.PointOnePercentLowFps;
-            report.CooldownTime = fps.FrameTimeVariance;
-            report.Resyncs = fps.StutterCount;
+            report.StabilityPercent = fps.StabilityPercent;
+            report.PointOnePercentLowFps = fps.PointOnePercentLowFps;
+            report.FrameTimeVariance = fps.FrameTimeVariance;
+            report.StutterCount = fps.StutterCount;
             var latencies = snapshot.Select(sample => sample.AverageLatency).OrderBy(value => value).ToList();
-            report.RttMean = snapshot.Average(sample => sample.MinLatency);
-            report.RttMin = latencies.Average();
-            report.RttMax = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
-            report.RttDeviation = latencies[latencies.Count - 1];
-            report.Hops = snapshot.Count(sample => sample.AverageLatency > 1000);
-            report.LoadAverage = snapshot.Average(sample => sample.ThroughputMean);
-            report.CpuPeak = snapshot.Max(sample => sample.ThroughputMean);
-            report.MemoryPeak = snapshot.Average(sample => sample.ThroughputMax);
-            report.DiskWait = snapshot.Average(sample => sample.ThroughputMin);
-            report.Payload = accumulatedFaults;
-            report.Headroom = snapshot.Average(sample => sample.MaxLatency);
-            report.Margin = snapshot.Max(sample => sample.MaxLatency);
-            report.Spread = 100.0 * snapshot.Count(sample => sample.MaxLatency >= 82) / snapshot.Count;
+            report.TimerMs = snapshot.Average(sample => sample.MinLatency);
+            report.AverageOvershootUs = latencies.Average();
+            report.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
+            report.MaxOvershootUs = latencies[latencies.Count - 1];
+            report.OvershootSpikeCount = snapshot.Count(sample => sample.AverageLatency > 1000);
+            report.AverageDpcInterruptPercent = snapshot.Average(sample => sample.ThroughputMean);
+            report.PeakDpcInterruptPercent = snapshot.Max(sample => sample.ThroughputMean);
+            report.BackgroundCpuPercent = snapshot.Average(sample => sample.ThroughputMax);
+            report.HardFaultRate = snapshot.Average(sample => sample.ThroughputMin);
+            report.HardFaultCount = accumulatedFaults;
+            report.AverageCpuPercent = snapshot.Average(sample => sample.MaxLatency);
+            report.PeakCpuPercent = snapshot.Max(sample => sample.MaxLatency);
+            report.CpuSaturatedPercent = 100.0 * snapshot.Count(sample => sample.MaxLatency >= 82) / snapshot.Count;
             var throttled = snapshot.Where(sample => sample.SkippedCount > 0).ToList();
             if (throttled.Count > 0)
             {
-                report.Checkpoints = (int)Math.Round(throttled.Average(sample => (double)sample.SkippedCount));
-                report.Rollbacks = throttled.Max(sample => sample.PendingCount);
-                report.Retries = throttled.Min(sample => sample.QueuedCount);
-                report.Verified = throttled.Any(sample => sample.HasErrors);
+                report.ThrottlePercent = (int)Math.Round(throttled.Average(sample => (double)sample.SkippedCount));
+                report.ThrottledMaxClockMhz = throttled.Max(sample => sample.PendingCount);
+                report.ThrottledMinClockMhz = throttled.Min(sample => sample.QueuedCount);
+                report.CpuThrottled = throttled.Any(sample => sample.HasErrors);
             }
 
             var gpuSamples = snapshot.Where(sample => sample.IsComplete).ToList();
             if (gpuSamples.Count > 0)
             {
-                report.Stable = true;
-                report.Stalls = gpuSamples.Max(sample => sample.ErrorCount);
-                report.Reconnects = gpuSamples.Max(sample => sample.TimeoutCount);
-                report.Gaps = gpuSamples.Max(sample => sample.SuccessCount);
-                report.Bursts = gpuSamples.Max(sample => sample.RedirectCount);
-                report.Overflows = gpuSamples.Max(sample => sample.WarningCount);
-                report.Bandwidth = gpuSamples.Average(sample => (double)sample.ThrottleCount);
-                report.Compressed = report.Gaps >= 95;
+                report.HasGpuData = true;
+                report.MaxGpuClockMhz = gpuSamples.Max(sample => sample.ErrorCount);
+                report.MaxGpuTemperature = gpuSamples.Max(sample => sample.TimeoutCount);
+                report.MaxGpuHotspot = gpuSamples.Max(sample => sample.SuccessCount);
+                report.MaxGpuFanRpm = gpuSamples.Max(sample => sample.RedirectCount);
+                report.MaxGpuPowerWatts = gpuSamples.Max(sample => sample.WarningCount);
+                report.AverageGpuLoad = gpuSamples.Average(sample => (double)sample.ThrottleCount);
+                report.GpuTooHot = report.MaxGpuHotspot >= 95;
                 var loadedGpuSamples = gpuSamples.Where(sample => sample.IsSecure && sample.ErrorCount > 0).ToList();
                 if (loadedGpuSamples.Count > 4)
                 {
-                    report.Skips = loadedGpuSamples.Min(sample => sample.ErrorCount);
-                    report.Encrypted = report.Stalls - report.Skips >= 450;
+                    report.MinGpuClockMhz = loadedGpuSamples.Min(sample => sample.ErrorCount);
+                    report.GpuClockDropped = report.MaxGpuClockMhz - report.MinGpuClockMhz >= 450;
                 }
             }
 
             var sessionEvents = LiveHealthProbe.CountEventsSince(startedUtc);
-            report.Slots = Math.Max(healthEventCount, sessionEvents.Item1);
+            report.HardwareErrorCount = Math.Max(healthEventCount, sessionEvents.Item1);
             var recentEvents = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24));
-            report.Lanes = recentEvents.Item1;
-            report.Notes = !string.IsNullOrEmpty(sessionEvents.Item2) ? sessionEvents.Item2 : !string.IsNullOrEmpty(lastHealthEventDetail) ? lastHealthEventDetail : recentEvents.Item2;
-            report.BytesRead = (ulong)snapshot.Average(sample => (double)sample.TotalBytesIn);
-            report.BytesWritten = snapshot.Max(sample => sample.TotalBytesIn);
-            report.BytesSent = snapshot.Min(sample => sample.TotalBytesOut);
-            report.Sessions = snapshot.Max(sample => sample.RequestCount);
-            report.Level = pingAttempts;
-            report.Priority = pingFailures;
-            report.Quality = pingAttempts > 0 ? 100.0 * pingFailures / pingAttempts : 0;
+            report.RecentHardwareErrorCount = recentEvents.Item1;
+            report.HardwareErrorDetail = !string.IsNullOrEmpty(sessionEvents.Item2) ? sessionEvents.Item2 : !string.IsNullOrEmpty(lastHealthEventDetail) ? lastHealthEventDetail : recentEvents.Item2;
+            report.AverageRamUsedMb = (ulong)snapshot.Average(sample => (double)sample.TotalBytesIn);
+            report.PeakRamUsedMb = snapshot.Max(sample => sample.TotalBytesIn);
+            report.MinRamAvailableMb = snapshot.Min(sample => sample.TotalBytesOut);
+            report.PeakRamLoadPercent = snapshot.Max(sample => sample.RequestCount);
+            report.PingCount = pingAttempts;
+            report.PingFailures = pingFailures;
+            report.PacketLossPercent = pingAttempts > 0 ? 100.0 * pingFailures / pingAttempts : 0;
             if (pings.Count > 0)
             {
-                report.Weight = pings.Average();
-                report.Rank = pings.Max();
+                report.AveragePingMs = pings.Average();
+                report.MaxPingMs = pings.Max();
                 if (pings.Count >= 2)
                 {
                     var jitterSum = 0.0;
@@ -783,19 +783,19 @@ namespace App.Data
                         jitterSum += Math.Abs(pings[index] - pings[index - 1]);
                     }
 
-                    report.Score = jitterSum / (pings.Count - 1);
+                    report.PingJitterMs = jitterSum / (pings.Count - 1);
                 }
             }
 
-            if (report.Stable)
+            if (report.HasGpuData)
             {
-                if (report.Bandwidth >= 90)
+                if (report.AverageGpuLoad >= 90)
                 {
-                    report.Caption = Resources2.Strings.agG() + report.Bandwidth.ToString(Resources2.Strings.aB()) + Resources2.Strings.agg();
+                    report.Caption = Resources2.Strings.agG() + report.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.agg();
                 }
-                else if (report.Bandwidth > 0 && report.Bandwidth <= 75 && report.Headroom >= 45)
+                else if (report.AverageGpuLoad > 0 && report.AverageGpuLoad <= 75 && report.AverageCpuPercent >= 45)
                 {
-                    report.Caption = Resources2.Strings.agH() + report.Bandwidth.ToString(Resources2.Strings.aB()) + Resources2.Strings.agh();
+                    report.Caption = Resources2.Strings.agH() + report.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.agh();
                 }
                 else
                 {
@@ -804,76 +804,76 @@ namespace App.Data
             }
 
             var score = 100.0;
-            if (report.IsReplay)
+            if (report.HasFps)
             {
-                if (report.FpsDeviation < 55)
+                if (report.StabilityPercent < 55)
                 {
                     score -= 18;
                 }
-                else if (report.FpsDeviation < 68)
+                else if (report.StabilityPercent < 68)
                 {
                     score -= 10;
                 }
 
-                if (report.Resyncs >= 15)
+                if (report.StutterCount >= 15)
                 {
                     score -= 10;
                 }
-                else if (report.Resyncs >= 5)
+                else if (report.StutterCount >= 5)
                 {
                     score -= 5;
                 }
             }
 
-            if (report.Compressed)
+            if (report.GpuTooHot)
             {
                 score -= 12;
             }
-            else if (report.Gaps >= 90)
+            else if (report.MaxGpuHotspot >= 90)
             {
                 score -= 6;
             }
 
-            if (report.Verified)
+            if (report.CpuThrottled)
             {
                 score -= 10;
             }
 
-            if (report.Encrypted)
+            if (report.GpuClockDropped)
             {
                 score -= 8;
             }
 
-            if (report.RttMean > 1.25)
+            if (report.TimerMs > 1.25)
             {
                 score -= 6;
             }
 
-            if (report.RttMax > 2500)
+            if (report.P99OvershootUs > 2500)
             {
                 score -= 14;
             }
-            else if (report.RttMax > 1200)
+            else if (report.P99OvershootUs > 1200)
             {
                 score -= 7;
             }
 
-            if (report.LoadAverage >= 6)
+            if (report.AverageDpcInterruptPercent >= 6)
             {
                 score -= 8;
             }
 
-            if (report.MemoryPeak >= 45)
+            if (report.BackgroundCpuPercent >= 45)
             {
                 score -= 6;
             }
 
-            if (report.DiskWait >= 25)
+            if (report.HardFaultRate >= 25)
             {
                 score -= 8;
             }
 
-            if (report.BytesSent > 0 && report.BytesSent < 768 && report.BytesWritten >= 4096)
+            if (report.MinRamAvailableMb > 0 && report.MinRamAvailableMb < 768 && report.PeakRamUsedMb >= 4096)
             {
                 score -= 7;
             }
@@ -883,16 +883,16 @@ namespace App.Data
                 score -= 7;
             }
 
-            if (report.Slots > 0)
+            if (report.HardwareErrorCount > 0)
             {
                 score -= 25;
             }
-            else if (report.Lanes > 0)
+            else if (report.RecentHardwareErrorCount > 0)
             {
                 score -= 10;
             }
 
-            report.Tier = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
+            report.Score = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
             report.Summary = CompareToBaseline(report);
             return report;
         }
@@ -902,7 +902,7 @@ namespace App.Data
             try
             {
                 var baseline = ActivitySummary.Load();
-                if (baseline == null || !report.IsReplay || baseline.Distance < 10 || report.MeanFps < 10)
+                if (baseline == null || !report.HasFps || baseline.Distance < 10 || report.AverageFps < 10)
                 {
                     return Resources2.Strings.DefaultText();
                 }
@@ -912,8 +912,8 @@ namespace App.Data
                     return Resources2.Strings.DefaultText();
                 }
 
-                var fpsChange = (report.MeanFps - baseline.Distance) / baseline.Distance * 100;
-                var lowChange = baseline.ElevationGain > 5 ? (report.MinFps - baseline.ElevationGain) / baseline.ElevationGain * 100 : 0;
+                var fpsChange = (report.AverageFps - baseline.Distance) / baseline.Distance * 100;
+                var lowChange = baseline.ElevationGain > 5 ? (report.OnePercentLowFps - baseline.ElevationGain) / baseline.ElevationGain * 100 : 0;
                 var parts = new List<string>
                 {
                     (fpsChange >= 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + fpsChange.ToString(Resources2.Strings.Z()) + Resources2.Strings.agI()
@@ -923,9 +923,9 @@ namespace App.Data
                     parts.Add((lowChange >= 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + lowChange.ToString(Resources2.Strings.Z()) + Resources2.Strings.agi());
                 }
 
-                if (baseline.Effort > 0 && report.Gaps > 0)
+                if (baseline.Effort > 0 && report.MaxGpuHotspot > 0)
                 {
-                    var gpuDelta = report.Gaps - baseline.Effort;
+                    var gpuDelta = report.MaxGpuHotspot - baseline.Effort;
                     if (gpuDelta != 0)
                     {
                         parts.Add((gpuDelta > 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + gpuDelta + Resources2.Strings.agJ());
@@ -965,32 +965,32 @@ namespace App.Data
                     Priority = kind
                 });
             };
-            if (report.Slots > 0 || report.Lanes > 0)
+            if (report.HardwareErrorCount > 0 || report.RecentHardwareErrorCount > 0)
             {
                 report.Recommendations.Add(new Recommendation
                 {
-                    Title = Resources2.Strings.agK() + (report.Slots > 0 ? report.Slots + Resources2.Strings.agL() : report.Lanes + Resources2.Strings.agk()),
+                    Title = Resources2.Strings.agK() + (report.HardwareErrorCount > 0 ? report.HardwareErrorCount + Resources2.Strings.agL() : report.RecentHardwareErrorCount + Resources2.Strings.agk()),
                     Advice = Resources2.Strings.agl(),
-                    Reason = string.IsNullOrEmpty(report.Notes) ? Resources2.Strings.agM() : report.Notes,
+                    Reason = string.IsNullOrEmpty(report.HardwareErrorDetail) ? Resources2.Strings.agM() : report.HardwareErrorDetail,
                     Area = Resources2.Strings.agm(),
                     Fix = Resources2.Strings.CD(),
                     Priority = RowKind.Medium
                 });
             }
 
-            if (report.MemoryPeak >= 35)
+            if (report.BackgroundCpuPercent >= 35)
             {
-                addComponentAdvice(findComponent(Resources2.Strings.TU()), Resources2.Strings.agN() + report.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.agn(), RowKind.Medium);
-                addComponentAdvice(findComponent(Resources2.Strings.sS()), Resources2.Strings.agN() + report.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.agO(), RowKind.Medium);
+                addComponentAdvice(findComponent(Resources2.Strings.TU()), Resources2.Strings.agN() + report.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.agn(), RowKind.Medium);
+                addComponentAdvice(findComponent(Resources2.Strings.sS()), Resources2.Strings.agN() + report.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.agO(), RowKind.Medium);
             }
 
-            if (report.DiskWait >= 15)
+            if (report.HardFaultRate >= 15)
             {
                 if (profile != null && profile.RamGB >= 24)
                 {
                     addComponentAdvice(
                         findComponent(Resources2.Strings.Tw()),
-                        Resources2.Strings.ar() + report.DiskWait.ToString(Resources2.Strings.Z()) + Resources2.Strings.ago() + report.Payload.ToString(Resources2.Strings.fi())
+                        Resources2.Strings.ar() + report.HardFaultRate.ToString(Resources2.Strings.Z()) + Resources2.Strings.ago() + report.HardFaultCount.ToString(Resources2.Strings.fi())
                             + Resources2.Strings.agP(),
                         RowKind.Medium);
                 }
@@ -1004,8 +1004,8 @@ namespace App.Data
                 {
                     Title = Resources2.Strings.agQ(),
                     Advice = BloatRemover.IsRecommended(profile) ? Resources2.Strings.agR() : Resources2.Strings.agq(),
-                    Reason = report.EventCount > 0
-                        ? Resources2.Strings.agS() + report.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.ags() + report.Margin.ToString(Resources2.Strings.aB())
+                    Reason = report.SampleCount > 0
+                        ? Resources2.Strings.agS() + report.AverageCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.ags() + report.PeakCpuPercent.ToString(Resources2.Strings.aB())
                           + Resources2.Strings.agh()
                         : Resources2.Strings.agr(),
                     Area = Resources2.Strings.agT(),
@@ -1014,7 +1014,7 @@ namespace App.Data
                 });
             }
 
-            if (report.RttMean > 0.75 || report.RttMax > 900 || report.LoadAverage >= 4)
+            if (report.TimerMs > 0.75 || report.P99OvershootUs > 900 || report.AverageDpcInterruptPercent >= 4)
             {
                 if (!boost.AutoBoostOnGame || !boost.LockTimer || !boost.IsTimerLocked)
                 {
@@ -1022,10 +1022,10 @@ namespace App.Data
                     {
                         Title = Resources2.Strings.agU(),
                         Advice = Resources2.Strings.agu(),
-                        Reason = report.EventCount > 0
-                              ? Resources2.Strings.agv() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.agW() + report.RttMax.ToString(Resources2.Strings.aB())
-                                + Resources2.Strings.fB() + report.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()
-                              : Resources2.Strings.agV() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.Dh(),
+                        Reason = report.SampleCount > 0
+                              ? Resources2.Strings.agv() + report.TimerMs.ToString(Resources2.Strings.iI()) + Resources2.Strings.agW() + report.P99OvershootUs.ToString(Resources2.Strings.aB())
+                                + Resources2.Strings.fB() + report.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()
+                              : Resources2.Strings.agV() + report.TimerMs.ToString(Resources2.Strings.iI()) + Resources2.Strings.Dh(),
                         Area = Resources2.Strings.agw(),
                         Fix = Resources2.Strings.agX(),
                         Priority = RowKind.Medium
@@ -1041,11 +1041,11 @@ namespace App.Data
                 addComponentAdvice(findComponent(Resources2.Strings.TO()), Resources2.Strings.aHa(), RowKind.High);
             }
 
-            if (report.MeanFps > 30 && report.MinFps < report.MeanFps * 0.72 || report.IdleTime >= 2 || report.Resyncs >= 5)
+            if (report.AverageFps > 30 && report.OnePercentLowFps < report.AverageFps * 0.72 || report.SlowFramePercent >= 2 || report.StutterCount >= 5)
             {
                 addComponentAdvice(
                     findComponent(Resources2.Strings.JM()),
-                    Resources2.Strings.aHB() + report.MinFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.aHb() + report.MeanFps.ToString(Resources2.Strings.aB())
+                    Resources2.Strings.aHB() + report.OnePercentLowFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.aHb() + report.AverageFps.ToString(Resources2.Strings.aB())
                     + Resources2.Strings.aHC(),
                     RowKind.Medium);
                 addComponentAdvice(findComponent(Resources2.Strings.Tj()), Resources2.Strings.aHc(), RowKind.Medium);
@@ -1053,17 +1053,17 @@ namespace App.Data
                 addComponentAdvice(findComponent(Resources2.Strings.Ji()), Resources2.Strings.aHd(), RowKind.Medium);
             }
 
-            if (report.BytesSent > 0 && report.BytesSent < 1024 && report.BytesWritten >= 2500 || report.Sessions >= 82)
+            if (report.MinRamAvailableMb > 0 && report.MinRamAvailableMb < 1024 && report.PeakRamUsedMb >= 2500 || report.PeakRamLoadPercent >= 82)
             {
                 report.Recommendations.Add(new Recommendation
                 {
                     Title = Resources2.Strings.aHE(),
                     Advice = Resources2.Strings.aHe(),
-                    Reason = Resources2.Strings.aHF() + report.BytesSent + Resources2.Strings.aHf() + (report.BytesWritten / 1024.0).ToString(Resources2.Strings.Z())
-                        + Resources2.Strings.aHG() + report.Sessions + Resources2.Strings.agh(),
+                    Reason = Resources2.Strings.aHF() + report.MinRamAvailableMb + Resources2.Strings.aHf() + (report.PeakRamUsedMb / 1024.0).ToString(Resources2.Strings.Z())
+                        + Resources2.Strings.aHG() + report.PeakRamLoadPercent + Resources2.Strings.agh(),
                     Area = Resources2.Strings.aHg(),
                     Fix = Resources2.Strings.aHH(),
-                    Priority = report.BytesWritten >= 6000 ? RowKind.High : RowKind.Medium
+                    Priority = report.PeakRamUsedMb >= 6000 ? RowKind.High : RowKind.Medium
                 });
             }
 
@@ -1085,8 +1085,8 @@ namespace App.Data
 
             addComponentAdvice(findComponent(Resources2.Strings.rC()), Resources2.Strings.aHK(), RowKind.Medium);
             addComponentAdvice(findComponent(Resources2.Strings.rA()), Resources2.Strings.aHk() + profile.MainGpu.Name + Resources2.Strings.aHL(), RowKind.Medium);
-            var gpuClockText = report.Encrypted
-                ? Resources2.Strings.aHm() + report.Skips + Resources2.Strings.aHN() + report.Stalls + Resources2.Strings.aHn()
+            var gpuClockText = report.GpuClockDropped
+                ? Resources2.Strings.aHm() + report.MinGpuClockMhz + Resources2.Strings.aHN() + report.MaxGpuClockMhz + Resources2.Strings.aHn()
                 : Resources2.Strings.aHl() + profile.MainGpu.Name + Resources2.Strings.aHM();
             addComponentAdvice(findComponent(Resources2.Strings.Jm()), Resources2.Strings.aHO(), RowKind.Medium);
             addComponentAdvice(findComponent(Resources2.Strings.JM()), gpuClockText, RowKind.Medium);
@@ -1158,7 +1158,7 @@ namespace App.Data
                 });
             }
 
-            if (report.Verified)
+            if (report.CpuThrottled)
             {
                 report.Recommendations.Add(new Recommendation
                 {
@@ -1172,7 +1172,7 @@ namespace App.Data
                         : profile.IsIntelHybridCpu
                             ? Resources2.Strings.ahf()
                             : Resources2.Strings.ahF(),
-                    Reason = Resources2.Strings.ahg() + report.Retries + Resources2.Strings.ahH() + report.Rollbacks + Resources2.Strings.ahh(),
+                    Reason = Resources2.Strings.ahg() + report.ThrottledMinClockMhz + Resources2.Strings.ahH() + report.ThrottledMaxClockMhz + Resources2.Strings.ahh(),
                     Area = Resources2.Strings.ahI(),
                     Fix = Resources2.Strings.CD(),
                     Priority = RowKind.Medium
@@ -1183,10 +1183,10 @@ namespace App.Data
             {
                 if (profile.MainGpu.IsAmd || profile.MainGpu.IsNvidia)
                 {
-                    if (report.Slots == 0 && report.Lanes == 0 && report.Gaps < 90)
+                    if (report.HardwareErrorCount == 0 && report.RecentHardwareErrorCount == 0 && report.MaxGpuHotspot < 90)
                     {
-                        var tuningLevel = report.Gaps >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                        var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.Stalls, report.Gaps);
+                        var tuningLevel = report.MaxGpuHotspot >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                        var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.MaxGpuClockMhz, report.MaxGpuHotspot);
                         var tuningText = profile.MainGpu.IsAmd
                             ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MinimumValue + Resources2.Strings.ahL()
                               + thresholds.AverageValue + Resources2.Strings.ahl() + thresholds.Percent + Resources2.Strings.ahM()
@@ -1195,7 +1195,7 @@ namespace App.Data
                         {
                             Title = Resources2.Strings.ahm() + (profile.MainGpu.IsAmd ? Resources2.Strings.ahN() : Resources2.Strings.wG()) + Resources2.Strings.ahn() + tuningLevel
                                 + Resources2.Strings.aY(),
-                            Advice = tuningText + Resources2.Strings.ahO() + report.Stalls + Resources2.Strings.aho() + report.Gaps + Resources2.Strings.ahP(),
+                            Advice = tuningText + Resources2.Strings.ahO() + report.MaxGpuClockMhz + Resources2.Strings.aho() + report.MaxGpuHotspot + Resources2.Strings.ahP(),
                             Reason = Resources2.Strings.ahp(),
                             Area = Resources2.Strings.ahQ(),
                             Fix = Resources2.Strings.Jo(),
@@ -1223,7 +1223,7 @@ namespace App.Data
 
             var bloatRecommended = BloatRemover.IsRecommended(profile);
             var portable = profile != null && profile.IsPortable;
-            var hasHealthEvents = report.Slots > 0 || report.Lanes > 0;
+            var hasHealthEvents = report.HardwareErrorCount > 0 || report.RecentHardwareErrorCount > 0;
             var inactiveReasons = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {
                 { Resources2.Strings.TL(), Resources2.Strings.ahs() },
@@ -1348,22 +1348,22 @@ namespace App.Data
         {
             try
             {
-                var fpsText = report.IsReplay
-                    ? string.Format(Resources2.Strings.aIg(), report.MeanFps, report.MinFps, report.MaxFps)
-                    : string.Format(Resources2.Strings.aIG(), report.Stalls, report.Gaps);
-                var extraText = report.BusyTime > 0
-                    ? string.Format(Resources2.Strings.aII(), report.BusyTime)
-                    : report.Level > 0 ? string.Format(Resources2.Strings.aIh(), report.Weight) : string.Format(Resources2.Strings.aIH(), report.Jitter);
+                var fpsText = report.HasFps
+                    ? string.Format(Resources2.Strings.aIg(), report.AverageFps, report.OnePercentLowFps, report.MaxFps)
+                    : string.Format(Resources2.Strings.aIG(), report.MaxGpuClockMhz, report.MaxGpuHotspot);
+                var extraText = report.ConsistencyPercent > 0
+                    ? string.Format(Resources2.Strings.aII(), report.ConsistencyPercent)
+                    : report.PingCount > 0 ? string.Format(Resources2.Strings.aIh(), report.AveragePingMs) : string.Format(Resources2.Strings.aIH(), report.MemoryBandwidth);
                 var line = string.Format(
                     Resources2.Strings.aIi(),
                     report.Ended.ToString(Resources2.Strings.je()),
                     (report.Label ?? Resources2.Strings.aIJ()).Replace(Resources2.Strings.hS(), Resources2.Strings.DefaultText()),
                     (int)report.Duration.TotalSeconds,
-                    report.Tier,
+                    report.Score,
                     fpsText,
-                    report.RttMax,
-                    report.LoadAverage,
-                    report.Slots,
+                    report.P99OvershootUs,
+                    report.AverageDpcInterruptPercent,
+                    report.HardwareErrorCount,
                     extraText);
                 File.AppendAllText(StorageLocation.ResolvePath(Resources2.Strings.kD()), line + Environment.NewLine, Encoding.UTF8);
             }

@@ -13,155 +13,155 @@ namespace App.Data
 
 		public string Label;
 
-		public int EventCount;
+		public int SampleCount;
 
-		public int ChunkCount;
+		public int LoadedSeconds;
 
-		public int Width;
+		public int IdleSeconds;
 
-		public int Height;
+		public int TabbedOutSeconds;
 
-		public bool IsReplay;
+		public bool HasFps;
 
-		public int Frames;
+		public int FrameCount;
 
-		public double MeanFps;
+		public double AverageFps;
 
 		public double MedianFps;
 
-		public double MinFps;
+		public double OnePercentLowFps;
 
 		public double MaxFps;
 
-		public double FpsDeviation;
+		public double StabilityPercent;
 
-		public double WarmupTime;
+		public double PointOnePercentLowFps;
 
-		public double CooldownTime;
+		public double FrameTimeVariance;
 
-		public double IdleTime;
+		public double SlowFramePercent;
 
-		public double BusyTime;
+		public double ConsistencyPercent;
 
-		public int Dropped;
+		public int CpuScore;
 
-		public double Jitter;
+		public double MemoryBandwidth;
 
-		public int Resyncs;
+		public int StutterCount;
 
-		public bool Stable;
+		public bool HasGpuData;
 
-		public int Stalls;
+		public int MaxGpuClockMhz;
 
-		public int Skips;
+		public int MinGpuClockMhz;
 
-		public int Reconnects;
+		public int MaxGpuTemperature;
 
-		public int Gaps;
+		public int MaxGpuHotspot;
 
-		public int Bursts;
+		public int MaxGpuFanRpm;
 
-		public int Overflows;
+		public int MaxGpuPowerWatts;
 
-		public double Bandwidth;
+		public double AverageGpuLoad;
 
-		public bool Encrypted;
+		public bool GpuClockDropped;
 
-		public bool Compressed;
+		public bool GpuTooHot;
 
-		public int Checkpoints;
+		public int ThrottlePercent;
 
-		public int Rollbacks;
+		public int ThrottledMaxClockMhz;
 
-		public int Retries;
+		public int ThrottledMinClockMhz;
 
-		public bool Verified;
+		public bool CpuThrottled;
 
-		public double RttMean;
+		public double TimerMs;
 
-		public double RttMin;
+		public double AverageOvershootUs;
 
-		public double RttMax;
+		public double P99OvershootUs;
 
-		public double RttDeviation;
+		public double MaxOvershootUs;
 
-		public int Hops;
+		public int OvershootSpikeCount;
 
-		public double LoadAverage;
+		public double AverageDpcInterruptPercent;
 
-		public double CpuPeak;
+		public double PeakDpcInterruptPercent;
 
-		public double MemoryPeak;
+		public double BackgroundCpuPercent;
 
-		public double DiskWait;
+		public double HardFaultRate;
 
-		public long Payload;
+		public long HardFaultCount;
 
-		public int Slots;
+		public int HardwareErrorCount;
 
-		public int Lanes;
+		public int RecentHardwareErrorCount;
 
-		public double Buffer;
+		public double MaxSliceFps;
 
-		public double Backlog;
+		public double FramesUnder4MsPercent;
 
-		public double Drift;
+		public double Frames4To8MsPercent;
 
-		public double Skew;
+		public double Frames8To16MsPercent;
 
-		public double Lag;
+		public double FramesOver16MsPercent;
 
-		public double Headroom;
+		public double AverageCpuPercent;
 
-		public double Margin;
+		public double PeakCpuPercent;
 
-		public double Spread;
+		public double CpuSaturatedPercent;
 
-		public ulong BytesRead;
+		public ulong AverageRamUsedMb;
 
-		public ulong BytesWritten;
+		public ulong PeakRamUsedMb;
 
-		public ulong BytesSent;
+		public ulong MinRamAvailableMb;
 
-		public int Sessions;
+		public int PeakRamLoadPercent;
 
-		public double Weight;
+		public double AveragePingMs;
 
-		public double Score;
+		public double PingJitterMs;
 
-		public double Rank;
+		public double MaxPingMs;
 
-		public double Quality;
+		public double PacketLossPercent;
 
-		public int Level;
+		public int PingCount;
 
-		public int Priority;
+		public int PingFailures;
 
-		public int Tier;
+		public int Score;
 
 		public string Caption = Resources2.Strings.DefaultText();
 
 		public string Summary = Resources2.Strings.DefaultText();
 
-		public string Notes = Resources2.Strings.DefaultText();
+		public string HardwareErrorDetail = Resources2.Strings.DefaultText();
 
-		public List<double> Samples = new List<double>();
+		public List<double> FpsSeries = new List<double>();
 
-		public List<double> Timings = new List<double>();
+		public List<double> OnePercentLowSeries = new List<double>();
 
-		public List<double> Factors = new List<double>();
+		public List<double> FrameTimeSeries = new List<double>();
 
-		public List<int> Indices = new List<int>();
+		public List<int> GpuClockSeries = new List<int>();
 
-		public List<int> Offsets = new List<int>();
+		public List<int> GpuHotspotSeries = new List<int>();
 
-		public List<int> Markers = new List<int>();
+		public List<int> GpuTemperatureSeries = new List<int>();
 
-		public List<double> Deltas = new List<double>();
+		public List<double> OvershootSeries = new List<double>();
 
-		public List<double> Rates = new List<double>();
+		public List<double> DpcInterruptSeries = new List<double>();
 
-		public List<double> Ratios = new List<double>();
+		public List<double> CpuSeries = new List<double>();
 
 		public List<BackgroundProcess> BackgroundProcesses = new List<BackgroundProcess>();
 

@@ -173,8 +173,8 @@ namespace Zenith
                         }
                         else if (order.Fix == Strings.Jo() && IncludeGpu && Window.systemInfo != null && Window.systemInfo.MainGpu != null)
                         {
-                            string preset = Window.lastReport.Gaps >= 82 ? Strings.JL() : Strings.Jk();
-                            UsageThresholds profile = GpuTuner.BuildTuningProfile(Window.systemInfo.MainGpu, preset, Window.lastReport.Stalls, Window.lastReport.Gaps);
+                            string preset = Window.lastReport.MaxGpuHotspot >= 82 ? Strings.JL() : Strings.Jk();
+                            UsageThresholds profile = GpuTuner.BuildTuningProfile(Window.systemInfo.MainGpu, preset, Window.lastReport.MaxGpuClockMhz, Window.lastReport.MaxGpuHotspot);
                             if (Window.systemInfo.MainGpu.IsAmd && GpuTuner.CanDirectTuneAmd)
                             {
                                 Tuple<bool, string> result = GpuTuner.ApplyAmdDirectTune(profile, true);
