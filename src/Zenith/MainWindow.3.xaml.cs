@@ -31,7 +31,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(updater.ShowBenchBadge));
         }
 
-        private void PostScanResult(PerformanceMetrics ba)
+        private void PostScanResult(SessionSample ba)
         {
             ApplyReportHandler handler = new ApplyReportHandler();
             handler.Report = ba;

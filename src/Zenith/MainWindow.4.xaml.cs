@@ -15,28 +15,28 @@ namespace Zenith
 {
     public partial class MainWindow
     {
-        private static bool IsCvlEnabled(PerformanceMetrics metrics)
+        private static bool IsCvlEnabled(SessionSample metrics)
         {
-            return metrics.IsActive;
+            return metrics.HasFps;
         }
 
-        private static double ReadCValue(PerformanceMetrics metrics)
+        private static double ReadCValue(SessionSample metrics)
         {
-            return metrics.P90Latency;
+            return metrics.OnePercentLowFps;
         }
 
-        private static double ReadCvdValue(PerformanceMetrics metrics)
+        private static double ReadCvdValue(SessionSample metrics)
         {
-            return metrics.AverageLatency;
+            return metrics.TimerOvershootUs;
         }
 
-        private static double ReadCvsOrBase(PerformanceMetrics metrics)
+        private static double ReadCvsOrBase(SessionSample metrics)
         {
-            if (!metrics.IsComplete)
+            if (!metrics.HasGpuData)
             {
-                return metrics.MaxLatency;
+                return metrics.CpuPercent;
             }
-            return metrics.ThrottleCount;
+            return metrics.GpuLoad;
         }
 
         private static double ToDouble(int value)
@@ -666,7 +666,7 @@ namespace Zenith
         }
         private sealed class ApplyReportHandler
         {
-            public PerformanceMetrics Report;
+            public SessionSample Report;
             public MainWindow OwnerWindow;
             public void ApplyReport()
             {

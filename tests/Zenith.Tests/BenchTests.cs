@@ -177,13 +177,13 @@ namespace Zenith.Tests
                     ActivitySummary.Save(new SessionReport { HasFps = true, Label = "Fortnite", AverageFps = 80, OnePercentLowFps = 20, MaxGpuHotspot = 90 });
                     var monitor = new SessionMonitor();
                     SetField(monitor, "activeSeconds", 60.0);
-                    List<PerformanceMetrics> samples = Field<List<PerformanceMetrics>>(monitor, "samples");
+                    List<SessionSample> samples = Field<List<SessionSample>>(monitor, "samples");
                     for (int i = 0; i < 20; i++)
                     {
-                        samples.Add(new PerformanceMetrics
+                        samples.Add(new SessionSample
                         {
-                            AverageLatency = i == 7 ? 3000 : 200, MinLatency = 1.0, MaxLatency = 50, ThroughputMean = 2, ThroughputMax = 40, ThroughputMin = 5,
-                            IsSecure = true, IsComplete = true, ErrorCount = 2500, SuccessCount = 96, ThrottleCount = 97, TotalBytesIn = 14000, TotalBytesOut = 900, RequestCount = 85
+                            TimerOvershootUs = i == 7 ? 3000 : 200, TimerMs = 1.0, CpuPercent = 50, DpcInterruptPercent = 2, BackgroundCpuPercent = 40, HardFaultRate = 5,
+                            IsUnderLoad = true, HasGpuData = true, GpuClockMhz = 2500, GpuHotspot = 96, GpuLoad = 97, RamUsedMb = 14000, RamAvailableMb = 900, RamLoadPercent = 85
                         });
                     }
                     Field<Dictionary<string, int>>(monitor, "titleSampleCounts")["Fortnite"] = 20;

@@ -405,7 +405,7 @@ namespace App.Data
             form.FormClosed += delegate(object s, FormClosedEventArgs e) { formClosed = true; };
 
             List<double> frameTimes = new List<double>(Math.Min(220000, durationSeconds * 160));
-            List<PerformanceMetrics> frameRecords = new List<PerformanceMetrics>(durationSeconds * 2 + 10);
+            List<SessionSample> frameRecords = new List<SessionSample>(durationSeconds * 2 + 10);
             long payloadTotal = 0;
             DateTime startLocal = DateTime.Now;
             DateTime startUtc = DateTime.UtcNow;
@@ -488,43 +488,43 @@ namespace App.Data
                     Thread.Sleep(500);
                     if (stopSignal.Done) return;
                     tick++;
-                    PerformanceMetrics sample = new PerformanceMetrics();
-                    sample.StartTime = DateTime.Now;
-                    sample.HostName = Strings.SampleSource();
-                    sample.IsSecure = true;
-                    sample.MaxLatency = NativeSystemInfo.GetCpuUsage();
+                    SessionSample sample = new SessionSample();
+                    sample.Time = DateTime.Now;
+                    sample.GameTitle = Strings.SampleSource();
+                    sample.IsUnderLoad = true;
+                    sample.CpuPercent = NativeSystemInfo.GetCpuUsage();
                     MemoryInfo memory = NativeSystemInfo.GetMemoryInfo();
-                    sample.TotalBytesIn = memory.UsedMb;
-                    sample.TotalBytesOut = memory.AvailableMb;
-                    sample.RequestCount = memory.LoadPercent;
+                    sample.RamUsedMb = memory.UsedMb;
+                    sample.RamAvailableMb = memory.AvailableMb;
+                    sample.RamLoadPercent = memory.LoadPercent;
                     double resolution = NativeSystemInfo.GetTimerResolutionMs();
-                    sample.MinLatency = resolution > 0 ? resolution : 1.0;
-                    double expectedMs = 2.0 + Math.Max(0.5, sample.MinLatency);
+                    sample.TimerMs = resolution > 0 ? resolution : 1.0;
+                    double expectedMs = 2.0 + Math.Max(0.5, sample.TimerMs);
                     long sleepStart = Stopwatch.GetTimestamp();
                     Thread.Sleep(2);
                     double actualMs = (Stopwatch.GetTimestamp() - sleepStart) * 1000.0 / Stopwatch.Frequency;
-                    sample.AverageLatency = Math.Max(0.0, (actualMs - expectedMs) * 1000.0);
+                    sample.TimerOvershootUs = Math.Max(0.0, (actualMs - expectedMs) * 1000.0);
                     HealthReading reading = monitor.Read();
-                    sample.ThroughputMean = reading.DpcPercent + reading.InterruptPercent;
-                    sample.ThroughputMax = reading.BackgroundCpuPercent;
-                    sample.ThroughputMin = reading.HardFaultRate;
+                    sample.DpcInterruptPercent = reading.DpcPercent + reading.InterruptPercent;
+                    sample.BackgroundCpuPercent = reading.BackgroundCpuPercent;
+                    sample.HardFaultRate = reading.HardFaultRate;
                     payloadTotal += reading.PageFaultCount;
-                    sample.SkippedCount = reading.ThrottlePercent;
-                    sample.PendingCount = reading.MaxClockMhz;
-                    sample.QueuedCount = reading.MinClockMhz;
-                    sample.HasErrors = reading.IsThrottling;
+                    sample.ThrottlePercent = reading.ThrottlePercent;
+                    sample.MaxClockMhz = reading.MaxClockMhz;
+                    sample.MinClockMhz = reading.MinClockMhz;
+                    sample.IsThrottling = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
                     lastSample = telemetry;
                     if (telemetry.IsFlagged)
                     {
-                        sample.IsComplete = true;
-                        sample.ErrorCount = telemetry.TotalCount;
-                        sample.RetryCount = telemetry.ErrorCount;
-                        sample.TimeoutCount = telemetry.WarningCount;
-                        sample.SuccessCount = telemetry.InfoCount;
-                        sample.RedirectCount = telemetry.Severity;
-                        sample.ThrottleCount = telemetry.Weight;
-                        sample.WarningCount = telemetry.ListStore;
+                        sample.HasGpuData = true;
+                        sample.GpuClockMhz = telemetry.TotalCount;
+                        sample.GpuMemoryClockMhz = telemetry.ErrorCount;
+                        sample.GpuTemperature = telemetry.WarningCount;
+                        sample.GpuHotspot = telemetry.InfoCount;
+                        sample.GpuFanRpm = telemetry.Severity;
+                        sample.GpuLoad = telemetry.Weight;
+                        sample.GpuPowerWatts = telemetry.ListStore;
                     }
                     if (tick % 5 == 0)
                     {
@@ -897,7 +897,7 @@ namespace App.Data
             return 0;
         }
 
-        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<PerformanceMetrics> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
+        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<SessionSample> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
         {
             var r = new SessionReport();
             r.Started = startLocal;
@@ -961,66 +961,66 @@ namespace App.Data
             }
             if (samples.Count > 0)
             {
-                foreach (PerformanceMetrics s in samples)
+                foreach (SessionSample s in samples)
                 {
-                    r.OvershootSeries.Add(s.AverageLatency);
-                    r.DpcInterruptSeries.Add(s.ThroughputMean);
-                    r.CpuSeries.Add(s.MaxLatency);
-                    if (s.IsComplete)
+                    r.OvershootSeries.Add(s.TimerOvershootUs);
+                    r.DpcInterruptSeries.Add(s.DpcInterruptPercent);
+                    r.CpuSeries.Add(s.CpuPercent);
+                    if (s.HasGpuData)
                     {
-                        r.GpuClockSeries.Add(s.ErrorCount);
-                        r.GpuHotspotSeries.Add(s.SuccessCount);
-                        r.GpuTemperatureSeries.Add(s.TimeoutCount);
+                        r.GpuClockSeries.Add(s.GpuClockMhz);
+                        r.GpuHotspotSeries.Add(s.GpuHotspot);
+                        r.GpuTemperatureSeries.Add(s.GpuTemperature);
                     }
                 }
-                var latencies = samples.Select(s => s.AverageLatency).OrderBy(x => x).ToList();
-                r.TimerMs = samples.Average(s => s.MinLatency);
+                var latencies = samples.Select(s => s.TimerOvershootUs).OrderBy(x => x).ToList();
+                r.TimerMs = samples.Average(s => s.TimerMs);
                 r.AverageOvershootUs = latencies.Average();
                 r.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
                 r.MaxOvershootUs = latencies[latencies.Count - 1];
-                r.OvershootSpikeCount = samples.Count(s => s.AverageLatency > 1000.0);
-                r.AverageDpcInterruptPercent = samples.Average(s => s.ThroughputMean);
-                r.PeakDpcInterruptPercent = samples.Max(s => s.ThroughputMean);
-                r.BackgroundCpuPercent = samples.Average(s => s.ThroughputMax);
-                r.HardFaultRate = samples.Average(s => s.ThroughputMin);
+                r.OvershootSpikeCount = samples.Count(s => s.TimerOvershootUs > 1000.0);
+                r.AverageDpcInterruptPercent = samples.Average(s => s.DpcInterruptPercent);
+                r.PeakDpcInterruptPercent = samples.Max(s => s.DpcInterruptPercent);
+                r.BackgroundCpuPercent = samples.Average(s => s.BackgroundCpuPercent);
+                r.HardFaultRate = samples.Average(s => s.HardFaultRate);
                 r.HardFaultCount = payloadTotal;
-                r.AverageCpuPercent = samples.Average(s => s.MaxLatency);
-                r.PeakCpuPercent = samples.Max(s => s.MaxLatency);
-                r.CpuSaturatedPercent = 100.0 * samples.Count(s => s.MaxLatency >= 82.0) / samples.Count;
-                var skipped = samples.Where(s => s.SkippedCount > 0).ToList();
+                r.AverageCpuPercent = samples.Average(s => s.CpuPercent);
+                r.PeakCpuPercent = samples.Max(s => s.CpuPercent);
+                r.CpuSaturatedPercent = 100.0 * samples.Count(s => s.CpuPercent >= 82.0) / samples.Count;
+                var skipped = samples.Where(s => s.ThrottlePercent > 0).ToList();
                 if (skipped.Count > 0)
                 {
-                    r.ThrottlePercent = (int)Math.Round(skipped.Average(s => (double)s.SkippedCount));
-                    r.ThrottledMaxClockMhz = skipped.Max(s => s.PendingCount);
-                    r.ThrottledMinClockMhz = skipped.Min(s => s.QueuedCount);
-                    r.CpuThrottled = skipped.Any(s => s.HasErrors);
+                    r.ThrottlePercent = (int)Math.Round(skipped.Average(s => (double)s.ThrottlePercent));
+                    r.ThrottledMaxClockMhz = skipped.Max(s => s.MaxClockMhz);
+                    r.ThrottledMinClockMhz = skipped.Min(s => s.MinClockMhz);
+                    r.CpuThrottled = skipped.Any(s => s.IsThrottling);
                 }
-                var complete = samples.Where(s => s.IsComplete).ToList();
+                var complete = samples.Where(s => s.HasGpuData).ToList();
                 if (complete.Count > 0)
                 {
                     r.HasGpuData = true;
-                    r.MaxGpuClockMhz = complete.Max(s => s.ErrorCount);
-                    r.MaxGpuTemperature = complete.Max(s => s.TimeoutCount);
-                    r.MaxGpuHotspot = complete.Max(s => s.SuccessCount);
-                    r.MaxGpuFanRpm = complete.Max(s => s.RedirectCount);
-                    r.MaxGpuPowerWatts = complete.Max(s => s.WarningCount);
-                    r.AverageGpuLoad = complete.Average(s => (double)s.ThrottleCount);
+                    r.MaxGpuClockMhz = complete.Max(s => s.GpuClockMhz);
+                    r.MaxGpuTemperature = complete.Max(s => s.GpuTemperature);
+                    r.MaxGpuHotspot = complete.Max(s => s.GpuHotspot);
+                    r.MaxGpuFanRpm = complete.Max(s => s.GpuFanRpm);
+                    r.MaxGpuPowerWatts = complete.Max(s => s.GpuPowerWatts);
+                    r.AverageGpuLoad = complete.Average(s => (double)s.GpuLoad);
                     r.GpuTooHot = r.MaxGpuHotspot >= 95;
-                    var active = complete.Skip(2).Where(s => s.ErrorCount > 0).ToList();
+                    var active = complete.Skip(2).Where(s => s.GpuClockMhz > 0).ToList();
                     if (active.Count > 2)
                     {
-                        r.MinGpuClockMhz = active.Min(s => s.ErrorCount);
+                        r.MinGpuClockMhz = active.Min(s => s.GpuClockMhz);
                         r.GpuClockDropped = r.MaxGpuClockMhz - r.MinGpuClockMhz >= 450;
                     }
                     else
                     {
-                        r.MinGpuClockMhz = complete.Min(s => s.ErrorCount);
+                        r.MinGpuClockMhz = complete.Min(s => s.GpuClockMhz);
                     }
                 }
-                r.AverageRamUsedMb = (ulong)samples.Average(s => (double)s.TotalBytesIn);
-                r.PeakRamUsedMb = samples.Max(s => s.TotalBytesIn);
-                r.MinRamAvailableMb = samples.Min(s => s.TotalBytesOut);
-                r.PeakRamLoadPercent = samples.Max(s => s.RequestCount);
+                r.AverageRamUsedMb = (ulong)samples.Average(s => (double)s.RamUsedMb);
+                r.PeakRamUsedMb = samples.Max(s => s.RamUsedMb);
+                r.MinRamAvailableMb = samples.Min(s => s.RamAvailableMb);
+                r.PeakRamLoadPercent = samples.Max(s => s.RamLoadPercent);
             }
             Tuple<int, string> sinceStart = LiveHealthProbe.CountEventsSince(startUtc);
             r.HardwareErrorCount = sinceStart.Item1;

@@ -13,7 +13,7 @@ namespace App.Data
     public class SessionMonitor
     {
         private readonly object syncRoot = new object();
-        private readonly List<PerformanceMetrics> samples = new List<PerformanceMetrics>();
+        private readonly List<SessionSample> samples = new List<SessionSample>();
         private readonly Dictionary<string, double> baselineCpuSeconds = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, BackgroundProcess> backgroundProcesses = new Dictionary<string, BackgroundProcess>(StringComparer.OrdinalIgnoreCase);
         private readonly List<double> pingSamples = new List<double>();
@@ -110,7 +110,7 @@ namespace App.Data
 
         public event Action<string> TargetGameFound;
 
-        public event Action<PerformanceMetrics> SampleAdded;
+        public event Action<SessionSample> SampleAdded;
 
         public event Action<SessionReport> Completed;
 
@@ -184,7 +184,7 @@ namespace App.Data
             running = false;
         }
 
-        public List<PerformanceMetrics> GetRecentSamples(int count)
+        public List<SessionSample> GetRecentSamples(int count)
         {
             lock (syncRoot)
             {
@@ -378,35 +378,35 @@ namespace App.Data
                         var idleGpu = GpuTuner.ReadGpuTelemetry();
                         var idleMemory = NativeSystemInfo.GetMemoryInfo();
                         var idleHealth = healthProbe.Read();
-                        var idleSample = new PerformanceMetrics
+                        var idleSample = new SessionSample
                         {
-                            StartTime = now,
-                            IsCached = true,
-                            RegionName = string.IsNullOrEmpty(foregroundName) ? Resources2.Strings.mR() : foregroundName,
-                            HostName = targetGame != null ? targetGame.DisplayName : Resources2.Strings.DefaultText(),
-                            IsSecure = false,
-                            MaxLatency = NativeSystemInfo.GetCpuUsage(),
-                            MinLatency = NativeSystemInfo.GetTimerResolutionMs(),
-                            TotalBytesIn = idleMemory.UsedMb,
-                            TotalBytesOut = idleMemory.AvailableMb,
-                            RequestCount = idleMemory.LoadPercent,
-                            LatencyVariance = lastPingMs,
-                            IsComplete = idleGpu.IsFlagged,
-                            ErrorCount = idleGpu.TotalCount,
-                            RetryCount = idleGpu.ErrorCount,
-                            TimeoutCount = idleGpu.WarningCount,
-                            SuccessCount = idleGpu.InfoCount,
-                            RedirectCount = idleGpu.Severity,
-                            ThrottleCount = idleGpu.Weight,
-                            WarningCount = idleGpu.ListStore,
-                            SkippedCount = idleHealth.ThrottlePercent,
-                            PendingCount = idleHealth.MaxClockMhz,
-                            QueuedCount = idleHealth.MinClockMhz,
-                            HasErrors = idleHealth.IsThrottling,
-                            ThroughputMean = idleHealth.DpcPercent + idleHealth.InterruptPercent,
-                            ThroughputMax = idleHealth.BackgroundCpuPercent,
-                            ThroughputMin = idleHealth.HardFaultRate,
-                            BatchSize = healthEventCount
+                            Time = now,
+                            IsTabbedOut = true,
+                            ForegroundProcess = string.IsNullOrEmpty(foregroundName) ? Resources2.Strings.mR() : foregroundName,
+                            GameTitle = targetGame != null ? targetGame.DisplayName : Resources2.Strings.DefaultText(),
+                            IsUnderLoad = false,
+                            CpuPercent = NativeSystemInfo.GetCpuUsage(),
+                            TimerMs = NativeSystemInfo.GetTimerResolutionMs(),
+                            RamUsedMb = idleMemory.UsedMb,
+                            RamAvailableMb = idleMemory.AvailableMb,
+                            RamLoadPercent = idleMemory.LoadPercent,
+                            PingMs = lastPingMs,
+                            HasGpuData = idleGpu.IsFlagged,
+                            GpuClockMhz = idleGpu.TotalCount,
+                            GpuMemoryClockMhz = idleGpu.ErrorCount,
+                            GpuTemperature = idleGpu.WarningCount,
+                            GpuHotspot = idleGpu.InfoCount,
+                            GpuFanRpm = idleGpu.Severity,
+                            GpuLoad = idleGpu.Weight,
+                            GpuPowerWatts = idleGpu.ListStore,
+                            ThrottlePercent = idleHealth.ThrottlePercent,
+                            MaxClockMhz = idleHealth.MaxClockMhz,
+                            MinClockMhz = idleHealth.MinClockMhz,
+                            IsThrottling = idleHealth.IsThrottling,
+                            DpcInterruptPercent = idleHealth.DpcPercent + idleHealth.InterruptPercent,
+                            BackgroundCpuPercent = idleHealth.BackgroundCpuPercent,
+                            HardFaultRate = idleHealth.HardFaultRate,
+                            HardwareErrorCount = healthEventCount
                         };
                         var idleHandler = SampleAdded;
                         if (idleHandler != null)
@@ -475,40 +475,40 @@ namespace App.Data
                         }
                     }
 
-                    var sample = new PerformanceMetrics
+                    var sample = new SessionSample
                     {
-                        StartTime = DateTime.Now,
-                        AverageLatency = worstLatency,
-                        MinLatency = userCpu,
-                        MaxLatency = cpuUsage,
-                        TotalBytesIn = memoryInfo.UsedMb,
-                        TotalBytesOut = memoryInfo.AvailableMb,
-                        RequestCount = memoryInfo.LoadPercent,
-                        LatencyVariance = lastPingMs,
-                        HostName = title,
-                        IsSecure = underLoad,
-                        IsCached = false,
-                        RegionName = foregroundName,
-                        IsActive = fpsReading.HasData,
-                        P50Latency = fpsReading.Fps,
-                        P90Latency = fpsReading.OnePercentLow,
-                        P99Latency = fpsReading.FrameTimeMs,
-                        IsComplete = gpuTelemetry.IsFlagged,
-                        ErrorCount = gpuTelemetry.TotalCount,
-                        RetryCount = gpuTelemetry.ErrorCount,
-                        TimeoutCount = gpuTelemetry.WarningCount,
-                        SuccessCount = gpuTelemetry.InfoCount,
-                        RedirectCount = gpuTelemetry.Severity,
-                        ThrottleCount = gpuTelemetry.Weight,
-                        WarningCount = gpuTelemetry.ListStore,
-                        SkippedCount = healthReading.ThrottlePercent,
-                        PendingCount = healthReading.MaxClockMhz,
-                        QueuedCount = healthReading.MinClockMhz,
-                        HasErrors = healthReading.IsThrottling,
-                        ThroughputMean = healthReading.DpcPercent + healthReading.InterruptPercent,
-                        ThroughputMax = healthReading.BackgroundCpuPercent,
-                        ThroughputMin = healthReading.HardFaultRate,
-                        BatchSize = healthEventCount
+                        Time = DateTime.Now,
+                        TimerOvershootUs = worstLatency,
+                        TimerMs = userCpu,
+                        CpuPercent = cpuUsage,
+                        RamUsedMb = memoryInfo.UsedMb,
+                        RamAvailableMb = memoryInfo.AvailableMb,
+                        RamLoadPercent = memoryInfo.LoadPercent,
+                        PingMs = lastPingMs,
+                        GameTitle = title,
+                        IsUnderLoad = underLoad,
+                        IsTabbedOut = false,
+                        ForegroundProcess = foregroundName,
+                        HasFps = fpsReading.HasData,
+                        Fps = fpsReading.Fps,
+                        OnePercentLowFps = fpsReading.OnePercentLow,
+                        FrameTimeMs = fpsReading.FrameTimeMs,
+                        HasGpuData = gpuTelemetry.IsFlagged,
+                        GpuClockMhz = gpuTelemetry.TotalCount,
+                        GpuMemoryClockMhz = gpuTelemetry.ErrorCount,
+                        GpuTemperature = gpuTelemetry.WarningCount,
+                        GpuHotspot = gpuTelemetry.InfoCount,
+                        GpuFanRpm = gpuTelemetry.Severity,
+                        GpuLoad = gpuTelemetry.Weight,
+                        GpuPowerWatts = gpuTelemetry.ListStore,
+                        ThrottlePercent = healthReading.ThrottlePercent,
+                        MaxClockMhz = healthReading.MaxClockMhz,
+                        MinClockMhz = healthReading.MinClockMhz,
+                        IsThrottling = healthReading.IsThrottling,
+                        DpcInterruptPercent = healthReading.DpcPercent + healthReading.InterruptPercent,
+                        BackgroundCpuPercent = healthReading.BackgroundCpuPercent,
+                        HardFaultRate = healthReading.HardFaultRate,
+                        HardwareErrorCount = healthEventCount
                     };
                     lock (syncRoot)
                     {
@@ -686,11 +686,11 @@ namespace App.Data
                 Duration = TimeSpan.FromSeconds(Math.Round(activeSeconds)),
                 TabbedOutSeconds = (int)Math.Round(tabbedOutTotal)
             };
-            List<PerformanceMetrics> snapshot;
+            List<SessionSample> snapshot;
             List<double> pings;
             lock (syncRoot)
             {
-                snapshot = new List<PerformanceMetrics>(samples);
+                snapshot = new List<SessionSample>(samples);
                 pings = new List<double>(pingSamples);
                 report.BackgroundProcesses = backgroundProcesses.Values.Where(process => process.CpuSeconds >= 0.4 || process.MemoryMb >= 220)
                     .OrderByDescending(process => process.CpuSeconds * 40 + process.MemoryMb * 0.25).Take(5).ToList();
@@ -704,7 +704,7 @@ namespace App.Data
                 return report;
             }
 
-            report.LoadedSeconds = (int)Math.Round(snapshot.Count(sample => sample.IsSecure) * 0.5);
+            report.LoadedSeconds = (int)Math.Round(snapshot.Count(sample => sample.IsUnderLoad) * 0.5);
             report.IdleSeconds = Math.Max(0, (int)report.Duration.TotalSeconds - report.LoadedSeconds);
             var fps = fpsMonitor.GetSummary();
             report.HasFps = fps.HasData;
@@ -717,44 +717,44 @@ namespace App.Data
             report.PointOnePercentLowFps = fps.PointOnePercentLowFps;
             report.FrameTimeVariance = fps.FrameTimeVariance;
             report.StutterCount = fps.StutterCount;
-            var latencies = snapshot.Select(sample => sample.AverageLatency).OrderBy(value => value).ToList();
-            report.TimerMs = snapshot.Average(sample => sample.MinLatency);
+            var latencies = snapshot.Select(sample => sample.TimerOvershootUs).OrderBy(value => value).ToList();
+            report.TimerMs = snapshot.Average(sample => sample.TimerMs);
             report.AverageOvershootUs = latencies.Average();
             report.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
             report.MaxOvershootUs = latencies[latencies.Count - 1];
-            report.OvershootSpikeCount = snapshot.Count(sample => sample.AverageLatency > 1000);
-            report.AverageDpcInterruptPercent = snapshot.Average(sample => sample.ThroughputMean);
-            report.PeakDpcInterruptPercent = snapshot.Max(sample => sample.ThroughputMean);
-            report.BackgroundCpuPercent = snapshot.Average(sample => sample.ThroughputMax);
-            report.HardFaultRate = snapshot.Average(sample => sample.ThroughputMin);
+            report.OvershootSpikeCount = snapshot.Count(sample => sample.TimerOvershootUs > 1000);
+            report.AverageDpcInterruptPercent = snapshot.Average(sample => sample.DpcInterruptPercent);
+            report.PeakDpcInterruptPercent = snapshot.Max(sample => sample.DpcInterruptPercent);
+            report.BackgroundCpuPercent = snapshot.Average(sample => sample.BackgroundCpuPercent);
+            report.HardFaultRate = snapshot.Average(sample => sample.HardFaultRate);
             report.HardFaultCount = accumulatedFaults;
-            report.AverageCpuPercent = snapshot.Average(sample => sample.MaxLatency);
-            report.PeakCpuPercent = snapshot.Max(sample => sample.MaxLatency);
-            report.CpuSaturatedPercent = 100.0 * snapshot.Count(sample => sample.MaxLatency >= 82) / snapshot.Count;
-            var throttled = snapshot.Where(sample => sample.SkippedCount > 0).ToList();
+            report.AverageCpuPercent = snapshot.Average(sample => sample.CpuPercent);
+            report.PeakCpuPercent = snapshot.Max(sample => sample.CpuPercent);
+            report.CpuSaturatedPercent = 100.0 * snapshot.Count(sample => sample.CpuPercent >= 82) / snapshot.Count;
+            var throttled = snapshot.Where(sample => sample.ThrottlePercent > 0).ToList();
             if (throttled.Count > 0)
             {
-                report.ThrottlePercent = (int)Math.Round(throttled.Average(sample => (double)sample.SkippedCount));
-                report.ThrottledMaxClockMhz = throttled.Max(sample => sample.PendingCount);
-                report.ThrottledMinClockMhz = throttled.Min(sample => sample.QueuedCount);
-                report.CpuThrottled = throttled.Any(sample => sample.HasErrors);
+                report.ThrottlePercent = (int)Math.Round(throttled.Average(sample => (double)sample.ThrottlePercent));
+                report.ThrottledMaxClockMhz = throttled.Max(sample => sample.MaxClockMhz);
+                report.ThrottledMinClockMhz = throttled.Min(sample => sample.MinClockMhz);
+                report.CpuThrottled = throttled.Any(sample => sample.IsThrottling);
             }
 
-            var gpuSamples = snapshot.Where(sample => sample.IsComplete).ToList();
+            var gpuSamples = snapshot.Where(sample => sample.HasGpuData).ToList();
             if (gpuSamples.Count > 0)
             {
                 report.HasGpuData = true;
-                report.MaxGpuClockMhz = gpuSamples.Max(sample => sample.ErrorCount);
-                report.MaxGpuTemperature = gpuSamples.Max(sample => sample.TimeoutCount);
-                report.MaxGpuHotspot = gpuSamples.Max(sample => sample.SuccessCount);
-                report.MaxGpuFanRpm = gpuSamples.Max(sample => sample.RedirectCount);
-                report.MaxGpuPowerWatts = gpuSamples.Max(sample => sample.WarningCount);
-                report.AverageGpuLoad = gpuSamples.Average(sample => (double)sample.ThrottleCount);
+                report.MaxGpuClockMhz = gpuSamples.Max(sample => sample.GpuClockMhz);
+                report.MaxGpuTemperature = gpuSamples.Max(sample => sample.GpuTemperature);
+                report.MaxGpuHotspot = gpuSamples.Max(sample => sample.GpuHotspot);
+                report.MaxGpuFanRpm = gpuSamples.Max(sample => sample.GpuFanRpm);
+                report.MaxGpuPowerWatts = gpuSamples.Max(sample => sample.GpuPowerWatts);
+                report.AverageGpuLoad = gpuSamples.Average(sample => (double)sample.GpuLoad);
                 report.GpuTooHot = report.MaxGpuHotspot >= 95;
-                var loadedGpuSamples = gpuSamples.Where(sample => sample.IsSecure && sample.ErrorCount > 0).ToList();
+                var loadedGpuSamples = gpuSamples.Where(sample => sample.IsUnderLoad && sample.GpuClockMhz > 0).ToList();
                 if (loadedGpuSamples.Count > 4)
                 {
-                    report.MinGpuClockMhz = loadedGpuSamples.Min(sample => sample.ErrorCount);
+                    report.MinGpuClockMhz = loadedGpuSamples.Min(sample => sample.GpuClockMhz);
                     report.GpuClockDropped = report.MaxGpuClockMhz - report.MinGpuClockMhz >= 450;
                 }
             }
@@ -764,10 +764,10 @@ namespace App.Data
             var recentEvents = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24));
             report.RecentHardwareErrorCount = recentEvents.Item1;
             report.HardwareErrorDetail = !string.IsNullOrEmpty(sessionEvents.Item2) ? sessionEvents.Item2 : !string.IsNullOrEmpty(lastHealthEventDetail) ? lastHealthEventDetail : recentEvents.Item2;
-            report.AverageRamUsedMb = (ulong)snapshot.Average(sample => (double)sample.TotalBytesIn);
-            report.PeakRamUsedMb = snapshot.Max(sample => sample.TotalBytesIn);
-            report.MinRamAvailableMb = snapshot.Min(sample => sample.TotalBytesOut);
-            report.PeakRamLoadPercent = snapshot.Max(sample => sample.RequestCount);
+            report.AverageRamUsedMb = (ulong)snapshot.Average(sample => (double)sample.RamUsedMb);
+            report.PeakRamUsedMb = snapshot.Max(sample => sample.RamUsedMb);
+            report.MinRamAvailableMb = snapshot.Min(sample => sample.RamAvailableMb);
+            report.PeakRamLoadPercent = snapshot.Max(sample => sample.RamLoadPercent);
             report.PingCount = pingAttempts;
             report.PingFailures = pingFailures;
             report.PacketLossPercent = pingAttempts > 0 ? 100.0 * pingFailures / pingAttempts : 0;

@@ -104,7 +104,7 @@ namespace Zenith
         void OnStopBenchClick(object s, RoutedEventArgs e) { bench.Stop(); BadgeBench.Visibility = Visibility.Collapsed; ShowBenchView(Strings.en()); }
         void OnPauseBenchClick(object s, RoutedEventArgs e) { if (!bench.IsRunning) return; bench.Interrupt(); }
         void OnResetBenchClick(object s, RoutedEventArgs e) { ShowBenchView(Strings.en()); RefreshBenchHistory(); }
-        void UpdateBenchLiveView(PerformanceMetrics s)
+        void UpdateBenchLiveView(SessionSample s)
         {
             TimeSpan elapsed = bench.Elapsed; TimeSpan total = bench.TargetDuration;
             BenchTimerCountdown.Text = FormatElapsed(elapsed) + " / " + FormatElapsed(total);
@@ -112,13 +112,13 @@ namespace Zenith
             BenchProgressBar.Maximum = Math.Max(1.0, total.TotalSeconds); BenchProgressBar.Value = Math.Min(total.TotalSeconds, elapsed.TotalSeconds);
 
             // State visual style logic handling
-            if (s.IsCached) {
+            if (s.IsTabbedOut) {
                 // Waiting for game to start explicit visual style
                 BenchHeroCard.BorderBrush = CreateBrush(Strings.eu()); BenchStatePill.Background = CreateBrush(Strings.eV());
-                BenchStatePillTxt.Text = "WAITING · " + (String.IsNullOrEmpty(s.RegionName) ? "RADAR" : s.RegionName.ToUpperInvariant()) + " ●";
+                BenchStatePillTxt.Text = "WAITING · " + (String.IsNullOrEmpty(s.ForegroundProcess) ? "RADAR" : s.ForegroundProcess.ToUpperInvariant()) + " ●";
                 BenchStatePillTxt.Foreground = CreateBrush(Strings.ew());
                 BenchAdviceBanner.Text = "Waiting for the workload or target foreground screen to lock on to track metrics."; BadgeBenchTxt.Text = "● WAITING";
-            } else if (s.IsSecure) {
+            } else if (s.IsUnderLoad) {
                 BenchHeroCard.BorderBrush = CreateBrush(Strings.Cb()); BenchStatePill.Background = CreateBrush(Strings.Cb());
                 BenchStatePillTxt.Text = "● SMOOTH"; BenchStatePillTxt.Foreground = CreateBrush(Strings.ce());
                 BenchAdviceBanner.Text = "All stability targets holding. Clean sample pass!"; BadgeBenchTxt.Text = "● RUNNING";
@@ -128,23 +128,23 @@ namespace Zenith
                 BenchAdviceBanner.Text = "Metric threshold breach detected. Issues are streamed on the diagnostic alert ticker below."; BadgeBenchTxt.Text = "● RUNNING";
             }
 
-            if (s.IsCached) { LiveFpsVal.Text = "—"; LiveFrameMsSub.Text = "Waiting for game window to focus"; }
-            else if (s.IsActive) { LiveFpsVal.Text = s.P50Latency.ToString(Strings.aB()) + " fps"; LiveFrameMsSub.Text = "Frame Time: " + s.P99Latency.ToString(Strings.aB()) + "ms (99th: " + s.P90Latency.ToString(Strings.Z()) + Strings.Dh(); }
+            if (s.IsTabbedOut) { LiveFpsVal.Text = "—"; LiveFrameMsSub.Text = "Waiting for game window to focus"; }
+            else if (s.HasFps) { LiveFpsVal.Text = s.Fps.ToString(Strings.aB()) + " fps"; LiveFrameMsSub.Text = "Frame Time: " + s.FrameTimeMs.ToString(Strings.aB()) + "ms (99th: " + s.OnePercentLowFps.ToString(Strings.Z()) + Strings.Dh(); }
             else { LiveFpsVal.Text = "CPU Load Analysis"; LiveFrameMsSub.Text = "Waiting for game frame counter payload..."; }
 
-            if (s.IsComplete) { LiveGpuClk.Text = s.ErrorCount + " MHz / " + s.TimeoutCount + " MHz"; LiveGpuClk.Foreground = s.SuccessCount >= 95 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb()); LiveHotspotCpuSub.Text = "Utilization: " + s.SuccessCount + "% • Power Draw: " + (s.SkippedCount / 1000.0).ToString("F0") + " W"; }
-            else { LiveGpuClk.Text = s.SkippedCount > 0 ? (s.SkippedCount / 1000.0).ToString("F0") + " W" : "Needs LHM/OHM"; LiveHotspotCpuSub.Text = "Thermal Headroom: " + s.MaxLatency.ToString(Strings.aB()) + Strings.FH() + (s.HasErrors ? "YES" : "NO"); }
+            if (s.HasGpuData) { LiveGpuClk.Text = s.GpuClockMhz + " MHz / " + s.GpuTemperature + " MHz"; LiveGpuClk.Foreground = s.GpuHotspot >= 95 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb()); LiveHotspotCpuSub.Text = "Utilization: " + s.GpuHotspot + "% • Power Draw: " + (s.ThrottlePercent / 1000.0).ToString("F0") + " W"; }
+            else { LiveGpuClk.Text = s.ThrottlePercent > 0 ? (s.ThrottlePercent / 1000.0).ToString("F0") + " W" : "Needs LHM/OHM"; LiveHotspotCpuSub.Text = "Thermal Headroom: " + s.CpuPercent.ToString(Strings.aB()) + Strings.FH() + (s.IsThrottling ? "YES" : "NO"); }
 
-            LiveJitterVal.Text = s.IsCached ? "—" : s.AverageLatency.ToString(Strings.aB()) + "µs"; LiveJitterVal.Foreground = (!s.IsCached && s.AverageLatency > 1000) ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
-            LiveDpcSub.Text = "Interrupt Pulse: " + s.ThroughputMean.ToString(Strings.Z()) + "ms max • " + s.ThroughputMax.ToString(Strings.aB()) + Strings.FH();
-            LivePageFaultVal.Text = s.IsCached ? "—" : s.ThroughputMin.ToString(Strings.Z()) + "/s"; LiveStandbyVal.Text = "Free Shortage: " + (s.TotalBytesIn / 1024.0).ToString(Strings.Z()) + " MB";
-            LiveWheaVal.Text = s.BatchSize.ToString() + " total"; LiveWheaVal.Foreground = s.BatchSize > 0 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
-            LivePingSub.Text = "Jitter Deviation: " + (s.LatencyVariance >= 0 ? s.LatencyVariance.ToString(Strings.aB()) + Strings.Dh() : "OFFLINE");
+            LiveJitterVal.Text = s.IsTabbedOut ? "—" : s.TimerOvershootUs.ToString(Strings.aB()) + "µs"; LiveJitterVal.Foreground = (!s.IsTabbedOut && s.TimerOvershootUs > 1000) ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
+            LiveDpcSub.Text = "Interrupt Pulse: " + s.DpcInterruptPercent.ToString(Strings.Z()) + "ms max • " + s.BackgroundCpuPercent.ToString(Strings.aB()) + Strings.FH();
+            LivePageFaultVal.Text = s.IsTabbedOut ? "—" : s.HardFaultRate.ToString(Strings.Z()) + "/s"; LiveStandbyVal.Text = "Free Shortage: " + (s.RamUsedMb / 1024.0).ToString(Strings.Z()) + " MB";
+            LiveWheaVal.Text = s.HardwareErrorCount.ToString() + " total"; LiveWheaVal.Foreground = s.HardwareErrorCount > 0 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
+            LivePingSub.Text = "Jitter Deviation: " + (s.PingMs >= 0 ? s.PingMs.ToString(Strings.aB()) + Strings.Dh() : "OFFLINE");
 
-            var hist = bench.GetRecentSamples(60); var frames = hist.Where(h => h.IsCached == false).Select(h => h.P99Latency).ToList();
+            var hist = bench.GetRecentSamples(60); var frames = hist.Where(h => h.IsTabbedOut == false).Select(h => h.FrameTimeMs).ToList();
             DrawSparkline(LineFrameMs, GraphFrameMs, frames, 16.0, 50.0);
-            DrawSparkline(LineJitter, GraphJitter, hist.Select(h => h.AverageLatency).ToList(), 500.0, 3500.0);
-            DrawSparkline(LineGpu, GraphGpu, hist.Select(h => (double)h.SuccessCount).ToList(), 100.0, 100.0);
+            DrawSparkline(LineJitter, GraphJitter, hist.Select(h => h.TimerOvershootUs).ToList(), 500.0, 3500.0);
+            DrawSparkline(LineGpu, GraphGpu, hist.Select(h => (double)h.GpuHotspot).ToList(), 100.0, 100.0);
         }
 
         private static void DrawSparkline(Polyline ln, Canvas cv, List<double> vs, double minScale, double maxScale)
