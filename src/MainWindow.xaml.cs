@@ -356,7 +356,7 @@ namespace Zenith
                         ? GpuTuner.ReadGpuTelemetry()
                         : null;
                     FpsReading fps = liveGameFps.IsActive ? liveGameFps.ReadCurrent() : default(FpsReading);
-                    activeGameSession.AddSample(snapshot.Minimum, gpuSample, fps, true);
+                    activeGameSession.AddSample(snapshot.CpuPercent, gpuSample, fps, true);
                     if (activeGameSession.SampleCount > 0 && activeGameSession.SampleCount % 36 == 0)
                     {
                         HistoryEntry.Remember(activeGameSession.BuildSummary(false));
@@ -415,10 +415,10 @@ namespace Zenith
             int procCount = ServiceManager.CountProcesses();
             ProcCountPillTxt.Text = procCount + Strings.Y();
             TelProcVal.Text = procCount + Strings.y();
-            TelCpuVal.Text = snapshot.Minimum.ToString(Strings.Z()) + Strings.z();
-            double usedGb = snapshot.Source.UsedMb / 1024d;
-            double totalGb = snapshot.Source.TotalMb / 1024d;
-            TelRamPct.Text = snapshot.Source.LoadPercent + Strings.z();
+            TelCpuVal.Text = snapshot.CpuPercent.ToString(Strings.Z()) + Strings.z();
+            double usedGb = snapshot.Memory.UsedMb / 1024d;
+            double totalGb = snapshot.Memory.TotalMb / 1024d;
+            TelRamPct.Text = snapshot.Memory.LoadPercent + Strings.z();
             TelRamVal.Text = Strings.aA() + usedGb.ToString(Strings.Z()) + Strings.aa() + totalGb.ToString(Strings.aB()) + Strings.ab();
             if (gpu.IsFlagged)
             {
@@ -431,7 +431,7 @@ namespace Zenith
                 TelGpuSub.Text = systemInfo.MainGpu.VramSizeMb > 0 ? systemInfo.MainGpu.VramSizeMb + Strings.ad() : "";
             }
             boost.SyncGpuOc(bench.IsRunning || Benchmark.IsRunning);
-            UpdateBoostToggles(snapshot.IsValid);
+            UpdateBoostToggles(snapshot.IsBoostActive);
         }
 
         private void UpdateBoostToggles(bool snapshotValid)

@@ -280,8 +280,8 @@ namespace Zenith
                 Count5 = ServiceManager.CountProcesses(),
                 Metric11 = NativeSystemInfo.GetTimerResolutionMs()
             };
-            MemoryInfo bi = (ba != null) ? ba.Source : NativeSystemInfo.GetMemoryInfo();
-            cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
+            MemoryInfo bi = (ba != null) ? ba.Memory : NativeSystemInfo.GetMemoryInfo();
+            cloudMetrics.Metric1 = Math.Round((ba != null) ? ba.CpuPercent : NativeSystemInfo.GetCpuUsage(), 1);
             cloudMetrics.Metric2 = bi.LoadPercent;
             cloudMetrics.Metric3 = Math.Round((double)bi.UsedMb / 1024.0, 1);
             cloudMetrics.Metric4 = Math.Round((double)bi.TotalMb / 1024.0, 0);

@@ -187,8 +187,8 @@ namespace App.Data
         public Reading UpdateBoostState(List<ScanResult> installedGames)
         {
             Reading reading = new Reading();
-            reading.Minimum = NativeSystemInfo.GetCpuUsage();
-            reading.Source = NativeSystemInfo.GetMemoryInfo();
+            reading.CpuPercent = NativeSystemInfo.GetCpuUsage();
+            reading.Memory = NativeSystemInfo.GetMemoryInfo();
 
             Process gameProcess = null;
             string gameName = null;
@@ -284,14 +284,14 @@ namespace App.Data
 
             if (boostActive)
             {
-                if (AutoPurgeStandby && reading.Source.AvailableMb < 1024)
+                if (AutoPurgeStandby && reading.Memory.AvailableMb < 1024)
                 {
-                    if (reading.Source.StandbyMB >= (ulong)StandbyLimitMB)
+                    if (reading.Memory.StandbyMB >= (ulong)StandbyLimitMB)
                     {
                         if ((DateTime.Now - lastPurgeTime).TotalSeconds >= 30)
                         {
                             this.PurgeStandby(true);
-                            reading.Source = NativeSystemInfo.GetMemoryInfo();
+                            reading.Memory = NativeSystemInfo.GetMemoryInfo();
                         }
                     }
                 }
@@ -332,11 +332,11 @@ namespace App.Data
 
             foreach (Process process in processes) { try { process.Dispose(); } catch { } }
 
-            reading.Maximum = NativeSystemInfo.GetTimerResolutionMs();
-            reading.Average = NativeSystemInfo.GetMinimumTimerResolutionMs();
-            reading.Label = RunningGameName;
-            reading.IsValid = boostActive;
-            reading.Count = throttledPriorities.Count;
+            reading.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
+            reading.TimerMinMs = NativeSystemInfo.GetMinimumTimerResolutionMs();
+            reading.GameName = RunningGameName;
+            reading.IsBoostActive = boostActive;
+            reading.ThrottledCount = throttledPriorities.Count;
 
             return reading;
         }

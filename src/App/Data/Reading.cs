@@ -1,14 +1,15 @@
 namespace App.Data
 {
-    // A summarized measurement with its range, average and sample count.
+    // The system as the boost sees it on one tick (BoostController.UpdateBoostState): CPU load, memory, timer
+    // resolution, the running game, whether the boost is on and how many processes it has throttled.
     public class Reading
     {
-        public double Minimum;
-        public MemoryInfo Source;
-        public double Maximum;
-        public double Average;
-        public string Label;
-        public bool IsValid;
-        public int Count;
+        public double CpuPercent;
+        public MemoryInfo Memory;
+        public double TimerMs;
+        public double TimerMinMs;
+        public string GameName;
+        public bool IsBoostActive;
+        public int ThrottledCount;
     }
 }
