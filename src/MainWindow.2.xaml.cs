@@ -288,7 +288,7 @@ namespace Zenith {
             System.Threading.ThreadPool.QueueUserWorkItem(request.RunTweaks);
         }
         private void RenderBiosSection() {
-            BiosBoardBadge.Text = (string.IsNullOrEmpty(systemInfo.GpuModel) ? Resources2.Strings.gc() : systemInfo.GpuModel) + Resources2.Strings.gD() + systemInfo.BiosVersion;
+            BiosBoardBadge.Text = (string.IsNullOrEmpty(systemInfo.BoardProduct) ? Resources2.Strings.gc() : systemInfo.BoardProduct) + Resources2.Strings.gD() + systemInfo.BiosVersion;
             BiosHeaderSub.Text = Resources2.Strings.gd();
             BtnBiosAutoFix.Content = hwAlerts.Count > 0 ? Resources2.Strings.ge() : Resources2.Strings.gE();
             BiosAlertsPanel.Children.Clear();
@@ -369,15 +369,15 @@ namespace Zenith {
             List<Tuple<string, string>> specs = new List<Tuple<string, string>> {
                 Tuple.Create<string, string>(Resources2.Strings.gG(), systemInfo.BoardModel + Resources2.Strings.gg() + systemInfo.BoardInstanceId + Resources2.Strings.aY()),
                 Tuple.Create<string, string>(Resources2.Strings.gH(), systemInfo.CpuName + Resources2.Strings.cP() + systemInfo.CpuCoreCount + Resources2.Strings.gh() + systemInfo.CpuThreadCount + Resources2.Strings.gI()),
-                Tuple.Create<string, string>(Resources2.Strings.gi(), systemInfo.MainGpu.Name + Resources2.Strings.cP() + SystemProfile.FormatGb(systemInfo.MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.gJ() + systemInfo.MainGpu.Vendor + Resources2.Strings.aY())
+                Tuple.Create<string, string>(Resources2.Strings.gi(), systemInfo.MainGpu.Name + Resources2.Strings.cP() + SystemProfile.FormatGb(systemInfo.MainGpu.VramBytes, 0) + Resources2.Strings.gJ() + systemInfo.MainGpu.Vendor + Resources2.Strings.aY())
             };
             if (systemInfo.IntegratedGpu != null) {
                 specs.Add(Tuple.Create(Resources2.Strings.gj(), systemInfo.IntegratedGpu.Name + Resources2.Strings.gK()));
             }
             specs.Add(Tuple.Create(Resources2.Strings.gk(), systemInfo.MainGpu.ReBarSupported ? (systemInfo.MainGpu.ReBarEnabled ? (Resources2.Strings.gm() + systemInfo.MainGpu.ReBarSizeMb + Resources2.Strings.gN()) : (Resources2.Strings.gl() + systemInfo.MainGpu.ReBarSizeMb + Resources2.Strings.gM())) : Resources2.Strings.gL()));
             specs.Add(Tuple.Create(Resources2.Strings.gn(), SystemProfile.FormatGb(systemInfo.TotalRamBytes, 0) + Resources2.Strings.cP() + systemInfo.RamModuleCount + Resources2.Strings.gO() + systemInfo.RamPartNumber + Resources2.Strings.go() + systemInfo.RamDescription + Resources2.Strings.gP() + systemInfo.RamConfiguredMhz + Resources2.Strings.gp() + ((systemInfo.RamRatedMhz > 0) ? (Resources2.Strings.gQ() + systemInfo.RamRatedMhz + Resources2.Strings.gp() + ((systemInfo.RamGeneration > 0) ? (Resources2.Strings.gq() + systemInfo.RamGeneration) : Resources2.Strings.DefaultText()) + Resources2.Strings.aY()) : Resources2.Strings.DefaultText())));
-            specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.GpuVendor + Resources2.Strings.go() + systemInfo.GpuModel + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
-            specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.StorageControllerName) ? Resources2.Strings.gs() : systemInfo.StorageControllerName) + Resources2.Strings.cP() + systemInfo.MainGpu.BusWidth + Resources2.Strings.ae() + systemInfo.MainGpu.ClockMhz + Resources2.Strings.gT() + systemInfo.MainGpu.VramSizeMb + Resources2.Strings.gt()));
+            specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.BoardManufacturer + Resources2.Strings.go() + systemInfo.BoardProduct + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
+            specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.MonitorName) ? Resources2.Strings.gs() : systemInfo.MonitorName) + Resources2.Strings.cP() + systemInfo.MainGpu.ScreenWidth + Resources2.Strings.ae() + systemInfo.MainGpu.ScreenHeight + Resources2.Strings.gT() + systemInfo.MainGpu.RefreshRateHz + Resources2.Strings.gt()));
             specs.Add(Tuple.Create(Resources2.Strings.gU(), systemInfo.DiskModel + Resources2.Strings.cP() + systemInfo.DiskType + Resources2.Strings.aQ() + SystemProfile.FormatGb(systemInfo.LargestDiskBytes, 0) + Resources2.Strings.aY()));
             specs.Add(Tuple.Create(Resources2.Strings.gu(), BenchmarkStore.Profile != null ? BenchmarkStore.Profile.DescriptionPrefix + Resources2.Strings.cP() + BenchmarkStore.Profile.DescriptionSuffix + Resources2.Strings.aY() : Resources2.Strings.gV()));
             for (int index = 0; index < specs.Count; index++) {

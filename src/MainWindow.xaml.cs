@@ -428,7 +428,7 @@ namespace Zenith
             else
             {
                 TelGpuPct.Text = Strings.aD();
-                TelGpuSub.Text = systemInfo.MainGpu.VramSizeMb > 0 ? systemInfo.MainGpu.VramSizeMb + Strings.ad() : "";
+                TelGpuSub.Text = systemInfo.MainGpu.RefreshRateHz > 0 ? systemInfo.MainGpu.RefreshRateHz + Strings.ad() : "";
             }
             boost.SyncGpuOc(bench.IsRunning || Benchmark.IsRunning);
             UpdateBoostToggles(snapshot.IsBoostActive);
@@ -450,8 +450,8 @@ namespace Zenith
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;
-            string gpuLine = gpu.VramSizeMb > 0
-                ? gpu.BusWidth + Strings.ae() + gpu.ClockMhz + Strings.aF() + gpu.VramSizeMb + Strings.ad()
+            string gpuLine = gpu.RefreshRateHz > 0
+                ? gpu.ScreenWidth + Strings.ae() + gpu.ScreenHeight + Strings.aF() + gpu.RefreshRateHz + Strings.ad()
                 : "";
             TopSpecText.Text = systemInfo.CpuName + Strings.af() + gpu.Name + (gpuLine.Length > 0 ? Strings.af() + gpuLine : "");
             TelPlanSub.Text = planName;

@@ -197,9 +197,9 @@ namespace Acceleration
                         tweaks.Add(Tuple.Create(gpu.Driver, tweak.Item2, (object)tweak.Item3, gpu.Name + ": " + tweak.Item2 + " = " + tweak.Item3));
                 }
             }
-            if (!string.IsNullOrEmpty(gpu.Description))
+            if (!string.IsNullOrEmpty(gpu.PnpDeviceId))
             {
-                string msiKey = "HKLM\\SYSTEM\\CurrentControlSet\\Enum\\" + gpu.Description + "\\Device Parameters\\Interrupt Management\\MessageSignaledInterruptProperties";
+                string msiKey = "HKLM\\SYSTEM\\CurrentControlSet\\Enum\\" + gpu.PnpDeviceId + "\\Device Parameters\\Interrupt Management\\MessageSignaledInterruptProperties";
                 if (RegistryHelper.KeyExists(msiKey))
                     tweaks.Add(Tuple.Create(msiKey, "MSISupported", (object)1, gpu.Name + ": MSI interrupts"));
             }

@@ -80,7 +80,7 @@ namespace Acceleration
             }
 
             report("Checking firmware settings…", 75);
-            string vendor = (profile.GpuVendor + " " + profile.BoardModel).ToUpperInvariant();
+            string vendor = (profile.BoardManufacturer + " " + profile.BoardModel).ToUpperInvariant();
             bool asus = vendor.Contains("ASUS"), msi = vendor.Contains("MSI") || vendor.Contains("MICRO-STAR"), gigabyte = vendor.Contains("GIGABYTE"), asrock = vendor.Contains("ASROCK");
             if (profile.ReBarMissing)
             {

@@ -630,7 +630,7 @@ namespace Zenith
 
         private void OnBiosRevertClick(object ba, RoutedEventArgs bb)
         {
-            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult bc = MessageBox.Show(Strings.hf() + (systemInfo.BoardProduct) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (bc == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.hH());

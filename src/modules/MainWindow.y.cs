@@ -98,8 +98,8 @@ namespace Zenith
             GpuInfo gpu = systemInfo.MainGpu;
             TaskRecord plat = GpuTuner.GetVendorTool(gpu);
             GpuOcModelTxt.Text = gpu.Name;
-            string drv = gpu.CollectedAt.HasValue
-                ? L.Get("gpu_driver_dated", gpu.CollectedAt.Value.ToString("MMM yyyy"))
+            string drv = gpu.DriverDate.HasValue
+                ? L.Get("gpu_driver_dated", gpu.DriverDate.Value.ToString("MMM yyyy"))
                 : Resources2.Strings.DefaultText();
             GpuOcDriverTxt.Text = L.Get("gpu_driver_line",
                 (string.IsNullOrEmpty(gpu.Vendor) ? "—" : gpu.Vendor) + drv,

@@ -205,8 +205,8 @@ namespace Zenith.Tests
         {
             using (var folder = new TestFolder())
             {
-                var profile = new SystemProfile { GpuVendor = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
-                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, ReBarSizeBytes = 12884901888L, ReBarSizeMb = 256 });
+                var profile = new SystemProfile { BoardManufacturer = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, VramBytes = 12884901888L, ReBarSizeMb = 256 });
                 profile.Gpus.Add(new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true });
                 string exe = Path.Combine(folder.Path, "Game", "game.exe");
                 var games = new List<ScanResult> { new ScanResult { DisplayName = "Game", FilePath = exe } };

@@ -37,13 +37,13 @@ namespace Zenith.Tests
             {
                 CpuName = "AMD Ryzen 9 7950X3D 16-Core Processor",
                 CpuCoreCount = 16,
-                GpuVendor = "Micro-Star International Co., Ltd.",
+                BoardManufacturer = "Micro-Star International Co., Ltd.",
                 TotalRamBytes = 32L << 30,
                 RamConfiguredMhz = 4800,
                 RamRatedMhz = 6000
             };
-            profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4080", ReBarSizeBytes = 16L << 30, ReBarSupported = true, ReBarSizeMb = 256, VramSizeMb = 60, CoreCount = 144 });
-            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon Graphics", ReBarSizeBytes = 512L << 20, IsIntegrated = true });
+            profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4080", VramBytes = 16L << 30, ReBarSupported = true, ReBarSizeMb = 256, RefreshRateHz = 60, MaxRefreshRateHz = 144 });
+            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon Graphics", VramBytes = 512L << 20, IsIntegrated = true });
 
             List<PlatformInfo> warnings = profile.GetWarnings();
 
@@ -58,7 +58,7 @@ namespace Zenith.Tests
             profile.RamConfiguredMhz = 6000;
             profile.Gpus.RemoveAt(1);
             profile.MainGpu.ReBarSizeMb = 16384;
-            profile.MainGpu.VramSizeMb = 144;
+            profile.MainGpu.RefreshRateHz = 144;
             profile.IsPortable = true;
             Assert.Empty(profile.GetWarnings());
         }

@@ -85,7 +85,7 @@ namespace App.Data
                     () =>
                     {
                         foreach (GpuInfo gpu in DriverTweakGpus(profile))
-                            foreach (string key in KeyValueStore.FindKeys("reg|" + gpu.Driver + "|").Concat(KeyValueStore.FindKeys("reg|HKLM\\SYSTEM\\CurrentControlSet\\Enum\\" + gpu.Description + "\\")))
+                            foreach (string key in KeyValueStore.FindKeys("reg|" + gpu.Driver + "|").Concat(KeyValueStore.FindKeys("reg|HKLM\\SYSTEM\\CurrentControlSet\\Enum\\" + gpu.PnpDeviceId + "\\")))
                                 RegistryHelper.RestoreEntry(key);
                     }),
                 Tweak(Resources2.Strings.Jm(), Gpu, "NVIDIA driver profile", "Sets the NVIDIA driver's global profile for games: low latency, maximum performance power, no V-Sync forced.", RowKind.Low, Kind.Recommended, profile.Gpus.Any(g => g.IsNvidia),

@@ -43,7 +43,7 @@ namespace App.Data
 			obj.GpuName = ((mainGpu != null) ? (mainGpu.Name ?? "").Trim() : "");
 			obj.GpuVendor = ((mainGpu != null) ? (mainGpu.Vendor ?? "").Trim() : "");
 			obj.CapStatus = (ldcCapStatus ?? "").Trim();
-			obj.GpuOcText = ((sys.GpuVendor ?? "") + " OC: " + (sys.GpuModel ?? "")).Trim();
+			obj.GpuOcText = ((sys.BoardManufacturer ?? "") + " OC: " + (sys.BoardProduct ?? "")).Trim();
 			if (mainGpu != null && mainGpu.ReBarSupported)
 			{
 				obj.ReBarText = (mainGpu.ReBarEnabled ? ("| ReBAR ON (" + mainGpu.ReBarSizeMb + " MB)") : ("| ReBAR OFF (" + mainGpu.ReBarSizeMb + " MB)"));
@@ -51,9 +51,9 @@ namespace App.Data
 			string text = SystemProfile.FormatGb(sys.TotalRamBytes, 0);
 			obj.RamText = ((sys.RamConfiguredMhz > 0) ? (text + " x" + sys.RamConfiguredMhz + " MHz") : text);
 			obj.RamSpeedText = ((sys.RamRatedMhz > 0) ? (sys.RamRatedMhz + " MHz " + ((sys.RamGeneration > 0) ? ("| " + sys.RamGeneration) : "")) : "");
-			if (mainGpu != null && mainGpu.BusWidth > 0 && mainGpu.ClockMhz > 0)
+			if (mainGpu != null && mainGpu.ScreenWidth > 0 && mainGpu.ScreenHeight > 0)
 			{
-				obj.GpuPowerText = string.Concat(mainGpu.BusWidth, "W / ", mainGpu.ClockMhz, (mainGpu.VramSizeMb > 0) ? (" Max: " + mainGpu.VramSizeMb + "W") : "");
+				obj.GpuPowerText = string.Concat(mainGpu.ScreenWidth, "W / ", mainGpu.ScreenHeight, (mainGpu.RefreshRateHz > 0) ? (" Max: " + mainGpu.RefreshRateHz + "W") : "");
 			}
 			obj.BoardText = (sys.BoardModel ?? "").Trim() + ((sys.BoardInstanceId > 0) ? (" [DPC: " + sys.BoardInstanceId + " us]") : "");
 			if (tweaks != null && tweaks.Count > 0)

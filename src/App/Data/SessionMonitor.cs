@@ -1150,7 +1150,7 @@ namespace App.Data
                     Title = profile.MainGpu.IsIntelArc ? Resources2.Strings.ahB() : Resources2.Strings.aHX() + reBarName,
                     Advice = profile.MainGpu.IsIntelArc
                         ? Resources2.Strings.ahc()
-                        : Resources2.Strings.ahb() + SystemProfile.FormatGb(profile.MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.ahC(),
+                        : Resources2.Strings.ahb() + SystemProfile.FormatGb(profile.MainGpu.VramBytes, 0) + Resources2.Strings.ahC(),
                     Reason = Resources2.Strings.ahD(),
                     Area = Resources2.Strings.aha(),
                     Fix = Resources2.Strings.CD(),

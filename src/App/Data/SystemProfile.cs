@@ -18,15 +18,15 @@ namespace App.Data
 
 		public string BoardModel = Resources2.Strings.DefaultText();
 		public string CpuName = Resources2.Strings.DefaultText();
-		public string GpuModel = Resources2.Strings.DefaultText();
-		public string GpuVendor = Resources2.Strings.DefaultText();
+		public string BoardProduct = Resources2.Strings.DefaultText();
+		public string BoardManufacturer = Resources2.Strings.DefaultText();
 		public string BiosVersion = Resources2.Strings.DefaultText();
-		public string StorageControllerName = Resources2.Strings.DefaultText();
+		public string MonitorName = Resources2.Strings.DefaultText();
 		public DateTime? BiosDate;
 		public int BoardInstanceId;
 		public int CpuCoreCount;
 		public int CpuThreadCount;
-		public int CpuSocketCount;
+		public int CpuEnabledCoreCount;
 		public List<GpuInfo> Gpus = new List<GpuInfo>();
 		public long TotalRamBytes;
 		public int RamConfiguredMhz;
@@ -70,7 +70,7 @@ namespace App.Data
 		{
 			get
 			{
-				GpuInfo best = Gpus.Where(g => !g.IsIntegrated).OrderByDescending(g => g.ReBarSizeBytes).FirstOrDefault();
+				GpuInfo best = Gpus.Where(g => !g.IsIntegrated).OrderByDescending(g => g.VramBytes).FirstOrDefault();
 				return best ?? Gpus.FirstOrDefault() ?? new GpuInfo { Name = Resources2.Strings.mo() };
 			}
 		}
@@ -86,7 +86,7 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				return !gpu.IsIntegrated && gpu.ReBarSupported && gpu.ReBarSizeBytes >= 4294967296L && !gpu.ReBarEnabled;
+				return !gpu.IsIntegrated && gpu.ReBarSupported && gpu.VramBytes >= 4294967296L && !gpu.ReBarEnabled;
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				return gpu != null && gpu.ReBarSizeBytes > 0L && gpu.ReBarSizeBytes < 5368709120L;
+				return gpu != null && gpu.VramBytes > 0L && gpu.VramBytes < 5368709120L;
 			}
 		}
 
@@ -117,9 +117,9 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				if (gpu == null || gpu.ReBarSizeBytes <= 0L)
+				if (gpu == null || gpu.VramBytes <= 0L)
 					return 0;
-				return (int)Math.Round(gpu.ReBarSizeBytes / 1073741824.0);
+				return (int)Math.Round(gpu.VramBytes / 1073741824.0);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace App.Data
 					.Trim();
 				profile.CpuCoreCount = (int)GetLong(cpu, Resources2.Strings.Ng());
 				profile.CpuThreadCount = (int)GetLong(cpu, Resources2.Strings.NH());
-				profile.CpuSocketCount = (int)GetLong(cpu, Resources2.Strings.Nh());
+				profile.CpuEnabledCoreCount = (int)GetLong(cpu, Resources2.Strings.Nh());
 			}
 
 			var memoryByName = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
@@ -290,25 +290,25 @@ namespace App.Data
 				var gpu = new GpuInfo();
 				gpu.Name = rawName.Replace(Resources2.Strings.Nf(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.NF(), Resources2.Strings.DefaultText()).Trim();
 				gpu.Vendor = GetString(controller, Resources2.Strings.NN());
-				gpu.Description = GetString(controller, Resources2.Strings.Nn());
+				gpu.PnpDeviceId = GetString(controller, Resources2.Strings.Nn());
 				try
 				{
 					string driverDate = GetString(controller, Resources2.Strings.NO());
 					if (driverDate.Length > 0)
-						gpu.CollectedAt = ManagementDateTimeConverter.ToDateTime(driverDate);
+						gpu.DriverDate = ManagementDateTimeConverter.ToDateTime(driverDate);
 				}
 				catch
 				{
 				}
-				gpu.VramSizeMb = (int)GetLong(controller, Resources2.Strings.No());
-				gpu.CoreCount = (int)GetLong(controller, Resources2.Strings.NP());
-				gpu.BusWidth = (int)GetLong(controller, Resources2.Strings.Np());
-				gpu.ClockMhz = (int)GetLong(controller, Resources2.Strings.NQ());
-				gpu.ReBarSizeBytes = memoryByName.TryGetValue(rawName, out long registryMemory) ? registryMemory : GetLong(controller, Resources2.Strings.Nq());
+				gpu.RefreshRateHz = (int)GetLong(controller, Resources2.Strings.No());
+				gpu.MaxRefreshRateHz = (int)GetLong(controller, Resources2.Strings.NP());
+				gpu.ScreenWidth = (int)GetLong(controller, Resources2.Strings.Np());
+				gpu.ScreenHeight = (int)GetLong(controller, Resources2.Strings.NQ());
+				gpu.VramBytes = memoryByName.TryGetValue(rawName, out long registryMemory) ? registryMemory : GetLong(controller, Resources2.Strings.Nq());
 
-				if (!string.IsNullOrEmpty(gpu.Description))
+				if (!string.IsNullOrEmpty(gpu.PnpDeviceId))
 				{
-					string driverKey = RegistryHelper.ReadString(Resources2.Strings.NR() + gpu.Description, Resources2.Strings.Nr());
+					string driverKey = RegistryHelper.ReadString(Resources2.Strings.NR() + gpu.PnpDeviceId, Resources2.Strings.Nr());
 					if (!string.IsNullOrEmpty(driverKey))
 					{
 						string driverPath = Resources2.Strings.NS() + driverKey.TrimStart('\\');
@@ -319,7 +319,7 @@ namespace App.Data
 					{
 						foreach (KeyValuePair<string, string> entry in keyByHardwareId)
 						{
-							if (gpu.Description.StartsWith(entry.Key, StringComparison.OrdinalIgnoreCase))
+							if (gpu.PnpDeviceId.StartsWith(entry.Key, StringComparison.OrdinalIgnoreCase))
 							{
 								gpu.Driver = entry.Value;
 								break;
@@ -336,12 +336,12 @@ namespace App.Data
 				{
 					long driverMemory = ReadAdapterMemory(gpu.Driver);
 					if (driverMemory > 0L)
-						gpu.ReBarSizeBytes = driverMemory;
+						gpu.VramBytes = driverMemory;
 				}
 
 				gpu.IsIntegrated = Regex.IsMatch(gpu.Name, Resources2.Strings.Ns(), RegexOptions.IgnoreCase)
-					|| (gpu.ReBarSizeBytes > 0L && gpu.ReBarSizeBytes <= 1073741824L && !Regex.IsMatch(gpu.Name, Resources2.Strings.NT(), RegexOptions.IgnoreCase));
-				if (!gpu.IsIntegrated && !string.IsNullOrEmpty(gpu.Description))
+					|| (gpu.VramBytes > 0L && gpu.VramBytes <= 1073741824L && !Regex.IsMatch(gpu.Name, Resources2.Strings.NT(), RegexOptions.IgnoreCase));
+				if (!gpu.IsIntegrated && !string.IsNullOrEmpty(gpu.PnpDeviceId))
 					ProbeReBar(gpu);
 				profile.Gpus.Add(gpu);
 			}
@@ -362,8 +362,8 @@ namespace App.Data
 
 			foreach (ManagementObject board in Query(Resources2.Strings.NW(), Resources2.Strings.kp()))
 			{
-				profile.GpuVendor = GetString(board, Resources2.Strings.kl());
-				profile.GpuModel = GetString(board, Resources2.Strings.kL());
+				profile.BoardManufacturer = GetString(board, Resources2.Strings.kl());
+				profile.BoardProduct = GetString(board, Resources2.Strings.kL());
 			}
 
 			foreach (ManagementObject bios in Query(Resources2.Strings.Nw(), Resources2.Strings.kp()))
@@ -426,7 +426,7 @@ namespace App.Data
 						string name = new string(characters.Where(c => c != 0).Select(c => (char)c).ToArray()).Trim();
 						if (name.Length > 0)
 						{
-							profile.StorageControllerName = name;
+							profile.MonitorName = name;
 							break;
 						}
 					}
@@ -469,7 +469,7 @@ namespace App.Data
 			long largestMb = 0L;
 			try
 			{
-				if (CM_Locate_DevNode(out uint devInst, gpu.Description, 0u) == 0u
+				if (CM_Locate_DevNode(out uint devInst, gpu.PnpDeviceId, 0u) == 0u
 					&& CM_Get_First_Log_Conf(out IntPtr logConf, devInst, AllocLogConf) == 0u)
 				{
 					try
@@ -516,7 +516,7 @@ namespace App.Data
 			{
 				try
 				{
-					string escapedId = gpu.Description.Replace(Resources2.Strings.LB(), Resources2.Strings.Lb()).Replace(Resources2.Strings.mk(), Resources2.Strings.nK());
+					string escapedId = gpu.PnpDeviceId.Replace(Resources2.Strings.LB(), Resources2.Strings.Lb()).Replace(Resources2.Strings.mk(), Resources2.Strings.nK());
 					using (var searcher = new ManagementObjectSearcher(Resources2.Strings.kp(), Resources2.Strings.nk() + escapedId + Resources2.Strings.mk()))
 					{
 						foreach (ManagementObject device in searcher.Get())
@@ -582,11 +582,11 @@ namespace App.Data
 		public List<PlatformInfo> GetWarnings()
 		{
 			var warnings = new List<PlatformInfo>();
-			bool firstVendor = GpuVendor.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool secondVendor = GpuVendor.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool thirdVendor = GpuVendor.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0
-				|| GpuVendor.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool fourthVendor = GpuVendor.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool firstVendor = BoardManufacturer.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool secondVendor = BoardManufacturer.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool thirdVendor = BoardManufacturer.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0
+				|| BoardManufacturer.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool fourthVendor = BoardManufacturer.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0;
 			string vendorName = firstVendor ? Resources2.Strings.no()
 				: secondVendor ? Resources2.Strings.nP()
 				: thirdVendor ? Resources2.Strings.np()
@@ -624,7 +624,7 @@ namespace App.Data
 					Model = featureName + Resources2.Strings.OD(),
 					Manufacturer = MainGpu.IsIntelArc
 						? Resources2.Strings.OF() + MainGpu.Name + Resources2.Strings.Of()
-						: Resources2.Strings.Od() + MainGpu.Name + Resources2.Strings.OE() + FormatGb(MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.Oe(),
+						: Resources2.Strings.Od() + MainGpu.Name + Resources2.Strings.OE() + FormatGb(MainGpu.VramBytes, 0) + Resources2.Strings.Oe(),
 					Serial = Resources2.Strings.DefaultText(),
 					Path = guidePath,
 					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
@@ -648,14 +648,14 @@ namespace App.Data
 				});
 			}
 
-			if (MainGpu.VramSizeMb > 0 && MainGpu.CoreCount > MainGpu.VramSizeMb)
+			if (MainGpu.RefreshRateHz > 0 && MainGpu.MaxRefreshRateHz > MainGpu.RefreshRateHz)
 			{
 				warnings.Add(new PlatformInfo
 				{
 					IsPresent = true,
 					Version = Resources2.Strings.Oj(),
-					Model = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.VramSizeMb, Resources2.Strings.Ok(), MainGpu.CoreCount, Resources2.Strings.ad() }),
-					Manufacturer = Resources2.Strings.OL() + MainGpu.CoreCount + Resources2.Strings.Ol(),
+					Model = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.RefreshRateHz, Resources2.Strings.Ok(), MainGpu.MaxRefreshRateHz, Resources2.Strings.ad() }),
+					Manufacturer = Resources2.Strings.OL() + MainGpu.MaxRefreshRateHz + Resources2.Strings.Ol(),
 					Serial = Resources2.Strings.DefaultText(),
 					Path = Resources2.Strings.OM(),
 					Location = Resources2.Strings.Om()
@@ -672,8 +672,8 @@ namespace App.Data
 				return rows;
 
 			GpuInfo gpu = profile.MainGpu;
-			string driverDate = gpu.CollectedAt.HasValue ? gpu.CollectedAt.Value.ToString(Resources2.Strings.dY()) : Resources2.Strings.ON();
-			bool driverOutdated = gpu.CollectedAt.HasValue && (DateTime.Now - gpu.CollectedAt.Value).TotalDays > 120d;
+			string driverDate = gpu.DriverDate.HasValue ? gpu.DriverDate.Value.ToString(Resources2.Strings.dY()) : Resources2.Strings.ON();
+			bool driverOutdated = gpu.DriverDate.HasValue && (DateTime.Now - gpu.DriverDate.Value).TotalDays > 120d;
 			string gpuLink = gpu.IsAmd ? Resources2.Strings.Oo() : gpu.IsNvidia ? Resources2.Strings.OO() : Resources2.Strings.On();
 			rows.Add(new DeviceInfo
 			{
@@ -695,7 +695,7 @@ namespace App.Data
 				Version = profile.IsAmdCpu
 					? Resources2.Strings.OV() + profile.CpuName + Resources2.Strings.aY()
 					: Resources2.Strings.Ou() + profile.CpuName + Resources2.Strings.aY(),
-				Manufacturer = Resources2.Strings.Ov() + profile.GpuVendor + Resources2.Strings.go() + profile.GpuModel,
+				Manufacturer = Resources2.Strings.Ov() + profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct,
 				Serial = Resources2.Strings.OW(),
 				Path = profile.IsAmdCpu ? Resources2.Strings.OX() : Resources2.Strings.Ow(),
 				Location = cpuLink,
@@ -728,21 +728,21 @@ namespace App.Data
 				});
 			}
 
-			string vendor = profile.GpuVendor ?? Resources2.Strings.DefaultText();
+			string vendor = profile.BoardManufacturer ?? Resources2.Strings.DefaultText();
 			string boardLink = vendor.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0
-				? Resources2.Strings.oG() + Uri.EscapeDataString(profile.GpuModel)
+				? Resources2.Strings.oG() + Uri.EscapeDataString(profile.BoardProduct)
 				: vendor.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0
 					? Resources2.Strings.of()
 					: vendor.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0 || vendor.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0
 						? Resources2.Strings.oF()
 						: vendor.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0
 							? Resources2.Strings.oe()
-							: Resources2.Strings.Oz() + Uri.EscapeDataString(profile.GpuVendor + Resources2.Strings.go() + profile.GpuModel + Resources2.Strings.oE());
+							: Resources2.Strings.Oz() + Uri.EscapeDataString(profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct + Resources2.Strings.oE());
 			rows.Add(new DeviceInfo
 			{
 				Name = Resources2.Strings.og(),
-				Version = string.IsNullOrEmpty(profile.GpuModel) ? Resources2.Strings.oH() : profile.GpuModel,
-				Manufacturer = profile.GpuVendor + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
+				Version = string.IsNullOrEmpty(profile.BoardProduct) ? Resources2.Strings.oH() : profile.BoardProduct,
+				Manufacturer = profile.BoardManufacturer + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
 				Serial = Resources2.Strings.oI(),
 				Path = Resources2.Strings.oi(),
 				Location = boardLink,
