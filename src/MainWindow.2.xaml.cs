@@ -308,13 +308,13 @@ namespace Zenith {
                 };
                 BiosAlertsPanel.Children.Add(emptyCard);
             } else {
-                foreach (PlatformInfo alert in hwAlerts) {
+                foreach (HardwareAlert alert in hwAlerts) {
                     AlertRequest request = new AlertRequest();
                     request.Window = this;
                     request.Item = alert;
                     Border card = new Border {
                         Background = CreateBrush(Resources2.Strings.bI()),
-                        BorderBrush = alert.IsPresent ? CreateBrush(Resources2.Strings.Fr()) : CreateBrush(Resources2.Strings.bi()),
+                        BorderBrush = alert.IsWarning ? CreateBrush(Resources2.Strings.Fr()) : CreateBrush(Resources2.Strings.bi()),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(6),
                         Padding = new Thickness(16, 13, 16, 13),
@@ -333,9 +333,9 @@ namespace Zenith {
                     StackPanel titlePanel = new StackPanel {
                         Orientation = Orientation.Horizontal
                     };
-                    titlePanel.Children.Add(CreateBadge(alert.Version, alert.IsPresent ? Resources2.Strings.ag() : Resources2.Strings.dd(), alert.IsPresent ? Resources2.Strings.ce() : Resources2.Strings.ew(), 0));
+                    titlePanel.Children.Add(CreateBadge(alert.Badge, alert.IsWarning ? Resources2.Strings.ag() : Resources2.Strings.dd(), alert.IsWarning ? Resources2.Strings.ce() : Resources2.Strings.ew(), 0));
                     titlePanel.Children.Add(new TextBlock {
-                        Text = alert.Model,
+                        Text = alert.Title,
                         FontSize = 14.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = CreateBrush(Resources2.Strings.ag()),
@@ -344,15 +344,15 @@ namespace Zenith {
                     });
                     textPanel.Children.Add(titlePanel);
                     textPanel.Children.Add(new TextBlock {
-                        Text = alert.Manufacturer,
+                        Text = alert.Advice,
                         FontSize = 12,
                         Foreground = CreateBrush(Resources2.Strings.bk()),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 6, 0, 0)
                     });
                     Button detailsButton = new Button {
-                        Content = string.IsNullOrEmpty(alert.Location) ? Resources2.Strings.gf() : alert.Location,
-                        Style = (Style) FindResource(alert.IsPresent ? Resources2.Strings.aZ() : Resources2.Strings.az()),
+                        Content = string.IsNullOrEmpty(alert.LinkText) ? Resources2.Strings.gf() : alert.LinkText,
+                        Style = (Style) FindResource(alert.IsWarning ? Resources2.Strings.aZ() : Resources2.Strings.az()),
                         Padding = new Thickness(15, 9, 15, 9),
                         FontSize = 12,
                         VerticalAlignment = VerticalAlignment.Center

@@ -21,7 +21,7 @@ namespace Zenith
         private List<global::App.Data.ScanResult> games = new List<global::App.Data.ScanResult>();
         private List<StartupEntry> startupItems = new List<StartupEntry>();
         private List<CleanupTarget> cleanTargets = new List<CleanupTarget>();
-        private List<PlatformInfo> hwAlerts = new List<PlatformInfo>();
+        private List<HardwareAlert> hwAlerts = new List<HardwareAlert>();
         private List<ConfigEntry> bloatItems = new List<ConfigEntry>();
         private List<ReportInfo> installedApps = new List<ReportInfo>();
         private List<UpdateOptions> proGameConfigs = new List<UpdateOptions>();

@@ -722,7 +722,7 @@ namespace Zenith
             public List<ComponentStatus> Tweaks;
             public List<StartupEntry> StartupItems;
             public List<CleanupTarget> CleanTargets;
-            public List<PlatformInfo> HardwareAlerts;
+            public List<HardwareAlert> HardwareAlerts;
             public List<ConfigEntry> BloatItems;
             public List<ReportInfo> InstalledApps;
             public List<UpdateOptions> ProGameConfigs;

@@ -45,13 +45,13 @@ namespace Zenith.Tests
             profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4080", VramBytes = 16L << 30, ReBarSupported = true, ReBarSizeMb = 256, RefreshRateHz = 60, MaxRefreshRateHz = 144 });
             profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon Graphics", VramBytes = 512L << 20, IsIntegrated = true });
 
-            List<PlatformInfo> warnings = profile.GetWarnings();
+            List<HardwareAlert> warnings = profile.GetWarnings();
 
             Assert.Equal(new[] { "RAM speed 4800 → 6000 MT/s", "Resizable BAR is off", "Integrated graphics is enabled", "Monitor runs at 60 Hz of 144 Hz" },
-                warnings.Select(w => w.Model).ToArray());
-            Assert.Contains("EXPO", warnings[0].Manufacturer);
-            Assert.All(warnings.Take(3), w => Assert.Equal("Open MSI BIOS guide", w.Location));
-            Assert.False(warnings[2].IsPresent);
+                warnings.Select(w => w.Title).ToArray());
+            Assert.Contains("EXPO", warnings[0].Advice);
+            Assert.All(warnings.Take(3), w => Assert.Equal("Open MSI BIOS guide", w.LinkText));
+            Assert.False(warnings[2].IsWarning);
             Assert.Equal("Desktop · 16-core X3D CPU (V-Cache) · 32 GB RAM", profile.HardwareProfileTag);
             Assert.Contains("X3D V-Cache CPU", profile.HardwareProfileSummary);
 

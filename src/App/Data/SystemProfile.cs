@@ -579,9 +579,9 @@ namespace App.Data
 			}
 		}
 
-		public List<PlatformInfo> GetWarnings()
+		public List<HardwareAlert> GetWarnings()
 		{
-			var warnings = new List<PlatformInfo>();
+			var warnings = new List<HardwareAlert>();
 			bool firstVendor = BoardManufacturer.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0;
 			bool secondVendor = BoardManufacturer.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0;
 			bool thirdVendor = BoardManufacturer.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0
@@ -598,15 +598,15 @@ namespace App.Data
 				string profileName = IsAmdCpu ? Resources2.Strings.nr() : Resources2.Strings.nR();
 				string platformNote = IsAmdCpu ? Resources2.Strings.nT() : IsIntelHybridCpu ? Resources2.Strings.ns() : Resources2.Strings.nS();
 				string guidePath = fourthVendor ? Resources2.Strings.nU() : Resources2.Strings.nt();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = Resources2.Strings.nu(),
-					Model = string.Concat(new object[] { Resources2.Strings.nV(), RamConfiguredMhz, Resources2.Strings.nv(), RamRatedMhz, Resources2.Strings.nW() }),
-					Manufacturer = string.Concat(new object[] { Resources2.Strings.nw(), RamRatedMhz, Resources2.Strings.nX(), profileName, Resources2.Strings.nx(), platformNote }),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+					IsWarning = true,
+					Badge = Resources2.Strings.nu(),
+					Title = string.Concat(new object[] { Resources2.Strings.nV(), RamConfiguredMhz, Resources2.Strings.nv(), RamRatedMhz, Resources2.Strings.nW() }),
+					Advice = string.Concat(new object[] { Resources2.Strings.nw(), RamRatedMhz, Resources2.Strings.nX(), profileName, Resources2.Strings.nx(), platformNote }),
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
@@ -617,17 +617,17 @@ namespace App.Data
 					: secondVendor ? Resources2.Strings.OB()
 					: fourthVendor ? Resources2.Strings.Oa()
 					: Resources2.Strings.OA();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = MainGpu.IsIntelArc ? Resources2.Strings.Oc() : Resources2.Strings.OC(),
-					Model = featureName + Resources2.Strings.OD(),
-					Manufacturer = MainGpu.IsIntelArc
+					IsWarning = true,
+					Badge = MainGpu.IsIntelArc ? Resources2.Strings.Oc() : Resources2.Strings.OC(),
+					Title = featureName + Resources2.Strings.OD(),
+					Advice = MainGpu.IsIntelArc
 						? Resources2.Strings.OF() + MainGpu.Name + Resources2.Strings.Of()
 						: Resources2.Strings.Od() + MainGpu.Name + Resources2.Strings.OE() + FormatGb(MainGpu.VramBytes, 0) + Resources2.Strings.Oe(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
@@ -636,29 +636,29 @@ namespace App.Data
 				string guidePath = firstVendor ? Resources2.Strings.Oh()
 					: thirdVendor ? Resources2.Strings.OH()
 					: Resources2.Strings.OG() + Uri.EscapeDataString(vendorName) + Resources2.Strings.Og();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = false,
-					Version = Resources2.Strings.OI(),
-					Model = Resources2.Strings.Oi(),
-					Manufacturer = Resources2.Strings.OJ() + MainGpu.Name + Resources2.Strings.kX(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+					IsWarning = false,
+					Badge = Resources2.Strings.OI(),
+					Title = Resources2.Strings.Oi(),
+					Advice = Resources2.Strings.OJ() + MainGpu.Name + Resources2.Strings.kX(),
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
 			if (MainGpu.RefreshRateHz > 0 && MainGpu.MaxRefreshRateHz > MainGpu.RefreshRateHz)
 			{
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = Resources2.Strings.Oj(),
-					Model = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.RefreshRateHz, Resources2.Strings.Ok(), MainGpu.MaxRefreshRateHz, Resources2.Strings.ad() }),
-					Manufacturer = Resources2.Strings.OL() + MainGpu.MaxRefreshRateHz + Resources2.Strings.Ol(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = Resources2.Strings.OM(),
-					Location = Resources2.Strings.Om()
+					IsWarning = true,
+					Badge = Resources2.Strings.Oj(),
+					Title = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.RefreshRateHz, Resources2.Strings.Ok(), MainGpu.MaxRefreshRateHz, Resources2.Strings.ad() }),
+					Advice = Resources2.Strings.OL() + MainGpu.MaxRefreshRateHz + Resources2.Strings.Ol(),
+					Note = Resources2.Strings.DefaultText(),
+					Url = Resources2.Strings.OM(),
+					LinkText = Resources2.Strings.Om()
 				});
 			}
 

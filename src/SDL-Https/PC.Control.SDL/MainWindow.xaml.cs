@@ -292,12 +292,12 @@ namespace Zenith
 
         private sealed class AlertRequest
         {
-            public PlatformInfo Item;
+            public HardwareAlert Item;
             public MainWindow Window;
 
             public void OnDetailsClick(object sender, RoutedEventArgs e)
             {
-                Window.OpenUrl(Item.Path, Strings.BeG());
+                Window.OpenUrl(Item.Url, Strings.BeG());
             }
         }
 
@@ -848,7 +848,7 @@ namespace Zenith
         {
             public BiosFixResult Options;
             public SystemProfile Profile;
-            public List<PlatformInfo> Items;
+            public List<HardwareAlert> Items;
             public MainWindow Window;
         }
     }
