@@ -677,30 +677,30 @@ namespace App.Data
 			string gpuLink = gpu.IsAmd ? Resources2.Strings.Oo() : gpu.IsNvidia ? Resources2.Strings.OO() : Resources2.Strings.On();
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.OP(),
-				Version = gpu.Name,
-				Manufacturer = Resources2.Strings.Op() + (string.IsNullOrEmpty(gpu.Vendor) ? Resources2.Strings.OQ() : gpu.Vendor) + Resources2.Strings.af() + driverDate,
-				Serial = driverOutdated ? Resources2.Strings.OR() : Resources2.Strings.Oq(),
-				Path = gpu.IsAmd ? Resources2.Strings.Os() : gpu.IsNvidia ? Resources2.Strings.OS() : Resources2.Strings.Or(),
-				Location = gpuLink,
-				Tag = Resources2.Strings.OT(),
-				IsEnabled = driverOutdated,
-				IsDefault = task != null && task.IsDisabled
+				Title = Resources2.Strings.OP(),
+				Device = gpu.Name,
+				Detail = Resources2.Strings.Op() + (string.IsNullOrEmpty(gpu.Vendor) ? Resources2.Strings.OQ() : gpu.Vendor) + Resources2.Strings.af() + driverDate,
+				Status = driverOutdated ? Resources2.Strings.OR() : Resources2.Strings.Oq(),
+				UpdateTool = gpu.IsAmd ? Resources2.Strings.Os() : gpu.IsNvidia ? Resources2.Strings.OS() : Resources2.Strings.Or(),
+				Url = gpuLink,
+				Badge = Resources2.Strings.OT(),
+				IsOutdated = driverOutdated,
+				IsToolInstalled = task != null && task.IsDisabled
 			});
 
 			string cpuLink = profile.IsAmdCpu ? Resources2.Strings.Oo() : Resources2.Strings.Ot();
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.OU(),
-				Version = profile.IsAmdCpu
+				Title = Resources2.Strings.OU(),
+				Device = profile.IsAmdCpu
 					? Resources2.Strings.OV() + profile.CpuName + Resources2.Strings.aY()
 					: Resources2.Strings.Ou() + profile.CpuName + Resources2.Strings.aY(),
-				Manufacturer = Resources2.Strings.Ov() + profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct,
-				Serial = Resources2.Strings.OW(),
-				Path = profile.IsAmdCpu ? Resources2.Strings.OX() : Resources2.Strings.Ow(),
-				Location = cpuLink,
-				Tag = profile.IsAmdCpu ? Resources2.Strings.OY() : Resources2.Strings.Ox(),
-				IsEnabled = false
+				Detail = Resources2.Strings.Ov() + profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct,
+				Status = Resources2.Strings.OW(),
+				UpdateTool = profile.IsAmdCpu ? Resources2.Strings.OX() : Resources2.Strings.Ow(),
+				Url = cpuLink,
+				Badge = profile.IsAmdCpu ? Resources2.Strings.OY() : Resources2.Strings.Ox(),
+				IsOutdated = false
 			});
 
 			if (adapter != null)
@@ -715,16 +715,16 @@ namespace App.Data
 					: Resources2.Strings.Oz() + Uri.EscapeDataString(adapter.DescriptionSuffix + Resources2.Strings.oA());
 				rows.Add(new DeviceInfo
 				{
-					Name = Resources2.Strings.oB(),
-					Version = adapter.DescriptionSuffix,
-					Manufacturer = Resources2.Strings.DE() + adapter.DescriptionPrefix
+					Title = Resources2.Strings.oB(),
+					Device = adapter.DescriptionSuffix,
+					Detail = Resources2.Strings.DE() + adapter.DescriptionPrefix
 						+ (string.IsNullOrEmpty(driverVersion) ? Resources2.Strings.DefaultText() : Resources2.Strings.ob() + driverVersion)
 						+ (string.IsNullOrEmpty(driverDateText) ? Resources2.Strings.DefaultText() : Resources2.Strings.cP() + driverDateText + Resources2.Strings.aY()),
-					Serial = Resources2.Strings.OW(),
-					Path = Resources2.Strings.oC(),
-					Location = adapterLink,
-					Tag = firstMaker ? Resources2.Strings.od() : secondMaker ? Resources2.Strings.oD() : Resources2.Strings.oc(),
-					IsEnabled = false
+					Status = Resources2.Strings.OW(),
+					UpdateTool = Resources2.Strings.oC(),
+					Url = adapterLink,
+					Badge = firstMaker ? Resources2.Strings.od() : secondMaker ? Resources2.Strings.oD() : Resources2.Strings.oc(),
+					IsOutdated = false
 				});
 			}
 
@@ -740,26 +740,26 @@ namespace App.Data
 							: Resources2.Strings.Oz() + Uri.EscapeDataString(profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct + Resources2.Strings.oE());
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.og(),
-				Version = string.IsNullOrEmpty(profile.BoardProduct) ? Resources2.Strings.oH() : profile.BoardProduct,
-				Manufacturer = profile.BoardManufacturer + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
-				Serial = Resources2.Strings.oI(),
-				Path = Resources2.Strings.oi(),
-				Location = boardLink,
-				Tag = Resources2.Strings.oJ(),
-				IsEnabled = false
+				Title = Resources2.Strings.og(),
+				Device = string.IsNullOrEmpty(profile.BoardProduct) ? Resources2.Strings.oH() : profile.BoardProduct,
+				Detail = profile.BoardManufacturer + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
+				Status = Resources2.Strings.oI(),
+				UpdateTool = Resources2.Strings.oi(),
+				Url = boardLink,
+				Badge = Resources2.Strings.oJ(),
+				IsOutdated = false
 			});
 
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.oj(),
-				Version = Resources2.Strings.oK(),
-				Manufacturer = string.Concat(new object[] { profile.BoardModel, Resources2.Strings.gg(), profile.BoardInstanceId, Resources2.Strings.aY() }),
-				Serial = Resources2.Strings.ok(),
-				Path = Resources2.Strings.oL(),
-				Location = Resources2.Strings.ol(),
-				Tag = Resources2.Strings.oM(),
-				IsEnabled = false
+				Title = Resources2.Strings.oj(),
+				Device = Resources2.Strings.oK(),
+				Detail = string.Concat(new object[] { profile.BoardModel, Resources2.Strings.gg(), profile.BoardInstanceId, Resources2.Strings.aY() }),
+				Status = Resources2.Strings.ok(),
+				UpdateTool = Resources2.Strings.oL(),
+				Url = Resources2.Strings.ol(),
+				Badge = Resources2.Strings.oM(),
+				IsOutdated = false
 			});
 
 			return rows;
