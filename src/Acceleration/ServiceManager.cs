@@ -125,7 +125,7 @@ namespace Acceleration
                 }
                 catch { }
             }
-            NativeSystemInfo.GetMemoryDelta();
+            NativeSystemInfo.PurgeStandbyList();
             Logger.Write(Resources2.Strings.aiG() + servicesDisabled + Resources2.Strings.aig() + processesStopped + Resources2.Strings.aiH());
             return Tuple.Create(servicesDisabled, processesStopped);
         }

@@ -409,7 +409,7 @@ namespace App.Data
         public long PurgeStandby(bool automatic = false)
         {
             lastPurgeTime = DateTime.Now;
-            long freedMB = NativeSystemInfo.GetMemoryDelta();
+            long freedMB = NativeSystemInfo.PurgeStandbyList();
             if (freedMB >= 0)
             {
                 TotalStandbyFreedMB += freedMB;
