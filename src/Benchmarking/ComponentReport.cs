@@ -4,7 +4,7 @@ namespace Benchmarking
 {
     public class ComponentReport
     {
-        public bool IsHighEnd;
+        public bool IsPortable;
 
         public string Summary = Resources2.Strings.DefaultText();
 

@@ -13,7 +13,7 @@ namespace Benchmarking
             {
                 return report;
             }
-            report.IsHighEnd = profile.IsPortable;
+            report.IsPortable = profile.IsPortable;
             report.Summary = profile.CpuName + Resources2.Strings.Nb() + (profile.MainGpu != null ? profile.MainGpu.Name : null) + Resources2.Strings.Nb() + profile.RamGB + Resources2.Strings.BAL() + profile.RamConfiguredMhz + Resources2.Strings.gp();
             report.Sections.Add(BuildGpuSection(profile));
             report.Sections.Add(BuildCpuSection(profile));
