@@ -197,7 +197,7 @@ namespace Zenith
                 bool? flag = saveFileDialog.ShowDialog();
                 if (flag.GetValueOrDefault() && flag != null)
                 {
-                    string contents = global::Benchmarking.ConfigExporter.A(this.tweaks, global::Acceleration.SettingsStore.Load());
+                    string contents = global::Benchmarking.ConfigExporter.Export(this.tweaks, global::Acceleration.SettingsStore.Load());
                     File.WriteAllText(saveFileDialog.FileName, contents, new UTF8Encoding(false));
                     global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.Success);
                     this.ShowToast(Resources2.Strings.Je() + Path.GetFileName(saveFileDialog.FileName) + Resources2.Strings.Gj(), false);

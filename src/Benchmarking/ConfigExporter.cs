@@ -19,7 +19,7 @@ namespace Benchmarking
         private static readonly string[] ExportedSettings = { "ShowNotifications", "AllowPrerelease", "Verbose", "RunAtStartup", "Enabled", "Language", "ApplyVrrCapInConfigs", "LogLevel" };
 
         // The configuration as JSON: the names of the applied tweaks and the exported settings.
-        public static string A(List<ComponentStatus> tweaks, AppSettings settings)
+        public static string Export(List<ComponentStatus> tweaks, AppSettings settings)
         {
             var json = new StringBuilder();
             json.Append("{\n  \"app\": \"Zenith\",\n  \"format\": 1,\n");
@@ -39,7 +39,7 @@ namespace Benchmarking
 
         // Applies a configuration (a file, or its JSON text): its tweaks that fit this PC and are not applied yet, then
         // its settings, the boost's included. Returns the tweaks applied, those that failed, and the message to show.
-        public static Tuple<int, int, string> A(string path, List<ComponentStatus> tweaks, BoostController boost)
+        public static Tuple<int, int, string> Import(string path, List<ComponentStatus> tweaks, BoostController boost)
         {
             string json = File.Exists(path) ? File.ReadAllText(path, Encoding.UTF8) : path;
             Match list = Regex.Match(json ?? "", "\"tweaks\"\\s*:\\s*\\[(.*?)\\]", RegexOptions.Singleline);
@@ -106,7 +106,7 @@ namespace Benchmarking
 
         // The Gaming (Strings.JQ) and Quiet (Strings.iz) modes: the boost's options and the power plan for each, kept in the
         // settings with the mode's name. Returns the message to show.
-        public static string A(string name, SystemProfile profile, BoostController boost)
+        public static string ApplyMode(string name, SystemProfile profile, BoostController boost)
         {
             bool gaming = !string.Equals(name, Resources2.Strings.iz(), StringComparison.OrdinalIgnoreCase);
             boost.AutoBoostOnGame = gaming;

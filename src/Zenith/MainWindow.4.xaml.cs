@@ -403,7 +403,7 @@ namespace Zenith
             {
                 DriverUpdateCompletion result = new DriverUpdateCompletion();
                 result.window = this;
-                result.message = ConfigExporter.A(Resources2.Strings.JQ(), systemInfo, boost);
+                result.message = ConfigExporter.ApplyMode(Resources2.Strings.JQ(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();
@@ -426,7 +426,7 @@ namespace Zenith
             {
                 GpuDriverUpdateCompletion result = new GpuDriverUpdateCompletion();
                 result.window = this;
-                result.message = ConfigExporter.A(Resources2.Strings.iz(), systemInfo, boost);
+                result.message = ConfigExporter.ApplyMode(Resources2.Strings.iz(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();

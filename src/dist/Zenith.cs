@@ -337,7 +337,7 @@ namespace Zenith
 			{
 				try
 				{
-					Tuple<int, int, string> result = ConfigExporter.A(configPath, window.tweaks, window.boost);
+					Tuple<int, int, string> result = ConfigExporter.Import(configPath, window.tweaks, window.boost);
 					SystemTweaks.ResetCachedState();
 					window.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
 					foreach (ComponentStatus item in window.tweaks)

@@ -174,13 +174,13 @@ namespace Zenith.Tests
                     gameMode.Refresh();
                     SettingsStore.Update(s => { s.ShowNotifications = true; s.Language = "quiet"; });
                     string file = Path.Combine(folder.Path, "zenith-config.json");
-                    File.WriteAllText(file, ConfigExporter.A(tweaks, SettingsStore.Load()));
+                    File.WriteAllText(file, ConfigExporter.Export(tweaks, SettingsStore.Load()));
 
                     gameMode.onRemove();
                     SettingsStore.Update(s => { s.ShowNotifications = false; s.Language = "gaming"; });
                     BoostController boost = NewBoost();
 
-                    Tuple<int, int, string> result = ConfigExporter.A(file, tweaks, boost);
+                    Tuple<int, int, string> result = ConfigExporter.Import(file, tweaks, boost);
                     Assert.Equal(1, result.Item1);
                     Assert.Equal(0, result.Item2);
                     Assert.True(gameMode.IsReady);
@@ -190,7 +190,7 @@ namespace Zenith.Tests
                     Assert.False(boost.AutoBoostOnGame || boost.LockTimer || boost.AutoPurgeStandby || boost.BoostGamePriority); // the quiet configuration is in force
                     gameMode.onRemove();
 
-                    Assert.Equal(0, ConfigExporter.A("{\"tweaks\": []}", tweaks, boost).Item1);
+                    Assert.Equal(0, ConfigExporter.Import("{\"tweaks\": []}", tweaks, boost).Item1);
                 });
         }
 
@@ -200,12 +200,12 @@ namespace Zenith.Tests
             using (new TestFolder())
             {
                 BoostController boost = NewBoost();
-                ConfigExporter.A("quiet", new SystemProfile(), boost);
+                ConfigExporter.ApplyMode("quiet", new SystemProfile(), boost);
                 Assert.False(boost.AutoBoostOnGame);
                 Assert.False(boost.LimitBackgroundHogs);
                 Assert.Equal("quiet", SettingsStore.Load().Language);
 
-                ConfigExporter.A("gaming", new SystemProfile(), boost);
+                ConfigExporter.ApplyMode("gaming", new SystemProfile(), boost);
                 Assert.True(boost.AutoBoostOnGame && boost.LockTimer && boost.LimitBackgroundHogs);
                 Assert.Equal("gaming", SettingsStore.Load().Language);
                 Assert.True(SettingsStore.Load().ShowNotifications);
