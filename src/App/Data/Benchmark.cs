@@ -28,7 +28,7 @@ namespace App.Data
 
         private class StopSignal
         {
-            public volatile bool Stop;
+            public volatile bool LoadCpu;
             public volatile bool Done;
         }
 
@@ -311,7 +311,7 @@ namespace App.Data
             return Marshal.GetDelegateForFunctionPointer(proc, typeof(T)) as T;
         }
 
-        public static void StartBenchmarkThread(int durationSeconds, bool ultraMode, SystemProfile stopSignal, BoostController progressHandler, Action<SessionReport> completedHandler)
+        public static void StartBenchmarkThread(int durationSeconds, bool ultraMode, SystemProfile profile, BoostController boost, Action<SessionReport> completedHandler)
         {
             if (_isRunning) return;
             _isRunning = true;
@@ -319,12 +319,12 @@ namespace App.Data
             Thread t = new Thread(delegate()
             {
                 SessionReport result = null;
-                try { result = RunBenchmark(durationSeconds, ultraMode, stopSignal, progressHandler, null); }
+                try { result = RunBenchmark(durationSeconds, ultraMode, profile, boost, null); }
                 catch (Exception ex) { Logger.Write(Strings.BenchCrashApp() + ex.Message); }
                 finally
                 {
                     _isRunning = false;
-                    if (progressHandler != null) progressHandler.SyncGpuOc(false);
+                    if (boost != null) boost.SyncGpuOc(false);
                     if (completedHandler != null) completedHandler(result);
                 }
             });
@@ -343,9 +343,9 @@ namespace App.Data
             if (boost != null) boost.SyncGpuOc(true);
             int windowWidth = ultraMode ? 1600 : 1280;
             int windowHeight = ultraMode ? 940 : 760;
-            Rectangle wa = Screen.PrimaryScreen != null ? Screen.PrimaryScreen.WorkingArea : new Rectangle(0, 0, 1920, 1080);
-            windowWidth = Math.Min(windowWidth, Math.Max(960, wa.Width - 60));
-            windowHeight = Math.Min(windowHeight, Math.Max(600, wa.Height - 60));
+            Rectangle workArea = Screen.PrimaryScreen != null ? Screen.PrimaryScreen.WorkingArea : new Rectangle(0, 0, 1920, 1080);
+            windowWidth = Math.Min(windowWidth, Math.Max(960, workArea.Width - 60));
+            windowHeight = Math.Min(windowHeight, Math.Max(600, workArea.Height - 60));
 
             bool abortRequested = false;
             bool formClosed = false;
@@ -405,8 +405,8 @@ namespace App.Data
             form.FormClosed += delegate(object s, FormClosedEventArgs e) { formClosed = true; };
 
             List<double> frameTimes = new List<double>(Math.Min(220000, durationSeconds * 160));
-            List<SessionSample> frameRecords = new List<SessionSample>(durationSeconds * 2 + 10);
-            long payloadTotal = 0;
+            List<SessionSample> samples = new List<SessionSample>(durationSeconds * 2 + 10);
+            long hardFaultTotal = 0;
             DateTime startLocal = DateTime.Now;
             DateTime startUtc = DateTime.UtcNow;
 
@@ -454,7 +454,7 @@ namespace App.Data
                 double acc = 1.0001;
                 while (!stopSignal.Done)
                 {
-                    if (!stopSignal.Stop)
+                    if (!stopSignal.LoadCpu)
                     {
                         Thread.Sleep(40);
                         continue;
@@ -476,7 +476,7 @@ namespace App.Data
             monitor.Start();
             NativeSystemInfo.GetCpuUsage();
             int currentFps = 0, lowFps = 0;
-            ScanSummary lastSample = new ScanSummary();
+            ScanSummary lastGpuTelemetry = new ScanSummary();
             int stage = 1, remainingSeconds = durationSeconds;
 
             // background system sampler
@@ -508,13 +508,13 @@ namespace App.Data
                     sample.DpcInterruptPercent = reading.DpcPercent + reading.InterruptPercent;
                     sample.BackgroundCpuPercent = reading.BackgroundCpuPercent;
                     sample.HardFaultRate = reading.HardFaultRate;
-                    payloadTotal += reading.PageFaultCount;
+                    hardFaultTotal += reading.PageFaultCount;
                     sample.ThrottlePercent = reading.ThrottlePercent;
                     sample.MaxClockMhz = reading.MaxClockMhz;
                     sample.MinClockMhz = reading.MinClockMhz;
                     sample.IsThrottling = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
-                    lastSample = telemetry;
+                    lastGpuTelemetry = telemetry;
                     if (telemetry.IsFlagged)
                     {
                         sample.HasGpuData = true;
@@ -567,7 +567,7 @@ namespace App.Data
                         }
                         catch { }
                     }
-                    lock (frameRecords) frameRecords.Add(sample);
+                    lock (samples) samples.Add(sample);
                 }
             }) { IsBackground = true };
 
@@ -626,7 +626,7 @@ namespace App.Data
 
                     UInt32 prog = 0;
                     int locRes = -1, locTime = -1, locPhase = -1, locUltra = -1;
-                    var cVert = GetGLProc<GlCreateShader>(Strings.FuncGlCreateShader());
+                    var createShader = GetGLProc<GlCreateShader>(Strings.FuncGlCreateShader());
                     var sSrc = GetGLProc<GlShaderSource>(Strings.FuncGlShaderSource());
                     var cComp = GetGLProc<GlCompileShader>(Strings.FuncGlCompileShader());
                     var gShader = GetGLProc<GlGetShaderiv>(Strings.FuncGlGetShaderiv());
@@ -641,14 +641,14 @@ namespace App.Data
                     var dShader = GetGLProc<GlDeleteShader>(Strings.FuncGlDeleteShader());
                     var dProg = GetGLProc<GlDeleteProgram>(Strings.FuncGlDeleteProgram());
 
-                    if (cVert != null && cProg != null && uProg != null)
+                    if (createShader != null && cProg != null && uProg != null)
                     {
-                        uint vShader = cVert(GL_VERTEX_SHADER);
+                        uint vShader = createShader(GL_VERTEX_SHADER);
                         sSrc(vShader, 1, new string[] { VertShaderSrc }, null);
                         cComp(vShader);
                         int vStat; gShader(vShader, GL_COMPILE_STATUS, out vStat);
 
-                        uint fShader = cVert(GL_FRAGMENT_SHADER);
+                        uint fShader = createShader(GL_FRAGMENT_SHADER);
                         sSrc(fShader, 1, new string[] { FragShaderSrc }, null);
                         cComp(fShader);
                         int fStat; gShader(fShader, GL_COMPILE_STATUS, out fStat);
@@ -681,20 +681,20 @@ namespace App.Data
                     if (!glReady) glEnable(GL_DEPTH_TEST);
 
                     workerThread.Start();
-                    Stopwatch bwLocal = Stopwatch.StartNew();
+                    Stopwatch runClock = Stopwatch.StartNew();
                     long lastRenderStamp = Stopwatch.GetTimestamp();
                     double freqTicks = (double)Stopwatch.Frequency;
                     Queue<double> recentFrames = new Queue<double>(120);
                     double lastStatus = 0;
                     while (!abortRequested && !formClosed)
                     {
-                        double elapsed = bwLocal.Elapsed.TotalSeconds;
+                        double elapsed = runClock.Elapsed.TotalSeconds;
                         if (elapsed >= durationSeconds) break;
                         double p = elapsed / durationSeconds;
                         float phaseValue = (float)(p * 2.0);
                         stage = p < 0.24 ? 1 : (p < 0.48 ? 2 : (p < 0.72 ? 3 : (p < 0.86 ? 4 : 5)));
                         bool heavy = stage >= 4;
-                        stopSignal.Stop = heavy;
+                        stopSignal.LoadCpu = heavy;
                         remainingSeconds = Math.Max(0, (int)Math.Ceiling(durationSeconds - elapsed));
 
                         if (glReady)
@@ -762,7 +762,7 @@ namespace App.Data
                                 lowFps = (int)Math.Round(1000.0 / Math.Max(0.1, one));
                             }
                             string tag = stage == 1 ? Strings.BenchPhase1Tag() : (stage == 2 ? Strings.BenchPhase2Tag() : (stage == 3 ? Strings.BenchPhase3Tag() : (stage == 4 ? Strings.BenchPhase4Tag() : Strings.BenchPhase5Tag())));
-                            ScanSummary telemetry = lastSample;
+                            ScanSummary telemetry = lastGpuTelemetry;
                             string tInfo = telemetry.IsFlagged
                                 ? string.Concat(new object[] { telemetry.TotalCount, Strings.TelemetrySeparator1(), telemetry.WarningCount, Strings.TelemetrySeparator2(), telemetry.InfoCount, Strings.TelemetrySeparator3(), telemetry.ListStore, Strings.TelemetryTail() })
                                 : rendererName;
@@ -812,7 +812,7 @@ namespace App.Data
                     .ToList();
             }
             int cpuScore = (int)Math.Round(Interlocked.Read(ref workCounter) * 10.0 / Math.Max(1.0, durationSeconds * 0.28));
-            return BuildReport(startLocal, startUtc, ultraMode, rendererName, frameTimes, frameRecords, topProcesses, cpuScore, memoryBandwidth, payloadTotal);
+            return BuildReport(startLocal, startUtc, ultraMode, rendererName, frameTimes, samples, topProcesses, cpuScore, memoryBandwidth, hardFaultTotal);
         }
 
         private static void DrawSceneFallback(float t, int w, int h)
@@ -897,7 +897,7 @@ namespace App.Data
             return 0;
         }
 
-        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<SessionSample> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
+        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<SessionSample> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long hardFaultTotal)
         {
             var r = new SessionReport();
             r.Started = startLocal;
@@ -983,30 +983,30 @@ namespace App.Data
                 r.PeakDpcInterruptPercent = samples.Max(s => s.DpcInterruptPercent);
                 r.BackgroundCpuPercent = samples.Average(s => s.BackgroundCpuPercent);
                 r.HardFaultRate = samples.Average(s => s.HardFaultRate);
-                r.HardFaultCount = payloadTotal;
+                r.HardFaultCount = hardFaultTotal;
                 r.AverageCpuPercent = samples.Average(s => s.CpuPercent);
                 r.PeakCpuPercent = samples.Max(s => s.CpuPercent);
                 r.CpuSaturatedPercent = 100.0 * samples.Count(s => s.CpuPercent >= 82.0) / samples.Count;
-                var skipped = samples.Where(s => s.ThrottlePercent > 0).ToList();
-                if (skipped.Count > 0)
+                var throttled = samples.Where(s => s.ThrottlePercent > 0).ToList();
+                if (throttled.Count > 0)
                 {
-                    r.ThrottlePercent = (int)Math.Round(skipped.Average(s => (double)s.ThrottlePercent));
-                    r.ThrottledMaxClockMhz = skipped.Max(s => s.MaxClockMhz);
-                    r.ThrottledMinClockMhz = skipped.Min(s => s.MinClockMhz);
-                    r.CpuThrottled = skipped.Any(s => s.IsThrottling);
+                    r.ThrottlePercent = (int)Math.Round(throttled.Average(s => (double)s.ThrottlePercent));
+                    r.ThrottledMaxClockMhz = throttled.Max(s => s.MaxClockMhz);
+                    r.ThrottledMinClockMhz = throttled.Min(s => s.MinClockMhz);
+                    r.CpuThrottled = throttled.Any(s => s.IsThrottling);
                 }
-                var complete = samples.Where(s => s.HasGpuData).ToList();
-                if (complete.Count > 0)
+                var gpuSamples = samples.Where(s => s.HasGpuData).ToList();
+                if (gpuSamples.Count > 0)
                 {
                     r.HasGpuData = true;
-                    r.MaxGpuClockMhz = complete.Max(s => s.GpuClockMhz);
-                    r.MaxGpuTemperature = complete.Max(s => s.GpuTemperature);
-                    r.MaxGpuHotspot = complete.Max(s => s.GpuHotspot);
-                    r.MaxGpuFanRpm = complete.Max(s => s.GpuFanRpm);
-                    r.MaxGpuPowerWatts = complete.Max(s => s.GpuPowerWatts);
-                    r.AverageGpuLoad = complete.Average(s => (double)s.GpuLoad);
+                    r.MaxGpuClockMhz = gpuSamples.Max(s => s.GpuClockMhz);
+                    r.MaxGpuTemperature = gpuSamples.Max(s => s.GpuTemperature);
+                    r.MaxGpuHotspot = gpuSamples.Max(s => s.GpuHotspot);
+                    r.MaxGpuFanRpm = gpuSamples.Max(s => s.GpuFanRpm);
+                    r.MaxGpuPowerWatts = gpuSamples.Max(s => s.GpuPowerWatts);
+                    r.AverageGpuLoad = gpuSamples.Average(s => (double)s.GpuLoad);
                     r.GpuTooHot = r.MaxGpuHotspot >= 95;
-                    var active = complete.Skip(2).Where(s => s.GpuClockMhz > 0).ToList();
+                    var active = gpuSamples.Skip(2).Where(s => s.GpuClockMhz > 0).ToList();
                     if (active.Count > 2)
                     {
                         r.MinGpuClockMhz = active.Min(s => s.GpuClockMhz);
@@ -1014,7 +1014,7 @@ namespace App.Data
                     }
                     else
                     {
-                        r.MinGpuClockMhz = complete.Min(s => s.GpuClockMhz);
+                        r.MinGpuClockMhz = gpuSamples.Min(s => s.GpuClockMhz);
                     }
                 }
                 r.AverageRamUsedMb = (ulong)samples.Average(s => (double)s.RamUsedMb);
