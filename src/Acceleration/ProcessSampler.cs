@@ -18,7 +18,7 @@ namespace Acceleration
         private static readonly HashSet<string> ExcludedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { Resources2.Strings.aIj(), Resources2.Strings.aIK(), Resources2.Strings.aIk(), Resources2.Strings.aIL(), Resources2.Strings.aKH() };
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern bool GetProcessIoCounters(IntPtr p0, out IoCounters p1);
+        private static extern bool GetProcessIoCounters(IntPtr process, out IoCounters counters);
 
         [StructLayout(LayoutKind.Sequential)]
         private struct IoCounters { public ulong ReadOperations, WriteOperations, OtherOperations, ReadBytes, WriteBytes, OtherBytes; }
@@ -39,19 +39,19 @@ namespace Acceleration
 
         private static Dictionary<int, double> ReadGpuUsage()
         {
-            var aa = new Dictionary<int, double>();
-            if (gpuProbed && !gpuAvailable) return aa;
+            var usage = new Dictionary<int, double>();
+            if (gpuProbed && !gpuAvailable) return usage;
             try
             {
                 if (!gpuProbed)
                 {
                     gpuProbed = true;
                     gpuAvailable = PerformanceCounterCategory.Exists(Resources2.Strings.aKB());
-                    if (!gpuAvailable) return aa;
+                    if (!gpuAvailable) return usage;
                 }
                 var category = new PerformanceCounterCategory(Resources2.Strings.aKB());
                 var names = category.GetInstanceNames();
-                if (names == null || names.Length == 0) { gpuAvailable = false; return aa; }
+                if (names == null || names.Length == 0) { gpuAvailable = false; return usage; }
 
                 var counters = new List<Tuple<int, PerformanceCounter>>();
                 foreach (var name in names)
@@ -66,17 +66,17 @@ namespace Acceleration
                         }
                     }
                 }
-                if (counters.Count == 0) return aa;
+                if (counters.Count == 0) return usage;
                 System.Threading.Thread.Sleep(160);
                 foreach (var item in counters)
                 {
-                    try { var val = item.Item2.NextValue(); if (val > 0.05) { aa.TryGetValue(item.Item1, out double existing); aa[item.Item1] = Math.Min(100.0, existing + val); } }
+                    try { var val = item.Item2.NextValue(); if (val > 0.05) { usage.TryGetValue(item.Item1, out double existing); usage[item.Item1] = Math.Min(100.0, existing + val); } }
                     catch { }
                     finally { try { item.Item2.Dispose(); } catch { } }
                 }
             }
             catch { gpuProbed = true; gpuAvailable = false; }
-            return aa;
+            return usage;
         }
 
         private static void TakeSnapshot(out Dictionary<int, double> cpuTimes, out Dictionary<int, ulong> ioBytes)
@@ -90,7 +90,7 @@ namespace Acceleration
                     int pid = p.Id;
                     if (pid <= 4) continue;
                     cpuTimes[pid] = p.TotalProcessorTime.TotalSeconds;
-                    if (GetProcessIoCounters(p.Handle, out var q)) ioBytes[pid] = q.ReadBytes + q.WriteBytes;
+                    if (GetProcessIoCounters(p.Handle, out var counters)) ioBytes[pid] = counters.ReadBytes + counters.WriteBytes;
                 }
                 catch { }
                 finally { try { p.Dispose(); } catch { } }
@@ -108,7 +108,7 @@ namespace Acceleration
 
                 var gpuPerPid = ReadGpuUsage();
                 var tempCpu = new Dictionary<int, double>();
-                var tempWs = new Dictionary<int, ulong>();
+                var tempIo = new Dictionary<int, ulong>();
                 var agg = new Dictionary<string, ProcessAccumulator>(StringComparer.OrdinalIgnoreCase);
                 int cores = Math.Max(1, Environment.ProcessorCount);
 
@@ -119,41 +119,41 @@ namespace Acceleration
                         int pid = p.Id;
                         string name = p.ProcessName;
                         if (pid <= 4 || string.IsNullOrEmpty(name) || ExcludedNames.Contains(name)) continue;
-                        double ct = 0; try { ct = p.TotalProcessorTime.TotalSeconds; } catch { }
-                        tempCpu[pid] = ct;
+                        double cpuTime = 0; try { cpuTime = p.TotalProcessorTime.TotalSeconds; } catch { }
+                        tempCpu[pid] = cpuTime;
                         double cpu = 0;
-                        if (LastCpuTimes.TryGetValue(pid, out double prev) && ct >= prev) cpu = Math.Min(100.0, ((ct - prev) / (elapsed * cores)) * 100.0);
-                        ulong priv = 0;
-                        try { if (GetProcessIoCounters(p.Handle, out var q)) priv = q.ReadBytes + q.WriteBytes; } catch { }
-                        tempWs[pid] = priv;
-                        double dsk = 0;
-                        if (LastIoBytes.TryGetValue(pid, out ulong pp) && priv >= pp) dsk = (priv - pp) / (elapsed * 1024.0);
+                        if (LastCpuTimes.TryGetValue(pid, out double prev) && cpuTime >= prev) cpu = Math.Min(100.0, ((cpuTime - prev) / (elapsed * cores)) * 100.0);
+                        ulong ioBytes = 0;
+                        try { if (GetProcessIoCounters(p.Handle, out var counters)) ioBytes = counters.ReadBytes + counters.WriteBytes; } catch { }
+                        tempIo[pid] = ioBytes;
+                        double ioRate = 0;
+                        if (LastIoBytes.TryGetValue(pid, out ulong previousIo) && ioBytes >= previousIo) ioRate = (ioBytes - previousIo) / (elapsed * 1024.0);
                         long work = 0; try { work = p.WorkingSet64; } catch { }
                         string pri = Resources2.Strings.n(); try { pri = p.PriorityClass.ToString(); } catch { }
                         double gpu = 0; gpuPerPid.TryGetValue(pid, out gpu);
                         if (!agg.TryGetValue(name, out var item)) { item = new ProcessAccumulator { Name = name, Priority = pri }; agg[name] = item; }
-                        item.CpuPercent += cpu; item.SharePercent += gpu; item.WorkingSet += work; item.IoRate += dsk; item.Instances += 1;
+                        item.CpuPercent += cpu; item.SharePercent += gpu; item.WorkingSet += work; item.IoRate += ioRate; item.Instances += 1;
                         if (pri == Resources2.Strings.CX() || pri == Resources2.Strings.aKE() || pri == Resources2.Strings.aKe()) item.Priority = pri;
                     }
                     catch { }
                     finally { try { p.Dispose(); } catch { } }
                 }
 
-                LastCpuTimes = tempCpu; LastIoBytes = tempWs; LastSample = DateTime.UtcNow;
+                LastCpuTimes = tempCpu; LastIoBytes = tempIo; LastSample = DateTime.UtcNow;
                 double gpuTotal = agg.Values.Sum(x => x.SharePercent);
                 if (gpuTotal < 0.5 && gpuLoad > 0)
                 {
                     var weights = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
                     foreach (var kv in agg)
                     {
-                        string names = kv.Key; double w = 0;
-                        if (!string.IsNullOrEmpty(focusName) && names.IndexOf(focusName, StringComparison.OrdinalIgnoreCase) >= 0) w = 12;
-                        else if (!string.IsNullOrEmpty(foregroundName) && string.Equals(names, foregroundName, StringComparison.OrdinalIgnoreCase) && !string.Equals(names, Resources2.Strings.pB(), StringComparison.OrdinalIgnoreCase)) w = 5;
-                        else if (Regex.IsMatch(names, Resources2.Strings.aKF(), RegexOptions.IgnoreCase)) w = 10;
-                        else if (Regex.IsMatch(names, Resources2.Strings.aKf(), RegexOptions.IgnoreCase)) w = 2.2;
-                        else if (string.Equals(names, Resources2.Strings.aIo(), StringComparison.OrdinalIgnoreCase)) w = 1.6;
-                        else if (Regex.IsMatch(names, Resources2.Strings.aKG(), RegexOptions.IgnoreCase)) w = 1.2 + Math.Min(2, kv.Value.CpuPercent * 0.15);
-                        if (w > 0) weights[names] = w;
+                        string name = kv.Key; double w = 0;
+                        if (!string.IsNullOrEmpty(focusName) && name.IndexOf(focusName, StringComparison.OrdinalIgnoreCase) >= 0) w = 12;
+                        else if (!string.IsNullOrEmpty(foregroundName) && string.Equals(name, foregroundName, StringComparison.OrdinalIgnoreCase) && !string.Equals(name, Resources2.Strings.pB(), StringComparison.OrdinalIgnoreCase)) w = 5;
+                        else if (Regex.IsMatch(name, Resources2.Strings.aKF(), RegexOptions.IgnoreCase)) w = 10;
+                        else if (Regex.IsMatch(name, Resources2.Strings.aKf(), RegexOptions.IgnoreCase)) w = 2.2;
+                        else if (string.Equals(name, Resources2.Strings.aIo(), StringComparison.OrdinalIgnoreCase)) w = 1.6;
+                        else if (Regex.IsMatch(name, Resources2.Strings.aKG(), RegexOptions.IgnoreCase)) w = 1.2 + Math.Min(2, kv.Value.CpuPercent * 0.15);
+                        if (w > 0) weights[name] = w;
                     }
                     double sum = weights.Values.Sum();
                     if (sum > 0)

@@ -451,7 +451,7 @@ namespace App.Data
 
                     var cpuUsage = NativeSystemInfo.GetCpuUsage();
                     var memoryInfo = NativeSystemInfo.GetMemoryInfo();
-                    var userCpu = NativeSystemInfo.GetTimerResolutionMs();
+                    var currentTimerMs = NativeSystemInfo.GetTimerResolutionMs();
                     var gpuTelemetry = GpuTuner.ReadGpuTelemetry();
                     var healthReading = healthProbe.Read();
                     var fpsReading = fpsMonitor.ReadCurrent();
@@ -479,7 +479,7 @@ namespace App.Data
                     {
                         Time = DateTime.Now,
                         TimerOvershootUs = worstLatency,
-                        TimerMs = userCpu,
+                        TimerMs = currentTimerMs,
                         CpuPercent = cpuUsage,
                         RamUsedMb = memoryInfo.UsedMb,
                         RamAvailableMb = memoryInfo.AvailableMb,
