@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    /// <summary>Values of the benchmark, FPS proof, session monitor and latency probe files (issue 7).</summary>
+    /// <summary>Values of the benchmark, FPS proof, session monitor and latency probe files.</summary>
     public static partial class Strings
     {
         // DPC latency probe (BenchmarkHistory): the baseline file, its keys as read and as written (key + "=")
@@ -320,7 +320,7 @@ namespace Resources2
         public static string agI() { return " % avg FPS"; }
         public static string agi() { return " % 1% low"; }
         public static string agJ() { return " °C GPU hotspot"; }
-        // advice rows: Name, Alias (what to do), Title (what was measured), Subtitle (badge), Tag (the fix the window runs)
+        // advice rows (Recommendation): Title, Advice (what to do), Reason (what was measured), Area (badge), Fix (the fix the window runs)
         public static string aSw() { return "tweak"; }
         public static string agt() { return "bloat"; }
         public static string agX() { return "timer"; }

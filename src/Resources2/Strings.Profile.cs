@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of issue 4: system profile (SystemProfile), CPU priority per app (PerfAppPri).
+    // Values of the system profile (SystemProfile) and of CPU priority per app (PerfAppPri).
     public static partial class Strings
     {
         // SystemProfile: hardware profile
@@ -314,7 +314,7 @@ namespace Resources2
         public static string aWF() { return "Below normal"; }
         public static string aWf() { return "Above normal"; }
         public static string aWG() { return "High"; }
-        public static string Cu() { return "Default"; } // no rule: Windows decides (i6 has "Normal", i13 "Default")
+        public static string Cu() { return "Default"; } // no rule: Windows decides
         public static string Wh() { return "HKLM\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Image File Execution Options\\"; }
         public static string WI() { return "\\PerfOptions"; }
         public static string uk() { return "CpuPriorityClass"; }
@@ -332,7 +332,7 @@ namespace Resources2
         public static string aWk() { return "Cleared "; }
         public static string aWL() { return " CPU priority rules"; }
 
-        // Also defined with the same values in i6's Strings.Boost.cs (and aF in i13's window strings): keep one copy when both land
+        // Also used by the boost and the window
         public static string mP() { return "AMD"; }
         public static string mQ() { return "Intel"; }
         public static string aF() { return " · "; }
