@@ -683,7 +683,7 @@ namespace App.Data
                     workerThread.Start();
                     Stopwatch runClock = Stopwatch.StartNew();
                     long lastRenderStamp = Stopwatch.GetTimestamp();
-                    double freqTicks = (double)Stopwatch.Frequency;
+                    double freqTicks = Stopwatch.Frequency;
                     Queue<double> recentFrames = new Queue<double>(120);
                     double lastStatus = 0;
                     while (!abortRequested && !formClosed)
@@ -820,7 +820,7 @@ namespace App.Data
             glClear(GL_COLOR_BUFFER_BIT | GL_DEPTH_BUFFER_BIT);
             glMatrixMode(GL_PROJECTION);
             glLoadIdentity();
-            double aspect = (double)w / (double)Math.Max(1, h);
+            double aspect = (double)w / Math.Max(1, h);
             glFrustum(-0.6 * aspect, 0.6 * aspect, -0.6, 0.6, 1.0, 50.0);
             glMatrixMode(GL_MODELVIEW);
             glLoadIdentity();

@@ -1341,7 +1341,7 @@ namespace App.Data
 
             report.TweakAudit = report.TweakAudit.OrderBy(entry => entry.Verdict == Resources2.Strings.Gu() ? 0 : entry.Verdict == Resources2.Strings.Gt() ? 1 : entry.Verdict == Resources2.Strings.JP() ? 2 : 3)
                            .ThenBy(entry => entry.Area).ToList();
-            report.Recommendations = report.Recommendations.OrderByDescending(recommendation => (int)recommendation.Priority).ToList();
+            report.Recommendations = report.Recommendations.OrderByDescending(recommendation => recommendation.Priority).ToList();
         }
 
         public static void AppendToLog(SessionReport report)
