@@ -43,17 +43,17 @@ namespace Benchmarking
                     Completed = true
                 };
                 result.DurationSeconds = (int)ReadDouble(values, Resources2.Strings.Bbz(), 15.0);
-                result.CpuUsage = ReadDouble(values, Resources2.Strings.BCA(), 0.0);
-                result.MemoryUsage = ReadDouble(values, Resources2.Strings.BCa(), 0.0);
+                result.TimerMs = ReadDouble(values, Resources2.Strings.BCA(), 0.0);
+                result.TimerMinMs = ReadDouble(values, Resources2.Strings.BCa(), 0.0);
                 result.MedianLatency = ReadDouble(values, Resources2.Strings.BCB(), 0.0);
                 result.P99Latency = ReadDouble(values, Resources2.Strings.BbZ(), 0.0);
                 result.MaxLatency = ReadDouble(values, Resources2.Strings.BCb(), 0.0);
                 result.SpikeCount = (int)ReadDouble(values, Resources2.Strings.BCC(), 0.0);
-                result.AverageCpu = ReadDouble(values, Resources2.Strings.BCc(), 0.0);
-                result.PeakCpu = ReadDouble(values, Resources2.Strings.BCD(), 0.0);
-                result.AverageMemory = ReadDouble(values, Resources2.Strings.BCd(), 0.0);
-                result.AverageGpuLoad = ReadDouble(values, Resources2.Strings.BCE(), 0.0);
-                result.AverageGpuTemp = ReadDouble(values, Resources2.Strings.BCe(), 0.0);
+                result.DpcPercent = ReadDouble(values, Resources2.Strings.BCc(), 0.0);
+                result.PeakDpcPercent = ReadDouble(values, Resources2.Strings.BCD(), 0.0);
+                result.InterruptPercent = ReadDouble(values, Resources2.Strings.BCd(), 0.0);
+                result.BackgroundCpuPercent = ReadDouble(values, Resources2.Strings.BCE(), 0.0);
+                result.ThrottlePercent = ReadDouble(values, Resources2.Strings.BCe(), 0.0);
                 DateTime timestamp;
                 if (values.ContainsKey(Resources2.Strings.BCF()) && DateTime.TryParse(values[Resources2.Strings.BCF()], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out timestamp))
                 {
@@ -80,17 +80,17 @@ namespace Benchmarking
                 {
                     Resources2.Strings.BCf() + result.Timestamp.ToString(Resources2.Strings.abL(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCG() + result.DurationSeconds,
-                    Resources2.Strings.BCg() + result.CpuUsage.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCh() + result.MemoryUsage.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCg() + result.TimerMs.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCh() + result.TimerMinMs.ToString(Resources2.Strings.BCH(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCI() + result.MedianLatency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCi() + result.P99Latency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCJ() + result.MaxLatency.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
                     Resources2.Strings.BCj() + result.SpikeCount,
-                    Resources2.Strings.BCK() + result.AverageCpu.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCk() + result.PeakCpu.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCL() + result.AverageMemory.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCl() + result.AverageGpuLoad.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
-                    Resources2.Strings.BCM() + result.AverageGpuTemp.ToString(Resources2.Strings.Z(), CultureInfo.InvariantCulture)
+                    Resources2.Strings.BCK() + result.DpcPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCk() + result.PeakDpcPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCL() + result.InterruptPercent.ToString(Resources2.Strings.iI(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCl() + result.BackgroundCpuPercent.ToString(Resources2.Strings.FF(), CultureInfo.InvariantCulture),
+                    Resources2.Strings.BCM() + result.ThrottlePercent.ToString(Resources2.Strings.Z(), CultureInfo.InvariantCulture)
                 };
                 File.WriteAllLines(HistoryFile, lines, new UTF8Encoding(false));
             }
@@ -103,29 +103,28 @@ namespace Benchmarking
         public static BenchmarkResult RunBenchmark(int seconds, Func<bool> shouldCancel, Action<int, string> progress)
         {
             seconds = Math.Max(3, Math.Min(60, seconds));
-            BenchmarkResult created = new BenchmarkResult();
-            created.Timestamp = DateTime.Now;
-            created.DurationSeconds = seconds;
-            created.CpuUsage = NativeSystemInfo.GetUserCpuSeconds();
-            created.MemoryUsage = NativeSystemInfo.GetKernelCpuSeconds();
-            BenchmarkResult result = created;
+            BenchmarkResult result = new BenchmarkResult();
+            result.Timestamp = DateTime.Now;
+            result.DurationSeconds = seconds;
+            result.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
+            result.TimerMinMs = NativeSystemInfo.GetMinimumTimerResolutionMs();
             LiveHealthProbe probe = new LiveHealthProbe();
             probe.Start();
-            d tracer = new d();
-            tracer.A();
+            DriverLatencyTracer tracer = new DriverLatencyTracer();
+            tracer.Start();
             List<double> latencies = new List<double>();
-            List<double> cpuLoads = new List<double>();
-            List<double> memoryLoads = new List<double>();
-            List<double> gpuLoads = new List<double>();
-            List<double> gpuTemps = new List<double>();
-            double ticksToMicroseconds = 1000000.0 / (double)Stopwatch.Frequency;
+            List<double> dpcLoads = new List<double>();
+            List<double> interruptLoads = new List<double>();
+            List<double> backgroundCpuLoads = new List<double>();
+            List<double> throttleLoads = new List<double>();
+            double ticksToMicroseconds = 1000000.0 / Stopwatch.Frequency;
             Stopwatch total = Stopwatch.StartNew();
             Stopwatch sampleTimer = Stopwatch.StartNew();
             int lastPercent = -1;
             try
             {
                 double excess;
-                while ((double)total.Elapsed.TotalSeconds < seconds)
+                while (total.Elapsed.TotalSeconds < seconds)
                 {
                     if (shouldCancel != null && shouldCancel())
                     {
@@ -134,18 +133,18 @@ namespace Benchmarking
                     long before = Stopwatch.GetTimestamp();
                     Thread.Sleep(1);
                     long after = Stopwatch.GetTimestamp();
-                    double elapsed = (double)(after - before) * ticksToMicroseconds;
+                    double elapsed = (after - before) * ticksToMicroseconds;
                     excess = Math.Max(0.0, elapsed - 1000.0);
                     latencies.Add(excess);
                     if (sampleTimer.ElapsedMilliseconds >= 500)
                     {
                         sampleTimer.Restart();
                         HealthReading reading = probe.Read();
-                        cpuLoads.Add(reading.DpcPercent);
-                        memoryLoads.Add(reading.InterruptPercent);
-                        gpuLoads.Add(reading.BackgroundCpuPercent);
-                        gpuTemps.Add(reading.ThrottlePercent);
-                        int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / (double)seconds));
+                        dpcLoads.Add(reading.DpcPercent);
+                        interruptLoads.Add(reading.InterruptPercent);
+                        backgroundCpuLoads.Add(reading.BackgroundCpuPercent);
+                        throttleLoads.Add(reading.ThrottlePercent);
+                        int percent = Math.Min(99, (int)Math.Round(100.0 * total.Elapsed.TotalSeconds / seconds));
                         if (percent != lastPercent && progress != null)
                         {
                             lastPercent = percent;
@@ -157,9 +156,9 @@ namespace Benchmarking
             }
             finally
             {
-                tracer.B();
+                tracer.Stop();
                 result.TotalEvents = tracer.TotalEvents;
-                result.Hotspots = tracer.A(8);
+                result.Hotspots = tracer.TopDrivers(8);
             }
             if (latencies.Count > 0)
             {
@@ -169,45 +168,45 @@ namespace Benchmarking
                 result.MaxLatency = latencies[latencies.Count - 1];
                 result.SpikeCount = latencies.Count(IsSpike);
             }
-            if (cpuLoads.Count > 0)
+            if (dpcLoads.Count > 0)
             {
-                result.AverageCpu = cpuLoads.Average();
-                result.PeakCpu = cpuLoads.Max();
-                result.AverageMemory = memoryLoads.Average();
-                result.AverageGpuLoad = gpuLoads.Average();
-                result.AverageGpuTemp = gpuTemps.Average();
+                result.DpcPercent = dpcLoads.Average();
+                result.PeakDpcPercent = dpcLoads.Max();
+                result.InterruptPercent = interruptLoads.Average();
+                result.BackgroundCpuPercent = backgroundCpuLoads.Average();
+                result.ThrottlePercent = throttleLoads.Average();
             }
-            result.CpuUsage = NativeSystemInfo.GetUserCpuSeconds();
+            result.TimerMs = NativeSystemInfo.GetTimerResolutionMs();
             result.Completed = true;
             result.Summary = BuildSummary(result);
             if (progress != null)
             {
                 progress(100, Resources2.Strings.BCP());
             }
-            Logger.Write(Resources2.Strings.BCp() + seconds + Resources2.Strings.BCQ() + result.CpuUsage.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCq() + result.MedianLatency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCR() + result.P99Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCr() + result.AverageCpu.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCS() + result.PeakCpu.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCs());
+            Logger.Write(Resources2.Strings.BCp() + seconds + Resources2.Strings.BCQ() + result.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCq() + result.MedianLatency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCR() + result.P99Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCr() + result.DpcPercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCS() + result.PeakDpcPercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCs());
             return result;
         }
 
         private static string BuildSummary(BenchmarkResult result)
         {
             Hotspot top = ((result.Hotspots != null && result.Hotspots.Count > 0) ? result.Hotspots[0] : null);
-            if (top != null && top.ElapsedMs >= 1000.0)
+            if (top != null && top.LongestUs >= 1000.0)
             {
-                return Resources2.Strings.BCT() + top.ProcessName + Resources2.Strings.cP() + top.ProcessPath + Resources2.Strings.BCt() + top.ElapsedMs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCU();
+                return Resources2.Strings.BCT() + top.DriverName + Resources2.Strings.cP() + top.DriverPath + Resources2.Strings.BCt() + top.LongestUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCU();
             }
-            if (result.PeakCpu >= 5.0 || result.P99Latency >= 3000.0)
+            if (result.PeakDpcPercent >= 5.0 || result.P99Latency >= 3000.0)
             {
                 return Resources2.Strings.BCu();
             }
-            if (result.CpuUsage > 1.2)
+            if (result.TimerMs > 1.2)
             {
-                return Resources2.Strings.BCV() + result.CpuUsage.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCv();
+                return Resources2.Strings.BCV() + result.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.BCv();
             }
-            if (result.AverageCpu <= 1.0 && result.P99Latency < 1200.0)
+            if (result.DpcPercent <= 1.0 && result.P99Latency < 1200.0)
             {
-                return Resources2.Strings.BCW() + ((top != null) ? (Resources2.Strings.BCX() + top.ProcessName + Resources2.Strings.BCx() + top.ElapsedMs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCY()) : Resources2.Strings.BCw());
+                return Resources2.Strings.BCW() + ((top != null) ? (Resources2.Strings.BCX() + top.DriverName + Resources2.Strings.BCx() + top.LongestUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCY()) : Resources2.Strings.BCw());
             }
-            return Resources2.Strings.BCy() + result.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCZ();
+            return Resources2.Strings.BCy() + result.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.BCZ();
         }
 
         private static double Percentile(List<double> sorted, double fraction)
@@ -216,7 +215,7 @@ namespace Benchmarking
             {
                 return 0.0;
             }
-            int index = (int)Math.Ceiling(fraction * (double)sorted.Count) - 1;
+            int index = (int)Math.Ceiling(fraction * sorted.Count) - 1;
             index = Math.Max(0, Math.Min(sorted.Count - 1, index));
             return sorted[index];
         }

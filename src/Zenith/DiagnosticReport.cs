@@ -80,7 +80,7 @@ namespace Zenith
                 : profile.IsAmdCpu ? "check the cooler mount and the PBO/PPT limits in the BIOS"
                 : profile.IsIntelCpu ? "check the cooler and the PL1/PL2 power limits in the BIOS"
                 : "check the CPU cooler and case airflow";
-            return "CPU throttled " + report.Checkpoints + "% of the time (clock " + report.Retries + "–" + report.Rollbacks + " MHz): " + advice;
+            return "CPU throttled " + report.ThrottlePercent + "% of the time (clock " + report.ThrottledMinClockMhz + "–" + report.ThrottledMaxClockMhz + " MHz): " + advice;
         }
 
         /// <summary>The full diagnostic report as plain text, to paste where help is asked.</summary>
@@ -95,20 +95,20 @@ namespace Zenith
                 text.AppendLine("CPU: " + profile.CpuName + " (" + profile.CpuCoreCount + " cores / " + profile.CpuThreadCount + " threads)");
                 foreach (GpuInfo gpu in profile.Gpus)
                     text.AppendLine("GPU: " + gpu.Name + (gpu.IsIntegrated ? " (integrated)" : "") + " · driver " + gpu.Driver
-                        + (gpu.CollectedAt.HasValue ? " (" + gpu.CollectedAt.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + ")" : "")
+                        + (gpu.DriverDate.HasValue ? " (" + gpu.DriverDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + ")" : "")
                         + (gpu.IsIntegrated ? "" : " · ReBAR " + (gpu.ReBarEnabled ? "on" : "off")));
                 text.AppendLine("RAM: " + profile.RamGB + " GB · " + profile.RamModuleCount + " modules · " + profile.RamConfiguredMhz + " MT/s (rated " + profile.RamRatedMhz + ") · " + profile.RamPartNumber);
                 text.AppendLine("Board: " + profile.BoardModel + " · BIOS " + profile.BiosVersion
                     + (profile.BiosDate.HasValue ? " (" + profile.BiosDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + ")" : ""));
                 text.AppendLine("Storage: " + profile.DiskModel + " (" + profile.DiskType + ") · system drive " + SystemProfile.FormatGb(profile.SystemDriveFreeBytes) + " free of " + SystemProfile.FormatGb(profile.SystemDriveTotalBytes));
                 text.AppendLine("Profile: " + profile.HardwareProfileTag);
-                List<PlatformInfo> warnings = profile.GetWarnings();
+                List<HardwareAlert> warnings = profile.GetWarnings();
                 if (warnings.Count > 0)
                 {
                     text.AppendLine();
                     text.AppendLine("== HARDWARE WARNINGS ==");
-                    foreach (PlatformInfo warning in warnings)
-                        text.AppendLine("[" + warning.Version + "] " + warning.Model + " — " + warning.Manufacturer);
+                    foreach (HardwareAlert warning in warnings)
+                        text.AppendLine("[" + warning.Badge + "] " + warning.Title + " — " + warning.Advice);
                 }
             }
             if (tweaks != null)
@@ -141,7 +141,7 @@ namespace Zenith
                 text.AppendLine("== DPC LATENCY == median " + dpc.MedianLatency.ToString("0", CultureInfo.InvariantCulture) + " µs · p99 " + dpc.P99Latency.ToString("0", CultureInfo.InvariantCulture)
                     + " µs · max " + dpc.MaxLatency.ToString("0", CultureInfo.InvariantCulture) + " µs · " + dpc.SpikeCount + " spikes in " + dpc.DurationSeconds + " s");
                 foreach (Hotspot hotspot in dpc.Hotspots.Take(5))
-                    text.AppendLine("  " + hotspot.ProcessName + " (" + hotspot.ProcessPath + "): peak " + hotspot.ElapsedMs.ToString("0", CultureInfo.InvariantCulture) + " µs · " + hotspot.Count + " ints");
+                    text.AppendLine("  " + hotspot.DriverName + " (" + hotspot.DriverPath + "): peak " + hotspot.LongestUs.ToString("0", CultureInfo.InvariantCulture) + " µs · " + hotspot.Count + " ints");
             }
             return text.ToString();
         }

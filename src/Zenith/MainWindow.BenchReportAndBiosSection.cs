@@ -11,41 +11,41 @@ namespace Zenith {
             ResRecommendationsPanel.Children.Clear();
             if (lastReport == null) { return; }
             RefreshReport();
-            bool hasOcItem = lastReport.Orders.Any(gpuOcOrderPredicate ?? (gpuOcOrderPredicate = IsGpuOcOrder));
-            bool highGaps = (lastReport.Gaps >= 82);
+            bool hasOcItem = lastReport.Recommendations.Any(gpuOcOrderPredicate ?? (gpuOcOrderPredicate = IsGpuOcOrder));
+            bool highGaps = (lastReport.MaxGpuHotspot >= 82);
             ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             if (hasOcItem) {
                 ChkIncludeBenchOc.IsEnabled = true;
                 ChkIncludeBenchOc.IsChecked = !highGaps;
                 if (highGaps) {
-                    ResOcWarningTxt.Text = Resources2.Strings.fF() + lastReport.Gaps + Resources2.Strings.ff();
+                    ResOcWarningTxt.Text = Resources2.Strings.fF() + lastReport.MaxGpuHotspot + Resources2.Strings.ff();
                 } else {
-                    ResOcWarningTxt.Text = Resources2.Strings.fG() + lastReport.Gaps + Resources2.Strings.fg();
+                    ResOcWarningTxt.Text = Resources2.Strings.fG() + lastReport.MaxGpuHotspot + Resources2.Strings.fg();
                 }
             } else {
                 ChkIncludeBenchOc.IsChecked = false;
                 ChkIncludeBenchOc.IsEnabled = false;
             }
-            ResScoreNum.Text = lastReport.Tier.ToString();
-            string heightText = lastReport.Height > 0 ? (Resources2.Strings.aF() + lastReport.Height + Resources2.Strings.fH()) : Resources2.Strings.DefaultText();
+            ResScoreNum.Text = lastReport.Score.ToString();
+            string heightText = lastReport.TabbedOutSeconds > 0 ? (Resources2.Strings.aF() + lastReport.TabbedOutSeconds + Resources2.Strings.fH()) : Resources2.Strings.DefaultText();
             ResHeadline.Text = lastReport.Label + Resources2.Strings.fh() + FormatElapsed(lastReport.Duration) + heightText + Resources2.Strings.aY();
             List<string> metrics = new List<string>();
-            if (lastReport.IsReplay) {
-                metrics.Add(Resources2.Strings.fI() + lastReport.Frames.ToString(Resources2.Strings.fi()));
+            if (lastReport.HasFps) {
+                metrics.Add(Resources2.Strings.fI() + lastReport.FrameCount.ToString(Resources2.Strings.fi()));
             }
             if (!string.IsNullOrEmpty(lastReport.Caption)) {
                 metrics.Add(Resources2.Strings.fJ() + lastReport.Caption);
             }
-            if (lastReport.Dropped > 0) {
-                metrics.Add(Resources2.Strings.fj() + lastReport.Dropped.ToString(Resources2.Strings.fi()));
+            if (lastReport.CpuScore > 0) {
+                metrics.Add(Resources2.Strings.fj() + lastReport.CpuScore.ToString(Resources2.Strings.fi()));
             }
-            if (lastReport.Jitter > 0.1) {
-                metrics.Add(Resources2.Strings.fK() + lastReport.Jitter.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
+            if (lastReport.MemoryBandwidth > 0.1) {
+                metrics.Add(Resources2.Strings.fK() + lastReport.MemoryBandwidth.ToString(Resources2.Strings.Z()) + Resources2.Strings.fk());
             }
-            metrics.Add(Resources2.Strings.fL() + lastReport.RttMean.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
+            metrics.Add(Resources2.Strings.fL() + lastReport.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
             string writtenLabel = Resources2.Strings.fl();
-            double kilobytes = lastReport.BytesWritten / 1024.0;
+            double kilobytes = lastReport.PeakRamUsedMb / 1024.0;
             metrics.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
             ResMetricsLine.Text = string.Join(Resources2.Strings.aF(), metrics.ToArray());
             if ((ResDeltaLine) != null) {
@@ -57,15 +57,15 @@ namespace Zenith {
                     ResDeltaLine.Visibility = Visibility.Collapsed;
                 }
             }
-            if (lastReport.IsReplay) {
-                ResP1Main.Text = Resources2.Strings.FT() + lastReport.MeanFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fM() + lastReport.MinFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fm() + lastReport.MaxFps.ToString(Resources2.Strings.aB());
-                ResP1Sub.Text = Resources2.Strings.fN() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fn() + lastReport.CooldownTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fO() + lastReport.IdleTime.ToString(Resources2.Strings.FF()) + Resources2.Strings.fo() + lastReport.Resyncs + Resources2.Strings.fP() + lastReport.FpsDeviation.ToString(Resources2.Strings.aB()) + Resources2.Strings.FH();
-                if (lastReport.FpsDeviation >= 70 && lastReport.Resyncs <= 5) {
+            if (lastReport.HasFps) {
+                ResP1Main.Text = Resources2.Strings.FT() + lastReport.AverageFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fM() + lastReport.OnePercentLowFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.fm() + lastReport.MaxFps.ToString(Resources2.Strings.aB());
+                ResP1Sub.Text = Resources2.Strings.fN() + lastReport.MedianFps.ToString(Resources2.Strings.FF()) + Resources2.Strings.fn() + lastReport.FrameTimeVariance.ToString(Resources2.Strings.Z()) + Resources2.Strings.fO() + lastReport.SlowFramePercent.ToString(Resources2.Strings.FF()) + Resources2.Strings.fo() + lastReport.StutterCount + Resources2.Strings.fP() + lastReport.StabilityPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.FH();
+                if (lastReport.StabilityPercent >= 70 && lastReport.StutterCount <= 5) {
                     ResP1Verdict.Text = Resources2.Strings.fp();
                     ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                     CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.fQ());
                 } else {
-                    ResP1Verdict.Text = (lastReport.FpsDeviation < 60) ? Resources2.Strings.fS() : (Resources2.Strings.fq() + lastReport.Resyncs + Resources2.Strings.fR() + lastReport.WarmupTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.fr());
+                    ResP1Verdict.Text = (lastReport.StabilityPercent < 60) ? Resources2.Strings.fS() : (Resources2.Strings.fq() + lastReport.StutterCount + Resources2.Strings.fR() + lastReport.PointOnePercentLowFps.ToString(Resources2.Strings.Z()) + Resources2.Strings.fr());
                     ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
                     CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.BK());
                 }
@@ -76,24 +76,24 @@ namespace Zenith {
                 ResP1Verdict.Foreground = CreateBrush(Resources2.Strings.bk());
                 CardPillar1.BorderBrush = CreateBrush(Resources2.Strings.ET());
             }
-            if (lastReport.Stable) {
-                string skipsText = lastReport.Skips > 0 ? (Resources2.Strings.fU() + lastReport.Skips) : Resources2.Strings.DefaultText();
-                string busyText = (lastReport.BusyTime > 0) ? (Resources2.Strings.fu() + lastReport.BusyTime.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()) : Resources2.Strings.DefaultText();
-                ResP2Main.Text = Resources2.Strings.fV() + lastReport.Stalls + skipsText + Resources2.Strings.fv() + lastReport.Gaps + Resources2.Strings.Fd();
-                ResP2Sub.Text = Resources2.Strings.fW() + lastReport.Reconnects + Resources2.Strings.fw() + lastReport.Bursts + Resources2.Strings.fX() + lastReport.Overflows + Resources2.Strings.Fu() + busyText + Resources2.Strings.fx() + lastReport.Checkpoints + Resources2.Strings.et() + lastReport.Retries + Resources2.Strings.ac();
+            if (lastReport.HasGpuData) {
+                string skipsText = lastReport.MinGpuClockMhz > 0 ? (Resources2.Strings.fU() + lastReport.MinGpuClockMhz) : Resources2.Strings.DefaultText();
+                string busyText = (lastReport.ConsistencyPercent > 0) ? (Resources2.Strings.fu() + lastReport.ConsistencyPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()) : Resources2.Strings.DefaultText();
+                ResP2Main.Text = Resources2.Strings.fV() + lastReport.MaxGpuClockMhz + skipsText + Resources2.Strings.fv() + lastReport.MaxGpuHotspot + Resources2.Strings.Fd();
+                ResP2Sub.Text = Resources2.Strings.fW() + lastReport.MaxGpuTemperature + Resources2.Strings.fw() + lastReport.MaxGpuFanRpm + Resources2.Strings.fX() + lastReport.MaxGpuPowerWatts + Resources2.Strings.Fu() + busyText + Resources2.Strings.fx() + lastReport.ThrottlePercent + Resources2.Strings.et() + lastReport.ThrottledMinClockMhz + Resources2.Strings.ac();
             } else {
-                ResP2Main.Text = Resources2.Strings.fY() + lastReport.Checkpoints + Resources2.Strings.fy() + lastReport.Retries + Resources2.Strings.fZ();
-                ResP2Sub.Text = Resources2.Strings.Fg() + lastReport.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.fz() + lastReport.Margin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GA();
+                ResP2Main.Text = Resources2.Strings.fY() + lastReport.ThrottlePercent + Resources2.Strings.fy() + lastReport.ThrottledMinClockMhz + Resources2.Strings.fZ();
+                ResP2Sub.Text = Resources2.Strings.Fg() + lastReport.AverageCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.fz() + lastReport.PeakCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.GA();
             }
-            if (lastReport.Compressed || lastReport.Verified || lastReport.Encrypted) {
+            if (lastReport.GpuTooHot || lastReport.CpuThrottled || lastReport.GpuClockDropped) {
                 List<string> stabilityIssues = new List<string>();
-                if (lastReport.Compressed) {
-                    stabilityIssues.Add(Resources2.Strings.Ga() + lastReport.Gaps + Resources2.Strings.GB());
+                if (lastReport.GpuTooHot) {
+                    stabilityIssues.Add(Resources2.Strings.Ga() + lastReport.MaxGpuHotspot + Resources2.Strings.GB());
                 }
-                if (lastReport.Encrypted) {
-                    stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.Skips + Resources2.Strings.ac());
+                if (lastReport.GpuClockDropped) {
+                    stabilityIssues.Add(Resources2.Strings.Gb() + lastReport.MinGpuClockMhz + Resources2.Strings.ac());
                 }
-                if (lastReport.Verified) {
+                if (lastReport.CpuThrottled) {
                     stabilityIssues.Add(DiagnosticReport.DescribeThrottling(lastReport, systemInfo));
                 }
                 ResP2Verdict.Text = Resources2.Strings.GC() + string.Join(Resources2.Strings.Gc(), stabilityIssues.ToArray());
@@ -104,17 +104,17 @@ namespace Zenith {
                 ResP2Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar2.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            ResP3Main.Text = Resources2.Strings.Gd() + lastReport.RttMin.ToString(Resources2.Strings.aB()) + Resources2.Strings.GE() + lastReport.RttMax.ToString(Resources2.Strings.aB()) + Resources2.Strings.Ge() + lastReport.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
-            ResP3Sub.Text = Resources2.Strings.GF() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.Gf() + lastReport.DiskWait.ToString(Resources2.Strings.Z()) + Resources2.Strings.GG() + lastReport.Payload.ToString(Resources2.Strings.fi()) + Resources2.Strings.Gg() + lastReport.Hops;
-            if (lastReport.RttMax > 1000 || lastReport.MemoryPeak >= 35 || lastReport.DiskWait >= 15) {
+            ResP3Main.Text = Resources2.Strings.Gd() + lastReport.AverageOvershootUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.GE() + lastReport.P99OvershootUs.ToString(Resources2.Strings.aB()) + Resources2.Strings.Ge() + lastReport.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH();
+            ResP3Sub.Text = Resources2.Strings.GF() + lastReport.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.Gf() + lastReport.HardFaultRate.ToString(Resources2.Strings.Z()) + Resources2.Strings.GG() + lastReport.HardFaultCount.ToString(Resources2.Strings.fi()) + Resources2.Strings.Gg() + lastReport.OvershootSpikeCount;
+            if (lastReport.P99OvershootUs > 1000 || lastReport.BackgroundCpuPercent >= 35 || lastReport.HardFaultRate >= 15) {
                 List<string> latencyIssues = new List<string>();
-                if (lastReport.RttMax > 1000) {
+                if (lastReport.P99OvershootUs > 1000) {
                     latencyIssues.Add(Resources2.Strings.GH());
                 }
-                if (lastReport.MemoryPeak >= 35) {
-                    latencyIssues.Add(Resources2.Strings.Gh() + lastReport.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.GI());
+                if (lastReport.BackgroundCpuPercent >= 35) {
+                    latencyIssues.Add(Resources2.Strings.Gh() + lastReport.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.GI());
                 }
-                if (lastReport.DiskWait >= 15) {
+                if (lastReport.HardFaultRate >= 15) {
                     latencyIssues.Add(Resources2.Strings.Gi());
                 }
                 ResP3Verdict.Text = Resources2.Strings.GJ() + string.Join(Resources2.Strings.aF(), latencyIssues.ToArray()) + Resources2.Strings.Gj();
@@ -125,18 +125,18 @@ namespace Zenith {
                 ResP3Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar3.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            ResP4Main.Text = lastReport.Slots + Resources2.Strings.Gk() + (lastReport.Slots == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.Lanes + Resources2.Strings.Gl();
+            ResP4Main.Text = lastReport.HardwareErrorCount + Resources2.Strings.Gk() + (lastReport.HardwareErrorCount == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.RecentHardwareErrorCount + Resources2.Strings.Gl();
             string tradeSummary;
-            if (lastReport.Trades.Count > 0) {
+            if (lastReport.BackgroundProcesses.Count > 0) {
                 string tradePrefix = Resources2.Strings.Gm();
                 string tradeSeparator = Resources2.Strings.aQ();
-                IEnumerable<Trade> topTrades = lastReport.Trades.Take(3);
+                IEnumerable<BackgroundProcess> topTrades = lastReport.BackgroundProcesses.Take(3);
                 tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(tradeSymbolSelector ?? (tradeSymbolSelector = GetTradeSymbol)).ToArray());
             } else {
                 tradeSummary = Resources2.Strings.GM();
             }
-            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.Notes) ? lastReport.Notes : tradeSummary;
-            if (lastReport.Slots > 0 || lastReport.Lanes > 0) {
+            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.HardwareErrorDetail) ? lastReport.HardwareErrorDetail : tradeSummary;
+            if (lastReport.HardwareErrorCount > 0 || lastReport.RecentHardwareErrorCount > 0) {
                 ResP4Verdict.Text = Resources2.Strings.GN();
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.Gn());
@@ -145,7 +145,7 @@ namespace Zenith {
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            List<Order> orders = lastReport.Orders;
+            List<Recommendation> orders = lastReport.Recommendations;
             int fixableCount = orders.Count(notManualOrderPredicate ?? (notManualOrderPredicate = IsNotManualOrder));
             bool hasFixable = (fixableCount > 0);
             BtnApplyBenchFixes.IsEnabled = hasFixable;
@@ -158,9 +158,9 @@ namespace Zenith {
                     Foreground = CreateBrush(Resources2.Strings.Cb())
                 });
             } else {
-                foreach (Order order in orders) {
-                    bool isOc = (order.Tag == Resources2.Strings.CD());
-                    bool isHighlighted = (order.Tag == Resources2.Strings.GQ());
+                foreach (Recommendation order in orders) {
+                    bool isOc = (order.Fix == Resources2.Strings.CD());
+                    bool isHighlighted = (order.Fix == Resources2.Strings.GQ());
                     Border card = new Border {
                         Background = CreateBrush(Resources2.Strings.Db()),
                         BorderBrush = isHighlighted ? CreateBrush(Resources2.Strings.by()) : (isOc) ? CreateBrush(Resources2.Strings.EY()) : CreateBrush(Resources2.Strings.ET()),
@@ -173,9 +173,9 @@ namespace Zenith {
                     StackPanel header = new StackPanel {
                         Orientation = Orientation.Horizontal
                     };
-                    header.Children.Add(CreateBadge(order.Subtitle.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
+                    header.Children.Add(CreateBadge(order.Area.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
                     header.Children.Add(new TextBlock {
-                        Text = order.Name,
+                        Text = order.Title,
                         FontSize = 13.5,
                         FontWeight = FontWeights.Bold,
                         Foreground = CreateBrush(Resources2.Strings.Cb()),
@@ -184,7 +184,7 @@ namespace Zenith {
                     });
                     body.Children.Add(header);
                     body.Children.Add(new TextBlock {
-                        Text = Resources2.Strings.GR() + order.Title,
+                        Text = Resources2.Strings.GR() + order.Reason,
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = CreateBrush(Resources2.Strings.ah()),
@@ -192,7 +192,7 @@ namespace Zenith {
                         Margin = new Thickness(0, 6, 0, 0)
                     });
                     body.Children.Add(new TextBlock {
-                        Text = order.Alias,
+                        Text = order.Advice,
                         FontSize = 11.5,
                         Foreground = CreateBrush(Resources2.Strings.cy()),
                         TextWrapping = TextWrapping.Wrap,
@@ -204,7 +204,7 @@ namespace Zenith {
             }
             if (ResTweakAuditPanel != null && ResTweakAuditSection != null) {
                 ResTweakAuditPanel.Children.Clear();
-                List<Annotation> annotations = lastReport.Annotations;
+                List<TweakAuditEntry> annotations = lastReport.TweakAudit;
                 if ((annotations != null) && (annotations.Count > 0)) {
                     ResTweakAuditSection.Visibility = Visibility.Visible;
                     int criticalCount = annotations.Count(auditApplyPredicate ?? (auditApplyPredicate = IsApplyAnnotation));
@@ -215,13 +215,13 @@ namespace Zenith {
                     string badgeText;
                     string badgeBackground;
                     string badgeForeground;
-                    foreach (Annotation annotation in annotations) {
-                        badgeText = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
-                        badgeBackground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
-                        badgeForeground = (annotation.Reference == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Reference == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Reference == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
+                    foreach (TweakAuditEntry annotation in annotations) {
+                        badgeText = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
+                        badgeBackground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
+                        badgeForeground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
                         Border row = new Border {
                             Background = CreateBrush(Resources2.Strings.Gx()),
-                            BorderBrush = annotation.Reference == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Reference == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
+                            BorderBrush = annotation.Verdict == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Verdict == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
                             BorderThickness = new Thickness(1),
                             CornerRadius = new CornerRadius(8),
                             Padding = new Thickness(13, 9, 13, 9),
@@ -241,16 +241,16 @@ namespace Zenith {
                             Orientation = Orientation.Horizontal
                         };
                         titlePanel.Children.Add(new TextBlock {
-                            Text = annotation.Source,
+                            Text = annotation.Description,
                             FontSize = 12.5,
                             FontWeight = FontWeights.SemiBold,
                             Foreground = CreateBrush(Resources2.Strings.GY()),
                             VerticalAlignment = VerticalAlignment.Center
                         });
-                        titlePanel.Children.Add(CreateBadge(annotation.Note.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
+                        titlePanel.Children.Add(CreateBadge(annotation.Area.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
                         textPanel.Children.Add(titlePanel);
                         textPanel.Children.Add(new TextBlock {
-                            Text = annotation.Comment,
+                            Text = annotation.Reason,
                             FontSize = 11,
                             Foreground = CreateBrush(Resources2.Strings.cy()),
                             TextWrapping = TextWrapping.Wrap,
@@ -271,7 +271,7 @@ namespace Zenith {
         private void OnApplyFixesClick(object sender, RoutedEventArgs e) {
             if (isBusy || lastReport == null) { return; }
             if (!RequireProLicense(Resources2.Strings.GZ())) { return; }
-            bool hasOcItem = lastReport.Orders.Any(benchGpuOcOrderPredicate ?? (benchGpuOcOrderPredicate = IsGpuOcOrderForBench));
+            bool hasOcItem = lastReport.Recommendations.Any(benchGpuOcOrderPredicate ?? (benchGpuOcOrderPredicate = IsGpuOcOrderForBench));
             FixesRequest request = new FixesRequest();
             request.Window = this;
             request.IncludeGpu = hasOcItem && ChkIncludeBenchOc != null && ChkIncludeBenchOc.IsChecked == true;
@@ -286,7 +286,7 @@ namespace Zenith {
             System.Threading.ThreadPool.QueueUserWorkItem(request.RunTweaks);
         }
         private void RenderBiosSection() {
-            BiosBoardBadge.Text = (string.IsNullOrEmpty(systemInfo.GpuModel) ? Resources2.Strings.gc() : systemInfo.GpuModel) + Resources2.Strings.gD() + systemInfo.BiosVersion;
+            BiosBoardBadge.Text = (string.IsNullOrEmpty(systemInfo.BoardProduct) ? Resources2.Strings.gc() : systemInfo.BoardProduct) + Resources2.Strings.gD() + systemInfo.BiosVersion;
             BiosHeaderSub.Text = Resources2.Strings.gd();
             BtnBiosAutoFix.Content = hwAlerts.Count > 0 ? Resources2.Strings.ge() : Resources2.Strings.gE();
             BiosAlertsPanel.Children.Clear();
@@ -306,13 +306,13 @@ namespace Zenith {
                 };
                 BiosAlertsPanel.Children.Add(emptyCard);
             } else {
-                foreach (PlatformInfo alert in hwAlerts) {
+                foreach (HardwareAlert alert in hwAlerts) {
                     AlertRequest request = new AlertRequest();
                     request.Window = this;
                     request.Item = alert;
                     Border card = new Border {
                         Background = CreateBrush(Resources2.Strings.bI()),
-                        BorderBrush = alert.IsPresent ? CreateBrush(Resources2.Strings.Fr()) : CreateBrush(Resources2.Strings.bi()),
+                        BorderBrush = alert.IsWarning ? CreateBrush(Resources2.Strings.Fr()) : CreateBrush(Resources2.Strings.bi()),
                         BorderThickness = new Thickness(1),
                         CornerRadius = new CornerRadius(6),
                         Padding = new Thickness(16, 13, 16, 13),
@@ -331,9 +331,9 @@ namespace Zenith {
                     StackPanel titlePanel = new StackPanel {
                         Orientation = Orientation.Horizontal
                     };
-                    titlePanel.Children.Add(CreateBadge(alert.Version, alert.IsPresent ? Resources2.Strings.ag() : Resources2.Strings.dd(), alert.IsPresent ? Resources2.Strings.ce() : Resources2.Strings.ew(), 0));
+                    titlePanel.Children.Add(CreateBadge(alert.Badge, alert.IsWarning ? Resources2.Strings.ag() : Resources2.Strings.dd(), alert.IsWarning ? Resources2.Strings.ce() : Resources2.Strings.ew(), 0));
                     titlePanel.Children.Add(new TextBlock {
-                        Text = alert.Model,
+                        Text = alert.Title,
                         FontSize = 14.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = CreateBrush(Resources2.Strings.ag()),
@@ -342,15 +342,15 @@ namespace Zenith {
                     });
                     textPanel.Children.Add(titlePanel);
                     textPanel.Children.Add(new TextBlock {
-                        Text = alert.Manufacturer,
+                        Text = alert.Advice,
                         FontSize = 12,
                         Foreground = CreateBrush(Resources2.Strings.bk()),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 6, 0, 0)
                     });
                     Button detailsButton = new Button {
-                        Content = string.IsNullOrEmpty(alert.Location) ? Resources2.Strings.gf() : alert.Location,
-                        Style = (Style) FindResource(alert.IsPresent ? Resources2.Strings.aZ() : Resources2.Strings.az()),
+                        Content = string.IsNullOrEmpty(alert.LinkText) ? Resources2.Strings.gf() : alert.LinkText,
+                        Style = (Style) FindResource(alert.IsWarning ? Resources2.Strings.aZ() : Resources2.Strings.az()),
                         Padding = new Thickness(15, 9, 15, 9),
                         FontSize = 12,
                         VerticalAlignment = VerticalAlignment.Center
@@ -367,15 +367,15 @@ namespace Zenith {
             List<Tuple<string, string>> specs = new List<Tuple<string, string>> {
                 Tuple.Create<string, string>(Resources2.Strings.gG(), systemInfo.BoardModel + Resources2.Strings.gg() + systemInfo.BoardInstanceId + Resources2.Strings.aY()),
                 Tuple.Create<string, string>(Resources2.Strings.gH(), systemInfo.CpuName + Resources2.Strings.cP() + systemInfo.CpuCoreCount + Resources2.Strings.gh() + systemInfo.CpuThreadCount + Resources2.Strings.gI()),
-                Tuple.Create<string, string>(Resources2.Strings.gi(), systemInfo.MainGpu.Name + Resources2.Strings.cP() + SystemProfile.FormatGb(systemInfo.MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.gJ() + systemInfo.MainGpu.Vendor + Resources2.Strings.aY())
+                Tuple.Create<string, string>(Resources2.Strings.gi(), systemInfo.MainGpu.Name + Resources2.Strings.cP() + SystemProfile.FormatGb(systemInfo.MainGpu.VramBytes, 0) + Resources2.Strings.gJ() + systemInfo.MainGpu.Vendor + Resources2.Strings.aY())
             };
             if (systemInfo.IntegratedGpu != null) {
                 specs.Add(Tuple.Create(Resources2.Strings.gj(), systemInfo.IntegratedGpu.Name + Resources2.Strings.gK()));
             }
             specs.Add(Tuple.Create(Resources2.Strings.gk(), systemInfo.MainGpu.ReBarSupported ? (systemInfo.MainGpu.ReBarEnabled ? (Resources2.Strings.gm() + systemInfo.MainGpu.ReBarSizeMb + Resources2.Strings.gN()) : (Resources2.Strings.gl() + systemInfo.MainGpu.ReBarSizeMb + Resources2.Strings.gM())) : Resources2.Strings.gL()));
             specs.Add(Tuple.Create(Resources2.Strings.gn(), SystemProfile.FormatGb(systemInfo.TotalRamBytes, 0) + Resources2.Strings.cP() + systemInfo.RamModuleCount + Resources2.Strings.gO() + systemInfo.RamPartNumber + Resources2.Strings.go() + systemInfo.RamDescription + Resources2.Strings.gP() + systemInfo.RamConfiguredMhz + Resources2.Strings.gp() + ((systemInfo.RamRatedMhz > 0) ? (Resources2.Strings.gQ() + systemInfo.RamRatedMhz + Resources2.Strings.gp() + ((systemInfo.RamGeneration > 0) ? (Resources2.Strings.gq() + systemInfo.RamGeneration) : Resources2.Strings.DefaultText()) + Resources2.Strings.aY()) : Resources2.Strings.DefaultText())));
-            specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.GpuVendor + Resources2.Strings.go() + systemInfo.GpuModel + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
-            specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.StorageControllerName) ? Resources2.Strings.gs() : systemInfo.StorageControllerName) + Resources2.Strings.cP() + systemInfo.MainGpu.BusWidth + Resources2.Strings.ae() + systemInfo.MainGpu.ClockMhz + Resources2.Strings.gT() + systemInfo.MainGpu.VramSizeMb + Resources2.Strings.gt()));
+            specs.Add(Tuple.Create(Resources2.Strings.gR(), systemInfo.BoardManufacturer + Resources2.Strings.go() + systemInfo.BoardProduct + Resources2.Strings.gr() + systemInfo.BiosVersion + Resources2.Strings.aY()));
+            specs.Add(Tuple.Create(Resources2.Strings.gS(), (string.IsNullOrEmpty(systemInfo.MonitorName) ? Resources2.Strings.gs() : systemInfo.MonitorName) + Resources2.Strings.cP() + systemInfo.MainGpu.ScreenWidth + Resources2.Strings.ae() + systemInfo.MainGpu.ScreenHeight + Resources2.Strings.gT() + systemInfo.MainGpu.RefreshRateHz + Resources2.Strings.gt()));
             specs.Add(Tuple.Create(Resources2.Strings.gU(), systemInfo.DiskModel + Resources2.Strings.cP() + systemInfo.DiskType + Resources2.Strings.aQ() + SystemProfile.FormatGb(systemInfo.LargestDiskBytes, 0) + Resources2.Strings.aY()));
             specs.Add(Tuple.Create(Resources2.Strings.gu(), BenchmarkStore.Adapter != null ? BenchmarkStore.Adapter.ConnectionName + Resources2.Strings.cP() + BenchmarkStore.Adapter.Description + Resources2.Strings.aY() : Resources2.Strings.gV()));
             for (int index = 0; index < specs.Count; index++) {

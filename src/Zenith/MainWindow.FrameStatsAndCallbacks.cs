@@ -15,28 +15,28 @@ namespace Zenith
 {
     public partial class MainWindow
     {
-        private static bool IsMetricsActive(PerformanceMetrics metrics)
+        private static bool IsMetricsActive(SessionSample metrics)
         {
-            return metrics.IsActive;
+            return metrics.HasFps;
         }
 
-        private static double ReadP90Latency(PerformanceMetrics metrics)
+        private static double ReadP90Latency(SessionSample metrics)
         {
-            return metrics.P90Latency;
+            return metrics.OnePercentLowFps;
         }
 
-        private static double ReadAverageLatency(PerformanceMetrics metrics)
+        private static double ReadAverageLatency(SessionSample metrics)
         {
-            return metrics.AverageLatency;
+            return metrics.TimerOvershootUs;
         }
 
-        private static double ReadMaxLatencyOrThrottleCount(PerformanceMetrics metrics)
+        private static double ReadMaxLatencyOrThrottleCount(SessionSample metrics)
         {
-            if (!metrics.IsComplete)
+            if (!metrics.HasGpuData)
             {
-                return metrics.MaxLatency;
+                return metrics.CpuPercent;
             }
-            return metrics.ThrottleCount;
+            return metrics.GpuLoad;
         }
 
         private static double ToDouble(int value)
@@ -44,44 +44,44 @@ namespace Zenith
             return value;
         }
 
-        private static bool IsGpuOcOrder(Order order)
+        private static bool IsGpuOcOrder(Recommendation order)
         {
-            return order.Tag == Resources2.Strings.Jo();
+            return order.Fix == Resources2.Strings.Jo();
         }
 
-        private static string GetTradeSymbol(Trade trade)
+        private static string GetTradeSymbol(BackgroundProcess trade)
         {
-            return trade.Symbol;
+            return trade.Name;
         }
 
-        private static bool IsNotManualOrder(Order order)
+        private static bool IsNotManualOrder(Recommendation order)
         {
-            return order.Tag != Resources2.Strings.CD();
+            return order.Fix != Resources2.Strings.CD();
         }
 
-        private static bool IsApplyAnnotation(Annotation annotation)
+        private static bool IsApplyAnnotation(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.Gt();
+            return annotation.Verdict == Resources2.Strings.Gt();
         }
 
-        private static bool IsKeepAnnotation(Annotation annotation)
+        private static bool IsKeepAnnotation(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.GU();
+            return annotation.Verdict == Resources2.Strings.GU();
         }
 
-        private static bool IsWatchAnnotation(Annotation annotation)
+        private static bool IsWatchAnnotation(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.JP();
+            return annotation.Verdict == Resources2.Strings.JP();
         }
 
-        private static bool IsRevertAnnotation(Annotation annotation)
+        private static bool IsRevertAnnotation(TweakAuditEntry annotation)
         {
-            return annotation.Reference == Resources2.Strings.Gu();
+            return annotation.Verdict == Resources2.Strings.Gu();
         }
 
-        private static bool IsGpuOcOrderForBench(Order order)
+        private static bool IsGpuOcOrderForBench(Recommendation order)
         {
-            return order.Tag == Resources2.Strings.Jo();
+            return order.Fix == Resources2.Strings.Jo();
         }
 
         private static void ResetLibraryState(object state)
@@ -403,7 +403,7 @@ namespace Zenith
             {
                 DriverUpdateCompletion result = new DriverUpdateCompletion();
                 result.window = this;
-                result.message = ConfigExporter.A(Resources2.Strings.JQ(), systemInfo, boost);
+                result.message = ConfigExporter.ApplyMode(Resources2.Strings.JQ(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();
@@ -426,7 +426,7 @@ namespace Zenith
             {
                 GpuDriverUpdateCompletion result = new GpuDriverUpdateCompletion();
                 result.window = this;
-                result.message = ConfigExporter.A(Resources2.Strings.iz(), systemInfo, boost);
+                result.message = ConfigExporter.ApplyMode(Resources2.Strings.iz(), systemInfo, boost);
                 foreach (ComponentStatus tweak in tweaks)
                 {
                     tweak.Refresh();
@@ -666,7 +666,7 @@ namespace Zenith
         }
         private sealed class BenchSampleHandler
         {
-            public PerformanceMetrics Sample;
+            public SessionSample Sample;
             public MainWindow OwnerWindow;
             public void ShowBenchSample()
             {
@@ -680,7 +680,7 @@ namespace Zenith
             public void FinishBench()
             {
                 OwnerWindow.BadgeBench.Visibility = Visibility.Collapsed;
-                if (Result.EventCount == 0)
+                if (Result.SampleCount == 0)
                 {
                     OwnerWindow.ShowBenchView(Resources2.Strings.en());
                     OwnerWindow.RefreshBenchHistory();
@@ -722,7 +722,7 @@ namespace Zenith
             public List<ComponentStatus> Tweaks;
             public List<StartupEntry> StartupItems;
             public List<CleanupTarget> CleanTargets;
-            public List<PlatformInfo> HardwareAlerts;
+            public List<HardwareAlert> HardwareAlerts;
             public List<ConfigEntry> BloatItems;
             public List<ReportInfo> InstalledApps;
             public List<UpdateOptions> ProGameConfigs;

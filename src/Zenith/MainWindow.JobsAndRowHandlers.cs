@@ -101,7 +101,7 @@ namespace Zenith
                 summary.Result = BenchmarkStore.GetActivePowerPlan();
                 summary.ProcessesAfter = ServiceManager.CountProcesses();
                 summary.ScoreAfter = BenchmarkStore.Score(Owner.tweaks);
-                summary.TimerResolutionMs = NativeSystemInfo.GetUserCpuSeconds();
+                summary.TimerResolutionMs = NativeSystemInfo.GetTimerResolutionMs();
                 Owner.Dispatcher.BeginInvoke(new System.Action(summary.ShowSummary));
             }
 

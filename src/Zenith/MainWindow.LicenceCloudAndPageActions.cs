@@ -278,10 +278,10 @@ namespace Zenith
                 Count7 = ((tweaks != null && tweaks.Count > 0) ? BenchmarkStore.Score(tweaks) : 0),
                 Flag = (GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Strings.EF()) || KeyValueStore.Contains(Strings.Ef()) || boost.IsGpuOcCurrentlyActive),
                 Count5 = ServiceManager.CountProcesses(),
-                Metric11 = NativeSystemInfo.GetUserCpuSeconds()
+                Metric11 = NativeSystemInfo.GetTimerResolutionMs()
             };
-            MemoryInfo memory = (reading != null) ? reading.Source : NativeSystemInfo.GetMemoryInfo();
-            cloudMetrics.Metric1 = Math.Round((reading != null) ? reading.Minimum : NativeSystemInfo.GetCpuUsage(), 1);
+            MemoryInfo memory = (reading != null) ? reading.Memory : NativeSystemInfo.GetMemoryInfo();
+            cloudMetrics.Metric1 = Math.Round((reading != null) ? reading.CpuPercent : NativeSystemInfo.GetCpuUsage(), 1);
             cloudMetrics.Metric2 = memory.LoadPercent;
             cloudMetrics.Metric3 = Math.Round(memory.UsedMb / 1024.0, 1);
             cloudMetrics.Metric4 = Math.Round(memory.TotalMb / 1024.0, 0);
@@ -630,7 +630,7 @@ namespace Zenith
 
         private void OnRestartIntoBiosClick(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult answer = MessageBox.Show(Strings.hf() + (systemInfo.GpuModel) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult answer = MessageBox.Show(Strings.hf() + (systemInfo.BoardProduct) + Strings.hG(), Strings.hg(), MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (answer == MessageBoxResult.Yes)
             {
                 Logger.Write(Strings.hH());

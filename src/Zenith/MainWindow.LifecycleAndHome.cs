@@ -21,7 +21,7 @@ namespace Zenith
         private List<global::App.Data.ScanResult> games = new List<global::App.Data.ScanResult>();
         private List<StartupEntry> startupItems = new List<StartupEntry>();
         private List<CleanupTarget> cleanTargets = new List<CleanupTarget>();
-        private List<PlatformInfo> hwAlerts = new List<PlatformInfo>();
+        private List<HardwareAlert> hwAlerts = new List<HardwareAlert>();
         private List<ConfigEntry> bloatItems = new List<ConfigEntry>();
         private List<ReportInfo> installedApps = new List<ReportInfo>();
         private List<UpdateOptions> proGameConfigs = new List<UpdateOptions>();
@@ -356,7 +356,7 @@ namespace Zenith
                         ? GpuTuner.ReadGpuTelemetry()
                         : null;
                     FpsReading fps = liveGameFps.IsActive ? liveGameFps.ReadCurrent() : default(FpsReading);
-                    activeGameSession.AddSample(snapshot.Minimum, gpuSample, fps, true);
+                    activeGameSession.AddSample(snapshot.CpuPercent, gpuSample, fps, true);
                     if (activeGameSession.SampleCount > 0 && activeGameSession.SampleCount % 36 == 0)
                     {
                         HistoryEntry.Remember(activeGameSession.BuildSummary(false));
@@ -415,10 +415,10 @@ namespace Zenith
             int procCount = ServiceManager.CountProcesses();
             ProcCountPillTxt.Text = procCount + Strings.Y();
             TelProcVal.Text = procCount + Strings.y();
-            TelCpuVal.Text = snapshot.Minimum.ToString(Strings.Z()) + Strings.z();
-            double usedGb = snapshot.Source.UsedMb / 1024d;
-            double totalGb = snapshot.Source.TotalMb / 1024d;
-            TelRamPct.Text = snapshot.Source.LoadPercent + Strings.z();
+            TelCpuVal.Text = snapshot.CpuPercent.ToString(Strings.Z()) + Strings.z();
+            double usedGb = snapshot.Memory.UsedMb / 1024d;
+            double totalGb = snapshot.Memory.TotalMb / 1024d;
+            TelRamPct.Text = snapshot.Memory.LoadPercent + Strings.z();
             TelRamVal.Text = Strings.aA() + usedGb.ToString(Strings.Z()) + Strings.aa() + totalGb.ToString(Strings.aB()) + Strings.ab();
             if (gpu.IsFlagged)
             {
@@ -428,10 +428,10 @@ namespace Zenith
             else
             {
                 TelGpuPct.Text = Strings.aD();
-                TelGpuSub.Text = systemInfo.MainGpu.VramSizeMb > 0 ? systemInfo.MainGpu.VramSizeMb + Strings.ad() : "";
+                TelGpuSub.Text = systemInfo.MainGpu.RefreshRateHz > 0 ? systemInfo.MainGpu.RefreshRateHz + Strings.ad() : "";
             }
             boost.SyncGpuOc(bench.IsRunning || Benchmark.IsRunning);
-            UpdateBoostToggles(snapshot.IsValid);
+            UpdateBoostToggles(snapshot.IsBoostActive);
         }
 
         private void UpdateBoostToggles(bool snapshotValid)
@@ -450,8 +450,8 @@ namespace Zenith
             }
             cachedActivePlanName = planName ?? "";
             GpuInfo gpu = systemInfo.MainGpu;
-            string gpuLine = gpu.VramSizeMb > 0
-                ? gpu.BusWidth + Strings.ae() + gpu.ClockMhz + Strings.aF() + gpu.VramSizeMb + Strings.ad()
+            string gpuLine = gpu.RefreshRateHz > 0
+                ? gpu.ScreenWidth + Strings.ae() + gpu.ScreenHeight + Strings.aF() + gpu.RefreshRateHz + Strings.ad()
                 : "";
             TopSpecText.Text = systemInfo.CpuName + Strings.af() + gpu.Name + (gpuLine.Length > 0 ? Strings.af() + gpuLine : "");
             TelPlanSub.Text = planName;

@@ -313,16 +313,16 @@ namespace Zenith {
             if (MousePollProgressPanel != null) MousePollProgressPanel.Visibility = Visibility.Collapsed;
             if (BtnRunMousePoll != null) { BtnRunMousePoll.IsEnabled = true; BtnRunMousePoll.Content = Strings.IL(); }
             if (MousePollVerdictTxt != null) { MousePollVerdictTxt.Text = result.Label; MousePollVerdictTxt.Visibility = Visibility.Visible; }
-            if (result.IsThrottled && MousePollStatsGrid != null) {
+            if (result.HasEnoughReports && MousePollStatsGrid != null) {
                 MousePollStatsGrid.Visibility = Visibility.Visible;
-                MouseHzVal.Text = result.MaxMs.ToString(Strings.aB()) + Strings.et() + result.MinMs.ToString(Strings.aB()) + Strings.ad();
-                MouseHzSub.Text = Strings.Il() + result.Threads + Strings.ad();
-                MouseMedVal.Text = result.AvgMs.ToString(Strings.FF()) + Strings.Dh();
-                MousePktSub.Text = result.Cores.ToString(Strings.fi()) + Strings.IM();
-                MouseP99Val.Text = result.Jitter.ToString(Strings.FF()) + Strings.Dh();
-                MouseMaxSub.Text = Strings.Im() + result.Variance.ToString(Strings.FF()) + Strings.Dh();
-                MouseJitterVal.Text = result.Ratio.ToString(Strings.Z()) + Strings.z();
-                MouseJitterVal.Foreground = CreateBrush(result.Ratio >= 5 ? Strings.FS() : Strings.ag());
+                MouseHzVal.Text = result.RateHz.ToString(Strings.aB()) + Strings.et() + result.ReportsPerSecond.ToString(Strings.aB()) + Strings.ad();
+                MouseHzSub.Text = Strings.Il() + result.StandardRateHz + Strings.ad();
+                MouseMedVal.Text = result.MedianGapMs.ToString(Strings.FF()) + Strings.Dh();
+                MousePktSub.Text = result.ReportCount.ToString(Strings.fi()) + Strings.IM();
+                MouseP99Val.Text = result.P99GapMs.ToString(Strings.FF()) + Strings.Dh();
+                MouseMaxSub.Text = Strings.Im() + result.MaxGapMs.ToString(Strings.FF()) + Strings.Dh();
+                MouseJitterVal.Text = result.SpreadPercent.ToString(Strings.Z()) + Strings.z();
+                MouseJitterVal.Foreground = CreateBrush(result.SpreadPercent >= 5 ? Strings.FS() : Strings.ag());
                 SoundPlayer.Play(LogLevel.Success);
             }
         }

@@ -192,7 +192,7 @@ namespace Zenith
 				if (snapshot != null && snapshot.IsValid)
 				{
 					SoundPlayer.Play(LogLevel.Success);
-					window.ShowToast("SUCCESS! " + snapshot.Headline.ToUpperInvariant() + " snapshot captured. Power limit: " + snapshot.Details + "W, GPU Nudge: +" + snapshot.Throughput.ToString("0") + " MHz clock / +" + snapshot.Stability.ToString("0") + " MHz mem.", false);
+					window.ShowToast("SUCCESS! " + snapshot.Mode.ToUpperInvariant() + " snapshot captured. Power limit: " + snapshot.GameName + "W, GPU Nudge: +" + snapshot.AverageFps.ToString("0") + " MHz clock / +" + snapshot.OnePercentLowFps.ToString("0") + " MHz mem.", false);
 					return;
 				}
 				window.ShowToast("CAPTURE FAILED. Please ensure your GPU driver has a valid power limit window.", true);
@@ -223,7 +223,7 @@ namespace Zenith
 					}
 					window.RenderDpcPanel();
 					SoundPlayer.Play(LogLevel.Success);
-					window.ShowToast("Probe Saved! DPC baseline successfully recorded at " + probeResult.P99Latency.ToString("0") + " us DPC. | +" + probeResult.AverageCpu.ToString("N0") + " nanoseconds per frame saved. Fully safe.", false);
+					window.ShowToast("Probe Saved! DPC baseline successfully recorded at " + probeResult.P99Latency.ToString("0") + " us DPC. | +" + probeResult.DpcPercent.ToString("N0") + " nanoseconds per frame saved. Fully safe.", false);
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace Zenith
 			{
 				try
 				{
-					Tuple<int, int, string> result = ConfigExporter.A(configPath, window.tweaks, window.boost);
+					Tuple<int, int, string> result = ConfigExporter.Import(configPath, window.tweaks, window.boost);
 					SystemTweaks.ResetCachedState();
 					window.hwaApps = AccelerationSwitcher.GetAccelerationTargets();
 					foreach (ComponentStatus item in window.tweaks)

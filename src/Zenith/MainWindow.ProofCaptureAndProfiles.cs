@@ -84,21 +84,21 @@ namespace Zenith
                 {
                     if (after == null || !after.IsValid)
                     {
-                        if (this.lastReport != null && this.lastReport.IsReplay)
+                        if (this.lastReport != null && this.lastReport.HasFps)
                         {
                             after = new global::Benchmarking.ScoreCard
                             {
-                                Headline = Resources2.Strings.iw(),
-                                Details = (string.IsNullOrEmpty(this.lastReport.Label) ? Resources2.Strings.ix() : this.lastReport.Label),
+                                Mode = Resources2.Strings.iw(),
+                                GameName = (string.IsNullOrEmpty(this.lastReport.Label) ? Resources2.Strings.ix() : this.lastReport.Label),
                                 Recorded = this.lastReport.Ended,
-                                Attempts = Math.Max(1, (int)this.lastReport.Duration.TotalSeconds),
-                                SampleCount = this.lastReport.Frames,
-                                Throughput = this.lastReport.MeanFps,
-                                Stability = this.lastReport.MinFps,
-                                Responsiveness = this.lastReport.MaxFps,
-                                Efficiency = this.lastReport.MedianFps,
-                                Reliability = this.lastReport.CooldownTime,
-                                Rank = this.lastReport.Resyncs
+                                Seconds = Math.Max(1, (int)this.lastReport.Duration.TotalSeconds),
+                                FrameCount = this.lastReport.FrameCount,
+                                AverageFps = this.lastReport.AverageFps,
+                                OnePercentLowFps = this.lastReport.OnePercentLowFps,
+                                PointOnePercentLowFps = this.lastReport.MaxFps,
+                                AverageFrameMs = this.lastReport.MedianFps,
+                                MaxFrameMs = this.lastReport.FrameTimeVariance,
+                                StutterCount = this.lastReport.StutterCount
                             };
                         }
                         else
@@ -196,7 +196,7 @@ namespace Zenith
                 };
                 if (saveFileDialog.ShowDialog() == true)
                 {
-                    string contents = global::Benchmarking.ConfigExporter.A(this.tweaks, global::Acceleration.SettingsStore.Load());
+                    string contents = global::Benchmarking.ConfigExporter.Export(this.tweaks, global::Acceleration.SettingsStore.Load());
                     File.WriteAllText(saveFileDialog.FileName, contents, new UTF8Encoding(false));
                     global::Acceleration.SoundPlayer.Play(global::Acceleration.LogLevel.Success);
                     this.ShowToast(Resources2.Strings.Je() + Path.GetFileName(saveFileDialog.FileName) + Resources2.Strings.Gj(), false);

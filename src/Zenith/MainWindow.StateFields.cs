@@ -86,9 +86,9 @@ namespace Zenith
         private static Func<Acceleration.ProfileSettings, bool> shownStutterFindingFilter;
         private static Func<UpdateOptions, bool> enabledGameConfigFilter, notAppliedGameConfigFilter, pendingGameConfigFilter;
         private static Func<CleanupTarget, bool> temporaryTargetFilter;
-        private static Func<Annotation, bool> auditApplyPredicate, auditKeepPredicate, auditWatchPredicate, auditRevertPredicate;
-        private static Func<Order, bool> gpuOcOrderPredicate, benchGpuOcOrderPredicate, notManualOrderPredicate;
-        private static Func<Trade, string> tradeSymbolSelector;
+        private static Func<TweakAuditEntry, bool> auditApplyPredicate, auditKeepPredicate, auditWatchPredicate, auditRevertPredicate;
+        private static Func<Recommendation, bool> gpuOcOrderPredicate, benchGpuOcOrderPredicate, notManualOrderPredicate;
+        private static Func<BackgroundProcess, string> tradeSymbolSelector;
         private static System.Threading.WaitCallback registerInstallationCallback;
     }
 }

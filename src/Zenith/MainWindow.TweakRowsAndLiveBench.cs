@@ -104,7 +104,7 @@ namespace Zenith
         void OnStopBenchClick(object sender, RoutedEventArgs e) { bench.Stop(); BadgeBench.Visibility = Visibility.Collapsed; ShowBenchView(Strings.en()); }
         void OnFinishBenchClick(object sender, RoutedEventArgs e) { if (!bench.IsRunning) return; bench.Interrupt(); }
         void OnResetBenchClick(object sender, RoutedEventArgs e) { ShowBenchView(Strings.en()); RefreshBenchHistory(); }
-        void UpdateBenchLiveView(PerformanceMetrics sample)
+        void UpdateBenchLiveView(SessionSample sample)
         {
             TimeSpan elapsed = bench.Elapsed; TimeSpan total = bench.TargetDuration;
             BenchTimerCountdown.Text = FormatElapsed(elapsed) + " / " + FormatElapsed(total);
@@ -112,13 +112,13 @@ namespace Zenith
             BenchProgressBar.Maximum = Math.Max(1.0, total.TotalSeconds); BenchProgressBar.Value = Math.Min(total.TotalSeconds, elapsed.TotalSeconds);
 
             // State visual style logic handling
-            if (sample.IsCached) {
+            if (sample.IsTabbedOut) {
                 // Waiting for game to start explicit visual style
                 BenchHeroCard.BorderBrush = CreateBrush(Strings.eu()); BenchStatePill.Background = CreateBrush(Strings.eV());
-                BenchStatePillTxt.Text = "WAITING · " + (String.IsNullOrEmpty(sample.RegionName) ? "RADAR" : sample.RegionName.ToUpperInvariant()) + " ●";
+                BenchStatePillTxt.Text = "WAITING · " + (String.IsNullOrEmpty(sample.ForegroundProcess) ? "RADAR" : sample.ForegroundProcess.ToUpperInvariant()) + " ●";
                 BenchStatePillTxt.Foreground = CreateBrush(Strings.ew());
                 BenchAdviceBanner.Text = "Waiting for the workload or target foreground screen to lock on to track metrics."; BadgeBenchTxt.Text = "● WAITING";
-            } else if (sample.IsSecure) {
+            } else if (sample.IsUnderLoad) {
                 BenchHeroCard.BorderBrush = CreateBrush(Strings.Cb()); BenchStatePill.Background = CreateBrush(Strings.Cb());
                 BenchStatePillTxt.Text = "● SMOOTH"; BenchStatePillTxt.Foreground = CreateBrush(Strings.ce());
                 BenchAdviceBanner.Text = "All stability targets holding. Clean sample pass!"; BadgeBenchTxt.Text = "● RUNNING";
@@ -128,23 +128,23 @@ namespace Zenith
                 BenchAdviceBanner.Text = "Metric threshold breach detected. Issues are streamed on the diagnostic alert ticker below."; BadgeBenchTxt.Text = "● RUNNING";
             }
 
-            if (sample.IsCached) { LiveFpsVal.Text = "—"; LiveFrameMsSub.Text = "Waiting for game window to focus"; }
-            else if (sample.IsActive) { LiveFpsVal.Text = sample.P50Latency.ToString(Strings.aB()) + " fps"; LiveFrameMsSub.Text = "Frame Time: " + sample.P99Latency.ToString(Strings.aB()) + "ms (99th: " + sample.P90Latency.ToString(Strings.Z()) + Strings.Dh(); }
+            if (sample.IsTabbedOut) { LiveFpsVal.Text = "—"; LiveFrameMsSub.Text = "Waiting for game window to focus"; }
+            else if (sample.HasFps) { LiveFpsVal.Text = sample.Fps.ToString(Strings.aB()) + " fps"; LiveFrameMsSub.Text = "Frame Time: " + sample.FrameTimeMs.ToString(Strings.aB()) + "ms (99th: " + sample.OnePercentLowFps.ToString(Strings.Z()) + Strings.Dh(); }
             else { LiveFpsVal.Text = "CPU Load Analysis"; LiveFrameMsSub.Text = "Waiting for game frame counter payload..."; }
 
-            if (sample.IsComplete) { LiveGpuClk.Text = sample.ErrorCount + " MHz / " + sample.TimeoutCount + " MHz"; LiveGpuClk.Foreground = sample.SuccessCount >= 95 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb()); LiveHotspotCpuSub.Text = "Utilization: " + sample.SuccessCount + "% • Power Draw: " + (sample.SkippedCount / 1000.0).ToString("F0") + " W"; }
-            else { LiveGpuClk.Text = sample.SkippedCount > 0 ? (sample.SkippedCount / 1000.0).ToString("F0") + " W" : "Needs LHM/OHM"; LiveHotspotCpuSub.Text = "Thermal Headroom: " + sample.MaxLatency.ToString(Strings.aB()) + Strings.FH() + (sample.HasErrors ? "YES" : "NO"); }
+            if (sample.HasGpuData) { LiveGpuClk.Text = sample.GpuClockMhz + " MHz / " + sample.GpuTemperature + " MHz"; LiveGpuClk.Foreground = sample.GpuHotspot >= 95 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb()); LiveHotspotCpuSub.Text = "Utilization: " + sample.GpuHotspot + "% • Power Draw: " + (sample.ThrottlePercent / 1000.0).ToString("F0") + " W"; }
+            else { LiveGpuClk.Text = sample.ThrottlePercent > 0 ? (sample.ThrottlePercent / 1000.0).ToString("F0") + " W" : "Needs LHM/OHM"; LiveHotspotCpuSub.Text = "Thermal Headroom: " + sample.CpuPercent.ToString(Strings.aB()) + Strings.FH() + (sample.IsThrottling ? "YES" : "NO"); }
 
-            LiveJitterVal.Text = sample.IsCached ? "—" : sample.AverageLatency.ToString(Strings.aB()) + "µs"; LiveJitterVal.Foreground = (!sample.IsCached && sample.AverageLatency > 1000) ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
-            LiveDpcSub.Text = "Interrupt Pulse: " + sample.ThroughputMean.ToString(Strings.Z()) + "ms max • " + sample.ThroughputMax.ToString(Strings.aB()) + Strings.FH();
-            LivePageFaultVal.Text = sample.IsCached ? "—" : sample.ThroughputMin.ToString(Strings.Z()) + "/s"; LiveStandbyVal.Text = "Free Shortage: " + (sample.TotalBytesIn / 1024.0).ToString(Strings.Z()) + " MB";
-            LiveWheaVal.Text = sample.BatchSize.ToString() + " total"; LiveWheaVal.Foreground = sample.BatchSize > 0 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
-            LivePingSub.Text = "Jitter Deviation: " + (sample.LatencyVariance >= 0 ? sample.LatencyVariance.ToString(Strings.aB()) + Strings.Dh() : "OFFLINE");
+            LiveJitterVal.Text = sample.IsTabbedOut ? "—" : sample.TimerOvershootUs.ToString(Strings.aB()) + "µs"; LiveJitterVal.Foreground = (!sample.IsTabbedOut && sample.TimerOvershootUs > 1000) ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
+            LiveDpcSub.Text = "Interrupt Pulse: " + sample.DpcInterruptPercent.ToString(Strings.Z()) + "ms max • " + sample.BackgroundCpuPercent.ToString(Strings.aB()) + Strings.FH();
+            LivePageFaultVal.Text = sample.IsTabbedOut ? "—" : sample.HardFaultRate.ToString(Strings.Z()) + "/s"; LiveStandbyVal.Text = "Free Shortage: " + (sample.RamUsedMb / 1024.0).ToString(Strings.Z()) + " MB";
+            LiveWheaVal.Text = sample.HardwareErrorCount.ToString() + " total"; LiveWheaVal.Foreground = sample.HardwareErrorCount > 0 ? CreateBrush(Strings.CY()) : CreateBrush(Strings.Cb());
+            LivePingSub.Text = "Jitter Deviation: " + (sample.PingMs >= 0 ? sample.PingMs.ToString(Strings.aB()) + Strings.Dh() : "OFFLINE");
 
-            var hist = bench.GetRecentSamples(60); var frames = hist.Where(h => h.IsCached == false).Select(h => h.P99Latency).ToList();
+            var hist = bench.GetRecentSamples(60); var frames = hist.Where(h => h.IsTabbedOut == false).Select(h => h.FrameTimeMs).ToList();
             DrawSparkline(LineFrameMs, GraphFrameMs, frames, 16.0, 50.0);
-            DrawSparkline(LineJitter, GraphJitter, hist.Select(h => h.AverageLatency).ToList(), 500.0, 3500.0);
-            DrawSparkline(LineGpu, GraphGpu, hist.Select(h => (double)h.SuccessCount).ToList(), 100.0, 100.0);
+            DrawSparkline(LineJitter, GraphJitter, hist.Select(h => h.TimerOvershootUs).ToList(), 500.0, 3500.0);
+            DrawSparkline(LineGpu, GraphGpu, hist.Select(h => (double)h.GpuHotspot).ToList(), 100.0, 100.0);
         }
 
         private static void DrawSparkline(Polyline line, Canvas canvas, List<double> values, double minScale, double maxScale)

@@ -31,7 +31,7 @@ namespace Zenith
             Dispatcher.BeginInvoke(new Action(updater.ShowBenchBadge));
         }
 
-        private void PostBenchSample(PerformanceMetrics sample)
+        private void PostBenchSample(SessionSample sample)
         {
             BenchSampleHandler handler = new BenchSampleHandler();
             handler.Sample = sample;

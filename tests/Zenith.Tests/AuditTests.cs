@@ -205,8 +205,8 @@ namespace Zenith.Tests
         {
             using (var folder = new TestFolder())
             {
-                var profile = new SystemProfile { GpuVendor = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
-                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, ReBarSizeBytes = 12884901888L, ReBarSizeMb = 256 });
+                var profile = new SystemProfile { BoardManufacturer = "ASUSTeK COMPUTER INC.", BoardModel = "ROG STRIX Z790-E", CpuName = "Intel Core i7-14700K", RamRatedMhz = 6000, RamConfiguredMhz = 4800 };
+                profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4070", ReBarSupported = true, VramBytes = 12884901888L, ReBarSizeMb = 256 });
                 profile.Gpus.Add(new GpuInfo { Name = "Intel UHD Graphics 770", IsIntegrated = true });
                 string exe = Path.Combine(folder.Path, "Game", "game.exe");
                 var games = new List<ScanResult> { new ScanResult { DisplayName = "Game", FilePath = exe } };
@@ -286,7 +286,7 @@ namespace Zenith.Tests
             audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
             var apps = new List<Acceleration.AccelerationTarget> { new Acceleration.AccelerationTarget { DisplayName = "Discord", IsAccelerationOff = true } };
             var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
-            dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
+            dpc.Hotspots.Add(new Benchmarking.Hotspot { DriverName = "ndis.sys", DriverPath = "Network driver", LongestUs = 1890, Count = 5120 });
 
             string text = DiagnosticReport.Build(profile, tweaks, audit, apps, dpc);
 
@@ -297,7 +297,7 @@ namespace Zenith.Tests
                 Assert.Contains(expected, text);
             Assert.Contains("DPC LATENCY == not measured", DiagnosticReport.Build(profile, tweaks, audit, apps, null));
             Assert.Contains("12% of the time (clock 3200–4700 MHz): check the cooler mount and the PBO/PPT limits",
-                DiagnosticReport.DescribeThrottling(new SessionReport { Checkpoints = 12, Retries = 3200, Rollbacks = 4700 }, profile));
+                DiagnosticReport.DescribeThrottling(new SessionReport { ThrottlePercent = 12, ThrottledMinClockMhz = 3200, ThrottledMaxClockMhz = 4700 }, profile));
         }
 
         [Fact]

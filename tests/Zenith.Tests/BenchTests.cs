@@ -53,12 +53,12 @@ namespace Zenith.Tests
             Assert.Equal(Math.Sqrt(0.01 * 29.7 * 29.7 + 0.99 * 0.3 * 0.3), summary.FrameTimeVariance, 3);
 
             ScoreCard card = monitor.Summarize();
-            Assert.Equal(1000, card.SampleCount);
-            Assert.Equal(summary.AverageFps, card.Throughput, 6);
-            Assert.Equal(25, card.Stability, 3);
-            Assert.Equal(10.3, card.Efficiency, 3);
-            Assert.Equal(40, card.Reliability, 3);
-            Assert.Equal(10, card.Rank);
+            Assert.Equal(1000, card.FrameCount);
+            Assert.Equal(summary.AverageFps, card.AverageFps, 6);
+            Assert.Equal(25, card.OnePercentLowFps, 3);
+            Assert.Equal(10.3, card.AverageFrameMs, 3);
+            Assert.Equal(40, card.MaxFrameMs, 3);
+            Assert.Equal(10, card.StutterCount);
             Assert.True(card.IsValid);
 
             FpsReading now = monitor.ReadCurrent();
@@ -90,18 +90,18 @@ namespace Zenith.Tests
         {
             using (new TestFolder())
             {
-                var before = new ScoreCard { Headline = "before", Details = "Cyber\tpunk", Recorded = new DateTime(2025, 3, 1, 20, 15, 0, DateTimeKind.Local), Attempts = 60, SampleCount = 8400, Throughput = 140.04, Stability = 95.5, Responsiveness = 80.25, Efficiency = 7.141, Reliability = 41.5, Rank = 3 };
+                var before = new ScoreCard { Mode = "before", GameName = "Cyber\tpunk", Recorded = new DateTime(2025, 3, 1, 20, 15, 0, DateTimeKind.Local), Seconds = 60, FrameCount = 8400, AverageFps = 140.04, OnePercentLowFps = 95.5, PointOnePercentLowFps = 80.25, AverageFrameMs = 7.141, MaxFrameMs = 41.5, StutterCount = 3 };
                 BenchmarkRunner.SaveProof(before);
-                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 5, Throughput = 150 }); // too few frames: not kept
-                BenchmarkRunner.SaveProof(new ScoreCard { Headline = "after", SampleCount = 9000, Throughput = 150, Stability = 110 });
+                BenchmarkRunner.SaveProof(new ScoreCard { Mode = "after", FrameCount = 5, AverageFps = 150 }); // too few frames: not kept
+                BenchmarkRunner.SaveProof(new ScoreCard { Mode = "after", FrameCount = 9000, AverageFps = 150, OnePercentLowFps = 110 });
 
                 Tuple<ScoreCard, ScoreCard> proofs = BenchmarkRunner.LoadProofs();
-                Assert.Equal("Cyber punk", proofs.Item1.Details);
+                Assert.Equal("Cyber punk", proofs.Item1.GameName);
                 Assert.Equal(before.Recorded, proofs.Item1.Recorded);
                 Assert.Equal(new object[] { 60, 8400, 140.04, 95.5, 80.25, 7.14, 41.5, 3 },
-                    new object[] { proofs.Item1.Attempts, proofs.Item1.SampleCount, proofs.Item1.Throughput, proofs.Item1.Stability, proofs.Item1.Responsiveness, proofs.Item1.Efficiency, proofs.Item1.Reliability, proofs.Item1.Rank });
-                Assert.Equal(9000, proofs.Item2.SampleCount);
-                Assert.Equal(110, proofs.Item2.Stability);
+                    new object[] { proofs.Item1.Seconds, proofs.Item1.FrameCount, proofs.Item1.AverageFps, proofs.Item1.OnePercentLowFps, proofs.Item1.PointOnePercentLowFps, proofs.Item1.AverageFrameMs, proofs.Item1.MaxFrameMs, proofs.Item1.StutterCount });
+                Assert.Equal(9000, proofs.Item2.FrameCount);
+                Assert.Equal(110, proofs.Item2.OnePercentLowFps);
 
                 BenchmarkRunner.DeleteProof();
                 proofs = BenchmarkRunner.LoadProofs();
@@ -115,8 +115,8 @@ namespace Zenith.Tests
         {
             using (var folder = new TestFolder())
             {
-                var before = new ScoreCard { Headline = "before", Details = "Fortnite", SampleCount = 6000, Attempts = 60, Throughput = 100, Stability = 60, Responsiveness = 45, Efficiency = 10, Rank = 4 };
-                var after = new ScoreCard { Headline = "after", Details = "Fortnite", SampleCount = 7200, Attempts = 60, Throughput = 120, Stability = 80, Responsiveness = 66, Efficiency = 8.3, Rank = 1 };
+                var before = new ScoreCard { Mode = "before", GameName = "Fortnite", FrameCount = 6000, Seconds = 60, AverageFps = 100, OnePercentLowFps = 60, PointOnePercentLowFps = 45, AverageFrameMs = 10, StutterCount = 4 };
+                var after = new ScoreCard { Mode = "after", GameName = "Fortnite", FrameCount = 7200, Seconds = 60, AverageFps = 120, OnePercentLowFps = 80, PointOnePercentLowFps = 66, AverageFrameMs = 8.3, StutterCount = 1 };
                 var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D", TotalRamBytes = 32L << 30, RamConfiguredMhz = 6000 };
                 string path = Path.Combine(folder.Path, "proof.png");
 
@@ -141,16 +141,16 @@ namespace Zenith.Tests
                 Assert.Null(BenchmarkHistory.LoadHistory());
                 var probe = new BenchmarkResult
                 {
-                    Completed = true, Timestamp = new DateTime(2025, 3, 1, 21, 0, 0, DateTimeKind.Local), DurationSeconds = 20, CpuUsage = 0.5, MemoryUsage = 15.625,
-                    MedianLatency = 80.5, P99Latency = 1150.25, MaxLatency = 3100, SpikeCount = 4, AverageCpu = 0.85, PeakCpu = 2.75, AverageMemory = 0.42,
-                    AverageGpuLoad = 3.5, AverageGpuTemp = 12
+                    Completed = true, Timestamp = new DateTime(2025, 3, 1, 21, 0, 0, DateTimeKind.Local), DurationSeconds = 20, TimerMs = 0.5, TimerMinMs = 15.625,
+                    MedianLatency = 80.5, P99Latency = 1150.25, MaxLatency = 3100, SpikeCount = 4, DpcPercent = 0.85, PeakDpcPercent = 2.75, InterruptPercent = 0.42,
+                    BackgroundCpuPercent = 3.5, ThrottlePercent = 12
                 };
                 BenchmarkHistory.SaveHistory(probe);
 
                 BenchmarkResult loaded = BenchmarkHistory.LoadHistory();
                 Assert.Equal(new object[] { probe.Timestamp, 20, 0.5, 15.625, 80.5, 1150.25, 3100.0, 4, 0.85, 2.75, 0.42, 3.5, 12.0 },
-                    new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.CpuUsage, loaded.MemoryUsage, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
-                        loaded.SpikeCount, loaded.AverageCpu, loaded.PeakCpu, loaded.AverageMemory, loaded.AverageGpuLoad, loaded.AverageGpuTemp });
+                    new object[] { loaded.Timestamp, loaded.DurationSeconds, loaded.TimerMs, loaded.TimerMinMs, loaded.MedianLatency, loaded.P99Latency, loaded.MaxLatency,
+                        loaded.SpikeCount, loaded.DpcPercent, loaded.PeakDpcPercent, loaded.InterruptPercent, loaded.BackgroundCpuPercent, loaded.ThrottlePercent });
                 Assert.StartsWith("Clean", loaded.Summary); // DPC under 1 % and p99 under 1.2 ms
             }
         }
@@ -174,20 +174,20 @@ namespace Zenith.Tests
                 foreach (string name in names) Environment.SetEnvironmentVariable(name, Path.Combine(folder.Path, "apps"));
                 try
                 {
-                    ActivitySummary.Save(new SessionReport { IsReplay = true, Label = "Fortnite", MeanFps = 80, MinFps = 20, Gaps = 90 });
+                    ActivitySummary.Save(new SessionReport { HasFps = true, Label = "Fortnite", AverageFps = 80, OnePercentLowFps = 20, MaxGpuHotspot = 90 });
                     var monitor = new SessionMonitor();
                     SetField(monitor, "activeSeconds", 60.0);
-                    List<PerformanceMetrics> samples = Field<List<PerformanceMetrics>>(monitor, "samples");
+                    List<SessionSample> samples = Field<List<SessionSample>>(monitor, "samples");
                     for (int i = 0; i < 20; i++)
                     {
-                        samples.Add(new PerformanceMetrics
+                        samples.Add(new SessionSample
                         {
-                            AverageLatency = i == 7 ? 3000 : 200, MinLatency = 1.0, MaxLatency = 50, ThroughputMean = 2, ThroughputMax = 40, ThroughputMin = 5,
-                            IsSecure = true, IsComplete = true, ErrorCount = 2500, SuccessCount = 96, ThrottleCount = 97, TotalBytesIn = 14000, TotalBytesOut = 900, RequestCount = 85
+                            TimerOvershootUs = i == 7 ? 3000 : 200, TimerMs = 1.0, CpuPercent = 50, DpcInterruptPercent = 2, BackgroundCpuPercent = 40, HardFaultRate = 5,
+                            IsUnderLoad = true, HasGpuData = true, GpuClockMhz = 2500, GpuHotspot = 96, GpuLoad = 97, RamUsedMb = 14000, RamAvailableMb = 900, RamLoadPercent = 85
                         });
                     }
                     Field<Dictionary<string, int>>(monitor, "titleSampleCounts")["Fortnite"] = 20;
-                    Field<Dictionary<string, Trade>>(monitor, "backgroundProcesses")["chrome"] = new Trade { Symbol = "chrome", Price = 6, Volume = 900, Quantity = 5 };
+                    Field<Dictionary<string, BackgroundProcess>>(monitor, "backgroundProcesses")["chrome"] = new BackgroundProcess { Name = "chrome", CpuSeconds = 6, MemoryMb = 900, SampleCount = 5 };
                     LiveFpsMonitor fps = Field<LiveFpsMonitor>(monitor, "fpsMonitor");
                     long tick = Stopwatch.Frequency / 100, t = 0;
                     fps.SetTargetProcess(42);
@@ -197,14 +197,14 @@ namespace Zenith.Tests
                     var report = (SessionReport)typeof(SessionMonitor).GetMethod("BuildReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(monitor, null);
 
                     Assert.Equal("Fortnite", report.Label);
-                    Assert.Equal(510, report.Frames);
-                    Assert.Equal(1000 / (5400 / 510.0), report.MeanFps, 3);
-                    Assert.Equal(25, report.MinFps, 3);
-                    Assert.Equal(3000, report.RttMax);
-                    Assert.Equal(40, report.MemoryPeak);
-                    Assert.True(report.Compressed); // GPU hotspot at 96 °C
+                    Assert.Equal(510, report.FrameCount);
+                    Assert.Equal(1000 / (5400 / 510.0), report.AverageFps, 3);
+                    Assert.Equal(25, report.OnePercentLowFps, 3);
+                    Assert.Equal(3000, report.P99OvershootUs);
+                    Assert.Equal(40, report.BackgroundCpuPercent);
+                    Assert.True(report.GpuTooHot); // GPU hotspot at 96 °C
                     Assert.StartsWith("GPU-bound", report.Caption);
-                    Assert.Equal(100 - 18 - 5 - 12 - 14, report.Tier); // frame pacing, stutters, hot GPU, latency spikes
+                    Assert.Equal(100 - 18 - 5 - 12 - 14, report.Score); // frame pacing, stutters, hot GPU, latency spikes
                     Assert.Equal("vs last run: +18.1 % avg FPS · +25.0 % 1% low · +6 °C GPU hotspot", report.Summary);
 
                     var profile = new SystemProfile { CpuName = "AMD Ryzen 7 7800X3D 8-Core Processor", CpuCoreCount = 8, CpuThreadCount = 16, TotalRamBytes = 32L << 30, Gpus = { new GpuInfo { Name = "NVIDIA GeForce RTX 4070" } } };
@@ -216,15 +216,15 @@ namespace Zenith.Tests
                     var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                     SessionMonitor.BuildAdvice(report, profile, tweaks, boost);
 
-                    Assert.Equal("standby", report.Orders[0].Tag); // little free RAM, 14 GB used: the high-priority row comes first
-                    Assert.Equal(RowKind.High, report.Orders[0].Details);
-                    Assert.Contains(report.Orders, order => order.Tag == "timer");
-                    Assert.Contains(report.Orders, order => order.Tag == "background" && order.Title.Contains("chrome (900 MB)"));
-                    Order scheduling = report.Orders.Single(order => order.Category == Resources2.Strings.TU());
-                    Assert.Equal("tweak", scheduling.Tag);
-                    Assert.Contains("40 %", scheduling.Title);
-                    Assert.Equal("watch", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Reference);
-                    Assert.Equal("Needs 16 GB of RAM or more.", report.Annotations.Single(note => note.Author == Resources2.Strings.Tw()).Comment);
+                    Assert.Equal("standby", report.Recommendations[0].Fix); // little free RAM, 14 GB used: the high-priority row comes first
+                    Assert.Equal(RowKind.High, report.Recommendations[0].Priority);
+                    Assert.Contains(report.Recommendations, order => order.Fix == "timer");
+                    Assert.Contains(report.Recommendations, order => order.Fix == "background" && order.Reason.Contains("chrome (900 MB)"));
+                    Recommendation scheduling = report.Recommendations.Single(order => order.TweakName == Resources2.Strings.TU());
+                    Assert.Equal("tweak", scheduling.Fix);
+                    Assert.Contains("40 %", scheduling.Reason);
+                    Assert.Equal("watch", report.TweakAudit.Single(note => note.TweakName == Resources2.Strings.Tw()).Verdict);
+                    Assert.Equal("Needs 16 GB of RAM or more.", report.TweakAudit.Single(note => note.TweakName == Resources2.Strings.Tw()).Reason);
 
                     SessionMonitor.AppendToLog(report);
                     Assert.Contains("| Fortnite | 60 s | score 51 |", SessionMonitor.ReadRecentLog().Single());
@@ -241,10 +241,10 @@ namespace Zenith.Tests
         {
             using (new TestFolder())
             {
-                var report = new SessionReport { Verified = true };
+                var report = new SessionReport { CpuThrottled = true };
                 var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                 SessionMonitor.BuildAdvice(report, null, new List<ComponentStatus>(), boost);
-                Assert.Contains(report.Orders, order => order.Name == "CPU is throttling: check cooling");
+                Assert.Contains(report.Recommendations, order => order.Title == "CPU is throttling: check cooling");
             }
         }
 

@@ -37,28 +37,28 @@ namespace Zenith.Tests
             {
                 CpuName = "AMD Ryzen 9 7950X3D 16-Core Processor",
                 CpuCoreCount = 16,
-                GpuVendor = "Micro-Star International Co., Ltd.",
+                BoardManufacturer = "Micro-Star International Co., Ltd.",
                 TotalRamBytes = 32L << 30,
                 RamConfiguredMhz = 4800,
                 RamRatedMhz = 6000
             };
-            profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4080", ReBarSizeBytes = 16L << 30, ReBarSupported = true, ReBarSizeMb = 256, VramSizeMb = 60, CoreCount = 144 });
-            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon Graphics", ReBarSizeBytes = 512L << 20, IsIntegrated = true });
+            profile.Gpus.Add(new GpuInfo { Name = "NVIDIA GeForce RTX 4080", VramBytes = 16L << 30, ReBarSupported = true, ReBarSizeMb = 256, RefreshRateHz = 60, MaxRefreshRateHz = 144 });
+            profile.Gpus.Add(new GpuInfo { Name = "AMD Radeon Graphics", VramBytes = 512L << 20, IsIntegrated = true });
 
-            List<PlatformInfo> warnings = profile.GetWarnings();
+            List<HardwareAlert> warnings = profile.GetWarnings();
 
             Assert.Equal(new[] { "RAM speed 4800 → 6000 MT/s", "Resizable BAR is off", "Integrated graphics is enabled", "Monitor runs at 60 Hz of 144 Hz" },
-                warnings.Select(w => w.Model).ToArray());
-            Assert.Contains("EXPO", warnings[0].Manufacturer);
-            Assert.All(warnings.Take(3), w => Assert.Equal("Open MSI BIOS guide", w.Location));
-            Assert.False(warnings[2].IsPresent);
+                warnings.Select(w => w.Title).ToArray());
+            Assert.Contains("EXPO", warnings[0].Advice);
+            Assert.All(warnings.Take(3), w => Assert.Equal("Open MSI BIOS guide", w.LinkText));
+            Assert.False(warnings[2].IsWarning);
             Assert.Equal("Desktop · 16-core X3D CPU (V-Cache) · 32 GB RAM", profile.HardwareProfileTag);
             Assert.Contains("X3D V-Cache CPU", profile.HardwareProfileSummary);
 
             profile.RamConfiguredMhz = 6000;
             profile.Gpus.RemoveAt(1);
             profile.MainGpu.ReBarSizeMb = 16384;
-            profile.MainGpu.VramSizeMb = 144;
+            profile.MainGpu.RefreshRateHz = 144;
             profile.IsPortable = true;
             Assert.Empty(profile.GetWarnings());
         }

@@ -43,7 +43,7 @@ namespace App.Data
 			payload.GpuName = ((mainGpu != null) ? (mainGpu.Name ?? "").Trim() : "");
 			payload.GpuVendor = ((mainGpu != null) ? (mainGpu.Vendor ?? "").Trim() : "");
 			payload.CapStatus = (planName ?? "").Trim();
-			payload.GpuOcText = ((sys.GpuVendor ?? "") + " OC: " + (sys.GpuModel ?? "")).Trim();
+			payload.GpuOcText = ((sys.BoardManufacturer ?? "") + " OC: " + (sys.BoardProduct ?? "")).Trim();
 			if (mainGpu != null && mainGpu.ReBarSupported)
 			{
 				payload.ReBarText = (mainGpu.ReBarEnabled ? ("| ReBAR ON (" + mainGpu.ReBarSizeMb + " MB)") : ("| ReBAR OFF (" + mainGpu.ReBarSizeMb + " MB)"));
@@ -51,9 +51,9 @@ namespace App.Data
 			string ram = SystemProfile.FormatGb(sys.TotalRamBytes, 0);
 			payload.RamText = ((sys.RamConfiguredMhz > 0) ? (ram + " x" + sys.RamConfiguredMhz + " MHz") : ram);
 			payload.RamSpeedText = ((sys.RamRatedMhz > 0) ? (sys.RamRatedMhz + " MHz " + ((sys.RamGeneration > 0) ? ("| " + sys.RamGeneration) : "")) : "");
-			if (mainGpu != null && mainGpu.BusWidth > 0 && mainGpu.ClockMhz > 0)
+			if (mainGpu != null && mainGpu.ScreenWidth > 0 && mainGpu.ScreenHeight > 0)
 			{
-				payload.GpuPowerText = string.Concat(mainGpu.BusWidth, "W / ", mainGpu.ClockMhz, (mainGpu.VramSizeMb > 0) ? (" Max: " + mainGpu.VramSizeMb + "W") : "");
+				payload.GpuPowerText = string.Concat(mainGpu.ScreenWidth, "W / ", mainGpu.ScreenHeight, (mainGpu.RefreshRateHz > 0) ? (" Max: " + mainGpu.RefreshRateHz + "W") : "");
 			}
 			payload.BoardText = (sys.BoardModel ?? "").Trim() + ((sys.BoardInstanceId > 0) ? (" [DPC: " + sys.BoardInstanceId + " us]") : "");
 			if (tweaks != null && tweaks.Count > 0)

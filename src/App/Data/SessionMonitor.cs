@@ -13,9 +13,9 @@ namespace App.Data
     public class SessionMonitor
     {
         private readonly object syncRoot = new object();
-        private readonly List<PerformanceMetrics> samples = new List<PerformanceMetrics>();
+        private readonly List<SessionSample> samples = new List<SessionSample>();
         private readonly Dictionary<string, double> baselineCpuSeconds = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, Trade> backgroundProcesses = new Dictionary<string, Trade>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, BackgroundProcess> backgroundProcesses = new Dictionary<string, BackgroundProcess>(StringComparer.OrdinalIgnoreCase);
         private readonly List<double> pingSamples = new List<double>();
         private readonly Dictionary<string, int> titleSampleCounts = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         private readonly LiveFpsMonitor fpsMonitor = new LiveFpsMonitor();
@@ -110,7 +110,7 @@ namespace App.Data
 
         public event Action<string> TargetGameFound;
 
-        public event Action<PerformanceMetrics> SampleAdded;
+        public event Action<SessionSample> SampleAdded;
 
         public event Action<SessionReport> Completed;
 
@@ -184,7 +184,7 @@ namespace App.Data
             running = false;
         }
 
-        public List<PerformanceMetrics> GetRecentSamples(int count)
+        public List<SessionSample> GetRecentSamples(int count)
         {
             lock (syncRoot)
             {
@@ -378,35 +378,35 @@ namespace App.Data
                         var idleGpu = GpuTuner.ReadGpuTelemetry();
                         var idleMemory = NativeSystemInfo.GetMemoryInfo();
                         var idleHealth = healthProbe.Read();
-                        var idleSample = new PerformanceMetrics
+                        var idleSample = new SessionSample
                         {
-                            StartTime = now,
-                            IsCached = true,
-                            RegionName = string.IsNullOrEmpty(foregroundName) ? Resources2.Strings.mR() : foregroundName,
-                            HostName = targetGame != null ? targetGame.DisplayName : Resources2.Strings.DefaultText(),
-                            IsSecure = false,
-                            MaxLatency = NativeSystemInfo.GetCpuUsage(),
-                            MinLatency = NativeSystemInfo.GetUserCpuSeconds(),
-                            TotalBytesIn = idleMemory.UsedMb,
-                            TotalBytesOut = idleMemory.AvailableMb,
-                            RequestCount = idleMemory.LoadPercent,
-                            LatencyVariance = lastPingMs,
-                            IsComplete = idleGpu.IsFlagged,
-                            ErrorCount = idleGpu.TotalCount,
-                            RetryCount = idleGpu.ErrorCount,
-                            TimeoutCount = idleGpu.WarningCount,
-                            SuccessCount = idleGpu.InfoCount,
-                            RedirectCount = idleGpu.Severity,
-                            ThrottleCount = idleGpu.Weight,
-                            WarningCount = idleGpu.ListStore,
-                            SkippedCount = idleHealth.ThrottlePercent,
-                            PendingCount = idleHealth.MaxClockMhz,
-                            QueuedCount = idleHealth.MinClockMhz,
-                            HasErrors = idleHealth.IsThrottling,
-                            ThroughputMean = idleHealth.DpcPercent + idleHealth.InterruptPercent,
-                            ThroughputMax = idleHealth.BackgroundCpuPercent,
-                            ThroughputMin = idleHealth.HardFaultRate,
-                            BatchSize = healthEventCount
+                            Time = now,
+                            IsTabbedOut = true,
+                            ForegroundProcess = string.IsNullOrEmpty(foregroundName) ? Resources2.Strings.mR() : foregroundName,
+                            GameTitle = targetGame != null ? targetGame.DisplayName : Resources2.Strings.DefaultText(),
+                            IsUnderLoad = false,
+                            CpuPercent = NativeSystemInfo.GetCpuUsage(),
+                            TimerMs = NativeSystemInfo.GetTimerResolutionMs(),
+                            RamUsedMb = idleMemory.UsedMb,
+                            RamAvailableMb = idleMemory.AvailableMb,
+                            RamLoadPercent = idleMemory.LoadPercent,
+                            PingMs = lastPingMs,
+                            HasGpuData = idleGpu.IsFlagged,
+                            GpuClockMhz = idleGpu.TotalCount,
+                            GpuMemoryClockMhz = idleGpu.ErrorCount,
+                            GpuTemperature = idleGpu.WarningCount,
+                            GpuHotspot = idleGpu.InfoCount,
+                            GpuFanRpm = idleGpu.Severity,
+                            GpuLoad = idleGpu.Weight,
+                            GpuPowerWatts = idleGpu.ListStore,
+                            ThrottlePercent = idleHealth.ThrottlePercent,
+                            MaxClockMhz = idleHealth.MaxClockMhz,
+                            MinClockMhz = idleHealth.MinClockMhz,
+                            IsThrottling = idleHealth.IsThrottling,
+                            DpcInterruptPercent = idleHealth.DpcPercent + idleHealth.InterruptPercent,
+                            BackgroundCpuPercent = idleHealth.BackgroundCpuPercent,
+                            HardFaultRate = idleHealth.HardFaultRate,
+                            HardwareErrorCount = healthEventCount
                         };
                         var idleHandler = SampleAdded;
                         if (idleHandler != null)
@@ -429,7 +429,7 @@ namespace App.Data
                     fpsMonitor.SetTargetProcess(foregroundPid);
                     activeSeconds += delta;
                     activeTicks++;
-                    var timerMs = NativeSystemInfo.GetUserCpuSeconds();
+                    var timerMs = NativeSystemInfo.GetTimerResolutionMs();
                     var expectedSleepMs = 1 + Math.Max(0.5, timerMs > 0 ? timerMs : 1);
                     var worstLatency = 0.0;
                     for (var probe = 0; probe < 4 && running; probe++)
@@ -451,7 +451,7 @@ namespace App.Data
 
                     var cpuUsage = NativeSystemInfo.GetCpuUsage();
                     var memoryInfo = NativeSystemInfo.GetMemoryInfo();
-                    var userCpu = NativeSystemInfo.GetUserCpuSeconds();
+                    var currentTimerMs = NativeSystemInfo.GetTimerResolutionMs();
                     var gpuTelemetry = GpuTuner.ReadGpuTelemetry();
                     var healthReading = healthProbe.Read();
                     var fpsReading = fpsMonitor.ReadCurrent();
@@ -475,40 +475,40 @@ namespace App.Data
                         }
                     }
 
-                    var sample = new PerformanceMetrics
+                    var sample = new SessionSample
                     {
-                        StartTime = DateTime.Now,
-                        AverageLatency = worstLatency,
-                        MinLatency = userCpu,
-                        MaxLatency = cpuUsage,
-                        TotalBytesIn = memoryInfo.UsedMb,
-                        TotalBytesOut = memoryInfo.AvailableMb,
-                        RequestCount = memoryInfo.LoadPercent,
-                        LatencyVariance = lastPingMs,
-                        HostName = title,
-                        IsSecure = underLoad,
-                        IsCached = false,
-                        RegionName = foregroundName,
-                        IsActive = fpsReading.HasData,
-                        P50Latency = fpsReading.Fps,
-                        P90Latency = fpsReading.OnePercentLow,
-                        P99Latency = fpsReading.FrameTimeMs,
-                        IsComplete = gpuTelemetry.IsFlagged,
-                        ErrorCount = gpuTelemetry.TotalCount,
-                        RetryCount = gpuTelemetry.ErrorCount,
-                        TimeoutCount = gpuTelemetry.WarningCount,
-                        SuccessCount = gpuTelemetry.InfoCount,
-                        RedirectCount = gpuTelemetry.Severity,
-                        ThrottleCount = gpuTelemetry.Weight,
-                        WarningCount = gpuTelemetry.ListStore,
-                        SkippedCount = healthReading.ThrottlePercent,
-                        PendingCount = healthReading.MaxClockMhz,
-                        QueuedCount = healthReading.MinClockMhz,
-                        HasErrors = healthReading.IsThrottling,
-                        ThroughputMean = healthReading.DpcPercent + healthReading.InterruptPercent,
-                        ThroughputMax = healthReading.BackgroundCpuPercent,
-                        ThroughputMin = healthReading.HardFaultRate,
-                        BatchSize = healthEventCount
+                        Time = DateTime.Now,
+                        TimerOvershootUs = worstLatency,
+                        TimerMs = currentTimerMs,
+                        CpuPercent = cpuUsage,
+                        RamUsedMb = memoryInfo.UsedMb,
+                        RamAvailableMb = memoryInfo.AvailableMb,
+                        RamLoadPercent = memoryInfo.LoadPercent,
+                        PingMs = lastPingMs,
+                        GameTitle = title,
+                        IsUnderLoad = underLoad,
+                        IsTabbedOut = false,
+                        ForegroundProcess = foregroundName,
+                        HasFps = fpsReading.HasData,
+                        Fps = fpsReading.Fps,
+                        OnePercentLowFps = fpsReading.OnePercentLow,
+                        FrameTimeMs = fpsReading.FrameTimeMs,
+                        HasGpuData = gpuTelemetry.IsFlagged,
+                        GpuClockMhz = gpuTelemetry.TotalCount,
+                        GpuMemoryClockMhz = gpuTelemetry.ErrorCount,
+                        GpuTemperature = gpuTelemetry.WarningCount,
+                        GpuHotspot = gpuTelemetry.InfoCount,
+                        GpuFanRpm = gpuTelemetry.Severity,
+                        GpuLoad = gpuTelemetry.Weight,
+                        GpuPowerWatts = gpuTelemetry.ListStore,
+                        ThrottlePercent = healthReading.ThrottlePercent,
+                        MaxClockMhz = healthReading.MaxClockMhz,
+                        MinClockMhz = healthReading.MinClockMhz,
+                        IsThrottling = healthReading.IsThrottling,
+                        DpcInterruptPercent = healthReading.DpcPercent + healthReading.InterruptPercent,
+                        BackgroundCpuPercent = healthReading.BackgroundCpuPercent,
+                        HardFaultRate = healthReading.HardFaultRate,
+                        HardwareErrorCount = healthEventCount
                     };
                     lock (syncRoot)
                     {
@@ -544,7 +544,7 @@ namespace App.Data
             running = false;
             tabbedOut = false;
             var report = BuildReport();
-            if (report.EventCount > 0)
+            if (report.SampleCount > 0)
             {
                 AppendToLog(report);
             }
@@ -655,24 +655,24 @@ namespace App.Data
                     var cpuUsed = Math.Max(0, entry.Value - baseline);
                     long memoryMb;
                     memoryByName.TryGetValue(entry.Key, out memoryMb);
-                    Trade stats;
+                    BackgroundProcess stats;
                     if (!backgroundProcesses.TryGetValue(entry.Key, out stats))
                     {
-                        stats = new Trade { Symbol = entry.Key };
+                        stats = new BackgroundProcess { Name = entry.Key };
                         backgroundProcesses[entry.Key] = stats;
                     }
 
-                    if (cpuUsed > stats.Price)
+                    if (cpuUsed > stats.CpuSeconds)
                     {
-                        stats.Price = cpuUsed;
+                        stats.CpuSeconds = cpuUsed;
                     }
 
-                    if (memoryMb > stats.Volume)
+                    if (memoryMb > stats.MemoryMb)
                     {
-                        stats.Volume = memoryMb;
+                        stats.MemoryMb = memoryMb;
                     }
 
-                    stats.Quantity++;
+                    stats.SampleCount++;
                 }
             }
         }
@@ -684,97 +684,97 @@ namespace App.Data
                 Started = startedLocal,
                 Ended = DateTime.Now,
                 Duration = TimeSpan.FromSeconds(Math.Round(activeSeconds)),
-                Height = (int)Math.Round(tabbedOutTotal)
+                TabbedOutSeconds = (int)Math.Round(tabbedOutTotal)
             };
-            List<PerformanceMetrics> snapshot;
+            List<SessionSample> snapshot;
             List<double> pings;
             lock (syncRoot)
             {
-                snapshot = new List<PerformanceMetrics>(samples);
+                snapshot = new List<SessionSample>(samples);
                 pings = new List<double>(pingSamples);
-                report.Trades = backgroundProcesses.Values.Where(process => process.Price >= 0.4 || process.Volume >= 220)
-                    .OrderByDescending(process => process.Price * 40 + process.Volume * 0.25).Take(5).ToList();
+                report.BackgroundProcesses = backgroundProcesses.Values.Where(process => process.CpuSeconds >= 0.4 || process.MemoryMb >= 220)
+                    .OrderByDescending(process => process.CpuSeconds * 40 + process.MemoryMb * 0.25).Take(5).ToList();
                 var topTitle = titleSampleCounts.OrderByDescending(pair => pair.Value).FirstOrDefault();
                 report.Label = !string.IsNullOrEmpty(topTitle.Key) ? topTitle.Key : targetGame != null ? targetGame.DisplayName : Resources2.Strings.agf();
             }
 
-            report.EventCount = snapshot.Count;
+            report.SampleCount = snapshot.Count;
             if (snapshot.Count == 0)
             {
                 return report;
             }
 
-            report.ChunkCount = (int)Math.Round(snapshot.Count(sample => sample.IsSecure) * 0.5);
-            report.Width = Math.Max(0, (int)report.Duration.TotalSeconds - report.ChunkCount);
+            report.LoadedSeconds = (int)Math.Round(snapshot.Count(sample => sample.IsUnderLoad) * 0.5);
+            report.IdleSeconds = Math.Max(0, (int)report.Duration.TotalSeconds - report.LoadedSeconds);
             var fps = fpsMonitor.GetSummary();
-            report.IsReplay = fps.HasData;
-            report.Frames = fps.FrameCount;
-            report.MeanFps = fps.AverageFps;
+            report.HasFps = fps.HasData;
+            report.FrameCount = fps.FrameCount;
+            report.AverageFps = fps.AverageFps;
             report.MedianFps = fps.MedianFps;
-            report.MinFps = fps.OnePercentLowFps;
+            report.OnePercentLowFps = fps.OnePercentLowFps;
             report.MaxFps = fps.MaxFps;
-            report.FpsDeviation = fps.StabilityPercent;
-            report.WarmupTime = fps.PointOnePercentLowFps;
-            report.CooldownTime = fps.FrameTimeVariance;
-            report.Resyncs = fps.StutterCount;
-            var latencies = snapshot.Select(sample => sample.AverageLatency).OrderBy(value => value).ToList();
-            report.RttMean = snapshot.Average(sample => sample.MinLatency);
-            report.RttMin = latencies.Average();
-            report.RttMax = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
-            report.RttDeviation = latencies[latencies.Count - 1];
-            report.Hops = snapshot.Count(sample => sample.AverageLatency > 1000);
-            report.LoadAverage = snapshot.Average(sample => sample.ThroughputMean);
-            report.CpuPeak = snapshot.Max(sample => sample.ThroughputMean);
-            report.MemoryPeak = snapshot.Average(sample => sample.ThroughputMax);
-            report.DiskWait = snapshot.Average(sample => sample.ThroughputMin);
-            report.Payload = accumulatedFaults;
-            report.Headroom = snapshot.Average(sample => sample.MaxLatency);
-            report.Margin = snapshot.Max(sample => sample.MaxLatency);
-            report.Spread = 100.0 * snapshot.Count(sample => sample.MaxLatency >= 82) / snapshot.Count;
-            var throttled = snapshot.Where(sample => sample.SkippedCount > 0).ToList();
+            report.StabilityPercent = fps.StabilityPercent;
+            report.PointOnePercentLowFps = fps.PointOnePercentLowFps;
+            report.FrameTimeVariance = fps.FrameTimeVariance;
+            report.StutterCount = fps.StutterCount;
+            var latencies = snapshot.Select(sample => sample.TimerOvershootUs).OrderBy(value => value).ToList();
+            report.TimerMs = snapshot.Average(sample => sample.TimerMs);
+            report.AverageOvershootUs = latencies.Average();
+            report.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
+            report.MaxOvershootUs = latencies[latencies.Count - 1];
+            report.OvershootSpikeCount = snapshot.Count(sample => sample.TimerOvershootUs > 1000);
+            report.AverageDpcInterruptPercent = snapshot.Average(sample => sample.DpcInterruptPercent);
+            report.PeakDpcInterruptPercent = snapshot.Max(sample => sample.DpcInterruptPercent);
+            report.BackgroundCpuPercent = snapshot.Average(sample => sample.BackgroundCpuPercent);
+            report.HardFaultRate = snapshot.Average(sample => sample.HardFaultRate);
+            report.HardFaultCount = accumulatedFaults;
+            report.AverageCpuPercent = snapshot.Average(sample => sample.CpuPercent);
+            report.PeakCpuPercent = snapshot.Max(sample => sample.CpuPercent);
+            report.CpuSaturatedPercent = 100.0 * snapshot.Count(sample => sample.CpuPercent >= 82) / snapshot.Count;
+            var throttled = snapshot.Where(sample => sample.ThrottlePercent > 0).ToList();
             if (throttled.Count > 0)
             {
-                report.Checkpoints = (int)Math.Round(throttled.Average(sample => (double)sample.SkippedCount));
-                report.Rollbacks = throttled.Max(sample => sample.PendingCount);
-                report.Retries = throttled.Min(sample => sample.QueuedCount);
-                report.Verified = throttled.Any(sample => sample.HasErrors);
+                report.ThrottlePercent = (int)Math.Round(throttled.Average(sample => (double)sample.ThrottlePercent));
+                report.ThrottledMaxClockMhz = throttled.Max(sample => sample.MaxClockMhz);
+                report.ThrottledMinClockMhz = throttled.Min(sample => sample.MinClockMhz);
+                report.CpuThrottled = throttled.Any(sample => sample.IsThrottling);
             }
 
-            var gpuSamples = snapshot.Where(sample => sample.IsComplete).ToList();
+            var gpuSamples = snapshot.Where(sample => sample.HasGpuData).ToList();
             if (gpuSamples.Count > 0)
             {
-                report.Stable = true;
-                report.Stalls = gpuSamples.Max(sample => sample.ErrorCount);
-                report.Reconnects = gpuSamples.Max(sample => sample.TimeoutCount);
-                report.Gaps = gpuSamples.Max(sample => sample.SuccessCount);
-                report.Bursts = gpuSamples.Max(sample => sample.RedirectCount);
-                report.Overflows = gpuSamples.Max(sample => sample.WarningCount);
-                report.Bandwidth = gpuSamples.Average(sample => (double)sample.ThrottleCount);
-                report.Compressed = report.Gaps >= 95;
-                var loadedGpuSamples = gpuSamples.Where(sample => sample.IsSecure && sample.ErrorCount > 0).ToList();
+                report.HasGpuData = true;
+                report.MaxGpuClockMhz = gpuSamples.Max(sample => sample.GpuClockMhz);
+                report.MaxGpuTemperature = gpuSamples.Max(sample => sample.GpuTemperature);
+                report.MaxGpuHotspot = gpuSamples.Max(sample => sample.GpuHotspot);
+                report.MaxGpuFanRpm = gpuSamples.Max(sample => sample.GpuFanRpm);
+                report.MaxGpuPowerWatts = gpuSamples.Max(sample => sample.GpuPowerWatts);
+                report.AverageGpuLoad = gpuSamples.Average(sample => (double)sample.GpuLoad);
+                report.GpuTooHot = report.MaxGpuHotspot >= 95;
+                var loadedGpuSamples = gpuSamples.Where(sample => sample.IsUnderLoad && sample.GpuClockMhz > 0).ToList();
                 if (loadedGpuSamples.Count > 4)
                 {
-                    report.Skips = loadedGpuSamples.Min(sample => sample.ErrorCount);
-                    report.Encrypted = report.Stalls - report.Skips >= 450;
+                    report.MinGpuClockMhz = loadedGpuSamples.Min(sample => sample.GpuClockMhz);
+                    report.GpuClockDropped = report.MaxGpuClockMhz - report.MinGpuClockMhz >= 450;
                 }
             }
 
             var sessionEvents = LiveHealthProbe.CountEventsSince(startedUtc);
-            report.Slots = Math.Max(healthEventCount, sessionEvents.Item1);
+            report.HardwareErrorCount = Math.Max(healthEventCount, sessionEvents.Item1);
             var recentEvents = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24));
-            report.Lanes = recentEvents.Item1;
-            report.Notes = !string.IsNullOrEmpty(sessionEvents.Item2) ? sessionEvents.Item2 : !string.IsNullOrEmpty(lastHealthEventDetail) ? lastHealthEventDetail : recentEvents.Item2;
-            report.BytesRead = (ulong)snapshot.Average(sample => (double)sample.TotalBytesIn);
-            report.BytesWritten = snapshot.Max(sample => sample.TotalBytesIn);
-            report.BytesSent = snapshot.Min(sample => sample.TotalBytesOut);
-            report.Sessions = snapshot.Max(sample => sample.RequestCount);
-            report.Level = pingAttempts;
-            report.Priority = pingFailures;
-            report.Quality = pingAttempts > 0 ? 100.0 * pingFailures / pingAttempts : 0;
+            report.RecentHardwareErrorCount = recentEvents.Item1;
+            report.HardwareErrorDetail = !string.IsNullOrEmpty(sessionEvents.Item2) ? sessionEvents.Item2 : !string.IsNullOrEmpty(lastHealthEventDetail) ? lastHealthEventDetail : recentEvents.Item2;
+            report.AverageRamUsedMb = (ulong)snapshot.Average(sample => (double)sample.RamUsedMb);
+            report.PeakRamUsedMb = snapshot.Max(sample => sample.RamUsedMb);
+            report.MinRamAvailableMb = snapshot.Min(sample => sample.RamAvailableMb);
+            report.PeakRamLoadPercent = snapshot.Max(sample => sample.RamLoadPercent);
+            report.PingCount = pingAttempts;
+            report.PingFailures = pingFailures;
+            report.PacketLossPercent = pingAttempts > 0 ? 100.0 * pingFailures / pingAttempts : 0;
             if (pings.Count > 0)
             {
-                report.Weight = pings.Average();
-                report.Rank = pings.Max();
+                report.AveragePingMs = pings.Average();
+                report.MaxPingMs = pings.Max();
                 if (pings.Count >= 2)
                 {
                     var jitterSum = 0.0;
@@ -783,19 +783,19 @@ namespace App.Data
                         jitterSum += Math.Abs(pings[index] - pings[index - 1]);
                     }
 
-                    report.Score = jitterSum / (pings.Count - 1);
+                    report.PingJitterMs = jitterSum / (pings.Count - 1);
                 }
             }
 
-            if (report.Stable)
+            if (report.HasGpuData)
             {
-                if (report.Bandwidth >= 90)
+                if (report.AverageGpuLoad >= 90)
                 {
-                    report.Caption = Resources2.Strings.agG() + report.Bandwidth.ToString(Resources2.Strings.aB()) + Resources2.Strings.agg();
+                    report.Caption = Resources2.Strings.agG() + report.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.agg();
                 }
-                else if (report.Bandwidth > 0 && report.Bandwidth <= 75 && report.Headroom >= 45)
+                else if (report.AverageGpuLoad > 0 && report.AverageGpuLoad <= 75 && report.AverageCpuPercent >= 45)
                 {
-                    report.Caption = Resources2.Strings.agH() + report.Bandwidth.ToString(Resources2.Strings.aB()) + Resources2.Strings.agh();
+                    report.Caption = Resources2.Strings.agH() + report.AverageGpuLoad.ToString(Resources2.Strings.aB()) + Resources2.Strings.agh();
                 }
                 else
                 {
@@ -804,95 +804,95 @@ namespace App.Data
             }
 
             var score = 100.0;
-            if (report.IsReplay)
+            if (report.HasFps)
             {
-                if (report.FpsDeviation < 55)
+                if (report.StabilityPercent < 55)
                 {
                     score -= 18;
                 }
-                else if (report.FpsDeviation < 68)
+                else if (report.StabilityPercent < 68)
                 {
                     score -= 10;
                 }
 
-                if (report.Resyncs >= 15)
+                if (report.StutterCount >= 15)
                 {
                     score -= 10;
                 }
-                else if (report.Resyncs >= 5)
+                else if (report.StutterCount >= 5)
                 {
                     score -= 5;
                 }
             }
 
-            if (report.Compressed)
+            if (report.GpuTooHot)
             {
                 score -= 12;
             }
-            else if (report.Gaps >= 90)
+            else if (report.MaxGpuHotspot >= 90)
             {
                 score -= 6;
             }
 
-            if (report.Verified)
+            if (report.CpuThrottled)
             {
                 score -= 10;
             }
 
-            if (report.Encrypted)
+            if (report.GpuClockDropped)
             {
                 score -= 8;
             }
 
-            if (report.RttMean > 1.25)
+            if (report.TimerMs > 1.25)
             {
                 score -= 6;
             }
 
-            if (report.RttMax > 2500)
+            if (report.P99OvershootUs > 2500)
             {
                 score -= 14;
             }
-            else if (report.RttMax > 1200)
+            else if (report.P99OvershootUs > 1200)
             {
                 score -= 7;
             }
 
-            if (report.LoadAverage >= 6)
+            if (report.AverageDpcInterruptPercent >= 6)
             {
                 score -= 8;
             }
 
-            if (report.MemoryPeak >= 45)
+            if (report.BackgroundCpuPercent >= 45)
             {
                 score -= 6;
             }
 
-            if (report.DiskWait >= 25)
+            if (report.HardFaultRate >= 25)
             {
                 score -= 8;
             }
 
-            if (report.BytesSent > 0 && report.BytesSent < 768 && report.BytesWritten >= 4096)
+            if (report.MinRamAvailableMb > 0 && report.MinRamAvailableMb < 768 && report.PeakRamUsedMb >= 4096)
             {
                 score -= 7;
             }
 
-            if (report.Trades.Sum(process => process.Price) > Math.Max(4, report.Duration.TotalSeconds * 0.15))
+            if (report.BackgroundProcesses.Sum(process => process.CpuSeconds) > Math.Max(4, report.Duration.TotalSeconds * 0.15))
             {
                 score -= 7;
             }
 
-            if (report.Slots > 0)
+            if (report.HardwareErrorCount > 0)
             {
                 score -= 25;
             }
-            else if (report.Lanes > 0)
+            else if (report.RecentHardwareErrorCount > 0)
             {
                 score -= 10;
             }
 
-            report.Tier = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
+            report.Score = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
             report.Summary = CompareToBaseline(report);
             return report;
         }
@@ -902,7 +902,7 @@ namespace App.Data
             try
             {
                 var baseline = ActivitySummary.Load();
-                if (baseline == null || !report.IsReplay || baseline.Distance < 10 || report.MeanFps < 10)
+                if (baseline == null || !report.HasFps || baseline.Distance < 10 || report.AverageFps < 10)
                 {
                     return Resources2.Strings.DefaultText();
                 }
@@ -912,8 +912,8 @@ namespace App.Data
                     return Resources2.Strings.DefaultText();
                 }
 
-                var fpsChange = (report.MeanFps - baseline.Distance) / baseline.Distance * 100;
-                var lowChange = baseline.ElevationGain > 5 ? (report.MinFps - baseline.ElevationGain) / baseline.ElevationGain * 100 : 0;
+                var fpsChange = (report.AverageFps - baseline.Distance) / baseline.Distance * 100;
+                var lowChange = baseline.ElevationGain > 5 ? (report.OnePercentLowFps - baseline.ElevationGain) / baseline.ElevationGain * 100 : 0;
                 var parts = new List<string>
                 {
                     (fpsChange >= 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + fpsChange.ToString(Resources2.Strings.Z()) + Resources2.Strings.agI()
@@ -923,9 +923,9 @@ namespace App.Data
                     parts.Add((lowChange >= 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + lowChange.ToString(Resources2.Strings.Z()) + Resources2.Strings.agi());
                 }
 
-                if (baseline.Effort > 0 && report.Gaps > 0)
+                if (baseline.Effort > 0 && report.MaxGpuHotspot > 0)
                 {
-                    var gpuDelta = report.Gaps - baseline.Effort;
+                    var gpuDelta = report.MaxGpuHotspot - baseline.Effort;
                     if (gpuDelta != 0)
                     {
                         parts.Add((gpuDelta > 0 ? Resources2.Strings.Dm() : Resources2.Strings.DefaultText()) + gpuDelta + Resources2.Strings.agJ());
@@ -943,54 +943,54 @@ namespace App.Data
         public static void BuildAdvice(SessionReport report, SystemProfile profile, List<ComponentStatus> components, BoostController boost, TuningSnapshot tuningSnapshot = null)
         {
             profile = profile ?? new SystemProfile();
-            report.Orders.Clear();
-            report.Annotations.Clear();
+            report.Recommendations.Clear();
+            report.TweakAudit.Clear();
             Func<string, ComponentStatus> findComponent = name =>
                 components.FirstOrDefault(candidate => candidate.Name == name && candidate.IsDetected && !candidate.IsReady);
             Action<ComponentStatus, string, RowKind> addComponentAdvice = (target, text, kind) =>
             {
-                if (target == null || report.Orders.Any(existing => existing.Category == target.Name))
+                if (target == null || report.Recommendations.Any(existing => existing.TweakName == target.Name))
                 {
                     return;
                 }
 
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = target.Description,
-                    Alias = target.Explanation,
-                    Title = text,
-                    Subtitle = target.Category,
-                    Category = target.Name,
-                    Tag = Resources2.Strings.aSw(),
-                    Details = kind
+                    Title = target.Description,
+                    Advice = target.Explanation,
+                    Reason = text,
+                    Area = target.Category,
+                    TweakName = target.Name,
+                    Fix = Resources2.Strings.aSw(),
+                    Priority = kind
                 });
             };
-            if (report.Slots > 0 || report.Lanes > 0)
+            if (report.HardwareErrorCount > 0 || report.RecentHardwareErrorCount > 0)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.agK() + (report.Slots > 0 ? report.Slots + Resources2.Strings.agL() : report.Lanes + Resources2.Strings.agk()),
-                    Alias = Resources2.Strings.agl(),
-                    Title = string.IsNullOrEmpty(report.Notes) ? Resources2.Strings.agM() : report.Notes,
-                    Subtitle = Resources2.Strings.agm(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.agK() + (report.HardwareErrorCount > 0 ? report.HardwareErrorCount + Resources2.Strings.agL() : report.RecentHardwareErrorCount + Resources2.Strings.agk()),
+                    Advice = Resources2.Strings.agl(),
+                    Reason = string.IsNullOrEmpty(report.HardwareErrorDetail) ? Resources2.Strings.agM() : report.HardwareErrorDetail,
+                    Area = Resources2.Strings.agm(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
-            if (report.MemoryPeak >= 35)
+            if (report.BackgroundCpuPercent >= 35)
             {
-                addComponentAdvice(findComponent(Resources2.Strings.TU()), Resources2.Strings.agN() + report.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.agn(), RowKind.Medium);
-                addComponentAdvice(findComponent(Resources2.Strings.sS()), Resources2.Strings.agN() + report.MemoryPeak.ToString(Resources2.Strings.aB()) + Resources2.Strings.agO(), RowKind.Medium);
+                addComponentAdvice(findComponent(Resources2.Strings.TU()), Resources2.Strings.agN() + report.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.agn(), RowKind.Medium);
+                addComponentAdvice(findComponent(Resources2.Strings.sS()), Resources2.Strings.agN() + report.BackgroundCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.agO(), RowKind.Medium);
             }
 
-            if (report.DiskWait >= 15)
+            if (report.HardFaultRate >= 15)
             {
                 if (profile != null && profile.RamGB >= 24)
                 {
                     addComponentAdvice(
                         findComponent(Resources2.Strings.Tw()),
-                        Resources2.Strings.ar() + report.DiskWait.ToString(Resources2.Strings.Z()) + Resources2.Strings.ago() + report.Payload.ToString(Resources2.Strings.fi())
+                        Resources2.Strings.ar() + report.HardFaultRate.ToString(Resources2.Strings.Z()) + Resources2.Strings.ago() + report.HardFaultCount.ToString(Resources2.Strings.fi())
                             + Resources2.Strings.agP(),
                         RowKind.Medium);
                 }
@@ -1000,35 +1000,35 @@ namespace App.Data
 
             if (!BloatRemover.IsApplied())
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.agQ(),
-                    Alias = BloatRemover.IsRecommended(profile) ? Resources2.Strings.agR() : Resources2.Strings.agq(),
-                    Title = report.EventCount > 0
-                        ? Resources2.Strings.agS() + report.Headroom.ToString(Resources2.Strings.aB()) + Resources2.Strings.ags() + report.Margin.ToString(Resources2.Strings.aB())
+                    Title = Resources2.Strings.agQ(),
+                    Advice = BloatRemover.IsRecommended(profile) ? Resources2.Strings.agR() : Resources2.Strings.agq(),
+                    Reason = report.SampleCount > 0
+                        ? Resources2.Strings.agS() + report.AverageCpuPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.ags() + report.PeakCpuPercent.ToString(Resources2.Strings.aB())
                           + Resources2.Strings.agh()
                         : Resources2.Strings.agr(),
-                    Subtitle = Resources2.Strings.agT(),
-                    Tag = Resources2.Strings.agt(),
-                    Details = RowKind.Medium
+                    Area = Resources2.Strings.agT(),
+                    Fix = Resources2.Strings.agt(),
+                    Priority = RowKind.Medium
                 });
             }
 
-            if (report.RttMean > 0.75 || report.RttMax > 900 || report.LoadAverage >= 4)
+            if (report.TimerMs > 0.75 || report.P99OvershootUs > 900 || report.AverageDpcInterruptPercent >= 4)
             {
                 if (!boost.AutoBoostOnGame || !boost.LockTimer || !boost.IsTimerLocked)
                 {
-                    report.Orders.Add(new Order
+                    report.Recommendations.Add(new Recommendation
                     {
-                        Name = Resources2.Strings.agU(),
-                        Alias = Resources2.Strings.agu(),
-                        Title = report.EventCount > 0
-                              ? Resources2.Strings.agv() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.agW() + report.RttMax.ToString(Resources2.Strings.aB())
-                                + Resources2.Strings.fB() + report.LoadAverage.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()
-                              : Resources2.Strings.agV() + report.RttMean.ToString(Resources2.Strings.iI()) + Resources2.Strings.Dh(),
-                        Subtitle = Resources2.Strings.agw(),
-                        Tag = Resources2.Strings.agX(),
-                        Details = RowKind.Medium
+                        Title = Resources2.Strings.agU(),
+                        Advice = Resources2.Strings.agu(),
+                        Reason = report.SampleCount > 0
+                              ? Resources2.Strings.agv() + report.TimerMs.ToString(Resources2.Strings.iI()) + Resources2.Strings.agW() + report.P99OvershootUs.ToString(Resources2.Strings.aB())
+                                + Resources2.Strings.fB() + report.AverageDpcInterruptPercent.ToString(Resources2.Strings.Z()) + Resources2.Strings.FH()
+                              : Resources2.Strings.agV() + report.TimerMs.ToString(Resources2.Strings.iI()) + Resources2.Strings.Dh(),
+                        Area = Resources2.Strings.agw(),
+                        Fix = Resources2.Strings.agX(),
+                        Priority = RowKind.Medium
                     });
                 }
 
@@ -1041,11 +1041,11 @@ namespace App.Data
                 addComponentAdvice(findComponent(Resources2.Strings.TO()), Resources2.Strings.aHa(), RowKind.High);
             }
 
-            if (report.MeanFps > 30 && report.MinFps < report.MeanFps * 0.72 || report.IdleTime >= 2 || report.Resyncs >= 5)
+            if (report.AverageFps > 30 && report.OnePercentLowFps < report.AverageFps * 0.72 || report.SlowFramePercent >= 2 || report.StutterCount >= 5)
             {
                 addComponentAdvice(
                     findComponent(Resources2.Strings.JM()),
-                    Resources2.Strings.aHB() + report.MinFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.aHb() + report.MeanFps.ToString(Resources2.Strings.aB())
+                    Resources2.Strings.aHB() + report.OnePercentLowFps.ToString(Resources2.Strings.aB()) + Resources2.Strings.aHb() + report.AverageFps.ToString(Resources2.Strings.aB())
                     + Resources2.Strings.aHC(),
                     RowKind.Medium);
                 addComponentAdvice(findComponent(Resources2.Strings.Tj()), Resources2.Strings.aHc(), RowKind.Medium);
@@ -1053,40 +1053,40 @@ namespace App.Data
                 addComponentAdvice(findComponent(Resources2.Strings.Ji()), Resources2.Strings.aHd(), RowKind.Medium);
             }
 
-            if (report.BytesSent > 0 && report.BytesSent < 1024 && report.BytesWritten >= 2500 || report.Sessions >= 82)
+            if (report.MinRamAvailableMb > 0 && report.MinRamAvailableMb < 1024 && report.PeakRamUsedMb >= 2500 || report.PeakRamLoadPercent >= 82)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHE(),
-                    Alias = Resources2.Strings.aHe(),
-                    Title = Resources2.Strings.aHF() + report.BytesSent + Resources2.Strings.aHf() + (report.BytesWritten / 1024.0).ToString(Resources2.Strings.Z())
-                        + Resources2.Strings.aHG() + report.Sessions + Resources2.Strings.agh(),
-                    Subtitle = Resources2.Strings.aHg(),
-                    Tag = Resources2.Strings.aHH(),
-                    Details = report.BytesWritten >= 6000 ? RowKind.High : RowKind.Medium
+                    Title = Resources2.Strings.aHE(),
+                    Advice = Resources2.Strings.aHe(),
+                    Reason = Resources2.Strings.aHF() + report.MinRamAvailableMb + Resources2.Strings.aHf() + (report.PeakRamUsedMb / 1024.0).ToString(Resources2.Strings.Z())
+                        + Resources2.Strings.aHG() + report.PeakRamLoadPercent + Resources2.Strings.agh(),
+                    Area = Resources2.Strings.aHg(),
+                    Fix = Resources2.Strings.aHH(),
+                    Priority = report.PeakRamUsedMb >= 6000 ? RowKind.High : RowKind.Medium
                 });
             }
 
-            if (report.Trades.Count > 0)
+            if (report.BackgroundProcesses.Count > 0)
             {
                 var topProcesses = string.Join(
                     Resources2.Strings.aQ(),
-                    report.Trades.Take(3).Select(process => process.Symbol + Resources2.Strings.cP() + process.Volume + Resources2.Strings.gN()).ToArray());
-                report.Orders.Add(new Order
+                    report.BackgroundProcesses.Take(3).Select(process => process.Name + Resources2.Strings.cP() + process.MemoryMb + Resources2.Strings.gN()).ToArray());
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHh(),
-                    Alias = Resources2.Strings.aHI(),
-                    Title = Resources2.Strings.aHi() + topProcesses,
-                    Subtitle = Resources2.Strings.aHJ(),
-                    Tag = Resources2.Strings.aHj(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHh(),
+                    Advice = Resources2.Strings.aHI(),
+                    Reason = Resources2.Strings.aHi() + topProcesses,
+                    Area = Resources2.Strings.aHJ(),
+                    Fix = Resources2.Strings.aHj(),
+                    Priority = RowKind.Medium
                 });
             }
 
             addComponentAdvice(findComponent(Resources2.Strings.rC()), Resources2.Strings.aHK(), RowKind.Medium);
             addComponentAdvice(findComponent(Resources2.Strings.rA()), Resources2.Strings.aHk() + profile.MainGpu.Name + Resources2.Strings.aHL(), RowKind.Medium);
-            var gpuClockText = report.Encrypted
-                ? Resources2.Strings.aHm() + report.Skips + Resources2.Strings.aHN() + report.Stalls + Resources2.Strings.aHn()
+            var gpuClockText = report.GpuClockDropped
+                ? Resources2.Strings.aHm() + report.MinGpuClockMhz + Resources2.Strings.aHN() + report.MaxGpuClockMhz + Resources2.Strings.aHn()
                 : Resources2.Strings.aHl() + profile.MainGpu.Name + Resources2.Strings.aHM();
             addComponentAdvice(findComponent(Resources2.Strings.Jm()), Resources2.Strings.aHO(), RowKind.Medium);
             addComponentAdvice(findComponent(Resources2.Strings.JM()), gpuClockText, RowKind.Medium);
@@ -1101,14 +1101,14 @@ namespace App.Data
             addComponentAdvice(findComponent(Resources2.Strings.tj()), Resources2.Strings.aHq(), RowKind.Medium);
             if (profile.IsAmdCpu && !profile.HasAmdTools)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHR(),
-                    Alias = Resources2.Strings.aHr(),
-                    Title = Resources2.Strings.aHS() + profile.CpuName,
-                    Subtitle = Resources2.Strings.aHs(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHR(),
+                    Advice = Resources2.Strings.aHr(),
+                    Reason = Resources2.Strings.aHS() + profile.CpuName,
+                    Area = Resources2.Strings.aHs(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1116,66 +1116,66 @@ namespace App.Data
             var pendingTargets = accelerationTargets.Count(entry => !entry.IsAccelerationOff);
             if (pendingTargets > 0)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHT() + pendingTargets + Resources2.Strings.aHt(),
-                    Alias = Resources2.Strings.aHU(),
-                    Title = pendingTargets + Resources2.Strings.aHu(),
-                    Subtitle = Resources2.Strings.aHV(),
-                    Tag = Resources2.Strings.aHv(),
-                    Details = RowKind.Medium
+                    Title = Resources2.Strings.aHT() + pendingTargets + Resources2.Strings.aHt(),
+                    Advice = Resources2.Strings.aHU(),
+                    Reason = pendingTargets + Resources2.Strings.aHu(),
+                    Area = Resources2.Strings.aHV(),
+                    Fix = Resources2.Strings.aHv(),
+                    Priority = RowKind.Medium
                 });
             }
 
             if (profile.RamBelowRated)
             {
                 var ramAdvice = profile.IsAmdCpu ? Resources2.Strings.aHw() : Resources2.Strings.aHW();
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = Resources2.Strings.aHX() + (profile.IsAmdCpu ? Resources2.Strings.aHY() : Resources2.Strings.aHx()) + Resources2.Strings.aHy() + profile.RamConfiguredMhz
+                    Title = Resources2.Strings.aHX() + (profile.IsAmdCpu ? Resources2.Strings.aHY() : Resources2.Strings.aHx()) + Resources2.Strings.aHy() + profile.RamConfiguredMhz
                         + Resources2.Strings.nv() + profile.RamRatedMhz + Resources2.Strings.nW(),
-                    Alias = ramAdvice,
-                    Title = Resources2.Strings.IT() + profile.RamDescription + Resources2.Strings.aHZ() + profile.RamConfiguredMhz + Resources2.Strings.aHz() + profile.RamRatedMhz + Resources2.Strings.ahA(),
-                    Subtitle = Resources2.Strings.aha(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Advice = ramAdvice,
+                    Reason = Resources2.Strings.IT() + profile.RamDescription + Resources2.Strings.aHZ() + profile.RamConfiguredMhz + Resources2.Strings.aHz() + profile.RamRatedMhz + Resources2.Strings.ahA(),
+                    Area = Resources2.Strings.aha(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
             if (profile.ReBarMissing)
             {
                 var reBarName = profile.MainGpu.IsAmd && profile.IsAmdCpu ? Resources2.Strings.nz() : Resources2.Strings.nZ();
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = profile.MainGpu.IsIntelArc ? Resources2.Strings.ahB() : Resources2.Strings.aHX() + reBarName,
-                    Alias = profile.MainGpu.IsIntelArc
+                    Title = profile.MainGpu.IsIntelArc ? Resources2.Strings.ahB() : Resources2.Strings.aHX() + reBarName,
+                    Advice = profile.MainGpu.IsIntelArc
                         ? Resources2.Strings.ahc()
-                        : Resources2.Strings.ahb() + SystemProfile.FormatGb(profile.MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.ahC(),
-                    Title = Resources2.Strings.ahD(),
-                    Subtitle = Resources2.Strings.aha(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                        : Resources2.Strings.ahb() + SystemProfile.FormatGb(profile.MainGpu.VramBytes, 0) + Resources2.Strings.ahC(),
+                    Reason = Resources2.Strings.ahD(),
+                    Area = Resources2.Strings.aha(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
-            if (report.Verified)
+            if (report.CpuThrottled)
             {
-                report.Orders.Add(new Order
+                report.Recommendations.Add(new Recommendation
                 {
-                    Name = profile.IsAmdCpu
+                    Title = profile.IsAmdCpu
                         ? Resources2.Strings.ahe()
                         : profile.IsIntelHybridCpu
                             ? Resources2.Strings.ahE()
                             : Resources2.Strings.ahd(),
-                    Alias = profile.IsAmdCpu
+                    Advice = profile.IsAmdCpu
                         ? Resources2.Strings.ahG()
                         : profile.IsIntelHybridCpu
                             ? Resources2.Strings.ahf()
                             : Resources2.Strings.ahF(),
-                    Title = Resources2.Strings.ahg() + report.Retries + Resources2.Strings.ahH() + report.Rollbacks + Resources2.Strings.ahh(),
-                    Subtitle = Resources2.Strings.ahI(),
-                    Tag = Resources2.Strings.CD(),
-                    Details = RowKind.Medium
+                    Reason = Resources2.Strings.ahg() + report.ThrottledMinClockMhz + Resources2.Strings.ahH() + report.ThrottledMaxClockMhz + Resources2.Strings.ahh(),
+                    Area = Resources2.Strings.ahI(),
+                    Fix = Resources2.Strings.CD(),
+                    Priority = RowKind.Medium
                 });
             }
 
@@ -1183,23 +1183,23 @@ namespace App.Data
             {
                 if (profile.MainGpu.IsAmd || profile.MainGpu.IsNvidia)
                 {
-                    if (report.Slots == 0 && report.Lanes == 0 && report.Gaps < 90)
+                    if (report.HardwareErrorCount == 0 && report.RecentHardwareErrorCount == 0 && report.MaxGpuHotspot < 90)
                     {
-                        var tuningLevel = report.Gaps >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                        var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.Stalls, report.Gaps);
+                        var tuningLevel = report.MaxGpuHotspot >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                        var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.MaxGpuClockMhz, report.MaxGpuHotspot);
                         var tuningText = profile.MainGpu.IsAmd
                             ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MinimumValue + Resources2.Strings.ahL()
                               + thresholds.AverageValue + Resources2.Strings.ahl() + thresholds.Percent + Resources2.Strings.ahM()
                             : Resources2.Strings.Dm() + thresholds.CurrentValue + Resources2.Strings.ahi() + thresholds.PeakValue + Resources2.Strings.ahJ();
-                        report.Orders.Add(new Order
+                        report.Recommendations.Add(new Recommendation
                         {
-                            Name = Resources2.Strings.ahm() + (profile.MainGpu.IsAmd ? Resources2.Strings.ahN() : Resources2.Strings.wG()) + Resources2.Strings.ahn() + tuningLevel
+                            Title = Resources2.Strings.ahm() + (profile.MainGpu.IsAmd ? Resources2.Strings.ahN() : Resources2.Strings.wG()) + Resources2.Strings.ahn() + tuningLevel
                                 + Resources2.Strings.aY(),
-                            Alias = tuningText + Resources2.Strings.ahO() + report.Stalls + Resources2.Strings.aho() + report.Gaps + Resources2.Strings.ahP(),
-                            Title = Resources2.Strings.ahp(),
-                            Subtitle = Resources2.Strings.ahQ(),
-                            Tag = Resources2.Strings.Jo(),
-                            Details = RowKind.Medium
+                            Advice = tuningText + Resources2.Strings.ahO() + report.MaxGpuClockMhz + Resources2.Strings.aho() + report.MaxGpuHotspot + Resources2.Strings.ahP(),
+                            Reason = Resources2.Strings.ahp(),
+                            Area = Resources2.Strings.ahQ(),
+                            Fix = Resources2.Strings.Jo(),
+                            Priority = RowKind.Medium
                         });
                     }
                 }
@@ -1223,7 +1223,7 @@ namespace App.Data
 
             var bloatRecommended = BloatRemover.IsRecommended(profile);
             var portable = profile != null && profile.IsPortable;
-            var hasHealthEvents = report.Slots > 0 || report.Lanes > 0;
+            var hasHealthEvents = report.HardwareErrorCount > 0 || report.RecentHardwareErrorCount > 0;
             var inactiveReasons = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {
                 { Resources2.Strings.TL(), Resources2.Strings.ahs() },
@@ -1270,39 +1270,39 @@ namespace App.Data
                     {
                         var shouldRevert = (component.Name == Resources2.Strings.aIb() && bloatRecommended) || (component.Name == Resources2.Strings.Sa() && portable)
                                  || (hasHealthEvents && component.Name == Resources2.Strings.sQ());
-                        report.Annotations.Add(new Annotation
+                        report.TweakAudit.Add(new TweakAuditEntry
                         {
-                            Author = component.Name,
-                            Source = component.Description,
-                            Note = component.Category,
-                            Reference = shouldRevert ? Resources2.Strings.Gu() : Resources2.Strings.JP(),
-                            Comment = reason,
-                            Verified = true
+                            TweakName = component.Name,
+                            Description = component.Description,
+                            Area = component.Category,
+                            Verdict = shouldRevert ? Resources2.Strings.Gu() : Resources2.Strings.JP(),
+                            Reason = reason,
+                            IsApplied = true
                         });
-                        if (shouldRevert && !report.Orders.Any(existing => existing.Category == component.Name))
+                        if (shouldRevert && !report.Recommendations.Any(existing => existing.TweakName == component.Name))
                         {
-                            report.Orders.Add(new Order
+                            report.Recommendations.Add(new Recommendation
                             {
-                                Name = Resources2.Strings.aId() + component.Description,
-                                Alias = reason,
-                                Title = Resources2.Strings.aIE(),
-                                Subtitle = component.Category,
-                                Category = component.Name,
-                                Tag = Resources2.Strings.GQ(),
-                                Details = RowKind.Medium
+                                Title = Resources2.Strings.aId() + component.Description,
+                                Advice = reason,
+                                Reason = Resources2.Strings.aIE(),
+                                Area = component.Category,
+                                TweakName = component.Name,
+                                Fix = Resources2.Strings.GQ(),
+                                Priority = RowKind.Medium
                             });
                         }
                     }
                     else
                     {
-                        report.Annotations.Add(new Annotation
+                        report.TweakAudit.Add(new TweakAuditEntry
                         {
-                            Author = component.Name,
-                            Source = component.Description,
-                            Note = component.Category,
-                            Reference = Resources2.Strings.JP(),
-                            Comment = reason,
-                            Verified = false
+                            TweakName = component.Name,
+                            Description = component.Description,
+                            Area = component.Category,
+                            Verdict = Resources2.Strings.JP(),
+                            Reason = reason,
+                            IsApplied = false
                         });
                     }
 
@@ -1312,14 +1312,14 @@ namespace App.Data
                 if (component.IsReady)
                 {
                     var appliedText = component.IsRecommended ? Resources2.Strings.aIF() : Resources2.Strings.aIe();
-                    report.Annotations.Add(new Annotation
+                    report.TweakAudit.Add(new TweakAuditEntry
                     {
-                        Author = component.Name,
-                        Source = component.Description,
-                        Note = component.Category,
-                        Reference = Resources2.Strings.GU(),
-                        Comment = appliedText,
-                        Verified = true
+                        TweakName = component.Name,
+                        Description = component.Description,
+                        Area = component.Category,
+                        Verdict = Resources2.Strings.GU(),
+                        Reason = appliedText,
+                        IsApplied = true
                     });
                     continue;
                 }
@@ -1328,42 +1328,42 @@ namespace App.Data
                          + (profile != null && profile.MainGpu != null ? profile.MainGpu.Name : Resources2.Strings.mS()) + Resources2.Strings.cP() + component.Category
                          + Resources2.Strings.aY();
                 addComponentAdvice(component, adviceText, component.Risk);
-                report.Annotations.Add(new Annotation
+                report.TweakAudit.Add(new TweakAuditEntry
                 {
-                    Author = component.Name,
-                    Source = component.Description,
-                    Note = component.Category,
-                    Reference = Resources2.Strings.Gt(),
-                    Comment = component.Explanation,
-                    Verified = false
+                    TweakName = component.Name,
+                    Description = component.Description,
+                    Area = component.Category,
+                    Verdict = Resources2.Strings.Gt(),
+                    Reason = component.Explanation,
+                    IsApplied = false
                 });
             }
 
-            report.Annotations = report.Annotations.OrderBy(note => note.Reference == Resources2.Strings.Gu() ? 0 : note.Reference == Resources2.Strings.Gt() ? 1 : note.Reference == Resources2.Strings.JP() ? 2 : 3)
-                           .ThenBy(note => note.Note).ToList();
-            report.Orders = report.Orders.OrderByDescending(order => (int)order.Details).ToList();
+            report.TweakAudit = report.TweakAudit.OrderBy(entry => entry.Verdict == Resources2.Strings.Gu() ? 0 : entry.Verdict == Resources2.Strings.Gt() ? 1 : entry.Verdict == Resources2.Strings.JP() ? 2 : 3)
+                           .ThenBy(entry => entry.Area).ToList();
+            report.Recommendations = report.Recommendations.OrderByDescending(recommendation => recommendation.Priority).ToList();
         }
 
         public static void AppendToLog(SessionReport report)
         {
             try
             {
-                var fpsText = report.IsReplay
-                    ? string.Format(Resources2.Strings.aIg(), report.MeanFps, report.MinFps, report.MaxFps)
-                    : string.Format(Resources2.Strings.aIG(), report.Stalls, report.Gaps);
-                var extraText = report.BusyTime > 0
-                    ? string.Format(Resources2.Strings.aII(), report.BusyTime)
-                    : report.Level > 0 ? string.Format(Resources2.Strings.aIh(), report.Weight) : string.Format(Resources2.Strings.aIH(), report.Jitter);
+                var fpsText = report.HasFps
+                    ? string.Format(Resources2.Strings.aIg(), report.AverageFps, report.OnePercentLowFps, report.MaxFps)
+                    : string.Format(Resources2.Strings.aIG(), report.MaxGpuClockMhz, report.MaxGpuHotspot);
+                var extraText = report.ConsistencyPercent > 0
+                    ? string.Format(Resources2.Strings.aII(), report.ConsistencyPercent)
+                    : report.PingCount > 0 ? string.Format(Resources2.Strings.aIh(), report.AveragePingMs) : string.Format(Resources2.Strings.aIH(), report.MemoryBandwidth);
                 var line = string.Format(
                     Resources2.Strings.aIi(),
                     report.Ended.ToString(Resources2.Strings.je()),
                     (report.Label ?? Resources2.Strings.aIJ()).Replace(Resources2.Strings.hS(), Resources2.Strings.DefaultText()),
                     (int)report.Duration.TotalSeconds,
-                    report.Tier,
+                    report.Score,
                     fpsText,
-                    report.RttMax,
-                    report.LoadAverage,
-                    report.Slots,
+                    report.P99OvershootUs,
+                    report.AverageDpcInterruptPercent,
+                    report.HardwareErrorCount,
                     extraText);
                 File.AppendAllText(StorageLocation.ResolvePath(Resources2.Strings.kD()), line + Environment.NewLine, Encoding.UTF8);
             }

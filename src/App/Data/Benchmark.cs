@@ -28,7 +28,7 @@ namespace App.Data
 
         private class StopSignal
         {
-            public volatile bool Stop;
+            public volatile bool LoadCpu;
             public volatile bool Done;
         }
 
@@ -311,7 +311,7 @@ namespace App.Data
             return Marshal.GetDelegateForFunctionPointer(proc, typeof(T)) as T;
         }
 
-        public static void StartBenchmarkThread(int durationSeconds, bool ultraMode, SystemProfile stopSignal, BoostController progressHandler, Action<SessionReport> completedHandler)
+        public static void StartBenchmarkThread(int durationSeconds, bool ultraMode, SystemProfile profile, BoostController boost, Action<SessionReport> completedHandler)
         {
             if (_isRunning) return;
             _isRunning = true;
@@ -319,12 +319,12 @@ namespace App.Data
             Thread t = new Thread(delegate()
             {
                 SessionReport result = null;
-                try { result = RunBenchmark(durationSeconds, ultraMode, stopSignal, progressHandler, null); }
+                try { result = RunBenchmark(durationSeconds, ultraMode, profile, boost, null); }
                 catch (Exception ex) { Logger.Write(Strings.BenchCrashApp() + ex.Message); }
                 finally
                 {
                     _isRunning = false;
-                    if (progressHandler != null) progressHandler.SyncGpuOc(false);
+                    if (boost != null) boost.SyncGpuOc(false);
                     if (completedHandler != null) completedHandler(result);
                 }
             });
@@ -343,9 +343,9 @@ namespace App.Data
             if (boost != null) boost.SyncGpuOc(true);
             int windowWidth = ultraMode ? 1600 : 1280;
             int windowHeight = ultraMode ? 940 : 760;
-            Rectangle wa = Screen.PrimaryScreen != null ? Screen.PrimaryScreen.WorkingArea : new Rectangle(0, 0, 1920, 1080);
-            windowWidth = Math.Min(windowWidth, Math.Max(960, wa.Width - 60));
-            windowHeight = Math.Min(windowHeight, Math.Max(600, wa.Height - 60));
+            Rectangle workArea = Screen.PrimaryScreen != null ? Screen.PrimaryScreen.WorkingArea : new Rectangle(0, 0, 1920, 1080);
+            windowWidth = Math.Min(windowWidth, Math.Max(960, workArea.Width - 60));
+            windowHeight = Math.Min(windowHeight, Math.Max(600, workArea.Height - 60));
 
             bool abortRequested = false;
             bool formClosed = false;
@@ -405,8 +405,8 @@ namespace App.Data
             form.FormClosed += delegate(object s, FormClosedEventArgs e) { formClosed = true; };
 
             List<double> frameTimes = new List<double>(Math.Min(220000, durationSeconds * 160));
-            List<PerformanceMetrics> frameRecords = new List<PerformanceMetrics>(durationSeconds * 2 + 10);
-            long payloadTotal = 0;
+            List<SessionSample> samples = new List<SessionSample>(durationSeconds * 2 + 10);
+            long hardFaultTotal = 0;
             DateTime startLocal = DateTime.Now;
             DateTime startUtc = DateTime.UtcNow;
 
@@ -429,7 +429,7 @@ namespace App.Data
                 Strings.IgnoredProcess26(), Strings.IgnoredProcess27()
             };
             Dictionary<string, double> cpuTotals = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-            Dictionary<string, Trade> processRecords = new Dictionary<string, Trade>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, BackgroundProcess> processRecords = new Dictionary<string, BackgroundProcess>(StringComparer.OrdinalIgnoreCase);
             try
             {
                 foreach (Process pp in Process.GetProcesses())
@@ -454,7 +454,7 @@ namespace App.Data
                 double acc = 1.0001;
                 while (!stopSignal.Done)
                 {
-                    if (!stopSignal.Stop)
+                    if (!stopSignal.LoadCpu)
                     {
                         Thread.Sleep(40);
                         continue;
@@ -476,7 +476,7 @@ namespace App.Data
             monitor.Start();
             NativeSystemInfo.GetCpuUsage();
             int currentFps = 0, lowFps = 0;
-            ScanSummary lastSample = new ScanSummary();
+            ScanSummary lastGpuTelemetry = new ScanSummary();
             int stage = 1, remainingSeconds = durationSeconds;
 
             // background system sampler
@@ -488,43 +488,43 @@ namespace App.Data
                     Thread.Sleep(500);
                     if (stopSignal.Done) return;
                     tick++;
-                    PerformanceMetrics sample = new PerformanceMetrics();
-                    sample.StartTime = DateTime.Now;
-                    sample.HostName = Strings.SampleSource();
-                    sample.IsSecure = true;
-                    sample.MaxLatency = NativeSystemInfo.GetCpuUsage();
+                    SessionSample sample = new SessionSample();
+                    sample.Time = DateTime.Now;
+                    sample.GameTitle = Strings.SampleSource();
+                    sample.IsUnderLoad = true;
+                    sample.CpuPercent = NativeSystemInfo.GetCpuUsage();
                     MemoryInfo memory = NativeSystemInfo.GetMemoryInfo();
-                    sample.TotalBytesIn = memory.UsedMb;
-                    sample.TotalBytesOut = memory.AvailableMb;
-                    sample.RequestCount = memory.LoadPercent;
-                    double resolution = NativeSystemInfo.GetUserCpuSeconds();
-                    sample.MinLatency = resolution > 0 ? resolution : 1.0;
-                    double expectedMs = 2.0 + Math.Max(0.5, sample.MinLatency);
+                    sample.RamUsedMb = memory.UsedMb;
+                    sample.RamAvailableMb = memory.AvailableMb;
+                    sample.RamLoadPercent = memory.LoadPercent;
+                    double resolution = NativeSystemInfo.GetTimerResolutionMs();
+                    sample.TimerMs = resolution > 0 ? resolution : 1.0;
+                    double expectedMs = 2.0 + Math.Max(0.5, sample.TimerMs);
                     long sleepStart = Stopwatch.GetTimestamp();
                     Thread.Sleep(2);
                     double actualMs = (Stopwatch.GetTimestamp() - sleepStart) * 1000.0 / Stopwatch.Frequency;
-                    sample.AverageLatency = Math.Max(0.0, (actualMs - expectedMs) * 1000.0);
+                    sample.TimerOvershootUs = Math.Max(0.0, (actualMs - expectedMs) * 1000.0);
                     HealthReading reading = monitor.Read();
-                    sample.ThroughputMean = reading.DpcPercent + reading.InterruptPercent;
-                    sample.ThroughputMax = reading.BackgroundCpuPercent;
-                    sample.ThroughputMin = reading.HardFaultRate;
-                    payloadTotal += reading.PageFaultCount;
-                    sample.SkippedCount = reading.ThrottlePercent;
-                    sample.PendingCount = reading.MaxClockMhz;
-                    sample.QueuedCount = reading.MinClockMhz;
-                    sample.HasErrors = reading.IsThrottling;
+                    sample.DpcInterruptPercent = reading.DpcPercent + reading.InterruptPercent;
+                    sample.BackgroundCpuPercent = reading.BackgroundCpuPercent;
+                    sample.HardFaultRate = reading.HardFaultRate;
+                    hardFaultTotal += reading.PageFaultCount;
+                    sample.ThrottlePercent = reading.ThrottlePercent;
+                    sample.MaxClockMhz = reading.MaxClockMhz;
+                    sample.MinClockMhz = reading.MinClockMhz;
+                    sample.IsThrottling = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
-                    lastSample = telemetry;
+                    lastGpuTelemetry = telemetry;
                     if (telemetry.IsFlagged)
                     {
-                        sample.IsComplete = true;
-                        sample.ErrorCount = telemetry.TotalCount;
-                        sample.RetryCount = telemetry.ErrorCount;
-                        sample.TimeoutCount = telemetry.WarningCount;
-                        sample.SuccessCount = telemetry.InfoCount;
-                        sample.RedirectCount = telemetry.Severity;
-                        sample.ThrottleCount = telemetry.Weight;
-                        sample.WarningCount = telemetry.ListStore;
+                        sample.HasGpuData = true;
+                        sample.GpuClockMhz = telemetry.TotalCount;
+                        sample.GpuMemoryClockMhz = telemetry.ErrorCount;
+                        sample.GpuTemperature = telemetry.WarningCount;
+                        sample.GpuHotspot = telemetry.InfoCount;
+                        sample.GpuFanRpm = telemetry.Severity;
+                        sample.GpuLoad = telemetry.Weight;
+                        sample.GpuPowerWatts = telemetry.ListStore;
                     }
                     if (tick % 5 == 0)
                     {
@@ -553,21 +553,21 @@ namespace App.Data
                                     double baseline; cpuTotals.TryGetValue(kv.Key, out baseline);
                                     double delta = Math.Max(0.0, kv.Value - baseline);
                                     long mb; memoryNow.TryGetValue(kv.Key, out mb);
-                                    Trade record;
+                                    BackgroundProcess record;
                                     if (!processRecords.TryGetValue(kv.Key, out record))
                                     {
-                                        record = new Trade { Symbol = kv.Key };
+                                        record = new BackgroundProcess { Name = kv.Key };
                                         processRecords[kv.Key] = record;
                                     }
-                                    if (delta > record.Price) record.Price = delta;
-                                    if (mb > record.Volume) record.Volume = mb;
-                                    record.Quantity++;
+                                    if (delta > record.CpuSeconds) record.CpuSeconds = delta;
+                                    if (mb > record.MemoryMb) record.MemoryMb = mb;
+                                    record.SampleCount++;
                                 }
                             }
                         }
                         catch { }
                     }
-                    lock (frameRecords) frameRecords.Add(sample);
+                    lock (samples) samples.Add(sample);
                 }
             }) { IsBackground = true };
 
@@ -626,7 +626,7 @@ namespace App.Data
 
                     UInt32 prog = 0;
                     int locRes = -1, locTime = -1, locPhase = -1, locUltra = -1;
-                    var cVert = GetGLProc<GlCreateShader>(Strings.FuncGlCreateShader());
+                    var createShader = GetGLProc<GlCreateShader>(Strings.FuncGlCreateShader());
                     var sSrc = GetGLProc<GlShaderSource>(Strings.FuncGlShaderSource());
                     var cComp = GetGLProc<GlCompileShader>(Strings.FuncGlCompileShader());
                     var gShader = GetGLProc<GlGetShaderiv>(Strings.FuncGlGetShaderiv());
@@ -641,14 +641,14 @@ namespace App.Data
                     var dShader = GetGLProc<GlDeleteShader>(Strings.FuncGlDeleteShader());
                     var dProg = GetGLProc<GlDeleteProgram>(Strings.FuncGlDeleteProgram());
 
-                    if (cVert != null && cProg != null && uProg != null)
+                    if (createShader != null && cProg != null && uProg != null)
                     {
-                        uint vShader = cVert(GL_VERTEX_SHADER);
+                        uint vShader = createShader(GL_VERTEX_SHADER);
                         sSrc(vShader, 1, new string[] { VertShaderSrc }, null);
                         cComp(vShader);
                         int vStat; gShader(vShader, GL_COMPILE_STATUS, out vStat);
 
-                        uint fShader = cVert(GL_FRAGMENT_SHADER);
+                        uint fShader = createShader(GL_FRAGMENT_SHADER);
                         sSrc(fShader, 1, new string[] { FragShaderSrc }, null);
                         cComp(fShader);
                         int fStat; gShader(fShader, GL_COMPILE_STATUS, out fStat);
@@ -681,20 +681,20 @@ namespace App.Data
                     if (!glReady) glEnable(GL_DEPTH_TEST);
 
                     workerThread.Start();
-                    Stopwatch bwLocal = Stopwatch.StartNew();
+                    Stopwatch runClock = Stopwatch.StartNew();
                     long lastRenderStamp = Stopwatch.GetTimestamp();
-                    double freqTicks = (double)Stopwatch.Frequency;
+                    double freqTicks = Stopwatch.Frequency;
                     Queue<double> recentFrames = new Queue<double>(120);
                     double lastStatus = 0;
                     while (!abortRequested && !formClosed)
                     {
-                        double elapsed = bwLocal.Elapsed.TotalSeconds;
+                        double elapsed = runClock.Elapsed.TotalSeconds;
                         if (elapsed >= durationSeconds) break;
                         double p = elapsed / durationSeconds;
                         float phaseValue = (float)(p * 2.0);
                         stage = p < 0.24 ? 1 : (p < 0.48 ? 2 : (p < 0.72 ? 3 : (p < 0.86 ? 4 : 5)));
                         bool heavy = stage >= 4;
-                        stopSignal.Stop = heavy;
+                        stopSignal.LoadCpu = heavy;
                         remainingSeconds = Math.Max(0, (int)Math.Ceiling(durationSeconds - elapsed));
 
                         if (glReady)
@@ -762,7 +762,7 @@ namespace App.Data
                                 lowFps = (int)Math.Round(1000.0 / Math.Max(0.1, one));
                             }
                             string tag = stage == 1 ? Strings.BenchPhase1Tag() : (stage == 2 ? Strings.BenchPhase2Tag() : (stage == 3 ? Strings.BenchPhase3Tag() : (stage == 4 ? Strings.BenchPhase4Tag() : Strings.BenchPhase5Tag())));
-                            ScanSummary telemetry = lastSample;
+                            ScanSummary telemetry = lastGpuTelemetry;
                             string tInfo = telemetry.IsFlagged
                                 ? string.Concat(new object[] { telemetry.TotalCount, Strings.TelemetrySeparator1(), telemetry.WarningCount, Strings.TelemetrySeparator2(), telemetry.InfoCount, Strings.TelemetrySeparator3(), telemetry.ListStore, Strings.TelemetryTail() })
                                 : rendererName;
@@ -802,17 +802,17 @@ namespace App.Data
             if (abortRequested && frameTimes.Count < 60) return null;
 
             double memoryBandwidth = RunCpuBench();
-            List<Trade> topProcesses;
+            List<BackgroundProcess> topProcesses;
             lock (processRecords)
             {
                 topProcesses = processRecords.Values
-                    .Where(r => r.Price >= 0.4 || r.Volume >= 220L)
-                    .OrderByDescending(r => r.Price * 40.0 + r.Volume * 0.25)
+                    .Where(r => r.CpuSeconds >= 0.4 || r.MemoryMb >= 220L)
+                    .OrderByDescending(r => r.CpuSeconds * 40.0 + r.MemoryMb * 0.25)
                     .Take(5)
                     .ToList();
             }
             int cpuScore = (int)Math.Round(Interlocked.Read(ref workCounter) * 10.0 / Math.Max(1.0, durationSeconds * 0.28));
-            return BuildReport(startLocal, startUtc, ultraMode, rendererName, frameTimes, frameRecords, topProcesses, cpuScore, memoryBandwidth, payloadTotal);
+            return BuildReport(startLocal, startUtc, ultraMode, rendererName, frameTimes, samples, topProcesses, cpuScore, memoryBandwidth, hardFaultTotal);
         }
 
         private static void DrawSceneFallback(float t, int w, int h)
@@ -820,7 +820,7 @@ namespace App.Data
             glClear(GL_COLOR_BUFFER_BIT | GL_DEPTH_BUFFER_BIT);
             glMatrixMode(GL_PROJECTION);
             glLoadIdentity();
-            double aspect = (double)w / (double)Math.Max(1, h);
+            double aspect = (double)w / Math.Max(1, h);
             glFrustum(-0.6 * aspect, 0.6 * aspect, -0.6, 0.6, 1.0, 50.0);
             glMatrixMode(GL_MODELVIEW);
             glLoadIdentity();
@@ -897,49 +897,49 @@ namespace App.Data
             return 0;
         }
 
-        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<PerformanceMetrics> samples, List<Trade> topProcesses, int cpuScore, double memoryBandwidth, long payloadTotal)
+        private static SessionReport BuildReport(DateTime startLocal, DateTime startUtc, bool ultraMode, string rendererName, List<double> frameMs, List<SessionSample> samples, List<BackgroundProcess> topProcesses, int cpuScore, double memoryBandwidth, long hardFaultTotal)
         {
             var r = new SessionReport();
             r.Started = startLocal;
             r.Ended = DateTime.Now;
             r.Label = ultraMode ? Strings.BenchUltraLabel() : Strings.BenchStandardLabel();
-            r.EventCount = Math.Max(1, samples.Count);
-            r.Trades = topProcesses ?? new List<Trade>();
-            r.Dropped = cpuScore;
-            r.Jitter = memoryBandwidth;
+            r.SampleCount = Math.Max(1, samples.Count);
+            r.BackgroundProcesses = topProcesses ?? new List<BackgroundProcess>();
+            r.CpuScore = cpuScore;
+            r.MemoryBandwidth = memoryBandwidth;
             r.Duration = r.Ended - r.Started;
-            r.ChunkCount = Math.Max(1, (int)Math.Round(r.Duration.TotalSeconds));
+            r.LoadedSeconds = Math.Max(1, (int)Math.Round(r.Duration.TotalSeconds));
             if (frameMs.Count >= 10)
             {
-                r.IsReplay = true;
-                r.Frames = frameMs.Count;
+                r.HasFps = true;
+                r.FrameCount = frameMs.Count;
                 double avg = frameMs.Average();
                 r.MedianFps = avg;
-                r.MeanFps = avg > 0 ? 1000.0 / avg : 0;
+                r.AverageFps = avg > 0 ? 1000.0 / avg : 0;
                 var sorted = frameMs.OrderBy(x => x).ToList();
-                r.CooldownTime = sorted[sorted.Count - 1];
+                r.FrameTimeVariance = sorted[sorted.Count - 1];
                 double cut = Math.Max(25.0, avg * 2.5);
                 double slowCut = Math.Max(16.7, avg * 2.0);
-                r.Resyncs = frameMs.Count(x => x > cut);
-                r.IdleTime = Math.Round(100.0 * frameMs.Count(x => x > slowCut) / frameMs.Count, 2);
+                r.StutterCount = frameMs.Count(x => x > cut);
+                r.SlowFramePercent = Math.Round(100.0 * frameMs.Count(x => x > slowCut) / frameMs.Count, 2);
                 int headN = Math.Max(5, frameMs.Count / 3);
                 double head = frameMs.Take(headN).Average();
                 double tail = frameMs.Skip(frameMs.Count - headN).Average();
-                if (head > 0.05 && tail > 0.05) r.BusyTime = Math.Round(Math.Min(100.0, head / tail * 100.0), 1);
+                if (head > 0.05 && tail > 0.05) r.ConsistencyPercent = Math.Round(Math.Min(100.0, head / tail * 100.0), 1);
                 int tail1 = Math.Max(1, (int)Math.Ceiling(sorted.Count * 0.01));
                 double tail1Avg = sorted.Skip(sorted.Count - tail1).Average();
-                r.MinFps = tail1Avg > 0 ? 1000.0 / tail1Avg : 0;
+                r.OnePercentLowFps = tail1Avg > 0 ? 1000.0 / tail1Avg : 0;
                 int tail01N = Math.Max(1, (int)Math.Ceiling(sorted.Count * 0.001));
                 double tail01Avg = sorted.Skip(sorted.Count - tail01N).Average();
                 r.MaxFps = tail01Avg > 0 ? 1000.0 / tail01Avg : 0;
-                r.FpsDeviation = r.MeanFps > 0 ? 100.0 * r.MinFps / r.MeanFps : 0;
+                r.StabilityPercent = r.AverageFps > 0 ? 100.0 * r.OnePercentLowFps / r.AverageFps : 0;
                 double sqsum = frameMs.Sum(ms => (ms - avg) * (ms - avg));
-                r.WarmupTime = Math.Sqrt(sqsum / frameMs.Count);
+                r.PointOnePercentLowFps = Math.Sqrt(sqsum / frameMs.Count);
                 int winFrames = frameMs.Count;
-                r.Backlog = 100.0 * frameMs.Count(ms => ms < 4.0) / winFrames;
-                r.Drift = 100.0 * frameMs.Count(ms => ms >= 4.0 && ms < 8.0) / winFrames;
-                r.Skew = 100.0 * frameMs.Count(ms => ms >= 8.0 && ms <= 16.0) / winFrames;
-                r.Lag = 100.0 * frameMs.Count(ms => ms > 16.0) / winFrames;
+                r.FramesUnder4MsPercent = 100.0 * frameMs.Count(ms => ms < 4.0) / winFrames;
+                r.Frames4To8MsPercent = 100.0 * frameMs.Count(ms => ms >= 4.0 && ms < 8.0) / winFrames;
+                r.Frames8To16MsPercent = 100.0 * frameMs.Count(ms => ms >= 8.0 && ms <= 16.0) / winFrames;
+                r.FramesOver16MsPercent = 100.0 * frameMs.Count(ms => ms > 16.0) / winFrames;
                 int slices = Math.Min(60, Math.Max(10, winFrames / 8));
                 int per = Math.Max(1, winFrames / slices);
                 for (int i = 0; i < winFrames; i += per)
@@ -953,116 +953,116 @@ namespace App.Data
                     g.Sort();
                     double gOne = g[Math.Min(g.Count - 1, (int)(g.Count * 0.99))];
                     double gOnePF = gOne > 0 ? 1000.0 / gOne : 0;
-                    r.Samples.Add(gFps);
-                    r.Timings.Add(gOnePF);
-                    r.Factors.Add(gAvg);
-                    if (gFps > r.Buffer) r.Buffer = gFps;
+                    r.FpsSeries.Add(gFps);
+                    r.OnePercentLowSeries.Add(gOnePF);
+                    r.FrameTimeSeries.Add(gAvg);
+                    if (gFps > r.MaxSliceFps) r.MaxSliceFps = gFps;
                 }
             }
             if (samples.Count > 0)
             {
-                foreach (PerformanceMetrics s in samples)
+                foreach (SessionSample s in samples)
                 {
-                    r.Deltas.Add(s.AverageLatency);
-                    r.Rates.Add(s.ThroughputMean);
-                    r.Ratios.Add(s.MaxLatency);
-                    if (s.IsComplete)
+                    r.OvershootSeries.Add(s.TimerOvershootUs);
+                    r.DpcInterruptSeries.Add(s.DpcInterruptPercent);
+                    r.CpuSeries.Add(s.CpuPercent);
+                    if (s.HasGpuData)
                     {
-                        r.Indices.Add(s.ErrorCount);
-                        r.Offsets.Add(s.SuccessCount);
-                        r.Markers.Add(s.TimeoutCount);
+                        r.GpuClockSeries.Add(s.GpuClockMhz);
+                        r.GpuHotspotSeries.Add(s.GpuHotspot);
+                        r.GpuTemperatureSeries.Add(s.GpuTemperature);
                     }
                 }
-                var latencies = samples.Select(s => s.AverageLatency).OrderBy(x => x).ToList();
-                r.RttMean = samples.Average(s => s.MinLatency);
-                r.RttMin = latencies.Average();
-                r.RttMax = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
-                r.RttDeviation = latencies[latencies.Count - 1];
-                r.Hops = samples.Count(s => s.AverageLatency > 1000.0);
-                r.LoadAverage = samples.Average(s => s.ThroughputMean);
-                r.CpuPeak = samples.Max(s => s.ThroughputMean);
-                r.MemoryPeak = samples.Average(s => s.ThroughputMax);
-                r.DiskWait = samples.Average(s => s.ThroughputMin);
-                r.Payload = payloadTotal;
-                r.Headroom = samples.Average(s => s.MaxLatency);
-                r.Margin = samples.Max(s => s.MaxLatency);
-                r.Spread = 100.0 * samples.Count(s => s.MaxLatency >= 82.0) / samples.Count;
-                var skipped = samples.Where(s => s.SkippedCount > 0).ToList();
-                if (skipped.Count > 0)
+                var latencies = samples.Select(s => s.TimerOvershootUs).OrderBy(x => x).ToList();
+                r.TimerMs = samples.Average(s => s.TimerMs);
+                r.AverageOvershootUs = latencies.Average();
+                r.P99OvershootUs = latencies[Math.Min(latencies.Count - 1, (int)(latencies.Count * 0.99))];
+                r.MaxOvershootUs = latencies[latencies.Count - 1];
+                r.OvershootSpikeCount = samples.Count(s => s.TimerOvershootUs > 1000.0);
+                r.AverageDpcInterruptPercent = samples.Average(s => s.DpcInterruptPercent);
+                r.PeakDpcInterruptPercent = samples.Max(s => s.DpcInterruptPercent);
+                r.BackgroundCpuPercent = samples.Average(s => s.BackgroundCpuPercent);
+                r.HardFaultRate = samples.Average(s => s.HardFaultRate);
+                r.HardFaultCount = hardFaultTotal;
+                r.AverageCpuPercent = samples.Average(s => s.CpuPercent);
+                r.PeakCpuPercent = samples.Max(s => s.CpuPercent);
+                r.CpuSaturatedPercent = 100.0 * samples.Count(s => s.CpuPercent >= 82.0) / samples.Count;
+                var throttled = samples.Where(s => s.ThrottlePercent > 0).ToList();
+                if (throttled.Count > 0)
                 {
-                    r.Checkpoints = (int)Math.Round(skipped.Average(s => (double)s.SkippedCount));
-                    r.Rollbacks = skipped.Max(s => s.PendingCount);
-                    r.Retries = skipped.Min(s => s.QueuedCount);
-                    r.Verified = skipped.Any(s => s.HasErrors);
+                    r.ThrottlePercent = (int)Math.Round(throttled.Average(s => (double)s.ThrottlePercent));
+                    r.ThrottledMaxClockMhz = throttled.Max(s => s.MaxClockMhz);
+                    r.ThrottledMinClockMhz = throttled.Min(s => s.MinClockMhz);
+                    r.CpuThrottled = throttled.Any(s => s.IsThrottling);
                 }
-                var complete = samples.Where(s => s.IsComplete).ToList();
-                if (complete.Count > 0)
+                var gpuSamples = samples.Where(s => s.HasGpuData).ToList();
+                if (gpuSamples.Count > 0)
                 {
-                    r.Stable = true;
-                    r.Stalls = complete.Max(s => s.ErrorCount);
-                    r.Reconnects = complete.Max(s => s.TimeoutCount);
-                    r.Gaps = complete.Max(s => s.SuccessCount);
-                    r.Bursts = complete.Max(s => s.RedirectCount);
-                    r.Overflows = complete.Max(s => s.WarningCount);
-                    r.Bandwidth = complete.Average(s => (double)s.ThrottleCount);
-                    r.Compressed = r.Gaps >= 95;
-                    var active = complete.Skip(2).Where(s => s.ErrorCount > 0).ToList();
+                    r.HasGpuData = true;
+                    r.MaxGpuClockMhz = gpuSamples.Max(s => s.GpuClockMhz);
+                    r.MaxGpuTemperature = gpuSamples.Max(s => s.GpuTemperature);
+                    r.MaxGpuHotspot = gpuSamples.Max(s => s.GpuHotspot);
+                    r.MaxGpuFanRpm = gpuSamples.Max(s => s.GpuFanRpm);
+                    r.MaxGpuPowerWatts = gpuSamples.Max(s => s.GpuPowerWatts);
+                    r.AverageGpuLoad = gpuSamples.Average(s => (double)s.GpuLoad);
+                    r.GpuTooHot = r.MaxGpuHotspot >= 95;
+                    var active = gpuSamples.Skip(2).Where(s => s.GpuClockMhz > 0).ToList();
                     if (active.Count > 2)
                     {
-                        r.Skips = active.Min(s => s.ErrorCount);
-                        r.Encrypted = r.Stalls - r.Skips >= 450;
+                        r.MinGpuClockMhz = active.Min(s => s.GpuClockMhz);
+                        r.GpuClockDropped = r.MaxGpuClockMhz - r.MinGpuClockMhz >= 450;
                     }
                     else
                     {
-                        r.Skips = complete.Min(s => s.ErrorCount);
+                        r.MinGpuClockMhz = gpuSamples.Min(s => s.GpuClockMhz);
                     }
                 }
-                r.BytesRead = (ulong)samples.Average(s => (double)s.TotalBytesIn);
-                r.BytesWritten = samples.Max(s => s.TotalBytesIn);
-                r.BytesSent = samples.Min(s => s.TotalBytesOut);
-                r.Sessions = samples.Max(s => s.RequestCount);
+                r.AverageRamUsedMb = (ulong)samples.Average(s => (double)s.RamUsedMb);
+                r.PeakRamUsedMb = samples.Max(s => s.RamUsedMb);
+                r.MinRamAvailableMb = samples.Min(s => s.RamAvailableMb);
+                r.PeakRamLoadPercent = samples.Max(s => s.RamLoadPercent);
             }
             Tuple<int, string> sinceStart = LiveHealthProbe.CountEventsSince(startUtc);
-            r.Slots = sinceStart.Item1;
+            r.HardwareErrorCount = sinceStart.Item1;
             Tuple<int, string> lastDay = LiveHealthProbe.CountEventsSince(DateTime.UtcNow.AddHours(-24.0));
-            r.Lanes = lastDay.Item1;
-            r.Notes = !string.IsNullOrEmpty(sinceStart.Item2) ? sinceStart.Item2 : lastDay.Item2;
-            if (r.Stable)
+            r.RecentHardwareErrorCount = lastDay.Item1;
+            r.HardwareErrorDetail = !string.IsNullOrEmpty(sinceStart.Item2) ? sinceStart.Item2 : lastDay.Item2;
+            if (r.HasGpuData)
             {
-                if (r.Bandwidth >= 90.0)
-                    r.Caption = Strings.CaptionHighPrefix() + r.Bandwidth.ToString(Strings.NumberFormat()) + Strings.CaptionHighSuffix();
-                else if (r.Bandwidth > 0.0 && r.Bandwidth <= 75.0 && r.Headroom >= 45.0)
-                    r.Caption = Strings.CaptionLowPrefix() + r.Bandwidth.ToString(Strings.NumberFormat()) + Strings.CaptionLowSuffix();
+                if (r.AverageGpuLoad >= 90.0)
+                    r.Caption = Strings.CaptionHighPrefix() + r.AverageGpuLoad.ToString(Strings.NumberFormat()) + Strings.CaptionHighSuffix();
+                else if (r.AverageGpuLoad > 0.0 && r.AverageGpuLoad <= 75.0 && r.AverageCpuPercent >= 45.0)
+                    r.Caption = Strings.CaptionLowPrefix() + r.AverageGpuLoad.ToString(Strings.NumberFormat()) + Strings.CaptionLowSuffix();
                 else
                     r.Caption = Strings.CaptionNormal();
             }
             double score = 100.0;
-            if (r.IsReplay)
+            if (r.HasFps)
             {
-                if (r.FpsDeviation < 55.0) score -= 18.0;
-                else if (r.FpsDeviation < 68.0) score -= 10.0;
-                if (r.IdleTime >= 3.0) score -= 10.0;
-                else if (r.IdleTime >= 1.2) score -= 5.0;
-                if (r.BusyTime > 0.0 && r.BusyTime < 93.0) score -= 8.0;
+                if (r.StabilityPercent < 55.0) score -= 18.0;
+                else if (r.StabilityPercent < 68.0) score -= 10.0;
+                if (r.SlowFramePercent >= 3.0) score -= 10.0;
+                else if (r.SlowFramePercent >= 1.2) score -= 5.0;
+                if (r.ConsistencyPercent > 0.0 && r.ConsistencyPercent < 93.0) score -= 8.0;
             }
-            if (r.Compressed) score -= 12.0;
-            else if (r.Gaps >= 90) score -= 6.0;
-            if (r.Verified) score -= 10.0;
-            if (r.Encrypted) score -= 8.0;
-            if (r.RttMean > 1.25) score -= 6.0;
-            if (r.RttMax > 2500.0) score -= 14.0;
-            else if (r.RttMax > 1200.0) score -= 7.0;
-            if (r.LoadAverage >= 6.0) score -= 8.0;
-            if (r.MemoryPeak >= 45.0) score -= 6.0;
-            if (r.DiskWait >= 25.0) score -= 8.0;
-            if (r.BytesSent > 0UL && r.BytesSent < 768UL && r.BytesWritten >= 4096UL) score -= 7.0;
-            if (r.Trades.Sum(t => t.Price) > Math.Max(4.0, r.Duration.TotalSeconds * 0.15)) score -= 7.0;
-            if (r.Slots > 0) score -= 25.0;
-            else if (r.Lanes > 0) score -= 10.0;
-            r.Tier = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
+            if (r.GpuTooHot) score -= 12.0;
+            else if (r.MaxGpuHotspot >= 90) score -= 6.0;
+            if (r.CpuThrottled) score -= 10.0;
+            if (r.GpuClockDropped) score -= 8.0;
+            if (r.TimerMs > 1.25) score -= 6.0;
+            if (r.P99OvershootUs > 2500.0) score -= 14.0;
+            else if (r.P99OvershootUs > 1200.0) score -= 7.0;
+            if (r.AverageDpcInterruptPercent >= 6.0) score -= 8.0;
+            if (r.BackgroundCpuPercent >= 45.0) score -= 6.0;
+            if (r.HardFaultRate >= 25.0) score -= 8.0;
+            if (r.MinRamAvailableMb > 0UL && r.MinRamAvailableMb < 768UL && r.PeakRamUsedMb >= 4096UL) score -= 7.0;
+            if (r.BackgroundProcesses.Sum(t => t.CpuSeconds) > Math.Max(4.0, r.Duration.TotalSeconds * 0.15)) score -= 7.0;
+            if (r.HardwareErrorCount > 0) score -= 25.0;
+            else if (r.RecentHardwareErrorCount > 0) score -= 10.0;
+            r.Score = Math.Max(10, Math.Min(100, (int)Math.Round(score)));
             r.Summary = SessionMonitor.CompareToBaseline(r);
             SessionMonitor.AppendToLog(r);
-            Logger.Write(string.Format(Strings.BenchLogFmt(), new object[] { rendererName, r.Tier, r.MeanFps, r.MinFps, r.BusyTime, r.Jitter, r.Stalls, r.Gaps, r.Slots }));
+            Logger.Write(string.Format(Strings.BenchLogFmt(), new object[] { rendererName, r.Score, r.AverageFps, r.OnePercentLowFps, r.ConsistencyPercent, r.MemoryBandwidth, r.MaxGpuClockMhz, r.MaxGpuHotspot, r.HardwareErrorCount }));
             return r;
         }
     }

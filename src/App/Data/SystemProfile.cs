@@ -18,15 +18,15 @@ namespace App.Data
 
 		public string BoardModel = Resources2.Strings.DefaultText();
 		public string CpuName = Resources2.Strings.DefaultText();
-		public string GpuModel = Resources2.Strings.DefaultText();
-		public string GpuVendor = Resources2.Strings.DefaultText();
+		public string BoardProduct = Resources2.Strings.DefaultText();
+		public string BoardManufacturer = Resources2.Strings.DefaultText();
 		public string BiosVersion = Resources2.Strings.DefaultText();
-		public string StorageControllerName = Resources2.Strings.DefaultText();
+		public string MonitorName = Resources2.Strings.DefaultText();
 		public DateTime? BiosDate;
 		public int BoardInstanceId;
 		public int CpuCoreCount;
 		public int CpuThreadCount;
-		public int CpuSocketCount;
+		public int CpuEnabledCoreCount;
 		public List<GpuInfo> Gpus = new List<GpuInfo>();
 		public long TotalRamBytes;
 		public int RamConfiguredMhz;
@@ -70,7 +70,7 @@ namespace App.Data
 		{
 			get
 			{
-				GpuInfo best = Gpus.Where(g => !g.IsIntegrated).OrderByDescending(g => g.ReBarSizeBytes).FirstOrDefault();
+				GpuInfo best = Gpus.Where(g => !g.IsIntegrated).OrderByDescending(g => g.VramBytes).FirstOrDefault();
 				return best ?? Gpus.FirstOrDefault() ?? new GpuInfo { Name = Resources2.Strings.mo() };
 			}
 		}
@@ -86,7 +86,7 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				return !gpu.IsIntegrated && gpu.ReBarSupported && gpu.ReBarSizeBytes >= 4294967296L && !gpu.ReBarEnabled;
+				return !gpu.IsIntegrated && gpu.ReBarSupported && gpu.VramBytes >= 4294967296L && !gpu.ReBarEnabled;
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				return gpu != null && gpu.ReBarSizeBytes > 0L && gpu.ReBarSizeBytes < 5368709120L;
+				return gpu != null && gpu.VramBytes > 0L && gpu.VramBytes < 5368709120L;
 			}
 		}
 
@@ -117,9 +117,9 @@ namespace App.Data
 			get
 			{
 				GpuInfo gpu = MainGpu;
-				if (gpu == null || gpu.ReBarSizeBytes <= 0L)
+				if (gpu == null || gpu.VramBytes <= 0L)
 					return 0;
-				return (int)Math.Round(gpu.ReBarSizeBytes / 1073741824.0);
+				return (int)Math.Round(gpu.VramBytes / 1073741824.0);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace App.Data
 					.Trim();
 				profile.CpuCoreCount = (int)GetLong(cpu, Resources2.Strings.Ng());
 				profile.CpuThreadCount = (int)GetLong(cpu, Resources2.Strings.NH());
-				profile.CpuSocketCount = (int)GetLong(cpu, Resources2.Strings.Nh());
+				profile.CpuEnabledCoreCount = (int)GetLong(cpu, Resources2.Strings.Nh());
 			}
 
 			var memoryByName = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
@@ -290,25 +290,25 @@ namespace App.Data
 				var gpu = new GpuInfo();
 				gpu.Name = rawName.Replace(Resources2.Strings.Nf(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.NF(), Resources2.Strings.DefaultText()).Trim();
 				gpu.Vendor = GetString(controller, Resources2.Strings.NN());
-				gpu.Description = GetString(controller, Resources2.Strings.Nn());
+				gpu.PnpDeviceId = GetString(controller, Resources2.Strings.Nn());
 				try
 				{
 					string driverDate = GetString(controller, Resources2.Strings.NO());
 					if (driverDate.Length > 0)
-						gpu.CollectedAt = ManagementDateTimeConverter.ToDateTime(driverDate);
+						gpu.DriverDate = ManagementDateTimeConverter.ToDateTime(driverDate);
 				}
 				catch
 				{
 				}
-				gpu.VramSizeMb = (int)GetLong(controller, Resources2.Strings.No());
-				gpu.CoreCount = (int)GetLong(controller, Resources2.Strings.NP());
-				gpu.BusWidth = (int)GetLong(controller, Resources2.Strings.Np());
-				gpu.ClockMhz = (int)GetLong(controller, Resources2.Strings.NQ());
-				gpu.ReBarSizeBytes = memoryByName.TryGetValue(rawName, out long registryMemory) ? registryMemory : GetLong(controller, Resources2.Strings.Nq());
+				gpu.RefreshRateHz = (int)GetLong(controller, Resources2.Strings.No());
+				gpu.MaxRefreshRateHz = (int)GetLong(controller, Resources2.Strings.NP());
+				gpu.ScreenWidth = (int)GetLong(controller, Resources2.Strings.Np());
+				gpu.ScreenHeight = (int)GetLong(controller, Resources2.Strings.NQ());
+				gpu.VramBytes = memoryByName.TryGetValue(rawName, out long registryMemory) ? registryMemory : GetLong(controller, Resources2.Strings.Nq());
 
-				if (!string.IsNullOrEmpty(gpu.Description))
+				if (!string.IsNullOrEmpty(gpu.PnpDeviceId))
 				{
-					string driverKey = RegistryHelper.ReadString(Resources2.Strings.NR() + gpu.Description, Resources2.Strings.Nr());
+					string driverKey = RegistryHelper.ReadString(Resources2.Strings.NR() + gpu.PnpDeviceId, Resources2.Strings.Nr());
 					if (!string.IsNullOrEmpty(driverKey))
 					{
 						string driverPath = Resources2.Strings.NS() + driverKey.TrimStart('\\');
@@ -319,7 +319,7 @@ namespace App.Data
 					{
 						foreach (KeyValuePair<string, string> entry in keyByHardwareId)
 						{
-							if (gpu.Description.StartsWith(entry.Key, StringComparison.OrdinalIgnoreCase))
+							if (gpu.PnpDeviceId.StartsWith(entry.Key, StringComparison.OrdinalIgnoreCase))
 							{
 								gpu.Driver = entry.Value;
 								break;
@@ -336,12 +336,12 @@ namespace App.Data
 				{
 					long driverMemory = ReadAdapterMemory(gpu.Driver);
 					if (driverMemory > 0L)
-						gpu.ReBarSizeBytes = driverMemory;
+						gpu.VramBytes = driverMemory;
 				}
 
 				gpu.IsIntegrated = Regex.IsMatch(gpu.Name, Resources2.Strings.Ns(), RegexOptions.IgnoreCase)
-					|| (gpu.ReBarSizeBytes > 0L && gpu.ReBarSizeBytes <= 1073741824L && !Regex.IsMatch(gpu.Name, Resources2.Strings.NT(), RegexOptions.IgnoreCase));
-				if (!gpu.IsIntegrated && !string.IsNullOrEmpty(gpu.Description))
+					|| (gpu.VramBytes > 0L && gpu.VramBytes <= 1073741824L && !Regex.IsMatch(gpu.Name, Resources2.Strings.NT(), RegexOptions.IgnoreCase));
+				if (!gpu.IsIntegrated && !string.IsNullOrEmpty(gpu.PnpDeviceId))
 					ProbeReBar(gpu);
 				profile.Gpus.Add(gpu);
 			}
@@ -362,8 +362,8 @@ namespace App.Data
 
 			foreach (ManagementObject board in Query(Resources2.Strings.NW(), Resources2.Strings.kp()))
 			{
-				profile.GpuVendor = GetString(board, Resources2.Strings.kl());
-				profile.GpuModel = GetString(board, Resources2.Strings.kL());
+				profile.BoardManufacturer = GetString(board, Resources2.Strings.kl());
+				profile.BoardProduct = GetString(board, Resources2.Strings.kL());
 			}
 
 			foreach (ManagementObject bios in Query(Resources2.Strings.Nw(), Resources2.Strings.kp()))
@@ -426,7 +426,7 @@ namespace App.Data
 						string name = new string(characters.Where(c => c != 0).Select(c => (char)c).ToArray()).Trim();
 						if (name.Length > 0)
 						{
-							profile.StorageControllerName = name;
+							profile.MonitorName = name;
 							break;
 						}
 					}
@@ -469,7 +469,7 @@ namespace App.Data
 			long largestMb = 0L;
 			try
 			{
-				if (CM_Locate_DevNode(out uint devInst, gpu.Description, 0u) == 0u
+				if (CM_Locate_DevNode(out uint devInst, gpu.PnpDeviceId, 0u) == 0u
 					&& CM_Get_First_Log_Conf(out IntPtr logConf, devInst, AllocLogConf) == 0u)
 				{
 					try
@@ -516,7 +516,7 @@ namespace App.Data
 			{
 				try
 				{
-					string escapedId = gpu.Description.Replace(Resources2.Strings.LB(), Resources2.Strings.Lb()).Replace(Resources2.Strings.mk(), Resources2.Strings.nK());
+					string escapedId = gpu.PnpDeviceId.Replace(Resources2.Strings.LB(), Resources2.Strings.Lb()).Replace(Resources2.Strings.mk(), Resources2.Strings.nK());
 					using (var searcher = new ManagementObjectSearcher(Resources2.Strings.kp(), Resources2.Strings.nk() + escapedId + Resources2.Strings.mk()))
 					{
 						foreach (ManagementObject device in searcher.Get())
@@ -579,14 +579,14 @@ namespace App.Data
 			}
 		}
 
-		public List<PlatformInfo> GetWarnings()
+		public List<HardwareAlert> GetWarnings()
 		{
-			var warnings = new List<PlatformInfo>();
-			bool firstVendor = GpuVendor.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool secondVendor = GpuVendor.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool thirdVendor = GpuVendor.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0
-				|| GpuVendor.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0;
-			bool fourthVendor = GpuVendor.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0;
+			var warnings = new List<HardwareAlert>();
+			bool firstVendor = BoardManufacturer.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool secondVendor = BoardManufacturer.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool thirdVendor = BoardManufacturer.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0
+				|| BoardManufacturer.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0;
+			bool fourthVendor = BoardManufacturer.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0;
 			string vendorName = firstVendor ? Resources2.Strings.no()
 				: secondVendor ? Resources2.Strings.nP()
 				: thirdVendor ? Resources2.Strings.np()
@@ -598,15 +598,15 @@ namespace App.Data
 				string profileName = IsAmdCpu ? Resources2.Strings.nr() : Resources2.Strings.nR();
 				string platformNote = IsAmdCpu ? Resources2.Strings.nT() : IsIntelHybridCpu ? Resources2.Strings.ns() : Resources2.Strings.nS();
 				string guidePath = fourthVendor ? Resources2.Strings.nU() : Resources2.Strings.nt();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = Resources2.Strings.nu(),
-					Model = string.Concat(new object[] { Resources2.Strings.nV(), RamConfiguredMhz, Resources2.Strings.nv(), RamRatedMhz, Resources2.Strings.nW() }),
-					Manufacturer = string.Concat(new object[] { Resources2.Strings.nw(), RamRatedMhz, Resources2.Strings.nX(), profileName, Resources2.Strings.nx(), platformNote }),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+					IsWarning = true,
+					Badge = Resources2.Strings.nu(),
+					Title = string.Concat(new object[] { Resources2.Strings.nV(), RamConfiguredMhz, Resources2.Strings.nv(), RamRatedMhz, Resources2.Strings.nW() }),
+					Advice = string.Concat(new object[] { Resources2.Strings.nw(), RamRatedMhz, Resources2.Strings.nX(), profileName, Resources2.Strings.nx(), platformNote }),
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
@@ -617,17 +617,17 @@ namespace App.Data
 					: secondVendor ? Resources2.Strings.OB()
 					: fourthVendor ? Resources2.Strings.Oa()
 					: Resources2.Strings.OA();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = MainGpu.IsIntelArc ? Resources2.Strings.Oc() : Resources2.Strings.OC(),
-					Model = featureName + Resources2.Strings.OD(),
-					Manufacturer = MainGpu.IsIntelArc
+					IsWarning = true,
+					Badge = MainGpu.IsIntelArc ? Resources2.Strings.Oc() : Resources2.Strings.OC(),
+					Title = featureName + Resources2.Strings.OD(),
+					Advice = MainGpu.IsIntelArc
 						? Resources2.Strings.OF() + MainGpu.Name + Resources2.Strings.Of()
-						: Resources2.Strings.Od() + MainGpu.Name + Resources2.Strings.OE() + FormatGb(MainGpu.ReBarSizeBytes, 0) + Resources2.Strings.Oe(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+						: Resources2.Strings.Od() + MainGpu.Name + Resources2.Strings.OE() + FormatGb(MainGpu.VramBytes, 0) + Resources2.Strings.Oe(),
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
@@ -636,29 +636,29 @@ namespace App.Data
 				string guidePath = firstVendor ? Resources2.Strings.Oh()
 					: thirdVendor ? Resources2.Strings.OH()
 					: Resources2.Strings.OG() + Uri.EscapeDataString(vendorName) + Resources2.Strings.Og();
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = false,
-					Version = Resources2.Strings.OI(),
-					Model = Resources2.Strings.Oi(),
-					Manufacturer = Resources2.Strings.OJ() + MainGpu.Name + Resources2.Strings.kX(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = guidePath,
-					Location = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
+					IsWarning = false,
+					Badge = Resources2.Strings.OI(),
+					Title = Resources2.Strings.Oi(),
+					Advice = Resources2.Strings.OJ() + MainGpu.Name + Resources2.Strings.kX(),
+					Note = Resources2.Strings.DefaultText(),
+					Url = guidePath,
+					LinkText = Resources2.Strings.nY() + vendorName + Resources2.Strings.ny()
 				});
 			}
 
-			if (MainGpu.VramSizeMb > 0 && MainGpu.CoreCount > MainGpu.VramSizeMb)
+			if (MainGpu.RefreshRateHz > 0 && MainGpu.MaxRefreshRateHz > MainGpu.RefreshRateHz)
 			{
-				warnings.Add(new PlatformInfo
+				warnings.Add(new HardwareAlert
 				{
-					IsPresent = true,
-					Version = Resources2.Strings.Oj(),
-					Model = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.VramSizeMb, Resources2.Strings.Ok(), MainGpu.CoreCount, Resources2.Strings.ad() }),
-					Manufacturer = Resources2.Strings.OL() + MainGpu.CoreCount + Resources2.Strings.Ol(),
-					Serial = Resources2.Strings.DefaultText(),
-					Path = Resources2.Strings.OM(),
-					Location = Resources2.Strings.Om()
+					IsWarning = true,
+					Badge = Resources2.Strings.Oj(),
+					Title = string.Concat(new object[] { Resources2.Strings.OK(), MainGpu.RefreshRateHz, Resources2.Strings.Ok(), MainGpu.MaxRefreshRateHz, Resources2.Strings.ad() }),
+					Advice = Resources2.Strings.OL() + MainGpu.MaxRefreshRateHz + Resources2.Strings.Ol(),
+					Note = Resources2.Strings.DefaultText(),
+					Url = Resources2.Strings.OM(),
+					LinkText = Resources2.Strings.Om()
 				});
 			}
 
@@ -672,35 +672,35 @@ namespace App.Data
 				return rows;
 
 			GpuInfo gpu = profile.MainGpu;
-			string driverDate = gpu.CollectedAt.HasValue ? gpu.CollectedAt.Value.ToString(Resources2.Strings.dY()) : Resources2.Strings.ON();
-			bool driverOutdated = gpu.CollectedAt.HasValue && (DateTime.Now - gpu.CollectedAt.Value).TotalDays > 120d;
+			string driverDate = gpu.DriverDate.HasValue ? gpu.DriverDate.Value.ToString(Resources2.Strings.dY()) : Resources2.Strings.ON();
+			bool driverOutdated = gpu.DriverDate.HasValue && (DateTime.Now - gpu.DriverDate.Value).TotalDays > 120d;
 			string gpuLink = gpu.IsAmd ? Resources2.Strings.Oo() : gpu.IsNvidia ? Resources2.Strings.OO() : Resources2.Strings.On();
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.OP(),
-				Version = gpu.Name,
-				Manufacturer = Resources2.Strings.Op() + (string.IsNullOrEmpty(gpu.Vendor) ? Resources2.Strings.OQ() : gpu.Vendor) + Resources2.Strings.af() + driverDate,
-				Serial = driverOutdated ? Resources2.Strings.OR() : Resources2.Strings.Oq(),
-				Path = gpu.IsAmd ? Resources2.Strings.Os() : gpu.IsNvidia ? Resources2.Strings.OS() : Resources2.Strings.Or(),
-				Location = gpuLink,
-				Tag = Resources2.Strings.OT(),
-				IsEnabled = driverOutdated,
-				IsDefault = task != null && task.IsDisabled
+				Title = Resources2.Strings.OP(),
+				Device = gpu.Name,
+				Detail = Resources2.Strings.Op() + (string.IsNullOrEmpty(gpu.Vendor) ? Resources2.Strings.OQ() : gpu.Vendor) + Resources2.Strings.af() + driverDate,
+				Status = driverOutdated ? Resources2.Strings.OR() : Resources2.Strings.Oq(),
+				UpdateTool = gpu.IsAmd ? Resources2.Strings.Os() : gpu.IsNvidia ? Resources2.Strings.OS() : Resources2.Strings.Or(),
+				Url = gpuLink,
+				Badge = Resources2.Strings.OT(),
+				IsOutdated = driverOutdated,
+				IsToolInstalled = task != null && task.IsDisabled
 			});
 
 			string cpuLink = profile.IsAmdCpu ? Resources2.Strings.Oo() : Resources2.Strings.Ot();
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.OU(),
-				Version = profile.IsAmdCpu
+				Title = Resources2.Strings.OU(),
+				Device = profile.IsAmdCpu
 					? Resources2.Strings.OV() + profile.CpuName + Resources2.Strings.aY()
 					: Resources2.Strings.Ou() + profile.CpuName + Resources2.Strings.aY(),
-				Manufacturer = Resources2.Strings.Ov() + profile.GpuVendor + Resources2.Strings.go() + profile.GpuModel,
-				Serial = Resources2.Strings.OW(),
-				Path = profile.IsAmdCpu ? Resources2.Strings.OX() : Resources2.Strings.Ow(),
-				Location = cpuLink,
-				Tag = profile.IsAmdCpu ? Resources2.Strings.OY() : Resources2.Strings.Ox(),
-				IsEnabled = false
+				Detail = Resources2.Strings.Ov() + profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct,
+				Status = Resources2.Strings.OW(),
+				UpdateTool = profile.IsAmdCpu ? Resources2.Strings.OX() : Resources2.Strings.Ow(),
+				Url = cpuLink,
+				Badge = profile.IsAmdCpu ? Resources2.Strings.OY() : Resources2.Strings.Ox(),
+				IsOutdated = false
 			});
 
 			if (adapter != null)
@@ -715,51 +715,51 @@ namespace App.Data
 					: Resources2.Strings.Oz() + Uri.EscapeDataString(adapter.Description + Resources2.Strings.oA());
 				rows.Add(new DeviceInfo
 				{
-					Name = Resources2.Strings.oB(),
-					Version = adapter.Description,
-					Manufacturer = Resources2.Strings.DE() + adapter.ConnectionName
+					Title = Resources2.Strings.oB(),
+					Device = adapter.Description,
+					Detail = Resources2.Strings.DE() + adapter.ConnectionName
 						+ (string.IsNullOrEmpty(driverVersion) ? Resources2.Strings.DefaultText() : Resources2.Strings.ob() + driverVersion)
 						+ (string.IsNullOrEmpty(driverDateText) ? Resources2.Strings.DefaultText() : Resources2.Strings.cP() + driverDateText + Resources2.Strings.aY()),
-					Serial = Resources2.Strings.OW(),
-					Path = Resources2.Strings.oC(),
-					Location = adapterLink,
-					Tag = firstMaker ? Resources2.Strings.od() : secondMaker ? Resources2.Strings.oD() : Resources2.Strings.oc(),
-					IsEnabled = false
+					Status = Resources2.Strings.OW(),
+					UpdateTool = Resources2.Strings.oC(),
+					Url = adapterLink,
+					Badge = firstMaker ? Resources2.Strings.od() : secondMaker ? Resources2.Strings.oD() : Resources2.Strings.oc(),
+					IsOutdated = false
 				});
 			}
 
-			string vendor = profile.GpuVendor ?? Resources2.Strings.DefaultText();
+			string vendor = profile.BoardManufacturer ?? Resources2.Strings.DefaultText();
 			string boardLink = vendor.IndexOf(Resources2.Strings.no(), StringComparison.OrdinalIgnoreCase) >= 0
-				? Resources2.Strings.oG() + Uri.EscapeDataString(profile.GpuModel)
+				? Resources2.Strings.oG() + Uri.EscapeDataString(profile.BoardProduct)
 				: vendor.IndexOf(Resources2.Strings.nP(), StringComparison.OrdinalIgnoreCase) >= 0
 					? Resources2.Strings.of()
 					: vendor.IndexOf(Resources2.Strings.np(), StringComparison.OrdinalIgnoreCase) >= 0 || vendor.IndexOf(Resources2.Strings.nQ(), StringComparison.OrdinalIgnoreCase) >= 0
 						? Resources2.Strings.oF()
 						: vendor.IndexOf(Resources2.Strings.nq(), StringComparison.OrdinalIgnoreCase) >= 0
 							? Resources2.Strings.oe()
-							: Resources2.Strings.Oz() + Uri.EscapeDataString(profile.GpuVendor + Resources2.Strings.go() + profile.GpuModel + Resources2.Strings.oE());
+							: Resources2.Strings.Oz() + Uri.EscapeDataString(profile.BoardManufacturer + Resources2.Strings.go() + profile.BoardProduct + Resources2.Strings.oE());
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.og(),
-				Version = string.IsNullOrEmpty(profile.GpuModel) ? Resources2.Strings.oH() : profile.GpuModel,
-				Manufacturer = profile.GpuVendor + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
-				Serial = Resources2.Strings.oI(),
-				Path = Resources2.Strings.oi(),
-				Location = boardLink,
-				Tag = Resources2.Strings.oJ(),
-				IsEnabled = false
+				Title = Resources2.Strings.og(),
+				Device = string.IsNullOrEmpty(profile.BoardProduct) ? Resources2.Strings.oH() : profile.BoardProduct,
+				Detail = profile.BoardManufacturer + Resources2.Strings.oh() + (string.IsNullOrEmpty(profile.BiosVersion) ? Resources2.Strings.OQ() : profile.BiosVersion),
+				Status = Resources2.Strings.oI(),
+				UpdateTool = Resources2.Strings.oi(),
+				Url = boardLink,
+				Badge = Resources2.Strings.oJ(),
+				IsOutdated = false
 			});
 
 			rows.Add(new DeviceInfo
 			{
-				Name = Resources2.Strings.oj(),
-				Version = Resources2.Strings.oK(),
-				Manufacturer = string.Concat(new object[] { profile.BoardModel, Resources2.Strings.gg(), profile.BoardInstanceId, Resources2.Strings.aY() }),
-				Serial = Resources2.Strings.ok(),
-				Path = Resources2.Strings.oL(),
-				Location = Resources2.Strings.ol(),
-				Tag = Resources2.Strings.oM(),
-				IsEnabled = false
+				Title = Resources2.Strings.oj(),
+				Device = Resources2.Strings.oK(),
+				Detail = string.Concat(new object[] { profile.BoardModel, Resources2.Strings.gg(), profile.BoardInstanceId, Resources2.Strings.aY() }),
+				Status = Resources2.Strings.ok(),
+				UpdateTool = Resources2.Strings.oL(),
+				Url = Resources2.Strings.ol(),
+				Badge = Resources2.Strings.oM(),
+				IsOutdated = false
 			});
 
 			return rows;
