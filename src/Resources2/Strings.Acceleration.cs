@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values for Acceleration.AccelerationSwitcher (storage/Zenith.cs): the per-app hardware acceleration switcher.
+    // Values for Acceleration.AccelerationSwitcher: the per-app hardware acceleration switcher.
     public static partial class Strings
     {
         // Shared bits

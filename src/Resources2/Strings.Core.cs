@@ -29,7 +29,7 @@ namespace Resources2
         public static string mn() { return "Intel"; }
         public static string mO() { return "Intel.*Arc|Arc\\s*A\\d{3}|Arc\\s*B\\d{3}"; }
 
-        // SystemCheckup severities
+        // ReportSummary severities
         public static string acZ() { return "ok"; }
         public static string BJ() { return "critical"; }
         public static string Ix() { return "warn"; }

@@ -1,6 +1,6 @@
 namespace Resources2
 {
-    // Values of issue 4: system profile (SystemProfile), CPU priority per app (PerfAppPri).
+    // Values of issue 4: system profile (SystemProfile), CPU priority per app (PriorityManager).
     public static partial class Strings
     {
         // SystemProfile: hardware profile
@@ -213,7 +213,7 @@ namespace Resources2
         public static string oM() { return "OS"; }
         public static string om() { return "F"; }
 
-        // PerfAppPri: CPU priority per app. Processes whose priority is never changed:
+        // PriorityManager: CPU priority per app. Processes whose priority is never changed:
         public static string aWl() { return "csrss.exe"; }
         public static string aWM() { return "smss.exe"; }
         public static string aWm() { return "wininit.exe"; }
