@@ -147,10 +147,10 @@ namespace Acceleration
         }
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "LoadLibrary")]
-        private static extern IntPtr LoadLibrary(string p0);
+        private static extern IntPtr LoadLibrary(string fileName);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Ansi, SetLastError = true, EntryPoint = "GetProcAddress")]
-        private static extern IntPtr GetProcAddress(IntPtr p0, string p1);
+        private static extern IntPtr GetProcAddress(IntPtr module, string procName);
 
         // 通过 NvAPI 枚举 ID 查函数指针并包装为委托。
         private static T QueryFunction<T>(uint id, uint? fallbackId = default) where T : class
@@ -402,9 +402,9 @@ namespace Acceleration
                 {
                     foreach (string text in keys)
                     {
-                        string text2 = text.Substring(6);
+                        string hexId = text.Substring(6);
                         uint settingId;
-                        if (uint.TryParse(text2, System.Globalization.NumberStyles.HexNumber, null, out settingId))
+                        if (uint.TryParse(hexId, System.Globalization.NumberStyles.HexNumber, null, out settingId))
                         {
                             string stored = KeyValueStore.Get(text);
                             if (stored == null || stored == Resources2.Strings.mF())

@@ -66,8 +66,7 @@ namespace Acceleration
 
         public static string GetPriorityLabel(CpuPriorityLevel level)
         {
-            CpuPriorityLevel p = level;
-            switch (p)
+            switch (level)
             {
                 case CpuPriorityLevel.Low: return Resources2.Strings.aWe();
                 case CpuPriorityLevel.BelowNormal: return Resources2.Strings.aWF();
@@ -198,12 +197,12 @@ namespace Acceleration
                 string exe = spec.Item1;
                 if (IsExcluded(exe)) continue;
                 if (!seen.Add(exe)) continue;
-                bool en = running.Contains(exe);
+                bool isRunning = running.Contains(exe);
                 CpuPriorityLevel st = ReadSavedPriority(exe);
                 if (st == CpuPriorityLevel.NoInfluence && rules.ContainsKey(exe)) st = rules[exe];
-                bool spec2 = spec.Item3 == Resources2.Strings.aWg() || spec.Item3 == Resources2.Strings.aWH() || spec.Item3 == Resources2.Strings.aWh() || spec.Item3 == Resources2.Strings.HW();
-                if (!en && st == CpuPriorityLevel.NoInfluence && !spec2) continue;
-                list.Add(new ProcessEntry { FileName = exe, DisplayName = spec.Item2, Source = spec.Item3, IsRunning = en, Priority = st });
+                bool alwaysListed = spec.Item3 == Resources2.Strings.aWg() || spec.Item3 == Resources2.Strings.aWH() || spec.Item3 == Resources2.Strings.aWh() || spec.Item3 == Resources2.Strings.HW();
+                if (!isRunning && st == CpuPriorityLevel.NoInfluence && !alwaysListed) continue;
+                list.Add(new ProcessEntry { FileName = exe, DisplayName = spec.Item2, Source = spec.Item3, IsRunning = isRunning, Priority = st });
             }
 
             foreach (var kv in rules)
