@@ -37,7 +37,7 @@ namespace Acceleration
         public struct NVDRS_SETTING
         {
             public uint version;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = SettingNameLength)]
             public string settingName;
             public uint settingId;
             public int settingType;

@@ -188,9 +188,9 @@ namespace App.Data
                     {
                         OdTuningTable table;
                         table = default(OdTuningTable);
-                        table.FeatureCount = 40;
-                        table.Features = new OdFeatureRange[40];
-                        if (Adl2Overdrive8InitSettingGet(context, adlAdapterIndex, ref table) == 0 && table.Features[0].MaxValue > 0)
+                        table.FeatureCount = OdFeatureCount;
+                        table.Features = new OdFeatureRange[OdFeatureCount];
+                        if (Adl2Overdrive8InitSettingGet(context, adlAdapterIndex, ref table) == 0 && table.Features[OdGfxClockMax].MaxValue > 0)
                         {
                             overdriveTable = table;
                             overdriveReady = true;
@@ -689,47 +689,47 @@ namespace App.Data
                     OverdriveWriter writer = new OverdriveWriter();
                     writer.FeatureTable = overdriveTable.Features;
                     OdSettingsSet settings = default(OdSettingsSet);
-                    settings.Size = 40;
-                    settings.Entries = new OdSettingEntry[40];
+                    settings.Size = OdFeatureCount;
+                    settings.Entries = new OdSettingEntry[OdFeatureCount];
                     writer.SettingsSet = settings;
                     OdSettingValues current = default(OdSettingValues);
-                    current.Size = 40;
-                    current.Values = new int[40];
+                    current.Size = OdFeatureCount;
+                    current.Values = new int[OdFeatureCount];
                     writer.FeatureMask = 0;
                     Action<int, int> setValue = new Action<int, int>(writer.SetFeatureValue);
-                    setValue.Invoke(0, profile.PeakValue);
-                    setValue.Invoke(1, profile.CurrentValue);
-                    if (writer.FeatureTable[8].Enabled != 0 && profile.MinimumValue > 0)
+                    setValue.Invoke(OdGfxClockMax, profile.PeakValue);
+                    setValue.Invoke(OdGfxClockMin, profile.CurrentValue);
+                    if (writer.FeatureTable[OdMemoryClockMax].Enabled != 0 && profile.MinimumValue > 0)
                     {
-                        setValue.Invoke(8, profile.MinimumValue);
+                        setValue.Invoke(OdMemoryClockMax, profile.MinimumValue);
                     }
 
-                    if (writer.FeatureTable[14].Enabled != 0)
+                    if (writer.FeatureTable[OdFanZeroRpm].Enabled != 0)
                     {
-                        setValue.Invoke(14, profile.IsWarning ? 1 : 0);
+                        setValue.Invoke(OdFanZeroRpm, profile.IsWarning ? 1 : 0);
                     }
 
-                    if (writer.FeatureTable[9].Enabled != 0)
+                    if (writer.FeatureTable[OdPowerLimit].Enabled != 0)
                     {
-                        setValue.Invoke(9, profile.Percent);
+                        setValue.Invoke(OdPowerLimit, profile.Percent);
                     }
 
-                    if (writer.FeatureTable[37].Enabled != 0 && profile.AverageValue > 0)
+                    if (writer.FeatureTable[OdGfxVoltage].Enabled != 0 && profile.AverageValue > 0)
                     {
-                        setValue.Invoke(37, profile.AverageValue);
+                        setValue.Invoke(OdGfxVoltage, profile.AverageValue);
                     }
 
-                    if (writer.FeatureTable[15].Enabled != 0)
+                    if (writer.FeatureTable[OdFanAuto].Enabled != 0)
                     {
-                        setValue.Invoke(15, profile.IsCritical ? 0 : 1);
+                        setValue.Invoke(OdFanAuto, profile.IsCritical ? 0 : 1);
                     }
 
                     if (profile.WarningLevels != null && profile.CriticalLevels != null && profile.WarningLevels.Length == 5 && profile.CriticalLevels.Length == 5)
                     {
                         for (int point = 0; point < 5; point++)
                         {
-                            setValue.Invoke(19 + (point * 2), profile.WarningLevels[point]);
-                            setValue.Invoke(19 + (point * 2) + 1, profile.CriticalLevels[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2), profile.WarningLevels[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2) + 1, profile.CriticalLevels[point]);
                         }
                     }
 
@@ -741,7 +741,7 @@ namespace App.Data
 
                     ApplyAmdRegistrySettings(writer.FeatureMask, true, restartSoftware);
                     KeyValueStore.AddIfMissing(Resources2.Strings.EF(), Resources2.Strings.Q());
-                    string message = Resources2.Strings.aBj() + profile.Model + Resources2.Strings.aBK() + writer.FeatureMask.ToString(Resources2.Strings.wX()) + Resources2.Strings.wH() + current.Values[1] + Resources2.Strings.Fv() + current.Values[0] + Resources2.Strings.FD() + current.Values[37] + Resources2.Strings.aBk() + current.Values[8] + Resources2.Strings.aBL() + (current.Values[14] == 1 ? Resources2.Strings.eK() : Resources2.Strings.Cu()) + Resources2.Strings.aBl() + current.Values[9] + Resources2.Strings.aBM() + (current.Values[15] == 0 ? Resources2.Strings.ej() : Resources2.Strings.eK()) + Resources2.Strings.aBm();
+                    string message = Resources2.Strings.aBj() + profile.Model + Resources2.Strings.aBK() + writer.FeatureMask.ToString(Resources2.Strings.wX()) + Resources2.Strings.wH() + current.Values[OdGfxClockMin] + Resources2.Strings.Fv() + current.Values[OdGfxClockMax] + Resources2.Strings.FD() + current.Values[OdGfxVoltage] + Resources2.Strings.aBk() + current.Values[OdMemoryClockMax] + Resources2.Strings.aBL() + (current.Values[OdFanZeroRpm] == 1 ? Resources2.Strings.eK() : Resources2.Strings.Cu()) + Resources2.Strings.aBl() + current.Values[OdPowerLimit] + Resources2.Strings.aBM() + (current.Values[OdFanAuto] == 0 ? Resources2.Strings.ej() : Resources2.Strings.eK()) + Resources2.Strings.aBm();
                     Logger.Write(Resources2.Strings.aBN() + message);
                     return Tuple.Create<bool, string>(true, message);
                 }
@@ -765,11 +765,11 @@ namespace App.Data
                 {
                     OdFeatureRange[] features = overdriveTable.Features;
                     OdSettingsSet settings = default(OdSettingsSet);
-                    settings.Size = 40;
-                    settings.Entries = new OdSettingEntry[40];
+                    settings.Size = OdFeatureCount;
+                    settings.Entries = new OdSettingEntry[OdFeatureCount];
                     OdSettingValues current = default(OdSettingValues);
-                    current.Size = 40;
-                    current.Values = new int[40];
+                    current.Size = OdFeatureCount;
+                    current.Values = new int[OdFeatureCount];
                     int[] resetFeatures = new int[] { 0, 1, 8, 9, 14, 15, 37, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28 };
                     foreach (int feature in resetFeatures)
                     {
@@ -952,44 +952,44 @@ namespace App.Data
                 if (overdriveReady && overdriveTable.Features != null)
                 {
                     OdFeatureRange[] features = overdriveTable.Features;
-                    if (features[0].DefaultValue > 500)
+                    if (features[OdGfxClockMax].DefaultValue > 500)
                     {
-                        baseClock = features[0].DefaultValue;
+                        baseClock = features[OdGfxClockMax].DefaultValue;
                     }
 
-                    if (features[0].MaxValue > 500)
+                    if (features[OdGfxClockMax].MaxValue > 500)
                     {
-                        maxClock = features[0].MaxValue;
+                        maxClock = features[OdGfxClockMax].MaxValue;
                     }
 
-                    if (features[0].MinValue > 0)
+                    if (features[OdGfxClockMax].MinValue > 0)
                     {
-                        minClock = features[0].MinValue;
+                        minClock = features[OdGfxClockMax].MinValue;
                     }
 
-                    if (features[8].DefaultValue > 500)
+                    if (features[OdMemoryClockMax].DefaultValue > 500)
                     {
-                        memoryClock = features[8].DefaultValue;
+                        memoryClock = features[OdMemoryClockMax].DefaultValue;
                     }
 
-                    if (features[8].MaxValue > 500)
+                    if (features[OdMemoryClockMax].MaxValue > 500)
                     {
-                        maxMemoryClock = features[8].MaxValue;
+                        maxMemoryClock = features[OdMemoryClockMax].MaxValue;
                     }
 
-                    if (features[37].DefaultValue > 500)
+                    if (features[OdGfxVoltage].DefaultValue > 500)
                     {
-                        voltage = features[37].DefaultValue;
+                        voltage = features[OdGfxVoltage].DefaultValue;
                     }
 
-                    if (features[37].MinValue > 500)
+                    if (features[OdGfxVoltage].MinValue > 500)
                     {
-                        minVoltage = features[37].MinValue;
+                        minVoltage = features[OdGfxVoltage].MinValue;
                     }
 
-                    if (features[9].MaxValue > 0)
+                    if (features[OdPowerLimit].MaxValue > 0)
                     {
-                        powerLimit = features[9].MaxValue;
+                        powerLimit = features[OdPowerLimit].MaxValue;
                     }
                 }
                 else if (Regex.IsMatch(gpuName, Resources2.Strings.abC(), RegexOptions.IgnoreCase))
@@ -1618,7 +1618,7 @@ namespace App.Data
 
             public void SetFeatureValue(int feature, int value)
             {
-                if (feature < 0 || feature >= 40)
+                if (feature < 0 || feature >= OdFeatureCount)
                 {
                     return;
                 }
@@ -1643,7 +1643,7 @@ namespace App.Data
         {
             public int Size;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public int[] Values;
         }
 
@@ -1651,7 +1651,7 @@ namespace App.Data
         {
             public int Size;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public OdSettingEntry[] Entries;
         }
 
@@ -1747,7 +1747,7 @@ namespace App.Data
 
             public int Revision;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public OdFeatureRange[] Features;
         }
 
