@@ -103,10 +103,10 @@ namespace Zenith
                 : Resources2.Strings.DefaultText();
             GpuOcDriverTxt.Text = L.Get("gpu_driver_line",
                 (string.IsNullOrEmpty(gpu.Vendor) ? "—" : gpu.Vendor) + drv,
-                (plat.IsDisabled ? plat.Path + L.Get("gpu_installed_suffix") : plat.Path + L.Get("gpu_not_installed")));
-            BtnOpenGpuApp.Visibility = plat.IsDisabled ? Visibility.Visible : Visibility.Collapsed;
-            BtnOpenGpuApp.Content = L.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsDisabled ? plat.Path : "Intel Graphics");
-            BtnInstallGpuDriver.Content = plat.IsDisabled ? L.Get("gpu_btn_update", plat.Name) : L.Get("gpu_btn_install", plat.Name);
+                (plat.IsInstalled ? plat.ToolName + L.Get("gpu_installed_suffix") : plat.ToolName + L.Get("gpu_not_installed")));
+            BtnOpenGpuApp.Visibility = plat.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
+            BtnOpenGpuApp.Content = L.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsInstalled ? plat.ToolName : "Intel Graphics");
+            BtnInstallGpuDriver.Content = plat.IsInstalled ? L.Get("gpu_btn_update", plat.Vendor) : L.Get("gpu_btn_install", plat.Vendor);
             if (BtnSyncGpuTuning != null)
             {
                 bool direct = gpu.IsAmd && GpuTuner.CanDirectTuneAmd;
@@ -156,12 +156,12 @@ namespace Zenith
         {
             if (systemInfo == null) return;
             TaskRecord plat = GpuTuner.GetVendorTool(systemInfo.MainGpu);
-            if (plat.IsDisabled && !string.IsNullOrEmpty(plat.Command))
+            if (plat.IsInstalled && !string.IsNullOrEmpty(plat.LaunchPath))
             {
                 try
                 {
-                    Process.Start(new ProcessStartInfo(plat.Command) { UseShellExecute = true });
-                    ShowToast(L.Get("gpu_app_opened", plat.Path), false);
+                    Process.Start(new ProcessStartInfo(plat.LaunchPath) { UseShellExecute = true });
+                    ShowToast(L.Get("gpu_app_opened", plat.ToolName), false);
                 }
                 catch (Exception ex) { ShowToast(L.Get("gpu_app_open_fail", ex.Message), true); }
             }

@@ -854,11 +854,11 @@ namespace App.Data
                 }
 
                 TaskRecord amdTool = new TaskRecord();
-                amdTool.Name = Resources2.Strings.mP();
-                amdTool.Path = Resources2.Strings.aBR();
-                amdTool.Command = amdFound;
-                amdTool.IsDisabled = amdFound != null;
-                amdTool.Arguments = Resources2.Strings.Oo();
+                amdTool.Vendor = Resources2.Strings.mP();
+                amdTool.ToolName = Resources2.Strings.aBR();
+                amdTool.LaunchPath = amdFound;
+                amdTool.IsInstalled = amdFound != null;
+                amdTool.DriverPageUrl = Resources2.Strings.Oo();
                 return amdTool;
             }
 
@@ -899,11 +899,11 @@ namespace App.Data
 
                 bool hasApp = !string.IsNullOrEmpty(appVersion);
                 TaskRecord nvidiaTool = new TaskRecord();
-                nvidiaTool.Name = Resources2.Strings.wG();
-                nvidiaTool.Path = nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.Eb()) ? Resources2.Strings.Eb() : nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.aBU()) ? Resources2.Strings.aBU() : Resources2.Strings.aBu();
-                nvidiaTool.Command = nvidiaFound != null ? nvidiaFound : (hasApp ? Resources2.Strings.aBV() + appVersion + Resources2.Strings.aBv() : null);
-                nvidiaTool.IsDisabled = nvidiaFound != null ? true : hasApp;
-                nvidiaTool.Arguments = Resources2.Strings.aBW();
+                nvidiaTool.Vendor = Resources2.Strings.wG();
+                nvidiaTool.ToolName = nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.Eb()) ? Resources2.Strings.Eb() : nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.aBU()) ? Resources2.Strings.aBU() : Resources2.Strings.aBu();
+                nvidiaTool.LaunchPath = nvidiaFound != null ? nvidiaFound : (hasApp ? Resources2.Strings.aBV() + appVersion + Resources2.Strings.aBv() : null);
+                nvidiaTool.IsInstalled = nvidiaFound != null ? true : hasApp;
+                nvidiaTool.DriverPageUrl = Resources2.Strings.aBW();
                 return nvidiaTool;
             }
 
@@ -924,11 +924,11 @@ namespace App.Data
             }
 
             TaskRecord intelTool = new TaskRecord();
-            intelTool.Name = Resources2.Strings.mQ();
-            intelTool.Path = Resources2.Strings.aBY();
-            intelTool.Command = intelFound;
-            intelTool.IsDisabled = intelFound != null;
-            intelTool.Arguments = Resources2.Strings.aBy();
+            intelTool.Vendor = Resources2.Strings.mQ();
+            intelTool.ToolName = Resources2.Strings.aBY();
+            intelTool.LaunchPath = intelFound;
+            intelTool.IsInstalled = intelFound != null;
+            intelTool.DriverPageUrl = Resources2.Strings.aBy();
             return intelTool;
         }
 
@@ -1295,7 +1295,7 @@ namespace App.Data
             TaskRecord tool = GetVendorTool(gpu);
             if (progress != null)
             {
-                progress.Invoke(Resources2.Strings.abl() + tool.Name + Resources2.Strings.abM(), 20);
+                progress.Invoke(Resources2.Strings.abl() + tool.Vendor + Resources2.Strings.abM(), 20);
             }
 
             if (gpu != null && gpu.IsNvidia)
@@ -1325,11 +1325,11 @@ namespace App.Data
 
                 TaskRecord refreshedTool = GetVendorTool(gpu);
                 SystemTweaks.CleanTempFiles();
-                if (refreshedTool.IsDisabled && !string.IsNullOrEmpty(refreshedTool.Command))
+                if (refreshedTool.IsInstalled && !string.IsNullOrEmpty(refreshedTool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(refreshedTool.Command);
+                        Process.Start(refreshedTool.LaunchPath);
                     }
                     catch
                     {
@@ -1345,7 +1345,7 @@ namespace App.Data
 
                 try
                 {
-                    Process.Start(tool.Arguments);
+                    Process.Start(tool.DriverPageUrl);
                 }
                 catch
                 {
@@ -1389,11 +1389,11 @@ namespace App.Data
                 }
 
                 SystemTweaks.CleanTempFiles();
-                if (tool.IsDisabled && !string.IsNullOrEmpty(tool.Command))
+                if (tool.IsInstalled && !string.IsNullOrEmpty(tool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(tool.Command);
+                        Process.Start(tool.LaunchPath);
                     }
                     catch
                     {
@@ -1449,11 +1449,11 @@ namespace App.Data
                 }
 
                 SystemTweaks.CleanTempFiles();
-                if (tool.IsDisabled && !string.IsNullOrEmpty(tool.Command))
+                if (tool.IsInstalled && !string.IsNullOrEmpty(tool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(tool.Command);
+                        Process.Start(tool.LaunchPath);
                     }
                     catch
                     {
@@ -1464,12 +1464,12 @@ namespace App.Data
                         progress.Invoke(Resources2.Strings.abX(), 100);
                     }
 
-                    return Tuple.Create<bool, string>(true, (intelUpdates > 0 ? Resources2.Strings.abo() + intelUpdates + Resources2.Strings.abx() : Resources2.Strings.DefaultText()) + Resources2.Strings.abY() + tool.Path + Resources2.Strings.Gj());
+                    return Tuple.Create<bool, string>(true, (intelUpdates > 0 ? Resources2.Strings.abo() + intelUpdates + Resources2.Strings.abx() : Resources2.Strings.DefaultText()) + Resources2.Strings.abY() + tool.ToolName + Resources2.Strings.Gj());
                 }
 
                 try
                 {
-                    Process.Start(tool.Arguments);
+                    Process.Start(tool.DriverPageUrl);
                 }
                 catch
                 {
@@ -1480,19 +1480,19 @@ namespace App.Data
 
             if (progress != null)
             {
-                progress.Invoke(Resources2.Strings.abZ() + tool.Name + Resources2.Strings.abz(), 60);
+                progress.Invoke(Resources2.Strings.abZ() + tool.Vendor + Resources2.Strings.abz(), 60);
             }
 
             try
             {
-                Process.Start(tool.Arguments);
+                Process.Start(tool.DriverPageUrl);
             }
             catch
             {
             }
 
             SystemTweaks.CleanTempFiles();
-            return Tuple.Create<bool, string>(true, Resources2.Strings.aCA() + tool.Name + Resources2.Strings.aCa());
+            return Tuple.Create<bool, string>(true, Resources2.Strings.aCA() + tool.Vendor + Resources2.Strings.aCa());
         }
 
         private static DateTime GetLastWriteTime(string path)

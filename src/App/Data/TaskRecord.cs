@@ -2,10 +2,10 @@ namespace App.Data
 {
     public class TaskRecord
     {
-        public string Name;
-        public string Path;
-        public string Command;
-        public string Arguments;
-        public bool IsDisabled;
+        public string Vendor;
+        public string ToolName;
+        public string LaunchPath;
+        public string DriverPageUrl;
+        public bool IsInstalled;
     }
 }

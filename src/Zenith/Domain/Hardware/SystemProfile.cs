@@ -685,7 +685,7 @@ namespace App.Data
 				Location = gpuLink,
 				Tag = Resources2.Strings.OT(),
 				IsEnabled = driverOutdated,
-				IsDefault = task != null && task.IsDisabled
+				IsDefault = task != null && task.IsInstalled
 			});
 
 			string cpuLink = profile.IsAmdCpu ? Resources2.Strings.Oo() : Resources2.Strings.Ot();
