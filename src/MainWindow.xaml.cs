@@ -420,10 +420,10 @@ namespace Zenith
             double totalGb = snapshot.Source.TotalMb / 1024d;
             TelRamPct.Text = snapshot.Source.LoadPercent + Strings.z();
             TelRamVal.Text = Strings.aA() + usedGb.ToString(Strings.Z()) + Strings.aa() + totalGb.ToString(Strings.aB()) + Strings.ab();
-            if (gpu.IsFlagged)
+            if (gpu.HasData)
             {
-                TelGpuPct.Text = gpu.Weight + Strings.z();
-                TelGpuSub.Text = gpu.WarningCount + Strings.aC() + gpu.TotalCount + Strings.ac();
+                TelGpuPct.Text = gpu.GpuLoad + Strings.z();
+                TelGpuSub.Text = gpu.Temperature + Strings.aC() + gpu.CoreClock + Strings.ac();
             }
             else
             {

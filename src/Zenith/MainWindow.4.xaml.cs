@@ -527,22 +527,22 @@ namespace Zenith
                 SampleCount++;
                 InputSum = InputSum + input;
                 bool lowWeight = false;
-                if (summary != null && summary.IsFlagged)
+                if (summary != null && summary.HasData)
                 {
                     SummaryCount++;
-                    WeightSum = WeightSum + summary.Weight;
-                    TotalCountSum = TotalCountSum + (long)summary.TotalCount;
-                    if (summary.InfoCount > MaxInfoCount)
+                    WeightSum = WeightSum + summary.GpuLoad;
+                    TotalCountSum = TotalCountSum + (long)summary.CoreClock;
+                    if (summary.HotspotTemperature > MaxInfoCount)
                     {
-                        MaxInfoCount = summary.InfoCount;
+                        MaxInfoCount = summary.HotspotTemperature;
                     }
-                    if (summary.ListStore > MaxListStore)
+                    if (summary.PowerWatts > MaxListStore)
                     {
-                        MaxListStore = summary.ListStore;
+                        MaxListStore = summary.PowerWatts;
                     }
-                    AddDownsampled(CpuLoadSeries, (summary.InfoCount > 0) ? summary.InfoCount : summary.WarningCount);
-                    AddDownsampled(RamLoadSeries, summary.TotalCount);
-                    lowWeight = summary.Weight < 15;
+                    AddDownsampled(CpuLoadSeries, (summary.HotspotTemperature > 0) ? summary.HotspotTemperature : summary.Temperature);
+                    AddDownsampled(RamLoadSeries, summary.CoreClock);
+                    lowWeight = summary.GpuLoad < 15;
                 }
                 if (reading.HasData && reading.Fps >= 5.0 && reading.Fps <= 5000.0)
                 {

@@ -310,13 +310,13 @@ namespace Zenith
             }
             cloudMetrics.Count6 = cachedWhea24h;
             ScanSummary cpuTemp = GpuTuner.ReadGpuTelemetry();
-            if (cpuTemp.IsFlagged)
+            if (cpuTemp.HasData)
             {
-                cloudMetrics.Metric10 = cpuTemp.Weight;
-                cloudMetrics.Count1 = cpuTemp.TotalCount;
-                cloudMetrics.Count2 = cpuTemp.WarningCount;
-                cloudMetrics.Count3 = cpuTemp.InfoCount;
-                cloudMetrics.Count4 = cpuTemp.ListStore;
+                cloudMetrics.Metric10 = cpuTemp.GpuLoad;
+                cloudMetrics.Count1 = cpuTemp.CoreClock;
+                cloudMetrics.Count2 = cpuTemp.Temperature;
+                cloudMetrics.Count3 = cpuTemp.HotspotTemperature;
+                cloudMetrics.Count4 = cpuTemp.PowerWatts;
             }
             if (!string.IsNullOrEmpty(bb))
             {

@@ -515,16 +515,16 @@ namespace App.Data
                     sample.HasErrors = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
                     lastSample = telemetry;
-                    if (telemetry.IsFlagged)
+                    if (telemetry.HasData)
                     {
                         sample.IsComplete = true;
-                        sample.ErrorCount = telemetry.TotalCount;
-                        sample.RetryCount = telemetry.ErrorCount;
-                        sample.TimeoutCount = telemetry.WarningCount;
-                        sample.SuccessCount = telemetry.InfoCount;
-                        sample.RedirectCount = telemetry.Severity;
-                        sample.ThrottleCount = telemetry.Weight;
-                        sample.WarningCount = telemetry.ListStore;
+                        sample.ErrorCount = telemetry.CoreClock;
+                        sample.RetryCount = telemetry.MemoryClock;
+                        sample.TimeoutCount = telemetry.Temperature;
+                        sample.SuccessCount = telemetry.HotspotTemperature;
+                        sample.RedirectCount = telemetry.FanRpm;
+                        sample.ThrottleCount = telemetry.GpuLoad;
+                        sample.WarningCount = telemetry.PowerWatts;
                     }
                     if (tick % 5 == 0)
                     {
@@ -763,8 +763,8 @@ namespace App.Data
                             }
                             string tag = stage == 1 ? Strings.BenchPhase1Tag() : (stage == 2 ? Strings.BenchPhase2Tag() : (stage == 3 ? Strings.BenchPhase3Tag() : (stage == 4 ? Strings.BenchPhase4Tag() : Strings.BenchPhase5Tag())));
                             ScanSummary telemetry = lastSample;
-                            string tInfo = telemetry.IsFlagged
-                                ? string.Concat(new object[] { telemetry.TotalCount, Strings.TelemetrySeparator1(), telemetry.WarningCount, Strings.TelemetrySeparator2(), telemetry.InfoCount, Strings.TelemetrySeparator3(), telemetry.ListStore, Strings.TelemetryTail() })
+                            string tInfo = telemetry.HasData
+                                ? string.Concat(new object[] { telemetry.CoreClock, Strings.TelemetrySeparator1(), telemetry.Temperature, Strings.TelemetrySeparator2(), telemetry.HotspotTemperature, Strings.TelemetrySeparator3(), telemetry.PowerWatts, Strings.TelemetryTail() })
                                 : rendererName;
                             int pw = Math.Max(1, (int)(windowWidth * Math.Min(1.0, p)));
                             try

@@ -467,21 +467,21 @@ namespace App.Data
                         PmLogData log;
                         if (Adl2NewQueryPmLogDataGet(adlContext, adlAdapterIndex, out log) == 0 && log.Entries != null)
                         {
-                            summary.IsFlagged = true;
-                            summary.Summary = Resources2.Strings.mP();
-                            summary.TotalCount = ReadPmValue(log, 1);
-                            summary.ErrorCount = ReadPmValue(log, 2);
-                            summary.WarningCount = ReadPmValue(log, 8);
-                            summary.InfoCount = ReadPmValue(log, 27);
-                            summary.Severity = ReadPmValue(log, 14);
-                            summary.Priority = ReadPmValue(log, 15);
-                            summary.Weight = ReadPmValue(log, 19);
-                            summary.Threshold = ReadPmValue(log, 20);
-                            summary.Limit = ReadPmValue(log, 21);
-                            summary.ListStore = ReadPmValue(log, 23);
-                            if (summary.InfoCount == 0)
+                            summary.HasData = true;
+                            summary.Vendor = Resources2.Strings.mP();
+                            summary.CoreClock = ReadPmValue(log, 1);
+                            summary.MemoryClock = ReadPmValue(log, 2);
+                            summary.Temperature = ReadPmValue(log, 8);
+                            summary.HotspotTemperature = ReadPmValue(log, 27);
+                            summary.FanRpm = ReadPmValue(log, 14);
+                            summary.FanPercent = ReadPmValue(log, 15);
+                            summary.GpuLoad = ReadPmValue(log, 19);
+                            summary.MemoryLoad = ReadPmValue(log, 20);
+                            summary.Voltage = ReadPmValue(log, 21);
+                            summary.PowerWatts = ReadPmValue(log, 23);
+                            if (summary.HotspotTemperature == 0)
                             {
-                                summary.InfoCount = summary.WarningCount;
+                                summary.HotspotTemperature = summary.Temperature;
                             }
                         }
                     }
@@ -509,16 +509,16 @@ namespace App.Data
                         NvmlDeviceGetFanSpeed(nvmlDevice, out fanSpeed);
                         NvmlDeviceGetUtilizationRates(nvmlDevice, out utilization);
                         NvmlDeviceGetPowerUsage(nvmlDevice, out powerUsage);
-                        summary.IsFlagged = true;
-                        summary.Summary = Resources2.Strings.wG();
-                        summary.TotalCount = (int)graphicsClock;
-                        summary.ErrorCount = (int)memoryClock;
-                        summary.WarningCount = (int)temperature;
-                        summary.InfoCount = (int)temperature;
-                        summary.Priority = (int)fanSpeed;
-                        summary.Weight = (int)utilization.GpuUsage;
-                        summary.Threshold = (int)utilization.MemoryUsage;
-                        summary.ListStore = (int)(powerUsage / 1000u);
+                        summary.HasData = true;
+                        summary.Vendor = Resources2.Strings.wG();
+                        summary.CoreClock = (int)graphicsClock;
+                        summary.MemoryClock = (int)memoryClock;
+                        summary.Temperature = (int)temperature;
+                        summary.HotspotTemperature = (int)temperature;
+                        summary.FanPercent = (int)fanSpeed;
+                        summary.GpuLoad = (int)utilization.GpuUsage;
+                        summary.MemoryLoad = (int)utilization.MemoryUsage;
+                        summary.PowerWatts = (int)(powerUsage / 1000u);
                     }
                     catch
                     {

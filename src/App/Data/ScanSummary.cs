@@ -2,18 +2,18 @@ namespace App.Data
 {
     public class ScanSummary
     {
-        public bool IsFlagged;
-        public int TotalCount;
-        public int ErrorCount;
-        public int WarningCount;
-        public int InfoCount;
-        public int Severity;
-        public int Priority;
-        public int Weight;
-        public int Threshold;
-        public int Limit;
-        public int ListStore;
-        public string Summary = Resources2.Strings.DefaultText();
+        public bool HasData;
+        public int CoreClock;
+        public int MemoryClock;
+        public int Temperature;
+        public int HotspotTemperature;
+        public int FanRpm;
+        public int FanPercent;
+        public int GpuLoad;
+        public int MemoryLoad;
+        public int Voltage;
+        public int PowerWatts;
+        public string Vendor = Resources2.Strings.DefaultText();
     }
 
     public class ThermalStatus

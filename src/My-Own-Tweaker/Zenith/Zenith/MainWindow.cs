@@ -187,7 +187,7 @@ namespace Zenith {
             int bh = 0, bi = 0;
             try {
                 ScanSummary bc = GpuTuner.ReadGpuTelemetry();
-                if (bc.IsFlagged) { bh = bc.WarningCount; bi = bc.InfoCount; }
+                if (bc.HasData) { bh = bc.Temperature; bi = bc.HotspotTemperature; }
             } catch { }
             if (!hudPinging && (DateTime.UtcNow - lastHudPingUtc).TotalSeconds >= 6.0) {
                 hudPinging = true;

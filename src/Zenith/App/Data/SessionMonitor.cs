@@ -391,14 +391,14 @@ namespace App.Data
                             TotalBytesOut = idleMemory.AvailableMb,
                             RequestCount = idleMemory.LoadPercent,
                             LatencyVariance = lastPingMs,
-                            IsComplete = idleGpu.IsFlagged,
-                            ErrorCount = idleGpu.TotalCount,
-                            RetryCount = idleGpu.ErrorCount,
-                            TimeoutCount = idleGpu.WarningCount,
-                            SuccessCount = idleGpu.InfoCount,
-                            RedirectCount = idleGpu.Severity,
-                            ThrottleCount = idleGpu.Weight,
-                            WarningCount = idleGpu.ListStore,
+                            IsComplete = idleGpu.HasData,
+                            ErrorCount = idleGpu.CoreClock,
+                            RetryCount = idleGpu.MemoryClock,
+                            TimeoutCount = idleGpu.Temperature,
+                            SuccessCount = idleGpu.HotspotTemperature,
+                            RedirectCount = idleGpu.FanRpm,
+                            ThrottleCount = idleGpu.GpuLoad,
+                            WarningCount = idleGpu.PowerWatts,
                             SkippedCount = idleHealth.ThrottlePercent,
                             PendingCount = idleHealth.MaxClockMhz,
                             QueuedCount = idleHealth.MinClockMhz,
@@ -458,7 +458,7 @@ namespace App.Data
                     accumulatedFaults += healthReading.PageFaultCount;
                     var title = targetGame != null && IsTargetRunning() ? targetGame.DisplayName : FindRunningLibraryGame() ?? foregroundName;
                     var underLoad = !string.IsNullOrEmpty(title)
-                        && ((gpuTelemetry.IsFlagged && gpuTelemetry.Weight >= 28) || cpuUsage >= 24 || (fpsReading.HasData && fpsReading.Fps >= 35));
+                        && ((gpuTelemetry.HasData && gpuTelemetry.GpuLoad >= 28) || cpuUsage >= 24 || (fpsReading.HasData && fpsReading.Fps >= 35));
                     if (activeTicks % 4 == 1)
                     {
                         MeasurePing();
@@ -493,14 +493,14 @@ namespace App.Data
                         P50Latency = fpsReading.Fps,
                         P90Latency = fpsReading.OnePercentLow,
                         P99Latency = fpsReading.FrameTimeMs,
-                        IsComplete = gpuTelemetry.IsFlagged,
-                        ErrorCount = gpuTelemetry.TotalCount,
-                        RetryCount = gpuTelemetry.ErrorCount,
-                        TimeoutCount = gpuTelemetry.WarningCount,
-                        SuccessCount = gpuTelemetry.InfoCount,
-                        RedirectCount = gpuTelemetry.Severity,
-                        ThrottleCount = gpuTelemetry.Weight,
-                        WarningCount = gpuTelemetry.ListStore,
+                        IsComplete = gpuTelemetry.HasData,
+                        ErrorCount = gpuTelemetry.CoreClock,
+                        RetryCount = gpuTelemetry.MemoryClock,
+                        TimeoutCount = gpuTelemetry.Temperature,
+                        SuccessCount = gpuTelemetry.HotspotTemperature,
+                        RedirectCount = gpuTelemetry.FanRpm,
+                        ThrottleCount = gpuTelemetry.GpuLoad,
+                        WarningCount = gpuTelemetry.PowerWatts,
                         SkippedCount = healthReading.ThrottlePercent,
                         PendingCount = healthReading.MaxClockMhz,
                         QueuedCount = healthReading.MinClockMhz,
