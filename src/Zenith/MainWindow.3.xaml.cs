@@ -796,9 +796,9 @@ namespace Zenith
                 if (driverInstallationInfo == null || driverInstallationInfo.PeakValue <= 0)
                 {
                     ThermalStatus recommendedDriver = GpuTuner.LoadCalibration();
-                    string text = (recommendedDriver != null && recommendedDriver.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                    int num = (recommendedDriver != null) ? recommendedDriver.Temperature : 0;
-                    int num2 = (recommendedDriver != null) ? recommendedDriver.HotThreshold : 0;
+                    string text = (recommendedDriver != null && recommendedDriver.PeakTemperature >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                    int num = (recommendedDriver != null) ? recommendedDriver.PeakClock : 0;
+                    int num2 = (recommendedDriver != null) ? recommendedDriver.PeakTemperature : 0;
                     driverInstallationInfo = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, text, num, num2);
                 }
                 completion.Result = GpuTuner.ApplyAmdDirectTune(driverInstallationInfo, true);

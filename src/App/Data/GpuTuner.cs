@@ -1272,15 +1272,15 @@ namespace App.Data
                     return status;
                 }
 
-                status.IsThrottled = true;
-                status.Reason = parts[0];
-                int.TryParse(parts[1], out status.Temperature);
-                int.TryParse(parts[2], out status.MaxTemperature);
-                int.TryParse(parts[3], out status.HotThreshold);
+                status.HasData = true;
+                status.Label = parts[0];
+                int.TryParse(parts[1], out status.PeakClock);
+                int.TryParse(parts[2], out status.LowestClock);
+                int.TryParse(parts[3], out status.PeakTemperature);
                 int.TryParse(parts[4], out status.WheaErrorCount);
                 if (parts.Length >= 6)
                 {
-                    status.Source = parts[5];
+                    status.SavedAt = parts[5];
                 }
             }
             catch

@@ -18,10 +18,10 @@ namespace App.Data
 
     public class ThermalStatus
     {
-        public bool IsThrottled;
-        public int Temperature;
-        public int MaxTemperature;
-        public int HotThreshold;
+        public bool HasData;
+        public int PeakClock;
+        public int LowestClock;
+        public int PeakTemperature;
         public int WheaErrorCount;
 
         public bool BlockedByWhea
@@ -31,10 +31,10 @@ namespace App.Data
 
         public bool HotGuard
         {
-            get { return HotThreshold >= 92; }
+            get { return PeakTemperature >= 92; }
         }
 
-        public string Reason = Resources2.Strings.DefaultText();
-        public string Source = Resources2.Strings.DefaultText();
+        public string Label = Resources2.Strings.DefaultText();
+        public string SavedAt = Resources2.Strings.DefaultText();
     }
 }
