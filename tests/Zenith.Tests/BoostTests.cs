@@ -189,9 +189,9 @@ namespace Zenith.Tests
 
                 Assert.True(GpuTuner.HasSavedOcProfile());
                 Assert.Equal(new object[] { "AMD", "AMD Radeon RX 7800 XT", "Performance", 2500, 2600, 1090, 2600, 15, true },
-                    new object[] { loaded.Manufacturer, loaded.Model, loaded.Product, loaded.CurrentValue, loaded.PeakValue, loaded.AverageValue, loaded.MinimumValue, loaded.Percent, loaded.IsCritical });
-                Assert.Equal(new[] { 30, 48, 62, 74, 82 }, loaded.WarningLevels);
-                Assert.Equal(new[] { 35, 58, 80, 95, 100 }, loaded.CriticalLevels);
+                    new object[] { loaded.Manufacturer, loaded.Model, loaded.Preset, loaded.CurrentValue, loaded.PeakValue, loaded.Voltage, loaded.MemoryClock, loaded.PowerLimit, loaded.CustomFanCurve });
+                Assert.Equal(new[] { 30, 48, 62, 74, 82 }, loaded.FanTemperatures);
+                Assert.Equal(new[] { 35, 58, 80, 95, 100 }, loaded.FanSpeeds);
                 GpuTuner.ResetNvidiaOffsets();
                 Assert.False(GpuTuner.HasSavedOcProfile());
                 Assert.Null(GpuTuner.LoadSavedOcProfile());

@@ -127,7 +127,7 @@ namespace App.Data
                 if (result.Item1)
                 {
                     IsGpuOcCurrentlyActive = true;
-                    Logger.Write(Resources2.Strings.wg() + (benchmarkRunning ? Resources2.Strings.hm() : RunningGameName) + Resources2.Strings.wH() + ArmedGpuOcProfile.Product);
+                    Logger.Write(Resources2.Strings.wg() + (benchmarkRunning ? Resources2.Strings.hm() : RunningGameName) + Resources2.Strings.wH() + ArmedGpuOcProfile.Preset);
                 }
             }
             else if (!shouldBeActive && IsGpuOcCurrentlyActive)

@@ -73,9 +73,9 @@ namespace App.Data
 
         private static Func<string, DateTime> lastWriteTimeSelector;
 
-        private static Func<string, int> warningLevelParser;
+        private static Func<string, int> fanTemperatureParser;
 
-        private static Func<string, int> criticalLevelParser;
+        private static Func<string, int> fanSpeedParser;
 
         private static AdlMalloc cachedAdlMalloc;
 
@@ -699,37 +699,37 @@ namespace App.Data
                     Action<int, int> setValue = new Action<int, int>(writer.SetFeatureValue);
                     setValue.Invoke(OdGfxClockMax, profile.PeakValue);
                     setValue.Invoke(OdGfxClockMin, profile.CurrentValue);
-                    if (writer.FeatureTable[OdMemoryClockMax].Enabled != 0 && profile.MinimumValue > 0)
+                    if (writer.FeatureTable[OdMemoryClockMax].Enabled != 0 && profile.MemoryClock > 0)
                     {
-                        setValue.Invoke(OdMemoryClockMax, profile.MinimumValue);
+                        setValue.Invoke(OdMemoryClockMax, profile.MemoryClock);
                     }
 
                     if (writer.FeatureTable[OdFanZeroRpm].Enabled != 0)
                     {
-                        setValue.Invoke(OdFanZeroRpm, profile.IsWarning ? 1 : 0);
+                        setValue.Invoke(OdFanZeroRpm, profile.ZeroRpmFan ? 1 : 0);
                     }
 
                     if (writer.FeatureTable[OdPowerLimit].Enabled != 0)
                     {
-                        setValue.Invoke(OdPowerLimit, profile.Percent);
+                        setValue.Invoke(OdPowerLimit, profile.PowerLimit);
                     }
 
-                    if (writer.FeatureTable[OdGfxVoltage].Enabled != 0 && profile.AverageValue > 0)
+                    if (writer.FeatureTable[OdGfxVoltage].Enabled != 0 && profile.Voltage > 0)
                     {
-                        setValue.Invoke(OdGfxVoltage, profile.AverageValue);
+                        setValue.Invoke(OdGfxVoltage, profile.Voltage);
                     }
 
                     if (writer.FeatureTable[OdFanAuto].Enabled != 0)
                     {
-                        setValue.Invoke(OdFanAuto, profile.IsCritical ? 0 : 1);
+                        setValue.Invoke(OdFanAuto, profile.CustomFanCurve ? 0 : 1);
                     }
 
-                    if (profile.WarningLevels != null && profile.CriticalLevels != null && profile.WarningLevels.Length == 5 && profile.CriticalLevels.Length == 5)
+                    if (profile.FanTemperatures != null && profile.FanSpeeds != null && profile.FanTemperatures.Length == 5 && profile.FanSpeeds.Length == 5)
                     {
                         for (int point = 0; point < 5; point++)
                         {
-                            setValue.Invoke(OdFanCurveStart + (point * 2), profile.WarningLevels[point]);
-                            setValue.Invoke(OdFanCurveStart + (point * 2) + 1, profile.CriticalLevels[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2), profile.FanTemperatures[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2) + 1, profile.FanSpeeds[point]);
                         }
                     }
 
@@ -1054,19 +1054,19 @@ namespace App.Data
                 UsageThresholds amdProfile = new UsageThresholds();
                 amdProfile.Manufacturer = Resources2.Strings.mP();
                 amdProfile.Model = gpuName;
-                amdProfile.Product = preset;
+                amdProfile.Preset = preset;
                 amdProfile.CurrentValue = minTargetClock;
                 amdProfile.PeakValue = targetClock;
-                amdProfile.AverageValue = targetVoltage;
-                amdProfile.MinimumValue = targetMemory;
-                amdProfile.Percent = targetPower;
-                amdProfile.IsWarning = true;
-                amdProfile.IsCritical = true;
-                amdProfile.IsExceeded = overdriveReady;
-                amdProfile.WarningLevels = fanTemperatures;
-                amdProfile.CriticalLevels = fanSpeeds;
-                amdProfile.Label = fanCurveLabel;
-                amdProfile.Version = note;
+                amdProfile.Voltage = targetVoltage;
+                amdProfile.MemoryClock = targetMemory;
+                amdProfile.PowerLimit = targetPower;
+                amdProfile.ZeroRpmFan = true;
+                amdProfile.CustomFanCurve = true;
+                amdProfile.CanDirectTune = overdriveReady;
+                amdProfile.FanTemperatures = fanTemperatures;
+                amdProfile.FanSpeeds = fanSpeeds;
+                amdProfile.FanCurveText = fanCurveLabel;
+                amdProfile.Note = note;
                 return amdProfile;
             }
 
@@ -1075,16 +1075,16 @@ namespace App.Data
                 UsageThresholds intelProfile = new UsageThresholds();
                 intelProfile.Manufacturer = Resources2.Strings.mQ();
                 intelProfile.Model = gpuName;
-                intelProfile.Product = preset;
+                intelProfile.Preset = preset;
                 intelProfile.CurrentValue = 0;
                 intelProfile.PeakValue = 0;
-                intelProfile.Percent = 100;
-                intelProfile.IsCritical = false;
-                intelProfile.IsExceeded = false;
-                intelProfile.WarningLevels = fanTemperatures;
-                intelProfile.CriticalLevels = fanSpeeds;
-                intelProfile.Label = Resources2.Strings.abG();
-                intelProfile.Version = Resources2.Strings.abg();
+                intelProfile.PowerLimit = 100;
+                intelProfile.CustomFanCurve = false;
+                intelProfile.CanDirectTune = false;
+                intelProfile.FanTemperatures = fanTemperatures;
+                intelProfile.FanSpeeds = fanSpeeds;
+                intelProfile.FanCurveText = Resources2.Strings.abG();
+                intelProfile.Note = Resources2.Strings.abg();
                 return intelProfile;
             }
 
@@ -1093,16 +1093,16 @@ namespace App.Data
             UsageThresholds nvidiaProfile = new UsageThresholds();
             nvidiaProfile.Manufacturer = Resources2.Strings.wG();
             nvidiaProfile.Model = gpuName;
-            nvidiaProfile.Product = preset;
+            nvidiaProfile.Preset = preset;
             nvidiaProfile.CurrentValue = coreOffset;
             nvidiaProfile.PeakValue = memoryOffset;
-            nvidiaProfile.Percent = 100;
-            nvidiaProfile.IsCritical = true;
-            nvidiaProfile.IsExceeded = CanDirectTuneNvidia;
-            nvidiaProfile.WarningLevels = fanTemperatures;
-            nvidiaProfile.CriticalLevels = fanSpeeds;
-            nvidiaProfile.Label = fanCurveLabel;
-            nvidiaProfile.Version = CanDirectTuneNvidia ? Resources2.Strings.abi() + gpuName + Resources2.Strings.abJ() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abj() : Resources2.Strings.abH() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abI();
+            nvidiaProfile.PowerLimit = 100;
+            nvidiaProfile.CustomFanCurve = true;
+            nvidiaProfile.CanDirectTune = CanDirectTuneNvidia;
+            nvidiaProfile.FanTemperatures = fanTemperatures;
+            nvidiaProfile.FanSpeeds = fanSpeeds;
+            nvidiaProfile.FanCurveText = fanCurveLabel;
+            nvidiaProfile.Note = CanDirectTuneNvidia ? Resources2.Strings.abi() + gpuName + Resources2.Strings.abJ() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abj() : Resources2.Strings.abH() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abI();
             return nvidiaProfile;
         }
 
@@ -1145,26 +1145,26 @@ namespace App.Data
                 UsageThresholds profile = new UsageThresholds();
                 profile.Manufacturer = parts[0];
                 profile.Model = parts[1];
-                profile.Product = parts[2];
+                profile.Preset = parts[2];
                 profile.CurrentValue = int.Parse(parts[3]);
                 profile.PeakValue = int.Parse(parts[4]);
-                profile.AverageValue = int.Parse(parts[5]);
-                profile.MinimumValue = int.Parse(parts[6]);
-                profile.Percent = int.Parse(parts[7]);
-                profile.IsWarning = true;
-                profile.IsCritical = parts[8] == Resources2.Strings.Q();
-                if (warningLevelParser == null)
+                profile.Voltage = int.Parse(parts[5]);
+                profile.MemoryClock = int.Parse(parts[6]);
+                profile.PowerLimit = int.Parse(parts[7]);
+                profile.ZeroRpmFan = true;
+                profile.CustomFanCurve = parts[8] == Resources2.Strings.Q();
+                if (fanTemperatureParser == null)
                 {
-                    warningLevelParser = ParseWarningLevel;
+                    fanTemperatureParser = ParseFanTemperature;
                 }
 
-                profile.WarningLevels = parts[9].Split(',').Select(warningLevelParser).ToArray();
-                if (criticalLevelParser == null)
+                profile.FanTemperatures = parts[9].Split(',').Select(fanTemperatureParser).ToArray();
+                if (fanSpeedParser == null)
                 {
-                    criticalLevelParser = ParseCriticalLevel;
+                    fanSpeedParser = ParseFanSpeed;
                 }
 
-                profile.CriticalLevels = parts[10].Split(',').Select(criticalLevelParser).ToArray();
+                profile.FanSpeeds = parts[10].Split(',').Select(fanSpeedParser).ToArray();
                 return profile;
             }
             catch
@@ -1184,10 +1184,10 @@ namespace App.Data
             {
                 string content = string.Join(Resources2.Strings.hS(), new string[]
                 {
-                    profile.Manufacturer ?? Resources2.Strings.mP(), profile.Model ?? Resources2.Strings.bD(), profile.Product ?? Resources2.Strings.Jk(), profile.CurrentValue.ToString(), profile.PeakValue.ToString(), profile.AverageValue.ToString(), profile.MinimumValue.ToString(), profile.Percent.ToString(), profile.IsCritical ? Resources2.Strings.Q() : Resources2.Strings.FN(), string.Join(Resources2.Strings.jc(), profile.WarningLevels ?? new int[] { 30, 50, 65, 78, 86 }), string.Join(Resources2.Strings.jc(), profile.CriticalLevels ?? new int[] { 30, 50, 70, 88, 100 })
+                    profile.Manufacturer ?? Resources2.Strings.mP(), profile.Model ?? Resources2.Strings.bD(), profile.Preset ?? Resources2.Strings.Jk(), profile.CurrentValue.ToString(), profile.PeakValue.ToString(), profile.Voltage.ToString(), profile.MemoryClock.ToString(), profile.PowerLimit.ToString(), profile.CustomFanCurve ? Resources2.Strings.Q() : Resources2.Strings.FN(), string.Join(Resources2.Strings.jc(), profile.FanTemperatures ?? new int[] { 30, 50, 65, 78, 86 }), string.Join(Resources2.Strings.jc(), profile.FanSpeeds ?? new int[] { 30, 50, 70, 88, 100 })
                 });
                 File.WriteAllText(SavedOcFile, content);
-                Logger.Write(Resources2.Strings.abk() + profile.Product + Resources2.Strings.aY());
+                Logger.Write(Resources2.Strings.abk() + profile.Preset + Resources2.Strings.aY());
             }
             catch
             {
@@ -1500,12 +1500,12 @@ namespace App.Data
             return Directory.GetLastWriteTimeUtc(path);
         }
 
-        private static int ParseWarningLevel(string text)
+        private static int ParseFanTemperature(string text)
         {
             return int.Parse(text);
         }
 
-        private static int ParseCriticalLevel(string text)
+        private static int ParseFanSpeed(string text)
         {
             return int.Parse(text);
         }

@@ -4,18 +4,18 @@ namespace App.Data
     {
         public string Manufacturer;
         public string Model;
-        public string Product;
-        public string Version;
+        public string Preset;
+        public string Note;
         public int CurrentValue;
         public int PeakValue;
-        public int AverageValue;
-        public int MinimumValue;
-        public int Percent;
-        public bool IsWarning;
-        public bool IsCritical;
-        public bool IsExceeded;
-        public string Label;
-        public int[] WarningLevels = new int[] { 30, 50, 65, 78, 86 };
-        public int[] CriticalLevels = new int[] { 30, 50, 70, 90, 100 };
+        public int Voltage;
+        public int MemoryClock;
+        public int PowerLimit;
+        public bool ZeroRpmFan;
+        public bool CustomFanCurve;
+        public bool CanDirectTune;
+        public string FanCurveText;
+        public int[] FanTemperatures = new int[] { 30, 50, 65, 78, 86 };
+        public int[] FanSpeeds = new int[] { 30, 50, 70, 90, 100 };
     }
 }

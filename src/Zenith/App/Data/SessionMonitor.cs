@@ -1188,8 +1188,8 @@ namespace App.Data
                         var tuningLevel = report.Gaps >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
                         var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.Stalls, report.Gaps);
                         var tuningText = profile.MainGpu.IsAmd
-                            ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MinimumValue + Resources2.Strings.ahL()
-                              + thresholds.AverageValue + Resources2.Strings.ahl() + thresholds.Percent + Resources2.Strings.ahM()
+                            ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MemoryClock + Resources2.Strings.ahL()
+                              + thresholds.Voltage + Resources2.Strings.ahl() + thresholds.PowerLimit + Resources2.Strings.ahM()
                             : Resources2.Strings.Dm() + thresholds.CurrentValue + Resources2.Strings.ahi() + thresholds.PeakValue + Resources2.Strings.ahJ();
                         report.Orders.Add(new Order
                         {
