@@ -422,15 +422,15 @@ namespace Zenith
             }
             bool sortByName = SortAppsName != null && SortAppsName.IsChecked == true;
             return sortByName
-                ? items.OrderBy(a => a.SixthAltLabel).ThenBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList()
-                : items.OrderBy(a => a.SixthAltLabel).ThenByDescending(a => a.StartedTicks).ThenBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList();
+                ? items.OrderBy(a => a.RemovalRating).ThenBy(a => a.Name, StringComparer.OrdinalIgnoreCase).ToList()
+                : items.OrderBy(a => a.RemovalRating).ThenByDescending(a => a.SizeBytes).ThenBy(a => a.Name, StringComparer.OrdinalIgnoreCase).ToList();
         }
 
         private void UpdateDeepUninstallButton()
         {
             if (BtnDeepUninstall == null) { return; }
-            var identified = installedApps.Where(a => a.IsHidden).ToList();
-            long identifiedSize = identified.Sum(a => a.StartedTicks);
+            var identified = installedApps.Where(a => a.IsSelected).ToList();
+            long identifiedSize = identified.Sum(a => a.SizeBytes);
             string identifiedSizeText = identifiedSize > 0
                 ? " · ~" + StartupScanner.FormatBytes(identifiedSize)
                 : "";
@@ -443,8 +443,8 @@ namespace Zenith
             if (InstalledAppsPanel == null) { return; }
             InstalledAppsPanel.Children.Clear();
             var filtered = GetFilteredApps();
-            int identified = installedApps.Count(a => a.IsHidden);
-            int review = installedApps.Count(a => a.IsLocked);
+            int identified = installedApps.Count(a => a.IsSelected);
+            int review = installedApps.Count(a => a.NeedsManualReview);
             if (AppUninstallerSummaryTxt != null)
             {
                 AppUninstallerSummaryTxt.Text = installedApps.Count == 0
@@ -468,8 +468,8 @@ namespace Zenith
             foreach (var app in filtered)
             {
                 var item = app;
-                var rowBorderBrush    = item.IsHidden ? CreateBrush(CrimsonL) : item.IsLocked ? CreateBrush(Amber) : CreateBrush(Strk2);
-                var rowBackgroundBrush = item.IsHidden ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1);
+                var rowBorderBrush    = item.IsSelected ? CreateBrush(CrimsonL) : item.NeedsManualReview ? CreateBrush(Amber) : CreateBrush(Strk2);
+                var rowBackgroundBrush = item.IsSelected ? CreateBrush(CrimsonL) : CreateBrush(ZX.Elev1);
                 var rowBorder = new Border
                 {
                     Background = (Brush)rowBackgroundBrush,
@@ -478,30 +478,30 @@ namespace Zenith
                     CornerRadius = new CornerRadius(8),
                     Padding = new Thickness(12, 9, 12, 9),
                     Margin = new Thickness(0, 0, 0, 6),
-                    Cursor = item.IsLocked ? Cursors.Arrow : Cursors.Hand,
+                    Cursor = item.NeedsManualReview ? Cursors.Arrow : Cursors.Hand,
                 };
                 var grid = new Grid();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 var left = new StackPanel { Margin = new Thickness(0, 0, 14, 0) };
                 var top = new WrapPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-                var badgeFg = item.IsLocked ? Amber : item.SixthAltLabel == "High" ? CrimsonL : item.SixthAltLabel == "Medium" ? AmberD : AccD;
-                var badgeBg = item.IsLocked ? AmberL : item.SixthAltLabel == "High" ? Navy : item.SixthAltLabel == "Medium" ? AmberL : AccL;
-                top.Children.Add(CreateBadge(item.SixthAltLabel, badgeFg, badgeBg, 0));
+                var badgeFg = item.NeedsManualReview ? Amber : item.RemovalRating == "High" ? CrimsonL : item.RemovalRating == "Medium" ? AmberD : AccD;
+                var badgeBg = item.NeedsManualReview ? AmberL : item.RemovalRating == "High" ? Navy : item.RemovalRating == "Medium" ? AmberL : AccL;
+                top.Children.Add(CreateBadge(item.RemovalRating, badgeFg, badgeBg, 0));
                 top.Children.Add(new TextBlock
                 {
-                    Text = item.FirstAltLabel,
+                    Text = item.Name,
                     FontSize = 13,
                     FontWeight = FontWeights.SemiBold,
-                    Foreground = (Brush)(item.IsLocked ? CreateBrush(Tx2) : CreateBrush(Tx0)),
+                    Foreground = (Brush)(item.NeedsManualReview ? CreateBrush(Tx2) : CreateBrush(Tx0)),
                     Margin = new Thickness(8, 0, 0, 0),
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 });
-                if (!string.IsNullOrEmpty(item.SecondAltLabel))
+                if (!string.IsNullOrEmpty(item.Publisher))
                 {
                     top.Children.Add(new TextBlock
                     {
-                        Text = AppTr.AppPublisherDot + item.SecondAltLabel,
+                        Text = AppTr.AppPublisherDot + item.Publisher,
                         FontSize = 10.5,
                         Foreground = (Brush)CreateBrush(Strk2),
                         Margin = new Thickness(7, 0, 0, 0),
@@ -510,10 +510,10 @@ namespace Zenith
                 }
                 left.Children.Add(top);
                 var metaParts = new List<string>();
-                if (!string.IsNullOrEmpty(item.SecondLabel)) { metaParts.Add(item.SecondLabel); }
-                if (!string.IsNullOrEmpty(item.ThirdLabel)) { metaParts.Add(item.ThirdLabel); }
-                else if (item.IsVerified) { metaParts.Add(AppTr.AppVendorUninstallerAvailable); }
-                if (item.IsLocked) { metaParts.Add(AppTr.AppManualReviewNoAction); }
+                if (!string.IsNullOrEmpty(item.Version)) { metaParts.Add(item.Version); }
+                if (!string.IsNullOrEmpty(item.LocationLabel)) { metaParts.Add(item.LocationLabel); }
+                else if (item.HasUninstaller) { metaParts.Add(AppTr.AppVendorUninstallerAvailable); }
+                if (item.NeedsManualReview) { metaParts.Add(AppTr.AppManualReviewNoAction); }
                 left.Children.Add(new TextBlock
                 {
                     Text = string.Join(" · ", metaParts),
@@ -527,11 +527,11 @@ namespace Zenith
                     Orientation = System.Windows.Controls.Orientation.Horizontal,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center,
                 };
-                if (item.StartedTicks > 0)
+                if (item.SizeBytes > 0)
                 {
                     rightStack.Children.Add(new TextBlock
                     {
-                        Text = StartupScanner.FormatBytes(item.StartedTicks),
+                        Text = StartupScanner.FormatBytes(item.SizeBytes),
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = (Brush)CreateBrush(Tx1),
@@ -539,7 +539,7 @@ namespace Zenith
                         Margin = new Thickness(0, 0, 12, 0),
                     });
                 }
-                if (item.IsLocked)
+                if (item.NeedsManualReview)
                 {
                     rightStack.Children.Add(CreateBadge(AppTr.ReviewBadge, AmberL, Strk2, 0));
                 }
@@ -548,7 +548,7 @@ namespace Zenith
                     var itemCheck = new CheckBox
                     {
                         Style = (Style)FindResource("Check"),
-                        IsChecked = item.IsHidden,
+                        IsChecked = item.IsSelected,
                         IsEnabled = !appUninstallBusy,
                     };
                     var styler = new AppRowStyler { App = item, Row = rowBorder, Owner = this };

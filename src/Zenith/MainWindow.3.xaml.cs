@@ -716,47 +716,47 @@ namespace Zenith
 
         private static int GetLockedRank(ReportInfo ba)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!ba.NeedsManualReview) ? 0 : 1;
         }
 
         private static string GetAltLabel(ReportInfo ba)
         {
-            return ba.FirstAltLabel;
+            return ba.Name;
         }
 
         private static int GetLockedOrder(ReportInfo ba)
         {
-            return (!ba.IsLocked) ? 0 : 1;
+            return (!ba.NeedsManualReview) ? 0 : 1;
         }
 
         private static long GetStartedTicks(ReportInfo ba)
         {
-            return ba.StartedTicks;
+            return ba.SizeBytes;
         }
 
         private static string GetAltLabelText(ReportInfo ba)
         {
-            return ba.FirstAltLabel;
+            return ba.Name;
         }
 
         private static bool IsHiddenUnlocked(ReportInfo ba)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return ba.IsSelected && !ba.NeedsManualReview;
         }
 
         private static long GetClampedTicks(ReportInfo ba)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, ba.SizeBytes);
         }
 
         private static bool IsUnlocked(ReportInfo ba)
         {
-            return !ba.IsLocked;
+            return !ba.NeedsManualReview;
         }
 
         private static bool IsLockedInfo(ReportInfo ba)
         {
-            return ba.IsLocked;
+            return ba.NeedsManualReview;
         }
 
         private void LoadSystemInfo(object ba)
@@ -769,17 +769,17 @@ namespace Zenith
 
         private static bool IsHiddenAndUnlocked(ReportInfo ba)
         {
-            return ba.IsHidden && !ba.IsLocked;
+            return ba.IsSelected && !ba.NeedsManualReview;
         }
 
         private static long GetClampedStartTicks(ReportInfo ba)
         {
-            return Math.Max(0L, ba.StartedTicks);
+            return Math.Max(0L, ba.SizeBytes);
         }
 
         private static string FormatAltLabel(ReportInfo ba)
         {
-            return Resources2.Strings.JK() + ba.FirstAltLabel;
+            return Resources2.Strings.JK() + ba.Name;
         }
 
         #endregion

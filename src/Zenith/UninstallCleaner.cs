@@ -10,27 +10,27 @@ using Microsoft.Win32;
 namespace Zenith
 {
     /// <summary>
-    /// An installed program as the Uninstall registry keys list it. FirstAltLabel = name, SecondAltLabel = publisher,
-    /// SecondLabel = version, ThirdLabel = install folder, SixthAltLabel = removal rating ("High" bloat/trialware, "Medium"
-    /// vendor utility, "Low" ordinary app, "System" driver/runtime), StartedTicks = size in bytes, IsVerified = the vendor's
-    /// uninstaller is registered, IsLocked = left to manual review (system part or no uninstaller), IsHidden = chosen for removal.
+    /// An installed program as the Uninstall registry keys list it. LocationLabel = the install folder shown, RemovalRating =
+    /// "High" bloat/trialware, "Medium" vendor utility, "Low" ordinary app or "System" driver/runtime, HasUninstaller = the vendor's
+    /// uninstaller is registered, NeedsManualReview = left to manual review (system part or no uninstaller), IsSelected = chosen
+    /// for removal.
     /// </summary>
     public class ReportInfo
     {
-        public string FirstAltLabel, SecondAltLabel, SecondLabel, ThirdLabel, SixthAltLabel;
-        public long StartedTicks;
-        public bool IsVerified, IsLocked, IsHidden;
+        public string Name, Publisher, Version, LocationLabel, RemovalRating;
+        public long SizeBytes;
+        public bool HasUninstaller, NeedsManualReview, IsSelected;
         public string RegistryPath, UninstallCommand, QuietUninstallCommand, InstallLocation;
     }
 
     /// <summary>
-    /// What an uninstall run did: FirstCount apps removed of the SecondCount chosen, ThirdCount failed; ThirdTotal leftover files
-    /// and folders deleted, FirstTotal leftover registry keys deleted, ElapsedTicks bytes freed.
+    /// What an uninstall run did: AppsRemoved of the AppsChosen, AppsFailed; LeftoverItemsDeleted = leftover files and folders
+    /// deleted, LeftoverKeysDeleted = leftover registry keys deleted.
     /// </summary>
     public class MetricsSnapshot
     {
-        public int FirstCount, SecondCount, ThirdCount, FirstTotal, ThirdTotal;
-        public long ElapsedTicks;
+        public int AppsRemoved, AppsChosen, AppsFailed, LeftoverKeysDeleted, LeftoverItemsDeleted;
+        public long BytesFreed;
     }
 
     /// <summary>Lists the programs Windows can uninstall and removes the chosen ones with their vendor uninstaller, then the leftovers.</summary>
@@ -71,51 +71,51 @@ namespace Zenith
                         || !string.IsNullOrEmpty(RegistryHelper.ReadString(path, "ParentKeyName"))
                         || Regex.IsMatch(RegistryHelper.ReadString(path, "ReleaseType") ?? "", "Update|Hotfix", RegexOptions.IgnoreCase))
                         continue;
-                    if (apps.Any(a => string.Equals(a.FirstAltLabel, name, StringComparison.OrdinalIgnoreCase))) continue;
+                    if (apps.Any(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase))) continue;
 
                     string version = RegistryHelper.ReadString(path, "DisplayVersion");
                     string location = (RegistryHelper.ReadString(path, "InstallLocation") ?? "").Trim().Trim('"');
                     var app = new ReportInfo
                     {
-                        FirstAltLabel = name,
-                        SecondAltLabel = (RegistryHelper.ReadString(path, "Publisher") ?? "").Trim(),
-                        SecondLabel = string.IsNullOrEmpty(version) ? "" : "v" + version.Trim(),
-                        ThirdLabel = location,
-                        StartedTicks = (RegistryHelper.ReadLongValue(path, "EstimatedSize") ?? 0L) * 1024L,
+                        Name = name,
+                        Publisher = (RegistryHelper.ReadString(path, "Publisher") ?? "").Trim(),
+                        Version = string.IsNullOrEmpty(version) ? "" : "v" + version.Trim(),
+                        LocationLabel = location,
+                        SizeBytes = (RegistryHelper.ReadLongValue(path, "EstimatedSize") ?? 0L) * 1024L,
                         RegistryPath = path,
                         UninstallCommand = RegistryHelper.ReadString(path, "UninstallString"),
                         QuietUninstallCommand = RegistryHelper.ReadString(path, "QuietUninstallString"),
                         InstallLocation = location
                     };
-                    app.IsVerified = !string.IsNullOrEmpty(app.UninstallCommand) || !string.IsNullOrEmpty(app.QuietUninstallCommand);
+                    app.HasUninstaller = !string.IsNullOrEmpty(app.UninstallCommand) || !string.IsNullOrEmpty(app.QuietUninstallCommand);
                     bool bloat = BloatPattern.IsMatch(name), system = !bloat && SystemPattern.IsMatch(name);
-                    app.IsLocked = system || !app.IsVerified;
-                    app.SixthAltLabel = system ? "System" : bloat ? RowKind.High.ToString()
+                    app.NeedsManualReview = system || !app.HasUninstaller;
+                    app.RemovalRating = system ? "System" : bloat ? RowKind.High.ToString()
                         : UtilityPattern.IsMatch(name) ? RowKind.Medium.ToString() : RowKind.Low.ToString();
                     apps.Add(app);
                 }
             }
-            return apps.OrderBy(a => a.FirstAltLabel, StringComparer.OrdinalIgnoreCase).ToList();
+            return apps.OrderBy(a => a.Name, StringComparer.OrdinalIgnoreCase).ToList();
         }
 
         public static MetricsSnapshot UninstallAll(List<ReportInfo> apps, Action<string, int> progress)
         {
             var result = new MetricsSnapshot();
-            List<ReportInfo> targets = apps.Where(a => !a.IsLocked && a.IsVerified).ToList();
-            result.SecondCount = targets.Count;
+            List<ReportInfo> targets = apps.Where(a => !a.NeedsManualReview && a.HasUninstaller).ToList();
+            result.AppsChosen = targets.Count;
             for (int i = 0; i < targets.Count; i++)
             {
                 ReportInfo app = targets[i];
-                progress?.Invoke("Uninstalling " + app.FirstAltLabel + " (" + (i + 1) + "/" + targets.Count + ")…", 5 + 90 * i / targets.Count);
+                progress?.Invoke("Uninstalling " + app.Name + " (" + (i + 1) + "/" + targets.Count + ")…", 5 + 90 * i / targets.Count);
                 if (!RunUninstaller(app))
                 {
-                    result.ThirdCount++;
-                    Logger.Write("Uninstall failed: " + app.FirstAltLabel);
+                    result.AppsFailed++;
+                    Logger.Write("Uninstall failed: " + app.Name);
                     continue;
                 }
-                result.FirstCount++;
-                Logger.Write("Uninstalled " + app.FirstAltLabel);
-                progress?.Invoke("Removing leftovers of " + app.FirstAltLabel + "…", 5 + 90 * (i + 1) / targets.Count);
+                result.AppsRemoved++;
+                Logger.Write("Uninstalled " + app.Name);
+                progress?.Invoke("Removing leftovers of " + app.Name + "…", 5 + 90 * (i + 1) / targets.Count);
                 CleanLeftovers(app, result);
             }
             progress?.Invoke("Done", 100);
@@ -161,8 +161,8 @@ namespace Zenith
             if (!string.IsNullOrEmpty(app.InstallLocation) && Path.IsPathRooted(app.InstallLocation) && app.InstallLocation.Length > 3
                 && !installed.Any(a => (a.InstallLocation.TrimEnd(slash) + slash).StartsWith(app.InstallLocation.TrimEnd(slash) + slash, StringComparison.OrdinalIgnoreCase)))
                 folders.Add(app.InstallLocation);
-            string name = Regex.Replace(app.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim();
-            if (installed.Any(a => string.Equals(Regex.Replace(a.FirstAltLabel, @"\s+v?\d+(\.\d+)+.*$", "").Trim(), name, StringComparison.OrdinalIgnoreCase)))
+            string name = Regex.Replace(app.Name, @"\s+v?\d+(\.\d+)+.*$", "").Trim();
+            if (installed.Any(a => string.Equals(Regex.Replace(a.Name, @"\s+v?\d+(\.\d+)+.*$", "").Trim(), name, StringComparison.OrdinalIgnoreCase)))
             { name = ""; folders.Clear(); } // another installed version still uses the install folder, the folders and the publisher key of this name
             foreach (Environment.SpecialFolder root in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolder.CommonApplicationData })
             {
@@ -177,24 +177,24 @@ namespace Zenith
                     var files = new DirectoryInfo(folder).GetFiles("*", SearchOption.AllDirectories);
                     long bytes = files.Sum(f => f.Length);
                     Directory.Delete(folder, true);
-                    result.ThirdTotal += files.Length + 1;
-                    result.ElapsedTicks += bytes;
+                    result.LeftoverItemsDeleted += files.Length + 1;
+                    result.BytesFreed += bytes;
                 }
                 catch (Exception ex)
                 {
                     Logger.Write("Leftover folder kept: " + folder + " (" + ex.Message + ")");
                 }
             }
-            if (string.IsNullOrEmpty(app.SecondAltLabel) || name.Length <= 2) return;
+            if (string.IsNullOrEmpty(app.Publisher) || name.Length <= 2) return;
             foreach (RegistryKey hive in new[] { Registry.CurrentUser, Registry.LocalMachine })
             {
-                string sub = @"Software\" + app.SecondAltLabel + @"\" + name;
+                string sub = @"Software\" + app.Publisher + @"\" + name;
                 try
                 {
                     using (RegistryKey key = hive.OpenSubKey(sub))
                         if (key == null) continue;
                     hive.DeleteSubKeyTree(sub, false);
-                    result.FirstTotal++;
+                    result.LeftoverKeysDeleted++;
                 }
                 catch { }
             }

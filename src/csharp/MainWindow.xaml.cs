@@ -170,15 +170,15 @@ namespace Zenith
 
             public bool MatchesSearch(ReportInfo app)
             {
-                if (app.FirstAltLabel != null && app.FirstAltLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (app.Name != null && app.Name.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
-                if (app.SecondLabel != null && app.SecondLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (app.Version != null && app.Version.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
-                return app.SixthAltLabel != null && app.SixthAltLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0;
+                return app.RemovalRating != null && app.RemovalRating.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
         }
 
@@ -190,8 +190,8 @@ namespace Zenith
 
             public void ApplyRowStyle()
             {
-                Row.BorderBrush = App.IsHidden ? MainWindow.CreateBrush(Strings.HiddenBorderColor()) : MainWindow.CreateBrush(Strings.NormalBorderColor());
-                Row.Background = App.IsHidden ? MainWindow.CreateBrush(Strings.HiddenBackgroundColor()) : MainWindow.CreateBrush(Strings.NormalBackgroundColor());
+                Row.BorderBrush = App.IsSelected ? MainWindow.CreateBrush(Strings.HiddenBorderColor()) : MainWindow.CreateBrush(Strings.NormalBorderColor());
+                Row.Background = App.IsSelected ? MainWindow.CreateBrush(Strings.HiddenBackgroundColor()) : MainWindow.CreateBrush(Strings.NormalBackgroundColor());
                 Owner.UpdateDeepUninstallButton();
             }
         }
@@ -205,7 +205,7 @@ namespace Zenith
             public void OnCheckChanged(object sender, RoutedEventArgs e)
             {
                 e.Handled = true;
-                Styler.App.IsHidden = Toggle.IsChecked == true;
+                Styler.App.IsSelected = Toggle.IsChecked == true;
                 Changed();
             }
 
@@ -224,9 +224,9 @@ namespace Zenith
                     }
                     current = current is Visual ? VisualTreeHelper.GetParent(current) : LogicalTreeHelper.GetParent(current);
                 }
-                Styler.App.IsHidden = !Styler.App.IsHidden;
-                Toggle.IsChecked = Styler.App.IsHidden;
-                SoundPlayer.Play(Styler.App.IsHidden ? LogLevel.ToggleOn : LogLevel.ToggleOff);
+                Styler.App.IsSelected = !Styler.App.IsSelected;
+                Toggle.IsChecked = Styler.App.IsSelected;
+                SoundPlayer.Play(Styler.App.IsSelected ? LogLevel.ToggleOn : LogLevel.ToggleOff);
                 Changed();
             }
         }
@@ -254,7 +254,7 @@ namespace Zenith
 
             private static bool IsVisibleApp(ReportInfo app)
             {
-                return !app.IsLocked;
+                return !app.NeedsManualReview;
             }
         }
 
@@ -330,14 +330,14 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.AppsUninstallErrorPrefix(), ErrorMessage), true);
                         return;
                     }
-                    SoundPlayer.Play(Result.FirstCount > 0 ? LogLevel.Success : LogLevel.Error);
-                    string freedText = Result.ElapsedTicks > 0L ? string.Concat(Strings.AppsFreedPrefix(), StartupScanner.FormatBytes(Result.ElapsedTicks)) : Strings.DefaultText();
-                    string bloatText = Result.FirstTotal > 0 ? string.Concat(Strings.AppsBloatPrefix(), Result.FirstTotal, Strings.AppsBloatSuffix()) : Strings.DefaultText();
+                    SoundPlayer.Play(Result.AppsRemoved > 0 ? LogLevel.Success : LogLevel.Error);
+                    string freedText = Result.BytesFreed > 0L ? string.Concat(Strings.AppsFreedPrefix(), StartupScanner.FormatBytes(Result.BytesFreed)) : Strings.DefaultText();
+                    string bloatText = Result.LeftoverKeysDeleted > 0 ? string.Concat(Strings.AppsBloatPrefix(), Result.LeftoverKeysDeleted, Strings.AppsBloatSuffix()) : Strings.DefaultText();
                     string message = string.Concat(new object[] {
-                        Strings.AppsUninstallDone(), Result.FirstCount, Strings.AppsUninstallDoneMid1(), Result.SecondCount,
-                        Strings.AppsUninstallDoneMid2(), Result.ThirdCount, Strings.AppsUninstallDoneMid3(), Result.ThirdTotal,
+                        Strings.AppsUninstallDone(), Result.AppsRemoved, Strings.AppsUninstallDoneMid1(), Result.AppsChosen,
+                        Strings.AppsUninstallDoneMid2(), Result.AppsFailed, Strings.AppsUninstallDoneMid3(), Result.LeftoverItemsDeleted,
                         Strings.AppsUninstallDoneSuffix(), freedText, Strings.Suffix(), bloatText, Strings.Period() });
-                    Parent.Owner.ShowToast(message, Result.FirstCount == 0 && Result.FirstTotal > 0);
+                    Parent.Owner.ShowToast(message, Result.AppsRemoved == 0 && Result.LeftoverKeysDeleted > 0);
                 }
             }
 

@@ -34,8 +34,8 @@ namespace Zenith
             int n = 0;
             foreach (ReportInfo vis in visible)
             {
-                if (vis.IsLocked) continue;
-                vis.IsHidden = true;
+                if (vis.NeedsManualReview) continue;
+                vis.IsSelected = true;
                 n++;
             }
             PopulateInstalledApps();
@@ -46,7 +46,7 @@ namespace Zenith
         private void OnDeselectAllAppsClicked(object sender, RoutedEventArgs e)
         {
             if (appUninstallBusy) return;
-            foreach (ReportInfo ap in installedApps) ap.IsHidden = false;
+            foreach (ReportInfo ap in installedApps) ap.IsSelected = false;
             PopulateInstalledApps();
         }
 
@@ -62,14 +62,14 @@ namespace Zenith
         {
             if (appUninstallBusy || isBusy) return;
             if (!RequireProLicense(L.Get("activation_gate_app"))) return;
-            List<ReportInfo> selected = installedApps.Where(a => a.IsHidden).ToList();
+            List<ReportInfo> selected = installedApps.Where(a => a.IsSelected).ToList();
             if (selected.Count == 0)
             {
                 ShowToast(L.Get("applist_none_checked"), false);
                 return;
             }
-            long totalStorage = selected.Sum(a => a.StartedTicks);
-            List<string> namePool = selected.Take(10).Select(a => a.FirstAltLabel).ToList();
+            long totalStorage = selected.Sum(a => a.SizeBytes);
+            List<string> namePool = selected.Take(10).Select(a => a.Name).ToList();
             if (selected.Count > 10) namePool.Add(L.Get("applist_confirm_more", selected.Count - 10));
             MessageBoxResult appConfirm = MessageBox.Show(
                 L.Get("applist_bench_confirm_body",

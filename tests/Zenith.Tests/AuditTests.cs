@@ -37,20 +37,20 @@ namespace Zenith.Tests
                 add("Hidden", new Dictionary<string, object> { { "DisplayName", "Hidden Part " + tag }, { "SystemComponent", 1 }, { "UninstallString", "x.exe" } });
                 add("Update", new Dictionary<string, object> { { "DisplayName", "Update for Test Recorder " + tag }, { "ParentKeyName", "ZenithTestApp" + tag }, { "UninstallString", "x.exe" } });
 
-                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.FirstAltLabel.EndsWith(tag)).ToList();
+                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.Name.EndsWith(tag)).ToList();
 
-                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.FirstAltLabel.Replace(" " + tag, "")).ToArray());
-                ReportInfo app = apps.Single(a => a.FirstAltLabel.StartsWith("Test Recorder"));
+                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.Name.Replace(" " + tag, "")).ToArray());
+                ReportInfo app = apps.Single(a => a.Name.StartsWith("Test Recorder"));
                 Assert.Equal(new object[] { "Test Soft", "v2.1", "C:\\Program Files\\Test Recorder", 2048L * 1024, "Low", true, false },
-                    new object[] { app.SecondAltLabel, app.SecondLabel, app.ThirdLabel, app.StartedTicks, app.SixthAltLabel, app.IsVerified, app.IsLocked });
-                ReportInfo bloat = apps.Single(a => a.FirstAltLabel.StartsWith("McAfee"));
-                Assert.Equal("High", bloat.SixthAltLabel);
-                Assert.False(bloat.IsLocked);
-                ReportInfo driver = apps.Single(a => a.FirstAltLabel.StartsWith("Realtek"));
-                Assert.True(driver.IsLocked);
-                Assert.Equal("System", driver.SixthAltLabel);
+                    new object[] { app.Publisher, app.Version, app.LocationLabel, app.SizeBytes, app.RemovalRating, app.HasUninstaller, app.NeedsManualReview });
+                ReportInfo bloat = apps.Single(a => a.Name.StartsWith("McAfee"));
+                Assert.Equal("High", bloat.RemovalRating);
+                Assert.False(bloat.NeedsManualReview);
+                ReportInfo driver = apps.Single(a => a.Name.StartsWith("Realtek"));
+                Assert.True(driver.NeedsManualReview);
+                Assert.Equal("System", driver.RemovalRating);
                 // Nothing to run it with: left to manual review.
-                Assert.True(apps.Single(a => a.FirstAltLabel.StartsWith("Orphan")).IsLocked);
+                Assert.True(apps.Single(a => a.Name.StartsWith("Orphan")).NeedsManualReview);
             }
             finally
             {
@@ -79,7 +79,7 @@ namespace Zenith.Tests
                         key.SetValue("DisplayName", name + " 3.12.1 (64-bit)");
                         key.SetValue("UninstallString", "C:\\Python312\\uninstall.exe");
                     }
-                    var removed = new ReportInfo { FirstAltLabel = name + " 3.11.4 (64-bit)", SecondAltLabel = "Python Software Foundation" };
+                    var removed = new ReportInfo { Name = name + " 3.11.4 (64-bit)", Publisher = "Python Software Foundation" };
                     var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
                     clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
@@ -111,7 +111,7 @@ namespace Zenith.Tests
                     key.SetValue("InstallLocation", paint);
                     key.SetValue("UninstallString", "C:\\Contoso\\Paint\\uninstall.exe");
                 }
-                var removed = new ReportInfo { FirstAltLabel = "Contoso Updater " + tag, InstallLocation = vendor };
+                var removed = new ReportInfo { Name = "Contoso Updater " + tag, InstallLocation = vendor };
                 var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
                 clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
