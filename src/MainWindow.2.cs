@@ -120,7 +120,7 @@ namespace Zenith
             if (SimpleVrrHintTxt != null)
             {
                 var vrrCap = ProfileConfigurator.BuildRenderSettings(systemInfo);
-                SimpleVrrHintTxt.Text = vrrCap.Channel;
+                SimpleVrrHintTxt.Text = vrrCap.Hint;
             }
             if (ChkApplyVrrCap != null)
             {
@@ -344,7 +344,7 @@ namespace Zenith
 
             var vrrNow = ProfileConfigurator.BuildRenderSettings(systemInfo);
             ShowToast(applyVrrCapInConfigs
-                ? "VRR cap in AC/DC Apply: " + vrrNow.Minor + " — ADVUF32 excluded (CPMCS D3 signature)"
+                ? "VRR cap in AC/DC Apply: " + vrrNow.CapText + " — ADVUF32 excluded (CPMCS D3 signature)"
                 : "VRR cap removed from Apply — existing GT_ANIM! locks unchanged", false);
         }
 

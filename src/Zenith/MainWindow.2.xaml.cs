@@ -344,7 +344,7 @@ namespace Zenith
                     var cardBorder = new Border
                     {
                         Background      = CreateBrush(Strings.bX()),
-                        BorderBrush     = p.IsSilent ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
+                        BorderBrush     = p.IsApplied ? CreateBrush(Strings.ci()) : CreateBrush(Strings.bx()),
                         BorderThickness = new Thickness(1),
                         CornerRadius    = new CornerRadius(9),
                         Padding         = new Thickness(13, 9, 13, 9),
@@ -357,21 +357,21 @@ namespace Zenith
 
                     var cardLeft = new StackPanel { Margin = new Thickness(0, 0, 12, 0) };
                     var cardTitleRow = new WrapPanel { Orientation = Orientation.Horizontal };
-                    cardTitleRow.Children.Add(new TextBlock { Text = p.Message, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
-                    cardTitleRow.Children.Add(CreateBadge(p.Link, Strings.bZ(), Strings.bk(), 8));
-                    if (p.IsSilent)
+                    cardTitleRow.Children.Add(new TextBlock { Text = p.Game, FontSize = 13, FontWeight = FontWeights.Bold, Foreground = CreateBrush(Strings.Cb()), VerticalAlignment = VerticalAlignment.Center });
+                    cardTitleRow.Children.Add(CreateBadge(p.ConfigFileName, Strings.bZ(), Strings.bk(), 8));
+                    if (p.IsApplied)
                         cardTitleRow.Children.Add(CreateBadge(Strings.cY(), Strings.Cb(), Strings.ce(), 6));
                     cardLeft.Children.Add(cardTitleRow);
-                    cardLeft.Children.Add(new TextBlock { Text = p.Footer, FontSize = 11, Foreground = CreateBrush(Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
+                    cardLeft.Children.Add(new TextBlock { Text = p.Changes, FontSize = 11, Foreground = CreateBrush(Strings.cy()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 3, 0, 0) });
 
                     var actionPanel = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
-                    if (p.IsForced)
+                    if (p.HasBackup)
                     {
                         var dlBtn = new Button { Content = Strings.BP(), Style = (Style)FindResource(Strings.az()), Padding = new Thickness(10, 5, 10, 5), FontSize = 11, Margin = new Thickness(0, 0, 7, 0) };
                         dlBtn.Click += cardContext.OnRestoreClick;
                         actionPanel.Children.Add(dlBtn);
                     }
-                    var enableBtn = new Button { Content = p.IsSilent ? Strings.cz() : Strings.cZ(), Style = (Style)FindResource(p.IsSilent ? Strings.az() : Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5 };
+                    var enableBtn = new Button { Content = p.IsApplied ? Strings.cz() : Strings.cZ(), Style = (Style)FindResource(p.IsApplied ? Strings.az() : Strings.aZ()), Padding = new Thickness(12, 5, 12, 5), FontSize = 11.5 };
                     enableBtn.Click += cardContext.OnApplyClick;
                     actionPanel.Children.Add(enableBtn);
 

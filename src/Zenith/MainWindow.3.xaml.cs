@@ -263,12 +263,12 @@ namespace Zenith
 
         private static bool HasProcessFlag(UpdateOptions ba)
         {
-            return ba.IsEnabled;
+            return ba.IsFound;
         }
 
         private static string GetProcessName(UpdateOptions ba)
         {
-            return ba.Message;
+            return ba.Game;
         }
 
         private void LoadTweakStates(object ba)
@@ -369,12 +369,12 @@ namespace Zenith
 
         private static bool IsOptionEnabled(UpdateOptions ba)
         {
-            return ba.IsEnabled;
+            return ba.IsFound;
         }
 
         private static bool IsNotSilent(UpdateOptions ba)
         {
-            return !ba.IsSilent;
+            return !ba.IsApplied;
         }
 
         private static bool IsVisibleAndPending(ComponentStatus ba)
@@ -404,7 +404,7 @@ namespace Zenith
 
         private static bool IsEnabledAndAudible(UpdateOptions ba)
         {
-            return ba.IsEnabled && !ba.IsSilent;
+            return ba.IsFound && !ba.IsApplied;
         }
 
         private static int GetRequiredRank(ComponentStatus ba)
@@ -594,27 +594,27 @@ namespace Zenith
 
         private static bool IsOptionActive(UpdateOptions ba)
         {
-            return ba.IsEnabled;
+            return ba.IsFound;
         }
 
         private static bool IsOptionDisabled(UpdateOptions ba)
         {
-            return !ba.IsEnabled;
+            return !ba.IsFound;
         }
 
         private static bool IsNotSilentOption(UpdateOptions ba)
         {
-            return !ba.IsSilent;
+            return !ba.IsApplied;
         }
 
         private static bool IsNotSilentEntry(UpdateOptions ba)
         {
-            return !ba.IsSilent;
+            return !ba.IsApplied;
         }
 
         private static string GetOptionMessage(UpdateOptions ba)
         {
-            return ba.Message;
+            return ba.Game;
         }
 
         private bool HasMatchingTweak(string ba)

@@ -853,7 +853,7 @@ namespace Zenith
             }
             public void OnRevertProfileClicked(object sender, System.Windows.RoutedEventArgs e)
             {
-                if (!this.OwnerWindow.RequireProLicense(this.ProfileConfig.Message + Resources2.Strings.BEg()))
+                if (!this.OwnerWindow.RequireProLicense(this.ProfileConfig.Game + Resources2.Strings.BEg()))
                 {
                     return;
                 }

@@ -874,7 +874,7 @@ namespace Zenith
                 if (!Owner.RequireProLicense(Resources2.Strings.BW()))
                     return;
                 int bc = 0;
-                foreach (UpdateOptions bd in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>((System.Collections.Generic.IEnumerable<UpdateOptions>)Configs, (System.Func<UpdateOptions, bool>)(item => !item.IsSilent))))
+                foreach (UpdateOptions bd in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>((System.Collections.Generic.IEnumerable<UpdateOptions>)Configs, (System.Func<UpdateOptions, bool>)(item => !item.IsApplied))))
                 {
                     if (ProfileConfigurator.ApplyProfileSettings(bd, Owner.systemInfo, false).Item1)
                         bc = bc + 1;
@@ -905,7 +905,7 @@ namespace Zenith
 
             public void OnApplyClick(object ba, System.Windows.RoutedEventArgs bb)
             {
-                if (!Parent.Owner.RequireProLicense(Config.Message + Resources2.Strings.BEg()))
+                if (!Parent.Owner.RequireProLicense(Config.Game + Resources2.Strings.BEg()))
                     return;
                 System.Tuple<bool, string> bc = ProfileConfigurator.ApplyProfileSettings(Config, Parent.Owner.systemInfo, false);
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);

@@ -297,18 +297,18 @@ namespace Zenith
 					};
 					stackPanel3.Children.Add(new TextBlock
 					{
-						Text = config.Message,
+						Text = config.Game,
 						FontSize = 13.0,
 						FontWeight = FontWeights.SemiBold,
 						Foreground = CreateBrush(Resources2.Strings.ag()),
 						VerticalAlignment = VerticalAlignment.Center
 					});
-					if (config.IsSilent)
+					if (config.IsApplied)
 					{
 						stackPanel3.Children.Add(CreateBadge(Resources2.Strings.Bn(), Resources2.Strings.BN(), Resources2.Strings.ag(), 10.0));
 					}
 					stackPanel2.Children.Add(stackPanel3);
-					string text = ((config.Message.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Footer);
+					string text = ((config.Game.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Changes);
 					stackPanel2.Children.Add(new TextBlock
 					{
 						Text = text,
@@ -322,7 +322,7 @@ namespace Zenith
 						Orientation = Orientation.Horizontal,
 						VerticalAlignment = VerticalAlignment.Center
 					};
-					if (config.IsForced)
+					if (config.HasBackup)
 					{
 						Button button3 = new Button
 						{
@@ -337,8 +337,8 @@ namespace Zenith
 					}
 					Button element3 = new Button
 					{
-						Content = (config.IsSilent ? Resources2.Strings.BQ() : Resources2.Strings.Bp()),
-						Style = (Style)FindResource(config.IsSilent ? Resources2.Strings.az() : Resources2.Strings.aZ()),
+						Content = (config.IsApplied ? Resources2.Strings.BQ() : Resources2.Strings.Bp()),
+						Style = (Style)FindResource(config.IsApplied ? Resources2.Strings.az() : Resources2.Strings.aZ()),
 						Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 						FontSize = 11.5
 					};

@@ -9,21 +9,20 @@ using App.Data;
 namespace Zenith
 {
     /// <summary>
-    /// A pro game config: Message = the game, Link = its config file's name, Footer = what the recommended settings change,
-    /// IsEnabled = the config file is on this PC, IsSilent = the recommended settings are in it, IsForced = the original is saved
-    /// (it can be restored).
+    /// A pro game config: Changes = what the recommended settings change, IsFound = the config file is on this PC,
+    /// IsApplied = the recommended settings are in it, HasBackup = the original is saved (it can be restored).
     /// </summary>
     public class UpdateOptions
     {
-        public string Message, Link, Footer, ConfigPath;
-        public bool IsEnabled, IsSilent, IsForced;
+        public string Game, ConfigFileName, Changes, ConfigPath;
+        public bool IsFound, IsApplied, HasBackup;
     }
 
-    /// <summary>The frame cap for variable refresh rate: Channel = the hint shown, Minor = the cap in short.</summary>
+    /// <summary>The frame cap for variable refresh rate: Hint = the hint shown, CapText = the cap in short.</summary>
     public class RenderSettings
     {
         public int RefreshHz, FpsCap;
-        public string Channel, Minor;
+        public string Hint, CapText;
     }
 
     /// <summary>Writes the recommended competitive settings into each game's own config file, keeping the original to restore.</summary>
@@ -127,13 +126,13 @@ namespace Zenith
                 catch { }
                 list.Add(new UpdateOptions
                 {
-                    Message = game.Game,
-                    Link = Path.GetFileName(game.RelativePath.Replace('\\', Path.DirectorySeparatorChar)),
-                    Footer = game.Footer,
+                    Game = game.Game,
+                    ConfigFileName = Path.GetFileName(game.RelativePath.Replace('\\', Path.DirectorySeparatorChar)),
+                    Changes = game.Footer,
                     ConfigPath = path,
-                    IsEnabled = found,
-                    IsSilent = applied,
-                    IsForced = File.Exists(BackupPathOf(game.Game))
+                    IsFound = found,
+                    IsApplied = applied,
+                    HasBackup = File.Exists(BackupPathOf(game.Game))
                 });
             }
             return list;
@@ -141,10 +140,10 @@ namespace Zenith
 
         public static Tuple<bool, string> ApplyProfileSettings(UpdateOptions config, SystemProfile profile, bool applyVrrCap)
         {
-            GameConfig game = Games.FirstOrDefault(g => g.Game == config.Message);
+            GameConfig game = Games.FirstOrDefault(g => g.Game == config.Game);
             string path = game == null ? null : ConfigPathOf(game);
             if (path == null || !File.Exists(path))
-                return Tuple.Create(false, config.Message + ": no config file found — start the game once so it writes one");
+                return Tuple.Create(false, config.Game + ": no config file found — start the game once so it writes one");
             try
             {
                 string text = File.ReadAllText(path);
@@ -182,10 +181,10 @@ namespace Zenith
         /// <summary>Puts back the config file as it was before the first apply.</summary>
         public static Tuple<bool, string> RestoreProfile(UpdateOptions config)
         {
-            GameConfig game = Games.FirstOrDefault(g => g.Game == config.Message);
-            string backup = BackupPathOf(config.Message);
+            GameConfig game = Games.FirstOrDefault(g => g.Game == config.Game);
+            string backup = BackupPathOf(config.Game);
             if (game == null || !File.Exists(backup))
-                return Tuple.Create(false, config.Message + ": no original config saved");
+                return Tuple.Create(false, config.Game + ": no original config saved");
             try
             {
                 string path = ConfigPathOf(game);
@@ -205,7 +204,7 @@ namespace Zenith
         /// <summary>Part of revert-everything: restores every game config Zenith changed and returns how many.</summary>
         public static int CountAppliedProfiles(SystemProfile profile)
         {
-            return GetAllProfiles(profile).Where(c => c.IsForced).Count(c => RestoreProfile(c).Item1);
+            return GetAllProfiles(profile).Where(c => c.HasBackup).Count(c => RestoreProfile(c).Item1);
         }
 
         /// <summary>A cap a few frames under the display's refresh rate keeps G-SYNC/FreeSync engaged without V-Sync's lag.</summary>
@@ -224,8 +223,8 @@ namespace Zenith
             {
                 RefreshHz = hz,
                 FpsCap = cap,
-                Minor = cap + " FPS (" + hz + " Hz)",
-                Channel = "VRR cap: " + cap + " FPS on your " + hz + " Hz display keeps G-SYNC/FreeSync engaged without V-Sync input lag"
+                CapText = cap + " FPS (" + hz + " Hz)",
+                Hint = "VRR cap: " + cap + " FPS on your " + hz + " Hz display keeps G-SYNC/FreeSync engaged without V-Sync input lag"
             };
         }
 

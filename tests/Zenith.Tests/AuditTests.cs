@@ -165,10 +165,10 @@ namespace Zenith.Tests
                     File.WriteAllBytes(path, original);
                     var profile = new SystemProfile();
 
-                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.True(config.IsEnabled);
-                    Assert.False(config.IsSilent);
-                    Assert.False(config.IsForced);
+                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.True(config.IsFound);
+                    Assert.False(config.IsApplied);
+                    Assert.False(config.HasBackup);
 
                     Tuple<bool, string> applied = ProfileConfigurator.ApplyProfileSettings(config, profile, true);
                     Assert.True(applied.Item1, applied.Item2);
@@ -176,9 +176,9 @@ namespace Zenith.Tests
                     string[] lines = File.ReadAllText(path).Split(new[] { "\r\n" }, StringSplitOptions.None);
                     Assert.Equal(new[] { "[/Script/FortniteGame.FortGameUserSettings]", "bMotionBlur=False", "FrameRateLimit=" + cap + ".000000", "ResolutionSizeX=1920",
                         "bShowGrass=False", "bUseVSync=False", "", "[ScalabilityGroups]", "sg.ShadowQuality=0", "sg.ViewDistanceQuality=2", "sg.PostProcessQuality=0", "" }, lines);
-                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.True(config.IsSilent);
-                    Assert.True(config.IsForced);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.True(config.IsApplied);
+                    Assert.True(config.HasBackup);
                     string backups = StorageLocation.ResolvePath(Resources2.Strings.av()); // keeps the window's "revert all" on
                     Assert.Equal("[\"Fortnite\"]", File.ReadAllText(backups));
 
@@ -188,9 +188,9 @@ namespace Zenith.Tests
                     Assert.True(restored.Item1, restored.Item2);
                     Assert.Equal(original, File.ReadAllBytes(path));
                     Assert.False(File.Exists(backups));
-                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.False(config.IsSilent);
-                    Assert.False(config.IsForced);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.False(config.IsApplied);
+                    Assert.False(config.HasBackup);
                     Assert.False(ProfileConfigurator.RestoreProfile(config).Item1);
                 }
                 finally

@@ -89,7 +89,7 @@ namespace Zenith.Tests
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     File.WriteAllText(path, "[ScalabilityGroups]\r\nsg.ShadowQuality=3\r\n");
                     var profile = new SystemProfile();
-                    Assert.True(ProfileConfigurator.ApplyProfileSettings(ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite"), profile, false).Item1);
+                    Assert.True(ProfileConfigurator.ApplyProfileSettings(ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite"), profile, false).Item1);
                     SettingsStore.ExcludeFiles(new[] { "timer_resolution" });
 
                     Assert.Equal(1, LicenseManager.StartSession("revoked", new List<ComponentStatus>(), profile));
