@@ -57,9 +57,9 @@ namespace Zenith
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             });
             headerTitle.Children.Add(CreateBadge(infoText.ToUpperInvariant(), AccD, Tx0, 10));
-            if (lastNetTest != null && !string.IsNullOrEmpty(lastNetTest.Category))
+            if (lastNetTest != null && !string.IsNullOrEmpty(lastNetTest.Grade))
             {
-                headerTitle.Children.Add(CreateBadge("COLOR · " + lastNetTest.Category, NetPurpleBg, NetPurpleFg, 8));
+                headerTitle.Children.Add(CreateBadge("COLOR · " + lastNetTest.Grade, NetPurpleBg, NetPurpleFg, 8));
             }
             headerInfo.Children.Add(headerTitle);
             headerInfo.Children.Add(new TextBlock
@@ -82,9 +82,9 @@ namespace Zenith
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             };
 
-            if (!netTestRunning && lastNetTest != null && lastNetTest.Tags.Count > 0)
+            if (!netTestRunning && lastNetTest != null && lastNetTest.RecommendedTweaks.Count > 0)
             {
-                int applicableCount = lastNetTest.Tags.Count(HasMatchingTweak);
+                int applicableCount = lastNetTest.RecommendedTweaks.Count(HasMatchingTweak);
                 if (applicableCount > 0)
                 {
                     var btnApplyCat = new Button
@@ -95,7 +95,7 @@ namespace Zenith
                         FontSize = 11.5,
                         Margin = new Thickness(0, 0, 8, 0),
                     };
-                    var netRecs = new List<string>(lastNetTest.Tags);
+                    var netRecs = new List<string>(lastNetTest.RecommendedTweaks);
                     btnApplyCat.Click += new ListClickHandler { Items = netRecs, Owner = this }.OnClick;
                     actions.Children.Add(btnApplyCat);
                 }
@@ -117,7 +117,7 @@ namespace Zenith
 
             if (lastNetTest != null)
             {
-                if (string.IsNullOrEmpty(lastNetTest.Footer))
+                if (string.IsNullOrEmpty(lastNetTest.Error))
                 {
                     var testRun = lastNetTest;
                     var previous = prevNetTest;
@@ -127,14 +127,14 @@ namespace Zenith
                         metricGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                     }
                     Func<string, string, string, string, int, Border> metric = CreateStatCard;
-                    string latencyDelta = previous != null ? FormatDelta(testRun.MinimumValue - previous.MinimumValue, "ms", true) : "";
-                    string jitterDelta = previous != null ? FormatDelta(testRun.MaximumValue - previous.MaximumValue, "ms", true) : "";
-                    string lossDelta = previous != null ? FormatDelta(testRun.AverageValue - previous.AverageValue, "%", true) : "";
-                    string scoreDelta = previous != null ? FormatDelta(testRun.Ratio - previous.Ratio, "%", false) : "";
-                    metricGrid.Children.Add(metric("LATENCY", testRun.MinimumValue.ToString("0") + "ms", testRun.Title + (string.IsNullOrEmpty(testRun.Description) ? "" : " · " + testRun.Description), latencyDelta, 0));
-                    metricGrid.Children.Add(metric("JITTER", testRun.MaximumValue.ToString("0") + "ms", testRun.MaximumValue >= 35 ? "Goal: < 35ms" : "< 35ms stable", jitterDelta, 1));
-                    metricGrid.Children.Add(metric("PACKET LOSS", testRun.AverageValue.ToString("0") + "%", testRun.LowerBound.ToString("0") + "/" + testRun.UpperBound.ToString("0.0") + " packets", lossDelta, 2));
-                    metricGrid.Children.Add(metric("RATING", "Color " + testRun.Category, "+" + testRun.Ratio.ToString("0") + " · Quality " + testRun.Weight.ToString("0.0") + " pts", scoreDelta, 3));
+                    string latencyDelta = previous != null ? FormatDelta(testRun.Latency - previous.Latency, "ms", true) : "";
+                    string jitterDelta = previous != null ? FormatDelta(testRun.Jitter - previous.Jitter, "ms", true) : "";
+                    string lossDelta = previous != null ? FormatDelta(testRun.LossPercent - previous.LossPercent, "%", true) : "";
+                    string scoreDelta = previous != null ? FormatDelta(testRun.Score - previous.Score, "%", false) : "";
+                    metricGrid.Children.Add(metric("LATENCY", testRun.Latency.ToString("0") + "ms", testRun.Title + (string.IsNullOrEmpty(testRun.ConnectionType) ? "" : " · " + testRun.ConnectionType), latencyDelta, 0));
+                    metricGrid.Children.Add(metric("JITTER", testRun.Jitter.ToString("0") + "ms", testRun.Jitter >= 35 ? "Goal: < 35ms" : "< 35ms stable", jitterDelta, 1));
+                    metricGrid.Children.Add(metric("PACKET LOSS", testRun.LossPercent.ToString("0") + "%", testRun.PacketsLost.ToString("0") + "/" + testRun.PacketsSent.ToString("0.0") + " packets", lossDelta, 2));
+                    metricGrid.Children.Add(metric("RATING", "Color " + testRun.Grade, "+" + testRun.Score.ToString("0") + " · Quality " + testRun.Points.ToString("0.0") + " pts", scoreDelta, 3));
                     stack.Children.Add(metricGrid);
 
                     var btlStrip = new Border
@@ -165,9 +165,9 @@ namespace Zenith
                         Margin = new Thickness(0, 0, 10, 0),
                     });
 
-                    addDrop("Connection", "#1", testRun.Offset);
-                    addDrop("LAN", "#2", testRun.Scale);
-                    addDrop("ISP", "#3", testRun.Tolerance);
+                    addDrop("Connection", "#1", testRun.FirstHopLatency);
+                    addDrop("LAN", "#2", testRun.SecondHopLatency);
+                    addDrop("ISP", "#3", testRun.ThirdHopLatency);
                     btlStrip.Child = btlWrap;
                     stack.Children.Add(btlStrip);
 
@@ -183,20 +183,20 @@ namespace Zenith
                     var notesStack = new StackPanel();
                     notesStack.Children.Add(new TextBlock
                     {
-                        Text = testRun.Notes,
+                        Text = testRun.Verdict,
                         FontSize = 12.5,
                         FontWeight = FontWeights.Bold,
                         Foreground = (Brush)CreateBrush(Tx1),
                     });
                     notesStack.Children.Add(new TextBlock
                     {
-                        Text = testRun.Comment,
+                        Text = testRun.Advice,
                         FontSize = 11.5,
                         Foreground = (Brush)CreateBrush(Tx1),
                         TextWrapping = TextWrapping.Wrap,
                         Margin = new Thickness(0, 3, 0, 0),
                     });
-                    foreach (string note in testRun.Items.Take(4))
+                    foreach (string note in testRun.Findings.Take(4))
                     {
                         notesStack.Children.Add(new TextBlock
                         {
@@ -210,11 +210,11 @@ namespace Zenith
                     notesCard.Child = notesStack;
                     stack.Children.Add(notesCard);
                 }
-                else if (!string.IsNullOrEmpty(lastNetTest.Footer))
+                else if (!string.IsNullOrEmpty(lastNetTest.Error))
                 {
                     stack.Children.Add(new TextBlock
                     {
-                        Text = lastNetTest.Footer,
+                        Text = lastNetTest.Error,
                         FontSize = 11.5,
                         Foreground = (Brush)CreateBrush(NetAmberFg),
                         Margin = new Thickness(0, 10, 0, 0),
@@ -614,7 +614,7 @@ namespace Zenith
         // Keeps every network test in nettest.log in the data folder: time, target, latency, jitter, loss, grade, or why it failed.
         private void SaveNetSnapshot(TuningSnapshot r)
         {
-            try { System.IO.File.AppendAllText(StorageLocation.ResolvePath("nettest.log"), string.Join("\t", r.Timestamp.ToString("o"), r.Source, r.MinimumValue.ToString("0"), r.MaximumValue.ToString("0.0"), r.AverageValue.ToString("0"), r.Category, r.Footer) + Environment.NewLine); }
+            try { System.IO.File.AppendAllText(StorageLocation.ResolvePath("nettest.log"), string.Join("\t", r.Timestamp.ToString("o"), r.Host, r.Latency.ToString("0"), r.Jitter.ToString("0.0"), r.LossPercent.ToString("0"), r.Grade, r.Error) + Environment.NewLine); }
             catch (Exception ex) { Logger.Write("Network test not saved: " + ex.Message); }
         }
 

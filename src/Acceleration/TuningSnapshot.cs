@@ -7,26 +7,26 @@ namespace Acceleration
     {
         public DateTime Timestamp;
         public bool Enabled;
-        public double MinimumValue;
-        public double MaximumValue;
-        public double AverageValue;
-        public double LowerBound;
-        public double UpperBound;
-        public double Weight;
-        public double Ratio;
-        public double Offset;
-        public double Scale;
-        public double Tolerance;
+        public double Latency;
+        public double Jitter;
+        public double LossPercent;
+        public double PacketsLost;
+        public double PacketsSent;
+        public double Points;
+        public double Score;
+        public double FirstHopLatency;
+        public double SecondHopLatency;
+        public double ThirdHopLatency;
         public string ProfileName = Resources2.Strings.gu();
         public string Title = Resources2.Strings.aNY();
-        public string Description = Resources2.Strings.DefaultText();
-        public string Category = Resources2.Strings.aNy();
-        public string Author = Resources2.Strings.Dp();
-        public string Source = Resources2.Strings.DQ();
-        public string Notes = Resources2.Strings.DefaultText();
-        public string Comment = Resources2.Strings.DefaultText();
-        public List<string> Tags = new List<string>();
-        public List<string> Items = new List<string>();
-        public string Footer = Resources2.Strings.DefaultText();
+        public string ConnectionType = Resources2.Strings.DefaultText();
+        public string Grade = Resources2.Strings.aNy();
+        public string AdapterName = Resources2.Strings.Dp();
+        public string Host = Resources2.Strings.DQ();
+        public string Verdict = Resources2.Strings.DefaultText();
+        public string Advice = Resources2.Strings.DefaultText();
+        public List<string> RecommendedTweaks = new List<string>();
+        public List<string> Findings = new List<string>();
+        public string Error = Resources2.Strings.DefaultText();
     }
 }

@@ -943,7 +943,7 @@ namespace Zenith
 
             public void AddResultBadge(string ba, string bb, double bc)
             {
-                bool bd = System.String.Equals(Group.Source, bb, System.StringComparison.OrdinalIgnoreCase);
+                bool bd = System.String.Equals(Group.Host, bb, System.StringComparison.OrdinalIgnoreCase);
                 string be = bc >= 900.0 ? Resources2.Strings.RQ() : bc.ToString(Resources2.Strings.aB()) + Resources2.Strings.Dh();
                 Panel.Children.Add(Zenith.MainWindow.CreateBadge(ba + Resources2.Strings.cP() + bb + Resources2.Strings.wH() + be + (bd ? Resources2.Strings.BEu() : Resources2.Strings.DefaultText()), bd ? Resources2.Strings.Cb() : Resources2.Strings.cW(), bd ? Resources2.Strings.ce() : Resources2.Strings.bk(), 6.0));
             }

@@ -341,14 +341,14 @@ namespace Zenith
             }
             if (bg != null)
             {
-                if (string.IsNullOrEmpty(bg.Footer))
+                if (string.IsNullOrEmpty(bg.Error))
                 {
-                    cloudMetrics.Metric15 = Math.Round(bg.MinimumValue, 1);
-                    cloudMetrics.Metric16 = Math.Round(bg.MaximumValue, 1);
-                    cloudMetrics.Metric17 = Math.Round(bg.AverageValue, 1);
-                    cloudMetrics.Metric18 = Math.Round(bg.LowerBound, 1);
-                    cloudMetrics.Text3 = bg.Category ?? Strings.DefaultText();
-                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.Author) ? Strings.DefaultText() : (bg.Author + Strings.cP() + bg.Source + Strings.aY()));
+                    cloudMetrics.Metric15 = Math.Round(bg.Latency, 1);
+                    cloudMetrics.Metric16 = Math.Round(bg.Jitter, 1);
+                    cloudMetrics.Metric17 = Math.Round(bg.LossPercent, 1);
+                    cloudMetrics.Metric18 = Math.Round(bg.PacketsLost, 1);
+                    cloudMetrics.Text3 = bg.Grade ?? Strings.DefaultText();
+                    cloudMetrics.Text4 = (string.IsNullOrEmpty(bg.AdapterName) ? Strings.DefaultText() : (bg.AdapterName + Strings.cP() + bg.Host + Strings.aY()));
                 }
             }
             try

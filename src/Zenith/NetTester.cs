@@ -34,27 +34,27 @@ namespace Zenith
             string type, connection, mediaText;
             bool isWifi;
             GetNetworkInfo(adapter, out type, out connection, out mediaText, out isWifi);
-            var result = new TuningSnapshot { Timestamp = DateTime.Now, Source = host, Title = host, Description = type, Author = connection };
+            var result = new TuningSnapshot { Timestamp = DateTime.Now, Host = host, Title = host, ConnectionType = type, AdapterName = connection };
             try
             {
                 progress("Measuring latency to " + host + " (" + Probes + " pings) …");
                 List<long> times = PingTimes(host, Probes);
                 if (times.Count == 0)
                 {
-                    result.Footer = "No reply from " + host + ": the connection is down or a firewall blocks ping.";
+                    result.Error = "No reply from " + host + ": the connection is down or a firewall blocks ping.";
                     return result;
                 }
-                result.UpperBound = Probes;
-                result.LowerBound = Probes - times.Count;
-                result.MinimumValue = times.Average();
-                result.MaximumValue = times.Count < 2 ? 0 : Enumerable.Range(1, times.Count - 1).Average(i => Math.Abs(times[i] - times[i - 1]));
-                result.AverageValue = 100.0 * result.LowerBound / Probes;
+                result.PacketsSent = Probes;
+                result.PacketsLost = Probes - times.Count;
+                result.Latency = times.Average();
+                result.Jitter = times.Count < 2 ? 0 : Enumerable.Range(1, times.Count - 1).Average(i => Math.Abs(times[i] - times[i - 1]));
+                result.LossPercent = 100.0 * result.PacketsLost / Probes;
 
                 progress("Tracing the first hops to " + host + " …");
                 double[] hops = HopLatencies(host);
-                result.Offset = hops[0];
-                result.Scale = hops[1];
-                result.Tolerance = hops[2];
+                result.FirstHopLatency = hops[0];
+                result.SecondHopLatency = hops[1];
+                result.ThirdHopLatency = hops[2];
 
                 double dnsMs = -1;
                 IPAddress dns = FindDnsServer(adapter);
@@ -70,7 +70,7 @@ namespace Zenith
             }
             catch (Exception ex)
             {
-                result.Footer = "The network test failed: " + ex.Message;
+                result.Error = "The network test failed: " + ex.Message;
             }
             return result;
         }
@@ -78,30 +78,30 @@ namespace Zenith
         // Score 0-100: latency above 20 ms, jitter above 4 ms and any loss take points off.
         private static void Grade(TuningSnapshot result, bool isWifi, IPAddress dns, double dnsMs)
         {
-            double score = 100 - Math.Min(40, Math.Max(0, result.MinimumValue - 20) * 0.5) - Math.Min(30, Math.Max(0, result.MaximumValue - 4) * 2) - Math.Min(30, result.AverageValue * 10);
-            result.Ratio = Math.Round(Math.Max(0, score));
-            result.Weight = result.Ratio / 10;
-            result.Category = result.Ratio >= 95 ? "A+" : result.Ratio >= 85 ? "A" : result.Ratio >= 70 ? "B" : result.Ratio >= 55 ? "C" : result.Ratio >= 40 ? "D" : "F";
-            result.Notes = result.Ratio >= 85 ? "Your connection is ready for online games" : result.Ratio >= 55 ? "Your connection is playable, with room to improve" : "Your connection will be felt in online games";
-            result.Comment = result.AverageValue > 0 ? "Packets were lost on the way: expect rubber-banding and missed hits."
-                : result.MaximumValue >= 10 ? "The ping varies a lot from one packet to the next: expect stutter in fast games."
-                : result.MinimumValue >= 60 ? "The round trip is long: the server or your provider's route is far away."
+            double score = 100 - Math.Min(40, Math.Max(0, result.Latency - 20) * 0.5) - Math.Min(30, Math.Max(0, result.Jitter - 4) * 2) - Math.Min(30, result.LossPercent * 10);
+            result.Score = Math.Round(Math.Max(0, score));
+            result.Points = result.Score / 10;
+            result.Grade = result.Score >= 95 ? "A+" : result.Score >= 85 ? "A" : result.Score >= 70 ? "B" : result.Score >= 55 ? "C" : result.Score >= 40 ? "D" : "F";
+            result.Verdict = result.Score >= 85 ? "Your connection is ready for online games" : result.Score >= 55 ? "Your connection is playable, with room to improve" : "Your connection will be felt in online games";
+            result.Advice = result.LossPercent > 0 ? "Packets were lost on the way: expect rubber-banding and missed hits."
+                : result.Jitter >= 10 ? "The ping varies a lot from one packet to the next: expect stutter in fast games."
+                : result.Latency >= 60 ? "The round trip is long: the server or your provider's route is far away."
                 : "Latency, jitter and loss are all within what competitive games need.";
-            result.Items.Clear();
-            result.Items.Add(result.Title + ": " + result.MinimumValue.ToString("0") + " ms average, " + result.MaximumValue.ToString("0.0") + " ms jitter over " + Probes + " pings");
+            result.Findings.Clear();
+            result.Findings.Add(result.Title + ": " + result.Latency.ToString("0") + " ms average, " + result.Jitter.ToString("0.0") + " ms jitter over " + Probes + " pings");
             if (dns != null)
-                result.Items.Add(dnsMs >= 999 ? "DNS server " + dns + " did not answer ping" : "DNS server " + dns + ": " + dnsMs.ToString("0") + " ms");
-            if (isWifi && (result.MaximumValue >= 5 || result.AverageValue > 0))
-                result.Items.Add("Wi-Fi adds latency and jitter: a network cable gives the steadiest ping");
-            if (result.Scale > 20)
-                result.Items.Add("The second hop adds " + result.Scale.ToString("0") + " ms: the router or the modem is busy");
+                result.Findings.Add(dnsMs >= 999 ? "DNS server " + dns + " did not answer ping" : "DNS server " + dns + ": " + dnsMs.ToString("0") + " ms");
+            if (isWifi && (result.Jitter >= 5 || result.LossPercent > 0))
+                result.Findings.Add("Wi-Fi adds latency and jitter: a network cable gives the steadiest ping");
+            if (result.SecondHopLatency > 20)
+                result.Findings.Add("The second hop adds " + result.SecondHopLatency.ToString("0") + " ms: the router or the modem is busy");
         }
 
         // Pending network tweaks: those the catalogue marks as recommended always; all of them when the grade is below A;
         // the fastest-DNS tweak when the DNS server answers slowly.
         private static void Recommend(TuningSnapshot result, List<ComponentStatus> tweaks, bool slowDns)
         {
-            result.Tags.Clear();
+            result.RecommendedTweaks.Clear();
             foreach (ComponentStatus tweak in tweaks ?? new List<ComponentStatus>())
             {
                 if (!AppPolicy.IsNetTweak(tweak))
@@ -109,11 +109,11 @@ namespace Zenith
                 try { tweak.Refresh(); } catch { }
                 if (tweak.IsReady || !tweak.IsDetected)
                     continue;
-                if (tweak.IsRequired || result.Ratio < 85 || (slowDns && tweak.Name == Resources2.Strings.DnsTweakName()))
-                    result.Tags.Add(tweak.Name);
+                if (tweak.IsRequired || result.Score < 85 || (slowDns && tweak.Name == Resources2.Strings.DnsTweakName()))
+                    result.RecommendedTweaks.Add(tweak.Name);
             }
-            if (result.Tags.Count > 0)
-                result.Items.Add(result.Tags.Count + " network tweak" + (result.Tags.Count == 1 ? "" : "s") + " can lower the ping and the jitter");
+            if (result.RecommendedTweaks.Count > 0)
+                result.Findings.Add(result.RecommendedTweaks.Count + " network tweak" + (result.RecommendedTweaks.Count == 1 ? "" : "s") + " can lower the ping and the jitter");
         }
 
         // Round-trip times of the replies.

@@ -39,32 +39,32 @@ namespace Zenith
 
                 public void CompleteNetTest()
                 {
-                    if (Parent.Owner.lastNetTest != null && string.IsNullOrEmpty(Parent.Owner.lastNetTest.Footer))
+                    if (Parent.Owner.lastNetTest != null && string.IsNullOrEmpty(Parent.Owner.lastNetTest.Error))
                     {
                         Parent.Owner.prevNetTest = Parent.Owner.lastNetTest;
                     }
                     Parent.Owner.lastNetTest = Result;
                     Parent.Owner.netTestRunning = false;
                     Parent.Owner.netTestStatus = Strings.DefaultText();
-                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, string.IsNullOrEmpty(Result.Footer) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Footer) ? AppTr.NetRecommendationsApplied : Result.Footer)); ActivityHistory.Save();
+                    ActivityHistory.Add(new ActivityEntry(AppTr.Networking + " - " + AppTr.NetTestTitle, string.IsNullOrEmpty(Result.Error) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Error) ? AppTr.NetRecommendationsApplied : Result.Error)); ActivityHistory.Save();
                     Parent.Owner.AddLog("i", AppTr.NetTestCompletedLog);
                     Parent.Owner.SaveNetSnapshot(Result);
                     if (Parent.Owner.activeCategory == Strings.NetworkCategory())
                     {
                         Parent.Owner.RebuildTweaksList();
                     }
-                    if (string.IsNullOrEmpty(Result.Footer))
+                    if (string.IsNullOrEmpty(Result.Error))
                     {
                         SoundPlayer.Play(LogLevel.Success);
                         Parent.Owner.ShowToast(string.Concat(new string[] {
-                            Strings.NetLatencyLabel(), Result.MinimumValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetJitterLabel(), Result.MaximumValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetLossLabel(), Result.AverageValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetGradeLabel(), Result.Category, Strings.Suffix() }), false);
+                            Strings.NetLatencyLabel(), Result.Latency.ToString(Strings.DecimalFormat()),
+                            Strings.NetJitterLabel(), Result.Jitter.ToString(Strings.DecimalFormat()),
+                            Strings.NetLossLabel(), Result.LossPercent.ToString(Strings.DecimalFormat()),
+                            Strings.NetGradeLabel(), Result.Grade, Strings.Suffix() }), false);
                         Parent.Owner.PushCloudData(true, (HistoryEntry)null);
                         return;
                     }
-                    Parent.Owner.ShowToast(Result.Footer, true);
+                    Parent.Owner.ShowToast(Result.Error, true);
                 }
             }
 
@@ -109,10 +109,10 @@ namespace Zenith
                 }
                 if (Owner.lastNetTest != null)
                 {
-                    Owner.lastNetTest.Tags.RemoveAll(HasEnabledTweakName);
-                    if (Owner.lastNetTest.Tags.Count == 0)
+                    Owner.lastNetTest.RecommendedTweaks.RemoveAll(HasEnabledTweakName);
+                    if (Owner.lastNetTest.RecommendedTweaks.Count == 0)
                     {
-                        Owner.lastNetTest.Notes = Strings.NetTargetsHardened();
+                        Owner.lastNetTest.Verdict = Strings.NetTargetsHardened();
                     }
                 }
                 Owner.Dispatcher.BeginInvoke(new Action(completion.ApplyResult));

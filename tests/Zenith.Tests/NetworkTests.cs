@@ -27,15 +27,15 @@ namespace Zenith.Tests
 
                 TuningSnapshot result = TestThisMachine(tweaks, statuses);
 
-                Assert.True(string.IsNullOrEmpty(result.Footer), result.Footer);
-                Assert.Equal("127.0.0.1", result.Source);
-                Assert.InRange(result.MinimumValue, 0, 20);
-                Assert.Equal(0, result.AverageValue);
-                Assert.Equal(0, result.LowerBound);
-                Assert.Equal("A+", result.Category);
+                Assert.True(string.IsNullOrEmpty(result.Error), result.Error);
+                Assert.Equal("127.0.0.1", result.Host);
+                Assert.InRange(result.Latency, 0, 20);
+                Assert.Equal(0, result.LossPercent);
+                Assert.Equal(0, result.PacketsLost);
+                Assert.Equal("A+", result.Grade);
                 Assert.Contains(statuses, s => s.Contains("127.0.0.1"));
-                Assert.Contains(Resources2.Strings.sS(), result.Tags);
-                Assert.All(result.Tags, name => Assert.Contains(tweaks, t => t.Name == name && AppPolicy.IsNetTweak(t)));
+                Assert.Contains(Resources2.Strings.sS(), result.RecommendedTweaks);
+                Assert.All(result.RecommendedTweaks, name => Assert.Contains(tweaks, t => t.Name == name && AppPolicy.IsNetTweak(t)));
             }
         }
 
@@ -49,10 +49,10 @@ namespace Zenith.Tests
                 object responsiveness = RegistryHelper.ReadValue(SystemProfileKey, "SystemResponsiveness");
                 List<ComponentStatus> tweaks = ZenithTweakCatalog.BuildDefaultCatalog();
                 TuningSnapshot result = TestThisMachine(tweaks, new List<string>());
-                Assert.NotEmpty(result.Tags);
+                Assert.NotEmpty(result.RecommendedTweaks);
 
                 var undo = new List<UnifiedChangeSnapshot>();
-                foreach (string name in result.Tags)
+                foreach (string name in result.RecommendedTweaks)
                 {
                     TweakControlResult applied = ZenithTweakCatalog.Control(name, TweakAction.Apply);
                     Assert.True(applied.Success, name);
@@ -60,14 +60,14 @@ namespace Zenith.Tests
                 }
                 Assert.Equal(0xFFFFFFFFL, RegistryHelper.ReadLongValue(SystemProfileKey, "NetworkThrottlingIndex"));
                 Assert.Equal(10L, RegistryHelper.ReadLongValue(SystemProfileKey, "SystemResponsiveness"));
-                Assert.Empty(TestThisMachine(tweaks, new List<string>()).Tags);
+                Assert.Empty(TestThisMachine(tweaks, new List<string>()).RecommendedTweaks);
 
                 ZenithTweakCatalog.Undo(undo);
 
                 Assert.Equal(throttling, RegistryHelper.ReadValue(SystemProfileKey, "NetworkThrottlingIndex"));
                 Assert.Equal(responsiveness, RegistryHelper.ReadValue(SystemProfileKey, "SystemResponsiveness"));
                 Assert.Empty(KeyValueStore.FindKeys("reg|"));
-                Assert.Equal(result.Tags, TestThisMachine(tweaks, new List<string>()).Tags);
+                Assert.Equal(result.RecommendedTweaks, TestThisMachine(tweaks, new List<string>()).RecommendedTweaks);
             }
         }
     }

@@ -1205,17 +1205,17 @@ namespace App.Data
                 }
             }
 
-            if (tuningSnapshot != null && string.IsNullOrEmpty(tuningSnapshot.Footer) && tuningSnapshot.Tags != null)
+            if (tuningSnapshot != null && string.IsNullOrEmpty(tuningSnapshot.Error) && tuningSnapshot.RecommendedTweaks != null)
             {
-                foreach (var tag in tuningSnapshot.Tags)
+                foreach (var tag in tuningSnapshot.RecommendedTweaks)
                 {
                     var tagged = findComponent(tag);
                     if (tagged != null)
                     {
                         addComponentAdvice(
                             tagged,
-                            Resources2.Strings.ahq() + tuningSnapshot.MinimumValue.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahR() + tuningSnapshot.MaximumValue.ToString(Resources2.Strings.aB())
-                            + Resources2.Strings.ahr() + tuningSnapshot.AverageValue.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahS() + tuningSnapshot.Category + Resources2.Strings.aY(),
+                            Resources2.Strings.ahq() + tuningSnapshot.Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahR() + tuningSnapshot.Jitter.ToString(Resources2.Strings.aB())
+                            + Resources2.Strings.ahr() + tuningSnapshot.LossPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahS() + tuningSnapshot.Grade + Resources2.Strings.aY(),
                             RowKind.Medium);
                     }
                 }
