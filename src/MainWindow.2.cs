@@ -107,8 +107,8 @@ namespace Zenith
                 var crit = hwAudit?.Findings.FirstOrDefault(h => h.Severity == "critical");
                 if (crit != null)
                 {
-                    HomeHwAlertTitle.Text = crit.Location + " — " + crit.Category + " not in High Performance";
-                    HomeHwAlertTxt.Text = crit.Recommendation + (string.IsNullOrEmpty(crit.Reference) ? "" : " • " + crit.Reference);
+                    HomeHwAlertTitle.Text = crit.Location + " — " + crit.CurrentValue + " not in High Performance";
+                    HomeHwAlertTxt.Text = crit.Recommendation + (string.IsNullOrEmpty(crit.FixCommand) ? "" : " • " + crit.FixCommand);
                     HomeHwAlertBanner.Visibility = Visibility.Visible;
                 }
                 else
@@ -211,13 +211,13 @@ namespace Zenith
 
                 var mid = new StackPanel { Margin = new Thickness(6, 0, 14, 0) };
                 mid.Children.Add(new TextBlock { Text = item.Location, FontSize = 12.5, FontWeight = FontWeights.SemiBold, Foreground = (Brush)FindResource("TxSecBrush") });
-                mid.Children.Add(new TextBlock { Text = item.Recommendation + (!string.IsNullOrEmpty(item.Reference) ? "  —  " + item.Reference : ""), FontSize = 11.5, Foreground = (Brush)FindResource("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 0) });
+                mid.Children.Add(new TextBlock { Text = item.Recommendation + (!string.IsNullOrEmpty(item.FixCommand) ? "  —  " + item.FixCommand : ""), FontSize = 11.5, Foreground = (Brush)FindResource("TxMutedBrush"), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 2, 0, 0) });
                 Grid.SetColumn(mid, 1);
                 grid.Children.Add(mid);
 
                 var val = new TextBlock
                 {
-                    Text = item.Category, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11,
+                    Text = item.CurrentValue, FontFamily = new FontFamily(FontUI.Mono), FontSize = 11,
                     Foreground = (Brush)FindResource("TxSecBrush"),
                     VerticalAlignment = System.Windows.VerticalAlignment.Top,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Right,

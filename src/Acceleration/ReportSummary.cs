@@ -9,11 +9,11 @@ namespace Acceleration
     {
         public string  Title          = Resources2.Strings.DefaultText();
         public string  Description    = Resources2.Strings.DefaultText();
-        public string  Category       = Resources2.Strings.DefaultText();
+        public string  CurrentValue   = Resources2.Strings.DefaultText();
         public string  Severity       = Resources2.Strings.acZ();
         public string  Location       = Resources2.Strings.DefaultText();
         public string  Recommendation = Resources2.Strings.DefaultText();
-        public string  Reference      = Resources2.Strings.DefaultText();
+        public string  FixCommand     = Resources2.Strings.DefaultText();
     }
 
     public class ScanOptions

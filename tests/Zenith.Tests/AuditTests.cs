@@ -283,7 +283,7 @@ namespace Zenith.Tests
                 new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Location = "GPU" }
             };
             var audit = new Acceleration.ReportSummary();
-            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
+            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", CurrentValue = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
             var apps = new List<Acceleration.UpdateInfo2> { new Acceleration.UpdateInfo2 { DisplayName = "Discord", IsDefault = true } };
             var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
             dpc.Hotspots.Add(new Benchmarking.Hotspot { ProcessName = "ndis.sys", ProcessPath = "Network driver", ElapsedMs = 1890, Count = 5120 });
