@@ -202,7 +202,7 @@ namespace Zenith
         }
 
         /// <summary>Part of revert-everything: restores every game config Zenith changed and returns how many.</summary>
-        public static int CountAppliedProfiles(SystemProfile profile)
+        public static int RestoreAllProfiles(SystemProfile profile)
         {
             return GetAllProfiles(profile).Where(c => c.HasBackup).Count(c => RestoreProfile(c).Item1);
         }

@@ -190,7 +190,7 @@ namespace App.Data
             StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
             AccelerationSwitcher.ResetLockedTargets(); // apps' hardware acceleration, no longer re-applied at start
             PriorityManager.ClearAllRules(); // the CPU priority rules, no longer re-applied at start
-            reverted += Zenith.ProfileConfigurator.CountAppliedProfiles(profile); // the game configs
+            reverted += Zenith.ProfileConfigurator.RestoreAllProfiles(profile); // the game configs
             foreach (string key in KeyValueStore.FindKeys("reg|")) RegistryHelper.RestoreEntry(key); // the other values kept (startup items switched off)
             SettingsStore.Update(settings => { settings.ExcludedFiles = ""; settings.LastRunTicks = 0L; }); // reverted tweaks no longer wait for a reboot: the check after it would call them lost
             return reverted;
