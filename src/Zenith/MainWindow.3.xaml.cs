@@ -819,7 +819,7 @@ namespace Zenith
         {
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
-            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(OnStatusUpdated));
+            completion.Result = GpuTuner.UpdateDriverWithProgress(systemInfo.MainGpu, new Action<string, int>(OnStatusUpdated));
             completion.Gpu = SystemProfile.Collect();
             SystemTweaks.ResetCachedState();
 

@@ -1290,7 +1290,7 @@ namespace App.Data
             return status;
         }
 
-        public static Tuple<bool, string> ApplyTuningWithProgress(GpuInfo gpu, Action<string, int> progress)
+        public static Tuple<bool, string> UpdateDriverWithProgress(GpuInfo gpu, Action<string, int> progress)
         {
             TaskRecord tool = GetVendorTool(gpu);
             if (progress != null)
