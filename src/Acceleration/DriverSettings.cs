@@ -374,7 +374,7 @@ namespace Acceleration
         }
 
         // 恢复记录的原始 DRS 值；原值为预定义时直接删除 override；无记录时按需删除列表中的设置。
-        public static void SyncSettings()
+        public static void RestoreSettings()
         {
             List<string> keys = KeyValueStore.FindKeys(Resources2.Strings.aNm());
             bool hasMarker = KeyValueStore.Contains(Resources2.Strings.aNo());

@@ -13,7 +13,7 @@ namespace App.Data
     // applied and reverted; its score. Also the active power plan, the network adapter and the games cache the tweaks use.
     public static class BenchmarkStore
     {
-        // When set, DriverSettings.SyncSettings leaves the NVIDIA driver profile alone if Zenith recorded nothing there:
+        // When set, DriverSettings.RestoreSettings leaves the NVIDIA driver profile alone if Zenith recorded nothing there:
         // the user has NVIDIA's own tools, and the settings there may be theirs.
         public static bool cla;
 
@@ -89,7 +89,7 @@ namespace App.Data
                                 RegistryHelper.RestoreEntry(key);
                     }),
                 Tweak(Resources2.Strings.Jm(), Gpu, "NVIDIA driver profile", "Sets the NVIDIA driver's global profile for games: low latency, maximum performance power, no V-Sync forced.", RowKind.Low, Kind.Recommended, profile.Gpus.Any(g => g.IsNvidia),
-                    DriverSettings.IsSupported, DriverSettings.AreSettingsApplied, DriverSettings.ApplySettings, DriverSettings.SyncSettings),
+                    DriverSettings.IsSupported, DriverSettings.AreSettingsApplied, DriverSettings.ApplySettings, DriverSettings.RestoreSettings),
                 RegistryTweak(Resources2.Strings.rA(), Gpu, "Hardware-accelerated GPU scheduling", "Lets " + (mainGpu.Name.Length > 0 ? mainGpu.Name : "the GPU") + " schedule its own frames, which lowers the latency between CPU and GPU.", RowKind.Low, Kind.Recommended | Kind.Reboot, dedicatedGpu,
                     Dword("HKLM\\SYSTEM\\CurrentControlSet\\Control\\GraphicsDrivers", "HwSchMode", 2)),
                 WindowedOptimizationsTweak(),
@@ -186,8 +186,8 @@ namespace App.Data
                 }
             }
             if (profile != null && profile.Gpus.Any(g => g.IsNvidia))
-                DriverSettings.SyncSettings();
-            StartupScanner.RemoveStaleEntries(); // the startup tasks and services switched off in the startup manager
+                DriverSettings.RestoreSettings();
+            StartupScanner.RestoreDisabledEntries(); // the startup tasks and services switched off in the startup manager
             AccelerationSwitcher.ResetLockedTargets(); // apps' hardware acceleration, no longer re-applied at start
             PriorityManager.ClearAllRules(); // the CPU priority rules, no longer re-applied at start
             reverted += Zenith.ProfileConfigurator.RestoreAllProfiles(profile); // the game configs

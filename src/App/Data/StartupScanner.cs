@@ -460,7 +460,7 @@ namespace App.Data
             SetEntryEnabled(entry, enable, out error);
         }
 
-        public static void RemoveStaleEntries()
+        public static void RestoreDisabledEntries()
         {
             foreach (string key in KeyValueStore.FindKeys(Resources2.Strings.aAi()).ToList())
             {
