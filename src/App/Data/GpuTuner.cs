@@ -162,18 +162,18 @@ namespace App.Data
                         adapterName = (info.AdapterName ?? Resources2.Strings.DefaultText()).Replace(Resources2.Strings.Nf(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.NF(), Resources2.Strings.DefaultText()).Trim();
                         if (firstIndex < 0)
                         {
-                            firstIndex = info.BusNumber;
+                            firstIndex = info.AdapterIndex;
                         }
 
                         if (!string.IsNullOrEmpty(gpuName) && adapterName.IndexOf(gpuName, StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            adlAdapterIndex = info.BusNumber;
+                            adlAdapterIndex = info.AdapterIndex;
                             break;
                         }
 
                         if (Regex.IsMatch(adapterName, Resources2.Strings.aaq(), RegexOptions.IgnoreCase))
                         {
-                            adlAdapterIndex = info.BusNumber;
+                            adlAdapterIndex = info.AdapterIndex;
                         }
                     }
 
@@ -327,9 +327,9 @@ namespace App.Data
                     {
                         ClockOffsetInfo range = new ClockOffsetInfo()
                         {
-                            OffsetType = ClockOffsetsVersion,
-                            GpuIndex = clockType,
-                            Flags = 0u
+                            Version = ClockOffsetsVersion,
+                            ClockType = clockType,
+                            PState = 0u
                         };
                         if (getClockOffsets(nvmlDevice, ref range) == 0 && range.MaxOffset > range.MinOffset)
                         {
@@ -339,9 +339,9 @@ namespace App.Data
 
                     ClockOffsetInfo request;
                     request = default(ClockOffsetInfo);
-                    request.OffsetType = ClockOffsetsVersion;
-                    request.GpuIndex = clockType;
-                    request.Flags = 0u;
+                    request.Version = ClockOffsetsVersion;
+                    request.ClockType = clockType;
+                    request.PState = 0u;
                     request.CurrentOffset = target;
                     if (setClockOffsets(nvmlDevice, ref request) == 0)
                     {
@@ -699,27 +699,27 @@ namespace App.Data
                     Action<int, int> setValue = new Action<int, int>(writer.SetFeatureValue);
                     setValue.Invoke(OdGfxClockMax, profile.PeakValue);
                     setValue.Invoke(OdGfxClockMin, profile.CurrentValue);
-                    if (writer.FeatureTable[OdMemoryClockMax].Enabled != 0 && profile.MemoryClock > 0)
+                    if (writer.FeatureTable[OdMemoryClockMax].FeatureId != 0 && profile.MemoryClock > 0)
                     {
                         setValue.Invoke(OdMemoryClockMax, profile.MemoryClock);
                     }
 
-                    if (writer.FeatureTable[OdFanZeroRpm].Enabled != 0)
+                    if (writer.FeatureTable[OdFanZeroRpm].FeatureId != 0)
                     {
                         setValue.Invoke(OdFanZeroRpm, profile.ZeroRpmFan ? 1 : 0);
                     }
 
-                    if (writer.FeatureTable[OdPowerLimit].Enabled != 0)
+                    if (writer.FeatureTable[OdPowerLimit].FeatureId != 0)
                     {
                         setValue.Invoke(OdPowerLimit, profile.PowerLimit);
                     }
 
-                    if (writer.FeatureTable[OdGfxVoltage].Enabled != 0 && profile.Voltage > 0)
+                    if (writer.FeatureTable[OdGfxVoltage].FeatureId != 0 && profile.Voltage > 0)
                     {
                         setValue.Invoke(OdGfxVoltage, profile.Voltage);
                     }
 
-                    if (writer.FeatureTable[OdFanAuto].Enabled != 0)
+                    if (writer.FeatureTable[OdFanAuto].FeatureId != 0)
                     {
                         setValue.Invoke(OdFanAuto, profile.CustomFanCurve ? 0 : 1);
                     }
@@ -773,9 +773,9 @@ namespace App.Data
                     int[] resetFeatures = new int[] { 0, 1, 8, 9, 14, 15, 37, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28 };
                     foreach (int feature in resetFeatures)
                     {
-                        if (features[feature].Enabled != 0)
+                        if (features[feature].FeatureId != 0)
                         {
-                            settings.Entries[feature] = new OdSettingEntry() { Value = features[feature].DefaultValue, Enabled = 1, Control = 1 };
+                            settings.Entries[feature] = new OdSettingEntry() { Value = features[feature].DefaultValue, Requested = 1, Reset = 1 };
                         }
                     }
 
@@ -1599,7 +1599,7 @@ namespace App.Data
 
         private struct OdFeatureRange
         {
-            public int Enabled;
+            public int FeatureId;
 
             public int MinValue;
 
@@ -1623,7 +1623,7 @@ namespace App.Data
                     return;
                 }
 
-                if (this.FeatureTable[feature].Enabled == 0)
+                if (this.FeatureTable[feature].FeatureId == 0)
                 {
                     return;
                 }
@@ -1632,10 +1632,10 @@ namespace App.Data
                 this.SettingsSet.Entries[feature] = new OdSettingEntry()
                 {
                     Value = clamped,
-                    Enabled = 1,
-                    Control = 0
+                    Requested = 1,
+                    Reset = 0
                 };
-                this.FeatureMask |= this.FeatureTable[feature].Enabled;
+                this.FeatureMask |= this.FeatureTable[feature].FeatureId;
             }
         }
 
@@ -1659,18 +1659,18 @@ namespace App.Data
         {
             public int Value;
 
-            public int Enabled;
+            public int Requested;
 
-            public int Control;
+            public int Reset;
         }
 
         private struct ClockOffsetInfo
         {
-            public uint OffsetType;
+            public uint Version;
 
-            public uint GpuIndex;
+            public uint ClockType;
 
-            public uint Flags;
+            public uint PState;
 
             public int CurrentOffset;
 
@@ -1696,46 +1696,46 @@ namespace App.Data
 
         private struct AdapterInfo
         {
-            public int Index;
+            public int Size;
 
-            public int BusNumber;
+            public int AdapterIndex;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string Udid;
 
-            public int VendorId;
+            public int BusNumber;
 
             public int DeviceNumber;
 
             public int FunctionNumber;
 
-            public int IsActive;
+            public int VendorId;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string AdapterName;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string DriverPath;
+            public string DisplayName;
 
-            public int PnpFlags;
+            public int Present;
 
-            public int IsPrimary;
+            public int Exist;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string DisplayName;
+            public string DriverPath;
+
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            public string DriverPathExt;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string PnpString;
 
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string InstallPath;
-
-            public int StatusCode;
+            public int OsDisplayIndex;
         }
 
         private struct PmLogData
         {
-            public int Version;
+            public int Size;
 
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public PmLogEntry[] Entries;
@@ -1745,7 +1745,7 @@ namespace App.Data
         {
             public int FeatureCount;
 
-            public int Revision;
+            public int Capabilities;
 
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public OdFeatureRange[] Features;
