@@ -133,7 +133,7 @@ namespace Resources2
         public static string aNL() { return "NVIDIA driver settings: could not open a driver settings session."; }
         public static string aNl() { return "NVIDIA driver settings: could not load the driver settings."; }
         public static string aNM() { return "NVIDIA driver settings: could not read the global profile."; }
-        public static string aNm() { return "nvdrs|"; } // KeyValueStore prefix of the recorded original values; SyncSettings cuts exactly 6 characters
+        public static string aNm() { return "nvdrs|"; } // KeyValueStore prefix of the recorded original values; RestoreSettings cuts exactly 6 characters
         public static string aNN() { return "X8"; }
         public static string mF() { return "predefined"; } // recorded when the driver default was in force: restore deletes the override
         public static string aNn() { return "NVIDIA driver settings: could not set "; }
