@@ -870,7 +870,7 @@ namespace Zenith
                 if (!Owner.RequireProLicense(Resources2.Strings.BW()))
                     return;
                 int applied = 0;
-                foreach (UpdateOptions config in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>(Configs, item => !item.IsSilent)))
+                foreach (UpdateOptions config in System.Linq.Enumerable.ToList<UpdateOptions>(System.Linq.Enumerable.Where<UpdateOptions>(Configs, item => !item.IsApplied)))
                 {
                     if (ProfileConfigurator.ApplyProfileSettings(config, Owner.systemInfo, false).Item1)
                         applied = applied + 1;
@@ -901,7 +901,7 @@ namespace Zenith
 
             public void OnApplyClick(object sender, System.Windows.RoutedEventArgs e)
             {
-                if (!Parent.Owner.RequireProLicense(Config.Message + Resources2.Strings.BEg()))
+                if (!Parent.Owner.RequireProLicense(Config.Game + Resources2.Strings.BEg()))
                     return;
                 System.Tuple<bool, string> result = ProfileConfigurator.ApplyProfileSettings(Config, Parent.Owner.systemInfo, false);
                 Parent.Owner.proGameConfigs = ProfileConfigurator.GetAllProfiles(Parent.Owner.systemInfo);
@@ -939,7 +939,7 @@ namespace Zenith
 
             public void AddResultBadge(string label, string address, double ms)
             {
-                bool isCurrent = System.String.Equals(Group.Source, address, System.StringComparison.OrdinalIgnoreCase);
+                bool isCurrent = System.String.Equals(Group.Host, address, System.StringComparison.OrdinalIgnoreCase);
                 string msText = ms >= 900.0 ? Resources2.Strings.RQ() : ms.ToString(Resources2.Strings.aB()) + Resources2.Strings.Dh();
                 Panel.Children.Add(Zenith.MainWindow.CreateBadge(label + Resources2.Strings.cP() + address + Resources2.Strings.wH() + msText + (isCurrent ? Resources2.Strings.BEu() : Resources2.Strings.DefaultText()), isCurrent ? Resources2.Strings.Cb() : Resources2.Strings.cW(), isCurrent ? Resources2.Strings.ce() : Resources2.Strings.bk(), 6.0));
             }

@@ -310,13 +310,13 @@ namespace Zenith
             }
             cloudMetrics.Count6 = cachedWhea24h;
             ScanSummary gpuTelemetry = GpuTuner.ReadGpuTelemetry();
-            if (gpuTelemetry.IsFlagged)
+            if (gpuTelemetry.HasData)
             {
-                cloudMetrics.Metric10 = gpuTelemetry.Weight;
-                cloudMetrics.Count1 = gpuTelemetry.TotalCount;
-                cloudMetrics.Count2 = gpuTelemetry.WarningCount;
-                cloudMetrics.Count3 = gpuTelemetry.InfoCount;
-                cloudMetrics.Count4 = gpuTelemetry.ListStore;
+                cloudMetrics.Metric10 = gpuTelemetry.GpuLoad;
+                cloudMetrics.Count1 = gpuTelemetry.CoreClock;
+                cloudMetrics.Count2 = gpuTelemetry.Temperature;
+                cloudMetrics.Count3 = gpuTelemetry.HotspotTemperature;
+                cloudMetrics.Count4 = gpuTelemetry.PowerWatts;
             }
             if (!string.IsNullOrEmpty(gameName))
             {
@@ -341,14 +341,14 @@ namespace Zenith
             }
             if (netTest != null)
             {
-                if (string.IsNullOrEmpty(netTest.Footer))
+                if (string.IsNullOrEmpty(netTest.Error))
                 {
-                    cloudMetrics.Metric15 = Math.Round(netTest.MinimumValue, 1);
-                    cloudMetrics.Metric16 = Math.Round(netTest.MaximumValue, 1);
-                    cloudMetrics.Metric17 = Math.Round(netTest.AverageValue, 1);
-                    cloudMetrics.Metric18 = Math.Round(netTest.LowerBound, 1);
-                    cloudMetrics.Text3 = netTest.Category ?? Strings.DefaultText();
-                    cloudMetrics.Text4 = (string.IsNullOrEmpty(netTest.Author) ? Strings.DefaultText() : (netTest.Author + Strings.cP() + netTest.Source + Strings.aY()));
+                    cloudMetrics.Metric15 = Math.Round(netTest.Latency, 1);
+                    cloudMetrics.Metric16 = Math.Round(netTest.Jitter, 1);
+                    cloudMetrics.Metric17 = Math.Round(netTest.LossPercent, 1);
+                    cloudMetrics.Metric18 = Math.Round(netTest.PacketsLost, 1);
+                    cloudMetrics.Text3 = netTest.Grade ?? Strings.DefaultText();
+                    cloudMetrics.Text4 = (string.IsNullOrEmpty(netTest.AdapterName) ? Strings.DefaultText() : (netTest.AdapterName + Strings.cP() + netTest.Host + Strings.aY()));
                 }
             }
             try

@@ -187,7 +187,7 @@ namespace Zenith {
             int temp = 0, maxTemp = 0;
             try {
                 ScanSummary gpu = GpuTuner.ReadGpuTelemetry();
-                if (gpu.IsFlagged) { temp = gpu.WarningCount; maxTemp = gpu.InfoCount; }
+                if (gpu.HasData) { temp = gpu.Temperature; maxTemp = gpu.HotspotTemperature; }
             } catch { }
             if (!hudPinging && (DateTime.UtcNow - lastHudPingUtc).TotalSeconds >= 6.0) {
                 hudPinging = true;

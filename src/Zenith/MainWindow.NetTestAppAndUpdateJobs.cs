@@ -39,32 +39,32 @@ namespace Zenith
 
                 public void CompleteNetTest()
                 {
-                    if (Parent.Owner.lastNetTest != null && string.IsNullOrEmpty(Parent.Owner.lastNetTest.Footer))
+                    if (Parent.Owner.lastNetTest != null && string.IsNullOrEmpty(Parent.Owner.lastNetTest.Error))
                     {
                         Parent.Owner.prevNetTest = Parent.Owner.lastNetTest;
                     }
                     Parent.Owner.lastNetTest = Result;
                     Parent.Owner.netTestRunning = false;
                     Parent.Owner.netTestStatus = Strings.DefaultText();
-                    ActivityHistory.Add(new ActivityEntry(CardTexts.Networking + " - " + CardTexts.NetTestTitle, string.IsNullOrEmpty(Result.Footer) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Footer) ? CardTexts.NetRecommendationsApplied : Result.Footer)); ActivityHistory.Save();
+                    ActivityHistory.Add(new ActivityEntry(CardTexts.Networking + " - " + CardTexts.NetTestTitle, string.IsNullOrEmpty(Result.Error) ? ActivityStatus.Success : ActivityStatus.Failed, string.IsNullOrEmpty(Result.Error) ? CardTexts.NetRecommendationsApplied : Result.Error)); ActivityHistory.Save();
                     Parent.Owner.AddLog("i", CardTexts.NetTestCompletedLog);
                     Parent.Owner.SaveNetSnapshot(Result);
                     if (Parent.Owner.activeCategory == Strings.NetworkCategory())
                     {
                         Parent.Owner.RebuildTweaksList();
                     }
-                    if (string.IsNullOrEmpty(Result.Footer))
+                    if (string.IsNullOrEmpty(Result.Error))
                     {
                         SoundPlayer.Play(LogLevel.Success);
                         Parent.Owner.ShowToast(string.Concat(new string[] {
-                            Strings.NetLatencyLabel(), Result.MinimumValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetJitterLabel(), Result.MaximumValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetLossLabel(), Result.AverageValue.ToString(Strings.DecimalFormat()),
-                            Strings.NetGradeLabel(), Result.Category, Strings.Suffix() }), false);
+                            Strings.NetLatencyLabel(), Result.Latency.ToString(Strings.DecimalFormat()),
+                            Strings.NetJitterLabel(), Result.Jitter.ToString(Strings.DecimalFormat()),
+                            Strings.NetLossLabel(), Result.LossPercent.ToString(Strings.DecimalFormat()),
+                            Strings.NetGradeLabel(), Result.Grade, Strings.Suffix() }), false);
                         Parent.Owner.PushCloudData(true, null);
                         return;
                     }
-                    Parent.Owner.ShowToast(Result.Footer, true);
+                    Parent.Owner.ShowToast(Result.Error, true);
                 }
             }
 
@@ -109,10 +109,10 @@ namespace Zenith
                 }
                 if (Owner.lastNetTest != null)
                 {
-                    Owner.lastNetTest.Tags.RemoveAll(HasEnabledTweakName);
-                    if (Owner.lastNetTest.Tags.Count == 0)
+                    Owner.lastNetTest.RecommendedTweaks.RemoveAll(HasEnabledTweakName);
+                    if (Owner.lastNetTest.RecommendedTweaks.Count == 0)
                     {
-                        Owner.lastNetTest.Notes = Strings.NetTargetsHardened();
+                        Owner.lastNetTest.Verdict = Strings.NetTargetsHardened();
                     }
                 }
                 Owner.Dispatcher.BeginInvoke(new Action(completion.ApplyResult));
@@ -170,15 +170,15 @@ namespace Zenith
 
             public bool MatchesSearch(ReportInfo app)
             {
-                if (app.FirstAltLabel != null && app.FirstAltLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (app.Name != null && app.Name.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
-                if (app.SecondLabel != null && app.SecondLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
+                if (app.Version != null && app.Version.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return true;
                 }
-                return app.SixthAltLabel != null && app.SixthAltLabel.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0;
+                return app.RemovalRating != null && app.RemovalRating.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
         }
 
@@ -190,8 +190,8 @@ namespace Zenith
 
             public void ApplyRowStyle()
             {
-                Row.BorderBrush = App.IsHidden ? MainWindow.CreateBrush(Strings.HiddenBorderColor()) : MainWindow.CreateBrush(Strings.NormalBorderColor());
-                Row.Background = App.IsHidden ? MainWindow.CreateBrush(Strings.HiddenBackgroundColor()) : MainWindow.CreateBrush(Strings.NormalBackgroundColor());
+                Row.BorderBrush = App.IsSelected ? MainWindow.CreateBrush(Strings.HiddenBorderColor()) : MainWindow.CreateBrush(Strings.NormalBorderColor());
+                Row.Background = App.IsSelected ? MainWindow.CreateBrush(Strings.HiddenBackgroundColor()) : MainWindow.CreateBrush(Strings.NormalBackgroundColor());
                 Owner.UpdateDeepUninstallButton();
             }
         }
@@ -205,7 +205,7 @@ namespace Zenith
             public void OnCheckChanged(object sender, RoutedEventArgs e)
             {
                 e.Handled = true;
-                Styler.App.IsHidden = Toggle.IsChecked == true;
+                Styler.App.IsSelected = Toggle.IsChecked == true;
                 Changed();
             }
 
@@ -224,9 +224,9 @@ namespace Zenith
                     }
                     current = current is Visual ? VisualTreeHelper.GetParent(current) : LogicalTreeHelper.GetParent(current);
                 }
-                Styler.App.IsHidden = !Styler.App.IsHidden;
-                Toggle.IsChecked = Styler.App.IsHidden;
-                SoundPlayer.Play(Styler.App.IsHidden ? LogLevel.ToggleOn : LogLevel.ToggleOff);
+                Styler.App.IsSelected = !Styler.App.IsSelected;
+                Toggle.IsChecked = Styler.App.IsSelected;
+                SoundPlayer.Play(Styler.App.IsSelected ? LogLevel.ToggleOn : LogLevel.ToggleOff);
                 Changed();
             }
         }
@@ -254,7 +254,7 @@ namespace Zenith
 
             private static bool IsRemovableApp(ReportInfo app)
             {
-                return !app.IsLocked;
+                return !app.NeedsManualReview;
             }
         }
 
@@ -330,14 +330,14 @@ namespace Zenith
                         Parent.Owner.ShowToast(string.Concat(Strings.AppsUninstallErrorPrefix(), ErrorMessage), true);
                         return;
                     }
-                    SoundPlayer.Play(Result.FirstCount > 0 ? LogLevel.Success : LogLevel.Error);
-                    string freedText = Result.ElapsedTicks > 0L ? string.Concat(Strings.AppsFreedPrefix(), StartupScanner.FormatBytes(Result.ElapsedTicks)) : Strings.DefaultText();
-                    string bloatText = Result.FirstTotal > 0 ? string.Concat(Strings.AppsBloatPrefix(), Result.FirstTotal, Strings.AppsBloatSuffix()) : Strings.DefaultText();
+                    SoundPlayer.Play(Result.AppsRemoved > 0 ? LogLevel.Success : LogLevel.Error);
+                    string freedText = Result.BytesFreed > 0L ? string.Concat(Strings.AppsFreedPrefix(), StartupScanner.FormatBytes(Result.BytesFreed)) : Strings.DefaultText();
+                    string bloatText = Result.LeftoverKeysDeleted > 0 ? string.Concat(Strings.AppsBloatPrefix(), Result.LeftoverKeysDeleted, Strings.AppsBloatSuffix()) : Strings.DefaultText();
                     string message = string.Concat(new object[] {
-                        Strings.AppsUninstallDone(), Result.FirstCount, Strings.AppsUninstallDoneMid1(), Result.SecondCount,
-                        Strings.AppsUninstallDoneMid2(), Result.ThirdCount, Strings.AppsUninstallDoneMid3(), Result.ThirdTotal,
+                        Strings.AppsUninstallDone(), Result.AppsRemoved, Strings.AppsUninstallDoneMid1(), Result.AppsChosen,
+                        Strings.AppsUninstallDoneMid2(), Result.AppsFailed, Strings.AppsUninstallDoneMid3(), Result.LeftoverItemsDeleted,
                         Strings.AppsUninstallDoneSuffix(), freedText, Strings.Suffix(), bloatText, Strings.Period() });
-                    Parent.Owner.ShowToast(message, Result.FirstCount == 0 && Result.FirstTotal > 0);
+                    Parent.Owner.ShowToast(message, Result.AppsRemoved == 0 && Result.LeftoverKeysDeleted > 0);
                 }
             }
 

@@ -297,18 +297,18 @@ namespace Zenith
 					};
 					titleRow.Children.Add(new TextBlock
 					{
-						Text = config.Message,
+						Text = config.Game,
 						FontSize = 13.0,
 						FontWeight = FontWeights.SemiBold,
 						Foreground = CreateBrush(Resources2.Strings.ag()),
 						VerticalAlignment = VerticalAlignment.Center
 					});
-					if (config.IsSilent)
+					if (config.IsApplied)
 					{
 						titleRow.Children.Add(CreateBadge(Resources2.Strings.Bn(), Resources2.Strings.BN(), Resources2.Strings.ag(), 10.0));
 					}
 					textPanel.Children.Add(titleRow);
-					string description = ((config.Message.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Footer);
+					string description = ((config.Game.IndexOf(Resources2.Strings.BO(), StringComparison.OrdinalIgnoreCase) >= 0) ? Resources2.Strings.Bo() : config.Changes);
 					textPanel.Children.Add(new TextBlock
 					{
 						Text = description,
@@ -322,7 +322,7 @@ namespace Zenith
 						Orientation = Orientation.Horizontal,
 						VerticalAlignment = VerticalAlignment.Center
 					};
-					if (config.IsForced)
+					if (config.HasBackup)
 					{
 						Button restoreButton = new Button
 						{
@@ -337,8 +337,8 @@ namespace Zenith
 					}
 					Button optimizeButton = new Button
 					{
-						Content = (config.IsSilent ? Resources2.Strings.BQ() : Resources2.Strings.Bp()),
-						Style = (Style)FindResource(config.IsSilent ? Resources2.Strings.az() : Resources2.Strings.aZ()),
+						Content = (config.IsApplied ? Resources2.Strings.BQ() : Resources2.Strings.Bp()),
+						Style = (Style)FindResource(config.IsApplied ? Resources2.Strings.az() : Resources2.Strings.aZ()),
 						Padding = new Thickness(12.0, 5.0, 12.0, 5.0),
 						FontSize = 11.5
 					};

@@ -34,8 +34,8 @@ namespace Zenith
             int n = 0;
             foreach (ReportInfo vis in visible)
             {
-                if (vis.IsLocked) continue;
-                vis.IsHidden = true;
+                if (vis.NeedsManualReview) continue;
+                vis.IsSelected = true;
                 n++;
             }
             PopulateInstalledApps();
@@ -46,7 +46,7 @@ namespace Zenith
         private void OnDeselectAllAppsClicked(object sender, RoutedEventArgs e)
         {
             if (appUninstallBusy) return;
-            foreach (ReportInfo ap in installedApps) ap.IsHidden = false;
+            foreach (ReportInfo ap in installedApps) ap.IsSelected = false;
             PopulateInstalledApps();
         }
 
@@ -62,14 +62,14 @@ namespace Zenith
         {
             if (appUninstallBusy || isBusy) return;
             if (!RequireProLicense(PanelTexts.Get("activation_gate_app"))) return;
-            List<ReportInfo> selected = installedApps.Where(a => a.IsHidden).ToList();
+            List<ReportInfo> selected = installedApps.Where(a => a.IsSelected).ToList();
             if (selected.Count == 0)
             {
                 ShowToast(PanelTexts.Get("applist_none_checked"), false);
                 return;
             }
-            long totalStorage = selected.Sum(a => a.StartedTicks);
-            List<string> namePool = selected.Take(10).Select(a => a.FirstAltLabel).ToList();
+            long totalStorage = selected.Sum(a => a.SizeBytes);
+            List<string> namePool = selected.Take(10).Select(a => a.Name).ToList();
             if (selected.Count > 10) namePool.Add(PanelTexts.Get("applist_confirm_more", selected.Count - 10));
             MessageBoxResult appConfirm = MessageBox.Show(
                 PanelTexts.Get("applist_bench_confirm_body",
@@ -103,10 +103,10 @@ namespace Zenith
                 : Resources2.Strings.DefaultText();
             GpuOcDriverTxt.Text = PanelTexts.Get("gpu_driver_line",
                 (string.IsNullOrEmpty(gpu.Vendor) ? "—" : gpu.Vendor) + drv,
-                (plat.IsDisabled ? plat.Path + PanelTexts.Get("gpu_installed_suffix") : plat.Path + PanelTexts.Get("gpu_not_installed")));
-            BtnOpenGpuApp.Visibility = plat.IsDisabled ? Visibility.Visible : Visibility.Collapsed;
-            BtnOpenGpuApp.Content = PanelTexts.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsDisabled ? plat.Path : "Intel Graphics");
-            BtnInstallGpuDriver.Content = plat.IsDisabled ? PanelTexts.Get("gpu_btn_update", plat.Name) : PanelTexts.Get("gpu_btn_install", plat.Name);
+                (plat.IsInstalled ? plat.ToolName + PanelTexts.Get("gpu_installed_suffix") : plat.ToolName + PanelTexts.Get("gpu_not_installed")));
+            BtnOpenGpuApp.Visibility = plat.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
+            BtnOpenGpuApp.Content = PanelTexts.Get("gpu_open_app", gpu.IsAmd ? "AMD Software" : gpu.IsNvidia ? "NVIDIA App" : plat.IsInstalled ? plat.ToolName : "Intel Graphics");
+            BtnInstallGpuDriver.Content = plat.IsInstalled ? PanelTexts.Get("gpu_btn_update", plat.Vendor) : PanelTexts.Get("gpu_btn_install", plat.Vendor);
             if (BtnSyncGpuTuning != null)
             {
                 bool direct = gpu.IsAmd && GpuTuner.CanDirectTuneAmd;
@@ -156,12 +156,12 @@ namespace Zenith
         {
             if (systemInfo == null) return;
             TaskRecord plat = GpuTuner.GetVendorTool(systemInfo.MainGpu);
-            if (plat.IsDisabled && !string.IsNullOrEmpty(plat.Command))
+            if (plat.IsInstalled && !string.IsNullOrEmpty(plat.LaunchPath))
             {
                 try
                 {
-                    Process.Start(new ProcessStartInfo(plat.Command) { UseShellExecute = true });
-                    ShowToast(PanelTexts.Get("gpu_app_opened", plat.Path), false);
+                    Process.Start(new ProcessStartInfo(plat.LaunchPath) { UseShellExecute = true });
+                    ShowToast(PanelTexts.Get("gpu_app_opened", plat.ToolName), false);
                 }
                 catch (Exception ex) { ShowToast(PanelTexts.Get("gpu_app_open_fail", ex.Message), true); }
             }

@@ -263,12 +263,12 @@ namespace Zenith
 
         private static bool HasProcessFlag(UpdateOptions config)
         {
-            return config.IsEnabled;
+            return config.IsFound;
         }
 
         private static string GetProcessName(UpdateOptions config)
         {
-            return config.Message;
+            return config.Game;
         }
 
         private void ClearShaderCaches(object state)
@@ -368,12 +368,12 @@ namespace Zenith
 
         private static bool IsGameConfigEnabled(UpdateOptions config)
         {
-            return config.IsEnabled;
+            return config.IsFound;
         }
 
         private static bool IsGameConfigNotApplied(UpdateOptions config)
         {
-            return !config.IsSilent;
+            return !config.IsApplied;
         }
 
         private static bool IsVisibleAndPending(ComponentStatus tweak)
@@ -403,7 +403,7 @@ namespace Zenith
 
         private static bool IsGameConfigPending(UpdateOptions config)
         {
-            return config.IsEnabled && !config.IsSilent;
+            return config.IsFound && !config.IsApplied;
         }
 
         private static int GetRequiredRank(ComponentStatus tweak)
@@ -593,27 +593,27 @@ namespace Zenith
 
         private static bool IsOptionActive(UpdateOptions config)
         {
-            return config.IsEnabled;
+            return config.IsFound;
         }
 
         private static bool IsOptionDisabled(UpdateOptions config)
         {
-            return !config.IsEnabled;
+            return !config.IsFound;
         }
 
         private static bool IsNotSilentOption(UpdateOptions config)
         {
-            return !config.IsSilent;
+            return !config.IsApplied;
         }
 
         private static bool IsNotSilentEntry(UpdateOptions config)
         {
-            return !config.IsSilent;
+            return !config.IsApplied;
         }
 
         private static string GetOptionMessage(UpdateOptions config)
         {
-            return config.Message;
+            return config.Game;
         }
 
         private bool HasMatchingTweak(string name)
@@ -715,47 +715,47 @@ namespace Zenith
 
         private static int GetLockedRank(ReportInfo app)
         {
-            return (!app.IsLocked) ? 0 : 1;
+            return (!app.NeedsManualReview) ? 0 : 1;
         }
 
         private static string GetAltLabel(ReportInfo app)
         {
-            return app.FirstAltLabel;
+            return app.Name;
         }
 
         private static int GetLockedOrder(ReportInfo app)
         {
-            return (!app.IsLocked) ? 0 : 1;
+            return (!app.NeedsManualReview) ? 0 : 1;
         }
 
         private static long GetStartedTicks(ReportInfo app)
         {
-            return app.StartedTicks;
+            return app.SizeBytes;
         }
 
         private static string GetAltLabelText(ReportInfo app)
         {
-            return app.FirstAltLabel;
+            return app.Name;
         }
 
         private static bool IsHiddenUnlocked(ReportInfo app)
         {
-            return app.IsHidden && !app.IsLocked;
+            return app.IsSelected && !app.NeedsManualReview;
         }
 
         private static long GetClampedTicks(ReportInfo app)
         {
-            return Math.Max(0L, app.StartedTicks);
+            return Math.Max(0L, app.SizeBytes);
         }
 
         private static bool IsUnlocked(ReportInfo app)
         {
-            return !app.IsLocked;
+            return !app.NeedsManualReview;
         }
 
         private static bool IsLockedInfo(ReportInfo app)
         {
-            return app.IsLocked;
+            return app.NeedsManualReview;
         }
 
         private void LoadInstalledApps(object state)
@@ -768,17 +768,17 @@ namespace Zenith
 
         private static bool IsHiddenAndUnlocked(ReportInfo app)
         {
-            return app.IsHidden && !app.IsLocked;
+            return app.IsSelected && !app.NeedsManualReview;
         }
 
         private static long GetClampedStartTicks(ReportInfo app)
         {
-            return Math.Max(0L, app.StartedTicks);
+            return Math.Max(0L, app.SizeBytes);
         }
 
         private static string FormatAltLabel(ReportInfo app)
         {
-            return Resources2.Strings.JK() + app.FirstAltLabel;
+            return Resources2.Strings.JK() + app.Name;
         }
 
         #endregion
@@ -795,9 +795,9 @@ namespace Zenith
                 if (ocProfile == null || ocProfile.PeakValue <= 0)
                 {
                     ThermalStatus calibration = GpuTuner.LoadCalibration();
-                    string preset = (calibration != null && calibration.HotThreshold >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
-                    int boostClock = (calibration != null) ? calibration.Temperature : 0;
-                    int temperature = (calibration != null) ? calibration.HotThreshold : 0;
+                    string preset = (calibration != null && calibration.PeakTemperature >= 82) ? Resources2.Strings.JL() : Resources2.Strings.Jk();
+                    int boostClock = (calibration != null) ? calibration.PeakClock : 0;
+                    int temperature = (calibration != null) ? calibration.PeakTemperature : 0;
                     ocProfile = GpuTuner.BuildTuningProfile(systemInfo.MainGpu, preset, boostClock, temperature);
                 }
                 completion.Result = GpuTuner.ApplyAmdDirectTune(ocProfile, true);
@@ -818,7 +818,7 @@ namespace Zenith
         {
             GpuDriverInstallCompletion completion = new GpuDriverInstallCompletion();
             completion.Owner = this;
-            completion.Result = GpuTuner.ApplyTuningWithProgress(systemInfo.MainGpu, new Action<string, int>(ReportGpuDriverProgress));
+            completion.Result = GpuTuner.UpdateDriverWithProgress(systemInfo.MainGpu, new Action<string, int>(ReportGpuDriverProgress));
             completion.SystemInfo = SystemProfile.Collect();
             SystemTweaks.ResetCachedState();
 

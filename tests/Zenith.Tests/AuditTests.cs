@@ -37,20 +37,20 @@ namespace Zenith.Tests
                 add("Hidden", new Dictionary<string, object> { { "DisplayName", "Hidden Part " + tag }, { "SystemComponent", 1 }, { "UninstallString", "x.exe" } });
                 add("Update", new Dictionary<string, object> { { "DisplayName", "Update for Test Recorder " + tag }, { "ParentKeyName", "ZenithTestApp" + tag }, { "UninstallString", "x.exe" } });
 
-                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.FirstAltLabel.EndsWith(tag)).ToList();
+                List<ReportInfo> apps = UninstallCleaner.GetInstalledApps().Where(a => a.Name.EndsWith(tag)).ToList();
 
-                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.FirstAltLabel.Replace(" " + tag, "")).ToArray());
-                ReportInfo app = apps.Single(a => a.FirstAltLabel.StartsWith("Test Recorder"));
+                Assert.Equal(new[] { "McAfee LiveSafe", "Orphan Tool", "Realtek Audio Driver", "Test Recorder" }, apps.Select(a => a.Name.Replace(" " + tag, "")).ToArray());
+                ReportInfo app = apps.Single(a => a.Name.StartsWith("Test Recorder"));
                 Assert.Equal(new object[] { "Test Soft", "v2.1", "C:\\Program Files\\Test Recorder", 2048L * 1024, "Low", true, false },
-                    new object[] { app.SecondAltLabel, app.SecondLabel, app.ThirdLabel, app.StartedTicks, app.SixthAltLabel, app.IsVerified, app.IsLocked });
-                ReportInfo bloat = apps.Single(a => a.FirstAltLabel.StartsWith("McAfee"));
-                Assert.Equal("High", bloat.SixthAltLabel);
-                Assert.False(bloat.IsLocked);
-                ReportInfo driver = apps.Single(a => a.FirstAltLabel.StartsWith("Realtek"));
-                Assert.True(driver.IsLocked);
-                Assert.Equal("System", driver.SixthAltLabel);
+                    new object[] { app.Publisher, app.Version, app.LocationLabel, app.SizeBytes, app.RemovalRating, app.HasUninstaller, app.NeedsManualReview });
+                ReportInfo bloat = apps.Single(a => a.Name.StartsWith("McAfee"));
+                Assert.Equal("High", bloat.RemovalRating);
+                Assert.False(bloat.NeedsManualReview);
+                ReportInfo driver = apps.Single(a => a.Name.StartsWith("Realtek"));
+                Assert.True(driver.NeedsManualReview);
+                Assert.Equal("System", driver.RemovalRating);
                 // Nothing to run it with: left to manual review.
-                Assert.True(apps.Single(a => a.FirstAltLabel.StartsWith("Orphan")).IsLocked);
+                Assert.True(apps.Single(a => a.Name.StartsWith("Orphan")).NeedsManualReview);
             }
             finally
             {
@@ -79,7 +79,7 @@ namespace Zenith.Tests
                         key.SetValue("DisplayName", name + " 3.12.1 (64-bit)");
                         key.SetValue("UninstallString", "C:\\Python312\\uninstall.exe");
                     }
-                    var removed = new ReportInfo { FirstAltLabel = name + " 3.11.4 (64-bit)", SecondAltLabel = "Python Software Foundation" };
+                    var removed = new ReportInfo { Name = name + " 3.11.4 (64-bit)", Publisher = "Python Software Foundation" };
                     var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
                     clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
@@ -111,7 +111,7 @@ namespace Zenith.Tests
                     key.SetValue("InstallLocation", paint);
                     key.SetValue("UninstallString", "C:\\Contoso\\Paint\\uninstall.exe");
                 }
-                var removed = new ReportInfo { FirstAltLabel = "Contoso Updater " + tag, InstallLocation = vendor };
+                var removed = new ReportInfo { Name = "Contoso Updater " + tag, InstallLocation = vendor };
                 var clean = typeof(UninstallCleaner).GetMethod("CleanLeftovers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
                 clean.Invoke(null, new object[] { removed, new MetricsSnapshot() });
@@ -165,10 +165,10 @@ namespace Zenith.Tests
                     File.WriteAllBytes(path, original);
                     var profile = new SystemProfile();
 
-                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.True(config.IsEnabled);
-                    Assert.False(config.IsSilent);
-                    Assert.False(config.IsForced);
+                    UpdateOptions config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.True(config.IsFound);
+                    Assert.False(config.IsApplied);
+                    Assert.False(config.HasBackup);
 
                     Tuple<bool, string> applied = ProfileConfigurator.ApplyProfileSettings(config, profile, true);
                     Assert.True(applied.Item1, applied.Item2);
@@ -176,9 +176,9 @@ namespace Zenith.Tests
                     string[] lines = File.ReadAllText(path).Split(new[] { "\r\n" }, StringSplitOptions.None);
                     Assert.Equal(new[] { "[/Script/FortniteGame.FortGameUserSettings]", "bMotionBlur=False", "FrameRateLimit=" + cap + ".000000", "ResolutionSizeX=1920",
                         "bShowGrass=False", "bUseVSync=False", "", "[ScalabilityGroups]", "sg.ShadowQuality=0", "sg.ViewDistanceQuality=2", "sg.PostProcessQuality=0", "" }, lines);
-                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.True(config.IsSilent);
-                    Assert.True(config.IsForced);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.True(config.IsApplied);
+                    Assert.True(config.HasBackup);
                     string backups = StorageLocation.ResolvePath(Resources2.Strings.av()); // keeps the window's "revert all" on
                     Assert.Equal("[\"Fortnite\"]", File.ReadAllText(backups));
 
@@ -188,9 +188,9 @@ namespace Zenith.Tests
                     Assert.True(restored.Item1, restored.Item2);
                     Assert.Equal(original, File.ReadAllBytes(path));
                     Assert.False(File.Exists(backups));
-                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Message == "Fortnite");
-                    Assert.False(config.IsSilent);
-                    Assert.False(config.IsForced);
+                    config = ProfileConfigurator.GetAllProfiles(profile).Single(c => c.Game == "Fortnite");
+                    Assert.False(config.IsApplied);
+                    Assert.False(config.HasBackup);
                     Assert.False(ProfileConfigurator.RestoreProfile(config).Item1);
                 }
                 finally
@@ -283,7 +283,7 @@ namespace Zenith.Tests
                 new ComponentStatus { Name = "mpo_off", Description = "Multiplane overlay off", Category = "GPU" }
             };
             var audit = new Acceleration.ReportSummary();
-            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", Category = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
+            audit.Findings.Add(new Acceleration.Finding { Location = "PCI Express › Link State Power Management", CurrentValue = "AC value 2", Severity = Resources2.Strings.BJ(), Recommendation = "Set it to Off" });
             var apps = new List<Acceleration.AccelerationTarget> { new Acceleration.AccelerationTarget { DisplayName = "Discord", IsAccelerationOff = true } };
             var dpc = new Benchmarking.BenchmarkResult { MedianLatency = 38, P99Latency = 412, MaxLatency = 1890, SpikeCount = 3, DurationSeconds = 60 };
             dpc.Hotspots.Add(new Benchmarking.Hotspot { DriverName = "ndis.sys", DriverPath = "Network driver", LongestUs = 1890, Count = 5120 });

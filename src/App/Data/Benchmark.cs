@@ -515,16 +515,16 @@ namespace App.Data
                     sample.IsThrottling = reading.IsThrottling;
                     ScanSummary telemetry = GpuTuner.ReadGpuTelemetry();
                     lastGpuTelemetry = telemetry;
-                    if (telemetry.IsFlagged)
+                    if (telemetry.HasData)
                     {
                         sample.HasGpuData = true;
-                        sample.GpuClockMhz = telemetry.TotalCount;
-                        sample.GpuMemoryClockMhz = telemetry.ErrorCount;
-                        sample.GpuTemperature = telemetry.WarningCount;
-                        sample.GpuHotspot = telemetry.InfoCount;
-                        sample.GpuFanRpm = telemetry.Severity;
-                        sample.GpuLoad = telemetry.Weight;
-                        sample.GpuPowerWatts = telemetry.ListStore;
+                        sample.GpuClockMhz = telemetry.CoreClock;
+                        sample.GpuMemoryClockMhz = telemetry.MemoryClock;
+                        sample.GpuTemperature = telemetry.Temperature;
+                        sample.GpuHotspot = telemetry.HotspotTemperature;
+                        sample.GpuFanRpm = telemetry.FanRpm;
+                        sample.GpuLoad = telemetry.GpuLoad;
+                        sample.GpuPowerWatts = telemetry.PowerWatts;
                     }
                     if (tick % 5 == 0)
                     {
@@ -763,8 +763,8 @@ namespace App.Data
                             }
                             string tag = stage == 1 ? Strings.BenchPhase1Tag() : (stage == 2 ? Strings.BenchPhase2Tag() : (stage == 3 ? Strings.BenchPhase3Tag() : (stage == 4 ? Strings.BenchPhase4Tag() : Strings.BenchPhase5Tag())));
                             ScanSummary telemetry = lastGpuTelemetry;
-                            string tInfo = telemetry.IsFlagged
-                                ? string.Concat(new object[] { telemetry.TotalCount, Strings.TelemetrySeparator1(), telemetry.WarningCount, Strings.TelemetrySeparator2(), telemetry.InfoCount, Strings.TelemetrySeparator3(), telemetry.ListStore, Strings.TelemetryTail() })
+                            string tInfo = telemetry.HasData
+                                ? string.Concat(new object[] { telemetry.CoreClock, Strings.TelemetrySeparator1(), telemetry.Temperature, Strings.TelemetrySeparator2(), telemetry.HotspotTemperature, Strings.TelemetrySeparator3(), telemetry.PowerWatts, Strings.TelemetryTail() })
                                 : rendererName;
                             int pw = Math.Max(1, (int)(windowWidth * Math.Min(1.0, p)));
                             try

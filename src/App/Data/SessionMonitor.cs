@@ -391,14 +391,14 @@ namespace App.Data
                             RamAvailableMb = idleMemory.AvailableMb,
                             RamLoadPercent = idleMemory.LoadPercent,
                             PingMs = lastPingMs,
-                            HasGpuData = idleGpu.IsFlagged,
-                            GpuClockMhz = idleGpu.TotalCount,
-                            GpuMemoryClockMhz = idleGpu.ErrorCount,
-                            GpuTemperature = idleGpu.WarningCount,
-                            GpuHotspot = idleGpu.InfoCount,
-                            GpuFanRpm = idleGpu.Severity,
-                            GpuLoad = idleGpu.Weight,
-                            GpuPowerWatts = idleGpu.ListStore,
+                            HasGpuData = idleGpu.HasData,
+                            GpuClockMhz = idleGpu.CoreClock,
+                            GpuMemoryClockMhz = idleGpu.MemoryClock,
+                            GpuTemperature = idleGpu.Temperature,
+                            GpuHotspot = idleGpu.HotspotTemperature,
+                            GpuFanRpm = idleGpu.FanRpm,
+                            GpuLoad = idleGpu.GpuLoad,
+                            GpuPowerWatts = idleGpu.PowerWatts,
                             ThrottlePercent = idleHealth.ThrottlePercent,
                             MaxClockMhz = idleHealth.MaxClockMhz,
                             MinClockMhz = idleHealth.MinClockMhz,
@@ -458,7 +458,7 @@ namespace App.Data
                     accumulatedFaults += healthReading.PageFaultCount;
                     var title = targetGame != null && IsTargetRunning() ? targetGame.DisplayName : FindRunningLibraryGame() ?? foregroundName;
                     var underLoad = !string.IsNullOrEmpty(title)
-                        && ((gpuTelemetry.IsFlagged && gpuTelemetry.Weight >= 28) || cpuUsage >= 24 || (fpsReading.HasData && fpsReading.Fps >= 35));
+                        && ((gpuTelemetry.HasData && gpuTelemetry.GpuLoad >= 28) || cpuUsage >= 24 || (fpsReading.HasData && fpsReading.Fps >= 35));
                     if (activeTicks % 4 == 1)
                     {
                         MeasurePing();
@@ -493,14 +493,14 @@ namespace App.Data
                         Fps = fpsReading.Fps,
                         OnePercentLowFps = fpsReading.OnePercentLow,
                         FrameTimeMs = fpsReading.FrameTimeMs,
-                        HasGpuData = gpuTelemetry.IsFlagged,
-                        GpuClockMhz = gpuTelemetry.TotalCount,
-                        GpuMemoryClockMhz = gpuTelemetry.ErrorCount,
-                        GpuTemperature = gpuTelemetry.WarningCount,
-                        GpuHotspot = gpuTelemetry.InfoCount,
-                        GpuFanRpm = gpuTelemetry.Severity,
-                        GpuLoad = gpuTelemetry.Weight,
-                        GpuPowerWatts = gpuTelemetry.ListStore,
+                        HasGpuData = gpuTelemetry.HasData,
+                        GpuClockMhz = gpuTelemetry.CoreClock,
+                        GpuMemoryClockMhz = gpuTelemetry.MemoryClock,
+                        GpuTemperature = gpuTelemetry.Temperature,
+                        GpuHotspot = gpuTelemetry.HotspotTemperature,
+                        GpuFanRpm = gpuTelemetry.FanRpm,
+                        GpuLoad = gpuTelemetry.GpuLoad,
+                        GpuPowerWatts = gpuTelemetry.PowerWatts,
                         ThrottlePercent = healthReading.ThrottlePercent,
                         MaxClockMhz = healthReading.MaxClockMhz,
                         MinClockMhz = healthReading.MinClockMhz,
@@ -1188,8 +1188,8 @@ namespace App.Data
                         var tuningLevel = report.MaxGpuHotspot >= 82 ? Resources2.Strings.JL() : Resources2.Strings.Jk();
                         var thresholds = GpuTuner.BuildTuningProfile(profile.MainGpu, tuningLevel, report.MaxGpuClockMhz, report.MaxGpuHotspot);
                         var tuningText = profile.MainGpu.IsAmd
-                            ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MinimumValue + Resources2.Strings.ahL()
-                              + thresholds.AverageValue + Resources2.Strings.ahl() + thresholds.Percent + Resources2.Strings.ahM()
+                            ? Resources2.Strings.ahj() + thresholds.CurrentValue + Resources2.Strings.ahK() + thresholds.PeakValue + Resources2.Strings.ahk() + thresholds.MemoryClock + Resources2.Strings.ahL()
+                              + thresholds.Voltage + Resources2.Strings.ahl() + thresholds.PowerLimit + Resources2.Strings.ahM()
                             : Resources2.Strings.Dm() + thresholds.CurrentValue + Resources2.Strings.ahi() + thresholds.PeakValue + Resources2.Strings.ahJ();
                         report.Recommendations.Add(new Recommendation
                         {
@@ -1205,17 +1205,17 @@ namespace App.Data
                 }
             }
 
-            if (tuningSnapshot != null && string.IsNullOrEmpty(tuningSnapshot.Footer) && tuningSnapshot.Tags != null)
+            if (tuningSnapshot != null && string.IsNullOrEmpty(tuningSnapshot.Error) && tuningSnapshot.RecommendedTweaks != null)
             {
-                foreach (var tag in tuningSnapshot.Tags)
+                foreach (var tag in tuningSnapshot.RecommendedTweaks)
                 {
                     var tagged = findComponent(tag);
                     if (tagged != null)
                     {
                         addComponentAdvice(
                             tagged,
-                            Resources2.Strings.ahq() + tuningSnapshot.MinimumValue.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahR() + tuningSnapshot.MaximumValue.ToString(Resources2.Strings.aB())
-                            + Resources2.Strings.ahr() + tuningSnapshot.AverageValue.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahS() + tuningSnapshot.Category + Resources2.Strings.aY(),
+                            Resources2.Strings.ahq() + tuningSnapshot.Latency.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahR() + tuningSnapshot.Jitter.ToString(Resources2.Strings.aB())
+                            + Resources2.Strings.ahr() + tuningSnapshot.LossPercent.ToString(Resources2.Strings.aB()) + Resources2.Strings.ahS() + tuningSnapshot.Grade + Resources2.Strings.aY(),
                             RowKind.Medium);
                     }
                 }

@@ -685,7 +685,7 @@ namespace App.Data
 				Url = gpuLink,
 				Badge = Resources2.Strings.OT(),
 				IsOutdated = driverOutdated,
-				IsToolInstalled = task != null && task.IsDisabled
+				IsToolInstalled = task != null && task.IsInstalled
 			});
 
 			string cpuLink = profile.IsAmdCpu ? Resources2.Strings.Oo() : Resources2.Strings.Ot();

@@ -73,9 +73,9 @@ namespace App.Data
 
         private static Func<string, DateTime> lastWriteTimeSelector;
 
-        private static Func<string, int> warningLevelParser;
+        private static Func<string, int> fanTemperatureParser;
 
-        private static Func<string, int> criticalLevelParser;
+        private static Func<string, int> fanSpeedParser;
 
         private static AdlMalloc cachedAdlMalloc;
 
@@ -162,18 +162,18 @@ namespace App.Data
                         adapterName = (info.AdapterName ?? Resources2.Strings.DefaultText()).Replace(Resources2.Strings.Nf(), Resources2.Strings.DefaultText()).Replace(Resources2.Strings.NF(), Resources2.Strings.DefaultText()).Trim();
                         if (firstIndex < 0)
                         {
-                            firstIndex = info.BusNumber;
+                            firstIndex = info.AdapterIndex;
                         }
 
                         if (!string.IsNullOrEmpty(gpuName) && adapterName.IndexOf(gpuName, StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            adlAdapterIndex = info.BusNumber;
+                            adlAdapterIndex = info.AdapterIndex;
                             break;
                         }
 
                         if (Regex.IsMatch(adapterName, Resources2.Strings.aaq(), RegexOptions.IgnoreCase))
                         {
-                            adlAdapterIndex = info.BusNumber;
+                            adlAdapterIndex = info.AdapterIndex;
                         }
                     }
 
@@ -188,9 +188,9 @@ namespace App.Data
                     {
                         OdTuningTable table;
                         table = default(OdTuningTable);
-                        table.FeatureCount = 40;
-                        table.Features = new OdFeatureRange[40];
-                        if (Adl2Overdrive8InitSettingGet(context, adlAdapterIndex, ref table) == 0 && table.Features[0].MaxValue > 0)
+                        table.FeatureCount = OdFeatureCount;
+                        table.Features = new OdFeatureRange[OdFeatureCount];
+                        if (Adl2Overdrive8InitSettingGet(context, adlAdapterIndex, ref table) == 0 && table.Features[OdGfxClockMax].MaxValue > 0)
                         {
                             overdriveTable = table;
                             overdriveReady = true;
@@ -327,9 +327,9 @@ namespace App.Data
                     {
                         ClockOffsetInfo range = new ClockOffsetInfo()
                         {
-                            OffsetType = ClockOffsetsVersion,
-                            GpuIndex = clockType,
-                            Flags = 0u
+                            Version = ClockOffsetsVersion,
+                            ClockType = clockType,
+                            PState = 0u
                         };
                         if (getClockOffsets(nvmlDevice, ref range) == 0 && range.MaxOffset > range.MinOffset)
                         {
@@ -339,9 +339,9 @@ namespace App.Data
 
                     ClockOffsetInfo request;
                     request = default(ClockOffsetInfo);
-                    request.OffsetType = ClockOffsetsVersion;
-                    request.GpuIndex = clockType;
-                    request.Flags = 0u;
+                    request.Version = ClockOffsetsVersion;
+                    request.ClockType = clockType;
+                    request.PState = 0u;
                     request.CurrentOffset = target;
                     if (setClockOffsets(nvmlDevice, ref request) == 0)
                     {
@@ -467,21 +467,21 @@ namespace App.Data
                         PmLogData log;
                         if (Adl2NewQueryPmLogDataGet(adlContext, adlAdapterIndex, out log) == 0 && log.Entries != null)
                         {
-                            summary.IsFlagged = true;
-                            summary.Summary = Resources2.Strings.mP();
-                            summary.TotalCount = ReadPmValue(log, 1);
-                            summary.ErrorCount = ReadPmValue(log, 2);
-                            summary.WarningCount = ReadPmValue(log, 8);
-                            summary.InfoCount = ReadPmValue(log, 27);
-                            summary.Severity = ReadPmValue(log, 14);
-                            summary.Priority = ReadPmValue(log, 15);
-                            summary.Weight = ReadPmValue(log, 19);
-                            summary.Threshold = ReadPmValue(log, 20);
-                            summary.Limit = ReadPmValue(log, 21);
-                            summary.ListStore = ReadPmValue(log, 23);
-                            if (summary.InfoCount == 0)
+                            summary.HasData = true;
+                            summary.Vendor = Resources2.Strings.mP();
+                            summary.CoreClock = ReadPmValue(log, 1);
+                            summary.MemoryClock = ReadPmValue(log, 2);
+                            summary.Temperature = ReadPmValue(log, 8);
+                            summary.HotspotTemperature = ReadPmValue(log, 27);
+                            summary.FanRpm = ReadPmValue(log, 14);
+                            summary.FanPercent = ReadPmValue(log, 15);
+                            summary.GpuLoad = ReadPmValue(log, 19);
+                            summary.MemoryLoad = ReadPmValue(log, 20);
+                            summary.Voltage = ReadPmValue(log, 21);
+                            summary.PowerWatts = ReadPmValue(log, 23);
+                            if (summary.HotspotTemperature == 0)
                             {
-                                summary.InfoCount = summary.WarningCount;
+                                summary.HotspotTemperature = summary.Temperature;
                             }
                         }
                     }
@@ -509,16 +509,16 @@ namespace App.Data
                         NvmlDeviceGetFanSpeed(nvmlDevice, out fanSpeed);
                         NvmlDeviceGetUtilizationRates(nvmlDevice, out utilization);
                         NvmlDeviceGetPowerUsage(nvmlDevice, out powerUsage);
-                        summary.IsFlagged = true;
-                        summary.Summary = Resources2.Strings.wG();
-                        summary.TotalCount = (int)graphicsClock;
-                        summary.ErrorCount = (int)memoryClock;
-                        summary.WarningCount = (int)temperature;
-                        summary.InfoCount = (int)temperature;
-                        summary.Priority = (int)fanSpeed;
-                        summary.Weight = (int)utilization.GpuUsage;
-                        summary.Threshold = (int)utilization.MemoryUsage;
-                        summary.ListStore = (int)(powerUsage / 1000u);
+                        summary.HasData = true;
+                        summary.Vendor = Resources2.Strings.wG();
+                        summary.CoreClock = (int)graphicsClock;
+                        summary.MemoryClock = (int)memoryClock;
+                        summary.Temperature = (int)temperature;
+                        summary.HotspotTemperature = (int)temperature;
+                        summary.FanPercent = (int)fanSpeed;
+                        summary.GpuLoad = (int)utilization.GpuUsage;
+                        summary.MemoryLoad = (int)utilization.MemoryUsage;
+                        summary.PowerWatts = (int)(powerUsage / 1000u);
                     }
                     catch
                     {
@@ -689,47 +689,47 @@ namespace App.Data
                     OverdriveWriter writer = new OverdriveWriter();
                     writer.FeatureTable = overdriveTable.Features;
                     OdSettingsSet settings = default(OdSettingsSet);
-                    settings.Size = 40;
-                    settings.Entries = new OdSettingEntry[40];
+                    settings.Size = OdFeatureCount;
+                    settings.Entries = new OdSettingEntry[OdFeatureCount];
                     writer.SettingsSet = settings;
                     OdSettingValues current = default(OdSettingValues);
-                    current.Size = 40;
-                    current.Values = new int[40];
+                    current.Size = OdFeatureCount;
+                    current.Values = new int[OdFeatureCount];
                     writer.FeatureMask = 0;
                     Action<int, int> setValue = new Action<int, int>(writer.SetFeatureValue);
-                    setValue.Invoke(0, profile.PeakValue);
-                    setValue.Invoke(1, profile.CurrentValue);
-                    if (writer.FeatureTable[8].Enabled != 0 && profile.MinimumValue > 0)
+                    setValue.Invoke(OdGfxClockMax, profile.PeakValue);
+                    setValue.Invoke(OdGfxClockMin, profile.CurrentValue);
+                    if (writer.FeatureTable[OdMemoryClockMax].FeatureId != 0 && profile.MemoryClock > 0)
                     {
-                        setValue.Invoke(8, profile.MinimumValue);
+                        setValue.Invoke(OdMemoryClockMax, profile.MemoryClock);
                     }
 
-                    if (writer.FeatureTable[14].Enabled != 0)
+                    if (writer.FeatureTable[OdFanZeroRpm].FeatureId != 0)
                     {
-                        setValue.Invoke(14, profile.IsWarning ? 1 : 0);
+                        setValue.Invoke(OdFanZeroRpm, profile.ZeroRpmFan ? 1 : 0);
                     }
 
-                    if (writer.FeatureTable[9].Enabled != 0)
+                    if (writer.FeatureTable[OdPowerLimit].FeatureId != 0)
                     {
-                        setValue.Invoke(9, profile.Percent);
+                        setValue.Invoke(OdPowerLimit, profile.PowerLimit);
                     }
 
-                    if (writer.FeatureTable[37].Enabled != 0 && profile.AverageValue > 0)
+                    if (writer.FeatureTable[OdGfxVoltage].FeatureId != 0 && profile.Voltage > 0)
                     {
-                        setValue.Invoke(37, profile.AverageValue);
+                        setValue.Invoke(OdGfxVoltage, profile.Voltage);
                     }
 
-                    if (writer.FeatureTable[15].Enabled != 0)
+                    if (writer.FeatureTable[OdFanAuto].FeatureId != 0)
                     {
-                        setValue.Invoke(15, profile.IsCritical ? 0 : 1);
+                        setValue.Invoke(OdFanAuto, profile.CustomFanCurve ? 0 : 1);
                     }
 
-                    if (profile.WarningLevels != null && profile.CriticalLevels != null && profile.WarningLevels.Length == 5 && profile.CriticalLevels.Length == 5)
+                    if (profile.FanTemperatures != null && profile.FanSpeeds != null && profile.FanTemperatures.Length == 5 && profile.FanSpeeds.Length == 5)
                     {
                         for (int point = 0; point < 5; point++)
                         {
-                            setValue.Invoke(19 + (point * 2), profile.WarningLevels[point]);
-                            setValue.Invoke(19 + (point * 2) + 1, profile.CriticalLevels[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2), profile.FanTemperatures[point]);
+                            setValue.Invoke(OdFanCurveStart + (point * 2) + 1, profile.FanSpeeds[point]);
                         }
                     }
 
@@ -741,7 +741,7 @@ namespace App.Data
 
                     ApplyAmdRegistrySettings(writer.FeatureMask, true, restartSoftware);
                     KeyValueStore.AddIfMissing(Resources2.Strings.EF(), Resources2.Strings.Q());
-                    string message = Resources2.Strings.aBj() + profile.Model + Resources2.Strings.aBK() + writer.FeatureMask.ToString(Resources2.Strings.wX()) + Resources2.Strings.wH() + current.Values[1] + Resources2.Strings.Fv() + current.Values[0] + Resources2.Strings.FD() + current.Values[37] + Resources2.Strings.aBk() + current.Values[8] + Resources2.Strings.aBL() + (current.Values[14] == 1 ? Resources2.Strings.eK() : Resources2.Strings.Cu()) + Resources2.Strings.aBl() + current.Values[9] + Resources2.Strings.aBM() + (current.Values[15] == 0 ? Resources2.Strings.ej() : Resources2.Strings.eK()) + Resources2.Strings.aBm();
+                    string message = Resources2.Strings.aBj() + profile.Model + Resources2.Strings.aBK() + writer.FeatureMask.ToString(Resources2.Strings.wX()) + Resources2.Strings.wH() + current.Values[OdGfxClockMin] + Resources2.Strings.Fv() + current.Values[OdGfxClockMax] + Resources2.Strings.FD() + current.Values[OdGfxVoltage] + Resources2.Strings.aBk() + current.Values[OdMemoryClockMax] + Resources2.Strings.aBL() + (current.Values[OdFanZeroRpm] == 1 ? Resources2.Strings.eK() : Resources2.Strings.Cu()) + Resources2.Strings.aBl() + current.Values[OdPowerLimit] + Resources2.Strings.aBM() + (current.Values[OdFanAuto] == 0 ? Resources2.Strings.ej() : Resources2.Strings.eK()) + Resources2.Strings.aBm();
                     Logger.Write(Resources2.Strings.aBN() + message);
                     return Tuple.Create<bool, string>(true, message);
                 }
@@ -765,17 +765,17 @@ namespace App.Data
                 {
                     OdFeatureRange[] features = overdriveTable.Features;
                     OdSettingsSet settings = default(OdSettingsSet);
-                    settings.Size = 40;
-                    settings.Entries = new OdSettingEntry[40];
+                    settings.Size = OdFeatureCount;
+                    settings.Entries = new OdSettingEntry[OdFeatureCount];
                     OdSettingValues current = default(OdSettingValues);
-                    current.Size = 40;
-                    current.Values = new int[40];
+                    current.Size = OdFeatureCount;
+                    current.Values = new int[OdFeatureCount];
                     int[] resetFeatures = new int[] { 0, 1, 8, 9, 14, 15, 37, 19, 20, 21, 22, 23, 24, 25, 26, 27, 28 };
                     foreach (int feature in resetFeatures)
                     {
-                        if (features[feature].Enabled != 0)
+                        if (features[feature].FeatureId != 0)
                         {
-                            settings.Entries[feature] = new OdSettingEntry() { Value = features[feature].DefaultValue, Enabled = 1, Control = 1 };
+                            settings.Entries[feature] = new OdSettingEntry() { Value = features[feature].DefaultValue, Requested = 1, Reset = 1 };
                         }
                     }
 
@@ -854,11 +854,11 @@ namespace App.Data
                 }
 
                 TaskRecord amdTool = new TaskRecord();
-                amdTool.Name = Resources2.Strings.mP();
-                amdTool.Path = Resources2.Strings.aBR();
-                amdTool.Command = amdFound;
-                amdTool.IsDisabled = amdFound != null;
-                amdTool.Arguments = Resources2.Strings.Oo();
+                amdTool.Vendor = Resources2.Strings.mP();
+                amdTool.ToolName = Resources2.Strings.aBR();
+                amdTool.LaunchPath = amdFound;
+                amdTool.IsInstalled = amdFound != null;
+                amdTool.DriverPageUrl = Resources2.Strings.Oo();
                 return amdTool;
             }
 
@@ -899,11 +899,11 @@ namespace App.Data
 
                 bool hasApp = !string.IsNullOrEmpty(appVersion);
                 TaskRecord nvidiaTool = new TaskRecord();
-                nvidiaTool.Name = Resources2.Strings.wG();
-                nvidiaTool.Path = nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.Eb()) ? Resources2.Strings.Eb() : nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.aBU()) ? Resources2.Strings.aBU() : Resources2.Strings.aBu();
-                nvidiaTool.Command = nvidiaFound != null ? nvidiaFound : (hasApp ? Resources2.Strings.aBV() + appVersion + Resources2.Strings.aBv() : null);
-                nvidiaTool.IsDisabled = nvidiaFound != null ? true : hasApp;
-                nvidiaTool.Arguments = Resources2.Strings.aBW();
+                nvidiaTool.Vendor = Resources2.Strings.wG();
+                nvidiaTool.ToolName = nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.Eb()) ? Resources2.Strings.Eb() : nvidiaFound != null && nvidiaFound.Contains(Resources2.Strings.aBU()) ? Resources2.Strings.aBU() : Resources2.Strings.aBu();
+                nvidiaTool.LaunchPath = nvidiaFound != null ? nvidiaFound : (hasApp ? Resources2.Strings.aBV() + appVersion + Resources2.Strings.aBv() : null);
+                nvidiaTool.IsInstalled = nvidiaFound != null ? true : hasApp;
+                nvidiaTool.DriverPageUrl = Resources2.Strings.aBW();
                 return nvidiaTool;
             }
 
@@ -924,11 +924,11 @@ namespace App.Data
             }
 
             TaskRecord intelTool = new TaskRecord();
-            intelTool.Name = Resources2.Strings.mQ();
-            intelTool.Path = Resources2.Strings.aBY();
-            intelTool.Command = intelFound;
-            intelTool.IsDisabled = intelFound != null;
-            intelTool.Arguments = Resources2.Strings.aBy();
+            intelTool.Vendor = Resources2.Strings.mQ();
+            intelTool.ToolName = Resources2.Strings.aBY();
+            intelTool.LaunchPath = intelFound;
+            intelTool.IsInstalled = intelFound != null;
+            intelTool.DriverPageUrl = Resources2.Strings.aBy();
             return intelTool;
         }
 
@@ -952,44 +952,44 @@ namespace App.Data
                 if (overdriveReady && overdriveTable.Features != null)
                 {
                     OdFeatureRange[] features = overdriveTable.Features;
-                    if (features[0].DefaultValue > 500)
+                    if (features[OdGfxClockMax].DefaultValue > 500)
                     {
-                        baseClock = features[0].DefaultValue;
+                        baseClock = features[OdGfxClockMax].DefaultValue;
                     }
 
-                    if (features[0].MaxValue > 500)
+                    if (features[OdGfxClockMax].MaxValue > 500)
                     {
-                        maxClock = features[0].MaxValue;
+                        maxClock = features[OdGfxClockMax].MaxValue;
                     }
 
-                    if (features[0].MinValue > 0)
+                    if (features[OdGfxClockMax].MinValue > 0)
                     {
-                        minClock = features[0].MinValue;
+                        minClock = features[OdGfxClockMax].MinValue;
                     }
 
-                    if (features[8].DefaultValue > 500)
+                    if (features[OdMemoryClockMax].DefaultValue > 500)
                     {
-                        memoryClock = features[8].DefaultValue;
+                        memoryClock = features[OdMemoryClockMax].DefaultValue;
                     }
 
-                    if (features[8].MaxValue > 500)
+                    if (features[OdMemoryClockMax].MaxValue > 500)
                     {
-                        maxMemoryClock = features[8].MaxValue;
+                        maxMemoryClock = features[OdMemoryClockMax].MaxValue;
                     }
 
-                    if (features[37].DefaultValue > 500)
+                    if (features[OdGfxVoltage].DefaultValue > 500)
                     {
-                        voltage = features[37].DefaultValue;
+                        voltage = features[OdGfxVoltage].DefaultValue;
                     }
 
-                    if (features[37].MinValue > 500)
+                    if (features[OdGfxVoltage].MinValue > 500)
                     {
-                        minVoltage = features[37].MinValue;
+                        minVoltage = features[OdGfxVoltage].MinValue;
                     }
 
-                    if (features[9].MaxValue > 0)
+                    if (features[OdPowerLimit].MaxValue > 0)
                     {
-                        powerLimit = features[9].MaxValue;
+                        powerLimit = features[OdPowerLimit].MaxValue;
                     }
                 }
                 else if (Regex.IsMatch(gpuName, Resources2.Strings.abC(), RegexOptions.IgnoreCase))
@@ -1054,19 +1054,19 @@ namespace App.Data
                 UsageThresholds amdProfile = new UsageThresholds();
                 amdProfile.Manufacturer = Resources2.Strings.mP();
                 amdProfile.Model = gpuName;
-                amdProfile.Product = preset;
+                amdProfile.Preset = preset;
                 amdProfile.CurrentValue = minTargetClock;
                 amdProfile.PeakValue = targetClock;
-                amdProfile.AverageValue = targetVoltage;
-                amdProfile.MinimumValue = targetMemory;
-                amdProfile.Percent = targetPower;
-                amdProfile.IsWarning = true;
-                amdProfile.IsCritical = true;
-                amdProfile.IsExceeded = overdriveReady;
-                amdProfile.WarningLevels = fanTemperatures;
-                amdProfile.CriticalLevels = fanSpeeds;
-                amdProfile.Label = fanCurveLabel;
-                amdProfile.Version = note;
+                amdProfile.Voltage = targetVoltage;
+                amdProfile.MemoryClock = targetMemory;
+                amdProfile.PowerLimit = targetPower;
+                amdProfile.ZeroRpmFan = true;
+                amdProfile.CustomFanCurve = true;
+                amdProfile.CanDirectTune = overdriveReady;
+                amdProfile.FanTemperatures = fanTemperatures;
+                amdProfile.FanSpeeds = fanSpeeds;
+                amdProfile.FanCurveText = fanCurveLabel;
+                amdProfile.Note = note;
                 return amdProfile;
             }
 
@@ -1075,16 +1075,16 @@ namespace App.Data
                 UsageThresholds intelProfile = new UsageThresholds();
                 intelProfile.Manufacturer = Resources2.Strings.mQ();
                 intelProfile.Model = gpuName;
-                intelProfile.Product = preset;
+                intelProfile.Preset = preset;
                 intelProfile.CurrentValue = 0;
                 intelProfile.PeakValue = 0;
-                intelProfile.Percent = 100;
-                intelProfile.IsCritical = false;
-                intelProfile.IsExceeded = false;
-                intelProfile.WarningLevels = fanTemperatures;
-                intelProfile.CriticalLevels = fanSpeeds;
-                intelProfile.Label = Resources2.Strings.abG();
-                intelProfile.Version = Resources2.Strings.abg();
+                intelProfile.PowerLimit = 100;
+                intelProfile.CustomFanCurve = false;
+                intelProfile.CanDirectTune = false;
+                intelProfile.FanTemperatures = fanTemperatures;
+                intelProfile.FanSpeeds = fanSpeeds;
+                intelProfile.FanCurveText = Resources2.Strings.abG();
+                intelProfile.Note = Resources2.Strings.abg();
                 return intelProfile;
             }
 
@@ -1093,16 +1093,16 @@ namespace App.Data
             UsageThresholds nvidiaProfile = new UsageThresholds();
             nvidiaProfile.Manufacturer = Resources2.Strings.wG();
             nvidiaProfile.Model = gpuName;
-            nvidiaProfile.Product = preset;
+            nvidiaProfile.Preset = preset;
             nvidiaProfile.CurrentValue = coreOffset;
             nvidiaProfile.PeakValue = memoryOffset;
-            nvidiaProfile.Percent = 100;
-            nvidiaProfile.IsCritical = true;
-            nvidiaProfile.IsExceeded = CanDirectTuneNvidia;
-            nvidiaProfile.WarningLevels = fanTemperatures;
-            nvidiaProfile.CriticalLevels = fanSpeeds;
-            nvidiaProfile.Label = fanCurveLabel;
-            nvidiaProfile.Version = CanDirectTuneNvidia ? Resources2.Strings.abi() + gpuName + Resources2.Strings.abJ() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abj() : Resources2.Strings.abH() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abI();
+            nvidiaProfile.PowerLimit = 100;
+            nvidiaProfile.CustomFanCurve = true;
+            nvidiaProfile.CanDirectTune = CanDirectTuneNvidia;
+            nvidiaProfile.FanTemperatures = fanTemperatures;
+            nvidiaProfile.FanSpeeds = fanSpeeds;
+            nvidiaProfile.FanCurveText = fanCurveLabel;
+            nvidiaProfile.Note = CanDirectTuneNvidia ? Resources2.Strings.abi() + gpuName + Resources2.Strings.abJ() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abj() : Resources2.Strings.abH() + coreOffset + Resources2.Strings.abh() + memoryOffset + Resources2.Strings.abI();
             return nvidiaProfile;
         }
 
@@ -1145,26 +1145,26 @@ namespace App.Data
                 UsageThresholds profile = new UsageThresholds();
                 profile.Manufacturer = parts[0];
                 profile.Model = parts[1];
-                profile.Product = parts[2];
+                profile.Preset = parts[2];
                 profile.CurrentValue = int.Parse(parts[3]);
                 profile.PeakValue = int.Parse(parts[4]);
-                profile.AverageValue = int.Parse(parts[5]);
-                profile.MinimumValue = int.Parse(parts[6]);
-                profile.Percent = int.Parse(parts[7]);
-                profile.IsWarning = true;
-                profile.IsCritical = parts[8] == Resources2.Strings.Q();
-                if (warningLevelParser == null)
+                profile.Voltage = int.Parse(parts[5]);
+                profile.MemoryClock = int.Parse(parts[6]);
+                profile.PowerLimit = int.Parse(parts[7]);
+                profile.ZeroRpmFan = true;
+                profile.CustomFanCurve = parts[8] == Resources2.Strings.Q();
+                if (fanTemperatureParser == null)
                 {
-                    warningLevelParser = ParseWarningLevel;
+                    fanTemperatureParser = ParseFanTemperature;
                 }
 
-                profile.WarningLevels = parts[9].Split(',').Select(warningLevelParser).ToArray();
-                if (criticalLevelParser == null)
+                profile.FanTemperatures = parts[9].Split(',').Select(fanTemperatureParser).ToArray();
+                if (fanSpeedParser == null)
                 {
-                    criticalLevelParser = ParseCriticalLevel;
+                    fanSpeedParser = ParseFanSpeed;
                 }
 
-                profile.CriticalLevels = parts[10].Split(',').Select(criticalLevelParser).ToArray();
+                profile.FanSpeeds = parts[10].Split(',').Select(fanSpeedParser).ToArray();
                 return profile;
             }
             catch
@@ -1184,10 +1184,10 @@ namespace App.Data
             {
                 string content = string.Join(Resources2.Strings.hS(), new string[]
                 {
-                    profile.Manufacturer ?? Resources2.Strings.mP(), profile.Model ?? Resources2.Strings.bD(), profile.Product ?? Resources2.Strings.Jk(), profile.CurrentValue.ToString(), profile.PeakValue.ToString(), profile.AverageValue.ToString(), profile.MinimumValue.ToString(), profile.Percent.ToString(), profile.IsCritical ? Resources2.Strings.Q() : Resources2.Strings.FN(), string.Join(Resources2.Strings.jc(), profile.WarningLevels ?? new int[] { 30, 50, 65, 78, 86 }), string.Join(Resources2.Strings.jc(), profile.CriticalLevels ?? new int[] { 30, 50, 70, 88, 100 })
+                    profile.Manufacturer ?? Resources2.Strings.mP(), profile.Model ?? Resources2.Strings.bD(), profile.Preset ?? Resources2.Strings.Jk(), profile.CurrentValue.ToString(), profile.PeakValue.ToString(), profile.Voltage.ToString(), profile.MemoryClock.ToString(), profile.PowerLimit.ToString(), profile.CustomFanCurve ? Resources2.Strings.Q() : Resources2.Strings.FN(), string.Join(Resources2.Strings.jc(), profile.FanTemperatures ?? new int[] { 30, 50, 65, 78, 86 }), string.Join(Resources2.Strings.jc(), profile.FanSpeeds ?? new int[] { 30, 50, 70, 88, 100 })
                 });
                 File.WriteAllText(SavedOcFile, content);
-                Logger.Write(Resources2.Strings.abk() + profile.Product + Resources2.Strings.aY());
+                Logger.Write(Resources2.Strings.abk() + profile.Preset + Resources2.Strings.aY());
             }
             catch
             {
@@ -1272,15 +1272,15 @@ namespace App.Data
                     return status;
                 }
 
-                status.IsThrottled = true;
-                status.Reason = parts[0];
-                int.TryParse(parts[1], out status.Temperature);
-                int.TryParse(parts[2], out status.MaxTemperature);
-                int.TryParse(parts[3], out status.HotThreshold);
+                status.HasData = true;
+                status.Label = parts[0];
+                int.TryParse(parts[1], out status.PeakClock);
+                int.TryParse(parts[2], out status.LowestClock);
+                int.TryParse(parts[3], out status.PeakTemperature);
                 int.TryParse(parts[4], out status.WheaErrorCount);
                 if (parts.Length >= 6)
                 {
-                    status.Source = parts[5];
+                    status.SavedAt = parts[5];
                 }
             }
             catch
@@ -1290,12 +1290,12 @@ namespace App.Data
             return status;
         }
 
-        public static Tuple<bool, string> ApplyTuningWithProgress(GpuInfo gpu, Action<string, int> progress)
+        public static Tuple<bool, string> UpdateDriverWithProgress(GpuInfo gpu, Action<string, int> progress)
         {
             TaskRecord tool = GetVendorTool(gpu);
             if (progress != null)
             {
-                progress.Invoke(Resources2.Strings.abl() + tool.Name + Resources2.Strings.abM(), 20);
+                progress.Invoke(Resources2.Strings.abl() + tool.Vendor + Resources2.Strings.abM(), 20);
             }
 
             if (gpu != null && gpu.IsNvidia)
@@ -1325,11 +1325,11 @@ namespace App.Data
 
                 TaskRecord refreshedTool = GetVendorTool(gpu);
                 SystemTweaks.CleanTempFiles();
-                if (refreshedTool.IsDisabled && !string.IsNullOrEmpty(refreshedTool.Command))
+                if (refreshedTool.IsInstalled && !string.IsNullOrEmpty(refreshedTool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(refreshedTool.Command);
+                        Process.Start(refreshedTool.LaunchPath);
                     }
                     catch
                     {
@@ -1345,7 +1345,7 @@ namespace App.Data
 
                 try
                 {
-                    Process.Start(tool.Arguments);
+                    Process.Start(tool.DriverPageUrl);
                 }
                 catch
                 {
@@ -1389,11 +1389,11 @@ namespace App.Data
                 }
 
                 SystemTweaks.CleanTempFiles();
-                if (tool.IsDisabled && !string.IsNullOrEmpty(tool.Command))
+                if (tool.IsInstalled && !string.IsNullOrEmpty(tool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(tool.Command);
+                        Process.Start(tool.LaunchPath);
                     }
                     catch
                     {
@@ -1449,11 +1449,11 @@ namespace App.Data
                 }
 
                 SystemTweaks.CleanTempFiles();
-                if (tool.IsDisabled && !string.IsNullOrEmpty(tool.Command))
+                if (tool.IsInstalled && !string.IsNullOrEmpty(tool.LaunchPath))
                 {
                     try
                     {
-                        Process.Start(tool.Command);
+                        Process.Start(tool.LaunchPath);
                     }
                     catch
                     {
@@ -1464,12 +1464,12 @@ namespace App.Data
                         progress.Invoke(Resources2.Strings.abX(), 100);
                     }
 
-                    return Tuple.Create<bool, string>(true, (intelUpdates > 0 ? Resources2.Strings.abo() + intelUpdates + Resources2.Strings.abx() : Resources2.Strings.DefaultText()) + Resources2.Strings.abY() + tool.Path + Resources2.Strings.Gj());
+                    return Tuple.Create<bool, string>(true, (intelUpdates > 0 ? Resources2.Strings.abo() + intelUpdates + Resources2.Strings.abx() : Resources2.Strings.DefaultText()) + Resources2.Strings.abY() + tool.ToolName + Resources2.Strings.Gj());
                 }
 
                 try
                 {
-                    Process.Start(tool.Arguments);
+                    Process.Start(tool.DriverPageUrl);
                 }
                 catch
                 {
@@ -1480,19 +1480,19 @@ namespace App.Data
 
             if (progress != null)
             {
-                progress.Invoke(Resources2.Strings.abZ() + tool.Name + Resources2.Strings.abz(), 60);
+                progress.Invoke(Resources2.Strings.abZ() + tool.Vendor + Resources2.Strings.abz(), 60);
             }
 
             try
             {
-                Process.Start(tool.Arguments);
+                Process.Start(tool.DriverPageUrl);
             }
             catch
             {
             }
 
             SystemTweaks.CleanTempFiles();
-            return Tuple.Create<bool, string>(true, Resources2.Strings.aCA() + tool.Name + Resources2.Strings.aCa());
+            return Tuple.Create<bool, string>(true, Resources2.Strings.aCA() + tool.Vendor + Resources2.Strings.aCa());
         }
 
         private static DateTime GetLastWriteTime(string path)
@@ -1500,12 +1500,12 @@ namespace App.Data
             return Directory.GetLastWriteTimeUtc(path);
         }
 
-        private static int ParseWarningLevel(string text)
+        private static int ParseFanTemperature(string text)
         {
             return int.Parse(text);
         }
 
-        private static int ParseCriticalLevel(string text)
+        private static int ParseFanSpeed(string text)
         {
             return int.Parse(text);
         }
@@ -1599,7 +1599,7 @@ namespace App.Data
 
         private struct OdFeatureRange
         {
-            public int Enabled;
+            public int FeatureId;
 
             public int MinValue;
 
@@ -1618,12 +1618,12 @@ namespace App.Data
 
             public void SetFeatureValue(int feature, int value)
             {
-                if (feature < 0 || feature >= 40)
+                if (feature < 0 || feature >= OdFeatureCount)
                 {
                     return;
                 }
 
-                if (this.FeatureTable[feature].Enabled == 0)
+                if (this.FeatureTable[feature].FeatureId == 0)
                 {
                     return;
                 }
@@ -1632,10 +1632,10 @@ namespace App.Data
                 this.SettingsSet.Entries[feature] = new OdSettingEntry()
                 {
                     Value = clamped,
-                    Enabled = 1,
-                    Control = 0
+                    Requested = 1,
+                    Reset = 0
                 };
-                this.FeatureMask |= this.FeatureTable[feature].Enabled;
+                this.FeatureMask |= this.FeatureTable[feature].FeatureId;
             }
         }
 
@@ -1643,7 +1643,7 @@ namespace App.Data
         {
             public int Size;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public int[] Values;
         }
 
@@ -1651,7 +1651,7 @@ namespace App.Data
         {
             public int Size;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public OdSettingEntry[] Entries;
         }
 
@@ -1659,18 +1659,18 @@ namespace App.Data
         {
             public int Value;
 
-            public int Enabled;
+            public int Requested;
 
-            public int Control;
+            public int Reset;
         }
 
         private struct ClockOffsetInfo
         {
-            public uint OffsetType;
+            public uint Version;
 
-            public uint GpuIndex;
+            public uint ClockType;
 
-            public uint Flags;
+            public uint PState;
 
             public int CurrentOffset;
 
@@ -1696,46 +1696,46 @@ namespace App.Data
 
         private struct AdapterInfo
         {
-            public int Index;
+            public int Size;
 
-            public int BusNumber;
+            public int AdapterIndex;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string Udid;
 
-            public int VendorId;
+            public int BusNumber;
 
             public int DeviceNumber;
 
             public int FunctionNumber;
 
-            public int IsActive;
+            public int VendorId;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string AdapterName;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string DriverPath;
+            public string DisplayName;
 
-            public int PnpFlags;
+            public int Present;
 
-            public int IsPrimary;
+            public int Exist;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string DisplayName;
+            public string DriverPath;
+
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            public string DriverPathExt;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public string PnpString;
 
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-            public string InstallPath;
-
-            public int StatusCode;
+            public int OsDisplayIndex;
         }
 
         private struct PmLogData
         {
-            public int Version;
+            public int Size;
 
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public PmLogEntry[] Entries;
@@ -1745,9 +1745,9 @@ namespace App.Data
         {
             public int FeatureCount;
 
-            public int Revision;
+            public int Capabilities;
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = OdFeatureCount)]
             public OdFeatureRange[] Features;
         }
 

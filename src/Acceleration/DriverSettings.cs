@@ -37,7 +37,7 @@ namespace Acceleration
         public struct NVDRS_SETTING
         {
             public uint version;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2048)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = SettingNameLength)]
             public string settingName;
             public uint settingId;
             public int settingType;
@@ -147,10 +147,10 @@ namespace Acceleration
         }
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "LoadLibrary")]
-        private static extern IntPtr LoadLibrary(string p0);
+        private static extern IntPtr LoadLibrary(string fileName);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Ansi, SetLastError = true, EntryPoint = "GetProcAddress")]
-        private static extern IntPtr GetProcAddress(IntPtr p0, string p1);
+        private static extern IntPtr GetProcAddress(IntPtr module, string procName);
 
         // 通过 NvAPI 枚举 ID 查函数指针并包装为委托。
         private static T QueryFunction<T>(uint id, uint? fallbackId = default) where T : class
@@ -374,7 +374,7 @@ namespace Acceleration
         }
 
         // 恢复记录的原始 DRS 值；原值为预定义时直接删除 override；无记录时按需删除列表中的设置。
-        public static void SyncSettings()
+        public static void RestoreSettings()
         {
             List<string> keys = KeyValueStore.FindKeys(Resources2.Strings.aNm());
             bool hasMarker = KeyValueStore.Contains(Resources2.Strings.aNo());
@@ -402,9 +402,9 @@ namespace Acceleration
                 {
                     foreach (string text in keys)
                     {
-                        string text2 = text.Substring(6);
+                        string hexId = text.Substring(6);
                         uint settingId;
-                        if (uint.TryParse(text2, System.Globalization.NumberStyles.HexNumber, null, out settingId))
+                        if (uint.TryParse(hexId, System.Globalization.NumberStyles.HexNumber, null, out settingId))
                         {
                             string stored = KeyValueStore.Get(text);
                             if (stored == null || stored == Resources2.Strings.mF())
