@@ -11,7 +11,7 @@ namespace Zenith {
             ResRecommendationsPanel.Children.Clear();
             if (lastReport == null) { return; }
             RefreshReport();
-            bool hasOcItem = lastReport.Recommendations.Any(gpuOcOrderPredicate ?? (gpuOcOrderPredicate = IsGpuOcOrder));
+            bool hasOcItem = lastReport.Recommendations.Any(gpuOcRecommendationPredicate ?? (gpuOcRecommendationPredicate = IsGpuOcRecommendation));
             bool highGaps = (lastReport.MaxGpuHotspot >= 82);
             ResOcWarningBanner.Visibility = hasOcItem || GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
             BtnResetBenchGpuStock.Visibility = GpuTuner.HasSavedOcProfile() || KeyValueStore.Contains(Resources2.Strings.EF()) || KeyValueStore.Contains(Resources2.Strings.Ef()) ? Visibility.Visible : Visibility.Collapsed;
@@ -45,8 +45,8 @@ namespace Zenith {
             }
             metrics.Add(Resources2.Strings.fL() + lastReport.TimerMs.ToString(Resources2.Strings.FF()) + Resources2.Strings.Dh());
             string writtenLabel = Resources2.Strings.fl();
-            double kilobytes = lastReport.PeakRamUsedMb / 1024.0;
-            metrics.Add(writtenLabel + kilobytes.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
+            double peakRamGb = lastReport.PeakRamUsedMb / 1024.0;
+            metrics.Add(writtenLabel + peakRamGb.ToString(Resources2.Strings.Z()) + Resources2.Strings.Fk());
             ResMetricsLine.Text = string.Join(Resources2.Strings.aF(), metrics.ToArray());
             if ((ResDeltaLine) != null) {
                 if (!string.IsNullOrEmpty(lastReport.Summary)) {
@@ -126,16 +126,16 @@ namespace Zenith {
                 CardPillar3.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
             ResP4Main.Text = lastReport.HardwareErrorCount + Resources2.Strings.Gk() + (lastReport.HardwareErrorCount == 1 ? Resources2.Strings.DefaultText() : Resources2.Strings.al()) + Resources2.Strings.GL() + lastReport.RecentHardwareErrorCount + Resources2.Strings.Gl();
-            string tradeSummary;
+            string processSummary;
             if (lastReport.BackgroundProcesses.Count > 0) {
-                string tradePrefix = Resources2.Strings.Gm();
-                string tradeSeparator = Resources2.Strings.aQ();
-                IEnumerable<BackgroundProcess> topTrades = lastReport.BackgroundProcesses.Take(3);
-                tradeSummary = tradePrefix + string.Join(tradeSeparator, topTrades.Select(tradeSymbolSelector ?? (tradeSymbolSelector = GetTradeSymbol)).ToArray());
+                string processPrefix = Resources2.Strings.Gm();
+                string processSeparator = Resources2.Strings.aQ();
+                IEnumerable<BackgroundProcess> topProcesses = lastReport.BackgroundProcesses.Take(3);
+                processSummary = processPrefix + string.Join(processSeparator, topProcesses.Select(processNameSelector ?? (processNameSelector = GetProcessName)).ToArray());
             } else {
-                tradeSummary = Resources2.Strings.GM();
+                processSummary = Resources2.Strings.GM();
             }
-            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.HardwareErrorDetail) ? lastReport.HardwareErrorDetail : tradeSummary;
+            ResP4Sub.Text = !string.IsNullOrEmpty(lastReport.HardwareErrorDetail) ? lastReport.HardwareErrorDetail : processSummary;
             if (lastReport.HardwareErrorCount > 0 || lastReport.RecentHardwareErrorCount > 0) {
                 ResP4Verdict.Text = Resources2.Strings.GN();
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.CY());
@@ -145,12 +145,12 @@ namespace Zenith {
                 ResP4Verdict.Foreground = CreateBrush(Resources2.Strings.Cb());
                 CardPillar4.BorderBrush = CreateBrush(Resources2.Strings.fQ());
             }
-            List<Recommendation> orders = lastReport.Recommendations;
-            int fixableCount = orders.Count(notManualOrderPredicate ?? (notManualOrderPredicate = IsNotManualOrder));
+            List<Recommendation> recommendations = lastReport.Recommendations;
+            int fixableCount = recommendations.Count(notManualRecommendationPredicate ?? (notManualRecommendationPredicate = IsNotManualRecommendation));
             bool hasFixable = (fixableCount > 0);
             BtnApplyBenchFixes.IsEnabled = hasFixable;
             BtnApplyBenchFixes.Content = hasFixable ? (Resources2.Strings.GP() + fixableCount + Resources2.Strings.aY()) : Resources2.Strings.Go();
-            if (orders.Count == 0) {
+            if (recommendations.Count == 0) {
                 ResRecommendationsPanel.Children.Add(new TextBlock {
                     Text = Resources2.Strings.Gp(),
                     FontSize = 13,
@@ -158,9 +158,9 @@ namespace Zenith {
                     Foreground = CreateBrush(Resources2.Strings.Cb())
                 });
             } else {
-                foreach (Recommendation order in orders) {
-                    bool isOc = (order.Fix == Resources2.Strings.CD());
-                    bool isHighlighted = (order.Fix == Resources2.Strings.GQ());
+                foreach (Recommendation recommendation in recommendations) {
+                    bool isOc = (recommendation.Fix == Resources2.Strings.CD());
+                    bool isHighlighted = (recommendation.Fix == Resources2.Strings.GQ());
                     Border card = new Border {
                         Background = CreateBrush(Resources2.Strings.Db()),
                         BorderBrush = isHighlighted ? CreateBrush(Resources2.Strings.by()) : (isOc) ? CreateBrush(Resources2.Strings.EY()) : CreateBrush(Resources2.Strings.ET()),
@@ -173,9 +173,9 @@ namespace Zenith {
                     StackPanel header = new StackPanel {
                         Orientation = Orientation.Horizontal
                     };
-                    header.Children.Add(CreateBadge(order.Area.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
+                    header.Children.Add(CreateBadge(recommendation.Area.ToUpperInvariant(), isHighlighted ? Resources2.Strings.CA() : (isOc) ? Resources2.Strings.Cb() : Resources2.Strings.Gq(), (isOc) ? Resources2.Strings.ce() : Resources2.Strings.Cb(), 0));
                     header.Children.Add(new TextBlock {
-                        Text = order.Title,
+                        Text = recommendation.Title,
                         FontSize = 13.5,
                         FontWeight = FontWeights.Bold,
                         Foreground = CreateBrush(Resources2.Strings.Cb()),
@@ -184,7 +184,7 @@ namespace Zenith {
                     });
                     body.Children.Add(header);
                     body.Children.Add(new TextBlock {
-                        Text = Resources2.Strings.GR() + order.Reason,
+                        Text = Resources2.Strings.GR() + recommendation.Reason,
                         FontSize = 11.5,
                         FontWeight = FontWeights.SemiBold,
                         Foreground = CreateBrush(Resources2.Strings.ah()),
@@ -192,7 +192,7 @@ namespace Zenith {
                         Margin = new Thickness(0, 6, 0, 0)
                     });
                     body.Children.Add(new TextBlock {
-                        Text = order.Advice,
+                        Text = recommendation.Advice,
                         FontSize = 11.5,
                         Foreground = CreateBrush(Resources2.Strings.cy()),
                         TextWrapping = TextWrapping.Wrap,
@@ -204,24 +204,24 @@ namespace Zenith {
             }
             if (ResTweakAuditPanel != null && ResTweakAuditSection != null) {
                 ResTweakAuditPanel.Children.Clear();
-                List<TweakAuditEntry> annotations = lastReport.TweakAudit;
-                if ((annotations != null) && (annotations.Count > 0)) {
+                List<TweakAuditEntry> auditEntries = lastReport.TweakAudit;
+                if ((auditEntries != null) && (auditEntries.Count > 0)) {
                     ResTweakAuditSection.Visibility = Visibility.Visible;
-                    int criticalCount = annotations.Count(auditApplyPredicate ?? (auditApplyPredicate = IsApplyAnnotation));
-                    int warningCount = annotations.Count(auditKeepPredicate ?? (auditKeepPredicate = IsKeepAnnotation));
-                    int infoCount = annotations.Count(auditWatchPredicate ?? (auditWatchPredicate = IsWatchAnnotation));
-                    int otherCount = annotations.Count(auditRevertPredicate ?? (auditRevertPredicate = IsRevertAnnotation));
+                    int criticalCount = auditEntries.Count(auditApplyPredicate ?? (auditApplyPredicate = IsApplyVerdict));
+                    int warningCount = auditEntries.Count(auditKeepPredicate ?? (auditKeepPredicate = IsKeepVerdict));
+                    int infoCount = auditEntries.Count(auditWatchPredicate ?? (auditWatchPredicate = IsWatchVerdict));
+                    int otherCount = auditEntries.Count(auditRevertPredicate ?? (auditRevertPredicate = IsRevertVerdict));
                     ResTweakAuditSummaryTxt.Text = criticalCount + Resources2.Strings.Gr() + warningCount + Resources2.Strings.GS() + infoCount + Resources2.Strings.Gs() + (otherCount > 0 ? (Resources2.Strings.aF() + otherCount + Resources2.Strings.GT()) : Resources2.Strings.DefaultText());
                     string badgeText;
                     string badgeBackground;
                     string badgeForeground;
-                    foreach (TweakAuditEntry annotation in annotations) {
-                        badgeText = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
-                        badgeBackground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
-                        badgeForeground = (annotation.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (annotation.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (annotation.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
+                    foreach (TweakAuditEntry auditEntry in auditEntries) {
+                        badgeText = (auditEntry.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Gw() : (auditEntry.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GW() : (auditEntry.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Gv() : Resources2.Strings.GV();
+                        badgeBackground = (auditEntry.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.Cb() : (auditEntry.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.GX() : (auditEntry.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.CA() : Resources2.Strings.Gq();
+                        badgeForeground = (auditEntry.Verdict == Resources2.Strings.Gt()) ? Resources2.Strings.ce() : (auditEntry.Verdict == Resources2.Strings.GU()) ? Resources2.Strings.Bh() : (auditEntry.Verdict == Resources2.Strings.Gu()) ? Resources2.Strings.Cb() : Resources2.Strings.bk();
                         Border row = new Border {
                             Background = CreateBrush(Resources2.Strings.Gx()),
-                            BorderBrush = annotation.Verdict == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : annotation.Verdict == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
+                            BorderBrush = auditEntry.Verdict == Resources2.Strings.Gt() ? CreateBrush(Resources2.Strings.ci()) : auditEntry.Verdict == Resources2.Strings.Gu() ? CreateBrush(Resources2.Strings.by()) : CreateBrush(Resources2.Strings.cW()),
                             BorderThickness = new Thickness(1),
                             CornerRadius = new CornerRadius(8),
                             Padding = new Thickness(13, 9, 13, 9),
@@ -241,16 +241,16 @@ namespace Zenith {
                             Orientation = Orientation.Horizontal
                         };
                         titlePanel.Children.Add(new TextBlock {
-                            Text = annotation.Description,
+                            Text = auditEntry.Description,
                             FontSize = 12.5,
                             FontWeight = FontWeights.SemiBold,
                             Foreground = CreateBrush(Resources2.Strings.GY()),
                             VerticalAlignment = VerticalAlignment.Center
                         });
-                        titlePanel.Children.Add(CreateBadge(annotation.Area.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
+                        titlePanel.Children.Add(CreateBadge(auditEntry.Area.ToUpperInvariant(), Resources2.Strings.Gy(), Resources2.Strings.cy(), 8));
                         textPanel.Children.Add(titlePanel);
                         textPanel.Children.Add(new TextBlock {
-                            Text = annotation.Reason,
+                            Text = auditEntry.Reason,
                             FontSize = 11,
                             Foreground = CreateBrush(Resources2.Strings.cy()),
                             TextWrapping = TextWrapping.Wrap,
@@ -271,7 +271,7 @@ namespace Zenith {
         private void OnApplyFixesClick(object sender, RoutedEventArgs e) {
             if (isBusy || lastReport == null) { return; }
             if (!RequireProLicense(Resources2.Strings.GZ())) { return; }
-            bool hasOcItem = lastReport.Recommendations.Any(benchGpuOcOrderPredicate ?? (benchGpuOcOrderPredicate = IsGpuOcOrderForBench));
+            bool hasOcItem = lastReport.Recommendations.Any(benchGpuOcRecommendationPredicate ?? (benchGpuOcRecommendationPredicate = IsGpuOcRecommendationForBench));
             FixesRequest request = new FixesRequest();
             request.Window = this;
             request.IncludeGpu = hasOcItem && ChkIncludeBenchOc != null && ChkIncludeBenchOc.IsChecked == true;

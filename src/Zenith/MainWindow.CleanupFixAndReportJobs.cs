@@ -112,20 +112,20 @@ namespace Zenith
                 context.AppliedCount = 0;
                 context.StatusText = Strings.DefaultText();
 
-                foreach (Recommendation order in Window.lastReport.Recommendations)
+                foreach (Recommendation recommendation in Window.lastReport.Recommendations)
                 {
                     ReportItemMatcher matcher = new ReportItemMatcher();
                     matcher.Context = context;
                     matcher.Runner = this;
-                    matcher.Entry = order;
+                    matcher.Entry = recommendation;
                     try
                     {
-                        if (order.Fix == Strings.agt())
+                        if (recommendation.Fix == Strings.agt())
                         {
                             BloatRemover.ApplyRecommended(Window.systemInfo);
                             context.AppliedCount++;
                         }
-                        else if (order.Fix == Strings.aSw() && !string.IsNullOrEmpty(order.TweakName))
+                        else if (recommendation.Fix == Strings.aSw() && !string.IsNullOrEmpty(recommendation.TweakName))
                         {
                             ComponentStatus tweak = Window.tweaks.FirstOrDefault(matcher.MatchesByName);
                             if (tweak != null && tweak.IsDetected && !tweak.IsReady)
@@ -139,7 +139,7 @@ namespace Zenith
                                 context.AppliedCount++;
                             }
                         }
-                        else if (order.Fix == Strings.GQ() && !string.IsNullOrEmpty(order.TweakName))
+                        else if (recommendation.Fix == Strings.GQ() && !string.IsNullOrEmpty(recommendation.TweakName))
                         {
                             ComponentStatus tweak = Window.tweaks.FirstOrDefault(matcher.MatchesByNameForTweak);
                             if (tweak != null && tweak.IsDetected && tweak.IsReady)
@@ -148,30 +148,30 @@ namespace Zenith
                                 context.AppliedCount++;
                             }
                         }
-                        else if (order.Fix == Strings.agX())
+                        else if (recommendation.Fix == Strings.agX())
                         {
                             Window.boost.AutoBoostOnGame = true;
                             Window.boost.LockTimer = true;
                             context.AppliedCount++;
                         }
-                        else if (order.Fix == Strings.aHH())
+                        else if (recommendation.Fix == Strings.aHH())
                         {
                             Window.boost.AutoPurgeStandby = true;
                             Window.boost.PurgeStandby(false);
                             context.AppliedCount++;
                         }
-                        else if (order.Fix == Strings.aHj())
+                        else if (recommendation.Fix == Strings.aHj())
                         {
                             Window.boost.LimitBackgroundHogs = true;
                             context.AppliedCount++;
                         }
-                        else if (order.Fix == Strings.aHv())
+                        else if (recommendation.Fix == Strings.aHv())
                         {
                             AccelerationSwitcher.ReapplyAllTargets();
                             PriorityManager.ApplyDefaultPriorities(Window.systemInfo, Window.games);
                             context.AppliedCount++;
                         }
-                        else if (order.Fix == Strings.Jo() && IncludeGpu && Window.systemInfo != null && Window.systemInfo.MainGpu != null)
+                        else if (recommendation.Fix == Strings.Jo() && IncludeGpu && Window.systemInfo != null && Window.systemInfo.MainGpu != null)
                         {
                             string preset = Window.lastReport.MaxGpuHotspot >= 82 ? Strings.JL() : Strings.Jk();
                             UsageThresholds profile = GpuTuner.BuildTuningProfile(Window.systemInfo.MainGpu, preset, Window.lastReport.MaxGpuClockMhz, Window.lastReport.MaxGpuHotspot);
@@ -197,7 +197,7 @@ namespace Zenith
                     }
                     catch (Exception ex)
                     {
-                        Logger.Write(Strings.Bef() + order.Title + Strings.wH() + ex.Message);
+                        Logger.Write(Strings.Bef() + recommendation.Title + Strings.wH() + ex.Message);
                     }
                 }
 

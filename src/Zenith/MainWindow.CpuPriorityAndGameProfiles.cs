@@ -188,10 +188,10 @@ namespace Zenith
 
                 var opts = new WrapPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 5, 0, 0) };
                 Func<string, bool, Action<bool>, CheckBox> optChk = CreateCheckBox;
-                opts.Children.Add(optChk(Strings.ck(), p.ShowHud, ctx.SetScanStorage));
-                opts.Children.Add(optChk(Strings.cL(), p.Boost, ctx.SetScanGpu));
-                opts.Children.Add(optChk(Strings.cl(), p.FreeRam, ctx.SetScanNetwork));
-                opts.Children.Add(optChk(Strings.cM(), p.LimitBackgroundApps, ctx.SetScanSecurity));
+                opts.Children.Add(optChk(Strings.ck(), p.ShowHud, ctx.SetShowHud));
+                opts.Children.Add(optChk(Strings.cL(), p.Boost, ctx.SetBoost));
+                opts.Children.Add(optChk(Strings.cl(), p.FreeRam, ctx.SetFreeRam));
+                opts.Children.Add(optChk(Strings.cM(), p.LimitBackgroundApps, ctx.SetLimitBackgroundApps));
                 left.Children.Add(opts);
 
                 ctx.CheckBox = new CheckBox { Style = (Style)FindResource(Strings.cm()), IsChecked = p.AutoApply, VerticalAlignment = VerticalAlignment.Center };
@@ -322,9 +322,9 @@ namespace Zenith
             headerLeft.Children.Add(new TextBlock { Text = Strings.cX(), FontSize = 11.5, Foreground = CreateBrush(Strings.bu()), TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 4, 14, 0) });
             headerGrid.Children.Add(headerLeft);
 
-            if (autoConfigs.Any(IsNotSilentOption))
+            if (autoConfigs.Any(IsNotAppliedOption))
             {
-                var toggleBtn = new Button { Content = Strings.cx() + autoConfigs.Count(IsNotSilentEntry) + Strings.aY(), Style = (Style)FindResource(Strings.aZ()), Padding = new Thickness(13, 7, 13, 7), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
+                var toggleBtn = new Button { Content = Strings.cx() + autoConfigs.Count(IsNotAppliedEntry) + Strings.aY(), Style = (Style)FindResource(Strings.aZ()), Padding = new Thickness(13, 7, 13, 7), FontSize = 11.5, VerticalAlignment = VerticalAlignment.Center };
                 toggleBtn.Click += configHandler.OnApplyAllClick;
                 Grid.SetColumn(toggleBtn, 1);
                 headerGrid.Children.Add(toggleBtn);

@@ -44,44 +44,44 @@ namespace Zenith
             return value;
         }
 
-        private static bool IsGpuOcOrder(Recommendation order)
+        private static bool IsGpuOcRecommendation(Recommendation recommendation)
         {
-            return order.Fix == Resources2.Strings.Jo();
+            return recommendation.Fix == Resources2.Strings.Jo();
         }
 
-        private static string GetTradeSymbol(BackgroundProcess trade)
+        private static string GetProcessName(BackgroundProcess process)
         {
-            return trade.Name;
+            return process.Name;
         }
 
-        private static bool IsNotManualOrder(Recommendation order)
+        private static bool IsNotManualRecommendation(Recommendation recommendation)
         {
-            return order.Fix != Resources2.Strings.CD();
+            return recommendation.Fix != Resources2.Strings.CD();
         }
 
-        private static bool IsApplyAnnotation(TweakAuditEntry annotation)
+        private static bool IsApplyVerdict(TweakAuditEntry auditEntry)
         {
-            return annotation.Verdict == Resources2.Strings.Gt();
+            return auditEntry.Verdict == Resources2.Strings.Gt();
         }
 
-        private static bool IsKeepAnnotation(TweakAuditEntry annotation)
+        private static bool IsKeepVerdict(TweakAuditEntry auditEntry)
         {
-            return annotation.Verdict == Resources2.Strings.GU();
+            return auditEntry.Verdict == Resources2.Strings.GU();
         }
 
-        private static bool IsWatchAnnotation(TweakAuditEntry annotation)
+        private static bool IsWatchVerdict(TweakAuditEntry auditEntry)
         {
-            return annotation.Verdict == Resources2.Strings.JP();
+            return auditEntry.Verdict == Resources2.Strings.JP();
         }
 
-        private static bool IsRevertAnnotation(TweakAuditEntry annotation)
+        private static bool IsRevertVerdict(TweakAuditEntry auditEntry)
         {
-            return annotation.Verdict == Resources2.Strings.Gu();
+            return auditEntry.Verdict == Resources2.Strings.Gu();
         }
 
-        private static bool IsGpuOcOrderForBench(Recommendation order)
+        private static bool IsGpuOcRecommendationForBench(Recommendation recommendation)
         {
-            return order.Fix == Resources2.Strings.Jo();
+            return recommendation.Fix == Resources2.Strings.Jo();
         }
 
         private static void ResetLibraryState(object state)

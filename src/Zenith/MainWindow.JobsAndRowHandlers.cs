@@ -754,22 +754,22 @@ namespace Zenith
             public System.Windows.Controls.CheckBox CheckBox;
             public Zenith.MainWindow Owner;
 
-            public void SetScanStorage(bool value)
+            public void SetShowHud(bool value)
             {
                 Option.ShowHud = value;
             }
 
-            public void SetScanGpu(bool value)
+            public void SetBoost(bool value)
             {
                 Option.Boost = value;
             }
 
-            public void SetScanNetwork(bool value)
+            public void SetFreeRam(bool value)
             {
                 Option.FreeRam = value;
             }
 
-            public void SetScanSecurity(bool value)
+            public void SetLimitBackgroundApps(bool value)
             {
                 Option.LimitBackgroundApps = value;
             }

@@ -87,8 +87,8 @@ namespace Zenith
         private static Func<UpdateOptions, bool> enabledGameConfigFilter, notAppliedGameConfigFilter, pendingGameConfigFilter;
         private static Func<CleanupTarget, bool> temporaryTargetFilter;
         private static Func<TweakAuditEntry, bool> auditApplyPredicate, auditKeepPredicate, auditWatchPredicate, auditRevertPredicate;
-        private static Func<Recommendation, bool> gpuOcOrderPredicate, benchGpuOcOrderPredicate, notManualOrderPredicate;
-        private static Func<BackgroundProcess, string> tradeSymbolSelector;
+        private static Func<Recommendation, bool> gpuOcRecommendationPredicate, benchGpuOcRecommendationPredicate, notManualRecommendationPredicate;
+        private static Func<BackgroundProcess, string> processNameSelector;
         private static System.Threading.WaitCallback registerInstallationCallback;
     }
 }

@@ -459,7 +459,7 @@ namespace Zenith
             return finding.IsFixable;
         }
 
-        private static bool IsDefaultUpdate(AccelerationTarget app)
+        private static bool IsAccelerationOffApp(AccelerationTarget app)
         {
             return app.IsAccelerationOff;
         }
@@ -601,12 +601,12 @@ namespace Zenith
             return !config.IsFound;
         }
 
-        private static bool IsNotSilentOption(UpdateOptions config)
+        private static bool IsNotAppliedOption(UpdateOptions config)
         {
             return !config.IsApplied;
         }
 
-        private static bool IsNotSilentEntry(UpdateOptions config)
+        private static bool IsNotAppliedEntry(UpdateOptions config)
         {
             return !config.IsApplied;
         }
@@ -694,7 +694,7 @@ namespace Zenith
 
         #region Dashboard & Diagnostics
 
-        private static bool IsEnabledTweak(ComponentStatus tweak)
+        private static bool IsFlaggedTweak(ComponentStatus tweak)
         {
             return tweak.IsFlagged;
         }
@@ -728,7 +728,7 @@ namespace Zenith
             return (!app.NeedsManualReview) ? 0 : 1;
         }
 
-        private static long GetStartedTicks(ReportInfo app)
+        private static long GetSizeBytes(ReportInfo app)
         {
             return app.SizeBytes;
         }

@@ -218,9 +218,9 @@ namespace Zenith.Tests
 
                     Assert.Equal("standby", report.Recommendations[0].Fix); // little free RAM, 14 GB used: the high-priority row comes first
                     Assert.Equal(RowKind.High, report.Recommendations[0].Priority);
-                    Assert.Contains(report.Recommendations, order => order.Fix == "timer");
-                    Assert.Contains(report.Recommendations, order => order.Fix == "background" && order.Reason.Contains("chrome (900 MB)"));
-                    Recommendation scheduling = report.Recommendations.Single(order => order.TweakName == Resources2.Strings.TU());
+                    Assert.Contains(report.Recommendations, recommendation => recommendation.Fix == "timer");
+                    Assert.Contains(report.Recommendations, recommendation => recommendation.Fix == "background" && recommendation.Reason.Contains("chrome (900 MB)"));
+                    Recommendation scheduling = report.Recommendations.Single(recommendation => recommendation.TweakName == Resources2.Strings.TU());
                     Assert.Equal("tweak", scheduling.Fix);
                     Assert.Contains("40 %", scheduling.Reason);
                     Assert.Equal("watch", report.TweakAudit.Single(note => note.TweakName == Resources2.Strings.Tw()).Verdict);
@@ -244,7 +244,7 @@ namespace Zenith.Tests
                 var report = new SessionReport { CpuThrottled = true };
                 var boost = (BoostController)FormatterServices.GetUninitializedObject(typeof(BoostController));
                 SessionMonitor.BuildAdvice(report, null, new List<ComponentStatus>(), boost);
-                Assert.Contains(report.Recommendations, order => order.Title == "CPU is throttling: check cooling");
+                Assert.Contains(report.Recommendations, recommendation => recommendation.Title == "CPU is throttling: check cooling");
             }
         }
 
